@@ -1,0 +1,54 @@
+using System;
+using System.Runtime.InteropServices;
+using Zalrotor.RF.RSA.Shared;
+using Zalrotor.RF.Lancer.DSPLWrapper;
+using Zalrotor.RF.Lancer.GPRFAnalysis.Settings;
+
+namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
+{
+    //OBW DSP in C++ class
+    public class OBW_DSP : IDisposable
+    {
+        unsafe DSPL.OBWxdBBW* m_pDSPL;
+
+        unsafe DSPL.VecCplx32* m_cplxVector;
+
+        unsafe DSPL.VecReal32* m_real32Vector;
+        int m_numSpectrumPoints;
+        int numAverages;
+        int currentAverage;
+
+        /// <summary>
+        /// The pointer is not cleared afterwards, so a second call would pass the same pointer to
+        /// DeleteOBWxdBBW again.
+        /// </summary>
+        unsafe void DisposeNative()
+        {
+		    if (null != m_pDSPL)
+		    {
+                DSPL.OBWxdBBW* ptr = m_pDSPL;
+                NativeMethods.DeleteOBWxdBBW(ptr, 1);
+		    }
+	    }
+
+        public int GetAverageCount()
+        {
+            // Returns the averages accumulated so far, not the configured target in numAverages.
+            return currentAverage;
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	    {
+		    if (disposing)
+		    {
+                DisposeNative();
+            }
+        }
+
+        public void Dispose()
+        {
+		    Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.Lancer.PluginsShared;
+
+namespace Zalrotor.RF.Lancer.Measurements
+{
+    // just a setgroup, but can be shared
+    public class SignalVsTimeSharedParameterCells : ParameterCellsBase
+    {
+        /// <summary>
+        /// Created in CreateChildren, so it is null until that runs.
+        /// </summary>
+        private EnumCell<MaxTracePoints> m_maxTracePoints;
+
+        public SignalVsTimeSharedParameterCells(
+            InstrumentStateDatabase db,
+            string name,
+            Zalrotor.RF.RSA.Shared.IAnalysis analysis)
+            : base(db, name, analysis)
+        {
+        }
+
+        public EnumCell<MaxTracePoints> MaxTracePointsCell
+        {
+            get { return m_maxTracePoints; }
+        }
+
+        public override void CreateChildren()
+        {
+            base.CreateChildren();
+
+            // Both the current and the default value are TwoK.
+            m_maxTracePoints = new EnumCell<MaxTracePoints>(
+                this.ISDB,
+                "maxTracePoints",
+                MaxTracePoints.TwoK,
+                MaxTracePoints.TwoK);
+            // Only these four values can be selected, Off included.
+            m_maxTracePoints.Range = new MaxTracePoints[] { MaxTracePoints.Off, MaxTracePoints.OneK, MaxTracePoints.TwoK, MaxTracePoints.TenK};
+            m_maxTracePoints.SetDisplayAttributes("Max trace points");
+            AddChild(m_maxTracePoints);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Zalrotor.RF.RSA.Shared;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.SCPIServer;
+
+namespace Zalrotor.RF.RSA.Server
+{
+    /// <summary>
+    /// Handles MeasurementPluginsErrors
+    /// </summary>
+	internal class MeasurementPluginError : Error
+    {
+        /// <summary>
+        /// MeasurementPluginsError Class.
+        /// </summary>
+        /// <param name="_message">
+        /// Error Message
+        /// </param>
+        /// <param name="_addnlMessage">
+        /// Additional Messages that can be supplied for
+        /// logging or displaying by the APIServer
+        /// </param>
+		public MeasurementPluginError(string _message, string _addnlMessage)
+        {
+            message = _message;
+            errorLevel = Severity.Critical;
+            logError = false;
+            additionalMessage = _addnlMessage;
+        }
+    }
+}
