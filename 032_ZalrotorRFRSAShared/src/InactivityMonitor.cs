@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSAISDB;
 using System.Windows.Forms;
 
 namespace Zalrotor.RF.RSA.Shared

@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.Shared
 	/// allows the clean disconnect from the event some before the disposal has completed.  Ths class
 	/// can be extended for marshalling issues.
     /// </summary>
-	public class IsdbNotifyHelper : RemotableObject, IDisposable
+	public partial class IsdbNotifyHelper : RemotableObject, IDisposable
 	{
 		/// <summary>
 		/// Creates a new IsdbNotifyHelper object.

@@ -1,4 +1,3 @@
-using BeltaraUI;
 using System;
 namespace Zalrotor.RF.RSA.Shared
 {

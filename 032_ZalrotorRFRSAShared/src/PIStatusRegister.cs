@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Zalrotor.RF.RSA.Shared;
-using BeltaraUI;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -3,7 +3,6 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Logging;
 using System;
 using System.Security.Principal;
 

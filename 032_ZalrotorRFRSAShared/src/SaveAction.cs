@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Design;
 using System.Runtime.CompilerServices;
 using Zalrotor.RF.RSA.Shared;
-using BeltaraUI;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -1,5 +1,4 @@
 using System;
-using BeltaraUI;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -1,7 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
 using System.Runtime.Remoting;
-using Zalrotor.RF.RSAISDB;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -176,7 +176,7 @@ namespace Zalrotor.RF.RSA.Shared
             table = null;
             // These defaults are what callers see when the open or load fails and the error is
             // reported instead of thrown.
-            units1 = units2 = units3 = UnitsType.Unknown;
+            units1 = units2 = units3 = UnitsType.None;
 
             try
             {
@@ -653,7 +653,7 @@ namespace Zalrotor.RF.RSA.Shared
 
         private static Table ReadCSV(Stream stream, ITableInformation metaData, bool allowAlternateUnits, out UnitsType units1, out UnitsType units2, out UnitsType units3)
         {
-            units1 = units2 = units3 = UnitsType.Unknown;
+            units1 = units2 = units3 = UnitsType.None;
             using (StreamReader reader = new StreamReader(stream, Encoding.ASCII))
             {
                 int lineNumber = 0;
@@ -704,7 +704,7 @@ namespace Zalrotor.RF.RSA.Shared
             abs = true;
             numSegments = 0;
             interp = XInterpolation.Linear;
-            units1 = units2 = units3 = UnitsType.Unknown;
+            units1 = units2 = units3 = UnitsType.None;
             string line = ReadLineCSV(reader, ref lineNumber);
             if (null == line)
             {
@@ -996,7 +996,7 @@ namespace Zalrotor.RF.RSA.Shared
             out Table table, out UnitsType units1, out UnitsType units2, out UnitsType units3)
         {
             table = null;
-            units1 = units2 = units3 = UnitsType.Unknown;
+            units1 = units2 = units3 = UnitsType.None;
             if (null == stream || !stream.CanRead)
             {
                 throw new ArgumentException("Stream not open for reading");

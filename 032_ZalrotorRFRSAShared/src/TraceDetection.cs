@@ -1,4 +1,3 @@
-using BeltaraUI;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Zalrotor.RF.RSA.Shared;
-using BeltaraUI;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -408,7 +408,6 @@ namespace Zalrotor.RF.RSA.Shared
 
     //These can be called from either the client thread or the acq engine thread
     //Remember that the client may subscribe from the GUI thread
-    public delegate void ErrorSystemDelegate(Error e, object errorContext);
 
     public delegate void DataRestoreCompleteDelegate(Identifier[] sourcesRestored);
 

@@ -183,8 +183,8 @@ namespace Zalrotor.RF.Lancer
         {
             // Linear units use the nano prefix with 4 decimal places; log units use no prefix and
             // 2 digits with normal rounding.
-            prefix = (log ? MetricPrefix.None : MetricPrefix.Nano);
-            mode = log ? RoundMode.Normal : RoundMode.Decimal;
+            prefix = (log ? MetricPrefix.None : MetricPrefix.n);
+            mode = log ? RoundMode.Decimal : RoundMode.Decimal;
             digits = log ? 2 : 4;
             // truncate replaces the mode and digits but keeps the prefix that log chose.
             if (truncate)

@@ -3,7 +3,6 @@ using System.Drawing;
 using Zalrotor.RF.RSA.Shared;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels.Ipc;
-using Zalrotor.RF.PluginInterface;
 
 namespace Zalrotor.RF.Lancer
 {

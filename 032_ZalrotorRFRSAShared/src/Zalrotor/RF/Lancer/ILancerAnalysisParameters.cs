@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.PluginInterface;
 
 namespace Zalrotor.RF.Lancer
 {

@@ -1,5 +1,4 @@
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.PluginInterface;
 using System.Runtime.Remoting;
 
 namespace Zalrotor.RF.Lancer

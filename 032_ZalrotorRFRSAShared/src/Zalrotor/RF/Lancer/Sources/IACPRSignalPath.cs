@@ -1,7 +1,5 @@
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.Sources.Equipment;
-using Zalrotor.RF.PluginInterface;
 
 namespace Zalrotor.RF.Lancer.Sources
 {

@@ -1,0 +1,10 @@
+namespace Zalrotor.RF.RSA.Shared
+{
+    /// <summary>
+    /// Error codes of the shared framework.
+    /// </summary>
+    public enum RSAError
+    {
+        GUIThread = 119
+    }
+}
