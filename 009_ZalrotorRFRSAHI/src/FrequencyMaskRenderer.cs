@@ -230,7 +230,7 @@ namespace Zalrotor.RF.RSA.HI
             fmtActive = (ts != null) &&
                 !ts.FreeRunModeSetting.Value &&
                 (ts.SelectionSetting.Value == TriggerType.FrequencyMask) &&
-                (ts.Source.Value == TriggerSource.RFBurst);
+                (ts.Source.Value == TriggerSource.RFInput);
         }
         /// <summary>
         /// On FrequencyMaskMinLevelSetting ValueChanged 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Markers;
 using System.Drawing.Drawing2D;
 
 namespace Zalrotor.RF.RSA.HI
@@ -153,11 +152,11 @@ namespace Zalrotor.RF.RSA.HI
                         // used.
                         if (extension != null && extension.IgnoreBuiltinResults && extension.SelectedExtendedResults != null)
                         {
-                            mainReadoutStrings = extension.SelectedExtendedResults.ToString(ExtendedMarkerResultAttribute.YValue);
+                            mainReadoutStrings = extension.SelectedExtendedResults.ToString(ExtendedMarkerResultAttribute.Value);
                         }
                         else
                         {
-                            mainReadoutStrings = marker.ToStrings(MarkerAttribute.YValue);
+                            mainReadoutStrings = marker.ToStrings(MarkerAttribute.MarkerY);
                         }
                         // Each readout array is read as a value at index 0 and a unit at index 1.
                         s += mainReadoutStrings[0] + " " + mainReadoutStrings[1];
@@ -173,13 +172,13 @@ namespace Zalrotor.RF.RSA.HI
                 {
                     if (hDomain != null)
                     {
-                        string[] xReadoutStrings = marker.X[hDomain].ToStrings();
+                        string[] xReadoutStrings = marker.X[hDomain].ToStrings(MarkerAttribute.MarkerX);
                         s += xReadoutStrings[0] + " " + xReadoutStrings[1] + "\n";
                     }
 
                     if (vDomain != null)
                     {
-                        string[] yReadoutStrings = marker.X[vDomain].ToStrings();
+                        string[] yReadoutStrings = marker.X[vDomain].ToStrings(MarkerAttribute.MarkerX);
                         // The vertical-domain strings are checked for null, but the
                         // horizontal-domain strings are not.
                         if (yReadoutStrings != null)
@@ -213,11 +212,11 @@ namespace Zalrotor.RF.RSA.HI
                             // also reports SupportsDelta. Otherwise the built-in YDelta is used.
                             if (extension != null && extension.IgnoreBuiltinResults && extension.SelectedExtendedResults != null && extension.SelectedExtendedResults.SupportsDelta)
                             {
-                                deltaReadoutStrings = extension.SelectedExtendedResults.ToString(ExtendedMarkerResultAttribute.Delta);
+                                deltaReadoutStrings = extension.SelectedExtendedResults.ToString(ExtendedMarkerResultAttribute.DeltaValue);
                             }
                             else
                             {
-                                deltaReadoutStrings = marker.ToStrings(MarkerAttribute.YDelta);
+                                deltaReadoutStrings = marker.ToStrings(MarkerAttribute.MarkerDeltaY);
                             }
                             s += deltaReadoutStrings[0] + " " + deltaReadoutStrings[1];
                         }                        
@@ -232,13 +231,13 @@ namespace Zalrotor.RF.RSA.HI
                     {
                         if (hDomain != null)
                         {
-                            string[] xReadoutStrings = marker.X[hDomain].ToStrings(MarkerAttribute.Delta);
+                            string[] xReadoutStrings = marker.X[hDomain].ToStrings(MarkerAttribute.MarkerDeltaX);
                             s += xReadoutStrings[0] + " " + xReadoutStrings[1] + "\n";
                         }
 
                         if (vDomain != null)
                         {
-                            string[] yReadoutStrings = marker.X[vDomain].ToStrings(MarkerAttribute.Delta);
+                            string[] yReadoutStrings = marker.X[vDomain].ToStrings(MarkerAttribute.MarkerDeltaX);
                             if (yReadoutStrings != null)
                             {
                                 s += yReadoutStrings[0] + " " + yReadoutStrings[1] + "\n";

@@ -105,7 +105,7 @@ namespace Zalrotor.RF.RSA.HI
 				// If the parameter rejects the new Auto state, the box is reset to the parameter's
 				// actual state. That assignment raises CheckedChanged again, which sends the
 				// parameter's own value back to SetAuto.
-				if (m_parameter.SetAuto(this.Checked) != SetVal.Good)
+				if (m_parameter.SetAuto(this.Checked) != SetVal.OK)
 				{
 					this.Checked = this.m_parameter.Auto;
 				}

@@ -409,11 +409,11 @@ namespace Zalrotor.RF.RSA.HI
                     marker.LocalPeakSearchWidth = right - left;
 
                     double newX = transform.MapClientXToWorldX(point.X);
-                    SetVal status = marker.SetXValues(SearchMode.PeakNear,
+                    SetVal status = marker.SetXValues(SearchMode.LocalPeak,
                         new MarkerXValue(xDomain, newX));
                     // If the peak search reports neither the requested value nor a coupled change,
                     // the marker is placed directly at the cursor's X instead.
-                    if ((status != SetVal.CoupledParamChanged) && (status != SetVal.RequestedValue))
+                    if ((status != SetVal.Quantized) && (status != SetVal.OK))
                     {
                         marker.X[xDomain].SetValue(newX);
                     }
@@ -671,10 +671,10 @@ namespace Zalrotor.RF.RSA.HI
 
                 switch (window.OffsetMode)
                 {
-                    case OffsetMode.MiddleOfWindowIsZero:
+                    case OffsetMode.Mid:
                         a -= 0.5;
                         break;
-                    case OffsetMode.LeftOfWindowIsZero:
+                    case OffsetMode.End:
                         a -= 1.0;
                         break;
                     default:
@@ -786,7 +786,7 @@ namespace Zalrotor.RF.RSA.HI
 				return;
 			}
             AvailableMarkerCapabilities capabilities =
-                AvailableMarkerCapabilities.XYZMove;
+                AvailableMarkerCapabilities.None;
 			IMarkerParameter mp = markers.ActiveMarker;
 			// Markers[0] is used when no marker is active. Without any marker, move capabilities
 			// are assumed, which leaves Marker to peak disabled.
@@ -796,7 +796,7 @@ namespace Zalrotor.RF.RSA.HI
 				IMeasurementMarkerParameter mmp = mp.GetMeasurementMarker(MeasurementId);
 				if (mmp != null) capabilities = mmp.Capabilities.Value;
 			}
-            tsmiMarkerToPeak.Enabled = ((capabilities & AvailableMarkerCapabilities.XSearch) != 0);
+            tsmiMarkerToPeak.Enabled = ((capabilities & AvailableMarkerCapabilities.MinimumMaximum) != 0);
             int enabledMarkers = markers.EnabledMarkerCount;
             // Add marker is offered only while some marker is still disabled.
             tsmiAddMarker.Enabled = (enabledMarkers < markers.Count);
@@ -881,7 +881,7 @@ namespace Zalrotor.RF.RSA.HI
 
 		private void tsmiMarkerToPeak_Click(object sender, EventArgs e)
 		{
-			PeakSearch(SearchMode.PeakNear);
+			PeakSearch(SearchMode.LocalPeak);
 		}
 
 		private void PeakSearch(SearchMode mode)
@@ -1251,11 +1251,11 @@ namespace Zalrotor.RF.RSA.HI
                     {
                         if (outOfMemory)
                         {
-                            statusInterface.AddStatusCondition(ConditionBit.ACQBIT_OUT_OF_MEMORY);
+                            statusInterface.AddStatusCondition((int)LancerPIErrors.OutOfMemory);
                         }
                         else
                         {
-                            statusInterface.RemoveStatusCondition(ConditionBit.ACQBIT_OUT_OF_MEMORY);
+                            statusInterface.RemoveStatusCondition((int)LancerPIErrors.OutOfMemory);
                         }
                     }
                 }

@@ -58,7 +58,7 @@ namespace Zalrotor.RF.RSA.HI
 
             palette.PulseReference = Color.White;
 
-            palettes[ColorSchemeSelection.Color] = palette;
+            palettes[ColorSchemeSelection.Classic] = palette;
 
 
             ////////////////
@@ -92,7 +92,7 @@ namespace Zalrotor.RF.RSA.HI
 
             palette.PulseReference = Color.DarkGray;
 
-            palettes[ColorSchemeSelection.Monochrome] = palette;
+            palettes[ColorSchemeSelection.Light] = palette;
 
 
             ////////////////
@@ -126,7 +126,7 @@ namespace Zalrotor.RF.RSA.HI
 
             palette.PulseReference = Color.White;
 
-            palettes[ColorSchemeSelection.Contrast] = palette;
+            palettes[ColorSchemeSelection.Dark] = palette;
         }
 
         /// <summary>

@@ -501,7 +501,7 @@ namespace Zalrotor.RF.RSA.HI
 		/// The flags are cached from notifications. A disabled, invalid, empty or not-yet-computed
 		/// result draws neither trace nor legend.
 		/// </summary>
-		private bool CanDraw { get { return traceEnabled && traceValid && (traceCount > 0) && (traceStatus != ResultStatus.NotComputed); } }
+		private bool CanDraw { get { return traceEnabled && traceValid && (traceCount > 0) && (traceStatus != ResultStatus.Invalid); } }
 
 		/// <summary>
 		/// Looks for invalid points, and for points at or below zero on a logarithmic x axis.
@@ -521,19 +521,19 @@ namespace Zalrotor.RF.RSA.HI
 			Color c = Color.White;
 			// A null TraceParameters or an unlisted selection leaves the trace white.
 			switch ( TraceParameters?.Trace ?? default ) {
-				case TraceSelection.Select1:
+				case TraceSelection.Trace1:
 					c = CurrentPalette.Trace1;
 					break;
-				case TraceSelection.Select2:
+				case TraceSelection.Trace2:
 					c = CurrentPalette.Trace2;
 					break;
-				case TraceSelection.Select3:
+				case TraceSelection.Trace3:
 					c = CurrentPalette.Trace3;
 					break;
-				case TraceSelection.Select4:
+				case TraceSelection.Trace4:
 					c = CurrentPalette.Trace4;
 					break;
-				case TraceSelection.Select5:
+				case TraceSelection.Trace5:
 					c = CurrentPalette.Trace5;
 					break;
 			}
