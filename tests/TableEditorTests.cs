@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Lancer.Tests
+{
+    public class TableEditorTests
+    {
+        class Column : IValueInformation
+        {
+            public bool Absolute { get; set; }
+            public string DisplayName { get; set; }
+            public bool Sort { get; set; }
+            public double Minimum { get; set; }
+            public double Maximum { get; set; }
+            public UnitsType Units { get; set; }
+            public MetricPrefix UnitsPrefix { get; set; }
+            public RoundMode RoundingMode { get; set; }
+            public int NumberDigits { get; set; }
+            public bool DuplicatesAllowed { get; set; }
+        }
+
+        class Info : ITableInformation
+        {
+            public bool LimitSegments { get { return false; } }
+            public bool SupportRelative { get { return false; } }
+            public bool SupportInterpolation { get { return false; } }
+            public int NumberColumns { get { return 2; } }
+            public int MaxNumberPoints { get { return 10; } }
+            public int MinNumberPoints { get { return 2; } }
+            public int MaxNumberSegments { get { return 1; } }
+            public IValueInformation Val1Information { get; } = new Column { DisplayName = "Frequency", Sort = true, Minimum = 0, Maximum = 6e9, Units = UnitsType.Hz, UnitsPrefix = MetricPrefix.Auto, RoundingMode = RoundMode.Significant, NumberDigits = 3 };
+            public IValueInformation Val2Information { get; } = new Column { DisplayName = "Gain", Minimum = -50, Maximum = 50, Units = UnitsType.dB, DuplicatesAllowed = true };
+            public IValueInformation Val3Information { get; } = new Column { DisplayName = "-", Units = UnitsType.None, DuplicatesAllowed = true };
+        }
+
+        List<changeReasonTableEditor> events = new List<changeReasonTableEditor>();
+        List<double> duplicates = new List<double>();
+
+        InternalTableEditorCell NewEditor()
+        {
+            InternalTableEditorCell editor = new InternalTableEditorCell(new Info(), new Table(new ISegment[0], true));
+            editor.AddSegment(null, InitialPointsDataType.AllowEmptyPointsData);
+            editor.OnChangeRequest += (s, e) => { events.Add(e.Request); duplicates.Add(e.DuplicateVal); };
+            foreach (double f in new[] { 3e9, 1e9, 2e9 })
+                editor.AddPoint(f, f / 1e9, 0, false, editor.GetSegment(0));
+            return editor;
+        }
+
+        static double[] Frequencies(InternalTableEditorCell editor)
+        {
+            return Enumerable.Range(0, editor.PointsCount).Select(i => editor[i].X.Value).ToArray();
+        }
+
+        [Fact]
+        public void PointsAreKeptSortedOnFrequencyAndDuplicatesRefused()
+        {
+            InternalTableEditorCell editor = NewEditor();
+            Assert.Equal(new[] { 1e9, 2e9, 3e9 }, Frequencies(editor));
+            string[] text = editor[0].X.ToStrings();
+            Assert.Equal("GHz", text[1] + text[2]);
+
+            editor.AddPoint(2e9, 7, 0, false, editor.GetSegment(0));
+            Assert.Equal(3, editor.PointsCount);
+            Assert.Equal(changeReasonTableEditor.SortKeyValIsDuplicated, events.Last());
+            Assert.Equal(2e9, duplicates.Last());
+
+            // a point added for in-place entry goes last until SortPoint puts it in its place
+            editor.AddPointState = AddPointStateMode.Start;
+            editor.AddPoint(1.5e9, 0, 0, true, editor.GetSegment(0));
+            editor.InsertMode = true;
+            Assert.Equal(3, editor.SelectedIndex);
+            Assert.Equal(0, editor.SortPoint(true, true, false, 0, false, 0, editor.SelectedIndex));
+            Assert.Equal(new[] { 1e9, 1.5e9, 2e9, 3e9 }, Frequencies(editor));
+            Assert.Equal(1, editor.SelectedIndex);
+            Assert.Equal(AddPointStateMode.EditXDone, editor.AddPointState);
+            editor.InsertMode = false;
+            editor.AddPointState = AddPointStateMode.AddPointDone;
+            Assert.Equal(changeReasonTableEditor.EditDoneToRefreshDisplay, events.Last());
+            double dup;
+            Assert.False(editor.CheckDuplicateSortKeyValue(1, SortKeyColumnNo.AnyColumn, out dup));
+            editor.ModifySelectedPoint(3e9, 0, 0);
+            Assert.True(editor.CheckDuplicateSortKeyValue(1, SortKeyColumnNo.FirstColumn, out dup));
+            Assert.Equal(3e9, dup);
+        }
+
+        [Fact]
+        public void DeletedPointComesBackWithUndo()
+        {
+            InternalTableEditorCell editor = NewEditor();
+            editor.SelectedIndex = 1;
+            editor.DeletePoint(editor.SelectedPoint, true);
+            Assert.Equal(new[] { 1e9, 3e9 }, Frequencies(editor));
+            Assert.True(editor.UndoAvailable);
+            Assert.Contains(changeReasonTableEditor.SegmentIsFewToDeletePoint, events);
+
+            editor.Undo();
+            Assert.Equal(new[] { 1e9, 2e9, 3e9 }, Frequencies(editor));
+            Assert.Equal(2, editor[1].Y.Value);
+            Assert.False(editor.UndoAvailable);
+            Assert.Equal(2, editor.UpdatedSegments()[0].Points[1].Val2);
+        }
+
+        [Fact]
+        public void ValuesOutOfRangeAreReportedOrClipped()
+        {
+            InternalTableEditorCell editor = NewEditor();
+            editor.ModifySelectedPoint(2e9, 80, 0);
+            Assert.Equal(1, editor.SortPoint(true, false, true, 0, true, 0, 0));
+            Assert.Equal(50, editor.DetectedDataOutOfRange.Maximum);
+            Assert.Equal(0, editor.SortPoint(true, true, true, 1e9, false, 1, editor.SelectedIndex));
+            Assert.Equal(50, editor.SelectedPoint.Y.Value);
+        }
+    }
+}
