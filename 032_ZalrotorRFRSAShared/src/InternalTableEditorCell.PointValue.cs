@@ -80,30 +80,30 @@ namespace Zalrotor.RF.RSA.Shared
             public SetVal SetValueDecimal(decimal val, UnitsType units) { return SetValue((double)val); }
             public double GetValue(UnitsType units) { return Value; }
             public decimal GetValueDecimal(UnitsType units) { return ValueDecimal; }
-            public SetVal SetMinimum(double minimum) { return SetVal.NoAction; }
-            public SetVal SetMinimumDecimal(decimal minimum) { return SetVal.NoAction; }
-            public SetVal SetMaximum(double maximum) { return SetVal.NoAction; }
-            public SetVal SetMaximumDecimal(decimal maximum) { return SetVal.NoAction; }
-            public SetVal SetMinimum(double minimum, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetMinimumDecimal(decimal minimum, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetMaximum(double maximum, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetMaximumDecimal(decimal maximum, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetIncrementSize(IncrementPolicySet policySet, double fixedIncrementSize) { return SetVal.NoAction; }
-            public SetVal SetIncrementSizeDecimal(IncrementPolicySet policySet, decimal fixedIncrementSize) { return SetVal.NoAction; }
-            public SetVal SetIncrementSize(IncrementPolicySet policySet, double fixedIncrementSize, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetIncrementSizeDecimal(IncrementPolicySet policySet, decimal fixedIncrementSize, UnitsType units) { return SetVal.NoAction; }
+            public SetVal SetMinimum(double minimum) { return SetVal.NoChange; }
+            public SetVal SetMinimumDecimal(decimal minimum) { return SetVal.NoChange; }
+            public SetVal SetMaximum(double maximum) { return SetVal.NoChange; }
+            public SetVal SetMaximumDecimal(decimal maximum) { return SetVal.NoChange; }
+            public SetVal SetMinimum(double minimum, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetMinimumDecimal(decimal minimum, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetMaximum(double maximum, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetMaximumDecimal(decimal maximum, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetIncrementSize(IncrementPolicySet policySet, double fixedIncrementSize) { return SetVal.NoChange; }
+            public SetVal SetIncrementSizeDecimal(IncrementPolicySet policySet, decimal fixedIncrementSize) { return SetVal.NoChange; }
+            public SetVal SetIncrementSize(IncrementPolicySet policySet, double fixedIncrementSize, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetIncrementSizeDecimal(IncrementPolicySet policySet, decimal fixedIncrementSize, UnitsType units) { return SetVal.NoChange; }
             public double GetIncrementSize(IncrementPolicySet policySet) { return 0; }
             public decimal GetIncrementSizeDecimal(IncrementPolicySet policySet) { return 0; }
-            public SetVal Decrement(IncrementPolicySet policySet, long decrementAmount) { return SetVal.NoAction; }
-            public SetVal Increment(IncrementPolicySet policySet, long incrementAmount) { return SetVal.NoAction; }
-            public SetVal SetRange(double minimum, double maximum) { return SetVal.NoAction; }
-            public SetVal SetRangeDecimal(decimal minimum, decimal maximum) { return SetVal.NoAction; }
-            public SetVal SetRange(double minimum, double maximum, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetRangeDecimal(decimal minimum, decimal maximum, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetRangeAndSize(double minimum, double maximum, IncrementPolicySet policySet, double fixedIncrementSize) { return SetVal.NoAction; }
-            public SetVal SetRangeAndSizeDecimal(decimal minimum, decimal maximum, IncrementPolicySet policySet, decimal fixedIncrementSize) { return SetVal.NoAction; }
-            public SetVal SetRangeAndSize(double minimum, double maximum, IncrementPolicySet policySet, double fixedIncrementSize, UnitsType units) { return SetVal.NoAction; }
-            public SetVal SetRangeAndSizeDecimal(decimal minimum, decimal maximum, IncrementPolicySet policySet, decimal fixedIncrementSize, UnitsType units) { return SetVal.NoAction; }
+            public SetVal Decrement(IncrementPolicySet policySet, long decrementAmount) { return SetVal.NoChange; }
+            public SetVal Increment(IncrementPolicySet policySet, long incrementAmount) { return SetVal.NoChange; }
+            public SetVal SetRange(double minimum, double maximum) { return SetVal.NoChange; }
+            public SetVal SetRangeDecimal(decimal minimum, decimal maximum) { return SetVal.NoChange; }
+            public SetVal SetRange(double minimum, double maximum, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetRangeDecimal(decimal minimum, decimal maximum, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetRangeAndSize(double minimum, double maximum, IncrementPolicySet policySet, double fixedIncrementSize) { return SetVal.NoChange; }
+            public SetVal SetRangeAndSizeDecimal(decimal minimum, decimal maximum, IncrementPolicySet policySet, decimal fixedIncrementSize) { return SetVal.NoChange; }
+            public SetVal SetRangeAndSize(double minimum, double maximum, IncrementPolicySet policySet, double fixedIncrementSize, UnitsType units) { return SetVal.NoChange; }
+            public SetVal SetRangeAndSizeDecimal(decimal minimum, decimal maximum, IncrementPolicySet policySet, decimal fixedIncrementSize, UnitsType units) { return SetVal.NoChange; }
             public SetVal SetAuto(bool auto) { Auto = auto; return SetVal.OK; }
             public string[] ToStrings(NumericAttribute whichAttribute) { return ToStrings(); }
             public string[] ToStrings(NumericAttribute whichAttribute, MetricPrefix prefix, RoundMode mode, int numDigits) { return ToStrings(); }
