@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.Options
     /// <summary>
     /// Options that are enabled by the user
     /// </summary>
-    public class EnabledOptions : RemotableObject, IEnabledOptions
+    public partial class EnabledOptions : RemotableObject, IEnabledOptions
     {   
         #region Members
         /// <summary>

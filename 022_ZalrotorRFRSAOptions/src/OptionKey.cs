@@ -5,7 +5,7 @@ using Zalrotor.RF.RSA.Options;
 
 namespace Zalrotor.RF.RSA.Options
 {
-    public class OptionKey
+    public partial class OptionKey
     {
         /// <summary>
         /// There are no setters, so an instance made here always reports id 0 and a null key.

@@ -1,4 +1,3 @@
-using ApplicationResources = Zalrotor.RF.RSA.Application.Resources;
 
 namespace Zalrotor.RF.RSA.Options
 {

@@ -6,7 +6,7 @@ namespace Zalrotor.RF.RSA.Options
     /// Owns the native mask in Mask and frees it on Dispose; there is no finalizer, so an
     /// undisposed wrapper leaves the native mask allocated.
     /// </summary>
-    public class OptionMaskWrapper : IDisposable
+    public partial class OptionMaskWrapper : IDisposable
     {
         public unsafe OptionMask* Mask = null;
 

@@ -579,7 +579,7 @@ namespace Zalrotor.RF.RSA.Server
                 // stays false and IsRemoved stays true after removal completes.
                 m_toBeDisposed = true;
                 // The save type reverts to Normal once the removal it applied to is done.
-                m_typeOfSave = SaveType.Normal;
+                m_typeOfSave = SaveType.None;
                 boolSet(boolAttributes.toBeRemoved, false); // this will allow the notify to work				
             }
         }
@@ -1071,9 +1071,9 @@ namespace Zalrotor.RF.RSA.Server
             m_primaryMeasurement = string.Empty;
 
             m_restoreInstructions.CloneAnalysisId = null;
-            m_restoreInstructions.TypeOfRestore = RestoreType.IQPreload;
+            m_restoreInstructions.TypeOfRestore = RestoreType.None;
 
-            m_typeOfSave = SaveType.Normal;
+            m_typeOfSave = SaveType.None;
 
             SaveSubsetMembership = SaveSubset.All;
 
@@ -1127,7 +1127,7 @@ namespace Zalrotor.RF.RSA.Server
                             bool availableChanged = isAvailable();
 
                             m_toBeAdded = val;
-                            retVal = SetVal.ValueChanged;
+                            retVal = SetVal.OK;
 
                             if (availableChanged != isAvailable())
                             {
@@ -1144,7 +1144,7 @@ namespace Zalrotor.RF.RSA.Server
                             bool availableChanged = isAvailable();
 
                             m_toBeRemoved = val;
-                            retVal = SetVal.ValueChanged;
+                            retVal = SetVal.OK;
 
                             if (availableChanged != isAvailable())
                             {
@@ -1159,7 +1159,7 @@ namespace Zalrotor.RF.RSA.Server
                         if (m_isPrimaryAnalysis != val)
                         {
                             m_isPrimaryAnalysis = val;
-                            retVal = SetVal.ValueChanged;
+                            retVal = SetVal.OK;
                             Changed(ChangeReason.Change7);
                         }
                         break;
@@ -1200,14 +1200,14 @@ namespace Zalrotor.RF.RSA.Server
                 // removal. Otherwise the request is a no-op.
                 if (IsMeasurementInList(request.MeasurementView, m_measViewsToBeRemoved))
                 {
-                    retVal = SetVal.ValueChanged;
+                    retVal = SetVal.OK;
                     m_measViewsToBeAdded.Add(request);
                     Changed(ChangeReason.Change10);
                 }
             }
             else if (!IsMeasurementInList(request.MeasurementView, m_measViewsToBeAdded))
             {
-                retVal = SetVal.ValueChanged;
+                retVal = SetVal.OK;
                 m_measViewsToBeAdded.Add(request);
                 Changed(ChangeReason.Change10);
             }
@@ -1239,13 +1239,13 @@ namespace Zalrotor.RF.RSA.Server
             // removal request.
             if (!m_measurements.Contains(request.MeasurementView))
             {
-                retVal = SetVal.ValueChanged;
+                retVal = SetVal.OK;
                 m_measViewsToBeRemoved.Add(request);
                 this.Changed(ChangeReason.Change11);
             }
             else if (!IsMeasurementInList(request.MeasurementView, m_measViewsToBeRemoved))
             {
-                retVal = SetVal.ValueChanged;
+                retVal = SetVal.OK;
                 m_measViewsToBeRemoved.Add(request);
                 this.Changed(ChangeReason.Change11);
             }
@@ -1290,7 +1290,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     m_sourcesToBeAdded.Add(existingSrcInfo);
                     this.Changed(ChangeReason.Change8);
-                    retVal = SetVal.ValueChanged;
+                    retVal = SetVal.OK;
                 }
             }
             else
@@ -1306,7 +1306,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     m_sourcesToBeAdded.Add(si);
                     this.Changed(ChangeReason.Change8);
-                    retVal = SetVal.ValueChanged;
+                    retVal = SetVal.OK;
                 }
             }
 
@@ -1344,7 +1344,7 @@ namespace Zalrotor.RF.RSA.Server
                     {
                         m_sourcesToBeRemoved.Add(queuedSource);
                         this.Changed(ChangeReason.Change9);
-                        retVal = SetVal.ValueChanged;
+                        retVal = SetVal.OK;
                     }
                 }
                 else
@@ -1356,7 +1356,7 @@ namespace Zalrotor.RF.RSA.Server
                     {
                         m_sourcesToBeRemoved.Add(sourceInfo);
                         this.Changed(ChangeReason.Change9);
-                        retVal = SetVal.ValueChanged;
+                        retVal = SetVal.OK;
                     }
                 }
             }
@@ -1386,7 +1386,7 @@ namespace Zalrotor.RF.RSA.Server
                 // NoAction is returned.
                 if (m_primaryMeasurement != mvId)
                 {
-                    retVal = SetVal.ValueChanged;
+                    retVal = SetVal.OK;
                     m_measurementViewToBeMadePrimary = mvId;
                     Changed(ChangeReason.Change12);
                 }
@@ -1445,7 +1445,7 @@ namespace Zalrotor.RF.RSA.Server
             if (primary != m_isPrimaryAnalysis)
             {
                 this.Changed(ChangeReason.Change13);
-                return SetVal.ValueChanged;
+                return SetVal.OK;
             }
             return SetVal.NoAction;
         }
@@ -1472,7 +1472,7 @@ namespace Zalrotor.RF.RSA.Server
 
                 // If the measurement is already in the chain, keep it by removing it
                 // from the list of measurements to delete.
-                if (RequestAddMeasurementView(measView, false) != SetVal.ValueChanged)
+                if (RequestAddMeasurementView(measView, false) != SetVal.OK)
                 {
                     measurementsToDelete.Remove(measView);
                 }

@@ -14,7 +14,7 @@ namespace Zalrotor.RF.RSA.Server
 		public AnalysisPluginError( string _message, string _addnlMessage)
 		{
 			message = _message;
-			errorLevel = Shared.Severity.error;
+			errorLevel = Shared.Severity.High;
 			logError = false;
 
 			additionalMessage = _addnlMessage;

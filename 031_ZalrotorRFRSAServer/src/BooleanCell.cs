@@ -8,7 +8,7 @@ namespace Zalrotor.RF.RSA.Server
 	/// <summary>
 	/// The BooleanCell implementation realizes the Boolean constraint.
 	/// </summary>
-	public class BooleanCell : Cell, IBooleanParameter, IReadOnlyBooleanParameter
+	public partial class BooleanCell : Cell, IBooleanParameter, IReadOnlyBooleanParameter
 	{
         #region Constants
         // Constants
@@ -112,7 +112,7 @@ namespace Zalrotor.RF.RSA.Server
 		{
 			get
 			{
-				return boolGet(BooleanAttribute.DefaultValue);
+				return boolGet(BooleanAttribute.Default);
 			}
 		}
 
@@ -261,7 +261,7 @@ namespace Zalrotor.RF.RSA.Server
 		/// <returns></returns>
 		protected virtual SetVal setValue(bool val)
 		{
-			SetVal ret = SetVal.SameValue;
+			SetVal ret = SetVal.NoChange;
 			// AlwaysChanged makes every set notify clients even when the value does not change, as
 			// TriggerCell needs.
 			if ((m_value != val) || AlwaysChanged)
@@ -272,7 +272,7 @@ namespace Zalrotor.RF.RSA.Server
 					Changed(val, reason);
 				else
 					Changed(reason);
-				ret = SetVal.Done;
+				ret = SetVal.OK;
 			}
 			return ret;
 		}
@@ -301,7 +301,7 @@ namespace Zalrotor.RF.RSA.Server
 					case BooleanAttribute.Value:
 						retVal = m_value;
 						break;
-					case BooleanAttribute.DefaultValue:
+					case BooleanAttribute.Default:
 						retVal = m_defaultValue;
 						break;
 					default:
@@ -323,7 +323,7 @@ namespace Zalrotor.RF.RSA.Server
             // A read-only cell rejects writes before any transaction starts.
             if (ReadOnly)
             {
-                return SetVal.ConstraintConflict;
+                return SetVal.NoChangeDisabled;
             }
 			using (ISDB.BeginImplicitTransaction())
 			{

@@ -14,7 +14,7 @@ namespace Zalrotor.RF.RSA.Server {
 			m_changedCell = c;
 			m_userData = userData;
 			m_changeReason = reason;
-			m_setVal = SetVal.Incomplete;
+			m_setVal = SetVal.NotSet;
 		}
 
 		public Cell ChangedCell {

@@ -68,7 +68,7 @@ namespace Zalrotor.RF.RSA.Server
 				}
 			}
 			// New entries start with an undefined set value.
-			m_changeList.Add(cell, userData, reason, SetVal.setUndefined);
+			m_changeList.Add(cell, userData, reason, SetVal.NotSet);
 		} // Add
 
 		

@@ -73,11 +73,11 @@ namespace Zalrotor.RF.RSA.Server {
 				// priorities it lands after the existing ones, so insertion order is kept.
 				// Example: with priorities 5, 3, 3 present, a new 3 goes at index 3.
 				if ( cell.ClientNotifyPriority > info.ChangedCell.ClientNotifyPriority ) {
-					m_changeList.Insert( i, cell, userData, reason, SetVal.Incomplete );
+					m_changeList.Insert( i, cell, userData, reason, SetVal.NotSet );
 					return;
 				}
 			}
-			m_changeList.Add( cell, userData, reason, Zalrotor.RF.RSA.Shared.SetVal.Incomplete );
+			m_changeList.Add( cell, userData, reason, Zalrotor.RF.RSA.Shared.SetVal.NotSet );
 		}
 
 		/// <summary>	Sets a SetVal onto a cell. </summary>

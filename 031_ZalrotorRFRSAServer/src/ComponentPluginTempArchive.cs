@@ -2,7 +2,6 @@ using System.Xml;
 using System.IO;
 using System.Text;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.DataFile;
 
 namespace Zalrotor.RF.RSA.Server
 {

@@ -83,7 +83,7 @@ namespace Zalrotor.RF.RSA.Server
       /// <summary>Gets the default value for this Cell.</summary>
       public T DefaultValue
       {
-         get { return GetAttribute(EnumParameterAttribute.DefaultValue); }
+         get { return GetAttribute(EnumParameterAttribute.Default); }
       }
 
       /// <summary>Get or set the array of valid values for this VELP (all values of the enumeration by default)</summary>
@@ -267,7 +267,7 @@ namespace Zalrotor.RF.RSA.Server
                   ret = internalValue;
                   break;
 
-               case EnumParameterAttribute.DefaultValue:
+               case EnumParameterAttribute.Default:
                   ret = m_defaultValue;
                   break;
 
@@ -287,10 +287,10 @@ namespace Zalrotor.RF.RSA.Server
       {
          if (attr != EnumParameterAttribute.Value)
          {
-            return SetVal.ReadOnly;
+            return SetVal.NoChangeDisabled;
          }
 
-         SetVal ret = SetVal.Unchanged;
+         SetVal ret = SetVal.NoChange;
          using (ISDB.BeginImplicitTransaction())
          {
             T oldValue = internalValue;
@@ -301,7 +301,7 @@ namespace Zalrotor.RF.RSA.Server
                {
                   internalValue = newValue;
                   Changed(ChangeReason.ValueChanged);
-                  ret = SetVal.ChangedAsRequested;
+                  ret = SetVal.OK;
                }
             }
 
@@ -309,11 +309,11 @@ namespace Zalrotor.RF.RSA.Server
             {
                if (!newValue.Equals(oldValue))
                {
-                  ret = SetVal.ChangedMore;
+                  ret = SetVal.Quantized;
                }
                else
                {
-                  ret = SetVal.ReadOnly;
+                  ret = SetVal.QuantizedNoChange;
                }
             }
          }

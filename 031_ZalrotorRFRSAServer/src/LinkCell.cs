@@ -134,7 +134,7 @@ namespace Zalrotor.RF.RSA.Server
          {
             IncrementPolicySet set = 0;
             m_target.SetIncrementSizeDecimal(set, m_dependeeCell.GetIncrementSizeDecimal(set));
-            set = IncrementPolicySet.UserSet;
+            set = IncrementPolicySet.Fine;
             m_target.SetIncrementSizeDecimal(set, m_dependeeCell.GetIncrementSizeDecimal(set));
          }
 

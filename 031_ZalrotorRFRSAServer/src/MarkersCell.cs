@@ -419,7 +419,7 @@ namespace Zalrotor.RF.RSA.Server
 			base.CreateChildren();
 
 			m_mode = new EnumCell<MarkerMode>( ISDB, "mode" ,
-				MarkerMode.markerModeNormal, MarkerMode.markerModeDelta );
+				MarkerMode.Absolute, MarkerMode.Delta );
 			// Mode changes must reach Update so setModeInternal can rewire the reference marker
 			// links.
 			MakeDependentOn(m_mode);
@@ -428,48 +428,48 @@ namespace Zalrotor.RF.RSA.Server
 			m_peakThreshold = new NumericCell(
 				ISDB, "peakThreshold", (decimal)(-150), (decimal)(-150) );
 			m_peakThreshold.InitRange((decimal)(-170), (decimal)(130));
-			m_peakThreshold.InitIncrementSize(IncrementPolicySet.coarse, (decimal)(10));
-			m_peakThreshold.InitIncrementSize(IncrementPolicySet.fine, (decimal)(1));
-			m_peakThreshold.SetDisplayAttributes("peakThreshold", "Peak Search Threshold", UnitsType.fullPower);
+			m_peakThreshold.InitIncrementSize(IncrementPolicySet.Coarse, (decimal)(10));
+			m_peakThreshold.InitIncrementSize(IncrementPolicySet.Fine, (decimal)(1));
+			m_peakThreshold.SetDisplayAttributes("peakThreshold", "Peak Search Threshold", UnitsType.dBm);
 			AddChild(m_peakThreshold);
 
 			m_peakExcursion = new NumericCell(
 				ISDB, "peakExcursion", (decimal)(6), (decimal)(6),
 				0 );
 			m_peakExcursion.InitRange((decimal)(0), (decimal)(100));
-			m_peakExcursion.InitIncrementSize(IncrementPolicySet.coarse, (decimal)(10));
-			m_peakExcursion.InitIncrementSize(IncrementPolicySet.fine, (decimal)(1));
-			m_peakExcursion.SetDisplayAttributes("peakExcursion", "Peak Search Excursion", UnitsType.PowerExcursion);
+			m_peakExcursion.InitIncrementSize(IncrementPolicySet.Coarse, (decimal)(10));
+			m_peakExcursion.InitIncrementSize(IncrementPolicySet.Fine, (decimal)(1));
+			m_peakExcursion.SetDisplayAttributes("peakExcursion", "Peak Search Excursion", UnitsType.dB);
 			AddChild(m_peakExcursion); 
 
 			m_dpxHitThreshold = new NumericCell(ISDB, "dpxThreshold",
 			                                    500, 500);
 			m_dpxHitThreshold.InitRange(1, (decimal)50000);
-			m_dpxHitThreshold.SetDisplayAttributes(new DisplayAttributes("dpxHitThreshold", "DPx Hit Count Threshold", UnitsType.Count,
-				MetricPrefix.none, RoundMode.Round, 0));
+			m_dpxHitThreshold.SetDisplayAttributes(new DisplayAttributes("dpxHitThreshold", "DPx Hit Count Threshold", UnitsType.None,
+				MetricPrefix.None, RoundMode.Decimal, 0));
 			AddChild(m_dpxHitThreshold);
 
 			m_dpxDensityThreshold = new NumericCell(ISDB, "dpxDensityThreshold",
 			                                        1, 1);
 			m_dpxDensityThreshold.InitRange(0, 100);
 			m_dpxDensityThreshold.SetDisplayAttributes(
-				new DisplayAttributes("dpxDensityThreshold", "DPx Density Threshold", UnitsType.Probability,
-				                      MetricPrefix.centi, RoundMode.Round, 3));
+				new DisplayAttributes("dpxDensityThreshold", "DPx Density Threshold", UnitsType.Percent,
+				                      MetricPrefix.None, RoundMode.Decimal, 3));
 			AddChild(m_dpxDensityThreshold);
 
 			m_dpxHitExcursion = new NumericCell(ISDB, "dpxExcursion",
 			                                    (decimal)(50), (decimal)(50));
 			m_dpxHitExcursion.InitRange(1, (decimal)50000);
-			m_dpxHitExcursion.SetDisplayAttributes(new DisplayAttributes("dpxExcursion", "DPx Hit Count Excursion", UnitsType.Count,
-				MetricPrefix.none, RoundMode.Round, 0));
+			m_dpxHitExcursion.SetDisplayAttributes(new DisplayAttributes("dpxExcursion", "DPx Hit Count Excursion", UnitsType.None,
+				MetricPrefix.None, RoundMode.Decimal, 0));
 			AddChild(m_dpxHitExcursion);
 
 			m_dpxDensityExcursion = new NumericCell(ISDB, "dpxDensityExcursion",
 			                                        1M / 10, 1M / 10 );
 			m_dpxDensityExcursion.InitRange(0, 100);
 			m_dpxDensityExcursion.SetDisplayAttributes(new DisplayAttributes(
-				"dpxDensityExcursion", "DPx Density Excursion", UnitsType.Probability,
-				MetricPrefix.centi, RoundMode.Round, 3));
+				"dpxDensityExcursion", "DPx Density Excursion", UnitsType.Percent,
+				MetricPrefix.None, RoundMode.Decimal, 3));
 			AddChild(m_dpxDensityExcursion);
 
 			m_dpxSmoothing = new NumericCell(ISDB, "dpxSmoothing",
@@ -477,7 +477,7 @@ namespace Zalrotor.RF.RSA.Server
 			m_dpxSmoothing.InitRange((decimal)(1), (decimal)(20));
 			// Smoothing only takes whole values from 1 to 20.
 			m_dpxSmoothing.IntegerMode = true;
-			m_dpxSmoothing.SetDisplayAttributes("dpxSmoothing", "DPx Smoothing", UnitsType.Count);
+			m_dpxSmoothing.SetDisplayAttributes("dpxSmoothing", "DPx Smoothing", UnitsType.None);
 			AddChild(m_dpxSmoothing);
 
 			m_dpxDensityMode = new BooleanCell(ISDB, "dpxDensityMode", false, false);
@@ -548,7 +548,7 @@ namespace Zalrotor.RF.RSA.Server
 			m_markers.AddMarker(referenceMarker);
 			
 			// Free markers 1..NumFreeMarkers start in normal mode linked to the reference marker.
-			m_markers.AddMarkers(1, NumFreeMarkers, referenceMarker, MarkerMode.markerModeNormal, m_measurements,
+			m_markers.AddMarkers(1, NumFreeMarkers, referenceMarker, MarkerMode.Absolute, m_measurements,
 			                     m_associatedTraces);
 			
 
@@ -564,7 +564,7 @@ namespace Zalrotor.RF.RSA.Server
 			m_markers.SetMode(newMode);
 			// In delta mode free markers measure relative to marker 0; in normal mode their
 			// reference is cleared to null.
-			MarkerCell contextMarker = m_mode.Value == MarkerMode.markerModeDelta ? m_markers[0] : null;
+			MarkerCell contextMarker = m_mode.Value == MarkerMode.Delta ? m_markers[0] : null;
 			for (int i = 1; i <= NumFreeMarkers; i++)
 			{
 				m_markers[i].SetReferenceMarker(contextMarker);
@@ -719,7 +719,7 @@ namespace Zalrotor.RF.RSA.Server
 			public TraceSelection GetActiveTrace(string measurementView)
 			{
 				// Falls back to the live trace when the view is unknown or no trace is active.
-				TraceSelection retVal = TraceSelection.tkTraceLive;
+				TraceSelection retVal = TraceSelection.Default;
 				lock(m_measurementTraces.SyncRoot)
 				{
 					ListDictionary dict = (ListDictionary) m_measurementTraces[measurementView];

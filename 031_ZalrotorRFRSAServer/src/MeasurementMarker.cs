@@ -18,7 +18,7 @@ namespace Zalrotor.RF.RSA.Server
         /// Represents a collection of x domains for a measurement marker
         /// </summary>
         public class MeasurementMarkerXDomainCollection :
-            RemotableObject, IMeasurementMarkerXDomainCollection
+            RemotableObject, IMeasurementMarkerXDomainCollection, IEnumerator
         {
             // -- private member variables ------------------------------------
 
@@ -221,7 +221,7 @@ namespace Zalrotor.RF.RSA.Server
 
                     using (ITransaction txn = m_parent.ISDB.BeginImplicitTransaction())
                     {
-                        units = UnitsType.Arbitrary;
+                        units = UnitsType.None;
 
                         if (m_parent.m_trace != null)
                         {
@@ -575,7 +575,7 @@ namespace Zalrotor.RF.RSA.Server
 
                     switch (attribute)
                     {
-                        case MarkerAttribute.Absolute:
+                        case MarkerAttribute.MarkerX:
                             // Is value available?
                             if (this.XValueValid)
                             {
@@ -585,7 +585,7 @@ namespace Zalrotor.RF.RSA.Server
                             }
                             break;
 
-                        case MarkerAttribute.Delta:
+                        case MarkerAttribute.MarkerDeltaX:
                             // Is value available?
                             if (this.DeltaXValueValid)
                             {
@@ -648,7 +648,7 @@ namespace Zalrotor.RF.RSA.Server
 
                     // Special case for trace points in dB mode
                     if (
-                        attribute == MarkerAttribute.Delta &&
+                        attribute == MarkerAttribute.MarkerDeltaX &&
                         retval != null && retval.Length > 1 &&
                         retval[1] != null && retval[1].Length > 1 &&
                         retval[1].Substring(0, 2) == "dB" )
@@ -966,7 +966,7 @@ namespace Zalrotor.RF.RSA.Server
                         return m_trace.YUnits;
                     }
 
-                    return UnitsType.Arbitrary;
+                    return UnitsType.None;
                 }
             }
         }
@@ -1080,11 +1080,11 @@ namespace Zalrotor.RF.RSA.Server
             {
                 switch (attribute)
                 {
-                    case MarkerAttribute.AbsoluteY:
+                    case MarkerAttribute.MarkerY:
                         readoutValue = this.YValue;
                         break;
 
-                    case MarkerAttribute.DeltaY:
+                    case MarkerAttribute.MarkerDeltaY:
                         readoutValue = this.DeltaYValue;
                         break;
                 }
@@ -1092,7 +1092,7 @@ namespace Zalrotor.RF.RSA.Server
                 // Validity is judged by comparing against InvalidValue, since YValue and
                 // DeltaYValue report missing data that way.
                 retval = InternalToStrings(readoutValue, readoutValue != WaveformValue.InvalidValue, attribute);
-                if (attribute == MarkerAttribute.DeltaY &&
+                if (attribute == MarkerAttribute.MarkerDeltaY &&
                     retval != null && 
                     retval.Length > 1 &&
                     retval[1] != null && 
@@ -1157,7 +1157,7 @@ namespace Zalrotor.RF.RSA.Server
                 }
                 else
                 {
-                    return SetVal.PropertyDependency;
+                    return SetVal.NoChangeDisabled;
                 }
             }
         }
@@ -1179,12 +1179,12 @@ namespace Zalrotor.RF.RSA.Server
                     }
                     else
                     {
-                        return SetVal.BadValue;
+                        return SetVal.OutOfRange;
                     }
                 }
                 else
                 {
-                    return SetVal.PropertyDependency;
+                    return SetVal.NoChangeDisabled;
                 }
             }
         }
@@ -1469,7 +1469,7 @@ namespace Zalrotor.RF.RSA.Server
                 // The NotDisableable bit forces this marker to report disabled; a change is raised
                 // only on an actual transition.
                 bool forceDisable = (
-                    (m_capabilities.Value & AvailableMarkerCapabilities.NotDisableable) != 0);
+                    (m_capabilities.Value & AvailableMarkerCapabilities.None) != 0);
 
                 if (forceDisable != m_internalForceDisable)
                 {
@@ -1880,21 +1880,14 @@ namespace Zalrotor.RF.RSA.Server
 
             switch (mode)
             {
-                case SearchMode.NextPeak:
-                // PeakLeft and NextPeak share the NextPeakLeft capability bit.
-                case SearchMode.PeakLeft:
-                    enabled = ((capabilities & AvailableMarkerCapabilities.NextPeakLeft) != 0);
+                case SearchMode.NextLeft:
+                case SearchMode.NextRight:
+                    enabled = ((capabilities & AvailableMarkerCapabilities.NextRightLeft) != 0);
                     break;
 
-                case SearchMode.NextPeakRight:
-                case SearchMode.PeakRight:
-                    enabled = ((capabilities & AvailableMarkerCapabilities.NextPeakRight) != 0);
-                    break;
-
-                case SearchMode.NextPit:
-                // NextPit and NextPitRight are both governed by the NextPitRight capability bit.
-                case SearchMode.NextPitRight:
-                    enabled = ((capabilities & AvailableMarkerCapabilities.NextPitRight) != 0);
+                case SearchMode.NextLarger:
+                case SearchMode.NextSmaller:
+                    enabled = ((capabilities & AvailableMarkerCapabilities.NextSmallerLarger) != 0);
                     break;
             }
 

@@ -1,6 +1,5 @@
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.SCPIServer;
 
 namespace Zalrotor.RF.RSA.Server
 {
@@ -22,7 +21,7 @@ namespace Zalrotor.RF.RSA.Server
 		public MeasurementPluginError(string _message, string _addnlMessage)
         {
             message = _message;
-            errorLevel = Severity.Critical;
+            errorLevel = Severity.Severe;
             logError = false;
             additionalMessage = _addnlMessage;
         }

@@ -214,7 +214,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 // The restore mask is always widened with NormalMeasurementRestoreMask on top of
                 // what the caller asked for.
-                measurement.Restore(m_reader, restoreWhat | SaveSubset.NormalMeasurementRestoreMask);
+                measurement.Restore(m_reader, restoreWhat | SaveSubset.AllPersistent);
             }
         }
 

@@ -249,7 +249,7 @@ namespace Zalrotor.RF.RSA.Server
 
             // Only an effective change turns automatic mode off. Unchanged, OutOfRange and
             // ReadOnly results leave it as it was.
-            if (resetAuto&&((err == SetVal.Changed) || (err == SetVal.Rounded)))
+            if (resetAuto&&((err == SetVal.OK) || (err == SetVal.Quantized)))
             {
                 this.SetAuto(false);
             }
@@ -266,7 +266,7 @@ namespace Zalrotor.RF.RSA.Server
             SetVal err = internalSet(NumericAttribute.Value,
                 ConvertAndScaleInDecimal(val, units), 0);
 
-            if (resetAuto && ((err == SetVal.Changed) || (err == SetVal.Rounded)))
+            if (resetAuto && ((err == SetVal.OK) || (err == SetVal.Quantized)))
             {
                 this.SetAuto(false);
             }
@@ -379,7 +379,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 using (this.ISDB.BeginImplicitTransaction())
                 {
-                    m_minLogarithmicIncrementingValue = decimal.Abs(value);
+                    m_minLogarithmicIncrementingValue = Math.Abs(value);
                 }
             }
         }
@@ -489,14 +489,14 @@ namespace Zalrotor.RF.RSA.Server
         public void InitFixedIncrementPolicy(IncrementPolicySet policySet,
             decimal incrementSize)
         {
-            InitIncrementPolicy(policySet, IncrPolicy.Fixed);
+            InitIncrementPolicy(policySet, IncrPolicy.IncrFixed);
             InitIncrementSize(policySet, incrementSize);
         }
 
         public void InitProportionalIncrementPolicy(IncrementPolicySet policySet,
             decimal val)
         {
-            InitIncrementPolicy(policySet, IncrPolicy.Proportional);
+            InitIncrementPolicy(policySet, IncrPolicy.IncrProportion);
             InitIncrementProportion(policySet, val);
         }
 
@@ -731,7 +731,7 @@ namespace Zalrotor.RF.RSA.Server
                 // if forced auto value is true, then this call should fail
                 if (this.m_forcedAutoValue.HasValue && this.m_forcedAutoValue.Value)
                 {
-                    return SetVal.ReadOnly;
+                    return SetVal.NoChangeDisabled;
                 }
 
                 return InternalSetValueDouble(val, units, true);
@@ -745,7 +745,7 @@ namespace Zalrotor.RF.RSA.Server
                 // if forced auto value is true, then this call should fail
                 if (this.m_forcedAutoValue.HasValue && this.m_forcedAutoValue.Value)
                 {
-                    return SetVal.ReadOnly;
+                    return SetVal.NoChangeDisabled;
                 }
 
                 return InternalSetValueDecimal(val, units, true);
@@ -902,7 +902,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public SetVal Increment(IncrementPolicySet policySet, long incrementAmount)
         {
-            SetVal err = SetVal.Unchanged;
+            SetVal err = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 err = this.increment(true, incrementAmount, this.GetIndex(policySet));
@@ -912,7 +912,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public SetVal SetRange(double minimum, double maximum)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRange(ConvertAndScaleInDouble(minimum),
@@ -923,7 +923,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public SetVal SetRangeDecimal(decimal minimum, decimal maximum)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRange(ConvertAndScaleInDecimal(minimum),
@@ -934,7 +934,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public SetVal SetRange(double minimum, double maximum, UnitsType units)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRange(ConvertAndScaleInDouble(minimum, units),
@@ -945,7 +945,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public SetVal SetRangeDecimal(decimal minimum, decimal maximum, UnitsType units)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRange(ConvertAndScaleInDecimal(minimum, units),
@@ -975,7 +975,7 @@ namespace Zalrotor.RF.RSA.Server
         public SetVal SetRangeAndSize(double minimum, double maximum,
             IncrementPolicySet policySet, double fixedIncrementSize)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRangeAndSize(
@@ -990,7 +990,7 @@ namespace Zalrotor.RF.RSA.Server
         public SetVal SetRangeAndSizeDecimal(decimal minimum, decimal maximum,
             IncrementPolicySet policySet, decimal fixedIncrementSize)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRangeAndSize(
@@ -1005,7 +1005,7 @@ namespace Zalrotor.RF.RSA.Server
         public SetVal SetRangeAndSize(double minimum, double maximum,
             IncrementPolicySet policySet, double fixedIncrementSize, UnitsType units)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRangeAndSize(
@@ -1020,7 +1020,7 @@ namespace Zalrotor.RF.RSA.Server
         public SetVal SetRangeAndSizeDecimal(decimal minimum, decimal maximum,
             IncrementPolicySet policySet, decimal fixedIncrementSize, UnitsType units)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setRangeAndSize(
@@ -1048,7 +1048,7 @@ namespace Zalrotor.RF.RSA.Server
             }
             else
             {
-                return SetVal.Unchanged;
+                return SetVal.NoChange;
             }
         }
 
@@ -1161,7 +1161,7 @@ namespace Zalrotor.RF.RSA.Server
         virtual public SetVal SetIncrementPolicy(IncrementPolicySet policySet,
             IncrPolicy policy)
         {
-            SetVal returnVal = SetVal.Unchanged;
+            SetVal returnVal = SetVal.NoChange;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = setIncrementPolicy(policy,
@@ -1172,7 +1172,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public IncrPolicy GetIncrementPolicy(IncrementPolicySet policySet)
         {
-            IncrPolicy returnVal = IncrPolicy.Fixed;
+            IncrPolicy returnVal = IncrPolicy.IncrFixed;
             using (this.ISDB.BeginImplicitTransaction())
             {
                 returnVal = this.m_incrementPolicy[this.GetIndex(policySet)];
@@ -1474,7 +1474,7 @@ namespace Zalrotor.RF.RSA.Server
         /// </summary>
         protected virtual decimal QuantizeIncrement(decimal val, int policySetIndex)
         {
-            if (m_incrementPolicy[policySetIndex] == IncrPolicy.Fixed)
+            if (m_incrementPolicy[policySetIndex] == IncrPolicy.IncrFixed)
             {
                 if (val >= 0)
                 {
@@ -1487,10 +1487,10 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     // For negative values the remainder is negative, so adding its absolute value
                     // also moves toward zero. For example, -0.35 gives -0.3.
-                    return val + decimal.Abs(val % m_fixedIncrementSize[policySetIndex]);
+                    return val + Math.Abs(val % m_fixedIncrementSize[policySetIndex]);
                 }
             }
-            else if (m_incrementPolicy[policySetIndex] == IncrPolicy.Proportional)
+            else if (m_incrementPolicy[policySetIndex] == IncrPolicy.IncrProportion)
             {
                 if (val >= 0)
                 {
@@ -1500,7 +1500,7 @@ namespace Zalrotor.RF.RSA.Server
                 }
                 else
                 {
-                    return val + decimal.Abs(val % m_proportionIncrementCurrent[policySetIndex]);
+                    return val + Math.Abs(val % m_proportionIncrementCurrent[policySetIndex]);
                 }
             }
             else
@@ -1528,7 +1528,7 @@ namespace Zalrotor.RF.RSA.Server
             else
             {
                 // take out the sign
-                decimal newVal = decimal.Abs(val);
+                decimal newVal = Math.Abs(val);
                 int decImal = 0;
                 // get mantissa into normal range, with a loop
                 // accumulate radix point adjustments
@@ -1559,24 +1559,24 @@ namespace Zalrotor.RF.RSA.Server
                 long mantissa = (long)newVal;
                 // Decade2_5 allows only 1, 2 and 5. Mantissas 3 and 4 fall to 2, and mantissas 6
                 // to 9 fall to 5.
-                if ((incrPolicy == IncrPolicy.Decade2_5) && (mantissa != 1L) && (mantissa != 2L) && (mantissa != 5L)) {
+                if ((incrPolicy == IncrPolicy.Incr125) && (mantissa != 1L) && (mantissa != 2L) && (mantissa != 5L)) {
 				    mantissa = mantissa < 5L ? 2L : 5L;
 			    }
 
 			    // Decade2_4 allows only 1, 2 and 4. Mantissa 3 falls to 2, and mantissas 5 to 9
 			    // fall to 4.
-			    if ((incrPolicy == IncrPolicy.Decade2_4) && (mantissa != 1L) && (mantissa != 2L) && (mantissa != 4L)) {
+			    if ((incrPolicy == IncrPolicy.Incr124) && (mantissa != 1L) && (mantissa != 2L) && (mantissa != 4L)) {
 				    mantissa = mantissa < 4L ? 2L : 4L;
 			    }
 
 			    // Decade3_6 allows 1, 2, 3 and 5. Mantissa 4 falls to 3, and mantissas 6 to 9 fall
 			    // to 5.
-			    if ((incrPolicy == IncrPolicy.Decade3_6) && (mantissa != 1L) && (mantissa != 2L) && (mantissa != 3L) && (mantissa != 5L)) {
+			    if ((incrPolicy == IncrPolicy.Incr1235) && (mantissa != 1L) && (mantissa != 2L) && (mantissa != 3L) && (mantissa != 5L)) {
 				    mantissa = mantissa < 5L ? (mantissa < 3L ? 2L : 3L) : 5L;
 			    }
 
 			    // Decade121 keeps only powers of ten, so 7300 becomes 1000.
-			    if (incrPolicy == IncrPolicy.Decade121) {
+			    if (incrPolicy == IncrPolicy.Decade) {
 				    mantissa = 1L;
 			    }
                 
@@ -1645,7 +1645,7 @@ namespace Zalrotor.RF.RSA.Server
             // proportional increment policy
             bool always =
                 ( this.QuantizeValueToIncrementStep == QuantizeIncrementType.Always)
-                && !(this.m_incrementPolicy[policySetIndex] == IncrPolicy.Proportional);
+                && !(this.m_incrementPolicy[policySetIndex] == IncrPolicy.IncrProportion);
 
             // if the user wants no rounding at all then no rounding at all,
             // else round when incrementing or when always requested
@@ -1731,10 +1731,10 @@ namespace Zalrotor.RF.RSA.Server
             int ret = 0;
             switch (policySet)
             {
-                case IncrementPolicySet.Linear:
+                case IncrementPolicySet.Coarse:
                     ret = 0;
                     break;
-                case IncrementPolicySet.Logarithmic:
+                case IncrementPolicySet.Fine:
                     ret = 1;
                     break;
             }
@@ -1759,7 +1759,7 @@ namespace Zalrotor.RF.RSA.Server
         /// </summary>
         protected virtual SetVal setValue(decimal val)
         {
-            SetVal sv = SetVal.Unchanged;
+            SetVal sv = SetVal.NoChange;
             decimal old = this.internalValue;
             // Under the Always mode the proportional step of set 0 is refreshed first, because
             // Quantize may snap to it.
@@ -1775,20 +1775,20 @@ namespace Zalrotor.RF.RSA.Server
                 this.internalValue = value1;
                 ChangeReason reason = ChangeReason.ValueChanged;
                 this.Changed(reason);
-                sv = SetVal.Changed;
+                sv = SetVal.OK;
             }
 
             if (value1 != val)
             {
                 if (value1 != old)
                 {
-                    sv = SetVal.Rounded;
+                    sv = SetVal.Quantized;
                 }
                 else
                 {
                     // The request was altered by clamping, snapping or the proposal callback, and
                     // the result equals the old value, so nothing took effect.
-                    sv = SetVal.OutOfRange; // value fails validation
+                    sv = SetVal.QuantizedNoChange; // value fails validation
                 }
             }
 
@@ -1804,7 +1804,7 @@ namespace Zalrotor.RF.RSA.Server
             SetVal sv;
             if (this.internalMinimum == val)
             {
-                sv = SetVal.Unchanged;
+                sv = SetVal.NoChange;
                 return sv;
             }
             if (!this.ValidateAttributes(val, this.internalMaximum, true, false))
@@ -1819,7 +1819,7 @@ namespace Zalrotor.RF.RSA.Server
             // quantize will check changed
             reason1 = this.QuantizeCell(reason1);
             this.Changed(reason1);
-            sv = SetVal.Changed;
+            sv = SetVal.OK;
             return sv;
         }
 
@@ -1829,7 +1829,7 @@ namespace Zalrotor.RF.RSA.Server
 
             if (this.internalMaximum == val)
             {
-                sv = SetVal.Unchanged;
+                sv = SetVal.NoChange;
                 return sv;
             }
             if (!this.ValidateAttributes(this.internalMinimum, val, false, true))
@@ -1845,7 +1845,7 @@ namespace Zalrotor.RF.RSA.Server
             // will check changed
             reason1 = this.QuantizeCell(reason1);
             this.Changed(reason1);
-            sv = SetVal.Changed;
+            sv = SetVal.OK;
             return sv;
         }
 
@@ -1855,15 +1855,15 @@ namespace Zalrotor.RF.RSA.Server
         /// </summary>
         private SetVal setIncrementSize(decimal val, int policySetIndex)
         {
-            SetVal sv = SetVal.Changed;
+            SetVal sv = SetVal.OK;
             if (val <= 0.0M)
             {
                 val = 1.0M;
-                sv = SetVal.Rounded;
+                sv = SetVal.Quantized;
             }
             if (this.m_fixedIncrementSize[policySetIndex] == val)
             {
-                sv = SetVal.Unchanged;
+                sv = SetVal.NoChange;
                 return sv;
             }
             if (!this.ValidateAttributes(this.internalMinimum, this.internalMaximum, val,
@@ -1886,7 +1886,7 @@ namespace Zalrotor.RF.RSA.Server
         private SetVal setIncrementProportion(decimal val,
             int policySetIndex)
         {
-            SetVal sv = SetVal.Changed;
+            SetVal sv = SetVal.OK;
             if (val <= 0.0M)
             {
                 sv = SetVal.OutOfRange;
@@ -1894,7 +1894,7 @@ namespace Zalrotor.RF.RSA.Server
             }
             if (this.m_proportionIncrement[policySetIndex] == val)
             {
-                sv = SetVal.Unchanged;
+                sv = SetVal.NoChange;
                 return sv;
             }
             ChangeReason reason1
@@ -1932,7 +1932,7 @@ namespace Zalrotor.RF.RSA.Server
                 && this.internalMaximum == maximum
                 && this.m_fixedIncrementSize[policySetIndex] == fixedIncrementSize)
             {
-                return SetVal.Unchanged;
+                return SetVal.NoChange;
             }
             if (!this.ValidateAttributes(minimum, maximum, fixedIncrementSize,
                 this.m_incrementPolicy[policySetIndex]))
@@ -1943,7 +1943,7 @@ namespace Zalrotor.RF.RSA.Server
             // Each call raises its own notification.
             internalSetRange(minimum, maximum);
             setIncrementSize(fixedIncrementSize, policySetIndex);
-            return SetVal.Changed;
+            return SetVal.OK;
         }
 
         /// <summary>
@@ -1957,7 +1957,7 @@ namespace Zalrotor.RF.RSA.Server
             if ((!minChanged)
                 && (!maxChanged))
             {
-                return SetVal.Unchanged;
+                return SetVal.NoChange;
             }
 
             if (!ValidateAttributes(minimum, maximum, true, true))
@@ -1978,7 +1978,7 @@ namespace Zalrotor.RF.RSA.Server
             this.internalMaximum = maximum;
             reason1 = this.QuantizeCell(reason1);
             this.Changed(reason1);
-            return SetVal.Changed;
+            return SetVal.OK;
         }
 
         /// <summary>
@@ -1992,7 +1992,7 @@ namespace Zalrotor.RF.RSA.Server
             bool old = ISDB.SuspendConstraintResolution;
             ISDB.SuspendConstraintResolution = true;
 
-            SetVal sv = SetVal.Unchanged;
+            SetVal sv = SetVal.NoChange;
 
             // A zero amount returns before the value is read or any listener is called.
             if (incrAmount == 0L)
@@ -2014,13 +2014,13 @@ namespace Zalrotor.RF.RSA.Server
 
             switch (m_incrementPolicy[policySetIndex])
             {
-                case IncrPolicy.Fixed:
+                case IncrPolicy.IncrFixed:
                     // A zero fixed size cannot move the value. It is reported as Unchanged instead
                     // of as an error.
                     if (0.0M == m_fixedIncrementSize[policySetIndex])
                     {
                         ISDB.SuspendConstraintResolution = old;
-                        return SetVal.Unchanged;
+                        return SetVal.NoChange;
                     }
                     else if (up)
                     {
@@ -2033,7 +2033,7 @@ namespace Zalrotor.RF.RSA.Server
                             - incrAmount * m_fixedIncrementSize[policySetIndex];
                     }
                     break;
-                case IncrPolicy.Proportional:
+                case IncrPolicy.IncrProportion:
                     newVal = DoProportionIncrement(policySetIndex, incrAmount, up);
                     break;
                 default:
@@ -2052,11 +2052,11 @@ namespace Zalrotor.RF.RSA.Server
                 // target, or the decade walk stopped at a range bound.
                 if ((internalValue != newVal) || reachedLimit)
                 {
-                    sv = SetVal.Rounded;
+                    sv = SetVal.Quantized;
                 }
                 else
                 {
-                    sv = SetVal.Changed;
+                    sv = SetVal.OK;
                 }
                 Changed((ChangeReason.ValueChanged | ChangeReason.Incremented));
                 // if auto, turn off auto since the value changed
@@ -2069,7 +2069,7 @@ namespace Zalrotor.RF.RSA.Server
             }
             else
             {
-                sv = SetVal.Unchanged;
+                sv = SetVal.NoChange;
             }
 
             ISDB.SuspendConstraintResolution = old;
@@ -2082,7 +2082,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (m_incrementPolicy[policySetIndex] == val)
             {
-                return SetVal.Unchanged;
+                return SetVal.NoChange;
             }
             else if (!ValidateAttributes(internalMinimum, internalMaximum,
                 m_fixedIncrementSize[policySetIndex], val))
@@ -2095,7 +2095,7 @@ namespace Zalrotor.RF.RSA.Server
                 m_incrementPolicy[policySetIndex] = val;
                 reason = QuantizeCell(reason);
                 Changed(reason);
-                return SetVal.Changed;
+                return SetVal.OK;
             }
         }
 
@@ -2111,12 +2111,12 @@ namespace Zalrotor.RF.RSA.Server
             {
                 if (m_forcedAutoValue.Value != auto)
                 {
-                    return SetVal.ReadOnly;
+                    return SetVal.NoChangeDisabled;
                 }
-                return SetVal.Unchanged;
+                return SetVal.NoChange;
             }
 
-            SetVal retVal = SetVal.Unchanged;
+            SetVal retVal = SetVal.NoChange;
             // Without auto support, requests are accepted silently as Unchanged.
             if (m_hasAuto
                 && (auto != m_autoValue))
@@ -2124,7 +2124,7 @@ namespace Zalrotor.RF.RSA.Server
                 m_autoValue = auto;
                 // auto doesn't quantize the cell.
                 Changed(ChangeReason.Change6);
-                retVal = SetVal.Changed;
+                retVal = SetVal.OK;
             }
             return retVal;
         }
@@ -2140,10 +2140,10 @@ namespace Zalrotor.RF.RSA.Server
             reachedLimit = false;
             switch (incrementPolicy)
             {
-                case IncrPolicy.Decade2_5:
-                case IncrPolicy.Decade2_4:
-                case IncrPolicy.Decade3_6:
-                case IncrPolicy.Decade121:
+                case IncrPolicy.Incr125:
+                case IncrPolicy.Incr124:
+                case IncrPolicy.Incr1235:
+                case IncrPolicy.Decade:
                     if (up)
                     {
                         reachedLimit = this.NextInSequence(incrAmount, ref newValue, policySetIndex);
@@ -2188,7 +2188,7 @@ namespace Zalrotor.RF.RSA.Server
             this.m_toStringsOnlyRounding = true;
             this.m_numFormatterDouble = new FormattedDoubleNumber();
             SetupNumFormatterDouble(this.m_numFormatterDouble,
-                MetricPrefix.None, RoundMode.Nearest, 0);
+                MetricPrefix.None, RoundMode.None, 0);
             SetupNumFormatterDecimal(m_numFormatterDouble.UnitsPrefix,
                 m_numFormatterDouble.RoundingMode, m_numFormatterDouble.NumberDigits);
             // A digit count of 28 or more, including the int.MaxValue that several constructors
@@ -2196,11 +2196,11 @@ namespace Zalrotor.RF.RSA.Server
             if (numDecimalDigits < 28)
             {
                 m_roundInDouble = new FormattedDoubleNumber();
-                m_roundInDouble.RoundingMode = RoundMode.UpTo;
+                m_roundInDouble.RoundingMode = RoundMode.Decimal;
                 m_roundInDouble.NumberDigits = numDecimalDigits;
 
                 m_roundInDecimal = new FormattedDecimalNumber();
-                m_roundInDecimal.RoundingMode = RoundMode.UpTo;
+                m_roundInDecimal.RoundingMode = RoundMode.Decimal;
                 m_roundInDecimal.NumberDigits = numDecimalDigits;
 
             }
@@ -2218,7 +2218,7 @@ namespace Zalrotor.RF.RSA.Server
             this.m_incrementPolicy = new IncrPolicy[2];
             for (int i = 0; i < this.m_incrementPolicy.Length; i++)
             {
-                this.m_incrementPolicy[i] = IncrPolicy.Fixed;
+                this.m_incrementPolicy[i] = IncrPolicy.IncrFixed;
             }
             this.m_fixedIncrementSize = new decimal[2];
 
@@ -2327,11 +2327,11 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (this.ReadOnly)
             {
-                return SetVal.ReadOnly;
+                return SetVal.NoChangeDisabled;
             }
             // we have to return this type from these 
             // calls afterwards.
-            SetVal theSetVal = SetVal.Unchanged;
+            SetVal theSetVal = SetVal.NoChange;
             switch (attr)
             {
                 case NumericAttribute.Value:
@@ -2379,7 +2379,7 @@ namespace Zalrotor.RF.RSA.Server
             if (!this.HandleNearZero(ref valBaseUnits, true)) {
                 for (long step = incrAmount; step >= 1L; --step) {
                     decimal nextVal = valBaseUnits;
-                    decimal mantissaVal = decimal.Abs(nextVal);
+                    decimal mantissaVal = Math.Abs(nextVal);
                     // This is the same mantissa extraction as in QuantizeOtherIncrement. Only the
                     // leading digit chooses the multiplier.
                     if ((mantissaVal < 1) && (mantissaVal > 0)) {
@@ -2392,7 +2392,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
                     long mantissa = (long)mantissaVal;
-                    if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade2_5) {
+                    if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Incr125) {
                         // Decade2_5 goes up as 1→2 (×2), 2→5 (×2.5) and 5→10 (×2). For example, 20
                         // becomes 50 and then 100.
                         if ((mantissa == 1L) || (mantissa == 5L)) {
@@ -2404,7 +2404,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
 
-                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade2_4) {
+                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Incr124) {
                         // Decade2_4 goes up as 1→2, 2→4 and 4→10 (×2.5).
                         if ((mantissa == 1L) || (mantissa == 2L)) {
                             nextVal = 2 * nextVal;
@@ -2413,7 +2413,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
 
-                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade3_6) {
+                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Incr1235) {
                         // Decade3_6 goes up as 1→2, 2→3 (×3/2), 3→5 (×5/3) and 5→10.
                         if ((mantissa == 1L) || (mantissa == 5L)) {
                             nextVal = 2 * nextVal;
@@ -2426,7 +2426,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
 
-                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade121) {
+                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade) {
                         nextVal = 10m * nextVal;
                     }
 
@@ -2468,7 +2468,7 @@ namespace Zalrotor.RF.RSA.Server
             if (!this.HandleNearZero(ref valBaseUnits, false)) {
                 for (long step = incrAmount; step >= 1L; --step) {
                     decimal prevVal = valBaseUnits;
-                    decimal mantissaVal = decimal.Abs(prevVal);
+                    decimal mantissaVal = Math.Abs(prevVal);
                     if ((mantissaVal < 1) && (mantissaVal > 0)) {
                         while (mantissaVal < 1) {
                             mantissaVal *= 10;
@@ -2479,7 +2479,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
                     long mantissa = (long)mantissaVal;
-                    if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade2_5) {
+                    if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Incr125) {
                         // Decade2_5 goes down as 2→1 and 1→0.5 (halving), and 5→2 (×10/25).
                         if ((mantissa == 1L) || (mantissa == 2L)) {
                             prevVal /= 2;
@@ -2490,7 +2490,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
 
-                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade2_4) {
+                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Incr124) {
                         // Decade2_4 goes down as 1→0.4 (×10/25), and as 2→1 and 4→2 by halving.
                         if (mantissa == 1L) {
                             prevVal = (prevVal * 10) / 25;
@@ -2501,7 +2501,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
 
-                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade3_6) {
+                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Incr1235) {
                         // Decade3_6 goes down as 2→1 and 1→0.5 by halving, 3→2 (×2/3) and 5→3
                         // (×3/5).
                         if ((mantissa == 1L) || (mantissa == 2L)) {
@@ -2517,7 +2517,7 @@ namespace Zalrotor.RF.RSA.Server
                         }
                     }
 
-                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade121) {
+                    else if (this.m_incrementPolicy[policySetIndex] == IncrPolicy.Decade) {
                         prevVal /= 10;
                     }
 
@@ -2675,7 +2675,7 @@ namespace Zalrotor.RF.RSA.Server
             decimal valueCopy;
 
             double power10 = 0.0;
-            valueCopy = decimal.Abs(value);
+            valueCopy = Math.Abs(value);
 
             // The floor stops values near zero from producing an extremely small step. If the
             // floor is zero and the value is zero, neither loop runs, and the step equals the bare
@@ -2943,14 +2943,14 @@ namespace Zalrotor.RF.RSA.Server
         private bool ValidateIncrement(decimal minimum, decimal maximum,
             decimal fixedIncrementSize, IncrPolicy incrPolicy, bool checkMin)
         {
-            if (incrPolicy == IncrPolicy.Fixed)
+            if (incrPolicy == IncrPolicy.IncrFixed)
             {
                 if (0.0M == fixedIncrementSize)
                 {
                     return false;
                 }
             }
-            else if (incrPolicy == IncrPolicy.Proportional)
+            else if (incrPolicy == IncrPolicy.IncrProportion)
             {
                 return true;
             }

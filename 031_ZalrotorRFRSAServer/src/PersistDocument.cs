@@ -239,11 +239,11 @@ namespace Zalrotor.RF.RSA.Server
             {
                 if (mode == OpenMode.Read)
                 {
-                    new Error(e, ErrorCode.CannotReadFile).Log();
+                    new Error(e, (int)RSAError.CannotReadFile).Log();
                 }
                 else
                 {
-                    new Error(e, ErrorCode.CannotWriteFile).Log();
+                    new Error(e, (int)RSAError.CannotWriteFile).Log();
                 }
                 return false;
             }

@@ -28,7 +28,7 @@ namespace Zalrotor.RF.RSA.Server
 			// The source file is recorded only when trace data is part of the restore and the
 			// archive is read from a file. Other readers leave the trace parameters untouched.
 			if (m_traceParameters != null
-				&& (restoreWhat & SaveSubset.Data) != 0)
+				&& (restoreWhat & SaveSubset.SelectedTrace) != 0)
 			{
 				// check to see if we are recalling from a file
 				RSAXmlTextReader fReader
@@ -43,7 +43,7 @@ namespace Zalrotor.RF.RSA.Server
 						m_traceParameters.SourceFilename.Value	= uri.LocalPath;
 						// Setting the source to View makes ReadOnly return true, so recalled data
 						// cannot be overwritten by new results.
-						m_traceParameters.TraceContent.Value    = TraceDataSource.View;
+						m_traceParameters.TraceContent.Value    = TraceDataSource.RestoreFromFile;
 					}
 				}
 			}
@@ -63,7 +63,7 @@ namespace Zalrotor.RF.RSA.Server
 				{
 					// A trace shown from a file, or a frozen view, is read-only whatever the base
 					// flag says. Clearing the base flag does not unlock it.
-					if ((m_traceParameters.TraceContent.Value == TraceDataSource.View)
+					if ((m_traceParameters.TraceContent.Value == TraceDataSource.RestoreFromFile)
 						|| m_traceParameters.FreezeInView.Value)
 					{
 						return true;

@@ -142,7 +142,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 // Read-only and absent results are left alone. The change event fires only when
                 // the value was not already invalid.
-                if (!ReadOnly && base.Status != ResultStatus.Absent)
+                if (!ReadOnly && base.Status != ResultStatus.Disabled)
                 {
                     base.Invalidate();
                     if (m_value != ScalarResult.InvalidValue)
@@ -288,7 +288,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public override string ToString()
         {
-            if (Status != ResultStatus.Absent)
+            if (Status != ResultStatus.Disabled)
             {
                 string[] rc = ToStrings();
                 if (rc == null)
@@ -378,7 +378,7 @@ namespace Zalrotor.RF.RSA.Server
             // Convert from internal units (that the value is stored in) to specified output units...
             if (double.IsNaN(x) ||
                 Status == ResultStatus.Invalid ||
-                Status == ResultStatus.Absent)
+                Status == ResultStatus.Disabled)
             {
                 return x;
             }
@@ -410,7 +410,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (ReadOnly)
             {
-                return SetVal.ProtMode;
+                return SetVal.NoChangeDisabled;
             }
 
             SetVal sc = SetVal.NoChange;
@@ -420,12 +420,12 @@ namespace Zalrotor.RF.RSA.Server
             // events are left untouched.
             if (m_value != convertedVal)
             {
-                SetStatus(fullResults ? ResultStatus.Full : ResultStatus.Partial);
+                SetStatus(fullResults ? ResultStatus.ValidComplete : ResultStatus.ValidPartial);
                 // NewValue runs before the value is stored and before listeners are notified.
                 NewValue();
                 m_value = convertedVal;
                 Changed(ChangeReason.ValueChanged);
-                sc = SetVal.Ok;
+                sc = SetVal.OK;
             }
 
 			SetAcquisitionTimeSpan(timeSpan);
@@ -440,7 +440,7 @@ namespace Zalrotor.RF.RSA.Server
                 string[] rc = null;
                 // Only Full and Partial results are formatted. Any other status shows "--" with
                 // the base units.
-                if (Status == ResultStatus.Full || Status == ResultStatus.Partial)
+                if (Status == ResultStatus.ValidComplete || Status == ResultStatus.ValidPartial)
                 {
                     if (formatter != null)
                     {

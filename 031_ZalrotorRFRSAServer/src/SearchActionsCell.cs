@@ -200,7 +200,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (SystemParameters.Run.Value)
             {
-                FileNames.DefaultSaveAction = SaveAction.Data;
+                FileNames.DefaultSaveAction = SaveAction.SaveAcquisitionData;
                 // AvailableSaveDataFormats doesn't include the period in the extension
                 int filterIndex = (int)m_selSaveDataFormat.ValueDecimal;
                 // Negative indexes are not rejected here.
@@ -210,7 +210,7 @@ namespace Zalrotor.RF.RSA.Server
                         m_availSaveDataFormats[filterIndex], true);
                     // Always save all columns
                     RSASystem.System.SaveData(file, true, 
-                        Shared.DataFormat.REXML, m_analysisId, 
+                        Shared.DataFormat.Export, m_analysisId, 
                         new SourceRecordsetRange[0]);
                 }
             }
@@ -220,18 +220,18 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (SystemParameters.Run.Value)
             {
-                FileNames.DefaultSaveAction = SaveAction.Trace;
+                FileNames.DefaultSaveAction = SaveAction.SaveTrace;
                 if (matches != null)
                 {
                     foreach (ISearchResult i in matches)
                     {
                         // Only SIF results that have matches are saved, one file per matching
                         // source.
-                        if (i.Source.TypeOfResult == ResultType.SIF && i.Matches.Length > 0)
+                        if (i.Source.TypeOfResult == ResultType.Waveform && i.Matches.Length > 0)
                         {
                             string file = FileNames.GenerateSaveFilename(m_analysisId, i.Source.MeasurementId);
                             // Save just that triggered trace
-                            RSASystem.System.Save(file, SaveSubset.Data, 
+                            RSASystem.System.Save(file, SaveSubset.SelectedTrace, 
                                 m_analysisId, i.Source);
                         }
                     }
@@ -243,10 +243,10 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (SystemParameters.Run.Value)
             {
-                FileNames.DefaultSaveAction = SaveAction.Picture;
+                FileNames.DefaultSaveAction = SaveAction.ExportScreenDump;
                 // The enum name doubles as the file extension, for example "Bmp".
                 string file = FileNames.GenerateSaveFilename(m_analysisId, null, null, m_selSavePictureFormat.Value.ToString(), true);
-                RSASystem.System.Save(file, SaveSubset.WindowTrace, m_analysisId);
+                RSASystem.System.Save(file, SaveSubset.Screen, m_analysisId);
             }
         }
         #endregion

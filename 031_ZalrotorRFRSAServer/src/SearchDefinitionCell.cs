@@ -304,7 +304,7 @@ namespace Zalrotor.RF.RSA.Server
          // if the result was null, create a dummy result limit information used to describe the defaults
          if (result == null)
          {
-            results = new ResultLimitInformation(String.Empty, String.Empty, 0, new DisplayAttributes(String.Empty), ScalarLimitType.Aggregate, 0, 0, 0);
+            results = new ResultLimitInformation(String.Empty, String.Empty, 0, new DisplayAttributes(String.Empty), ScalarLimitType.LowerAndUpper, 0, 0, 0);
          }
          else
          {

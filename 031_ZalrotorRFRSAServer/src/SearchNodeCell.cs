@@ -190,7 +190,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 // This returns null when there is no operation, no result, the result status is
                 // not Ok, or this node is disabled.
-                if (m_operation != null && m_result != null && m_result.Status == ResultStatus.Ok && m_searchEnabled.Value)
+                if (m_operation != null && m_result != null && m_result.Status == ResultStatus.ValidComplete && m_searchEnabled.Value)
                 {
                     searchResults = m_operation.Operation(m_result);
                 }
@@ -546,7 +546,7 @@ namespace Zalrotor.RF.RSA.Server
                         // the Disposed condition is added below.
                         Result = null;
                     }
-                    else if (m_result.Status == ResultStatus.NotAvailable)
+                    else if (m_result.Status == ResultStatus.Invalid)
                     {
                         resultNotAvailable = true;
                     }

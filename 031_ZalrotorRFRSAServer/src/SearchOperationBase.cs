@@ -333,7 +333,7 @@ namespace Zalrotor.RF.RSA.Server
         private bool NewResult(IResult result)
         {
             // Not done?
-            if (result.Status != ResultStatus.Valid)
+            if (result.Status != ResultStatus.ValidComplete)
                 return false;
 
             // Live or stored data?

@@ -38,7 +38,7 @@ namespace Zalrotor.RF.RSA.Server
                 // over a failed POST.
                 if (rtcResult != null && !rtcResult.Equals(String.Empty))
                 {
-                    diagsToRun = DiagnosticsType.Startup;
+                    diagsToRun = DiagnosticsType.RTC;
                 }
                 else if (POSTSubsystem.POSTFailed)
                 {

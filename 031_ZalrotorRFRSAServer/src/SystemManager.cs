@@ -746,7 +746,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             // Exceptions that reach the message loop are reported as errors instead of ending the
             // server.
-            Error error = new Error(e.Exception, (int)ErrorIDs.ExceptionCaughtInMessageLoop);
+            Error error = new Error(e.Exception, (int)RSAError.ExceptionCaughtInMessageLoop);
             error.Fire(null);
         }
 

@@ -20,7 +20,7 @@ namespace Zalrotor.RF.RSA.Server
 			if (!val)
 			{
 				m_value = false;
-				return SetVal.Done;
+				return SetVal.OK;
 			}
 			return base.setValue(val);
 		}

@@ -159,7 +159,7 @@ namespace Zalrotor.RF.RSA.Server
 			ChangeReason cr = ChangeReason.NoChange;
 			// A change in size is reported to DimensionsChanged subscribers along with the value
 			// and recall reasons.
-			if (SetDimensionsInternal(rowCount, columnCount, DataType) != SetVal.Unchanged)
+			if (SetDimensionsInternal(rowCount, columnCount, DataType) != SetVal.NoChange)
 			{
 				cr = ChangeReason.Change19;
 			}
@@ -381,7 +381,7 @@ namespace Zalrotor.RF.RSA.Server
 			{
 				SetVal retval = SetDimensionsInternal(rowCount, columnCount, DataType);
 				// Notifies only when the row or column count actually changed.
-				if (retval != SetVal.Unchanged)
+				if (retval != SetVal.NoChange)
 				{
 					MatrixChanged(ChangeReason.Change19);
 				}
@@ -408,7 +408,7 @@ namespace Zalrotor.RF.RSA.Server
 					// than Hold.
 					if (TraceEnabled)
 					{
-						SetStatus(ResultStatus.Hold);
+						SetStatus(ResultStatus.ValidComplete);
 					}
 					else
 					{
@@ -433,7 +433,7 @@ namespace Zalrotor.RF.RSA.Server
 					m_ushortValue = null;
 					if (TraceEnabled)
 					{
-						SetStatus(ResultStatus.Hold);
+						SetStatus(ResultStatus.ValidComplete);
 					}
 					else
 					{
@@ -515,16 +515,16 @@ namespace Zalrotor.RF.RSA.Server
 
 		SetVal SetDimensionsInternal(int rowCount, int columnCount, Type dataType)
 		{
-			SetVal retval = SetVal.Unchanged;
+			SetVal retval = SetVal.NoChange;
 			if (m_rowCount != rowCount)
 			{
 				m_rowCount = rowCount;
-				retval = SetVal.Changed;
+				retval = SetVal.OK;
 			}
 			if (m_columnCount != columnCount)
 			{
 				m_columnCount = columnCount;
-				retval = SetVal.Changed;
+				retval = SetVal.OK;
 			}
 			// The array is reallocated only when the element count changes. For example, going
 			// from 2x6 to 3x4 keeps the old array and its contents.

@@ -66,7 +66,9 @@ namespace Zalrotor.RF.RSA.Shared
         Coarse,
 
         /// <summary>Specifies the fine increment for any given value</summary>
-        Fine
+        Fine,
+        /// <summary>Steps by one fine increment, stopping at the limits instead of wrapping</summary>
+        NoOverflow
     }
 
     /// <summary>

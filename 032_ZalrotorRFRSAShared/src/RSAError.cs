@@ -5,6 +5,9 @@ namespace Zalrotor.RF.RSA.Shared
     /// </summary>
     public enum RSAError
     {
-        GUIThread = 119
+        GUIThread = 119,
+        CannotReadFile = 120,
+        CannotWriteFile = 121,
+        ExceptionCaughtInMessageLoop = 122
     }
 }

@@ -23,6 +23,22 @@ namespace Zalrotor.RF.RSA.Shared
         Result = 0x400,
         Restoring = 0x1000,
         /// <summary>
+        /// Search operations and their limits.
+        /// </summary>
+        Search = 0x2000,
+        /// <summary>
+        /// Numbers are saved in the units shown rather than the internal ones.
+        /// </summary>
+        Units = 0x4000,
+        /// <summary>
+        /// Member of a cell left out of exports.
+        /// </summary>
+        NotExport = 0x8000,
+        /// <summary>
+        /// Member of a cell saved with the enabled dependent variables.
+        /// </summary>
+        EnabledDepVar = 0x10000,
+        /// <summary>
         /// All does not include trace, results, screen or acquisition bits.
         /// </summary>
         All = 0x13,

@@ -19,6 +19,22 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// NoChangeDisabled reports no change because the item was disabled.
         /// </summary>
-        NoChangeDisabled = 5
+        NoChangeDisabled = 5,
+        /// <summary>
+        /// The value or attribute failed validation and was refused.
+        /// </summary>
+        OutOfRange = 6,
+        /// <summary>
+        /// Refused because the option it needs is not licensed.
+        /// </summary>
+        NotLicensed = 7,
+        /// <summary>
+        /// The request needed no action.
+        /// </summary>
+        NoAction = 8,
+        /// <summary>
+        /// Notification of an update, not the result of a set.
+        /// </summary>
+        UpdateNotify = 9
     }
 }

@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.Shared
     /// state names, which states are wait states and how a rerun is scheduled, while this class
     /// drives the enter/while/exit/next sequence.
     /// </summary>
-    public abstract class StateMachineBase : RemotableObject, IDisposable
+    public abstract partial class StateMachineBase : RemotableObject, IDisposable
     {
         #region AnState enumeration
 
@@ -117,7 +117,7 @@ namespace Zalrotor.RF.RSA.Shared
         /// GotoNextState checks onExit and onEnter before calling them. onWhile and nextState are
         /// always called without a check.
         /// </summary>
-        protected struct StateTbl
+        protected partial struct StateTbl
         {
             public OnEnterDelegate onEnter;
             public OnWhileDelegate onWhile;

@@ -6,7 +6,7 @@ namespace Zalrotor.RF.RSA.Shared
     /// A status condition that a data source or measurement plugin child, warning, or error
     /// </summary>
     [Serializable]
-    public class StatusCondition : IStatusCondition
+    public partial class StatusCondition : IStatusCondition
     {
         /// <summary>
         /// The basic elements that define the status condition

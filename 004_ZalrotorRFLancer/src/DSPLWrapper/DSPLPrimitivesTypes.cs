@@ -262,7 +262,11 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         Sample = 5,
         CISPRQPk = 6,
         CISPRAvg = 7,
-        CISPRPk = 8
+        CISPRPk = 8,
+        /// <summary>
+        /// Normal (Rosenfell) detector: alternately the largest and the smallest value in each point.
+        /// </summary>
+        Rosenfell = 9
     }
 
     /// <summary>
@@ -298,5 +302,9 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// The highest value, after UserDefined at 14.
         /// </summary>
         None = 15,
+        /// <summary>
+        /// Four-term Blackman-Harris window with minimum side lobes (-92 dB).
+        /// </summary>
+        FourTermMinimumSidelobe = 16,
     }   
 }

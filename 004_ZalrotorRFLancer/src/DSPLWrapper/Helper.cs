@@ -541,9 +541,9 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		            for (j = 0; j < pointsIn->Length; j++) 
                     {
                         // Decimal conversion throws OverflowException for NaN or infinite samples.
-                        inDecimal = AmplitudeConverter.convert((decimal)(pointsIn->Data[j]), UnitsType.dBm, UnitsType.Q);
+                        inDecimal = AmplitudeConverter.convert((decimal)(pointsIn->Data[j]), UnitsType.dBm, UnitsType.W);
         			
-			            outDecimal = AmplitudeConverter.convert((decimal)spectrumOut[j], UnitsType.dBm, UnitsType.Q);
+			            outDecimal = AmplitudeConverter.convert((decimal)spectrumOut[j], UnitsType.dBm, UnitsType.W);
         			
 			            decimalNum = (decimal)currentNum;
 			            spectrumCombining = (decimal)(((float)currentNum) - 1) * outDecimal;
@@ -551,7 +551,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 			            // spectrum.
 			            correctionFactor = (inDecimal + spectrumCombining)/(decimalNum);
             			
-			            outQ = (float)(AmplitudeConverter.convert(correctionFactor, UnitsType.Q, UnitsType.dBm));
+			            outQ = (float)(AmplitudeConverter.convert(correctionFactor, UnitsType.W, UnitsType.dBm));
         			
 			            spectrumOut[j] = outQ;
 		            }

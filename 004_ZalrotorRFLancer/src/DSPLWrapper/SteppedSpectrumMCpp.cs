@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Zalrotor.RF.Lancer.DSPLWrapperShared;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.DSPLWrapper

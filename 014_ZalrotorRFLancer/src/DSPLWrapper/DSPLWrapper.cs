@@ -174,7 +174,15 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         CPM = 18,
         SOQPSK = 19,
         SBPSK = 20,
-        C4FM = 21
+        C4FM = 21,
+        /// <summary>
+        /// Gaussian FSK.
+        /// </summary>
+        Gfsk = 22,
+        /// <summary>
+        /// No modulation chosen yet: the demodulator's starting state.
+        /// </summary>
+        ArbLibrary = 23
     }
 
     public enum GPBurstMode

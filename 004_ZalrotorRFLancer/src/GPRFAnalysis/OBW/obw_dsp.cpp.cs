@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.DSPLWrapper;
-using Zalrotor.RF.Lancer.GPRFAnalysis.Settings;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 {

@@ -220,7 +220,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             plan.SamplingRate = p->SamplingRate;
             plan.ActualRBW = p->ActualRBW;
             plan.T2 = p->T2;
-            if (rangeSettings.Detector == DetectorType.RBW)
+            if (rangeSettings.FilterShape == Filter.RBW)
             {
                 plan.NumberOfPieces = 1;
             }

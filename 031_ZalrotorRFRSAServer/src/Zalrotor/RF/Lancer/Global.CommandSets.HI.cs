@@ -76,27 +76,27 @@ namespace Zalrotor.RF.Lancer
                 // Base children must exist before this group's own cells are added.
                 base.CreateChildren();
 
-                m_defaultAction = new EnumCell<SaveAction>(ISDB, "defaultAction", SaveAction.Overwrite, SaveAction.Overwrite);
+                m_defaultAction = new EnumCell<SaveAction>(ISDB, "defaultAction", SaveAction.SaveSetup, SaveAction.SaveSetup);
                 // Not defaultable, so a preset leaves the user's save action in place; the same
                 // holds for every cell marked this way below.
                 m_defaultAction.Defaultable = false;
-                m_defaultAction.SaveSubsetMembership = SaveSubset.Setup;
+                m_defaultAction.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_defaultAction);
 
                 // Extension is stored without a leading dot, e.g. "tiq".
                 m_defaultExtension = new StringCell(ISDB, "defaultExt", "tiq", "tiq");
                 m_defaultExtension.Defaultable = false;
-                m_defaultExtension.SaveSubsetMembership = SaveSubset.Setup;
+                m_defaultExtension.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_defaultExtension);
 
                 m_gsfEnable = new BooleanCell(ISDB, "gsfEnable", false, false);
                 m_gsfEnable.Defaultable = false;
-                m_gsfEnable.SaveSubsetMembership = SaveSubset.Setup;
+                m_gsfEnable.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_gsfEnable);
 
                 m_gsfBase = new StringCell(ISDB, "gsfBase", "SAVED", "SAVED");
                 m_gsfBase.Defaultable = false;
-                m_gsfBase.SaveSubsetMembership = SaveSubset.Setup;
+                m_gsfBase.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_gsfBase);
 
                 // The folder default is read once at construction, so a later change of the
@@ -107,17 +107,17 @@ namespace Zalrotor.RF.Lancer
                 // folder changes.
                 MakeDependentOn(m_gsfFolder);
                 m_gsfFolder.Defaultable = false;
-                m_gsfFolder.SaveSubsetMembership = SaveSubset.Setup;
+                m_gsfFolder.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_gsfFolder);
 
                 m_defaultFormat = new EnumCell<ImageFileFormat>(ISDB, "defaultFormat", ImageFileFormat.Bmp, ImageFileFormat.Bmp);
                 m_defaultFormat.Defaultable = false;
-                m_defaultFormat.SaveSubsetMembership = SaveSubset.Setup;
+                m_defaultFormat.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_defaultFormat);
 
                 // Left defaultable and outside the Setup subset, so a preset resets the intensity
                 // gradient.
-                m_icolor = new EnumCell<IntensityColor>(ISDB, "intensityColor", IntensityColor.All, IntensityColor.All);
+                m_icolor = new EnumCell<IntensityColor>(ISDB, "intensityColor", IntensityColor.Spectral, IntensityColor.Spectral);
                 AddChild(m_icolor);
 
                 m_hideSensitiveInfo = new BooleanCell(ISDB, "hideSecretInfo", false, false);
@@ -127,24 +127,24 @@ namespace Zalrotor.RF.Lancer
                 m_hideSensitiveInfo.Touchable = false;
                 AddChild(m_hideSensitiveInfo);
 
-                m_scheme = new EnumCell<ColorSchemeSelection>(ISDB, "colorScheme", ColorSchemeSelection.SchemeLight, ColorSchemeSelection.SchemeLight);
+                m_scheme = new EnumCell<ColorSchemeSelection>(ISDB, "colorScheme", ColorSchemeSelection.Light, ColorSchemeSelection.Light);
                 m_scheme.Defaultable = false;
-                m_scheme.SaveSubsetMembership = SaveSubset.Setup;
+                m_scheme.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_scheme);
 
                 m_showReplayToolbar = new BooleanCell(ISDB, "showReplayToolbar", true, true);
                 m_showReplayToolbar.Defaultable = false;
-                m_showReplayToolbar.SaveSubsetMembership = SaveSubset.Setup;
+                m_showReplayToolbar.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_showReplayToolbar);
 
-                m_saveDataTime = new EnumCell<SaveDataTimeSelection>(ISDB, "saveDataTime", SaveDataTimeSelection.SaveDataTimeFalse, SaveDataTimeSelection.SaveDataTimeFalse);
+                m_saveDataTime = new EnumCell<SaveDataTimeSelection>(ISDB, "saveDataTime", SaveDataTimeSelection.EntireRecord, SaveDataTimeSelection.EntireRecord);
                 m_saveDataTime.Defaultable = false;
-                m_saveDataTime.SaveSubsetMembership = SaveSubset.Setup;
+                m_saveDataTime.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_saveDataTime);
 
-                m_saveDataRecords = new EnumCell<SaveDataRecordSelection>(ISDB, "saveDataRecords", SaveDataRecordSelection.SaveDataRecordFalse, SaveDataRecordSelection.SaveDataRecordFalse);
+                m_saveDataRecords = new EnumCell<SaveDataRecordSelection>(ISDB, "saveDataRecords", SaveDataRecordSelection.CurrentAcquisition, SaveDataRecordSelection.CurrentAcquisition);
                 m_saveDataRecords.Defaultable = false;
-                m_saveDataRecords.SaveSubsetMembership = SaveSubset.Setup;
+                m_saveDataRecords.SaveSubsetMembership = SaveSubset.ApplicationSetup;
                 AddChild(m_saveDataRecords);
             }
         }
@@ -179,7 +179,7 @@ namespace Zalrotor.RF.Lancer
         /// <summary>
         /// The on save action.
         /// </summary>
-        /// <value>The default save action is SaveAction.Overwrite.</value>
+        /// <value>The default save action is SaveAction.SaveSetup.</value>
         public IEnumParameter<SaveAction> DefaultSaveAction
         {
             get { return m_defaultAction; }

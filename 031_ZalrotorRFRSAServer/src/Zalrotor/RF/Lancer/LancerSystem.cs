@@ -203,7 +203,7 @@ namespace Zalrotor.RF.Lancer
 							OptionKeyStatus status = m_optionKey.GetOptionMask(m_optionMask);
 							if (status != OptionKeyStatus.OK)
 							{
-								new Error("Error in decoding installed options: " + status.ToString(), Severity.FATAL).Fire();
+								new Error("Error in decoding installed options: " + status.ToString(), Severity.Fatal).Fire();
 							}
 							else
 							{
@@ -212,13 +212,13 @@ namespace Zalrotor.RF.Lancer
 						}
 						else
 						{
-							new Error("Invalid option key read from hardware", Severity.FATAL).Fire();
+							new Error("Invalid option key read from hardware", Severity.Fatal).Fire();
 						}
 					}
 				}
 				else
 				{
-					new Error("Invalid serial number or product nomenclature", Severity.FATAL).Fire();
+					new Error("Invalid serial number or product nomenclature", Severity.Fatal).Fire();
 				}
 			}
 
@@ -672,8 +672,8 @@ namespace Zalrotor.RF.Lancer
 
 				// Acquisition data goes through SaveData, which writes the data file via the
 				// source plug-ins.
-				if ((saveWhat & SaveSubset.DataArrays) != 0 ||
-					(saveWhat & SaveSubset.TraceData) != 0)
+				if ((saveWhat & SaveSubset.AcquisitionData) != 0 ||
+					(saveWhat & SaveSubset.SelectedTrace) != 0)
 				{
 					throw new ArgumentException("Use IRSASystem.SaveData to save acq data");
 				}
@@ -682,7 +682,7 @@ namespace Zalrotor.RF.Lancer
 				{
 					return;
 				}
-				if ((saveWhat & SaveSubset.SCREEN) != 0)
+				if ((saveWhat & SaveSubset.Screen) != 0)
 				{
 					SaveScreen(fileName, analysisId);
 				}
@@ -729,14 +729,14 @@ namespace Zalrotor.RF.Lancer
 
 			// Acquisition data has its own path through RestoreData, so data subsets are refused
 			// here.
-			if ((restoreWhat & SaveSubset.DataArrays) != 0 ||
-				(restoreWhat & SaveSubset.TraceData) != 0)
+			if ((restoreWhat & SaveSubset.AcquisitionData) != 0 ||
+				(restoreWhat & SaveSubset.SelectedTrace) != 0)
 			{
 				throw new ArgumentException("Use IRSASystem.RestoreData to restore acq data");
 			}
 
 			// Something must cause the system to get restarted after recall of a set of settings
-			m_restoreInProgress = RestoreTypeInProgress.FileRestore;
+			m_restoreInProgress = RestoreTypeInProgress.Setup;
 			try
 			{
 				RestoreOther(fileName, restoreWhat, true, true);
@@ -757,15 +757,15 @@ namespace Zalrotor.RF.Lancer
 
 		public void Persist()
 		{
-			SaveOther(GetPersistFilename(), SaveSubset.System | SaveSubset.Configuration);
+			SaveOther(GetPersistFilename(), SaveSubset.ApplicationSetup | SaveSubset.SavedSetup);
 		}
 
 		public void Unpersist()
 		{
-			m_restoreInProgress = RestoreTypeInProgress.FileRestore;
+			m_restoreInProgress = RestoreTypeInProgress.Setup;
 			try
 			{
-				RestoreOther(GetPersistFilename(), SaveSubset.System | SaveSubset.Configuration, true, true);
+				RestoreOther(GetPersistFilename(), SaveSubset.ApplicationSetup | SaveSubset.SavedSetup, true, true);
 			}
 			finally
 			{
@@ -794,7 +794,7 @@ namespace Zalrotor.RF.Lancer
 			if (includeSetup)
 			{
 				tempSetupFile = TempSaveFile;
-				if (SaveOther(tempSetupFile, SaveSubset.Configuration) == false)
+				if (SaveOther(tempSetupFile, SaveSubset.SavedSetup) == false)
 				{
 					tempSetupFile = null;
 					setupSaveOk = false;
@@ -834,7 +834,7 @@ namespace Zalrotor.RF.Lancer
 				}
 			}
 			// The filename is recorded even if the data save failed or the setup save was skipped.
-			FileNames.SaveFilename(analysisId, fileName, SaveSubset.TraceData, format == DataFormat.Export, true);
+			FileNames.SaveFilename(analysisId, fileName, SaveSubset.SelectedTrace, format == DataFormat.Export, true);
 		}
 
 		/// <summary>
@@ -845,7 +845,7 @@ namespace Zalrotor.RF.Lancer
 		private bool SetupRestoreSupported(DataFormat format, string fileName)
 		{
 			// Setup can be restored only from native-format files with the data file extension.
-			if (format != DataFormat.Native)
+			if (format != DataFormat.Internal)
 			{
 				return false;
 			}
@@ -874,7 +874,7 @@ namespace Zalrotor.RF.Lancer
 			}
 
 			RSA6100DataFile df = null;
-			m_restoreInProgress = RestoreTypeInProgress.DataRestore;
+			m_restoreInProgress = RestoreTypeInProgress.Data;
 			try
 			{
 				// Acquisition is stopped before the setup and data are replaced.
@@ -894,7 +894,7 @@ namespace Zalrotor.RF.Lancer
 					df = null;
 
 					// Set it up, for real, right away
-					setupRestoreOk = RestoreOther(TempSaveFile, SaveSubset.Configuration | SaveSubset.DataArrays, false, false);
+					setupRestoreOk = RestoreOther(TempSaveFile, SaveSubset.SavedSetup | SaveSubset.AcquisitionData, false, false);
 				}
 
 				if (setupRestoreOk == false)
@@ -935,7 +935,7 @@ namespace Zalrotor.RF.Lancer
 			{
 				return;
 			}
-			Default(SaveSubset.System | SaveSubset.Configuration);
+			Default(SaveSubset.ApplicationSetup | SaveSubset.SavedSetup);
 
 			// Fire "PresetReceived" event
 			if (m_presetReceived != null)
@@ -954,7 +954,7 @@ namespace Zalrotor.RF.Lancer
 			{
 				return;
 			}
-			m_restoreInProgress = RestoreTypeInProgress.FileRestore;
+			m_restoreInProgress = RestoreTypeInProgress.Setup;
 			try
 			{
 				// Defaults are applied with the active analysis stopped, then the method waits up
@@ -1009,7 +1009,7 @@ namespace Zalrotor.RF.Lancer
 				{
 					throw new InvalidOperationException("File is read-only");
 				}
-				if ((exportWhat & SaveSubset.SCREEN) != 0)
+				if ((exportWhat & SaveSubset.Screen) != 0)
 				{
 					if (m_screenDumpHandlers.ContainsKey(analysisId)) 
 					{	
@@ -1115,7 +1115,7 @@ namespace Zalrotor.RF.Lancer
 				IAnalysis analysis = Analyses.GetAnalysisInstance(analysisId);
 				if (analysis != null)
 				{
-					analysis.SystemParameters.ReAnalyze(ReanalysisSelection.LastRestored);
+					analysis.SystemParameters.ReAnalyze(ReanalysisSelection.LatestRecord);
 				}
 			}
 		}
@@ -1374,13 +1374,13 @@ namespace Zalrotor.RF.Lancer
 					currentRecordsetId = GetCurrentRecordSetId(reanalysis, history);
 					switch (GlobalHIParameters.SaveDataRecords.Value)
 					{
-						case SaveDataRecordSelection.All:
+						case SaveDataRecordSelection.AllFromHistory:
 							startAcquisition = (int)reanalysis.AcquisitionStart.Minimum;
 							stopAcquisition = (int)reanalysis.AcquisitionStop.Maximum;
 							startFrame = (int)history.OldestFrameId.ValueDecimal;
 							stopFrame = (int)history.LatestFrameID.ValueDecimal;
 							break;
-						case SaveDataRecordSelection.CurrentRecord:
+						case SaveDataRecordSelection.CurrentInHistory:
 							startRecordsetId = currentRecordsetId;
 							endRecordsetId = currentRecordsetId;
 							break;
@@ -1395,11 +1395,11 @@ namespace Zalrotor.RF.Lancer
 								// A whole acquisition runs from frame 1 to frameCount; e.g.
 								// acquisition 7 with 5 frames spans the first record set of frame
 								// 1 through the last record set of frame 5.
-								startRecordsetId = history.GetRecordSetId(acquisitionId, 1, WhichRecordSetId.First);
-								endRecordsetId = history.GetRecordSetId(acquisitionId, frameCount, WhichRecordSetId.Last);
+								startRecordsetId = history.GetRecordSetId(acquisitionId, 1, WhichRecordSetId.EarliestValid);
+								endRecordsetId = history.GetRecordSetId(acquisitionId, frameCount, WhichRecordSetId.LatestValid);
 							}
 							break;
-						case SaveDataRecordSelection.Selected:
+						case SaveDataRecordSelection.SelectedFromHistory:
 							startAcquisition = (int)reanalysis.AcquisitionStart.Value;
 							stopAcquisition = (int)reanalysis.AcquisitionStop.Value;
 							startFrame = (int)reanalysis.FrameStart.Value;
@@ -1566,7 +1566,7 @@ namespace Zalrotor.RF.Lancer
 					}
 					// DontSave is added so the restore itself does not trigger saving while
 					// settings are being applied.
-					restoreWhat |= SaveSubset.DontSave;
+					restoreWhat |= SaveSubset.Restoring;
 					// Analyses stay suspended while the three stores are restored so no analysis
 					// runs on a half-applied setup; they are resumed in finally only when
 					// restoreComplete is true.
@@ -1606,7 +1606,7 @@ namespace Zalrotor.RF.Lancer
 					// If we got a fatal error all the system is reset - load "nice" configuration
 					try
 					{
-						Default(SaveSubset.System | SaveSubset.Configuration);
+						Default(SaveSubset.ApplicationSetup | SaveSubset.SavedSetup);
 					}
 					catch
 					{
@@ -1645,7 +1645,7 @@ namespace Zalrotor.RF.Lancer
 			}
 			else
 			{
-				new Error("Internal error", Severity.ERROR).Fire();
+				new Error("Internal error", Severity.High).Fire();
 			}
 			return result;
 		}
@@ -1660,11 +1660,11 @@ namespace Zalrotor.RF.Lancer
 			}
 			else
 			{
-				new Error("Internal error", Severity.ERROR).Fire();
+				new Error("Internal error", Severity.High).Fire();
 			}
 			if (result == false)
 			{
-				new Error("Unable to save option key to hardware", Severity.WARNING).Fire();
+				new Error("Unable to save option key to hardware", Severity.Warning).Fire();
 			}
 			return result;
 		}
@@ -1679,7 +1679,7 @@ namespace Zalrotor.RF.Lancer
 			}
 			else
 			{
-				new Error("Internal error", Severity.ERROR).Fire();
+				new Error("Internal error", Severity.High).Fire();
 			}
 			return result;
 		}
@@ -1751,12 +1751,12 @@ namespace Zalrotor.RF.Lancer
 				}
 				else
 				{
-					new Error("Unable to get option key from hardware", Severity.WARNING).Fire();
+					new Error("Unable to get option key from hardware", Severity.Warning).Fire();
 				}
 			}
 			else
 			{
-				new Error("Unable to get product configuration from hardware", Severity.WARNING).Fire();
+				new Error("Unable to get product configuration from hardware", Severity.Warning).Fire();
 			}
 			
 			return key;
@@ -1836,7 +1836,7 @@ namespace Zalrotor.RF.Lancer
 					{
 						msg += err + "\n";
 					}
-					new Error(msg, Severity.FATAL).Fire();
+					new Error(msg, Severity.Fatal).Fire();
 				}
 			}
 

@@ -1,0 +1,15 @@
+namespace Zalrotor.RF.Lancer.DSPLWrapper
+{
+    /// <summary>
+    /// Plain stand-in: no job reaches this wrapper, so only its release is here; its engine in the
+    /// DSPL replacement is a bare type.
+    /// </summary>
+    unsafe public partial class EastwoodDPXSupportCppCLI
+    {
+        void ReleaseNative()
+        {
+            DSPL.Delete(m_pDPXSupport);
+            m_pDPXSupport = null;
+        }
+    }
+}

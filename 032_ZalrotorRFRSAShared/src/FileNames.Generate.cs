@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+
+namespace Zalrotor.RF.RSA.Shared
+{
+    public static partial class FileNames
+    {
+        private const string s_generatedBase = "SAVED";
+
+        /// <summary>
+        /// What a save does when no other action is asked for.
+        /// </summary>
+        public static SaveAction DefaultSaveAction { get; set; }
+
+        /// <summary>
+        /// Makes a file name in the folder last saved to (else the application files folder) from the
+        /// base name, the measurement and result names given and, when unique, the first free number.
+        /// </summary>
+        public static string GenerateSaveFilename(Identifier analysisId, string measurementId, string resultName, string extension, bool unique)
+        {
+            string folder;
+            lock (s_lastNames)
+            {
+                folder = s_lastFolder ?? ApplicationInformation.Info.AppFilesDirectory;
+            }
+            string name = s_generatedBase;
+            if (!String.IsNullOrEmpty(measurementId))
+                name += "_" + measurementId;
+            if (!String.IsNullOrEmpty(resultName))
+                name += "_" + resultName;
+            string ext = String.IsNullOrEmpty(extension) ? string.Empty : "." + extension.TrimStart('.');
+            string file = Path.Combine(folder, name + ext);
+            for (int i = 1; unique && File.Exists(file); i++)
+            {
+                file = Path.Combine(folder, name + "_" + i.ToString("000") + ext);
+            }
+            return file;
+        }
+
+        public static string GenerateSaveFilename(Identifier analysisId, string measurementId)
+        {
+            return GenerateSaveFilename(analysisId, measurementId, null, null, true);
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.Options;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Lancer.Tests
+{
+    public class ServerTests
+    {
+        [Fact]
+        public void TransactionNotifiesOnceAfterwardsUpdatesDependantAndQuantizes()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            NumericCell span = new NumericCell(db, "span", 10m, 10m);
+            span.MaximumDecimal = 100m;
+            span.MinimumDecimal = 1m;
+            BooleanCell source = new BooleanCell(db, "source", false, false);
+            BooleanCell target = new BooleanCell(db, "target", false, false);
+            new BooleanLinkCell(db, "link", target, source);
+
+            int valueNotifies = 0, maxNotifies = 0, targetNotifies = 0;
+            span.ValueChanged += (s, e) => valueNotifies++;
+            span.MaximumChanged += (s, e) => maxNotifies++;
+            target.ValueChanged += (s, e) => targetNotifies++;
+
+            using (db.BeginTransaction())
+            {
+                Assert.Equal(SetVal.OK, span.SetValueDecimal(20m));
+                Assert.Equal(SetVal.OK, span.SetValueDecimal(30m));
+                source.Value = true;
+                Assert.Equal(0, valueNotifies);
+                Assert.False(target.Value);
+            }
+            Assert.Equal(1, valueNotifies);
+            Assert.Equal(0, maxNotifies);
+            Assert.True(target.Value);
+            Assert.Equal(1, targetNotifies);
+
+            Assert.Equal(SetVal.Quantized, span.SetValueDecimal(500m));
+            Assert.Equal(100m, span.ValueDecimal);
+            Assert.Equal(SetVal.QuantizedNoChange, span.SetValueDecimal(1000m));
+            Assert.Equal(2, valueNotifies);
+        }
+
+        private class Settings
+        {
+            public NumericCell Frequency;
+            public StringCell Title;
+            public BooleanCell Enabled;
+            public EnumCell<SaveAction> Action;
+
+            public Settings(InstrumentStateDatabase db)
+            {
+                CompositeCell group = new CompositeCell(db, "group");
+                group.AddChild(Frequency = new NumericCell(db, "freq", 1000000000m, 1000000000m));
+                group.AddChild(Title = new StringCell(db, "title", "none", "none"));
+                group.AddChild(Enabled = new BooleanCell(db, "enabled", false, false));
+                Action = new EnumCell<SaveAction>(db, "action", SaveAction.SaveSetup, SaveAction.SaveSetup);
+            }
+        }
+
+        [Fact]
+        public void SaveRestoreAndDefaultThroughXml()
+        {
+            Settings a = new Settings(new InstrumentStateDatabase(null));
+            a.Frequency.SetValueDecimal(2400000000m);
+            a.Title.Value = "band";
+            a.Enabled.Value = true;
+            a.Action.Value = SaveAction.SaveTrace;
+
+            StringBuilder xml = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(xml))
+            {
+                a.Frequency.ISDB.Save(writer, SaveSubset.All);
+            }
+
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            Settings b = new Settings(db);
+            int notifies = 0;
+            b.Title.ValueChanged += (s, e) => notifies++;
+            db.Restore(XmlReader.Create(new StringReader(xml.ToString())), SaveSubset.All);
+            Assert.Equal(2400000000m, b.Frequency.ValueDecimal);
+            Assert.Equal("band", b.Title.Value);
+            Assert.True(b.Enabled.Value);
+            Assert.Equal(SaveAction.SaveTrace, b.Action.Value);
+            Assert.Equal(1, notifies);
+
+            db.Default(SaveSubset.All);
+            Assert.Equal(1000000000m, b.Frequency.ValueDecimal);
+            Assert.Equal("none", b.Title.Value);
+            Assert.False(b.Enabled.Value);
+            Assert.Equal(SaveAction.SaveSetup, b.Action.Value);
+
+            string broken = xml.ToString().Substring(0, xml.Length - 40);
+            XmlException error = Assert.Throws<XmlException>(() => db.Restore(XmlReader.Create(new StringReader(broken)), SaveSubset.All));
+            Assert.StartsWith("Restore Error", error.Message);
+        }
+
+        [Fact]
+        public void OptionKeyIsRefusedAndOptionsStayAsTheyWere()
+        {
+            LancerSystem system = new LancerSystem();
+            EnabledOptionsEx options = (EnabledOptionsEx)system.Options.EnabledOptions;
+            system.EnableHardwareOption((int)LancerHardwareOptions.Preamp);
+            string[] before = options.EnabledOptionsStrings;
+
+            Assert.False(system.SetOptionKey("0123-4567-89AB-CDEF"));
+
+            Assert.Equal(before, options.EnabledOptionsStrings);
+            Assert.Null(system.OptionKey);
+            Assert.False(options.Enabled);
+            Assert.True(options.HardwareOptionEnabled((int)LancerHardwareOptions.Preamp));
+            foreach (LancerSoftwareOptions option in Enum.GetValues(typeof(LancerSoftwareOptions)))
+            {
+                Assert.False(options.SoftwareOptionEnabled((int)option));
+            }
+        }
+    }
+}
