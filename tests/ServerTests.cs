@@ -119,6 +119,7 @@ namespace Lancer.Tests
             {
                 Assert.False(options.SoftwareOptionEnabled((int)option));
             }
+            RSASystem.System = null;
         }
     }
 }
