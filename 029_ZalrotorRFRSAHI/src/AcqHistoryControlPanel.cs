@@ -122,7 +122,7 @@ namespace Zalrotor.RF.RSA.HI
             if (this.buttonReplay.Checked)
             {
                 // The selection is written before Start, so the replay that starts uses it.
-                this.reanalysis.ReanalyseWhat.Value = ReanalysisSelection.RunningNarrowBandWithSpectrum;
+                this.reanalysis.ReanalyseWhat.Value = ReanalysisSelection.AllOfSelected;
                 this.reanalysis.Start.Value = true;
             }
             else
@@ -389,7 +389,7 @@ namespace Zalrotor.RF.RSA.HI
         /// </summary>
         private int GetEarliestFrameId(int acqId)
         {
-            int firstFrameRecordSetId = this.acqHistory.GetRecordSetId(acqId, 1, WhichRecordSetId.Amplitude);
+            int firstFrameRecordSetId = this.acqHistory.GetRecordSetId(acqId, 1, WhichRecordSetId.Exact);
 
             int timeYear, timeMonth, timeDay, timeSampleBlockId, timeNanoSeconds;
 

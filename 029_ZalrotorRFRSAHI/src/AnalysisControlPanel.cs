@@ -508,7 +508,7 @@ namespace Zalrotor.RF.RSA.HI
 				return;
 
             SpectrumAnalysisTimeMode mode = this.radioButtonIndependent.Checked ?
-                SpectrumAnalysisTimeMode.Independent : SpectrumAnalysisTimeMode.UseAnalysisTime;
+                SpectrumAnalysisTimeMode.Independent : SpectrumAnalysisTimeMode.Common;
 
 			// Writing the mode raises the SpectrumMode notification, which reruns
 			// OnSpectrumModeValueChanged and updates the group visibility.

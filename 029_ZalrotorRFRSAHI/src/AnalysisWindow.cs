@@ -265,7 +265,7 @@ namespace Zalrotor.RF.RSA.HI
 			bool enableSaveButton = true;
 			SaveAction action = FileNames.DefaultSaveAction;
 			// Check to see if the default save is a trace file
-			if (action == SaveAction.Trace)
+			if (action == SaveAction.SaveTrace)
 			{
 				// An empty or null extension means there is no trace format to save, so Save is
 				// disabled for a trace default.
@@ -331,7 +331,7 @@ namespace Zalrotor.RF.RSA.HI
       }
       catch
       {
-        ErrorDialog.Show(null, Severity.Error, "Print Failure");
+        ErrorDialog.Show(null, Severity.High, "Print Failure");
       }
     }
     private void menuFilePrint_Click(object sender, EventArgs e)
@@ -614,7 +614,7 @@ namespace Zalrotor.RF.RSA.HI
 			IProvideDiagnostics iip = this.GetSourceDiagnosticsProvider();
 			if (iip != null)
 			{
-                iip.RequestStart(DiagnosticsType.Screen);
+                iip.RequestStart(DiagnosticsType.Extended);
 			}
 		}
 
@@ -897,7 +897,7 @@ namespace Zalrotor.RF.RSA.HI
         }
         catch (Exception ex)
         {
-          ErrorDialog.Show(null, Severity.Error, "Print Failure: " + ex.Message);
+          ErrorDialog.Show(null, Severity.High, "Print Failure: " + ex.Message);
         }
       }
 
@@ -956,7 +956,7 @@ namespace Zalrotor.RF.RSA.HI
 					// remove measurements that occur in the original that are not in the new
 					// add measurements that don't occur in the original that do occur in the new
                     IAnalysis analysis = system.Analyses.GetAnalysisInstance (this.idChain);
-					AnalysisType analysisType = analysis.Info.AnalysisType;
+					string analysisType = analysis.Info.AnalysisType;
 					IAnalysisChainParameter analysisChain = system.AnalysisChains.GetAnalysisChain (this.idChain);
 					StringCollection removeCollection = new StringCollection ();
 					StringCollection addCollection = new StringCollection ();
@@ -1745,7 +1745,7 @@ namespace Zalrotor.RF.RSA.HI
 
 		public void OpenSaveAsTIQ()
 		{
-			this.system.GlobalHIParameters.DefaultSaveAction.Value = SaveAction.IQ;
+			this.system.GlobalHIParameters.DefaultSaveAction.Value = SaveAction.SaveAcquisitionData;
 			this.system.GlobalHIParameters.DefaultSaveFileExtension.Value = "tiq";
 			this.SaveAs ();
 		}
@@ -1866,27 +1866,27 @@ namespace Zalrotor.RF.RSA.HI
 
 			if (filterName.ToUpper() == s_setup.ToUpper())
 			{
-				action = SaveAction.Setup;
+				action = SaveAction.SaveSetup;
 			}
 			else if (filterName.ToUpper() == s_png.ToUpper())
 			{
-				action = SaveAction.ScreenCapture;
+				action = SaveAction.ExportScreenDump;
 			}
 			else if (filterName.ToUpper() == s_jpg.ToUpper())
 			{
-				action = SaveAction.ScreenCapture;
+				action = SaveAction.ExportScreenDump;
 			}
 			else if (filterName.ToUpper() == s_bmp.ToUpper())
 			{
-				action = SaveAction.ScreenCapture;
+				action = SaveAction.ExportScreenDump;
 			}
             else if (filterName.ToUpper() == s_results.ToUpper())
             {
-                action = SaveAction.Results;
+                action = SaveAction.ExportResults;
             }
             else if (filterName.ToUpper() == s_setupExport.ToUpper())
             {
-                action = SaveAction.SetupExport;
+                action = SaveAction.ExportSetup;
             }
             else
             {
@@ -1902,10 +1902,10 @@ namespace Zalrotor.RF.RSA.HI
 
 			switch (action)
 			{
-                case SaveAction.Results:
+                case SaveAction.ExportResults:
 					filterDescr = s_results;
 					break;
-				case SaveAction.ScreenCapture:
+				case SaveAction.ExportScreenDump:
 					if (extension.ToUpper() == "JPG")
 					{
 						filterDescr = s_jpg;
@@ -1919,10 +1919,10 @@ namespace Zalrotor.RF.RSA.HI
 						filterDescr = s_bmp;
 					}
 					break;
-				case SaveAction.Setup :
+				case SaveAction.SaveSetup :
 					filterDescr = s_setup;
 					break;
-                case SaveAction.SetupExport:
+                case SaveAction.ExportSetup:
                     filterDescr = s_setupExport;
                     break;
 			}
@@ -1933,29 +1933,29 @@ namespace Zalrotor.RF.RSA.HI
 		{
 			switch (action)
 			{
-				case SaveAction.Setup:
-					this.system.Save(filename, SaveSubset.Setup, this.AnalysisChainID);
+				case SaveAction.SaveSetup:
+					this.system.Save(filename, SaveSubset.SavedSetup, this.AnalysisChainID);
 					break;
-				case SaveAction.ScreenCapture:
+				case SaveAction.ExportScreenDump:
 					// pass the filename to the IRSASystem.Export callback. It will call us back on our ScreenDump() delegate.
-					this.system.Export(filename, SaveSubset.ScreenCapture, ExportFormat.Text, this.AnalysisChainID);
+					this.system.Export(filename, SaveSubset.Screen, ExportFormat.TXT, this.AnalysisChainID);
 					break;
-				case SaveAction.Trace:
-					this.system.Save(filename, SaveSubset.MeasurementData, this.idChain);
+				case SaveAction.SaveTrace:
+					this.system.Save(filename, SaveSubset.SelectedTrace, this.idChain);
 					break;
-                case SaveAction.Results:
-                    this.system.Export (filename, SaveSubset.AllResults, ExportFormat.CommaSeparated, this.AnalysisChainID);
+                case SaveAction.ExportResults:
+                    this.system.Export (filename, SaveSubset.Result, ExportFormat.CSV, this.AnalysisChainID);
                     break;
-                case SaveAction.SetupExport:
-                    this.system.Export(filename, SaveSubset.MeasurementSettings, ExportFormat.TextWithCommands, this.AnalysisChainID);
+                case SaveAction.ExportSetup:
+                    this.system.Export(filename, SaveSubset.SelectedSetup, ExportFormat.TXT, this.AnalysisChainID);
                     break;
-				case SaveAction.IQ:
+				case SaveAction.SaveAcquisitionData:
 					// IQ data is saved as float and IF data as Int16, each with an empty record
 					// range.
-					SaveDataForm.Save (this, filename, true, DataFormat.Float, this.idChain, new SourceRecordsetRange[0]);
+					SaveDataForm.Save (this, filename, true, DataFormat.Internal, this.idChain, new SourceRecordsetRange[0]);
 					break;
-				case SaveAction.IF:
-					SaveDataForm.Save (this, filename, false, DataFormat.Int16, this.idChain, new SourceRecordsetRange[0]);
+				case SaveAction.SaveAcquisitionDataExport:
+					SaveDataForm.Save (this, filename, false, DataFormat.Export, this.idChain, new SourceRecordsetRange[0]);
 					break;
 			}
 		}
@@ -1994,19 +1994,19 @@ namespace Zalrotor.RF.RSA.HI
 
 				switch (action)
 				{
-					case SaveAction.Setup:
-						this.system.Restore(fullpath, SaveSubset.Setup, this.AnalysisChainID);
+					case SaveAction.SaveSetup:
+						this.system.Restore(fullpath, SaveSubset.SavedSetup, this.AnalysisChainID);
 						break;
 
-					case SaveAction.Trace:
-						this.system.Restore(fullpath, SaveSubset.MeasurementData, this.AnalysisChainID);
+					case SaveAction.SaveTrace:
+						this.system.Restore(fullpath, SaveSubset.SelectedTrace, this.AnalysisChainID);
 						break;
 
-					case SaveAction.IQ:
+					case SaveAction.SaveAcquisitionData:
 						SaveSubset restoreChoice = GetRestoreDataChoice (fullpath);
 						if (restoreChoice != SaveSubset.None)
 						{
-							SaveDataForm.Restore (this, fullpath, restoreChoice == SaveSubset.SetupAndData, DataFormat.Float, this.AnalysisChainID, new SourceRecordsetRange[0]);
+							SaveDataForm.Restore (this, fullpath, restoreChoice == SaveSubset.AcquisitionDataAndSetup, DataFormat.Internal, this.AnalysisChainID, new SourceRecordsetRange[0]);
 						}
 						break;
 				}
@@ -2029,7 +2029,7 @@ namespace Zalrotor.RF.RSA.HI
 					// The user's choice is kept in recallSetupWithData and used as the default the
 					// next time the dialog opens.
 					this.recallSetupWithData = form.RecallSetup;
-					restoreChoice = form.RecallSetup ? SaveSubset.SetupAndData : SaveSubset.AcquisitionData;
+					restoreChoice = form.RecallSetup ? SaveSubset.AcquisitionDataAndSetup : SaveSubset.AcquisitionData;
 				}
 			}
 			return restoreChoice;
@@ -2042,7 +2042,7 @@ namespace Zalrotor.RF.RSA.HI
 			DialogResult result = appPreset.ShowDialog ();
 			if (result == DialogResult.OK)
 			{
-				system.Restore(appPreset.FileName, SaveSubset.Setup, this.AnalysisChainID);
+				system.Restore(appPreset.FileName, SaveSubset.SavedSetup, this.AnalysisChainID);
 			}
 		}
 
@@ -2142,7 +2142,7 @@ namespace Zalrotor.RF.RSA.HI
         }
         catch
         {
-          ErrorDialog.Show(null, Severity.Error, "Print Failure");
+          ErrorDialog.Show(null, Severity.High, "Print Failure");
         }
       }
     }
@@ -2207,6 +2207,13 @@ namespace Zalrotor.RF.RSA.HI
 
 		private void CaptureScreen()
 		{
+			// Without user32/gdi32 (not Windows), the window draws itself into the bitmap.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				capturedScreenBitmap = new Bitmap(this.Width, this.Height);
+				this.DrawToBitmap(capturedScreenBitmap, new Rectangle(0, 0, this.Width, this.Height));
+				return;
+			}
 			Win32API.RECT rc = new Win32API.RECT();
 			// The window rectangle, not the client rectangle, is used, and GetWindowDC is used
 			// below, so the capture includes the frame and the menu.

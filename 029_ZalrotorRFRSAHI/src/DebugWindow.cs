@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Diagnostics;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSSA3.HolisticInterface;
 using Zalrotor.RF.Lancer;
 
 namespace Zalrotor.RF.RSA.HI

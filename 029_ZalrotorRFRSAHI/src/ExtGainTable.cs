@@ -180,7 +180,7 @@ namespace Zalrotor.RF.RSA.HI
 
             // The sort-key column follows the column being edited: X maps to FuncFreq, Y to RefRBW
             // and Z to DBFS. If no editor is active, FuncFreq is used.
-            SortKeyColumnNo sortKeyColumn = SortKeyColumnNo.FuncFreq;
+            SortKeyColumnNo sortKeyColumn = SortKeyColumnNo.FirstColumn;
 
             if (mode != InPlaceEditingMode.None)
             {
@@ -192,7 +192,7 @@ namespace Zalrotor.RF.RSA.HI
                            extGain.MetaDataHolder.Val1Information.NumberDigits,
                            extGain.MetaDataHolder.Val1Information.UnitsPrefix,
                            extGain.MetaDataHolder.Val1Information.Units);
-                    sortKeyColumn = SortKeyColumnNo.FuncFreq;
+                    sortKeyColumn = SortKeyColumnNo.FirstColumn;
                 }
 
                 if (mode == InPlaceEditingMode.Y)
@@ -203,7 +203,7 @@ namespace Zalrotor.RF.RSA.HI
                            extGain.MetaDataHolder.Val2Information.NumberDigits,
                            extGain.MetaDataHolder.Val2Information.UnitsPrefix,
                            extGain.MetaDataHolder.Val2Information.Units);
-                    sortKeyColumn = SortKeyColumnNo.RefRBW;
+                    sortKeyColumn = SortKeyColumnNo.SecondColumn;
                 }
 
                 if (mode == InPlaceEditingMode.Z)
@@ -214,7 +214,7 @@ namespace Zalrotor.RF.RSA.HI
                            extGain.MetaDataHolder.Val3Information.NumberDigits,
                            extGain.MetaDataHolder.Val3Information.UnitsPrefix,
                            extGain.MetaDataHolder.Val3Information.Units);
-                    sortKeyColumn = SortKeyColumnNo.DBFS;
+                    sortKeyColumn = SortKeyColumnNo.ThirdColumn;
                 }
 
             }
@@ -240,7 +240,7 @@ namespace Zalrotor.RF.RSA.HI
             {
                 if (m_duplicated)
                 {
-                    extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyAfterEdit, firstNonDuplicatePointVal);
+                    extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicatedAfterAdjusted, firstNonDuplicatePointVal);
                 }
                 if (extGain.AddPointState == AddPointStateMode.X)
                 {
@@ -290,7 +290,7 @@ namespace Zalrotor.RF.RSA.HI
                     if (m_duplicated == true)
                     {
                         //To show duplicate warning,if print duplicate warning, preNumbercolumns will induce mistake calculation.
-                        extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyAfterEdit, firstNonDuplicatePointVal);
+                        extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicatedAfterAdjusted, firstNonDuplicatePointVal);
                     }
                     // Remain the editing state to deal with confirmation mess.
                     // Because the confirmation mess might force to quit input mode.
@@ -585,7 +585,7 @@ namespace Zalrotor.RF.RSA.HI
                     break;
                 case changeReasonTableEditor.SelectedIndicesChanged:
                     break;
-                case changeReasonTableEditor.LengthChanged:
+                case changeReasonTableEditor.PointsNumChanged:
                     break;
             }
         }
@@ -633,18 +633,18 @@ namespace Zalrotor.RF.RSA.HI
                     firstNonDuplicatePointVal = 0;
                     extGain.SortPoint(/*sort = */false, /*undoPoints = */true, /*add = */true,
                             m_valToRestore, /* goDelEditMode = */false, extGain.SelectedSubitemColumn, extGain.SelectedIndex);
-                    sortKeyColumn = SortKeyColumnNo.FuncFreq;
+                    sortKeyColumn = SortKeyColumnNo.FirstColumn;
                     if (extGain.AddPointState == AddPointStateMode.NotEditXDone)
                     {
-                        sortKeyColumn = SortKeyColumnNo.FuncFreq;
+                        sortKeyColumn = SortKeyColumnNo.FirstColumn;
                     }
                     if (extGain.AddPointState == AddPointStateMode.NotEditYDone)
                     {
-                        sortKeyColumn = SortKeyColumnNo.RefRBW;
+                        sortKeyColumn = SortKeyColumnNo.SecondColumn;
                     }
                     if (extGain.AddPointState == AddPointStateMode.NotEditZDone)
                     {
-                        sortKeyColumn = SortKeyColumnNo.DBFS;
+                        sortKeyColumn = SortKeyColumnNo.ThirdColumn;
                     }
                     if (extGain.CheckDuplicateSortKeyValue(extGain.SelectedIndex, sortKeyColumn, out firstNonDuplicatePointVal))
                     {
@@ -666,7 +666,7 @@ namespace Zalrotor.RF.RSA.HI
                         {
                             extGain.ModifySelectedPoint(x, y, m_valToRestore);
                         }
-                        extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyValue, firstNonDuplicatePointVal);
+                        extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal);
                     }
                     extGain.AddPointState = AddPointStateMode.AddPointDone;
                     extGain.NumOfOkToEndEditing = 0;
@@ -724,11 +724,11 @@ namespace Zalrotor.RF.RSA.HI
                         /* add = */false, m_valToRestore, /* goDelEditMode = */false, 0, extGain.SelectedIndex);
                 if (extGain.CheckDuplicateSortKeyValue(
                     extGain.SelectedIndex,
-                    SortKeyColumnNo.FuncFreq,
+                    SortKeyColumnNo.FirstColumn,
                     out firstNonDuplicatePointVal))
                 {
                     CancelAddPoint();
-                    extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyValue, firstNonDuplicatePointVal);
+                    extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal);
                 }
                 UpdateTable(false);
                 // CancelAddPoint sets AddPointDone, so a further change event is fired only when
@@ -781,11 +781,11 @@ namespace Zalrotor.RF.RSA.HI
 
                 if (extGain.CheckDuplicateSortKeyValue(
                     extGain.SelectedIndex,
-                    SortKeyColumnNo.RefRBW,
+                    SortKeyColumnNo.SecondColumn,
                     out firstNonDuplicatePointVal))
                 {
                     CancelAddPoint();
-                    extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyValue, firstNonDuplicatePointVal);
+                    extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal);
                 }
                 UpdateTable(false);
                 if (extGain.AddPointState != AddPointStateMode.AddPointDone)
@@ -834,11 +834,11 @@ namespace Zalrotor.RF.RSA.HI
                         /* add = */false, m_valToRestore, /* goDelEditMode = */false, 2, extGain.SelectedIndex);
                 if (extGain.CheckDuplicateSortKeyValue(
                     extGain.SelectedIndex,
-                    SortKeyColumnNo.DBFS,
+                    SortKeyColumnNo.ThirdColumn,
                     out firstNonDuplicatePointVal))
                 {
                     CancelAddPoint();
-                    extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyValue, firstNonDuplicatePointVal);
+                    extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal);
                 }
                 UpdateTable(false);
                 if (extGain.AddPointState != AddPointStateMode.AddPointDone)
@@ -870,11 +870,11 @@ namespace Zalrotor.RF.RSA.HI
                         /* add = */false, m_valToRestore, /* goDelEditMode = */false, 2, extGain.SelectedIndex);
                 if (extGain.CheckDuplicateSortKeyValue(
                     extGain.SelectedIndex,
-                    SortKeyColumnNo.DBFS,
+                    SortKeyColumnNo.ThirdColumn,
                     out firstNonDuplicatePointVal2))
                 {
                     CancelAddPoint();
-                    extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyValue, firstNonDuplicatePointVal2);
+                    extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal2);
                 }
                 UpdateTable(false);
                 extGain.AddPointState = AddPointStateMode.MustNotInputting;
@@ -905,13 +905,13 @@ namespace Zalrotor.RF.RSA.HI
                 // The RefChannelTrace key is checked again after sorting; a point is deleted here
                 // only when the cancel above did not already remove one.
                 if (extGain.CheckDuplicateSortKeyValue(extGain.SelectedIndex,
-                        SortKeyColumnNo.RefChannelTrace, out firstNonDuplicatePointVal2)
+                        SortKeyColumnNo.AnyColumn, out firstNonDuplicatePointVal2)
                     && extGain.CancelAddPointDone == false)
                 {
                     // Only if glitch of cell is printed, cancel add point method is called again
                     // (is because error does not return a cell but may reselect non-default cell).
                     CancelAddPoint();
-                    extGain.FireEvent(changeReasonTableEditor.DuplicateSortKeyValue, firstNonDuplicatePointVal2);
+                    extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal2);
                 }
                 UpdateTable(false);
                 extGain.NumOfOkToEndEditing = 0;
@@ -1063,7 +1063,7 @@ namespace Zalrotor.RF.RSA.HI
                         extGain.GetSegment(extGain.SelectedSegmentIndex)[extGain.SelectedIndex];
                     m_valToRestore = selectedPoint.X.Value;
                     Items[extGain.SelectedIndex].SubItems[extGain.SelectedSubitemColumn].Text
-                        = FitLongStrToCell(m_valToRestore, RoundMode.Round, 16,
+                        = FitLongStrToCell(m_valToRestore, RoundMode.Significant, 16,
                         extGain.MetaDataHolder.Val1Information.UnitsPrefix,
                         extGain.MetaDataHolder.Val1Information.Units);
                 }
@@ -1098,7 +1098,7 @@ namespace Zalrotor.RF.RSA.HI
                     // The restore text for Y is formatted with 6 digits; X and Z are formatted
                     // with 16.
                     Items[extGain.SelectedIndex].SubItems[extGain.SelectedSubitemColumn].Text
-                        = FitLongStrToCell(m_valToRestore, RoundMode.Round, 6,
+                        = FitLongStrToCell(m_valToRestore, RoundMode.Significant, 6,
                         extGain.MetaDataHolder.Val2Information.UnitsPrefix,
                         extGain.MetaDataHolder.Val2Information.Units);
                 }
@@ -1131,7 +1131,7 @@ namespace Zalrotor.RF.RSA.HI
                         extGain.GetSegment(extGain.SelectedSegmentIndex)[extGain.SelectedIndex];
                     m_valToRestore = selectedPoint.Z.Value;
                     Items[extGain.SelectedIndex].SubItems[extGain.SelectedSubitemColumn].Text
-                        = FitLongStrToCell(m_valToRestore, RoundMode.Round, 16,
+                        = FitLongStrToCell(m_valToRestore, RoundMode.Significant, 16,
                         extGain.MetaDataHolder.Val3Information.UnitsPrefix,
                         extGain.MetaDataHolder.Val3Information.Units);
                 }

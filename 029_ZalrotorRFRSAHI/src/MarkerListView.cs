@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Zalrotor.RF.RSA.Shared;
 using System.Drawing;
-using Zalrotor.RF.RSA.Shared.Utilities;
 
 namespace Zalrotor.RF.RSA.HI
 {
@@ -135,7 +134,7 @@ namespace Zalrotor.RF.RSA.HI
 
 						if (null != mMarker)
 						{
-							string[] strings = mMarker.X[markers.XDomains[xIndex]].ToStrings(MarkerAttribute.Value);
+							string[] strings = mMarker.X[markers.XDomains[xIndex]].ToStrings(MarkerAttribute.MarkerX);
 
 							// A null from the reference marker means this measurement gives no x
 							// readout for the domain, so none of its markers are used for it.
@@ -237,7 +236,7 @@ namespace Zalrotor.RF.RSA.HI
 			foreach (IXDomainDescription domain in this.markers.XDomains)
 			{
 				AddColumnHeader(domain.Description);
-                if (this.markers.Mode.Value != MarkerMode.Off)
+                if (this.markers.Mode.Value != MarkerMode.Absolute)
                     AddColumnHeader('Δ' + " " + domain.Description);
             }
 
@@ -257,7 +256,7 @@ namespace Zalrotor.RF.RSA.HI
 					{
 						string name = GetMeasurementDisplayName(marker.Measurement);
 						AddColumnHeader(name);
-                        if (this.markers.Mode.Value != MarkerMode.Off)
+                        if (this.markers.Mode.Value != MarkerMode.Absolute)
                             AddColumnHeader('Δ' + " " + name);
 					}
 					if (marker.Extension != null)
@@ -267,7 +266,7 @@ namespace Zalrotor.RF.RSA.HI
 							if (er.ShowInTable)
 							{
 								AddColumnHeader(er.Name);
-                                if (this.markers.Mode.Value != MarkerMode.Off && er.SupportsDelta)
+                                if (this.markers.Mode.Value != MarkerMode.Absolute && er.SupportsDelta)
                                     AddColumnHeader('Δ' + " " + er.Name);
 							}
 						}
@@ -436,11 +435,11 @@ namespace Zalrotor.RF.RSA.HI
 			int xIndex = 0;
 			foreach (IXDomainDescription xDomain in this.markers.XDomains)
 			{
-				AddXSubItem(item, this.GetMarkerXDomain(xIndex, marker.MarkerNumber), xDomain, MarkerAttribute.Value);
-                if (this.markers.Mode.Value != MarkerMode.Off)
+				AddXSubItem(item, this.GetMarkerXDomain(xIndex, marker.MarkerNumber), xDomain, MarkerAttribute.MarkerX);
+                if (this.markers.Mode.Value != MarkerMode.Absolute)
                 {
                     if (!marker.Reference)
-                        AddXSubItem(item, this.GetMarkerXDomain(xIndex, marker.MarkerNumber), xDomain, MarkerAttribute.Delta);
+                        AddXSubItem(item, this.GetMarkerXDomain(xIndex, marker.MarkerNumber), xDomain, MarkerAttribute.MarkerDeltaX);
                     else
                         item.SubItems.Add("");
                 }
@@ -488,18 +487,18 @@ namespace Zalrotor.RF.RSA.HI
 					// add it as usual.
 					if (mMarker.Extension == null || !mMarker.Extension.IgnoreBuiltinResults)
 					{
-						strings = mMarker.ToStrings(MarkerAttribute.YValue);
+						strings = mMarker.ToStrings(MarkerAttribute.MarkerY);
 
 						if (null != strings)
 						{
 							item.SubItems.Add(redactor.RedactString(strings[0] + ' ' + strings[1]));
 						}
 
-						if (MarkerMode.Off != mode)
+						if (MarkerMode.Absolute != mode)
 						{
 							if (!srcIsRef)
 							{
-								strings = mMarker.ToStrings(MarkerAttribute.YDelta);
+								strings = mMarker.ToStrings(MarkerAttribute.MarkerDeltaY);
 
 								if (null != strings)
 								{
@@ -519,7 +518,7 @@ namespace Zalrotor.RF.RSA.HI
 						{
 							if (er.ShowInTable)
 							{
-								strings = er.ToString(ExtendedMarkerResultAttribute.Result);
+								strings = er.ToString(ExtendedMarkerResultAttribute.Value);
 
 								if (null != strings)
 								{
@@ -528,11 +527,11 @@ namespace Zalrotor.RF.RSA.HI
 									item.SubItems.Add(strings[0] + ' ' + strings[1]);
 								}
 
-								if ((MarkerMode.Off != mode) && er.SupportsDelta)
+								if ((MarkerMode.Absolute != mode) && er.SupportsDelta)
 								{
 									if (!srcIsRef)
 									{
-										strings = er.ToString(ExtendedMarkerResultAttribute.Delta);
+										strings = er.ToString(ExtendedMarkerResultAttribute.DeltaValue);
 
 										if (null != strings)
 										{
@@ -716,6 +715,14 @@ namespace Zalrotor.RF.RSA.HI
 		/// </summary>
 		public int[] GetColumnOrder()
 		{
+			// Without the native list view (not Windows), the order comes from the columns.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				int[] byDisplay = new int[this.Columns.Count];
+				foreach (ColumnHeader column in this.Columns)
+					byDisplay[column.DisplayIndex] = column.Index;
+				return byDisplay;
+			}
 			// First we allocate the memory for storing the order of columns
 
 			IntPtr arrayPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(int)) * this.Columns.Count);

@@ -102,15 +102,15 @@ namespace Zalrotor.RF.RSA.HI
             this.radioButtonAnalysisLength = new System.Windows.Forms.RadioButton();
             this.radioButtonEntireRecord = new System.Windows.Forms.RadioButton();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.pcbAutoIncrement = new Zalrotor.RF.RSA.Shared.ParameterCheckBox();
+            this.pcbAutoIncrement = new Zalrotor.RF.RSA.HI.ParameterCheckBox();
 			this.tabPageGPIB = new System.Windows.Forms.TabPage();
 			this.tecPrimaryAddress = new Zalrotor.RF.RSA.HI.UnstackedTEC();
 			this.tabPageSecurity = new System.Windows.Forms.TabPage();
-			this.pcbHideSecretInformation = new Zalrotor.RF.RSA.Shared.ParameterCheckBox();
+			this.pcbHideSecretInformation = new Zalrotor.RF.RSA.HI.ParameterCheckBox();
 			this.tabPageColors = new System.Windows.Forms.TabPage();
 			this.label1 = new System.Windows.Forms.Label();
             this.comboBoxRecordsToSave = new Zalrotor.RF.RSA.HI.RecordsToSaveControl();
-            this.eecColorScheme = new Zalrotor.RF.RSA.Shared.ColorSchemeControl();
+            this.eecColorScheme = new Zalrotor.RF.RSA.HI.ColorSchemeControl();
 			this.panelControlArea.SuspendLayout();
 			this.tabControlOptions.SuspendLayout();
 			this.tabPageSaveExport.SuspendLayout();
@@ -356,7 +356,7 @@ namespace Zalrotor.RF.RSA.HI
             // Only this radio button's CheckedChanged writes the parameter; it fires on both check
             // and uncheck, so one handler covers both choices. Attaching it to the other button
             // too would write the value twice per click.
-            m_hiParams.SaveDataTime.Value = radioButtonEntireRecord.Checked ? SaveDataTimeSelection.EntireRecord : SaveDataTimeSelection.AnalysisLength;
+            m_hiParams.SaveDataTime.Value = radioButtonEntireRecord.Checked ? SaveDataTimeSelection.EntireRecord : SaveDataTimeSelection.Selection;
         }
 
         private void buttonSaveTIQ_Click(object sender, EventArgs e)

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Utilities;
 
 namespace Zalrotor.RF.RSA.HI
 {
@@ -152,7 +151,7 @@ namespace Zalrotor.RF.RSA.HI
 		{
 			base.OnPaint(pe);
 			// setup the theme if available and closes it when uninitializing
-			if (!this.DesignMode && Win32API.IsThemeActive() == 1 && hTheme == IntPtr.Zero)
+			if (!this.DesignMode && Environment.OSVersion.Platform == PlatformID.Win32NT && Win32API.IsThemeActive() == 1 && hTheme == IntPtr.Zero)
 			{
 				hTheme = Win32API.OpenThemeData(this.Handle, "Button");
 			}

@@ -827,14 +827,14 @@ namespace Zalrotor.RF.RSA.HI
             public void Store(string fileName, ITableInformation tableInfo, Table table)
             {
                 // Tables are always stored in TSV format.
-                TableLoader.Store(fileName, tableInfo, table, TableLoader.Format.Tsv);
+                TableLoader.Store(fileName, tableInfo, table, TableLoader.Format.CSV);
             }
 
             public void Load(string fileName, ITableInformation tableInfo, out Table table)
             {
                 // Loading also uses TSV and goes through the mask, so loaded values are read in
                 // the mask's own context.
-                LimitMaskLoader.Load(mask, fileName, tableInfo, TableLoader.Format.Tsv,
+                LimitMaskLoader.Load(mask, fileName, tableInfo, TableLoader.Format.CSV,
                     out table);
             }
         }
@@ -972,7 +972,7 @@ namespace Zalrotor.RF.RSA.HI
             /// <summary>
             /// Limit type
             /// </summary>
-            private WhichLimit type = WhichLimit.None;
+            private WhichLimit type = WhichLimit.NA;
 
             /// <summary>
             /// Points in segment

@@ -672,7 +672,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 					}
 					break;
 
-				case changeReasonTableEditor.limitTypeChanged:
+				case changeReasonTableEditor.SelectedLimitTypeChanged:
 
 					RefreshRadioButtonLimitType();
 					break;
@@ -702,14 +702,14 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 					break;
 
 #region for undo 20021228
-				case changeReasonTableEditor.undoDone:
+				case changeReasonTableEditor.UndoAvailableChanged:
 
 					buttonUndo.Enabled = extGain.UndoAvailable;
 					
 					break;
 #endregion
 
-				case changeReasonTableEditor.dataOutOfRange:
+				case changeReasonTableEditor.DetectedValueOutOfRange:
 
 					// The bounds are rounded to 3 digits using the units and prefix of the column
 					// that was out of range. Each string array holds the number and its unit text.
@@ -1040,8 +1040,8 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			// left with no segment.
 			if ((segToDisp == null) || (segToDisp.Length == 0)) 
 			{
-				extGain.SegemntOpMode = SegmentOpModeType.add;
-				extGain.AddSegment(null, InitialPointsDataType.fromDefault); 
+				extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
+				extGain.AddSegment(null, InitialPointsDataType.ExhibitEmptyPointsData); 
 			}
 
 			int i, numSeg;
@@ -1057,9 +1057,9 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			
 			for (i = 0; i < numSeg; i++)
 			{
-				extGain.SegemntOpMode = SegmentOpModeType.add;
+				extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
 
-				extGain.AddSegment(segToDisp[i],  InitialPointsDataType.fromFile);  //add
+				extGain.AddSegment(segToDisp[i],  InitialPointsDataType.AllowEmptyPointsData);  //add
 
                 // Each added segment is checked. On a duplicate, the captured segments (when
                 // cancelLoad is true) or a default segment replace everything.
@@ -1101,13 +1101,13 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 					AddSegmetItemInit(initTbl[i].Number);
 				}
                 
-				extGain.SegemntOpMode = SegmentOpModeType.add;
+				extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
 
 				if (initTbl == null)
-					extGain.AddSegment(null, InitialPointsDataType.fromDefault);
+					extGain.AddSegment(null, InitialPointsDataType.ExhibitEmptyPointsData);
                 else
                 {
-                    extGain.AddSegment(initTbl[i], InitialPointsDataType.fromFile); //add					
+                    extGain.AddSegment(initTbl[i], InitialPointsDataType.AllowEmptyPointsData); //add					
                 }
 				
 				if (CheckDuplicateSortKey(false, null))
@@ -1175,11 +1175,11 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 		{
 			WhichLimit limitType = extGain.GetLimitType( extGain.SelectedSegmentIndex);
 
-			if (limitType == WhichLimit.upper)
+			if (limitType == WhichLimit.Upper)
 			{
 				radioButton_UpperLimit.Checked = true;
 			}
-			else if (limitType == WhichLimit.lower)
+			else if (limitType == WhichLimit.Lower)
 			{
 				radioButton_LowerLimit.Checked = true;
 			}
@@ -1383,7 +1383,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 
 			for (int j = 0; (j < extGain.PointsCount) && (ret == false); j++)
 			{
-				ret = extGain.CheckDuplicateSortKeyValue(j, SortKeyColumnNo.tokenA, out val);
+				ret = extGain.CheckDuplicateSortKeyValue(j, SortKeyColumnNo.AnyColumn, out val);
 			}
 
 			if (ret == true) 
@@ -1395,20 +1395,20 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
                     cleanupSegments();
                     if (oldSegments != null && oldSegments.Length > 0)
                     {
-                        extGain.SegemntOpMode = SegmentOpModeType.add;
-                        extGain.AddSegment(oldSegments[0], InitialPointsDataType.fromFile);  //add
+                        extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
+                        extGain.AddSegment(oldSegments[0], InitialPointsDataType.AllowEmptyPointsData);  //add
                     }
                     else
                     {
-                        extGain.SegemntOpMode = SegmentOpModeType.add;
-                        extGain.AddSegment(null, InitialPointsDataType.fromDefault); //add
+                        extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
+                        extGain.AddSegment(null, InitialPointsDataType.ExhibitEmptyPointsData); //add
                     }
                 }
                 else
                 {
                     cleanupSegments();
-                    extGain.SegemntOpMode = SegmentOpModeType.add;
-                    extGain.AddSegment(null, InitialPointsDataType.fromDefault); //add
+                    extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
+                    extGain.AddSegment(null, InitialPointsDataType.ExhibitEmptyPointsData); //add
                 }
 
                 RefreshAddDeleteButton();
@@ -1458,8 +1458,8 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			extGain.Interpolation = interpolation;			
 			// Both buttons are assigned, so an interpolation value other than linear or log leaves
 			// neither button checked.
-			radioButtonLinearInterpolation.Checked = (interpolation == XInterpolation.linear ) ;	
-			radioButtonLogInterpolation.Checked = (interpolation == XInterpolation.log ) ;
+			radioButtonLinearInterpolation.Checked = (interpolation == XInterpolation.Linear ) ;	
+			radioButtonLogInterpolation.Checked = (interpolation == XInterpolation.Logarithmic ) ;
 		
 		}
 		private bool CheckMinPointsToLoad(int numOfPointsToLoad, int MinNumberPoints, bool dispErrMessage)
@@ -1710,10 +1710,10 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 
 			extGain.ClearDeletedPointsStack();
 
-			extGain.SegemntOpMode = SegmentOpModeType.add;
+			extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
 
 			//the index is set inside the object.
-			extGain.AddSegment(null, InitialPointsDataType.fromDefault); //add
+			extGain.AddSegment(null, InitialPointsDataType.ExhibitEmptyPointsData); //add
 		}
 
 		private void buttonDeleteSegment_Click(object sender, EventArgs e)
@@ -1728,7 +1728,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 				return;
 			}
 			extGain.ClearDeletedPointsStack();
-			extGain.SegemntOpMode = SegmentOpModeType.del;
+			extGain.SegemntOpMode = SegmentOpModeType.DeletingSegment;
 			extGain.DeleteSegment(extGain.SelectedSegmentIndex);
 		}
 
@@ -1755,7 +1755,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			extGain.ClearDeletedPointsStack();
 
 			if (radioButton_UpperLimit.Checked)
-				extGain.SetLimitType(extGain.SelectedSegmentIndex, WhichLimit.upper);
+				extGain.SetLimitType(extGain.SelectedSegmentIndex, WhichLimit.Upper);
         }
 		
 		private void radioButton_LowerLimit_CheckedChanged(object sender, EventArgs e)
@@ -1776,7 +1776,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			extGain.ClearDeletedPointsStack();
 
 			if (radioButton_LowerLimit.Checked)
-				extGain.SetLimitType(extGain.SelectedSegmentIndex, WhichLimit.lower);
+				extGain.SetLimitType(extGain.SelectedSegmentIndex, WhichLimit.Lower);
 		}
 
 		private void comboBox_Segment_SelectionChangeCommitted(object sender, EventArgs e)
@@ -1860,7 +1860,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			}
 			// Any state other than linear is treated as log, so the two buttons stay mutually
 			// exclusive.
-			extGain.Interpolation = (radioButtonLinearInterpolation.Checked)?(XInterpolation.linear):(XInterpolation.log);
+			extGain.Interpolation = (radioButtonLinearInterpolation.Checked)?(XInterpolation.Linear):(XInterpolation.Logarithmic);
 			radioButtonLogInterpolation.Checked = (! radioButtonLinearInterpolation.Checked);
 			
 		}

@@ -33,7 +33,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
             this.label4 = new System.Windows.Forms.Label();
             this.buttonInfo = new System.Windows.Forms.Button();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
-            this.checkBoxPause = new Zalrotor.RF.RSA.HI.Controls.ParameterCheckBox();
+            this.checkBoxPause = new Zalrotor.RF.RSA.HI.ParameterCheckBox();
             this.buttonClose = new System.Windows.Forms.Button();
             this.label5 = new System.Windows.Forms.Label();
             this.buttonSelectAll = new System.Windows.Forms.Button();
@@ -306,7 +306,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         private System.Windows.Forms.CheckBox replayButtonLast;
         private System.Windows.Forms.CheckBox replayButtonAll;
         private System.Windows.Forms.Button buttonStop;
-        private Zalrotor.RF.RSA.HI.Controls.ParameterCheckBox checkBoxPause;
+        private Zalrotor.RF.RSA.HI.ParameterCheckBox checkBoxPause;
         private System.Windows.Forms.CheckBox replayButtonPrev;
         private System.Windows.Forms.CheckBox replayButtonCurrent;
         private System.Windows.Forms.CheckBox replayButtonNext;

@@ -197,7 +197,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void replayButtonFirst_CheckedChanged(object sender, EventArgs e)
         {
-            Replay(replayButtonFirst.Checked, ReanalysisSelection.First);
+            Replay(replayButtonFirst.Checked, ReanalysisSelection.FirstOfSelected);
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void replayButtonLast_CheckedChanged(object sender, EventArgs e)
         {
-            Replay(replayButtonLast.Checked, ReanalysisSelection.Last);
+            Replay(replayButtonLast.Checked, ReanalysisSelection.LastOfSelected);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void replayButtonAll_CheckedChanged(object sender, EventArgs e)
         {
-            Replay(replayButtonAll.Checked, ReanalysisSelection.All);
+            Replay(replayButtonAll.Checked, ReanalysisSelection.AllOfSelected);
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void replayButtonPrev_CheckedChanged(object sender, EventArgs e)
         {
-            Replay(replayButtonPrev.Checked, ReanalysisSelection.Previous);
+            Replay(replayButtonPrev.Checked, ReanalysisSelection.PreviousInSelected);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void replayButtonNext_CheckedChanged(object sender, EventArgs e)
         {
-            Replay(replayButtonNext.Checked, ReanalysisSelection.Next);
+            Replay(replayButtonNext.Checked, ReanalysisSelection.NextInSelected);
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void menuReplayAll_Click(object sender, EventArgs e)
         {
-            Replay(m_menuReplayAll.Checked, ReanalysisSelection.All);
+            Replay(m_menuReplayAll.Checked, ReanalysisSelection.AllOfSelected);
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void menuReplayFirst_Click(object sender, EventArgs e)
         {
-            Replay(m_menuReplayFirst.Checked, ReanalysisSelection.First);
+            Replay(m_menuReplayFirst.Checked, ReanalysisSelection.FirstOfSelected);
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void menuReplayPrevious_Click(object sender, EventArgs e)
         {
-            Replay(m_menuReplayPrevious.Checked, ReanalysisSelection.Previous);
+            Replay(m_menuReplayPrevious.Checked, ReanalysisSelection.PreviousInSelected);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void menuReplayNext_Click(object sender, EventArgs e)
         {
-            Replay(m_menuReplayNext.Checked, ReanalysisSelection.Next);
+            Replay(m_menuReplayNext.Checked, ReanalysisSelection.NextInSelected);
         }
 
         /// <summary>
@@ -408,7 +408,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
         /// </summary>
         private void menuReplayLast_Click(object sender, EventArgs e)
         {
-            Replay(m_menuReplayLast.Checked, ReanalysisSelection.Last);
+            Replay(m_menuReplayLast.Checked, ReanalysisSelection.LastOfSelected);
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
 
         private void buttonReplay_Click(object sender, EventArgs e)
         {
-            Replay(m_replayAllButton.Checked, ReanalysisSelection.All);
+            Replay(m_replayAllButton.Checked, ReanalysisSelection.AllOfSelected);
         }
 
         #endregion Menu Handlers
@@ -490,11 +490,11 @@ namespace Zalrotor.RF.RSA.HI.Controls
 
             if (m_reanalysing)
             {
-                replayButtonAll.Checked = m_reanalysisSelection == ReanalysisSelection.All;
-                replayButtonFirst.Checked = m_reanalysisSelection == ReanalysisSelection.First;
-                replayButtonLast.Checked = m_reanalysisSelection == ReanalysisSelection.Last;
-                replayButtonNext.Checked = m_reanalysisSelection == ReanalysisSelection.Next;
-                replayButtonPrev.Checked = m_reanalysisSelection == ReanalysisSelection.Previous;
+                replayButtonAll.Checked = m_reanalysisSelection == ReanalysisSelection.AllOfSelected;
+                replayButtonFirst.Checked = m_reanalysisSelection == ReanalysisSelection.FirstOfSelected;
+                replayButtonLast.Checked = m_reanalysisSelection == ReanalysisSelection.LastOfSelected;
+                replayButtonNext.Checked = m_reanalysisSelection == ReanalysisSelection.NextInSelected;
+                replayButtonPrev.Checked = m_reanalysisSelection == ReanalysisSelection.PreviousInSelected;
                 replayButtonCurrent.Checked = m_reanalysisSelection == ReanalysisSelection.Current;
             }
             else
@@ -575,7 +575,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
             buttonStop.Enabled = m_reanalysing && m_enabled && !m_reanalysisPaused && !m_reanalysisPaused;
 
             // The pause button has been enabled in "All" mode to allow the user to pause at the last acquisition only in ALL mode
-            checkBoxPause.Enabled = m_reanalysing && m_enabled && m_reanalysisSelection == ReanalysisSelection.All;
+            checkBoxPause.Enabled = m_reanalysing && m_enabled && m_reanalysisSelection == ReanalysisSelection.AllOfSelected;
 
             // Every replay button is disabled during a live run, while the history is disabled,
             // and while a replay is paused. Paused replays can therefore only be resumed through

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.HI;
+using Zalrotor.RF.RSA.HI.Controls;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Lancer.Tests
+{
+    public class HiShellTests
+    {
+        /// <summary>
+        /// An object of any interface that answers every call with a default: another such
+        /// object for an interface, zero, or null. It stands in for a system with nothing in it.
+        /// </summary>
+        class Empty : RealProxy, IRemotingTypeInfo
+        {
+            Dictionary<string, object> members = new Dictionary<string, object>();
+
+            Empty(Type type) : base(type) { }
+
+            public static T Of<T>() { return (T)new Empty(typeof(T)).GetTransparentProxy(); }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type type, object o) { return type.IsInterface; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                object value;
+                if (!members.TryGetValue(call.MethodName, out value))
+                {
+                    value = Cell(type, call.MethodName)
+                        ?? (type.IsInterface ? new Empty(type).GetTransparentProxy()
+                        : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
+                    members[call.MethodName] = value;
+                }
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        static InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+
+        /// <summary>
+        /// A real cell for a parameter the window binds to.
+        /// </summary>
+        static object Cell(Type type, string name)
+        {
+            if (type.IsAssignableFrom(typeof(BooleanCell)))
+                return new BooleanCell(db, name, false, false);
+            if (type.IsAssignableFrom(typeof(NumericCell)))
+                return new NumericCell(db, name, 0m, 0m);
+            if (type.IsAssignableFrom(typeof(StringCell)))
+                return new StringCell(db, name, "", "");
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumParameter<>))
+            {
+                Type t = type.GetGenericArguments()[0];
+                object first = Enum.GetValues(t).GetValue(0);
+                return Activator.CreateInstance(typeof(EnumCell<>).MakeGenericType(t), db, name, first, first);
+            }
+            return null;
+        }
+
+        static void Open(Form form)
+        {
+            using (form)
+            {
+                form.Show();
+                Application.DoEvents();
+                form.Close();
+            }
+        }
+
+        static void Open(Control control)
+        {
+            Form host = new Form();
+            control.Dock = DockStyle.Fill;
+            host.Controls.Add(control);
+            Open(host);
+        }
+
+        [Fact]
+        public void EveryFormAndPanelOpens()
+        {
+            ILancerSystem system = Empty.Of<ILancerSystem>();
+            Open(new AnalysisWindow());
+            Open(new AboutRSA(system));
+            Open(new AppPresets());
+            Open(new SelectDisplaysForm(system, null));
+            Open(new RecallAcquisitionDataForm(true));
+            Open(new AcquisitionDataPropertiesForm("Sampling rate: 1 MHz"));
+            Open(new DebugWindow(Empty.Of<IAnalysis>()));
+            Open(new TableEditor());
+            SplashScreen.Start();
+            SplashScreen.SetDemoMessage("Demo Unit");
+            SplashScreen.Stop();
+            foreach (Control panel in new Control[] {
+                new AcquisitionControlPanel(system), new AmplitudeControlPanel(system), new AnalysisControlPanel(),
+                (Control)Activator.CreateInstance(typeof(AnalysisWindow).Assembly.GetType("Zalrotor.RF.RSA.HI.SearchControlPanel"), true), new MarkerSetupControlPanel(), new MarkerTableControlPanel(),
+                new OptionsControlPanel(system, null), new HWSetupControlPanel(system), new AcqHistoryControlPanel(),
+                new BlankControlPanel(), new MarkerBar(), new ReplayBar(), new ExternalCorrectionControl(), new FrequencyMaskPlot() })
+            {
+                Open(panel);
+            }
+        }
+
+        static ISegment Segment(params double[] frequencies)
+        {
+            TableEditor.Segment segment = new TableEditor.Segment("gain/loss");
+            segment.Points = frequencies.Select(f => new Triplet(f, f / 1e9, 0)).ToArray();
+            return segment;
+        }
+
+        static TableEditor.TableInformation GainTable()
+        {
+            TableEditor.TableInformation info = new TableEditor.TableInformation("gain/loss");
+            info.NumberColumns = 2;
+            info.MaxNumberPoints = 10;
+            info.MinNumberPoints = 2;
+            info.MaxNumberSegments = 1;
+            info.Val1Information = new ValueInformation("Frequency", true, UnitsType.Hz, 0, 6e9, MetricPrefix.Auto, RoundMode.Significant, 7, false);
+            info.Val2Information = new ValueInformation("Loss", false, UnitsType.dB, -50, 80, MetricPrefix.None, RoundMode.Significant, 7, true);
+            info.Val3Information = new ValueInformation("-", false, UnitsType.None, 0, 0, MetricPrefix.None, RoundMode.Significant, 7, true);
+            return info;
+        }
+
+        static double[] Frequencies(TableEditor editor)
+        {
+            return editor.Table.Segments[0].Points.Select(p => p.Val1).ToArray();
+        }
+
+        [Fact]
+        public void TableEditorSortsDeletesAndRefusesDuplicateFrequency()
+        {
+            List<string> messages = new List<string>();
+            Timer answer = new Timer { Interval = 50 };
+            answer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.OfType<TableEditorOKCancelDialog>().ToArray())
+                {
+                    messages.Add(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)));
+                    f.DialogResult = DialogResult.OK;
+                }
+            };
+            answer.Start();
+            Table defaults = new Table(new ISegment[] { Segment(1e9, 5e9) }, true);
+            using (TableEditor editor = new TableEditor())
+            {
+                editor.Initialize("Gain Table", "test", GainTable(), new Table(new ISegment[] { Segment(3e9, 1e9, 2e9) }, true), defaults, null, null, t => { });
+                editor.Show();
+                Assert.Equal(new[] { 1e9, 2e9, 3e9 }, Frequencies(editor));
+
+                Button delete = (Button)typeof(TableEditor).GetField("buttonDeletePoint", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+                IInternalTableEditor cell = (IInternalTableEditor)typeof(TableEditor).GetField("extGain", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+                cell.SelectedIndex = 1;
+                delete.PerformClick();
+                Assert.Equal(new[] { 1e9, 3e9 }, Frequencies(editor));
+                Assert.Empty(messages);
+            }
+            using (TableEditor editor = new TableEditor())
+            {
+                editor.Initialize("Gain Table", "test", GainTable(), new Table(new ISegment[] { Segment(1e9, 2e9, 2e9) }, true), defaults, null, null, t => { });
+                Assert.Contains(messages, m => m.Contains("multiple points at the same X"));
+                Assert.Equal(Frequencies(editor).Length, Frequencies(editor).Distinct().Count());
+            }
+            answer.Dispose();
+        }
+    }
+}
