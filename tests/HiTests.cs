@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.RSA.HI;
+using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
@@ -18,8 +19,8 @@ namespace Lancer.Tests
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
-                NumberParameter frequency = new NumberParameter(UnitsType.Hz, "Hz", 1e9);
-                NumberParameter level = new NumberParameter(UnitsType.dBm, "dBm", 0);
+                NumericCell frequency = Number(UnitsType.Hz, 1e9m);
+                NumericCell level = Number(UnitsType.dBm, 0m);
                 using (Entry entry = new Entry())
                 {
                     entry.Parameter = frequency;
@@ -57,7 +58,7 @@ namespace Lancer.Tests
             {
                 plot.Size = bitmap.Size;
                 plot.SetWorld(0, -100, 100, 0);
-                plot.Show(new VerticalCursorRenderer(), new NumberParameter(UnitsType.Hz, "Hz", 25), new NumberParameter(UnitsType.dBm, "dBm", -35));
+                plot.Show(new VerticalCursorRenderer(), Number(UnitsType.Hz, 25m), Number(UnitsType.dBm, -35m));
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
                     plot.RenderTo(g);
@@ -80,6 +81,14 @@ namespace Lancer.Tests
             ct.LogX = true;
             Assert.Equal(new Point(100, 50), ct.MapWorldToClientCoordinates(1e7, 0.5));
             Assert.Equal(1e8, ct.MapClientXToWorldX(200), 3);
+        }
+
+        static NumericCell Number(UnitsType units, decimal value)
+        {
+            NumericCell cell = new NumericCell(new InstrumentStateDatabase(null), "n", value, value, units);
+            cell.SetMinimum(-1e12);
+            cell.SetMaximum(1e12);
+            return cell;
         }
 
         class Entry : NumericEntryControl
@@ -114,96 +123,5 @@ namespace Lancer.Tests
             }
         }
 
-        /// <summary>
-        /// A numeric parameter holding a value in base units; only what the controls read is implemented.
-        /// </summary>
-        class NumberParameter : INumericParameter
-        {
-            private double value;
-            private UnitsType units;
-            private string unitsString;
-
-            public NumberParameter(UnitsType units, string unitsString, double value)
-            {
-                this.units = units;
-                this.unitsString = unitsString;
-                this.value = value;
-            }
-
-            public event EventHandler ValueChanged;
-            public event EventHandler BaseUnitsChanged;
-
-            public double Value
-            {
-                get { return value; }
-                set
-                {
-                    this.value = value;
-                    ValueChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-
-            public UnitsType BaseUnits { get { return units; } }
-            public string BaseUnitsString { get { return unitsString; } }
-            public string[] ToStrings() { return new string[] { value.ToString(CultureInfo.InvariantCulture), "" }; }
-
-            event EventHandler IDisposed2.Disposed2 { add { } remove { } }
-            event EventHandler IReadOnlyNumericSetting.RangeChanged { add { } remove { } }
-            event EventHandler INumericParameter.MinimumChanged { add { } remove { } }
-            event EventHandler INumericParameter.MaximumChanged { add { } remove { } }
-            event EventHandler INumericParameter.IncrementSizeChanged { add { } remove { } }
-            event EventHandler INumericParameter.AutoChanged { add { } remove { } }
-            bool IDisposed2.Disposed { get { return false; } }
-            void IDefaultable.ResetToDefaults() { throw new NotSupportedException(); }
-            string IParameter.ShortName { get { return unitsString; } }
-            string IParameter.LongName { get { return unitsString; } }
-            SetVal INumericSetting.SetValue(double val) { throw new NotSupportedException(); }
-            void IReadOnlyNumericSetting.GetRange(out double minimum, out double maximum) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetValueDecimal(decimal val) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetValue(double val, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetValueDecimal(decimal val, UnitsType u) { throw new NotSupportedException(); }
-            double INumericParameter.GetValue(UnitsType u) { throw new NotSupportedException(); }
-            decimal INumericParameter.GetValueDecimal(UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMinimum(double m) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMinimumDecimal(decimal m) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMaximum(double m) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMaximumDecimal(decimal m) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMinimum(double m, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMinimumDecimal(decimal m, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMaximum(double m, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetMaximumDecimal(decimal m, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetIncrementSize(IncrementPolicySet p, double s) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetIncrementSizeDecimal(IncrementPolicySet p, decimal s) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetIncrementSize(IncrementPolicySet p, double s, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetIncrementSizeDecimal(IncrementPolicySet p, decimal s, UnitsType u) { throw new NotSupportedException(); }
-            double INumericParameter.GetIncrementSize(IncrementPolicySet p) { throw new NotSupportedException(); }
-            decimal INumericParameter.GetIncrementSizeDecimal(IncrementPolicySet p) { throw new NotSupportedException(); }
-            SetVal INumericParameter.Decrement(IncrementPolicySet p, long n) { throw new NotSupportedException(); }
-            SetVal INumericParameter.Increment(IncrementPolicySet p, long n) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRange(double a, double b) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRangeDecimal(decimal a, decimal b) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRange(double a, double b, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRangeDecimal(decimal a, decimal b, UnitsType u) { throw new NotSupportedException(); }
-            void INumericParameter.GetRangeDecimal(out decimal a, out decimal b) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRangeAndSize(double a, double b, IncrementPolicySet p, double s) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRangeAndSizeDecimal(decimal a, decimal b, IncrementPolicySet p, decimal s) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRangeAndSize(double a, double b, IncrementPolicySet p, double s, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetRangeAndSizeDecimal(decimal a, decimal b, IncrementPolicySet p, decimal s, UnitsType u) { throw new NotSupportedException(); }
-            SetVal INumericParameter.SetAuto(bool auto) { throw new NotSupportedException(); }
-            string[] INumericParameter.ToStrings(NumericAttribute a) { throw new NotSupportedException(); }
-            string[] INumericParameter.ToStrings(NumericAttribute a, MetricPrefix p, RoundMode m, int n) { throw new NotSupportedException(); }
-            string[] INumericParameter.ToStrings(MetricPrefix p, RoundMode m, int n) { throw new NotSupportedException(); }
-            string[] INumericParameter.ToStrings(RoundMode m, int n) { throw new NotSupportedException(); }
-            string[] INumericParameter.ToStrings(double val) { throw new NotSupportedException(); }
-            decimal INumericParameter.ValueDecimal { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            double INumericParameter.DefaultValue { get { throw new NotSupportedException(); } }
-            decimal INumericParameter.DefaultValueDecimal { get { throw new NotSupportedException(); } }
-            double INumericParameter.Minimum { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            decimal INumericParameter.MinimumDecimal { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            double INumericParameter.Maximum { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            decimal INumericParameter.MaximumDecimal { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            bool INumericParameter.Auto { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            bool INumericParameter.Sensitive { get { throw new NotSupportedException(); } }
-        }
     }
 }
