@@ -20,6 +20,9 @@ namespace Zalrotor.RF.RSA.Shared
 		int m_dispose = AsInteger(false);
 		int m_init = AsInteger(false);
 		AutoResetEvent m_started = new AutoResetEvent(false);
+		// Mono's Application.ExitThread quits the loop of the context's main form, else the first UI
+		// thread's loop, so Exit gives this loop's context a form of its own first.
+		private ApplicationContext m_loop = new ApplicationContext();
 
 		protected delegate void VoidDelegate();
 		private VoidDelegate m_rerunStateMachineDelegate;
@@ -61,7 +64,7 @@ namespace Zalrotor.RF.RSA.Shared
 				Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
 				try
 				{
-					Application.Run();
+					Application.Run(m_loop);
 				}
 				catch (Exception exc)
 				{
@@ -128,6 +131,8 @@ namespace Zalrotor.RF.RSA.Shared
 			// the message loop stops.
 			ExitRcvFlag = true;
 			RunStateMachine();
+			m_loop.MainForm = new Form();
+			IntPtr handle = m_loop.MainForm.Handle;
 			Application.ExitThread();
 		}
 

@@ -41,6 +41,11 @@ namespace Zalrotor.RF.Lancer.RTL
         private IsdbNotifyHelper m_isdbNotifyHelper = new IsdbNotifyHelper();
 
         /// <summary>
+        /// The client thread's message loop.
+        /// </summary>
+        private ApplicationContext m_loop = new ApplicationContext();
+
+        /// <summary>
         /// Initializes a new instance of the RtlClient class. Constructor.
         /// </summary>
         public RtlClient()
@@ -210,7 +215,7 @@ namespace Zalrotor.RF.Lancer.RTL
                 {
                     try
                     {
-                        Application.Run();
+                        Application.Run(m_loop);
                         exited = true;
                     }
                     catch (Exception e)
@@ -241,7 +246,11 @@ namespace Zalrotor.RF.Lancer.RTL
         /// </summary>
         private void TimeToShutdown()
         {
-            // Request the system UI thread shutdown.
+            // Request the system UI thread shutdown. Mono posts the quit to the loop's main form,
+            // else to the process's first UI thread, so this thread's loop gets a hidden one.
+            Form quitTarget = new Form();
+            IntPtr handle = quitTarget.Handle;
+            m_loop.MainForm = quitTarget;
             Application.ExitThread();
         }
 

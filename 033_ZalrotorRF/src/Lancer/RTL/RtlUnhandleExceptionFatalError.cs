@@ -15,7 +15,7 @@ namespace Zalrotor.RF.Lancer.RTL
             // The text is fixed. The caller's text goes into additionalMessage, and the error is
             // logged at Red severity.
             message = "RtlClient unhandled exception";
-            errorLevel = Severity.Red;
+            errorLevel = Severity.Fatal;
             logError = true;
             additionalMessage = msg;
         }

@@ -1001,13 +1001,13 @@ namespace Zalrotor.RF.RSA.RTL
                 case ControlStateMachine.ControlAnState.Dispatch:
                     // While running, sources are told NotAnalyzing. Stopped sources are Active or
                     // Suspended according to the reanalysis flag.
-                    ReanalysisState rState = ReanalysisState.NotAnalyzing;
+                    ReanalysisState rState = ReanalysisState.Disabled;
                     if (!this.RunRcvFlag)
                     {
                         if (this.ReAnalysisActiveFlag)
                             rState = ReanalysisState.Active;
                         else
-                            rState = ReanalysisState.Suspended;
+                            rState = ReanalysisState.Enabled;
                     }
                     SourcesReanalysis(rState);
 
@@ -1023,7 +1023,7 @@ namespace Zalrotor.RF.RSA.RTL
                         this.ReanalysePauseFlag = false;
 
                         // Reanalysis is stopped unless the previous state was running.
-                        if (prevState != ControlStateMachine.ControlAnState.MeasRunning)
+                        if ((ControlStateMachine.ControlAnState)prevState != ControlStateMachine.ControlAnState.Run)
                             m_reanalysis.Stop.Value = true;
                     }
                     break;
@@ -1054,9 +1054,9 @@ namespace Zalrotor.RF.RSA.RTL
                     if (this.ReAnalysisActiveFlag)
                         rState = ReanalysisState.Active;
                     else if (this.RunRcvFlag)
-                        rState = ReanalysisState.NotAnalyzing;
+                        rState = ReanalysisState.Disabled;
                     else 
-                        rState = ReanalysisState.Suspended;
+                        rState = ReanalysisState.Enabled;
 
                     SourcesReanalysis(rState);
 
@@ -2542,7 +2542,7 @@ namespace Zalrotor.RF.RSA.RTL
                     {
                         // Only remote clients block automatic reanalysis. Every other client type,
                         // and none recorded, allows it.
-                        case ClientType.Remote:
+                        case ClientType.PI:
                             valid = false;
                             break;
                         default:

@@ -78,8 +78,8 @@ namespace Zalrotor.RF.RSA.RTL
 				// The earliest set of the start acquisition and the latest set of the stop
 				// acquisition bound the range. Without a history provider, these stay -1 and the
 				// method returns false, so the range falls back to the first and last stored sets.
-				m_startRSID = m_historyProvider.GetRecordSetId((int)reanalysis.AcquisitionStart.Value, start, WhichRecordSetId.Earliest);
-				m_endRSID = m_historyProvider.GetRecordSetId((int)reanalysis.AcquisitionStop.Value, stop, WhichRecordSetId.Latest);
+				m_startRSID = m_historyProvider.GetRecordSetId((int)reanalysis.AcquisitionStart.Value, start, WhichRecordSetId.EarliestValid);
+				m_endRSID = m_historyProvider.GetRecordSetId((int)reanalysis.AcquisitionStop.Value, stop, WhichRecordSetId.LatestValid);
 
 				// Frame numbers from the reanalysis settings are 1-based; the stored frame ids are
 				// 0-based to match FastFrameRecordID.
@@ -201,7 +201,7 @@ namespace Zalrotor.RF.RSA.RTL
 			int outputValue = StartReanalyzeRecordSetId;
 			
 			// For ThisAndBackward and All the start set is used as is, with no clamping.
-			if(which != ReanalysisSelection.ThisAndBackward && which != ReanalysisSelection.All)
+			if(which != ReanalysisSelection.LatestRecord && which != ReanalysisSelection.All)
 			{
                 int start = (m_startRSID < 0) ? GetEarliestRecordsetId() : m_startRSID;
                 int stop = m_endRSID < 0 ? GetLatestRecordsetId(false) : m_endRSID;
@@ -214,11 +214,11 @@ namespace Zalrotor.RF.RSA.RTL
 
                 switch (which)
                 {
-                    case ReanalysisSelection.ThisAndForward:
+                    case ReanalysisSelection.NextInSelected:
                         outputValue = NextRecordSet(+1);
                         break;
 
-                    case ReanalysisSelection.FromThis:
+                    case ReanalysisSelection.PreviousInSelected:
                         outputValue = NextRecordSet(-1);
                         break;
                 }
@@ -244,7 +244,7 @@ namespace Zalrotor.RF.RSA.RTL
 				switch(m_reanalyseWhat)
 				{
 					// Backward reanalysis starts at the end of the range.
-					case ReanalysisSelection.ThisAndBackward:	// backward from end
+					case ReanalysisSelection.LatestRecord:	// backward from end
 						start = EndReanalyzeRecordSetId;
 						break;
 						
@@ -254,22 +254,22 @@ namespace Zalrotor.RF.RSA.RTL
 						
 					// CurrentAcquisition starts at the last set of the range or, without one, at
 					// the last stored set.
-					case ReanalysisSelection.CurrentAcquisition:
+					case ReanalysisSelection.LastOfSelected:
 						start = m_endRSID;
 						
 						if (start < 0)
 							start = GetLatestRecordsetId(false);
 						break;
 
-					case ReanalysisSelection.This:
-					case ReanalysisSelection.FromThis:
-					case ReanalysisSelection.ThisAndForward:
+					case ReanalysisSelection.Current:
+					case ReanalysisSelection.PreviousInSelected:
+					case ReanalysisSelection.NextInSelected:
 						// These selections start at the current position, so they depend on it
 						// having been set first.
 						start = this.CurrentReanalysisRecordSetId;
 						break;
 
-					case ReanalysisSelection.Selected :
+					case ReanalysisSelection.AllOfSelected :
 						//just start at the beginning
 						break;
 
@@ -291,29 +291,29 @@ namespace Zalrotor.RF.RSA.RTL
 					end = GetLatestRecordsetId(false);
 				switch(m_reanalyseWhat)
 				{
-					case ReanalysisSelection.ThisAndBackward:		// backward from end
+					case ReanalysisSelection.LatestRecord:		// backward from end
 					case ReanalysisSelection.All:		// whole list
 						end = GetLatestRecordsetId(false);
 						break;
 						
-					case ReanalysisSelection.This:
-					case ReanalysisSelection.FromThis:
-					case ReanalysisSelection.ThisAndForward:
+					case ReanalysisSelection.Current:
+					case ReanalysisSelection.PreviousInSelected:
+					case ReanalysisSelection.NextInSelected:
 						end = this.CurrentReanalysisRecordSetId;
 						break;
 
 					// SelectedStart ends at the start of the range, so only that set is covered
 					// when starting there.
-					case ReanalysisSelection.SelectedStart:
+					case ReanalysisSelection.FirstOfSelected:
                         end = m_startRSID;
                         if(end < 0)
 						    end = GetEarliestRecordsetId();
 						break;
 
-					case ReanalysisSelection.CurrentAcquisition:
+					case ReanalysisSelection.LastOfSelected:
 						break;
 
-					case ReanalysisSelection.Selected :
+					case ReanalysisSelection.AllOfSelected :
 						break;
 
 					default :
@@ -581,7 +581,7 @@ namespace Zalrotor.RF.RSA.RTL
 		public RtlInvalidOperationError(string msg)
 		{
 			message = "Invalid Operation";
-			errorLevel = Zalrotor.RF.RSA.Shared.Severity.Error;
+			errorLevel = Zalrotor.RF.RSA.Shared.Severity.High;
 			logError = true;
 			additionalMessage = msg;
 			helpLink = string.Empty;
@@ -590,7 +590,7 @@ namespace Zalrotor.RF.RSA.RTL
 		public RtlInvalidOperationError(string msg, Exception e)
 		{
             message = "Invalid Operation";
-			errorLevel = Zalrotor.RF.RSA.Shared.Severity.Error;
+			errorLevel = Zalrotor.RF.RSA.Shared.Severity.High;
 			logError = true;
             // The exception text follows the message on a new line.
             StringBuilder sb = new StringBuilder(msg);

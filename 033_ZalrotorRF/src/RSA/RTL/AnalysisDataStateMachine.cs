@@ -109,7 +109,7 @@ namespace Zalrotor.RF.RSA.RTL
             base.ControlMachineStopping();
             // Stopping forces a stop notice even during a control run, but only if this machine is
             // already Stopped. Otherwise the notice comes on entering Stopped.
-            if (CurState == DataAnState.Stopped)
+            if (CurState == (AnState)DataAnState.Stopped)
             {
                 ProducerHasStopped(true, true);
             }
@@ -118,7 +118,7 @@ namespace Zalrotor.RF.RSA.RTL
         internal override void ControlMachineStarting()
         {
             base.ControlMachineStarting();
-            if (CurState == DataAnState.Stopped)
+            if (CurState == (AnState)DataAnState.Stopped)
             {
                 ProducerHasStopped(false, false);
             }
@@ -469,7 +469,7 @@ namespace Zalrotor.RF.RSA.RTL
 
         protected override void MeasOnEnterState(AnState enteringState, AnState prevState)
         {
-            DataAnState state = enteringState;
+            DataAnState state = (DataAnState)enteringState;
 
             if (state == DataAnState.Stopped)
             {
@@ -546,7 +546,7 @@ namespace Zalrotor.RF.RSA.RTL
                 ResetThreadPriority();
             }
 
-            DataAnState state = exitingState;
+            DataAnState state = (DataAnState)exitingState;
 
             switch (state)
             {
@@ -670,7 +670,7 @@ namespace Zalrotor.RF.RSA.RTL
         [System.Diagnostics.Conditional("DEBUG")]
         private void CheckStoppedState()
         {
-            DataAnState state = CurState;
+            DataAnState state = (DataAnState)CurState;
 
             switch (state)
             {
@@ -724,7 +724,7 @@ namespace Zalrotor.RF.RSA.RTL
 
                     if (m_dataSource.ParentSettings != null)
                     {
-                        m_dataSource.DataSource.MultiAcqStatus.Value = MultipleAcquisitionStatus.None;
+                        m_dataSource.DataSource.MultiAcqStatus.Value = MultipleAcquisitionStatus.InActive;
                     }
 
                     m_dataSource.DataSource.ActiveClient.Value = false;
@@ -817,7 +817,7 @@ namespace Zalrotor.RF.RSA.RTL
 
                     // Deactivation only stops a running machine. In Stopped, the measurement is
                     // simply skipped on the next run.
-                    if (CurState != DataAnState.Stopped)
+                    if (CurState != (AnState)DataAnState.Stopped)
                     {
                         StopFlag = true;
                         ScheduleRerunStateMachine();
@@ -928,7 +928,7 @@ namespace Zalrotor.RF.RSA.RTL
         {
             if (m_dataSource != null && m_dataSource.ParentSettings != null)
             {
-                MultipleAcquisitionStatus status = MultipleAcquisitionStatus.None;
+                MultipleAcquisitionStatus status = MultipleAcquisitionStatus.InActive;
                 {
                     if (m_primaryMeasurement != null)
                     {
@@ -938,7 +938,7 @@ namespace Zalrotor.RF.RSA.RTL
                         }
                         else
                         {
-                            status = MultipleAcquisitionStatus.Single;
+                            status = MultipleAcquisitionStatus.SingleAcq;
                         }
                     }
                 }
@@ -1117,12 +1117,12 @@ namespace Zalrotor.RF.RSA.RTL
             {
                 if (m_dataReadyArgs != null)
                 {
-                    if ((m_dataReadyArgs.ReasonForEvent & SrcDataReadyReason.RecordReady) != 0)
+                    if ((m_dataReadyArgs.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.NewRecord) != 0)
                     {
                         recordReady = true;
                     }
 
-                    if ((m_dataReadyArgs.ReasonForEvent & SrcDataReadyReason.RecordSetReady) != 0)
+                    if ((m_dataReadyArgs.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.RecordSetComplete) != 0)
                     {
                         recordSetReady = true;
                     }
@@ -1210,7 +1210,7 @@ namespace Zalrotor.RF.RSA.RTL
 
         private ProcessDataResult ProcessData(DataMeasurementInfo measurementInfo, bool recordOnly, out bool lastOfRecordSet, out bool waitForConsumers)
         {
-            ProcessDataResult result = ProcessDataResult.Failed;
+            ProcessDataResult result = ProcessDataResult.ErrorEncountered;
             lastOfRecordSet = true;
             waitForConsumers = true;
 
@@ -1244,7 +1244,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 catch (System.OutOfMemoryException)
                 {
-                    result = ProcessDataResult.Failed;
+                    result = ProcessDataResult.ErrorEncountered;
                     outOfMemory = true;
                     GC.Collect();
                 }
@@ -1253,13 +1253,13 @@ namespace Zalrotor.RF.RSA.RTL
                 // consumers", hence the inversion. It is stripped next so that the exact
                 // comparisons against Results and PartialResults below still match. For example,
                 // Results|Halt gives waitForConsumers false and a result of Results.
-                waitForConsumers = (result & ProcessDataResult.HaltWaitForConstumers) == 0;
-                result &= ~ProcessDataResult.HaltWaitForConstumers;
+                waitForConsumers = (result & ProcessDataResult.NoConsumerWait) == 0;
+                result &= ~ProcessDataResult.NoConsumerWait;
 
                 // A failed or empty pass drops stale results, but only if this measurement still
                 // holds any, or if memory ran out. A measurement that had nothing is not cleared
                 // again.
-                if (result != ProcessDataResult.Results && result != ProcessDataResult.PartialResults)
+                if (result != ProcessDataResult.FullResultsComplete && result != ProcessDataResult.PartialResultsComplete)
                 {
                     if (outOfMemory || measurementInfo.FullResultsComplete || measurementInfo.PartialResults)
                     {
@@ -1269,7 +1269,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (Exception exc)
             {
-                result = ProcessDataResult.Failed;
+                result = ProcessDataResult.ErrorEncountered;
                 Error acqError = new Error(exc, 117);
                 acqError.Fire(null);
                 StopFlag = true;
@@ -1284,7 +1284,7 @@ namespace Zalrotor.RF.RSA.RTL
                 measurementInfo.MeasStatusConditions.RemoveStatusCondition(127);
             }
 
-            if (result == ProcessDataResult.PartialResults)
+            if (result == ProcessDataResult.PartialResultsComplete)
             {
                 measurementInfo.WaitingForFullResults = true;
                 measurementInfo.PartialResults = true;
@@ -1292,7 +1292,7 @@ namespace Zalrotor.RF.RSA.RTL
                 measurementInfo.NoResults = false;
                 measurementInfo.WaitForConsumers = waitForConsumers;
             }
-            else if (result == ProcessDataResult.Results)
+            else if (result == ProcessDataResult.FullResultsComplete)
             {
                 measurementInfo.WaitingForFullResults = false;
                 measurementInfo.PartialResults = true;
@@ -1300,7 +1300,7 @@ namespace Zalrotor.RF.RSA.RTL
                 measurementInfo.NoResults = false;
                 measurementInfo.WaitForConsumers = waitForConsumers;
             }
-            else if (result == ProcessDataResult.Failed) // no data was processed or error
+            else if (result == ProcessDataResult.ErrorEncountered) // no data was processed or error
             {
                 measurementInfo.WaitingForFullResults = false;
                 measurementInfo.PartialResults = false;
@@ -1651,13 +1651,13 @@ namespace Zalrotor.RF.RSA.RTL
             {
                 m_dataSource.DoSettingsVersionCheck = false;
 
-                if ((args.ReasonForEvent & SrcDataReadyReason.RecordReady) != 0 ||
-                    (args.ReasonForEvent & SrcDataReadyReason.RecordSetReady) != 0)
+                if ((args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.NewRecord) != 0 ||
+                    (args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.RecordSetComplete) != 0)
                 {
                     m_dataSource.DataReadyFired = true;
                 }
 
-                if ((args.ReasonForEvent & SrcDataReadyReason.RecordReady) != 0)
+                if ((args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.NewRecord) != 0)
                 {
                     m_dataSource.SetCurrentInformation(args.RecordSetId, args.RecordId);
                 }
@@ -1667,7 +1667,7 @@ namespace Zalrotor.RF.RSA.RTL
                 OnDataReadyNotify();
                 RunStateMachine();
             }
-            else if ((args.ReasonForEvent & SrcDataReadyReason.RecordReady) != 0)
+            else if ((args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.NewRecord) != 0)
             {
                 m_dataSource.DataReadyFired = true;
                 SourceFinishedWithData(args.RecordSetId);

@@ -8,7 +8,7 @@ namespace Zalrotor.RF.RSA.RTL
 	/// <summary>
 	/// <para>An abstract base class from which derives more specific objects.</para>
 	/// </summary>
-	public abstract class ControlStateMachine : ThreadStateMachine, ITimeContext
+	public abstract partial class ControlStateMachine : ThreadStateMachine, ITimeContext
 	{
 		/// <summary>
 		/// <para>An <see cref="EventHandler"/> to support the notification of any observers that the machine has stopped.</para>
@@ -45,18 +45,18 @@ namespace Zalrotor.RF.RSA.RTL
 
 		protected ControlStateMachine()
 		{
-			// State table is indexed by casting the state to int, so entries must stay in
-			// ControlAnState order starting at Init; None has no entry and Exit's slot is taken by
-			// Dispatch, so StateTableEntry for Exit or WaitDataMachines returns a shifted row or
-			// throws.
+			// State table is indexed by casting the state to int, so it holds a row for every
+			// ControlAnState value in enum order, None, Init and Exit running the base functions.
 			m_stateTbl = new StateTbl []
 			{
-				new StateTbl( (AnState)ControlAnState.Init,               AnState.StartStates, new AnStateFunc( this.NextInitState ),              null,                      null,                    null               ),
-				new StateTbl( (AnState)ControlAnState.Dispatch,           (AnState)ControlAnState.Init, new AnStateFunc( this.OnWhileDispatchState ),       this.OnEnterDispatchState, this.OnExitDispatchState, "Idle"             ),
-				new StateTbl( (AnState)ControlAnState.Setup,              (AnState)ControlAnState.Init, new AnStateFunc( this.OnWhileSetupState ),          this.OnEnterSetupState,    this.OnExitSetupState,    "Setting Up"      ),
-				new StateTbl( (AnState)ControlAnState.Run,                (AnState)ControlAnState.Init, new AnStateFunc( this.OnWhileRunState ),            this.OnEnterRunState,      this.OnExitRunState,      "Starting"        ),
-				new StateTbl( (AnState)ControlAnState.WaitSourcesStopped, (AnState)ControlAnState.Init, new AnStateFunc( this.OnWhileWaitSourcesStoppedState ), this.OnEnterWaitSourcesStoppedState, this.OnExitWaitSourcesStoppedState,     "Waiting for Sources to Stop" ),
-				new StateTbl( (AnState)ControlAnState.WaitDataMachines,   (AnState)ControlAnState.Init, new AnStateFunc( this.OnWhileWaitForDataMachinesState ), this.OnEnterWaitForDataMachinesState, this.OnExitWaitForDataMachinesState,     "Waiting for Data Machines to Stop" ),
+				new StateTbl( AnState.None,                               AnState.None, new OnWhileDelegate( this.OnWhileNoneState ),              null,                      this.OnExitNoneState,    null               ),
+				new StateTbl( (AnState)ControlAnState.Init,               AnState.None, new OnWhileDelegate( this.OnWhileInitState ),              this.OnEnterInitState,     this.OnExitInitState,    null               ),
+				new StateTbl( (AnState)ControlAnState.Exit,               AnState.None, new OnWhileDelegate( this.OnWhileExitState ),              this.OnEnterExitState,     this.OnExitExitState,    null               ),
+				new StateTbl( (AnState)ControlAnState.Dispatch,           (AnState)ControlAnState.Init, new OnWhileDelegate( this.OnWhileDispatchState ),       this.OnEnterDispatchState, this.OnExitDispatchState, "Idle"             ),
+				new StateTbl( (AnState)ControlAnState.Setup,              (AnState)ControlAnState.Init, new OnWhileDelegate( this.OnWhileSetupState ),          this.OnEnterSetupState,    this.OnExitSetupState,    "Setting Up"      ),
+				new StateTbl( (AnState)ControlAnState.Run,                (AnState)ControlAnState.Init, new OnWhileDelegate( this.OnWhileRunState ),            this.OnEnterRunState,      this.OnExitRunState,      "Starting"        ),
+				new StateTbl( (AnState)ControlAnState.WaitSourcesStopped, (AnState)ControlAnState.Init, new OnWhileDelegate( this.OnWhileWaitSourcesStoppedState ), this.OnEnterWaitSourcesStoppedState, this.OnExitWaitSourcesStoppedState,     "Waiting for Sources to Stop" ),
+				new StateTbl( (AnState)ControlAnState.WaitDataMachines,   (AnState)ControlAnState.Init, new OnWhileDelegate( this.OnWhileWaitForDataMachinesState ), this.OnEnterWaitForDataMachinesState, this.OnExitWaitForDataMachinesState,     "Waiting for Data Machines to Stop" ),
 			};
 		}
 

@@ -6,7 +6,7 @@ namespace Zalrotor.RF.RSA.RTL
     /// <summary>
     /// Analysis Chain state machine class.
     /// </summary>
-    public class DataStateMachine : ThreadStateMachine, ITimeContext
+    public partial class DataStateMachine : ThreadStateMachine, ITimeContext
     {
         /// <summary>
         /// Possible data Analysis Chain states.
