@@ -166,6 +166,10 @@ namespace Lancer.Tests
                 delete.PerformClick();
                 Assert.Equal(new[] { 1e9, 3e9 }, Frequencies(editor));
                 Assert.Empty(messages);
+
+                Button add = (Button)typeof(TableEditor).GetField("buttonAdd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+                add.PerformClick();
+                Assert.Equal(3, cell.PointsCount);
             }
             using (TableEditor editor = new TableEditor())
             {

@@ -85,17 +85,17 @@ namespace Zalrotor.RF.RSA.HI
             if (e.SubItem == 0)
             {
                 EnableXEditor();
-                extGain.AddPointState = AddPointStateMode.X;
+                extGain.AddPointState = AddPointStateMode.EditXStart;
             }
             else if (e.SubItem == 1)
             {
                 EnableYEditor();
-                extGain.AddPointState = AddPointStateMode.Y;
+                extGain.AddPointState = AddPointStateMode.EditYStart;
             }
             else
             {
                 EnableZEditor();
-                extGain.AddPointState = AddPointStateMode.Z;
+                extGain.AddPointState = AddPointStateMode.EditZStart;
             }
         }
 
@@ -103,7 +103,7 @@ namespace Zalrotor.RF.RSA.HI
         {
             base.OnSelectedIndexChanged(e);
 
-            extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+            extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
             if (extGain.InsertMode)
             {
                 return;
@@ -242,7 +242,7 @@ namespace Zalrotor.RF.RSA.HI
                 {
                     extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicatedAfterAdjusted, firstNonDuplicatePointVal);
                 }
-                if (extGain.AddPointState == AddPointStateMode.X)
+                if (extGain.AddPointState == AddPointStateMode.EditXStart)
                 {
                     if (m_duplicated)
                     {
@@ -251,7 +251,7 @@ namespace Zalrotor.RF.RSA.HI
                     extGain.AddPointState = AddPointStateMode.EditXDone;
                     
                 }
-                else if (extGain.AddPointState == AddPointStateMode.Y)
+                else if (extGain.AddPointState == AddPointStateMode.EditYStart)
                 {
                     if (m_duplicated)
                     {
@@ -260,7 +260,7 @@ namespace Zalrotor.RF.RSA.HI
 
                     extGain.AddPointState = AddPointStateMode.EditYDone;
                 }
-                else if (extGain.AddPointState == AddPointStateMode.Z)
+                else if (extGain.AddPointState == AddPointStateMode.EditZStart)
                 {
                     if (m_duplicated)
                     {
@@ -272,7 +272,7 @@ namespace Zalrotor.RF.RSA.HI
                 // stay set until InformEndEditingDone and the MustNotInputting branch have used
                 // it.
                 m_duplicated = false;
-                extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
             }
 
             if (extGain.InsertMode)
@@ -297,14 +297,14 @@ namespace Zalrotor.RF.RSA.HI
                     return;
                 }
 
-                if (extGain.AddPointState == AddPointStateMode.X)
+                if (extGain.AddPointState == AddPointStateMode.EditXStart)
                 {
                     // An empty X editor, or an end that was already accepted once, stops the
                     // add-point sequence; otherwise NotInputtedX makes the next update sort and
                     // check the new X value.
                     if (necX.Text == "" || extGain.NumOfOkToEndEditing > 0)
                     {
-                        extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                        extGain.AddPointState = AddPointStateMode.Complete;
                         // There are three cases here.
                         // 1. probably, this row is last "X" edit. Cell editing is done so "ToEndEditing" may not happen again ever.
                         // 2. macroscopically last but there may be another point addition by WaitePreviousAddPoint, mostly "ToEndEditing" unhooked.
@@ -312,7 +312,7 @@ namespace Zalrotor.RF.RSA.HI
                     }
                     else
                     {
-                        extGain.AddPointState = AddPointStateMode.NotInputtedX;
+                        extGain.AddPointState = AddPointStateMode.MoveIndexToEditX;
                         // This line and end of "OkToEndEditing" can work as switch
                         // to turn off the invalid audio warning.
                     }
@@ -320,28 +320,28 @@ namespace Zalrotor.RF.RSA.HI
                 }
 
                 // Because Num 1st column is not finished yet, here inputting state has to wait "ToEndEditing" again
-                if (extGain.AddPointState == AddPointStateMode.Y)
+                if (extGain.AddPointState == AddPointStateMode.EditYStart)
                 {
                     if (necY.Text == "" || extGain.NumOfOkToEndEditing > 0)
                     {
-                        extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                        extGain.AddPointState = AddPointStateMode.Complete;
                     }
                     else
                     {
-                        extGain.AddPointState = AddPointStateMode.NotInputtedY;
+                        extGain.AddPointState = AddPointStateMode.MoveIndexToEditY;
                     }
                     return;
                 }
 
                 // The third column always ends the sequence: the state becomes MustNotInputting,
                 // or NotInputtedZ when a value was typed and no end had been accepted before.
-                if (extGain.AddPointState == AddPointStateMode.Z)
+                if (extGain.AddPointState == AddPointStateMode.EditZStart)
                 {
                     // End of 3rd column input independent of NumOfOkToEndEditing
-                    extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                    extGain.AddPointState = AddPointStateMode.Complete;
                     if (necZ.Text != "" && extGain.NumOfOkToEndEditing <= 0)
                     {
-                        extGain.AddPointState = AddPointStateMode.NotInputtedZ;
+                        extGain.AddPointState = AddPointStateMode.MoveIndexToEditZ;
                     }
                 }
             }
@@ -356,9 +356,9 @@ namespace Zalrotor.RF.RSA.HI
                 // Even though the click "rotary knob", focus.Cotanins should work so far (2013.09.02)
                 if (Focused == false && extGain.InsertMode == true)
                 {
-                    if (extGain.AddPointState == AddPointStateMode.X
-                    || extGain.AddPointState == AddPointStateMode.Y
-                    || extGain.AddPointState == AddPointStateMode.Z)
+                    if (extGain.AddPointState == AddPointStateMode.EditXStart
+                    || extGain.AddPointState == AddPointStateMode.EditYStart
+                    || extGain.AddPointState == AddPointStateMode.EditZStart)
                     {
                         // The name is inverted: it stays true when no peer has focus, and it
                         // becomes false when a peer control took the focus, which counts as a
@@ -377,22 +377,22 @@ namespace Zalrotor.RF.RSA.HI
                             }
                         }
                         if (otherControlFocused==true 
-                            && extGain.AddPointState != AddPointStateMode.MustNotInputting
+                            && extGain.AddPointState != AddPointStateMode.Complete
                             && extGain.AddPointState != AddPointStateMode.AddPointDone)
                         {
                             // If this "if" is true, this case is loss of focus, 
                             // because normal key and mouse inputting return event control to cell (e.g. Focused == 1)
-                            if (extGain.AddPointState == AddPointStateMode.X)
+                            if (extGain.AddPointState == AddPointStateMode.EditXStart)
                             {
                                 necX.Focus();
                                 return false;
                             }
-                            else if (extGain.AddPointState == AddPointStateMode.Y)
+                            else if (extGain.AddPointState == AddPointStateMode.EditYStart)
                             {
                                 necY.Focus();
                                 return false;
                             }
-                            else if (extGain.AddPointState == AddPointStateMode.Z)
+                            else if (extGain.AddPointState == AddPointStateMode.EditZStart)
                             {
                                 necZ.Focus();
                                 return false;
@@ -431,17 +431,17 @@ namespace Zalrotor.RF.RSA.HI
                 {
                     // If this event comes from inputting same point
                     // or by click a difference cell, this event is handled as CancelEditing
-                    extGain.AddPointState = AddPointStateMode.MustNotInputting;
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.AddPointState = AddPointStateMode.Complete;
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                     return;
                 }
-                else if (extGain.AddPointState == AddPointStateMode.NotInputtedX
-                    || extGain.AddPointState == AddPointStateMode.NotInputtedY
-                    || extGain.AddPointState == AddPointStateMode.NotInputtedZ
-                    || extGain.AddPointState == AddPointStateMode.MustNotInputting
+                else if (extGain.AddPointState == AddPointStateMode.MoveIndexToEditX
+                    || extGain.AddPointState == AddPointStateMode.MoveIndexToEditY
+                    || extGain.AddPointState == AddPointStateMode.MoveIndexToEditZ
+                    || extGain.AddPointState == AddPointStateMode.Complete
                     )
                 {
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                     return;
                 }
 
@@ -455,20 +455,20 @@ namespace Zalrotor.RF.RSA.HI
                 // because some time InformEndEditingDone() is late one click.
                 if (extGain.AddPointState == AddPointStateMode.EditXDone)
                 {
-                    extGain.AddPointState = AddPointStateMode.NotEditXDone;
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.AddPointState = AddPointStateMode.FocusedIndexToEditX;
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                     return;
                 }
                 else if (extGain.AddPointState == AddPointStateMode.EditYDone)
                 {
-                    extGain.AddPointState = AddPointStateMode.NotEditYDone;
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.AddPointState = AddPointStateMode.FocusedIndexToEditY;
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                     return;
                 }
                 else if (extGain.AddPointState == AddPointStateMode.EditZDone)
                 {
-                    extGain.AddPointState = AddPointStateMode.NotEditZDone;
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.AddPointState = AddPointStateMode.FocusedIndexToEditZ;
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                     return;
                 }
             }
@@ -492,9 +492,9 @@ namespace Zalrotor.RF.RSA.HI
                 // add is cancelled.
                 if (extGain.InsertMode == true && extGain.NumOfOkToEndEditing == 0)
                 {
-                    if ((msg.Msg == WM_VSCROLL && extGain.AddPointState == AddPointStateMode.X)
-                       || (msg.Msg == WM_VSCROLL && (extGain.AddPointState == AddPointStateMode.Y))
-                       || (msg.Msg == WM_VSCROLL && (extGain.AddPointState == AddPointStateMode.Z)))
+                    if ((msg.Msg == WM_VSCROLL && extGain.AddPointState == AddPointStateMode.EditXStart)
+                       || (msg.Msg == WM_VSCROLL && (extGain.AddPointState == AddPointStateMode.EditYStart))
+                       || (msg.Msg == WM_VSCROLL && (extGain.AddPointState == AddPointStateMode.EditZStart)))
                     {
                         m_LossFocusByWM_VSCROLL = true;
                     }
@@ -518,7 +518,7 @@ namespace Zalrotor.RF.RSA.HI
                 // not attach it twice. The handler is not removed from an editor that is replaced.
                 extGain.OnChangeRequestI -= extGainCell_OnChangeRequestI;
                 extGain.OnChangeRequestI += extGainCell_OnChangeRequestI;
-                extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
             }
         }
 
@@ -531,7 +531,7 @@ namespace Zalrotor.RF.RSA.HI
         {
             switch (e.Request)
             {
-                case changeReasonTableEditor.ExtGainChanged:
+                case changeReasonTableEditor.RealTimeValueChanged:
                     UpdateTableAndLookAfterAddPoint2nd3rdColumn();
                     // The index check keeps EnsureVisible within range when no row is selected or
                     // the selected point has been removed.
@@ -573,17 +573,17 @@ namespace Zalrotor.RF.RSA.HI
                         EnsureVisible(extGain.SelectedIndex);
                     }
                     break;
-                case changeReasonTableEditor.BeginEditing:
+                case changeReasonTableEditor.InsertModeChecked:
                     if (extGain.InsertMode)
                     {
-                        extGain.AddPointState = AddPointStateMode.X;
-                        extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                        extGain.AddPointState = AddPointStateMode.EditXStart;
+                        extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                     }
                     break;
                 case changeReasonTableEditor.ValueChanged:
                     UpdateTable(false);
                     break;
-                case changeReasonTableEditor.SelectedIndicesChanged:
+                case changeReasonTableEditor.SelectedSubitemPosChanged:
                     break;
                 case changeReasonTableEditor.PointsNumChanged:
                     break;
@@ -618,31 +618,31 @@ namespace Zalrotor.RF.RSA.HI
             // touched until the edit ends.
             if (extGain.InsertMode == false)
             {
-                if (extGain.AddPointState == AddPointStateMode.X
-                    || extGain.AddPointState == AddPointStateMode.Y
-                    || extGain.AddPointState == AddPointStateMode.Z)
+                if (extGain.AddPointState == AddPointStateMode.EditXStart
+                    || extGain.AddPointState == AddPointStateMode.EditYStart
+                    || extGain.AddPointState == AddPointStateMode.EditZStart)
                 {
                     //even if cell mode can change to others.
                     return;
                 }
                 //"else if"does not work here, because editing mode can change to others
-                if (extGain.AddPointState == AddPointStateMode.NotEditXDone
-                    || extGain.AddPointState == AddPointStateMode.NotEditYDone
-                    || extGain.AddPointState == AddPointStateMode.NotEditZDone)
+                if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditX
+                    || extGain.AddPointState == AddPointStateMode.FocusedIndexToEditY
+                    || extGain.AddPointState == AddPointStateMode.FocusedIndexToEditZ)
                 {
                     firstNonDuplicatePointVal = 0;
                     extGain.SortPoint(/*sort = */false, /*undoPoints = */true, /*add = */true,
                             m_valToRestore, /* goDelEditMode = */false, extGain.SelectedSubitemColumn, extGain.SelectedIndex);
                     sortKeyColumn = SortKeyColumnNo.FirstColumn;
-                    if (extGain.AddPointState == AddPointStateMode.NotEditXDone)
+                    if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditX)
                     {
                         sortKeyColumn = SortKeyColumnNo.FirstColumn;
                     }
-                    if (extGain.AddPointState == AddPointStateMode.NotEditYDone)
+                    if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditY)
                     {
                         sortKeyColumn = SortKeyColumnNo.SecondColumn;
                     }
-                    if (extGain.AddPointState == AddPointStateMode.NotEditZDone)
+                    if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditZ)
                     {
                         sortKeyColumn = SortKeyColumnNo.ThirdColumn;
                     }
@@ -654,15 +654,15 @@ namespace Zalrotor.RF.RSA.HI
                         z = pt.Z.Value;
                         // At this point AddPointState is a NotEdit state, so none of these three
                         // restores can run; only the duplicate event below is fired.
-                        if (extGain.AddPointState == AddPointStateMode.X)
+                        if (extGain.AddPointState == AddPointStateMode.EditXStart)
                         {
                             extGain.ModifySelectedPoint(m_valToRestore, y, z);
                         }
-                        else if (extGain.AddPointState == AddPointStateMode.Y)
+                        else if (extGain.AddPointState == AddPointStateMode.EditYStart)
                         {
                             extGain.ModifySelectedPoint(x, m_valToRestore, z);
                         }
-                        else if (extGain.AddPointState == AddPointStateMode.Z)
+                        else if (extGain.AddPointState == AddPointStateMode.EditZStart)
                         {
                             extGain.ModifySelectedPoint(x, y, m_valToRestore);
                         }
@@ -671,14 +671,14 @@ namespace Zalrotor.RF.RSA.HI
                     extGain.AddPointState = AddPointStateMode.AddPointDone;
                     extGain.NumOfOkToEndEditing = 0;
                     UpdateTable(true);
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
-                    extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
+                    extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                     return;
                 }
                 else
                 {
                     UpdateTable(false);
-                    extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                    extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                     return;
 
                 }
@@ -691,11 +691,11 @@ namespace Zalrotor.RF.RSA.HI
 
             if (Items == null || Items.Count == 0 || Items.Count < extGain.PointsCount)
             {
-                if (extGain.AddPointState == AddPointStateMode.NoEntryYet)
+                if (extGain.AddPointState == AddPointStateMode.Start)
                 {
                     extGain.SelectedSubitemColumn = 0;
                     UpdateTable(false);
-                    extGain.AddPointState = AddPointStateMode.XTBD;
+                    extGain.AddPointState = AddPointStateMode.None;
                 }
                 else
                 {
@@ -704,19 +704,19 @@ namespace Zalrotor.RF.RSA.HI
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.X)
+            if (extGain.AddPointState == AddPointStateMode.EditXStart)
             {
                 UpdateTable(false);
                 EnsureVisible(extGain.SelectedIndex);
                 EnableXEditor();
-                extGain.AddPointState = AddPointStateMode.X;
+                extGain.AddPointState = AddPointStateMode.EditXStart;
                 return;
             }
 
             // After X has been typed for a new point, the points are sorted by column 0 and the
             // key is checked. On a duplicate the new point is deleted and the warning carries the
             // first value that is not duplicated.
-            if (extGain.AddPointState == AddPointStateMode.NotInputtedX)
+            if (extGain.AddPointState == AddPointStateMode.MoveIndexToEditX)
             {
                 firstNonDuplicatePointVal = 0;
                 //m_valToRestore is not referred in this case
@@ -735,45 +735,45 @@ namespace Zalrotor.RF.RSA.HI
                 // the add is still in progress.
                 if (extGain.AddPointState != AddPointStateMode.AddPointDone)
                 {
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                 }
                 return;
             }
 
             if (extGain.AddPointState == AddPointStateMode.EditXDone)
             {
-                extGain.AddPointState = AddPointStateMode.NotEditXDone;
+                extGain.AddPointState = AddPointStateMode.FocusedIndexToEditX;
                 UpdateTable(true);
                 // For a one-column table the point is complete after X: insert mode ends and the
                 // state becomes AddPointDone.
                 if (preNumberColumns == 1)
                 {
-                    extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                    extGain.AddPointState = AddPointStateMode.Complete;
                     extGain.InsertMode = false;
-                    extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                    extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                     extGain.NumOfOkToEndEditing = 0;
                     extGain.AddPointState = AddPointStateMode.AddPointDone;
                     return;
                 }
                 // Switch to the 2nd column input
                 extGain.SelectedSubitemColumn = 1;
-                extGain.AddPointState = AddPointStateMode.Y;
+                extGain.AddPointState = AddPointStateMode.EditYStart;
                 EnableYEditor();
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.NotEditXDone)
+            if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditX)
             {
                 UpdateTable(false);
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.Y)
+            if (extGain.AddPointState == AddPointStateMode.EditYStart)
             {
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.NotInputtedY)
+            if (extGain.AddPointState == AddPointStateMode.MoveIndexToEditY)
             {
                 firstNonDuplicatePointVal = 0;
                 extGain.SortPoint(/* sort = */true, /* undoPoints = */true,
@@ -790,44 +790,44 @@ namespace Zalrotor.RF.RSA.HI
                 UpdateTable(false);
                 if (extGain.AddPointState != AddPointStateMode.AddPointDone)
                 {
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                 }
                 return;
             }
             if (extGain.AddPointState == AddPointStateMode.EditYDone)
             {
-                extGain.AddPointState = AddPointStateMode.NotEditYDone;
+                extGain.AddPointState = AddPointStateMode.FocusedIndexToEditY;
                 UpdateTable(false);
                 // Unlike the X step, this step does not force a repopulate; a two-column table is
                 // complete after Y.
                 if (preNumberColumns == 2)
                 {
-                    extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                    extGain.AddPointState = AddPointStateMode.Complete;
                     extGain.InsertMode = false;
-                    extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                    extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                     extGain.NumOfOkToEndEditing = 0;
                     extGain.AddPointState = AddPointStateMode.AddPointDone;
                     return;
                 }
                 // Switch to 3rd column input
                 extGain.SelectedSubitemColumn = 2;
-                extGain.AddPointState = AddPointStateMode.Z;
+                extGain.AddPointState = AddPointStateMode.EditZStart;
                 EnableZEditor();
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.NotEditYDone)
+            if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditY)
             {
                 UpdateTable(false);
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.Z)
+            if (extGain.AddPointState == AddPointStateMode.EditZStart)
             {
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.NotInputtedZ)
+            if (extGain.AddPointState == AddPointStateMode.MoveIndexToEditZ)
             {
                 firstNonDuplicatePointVal = 0;
                 extGain.SortPoint(/* sort = */true, /* undoPoints = */true,
@@ -843,27 +843,27 @@ namespace Zalrotor.RF.RSA.HI
                 UpdateTable(false);
                 if (extGain.AddPointState != AddPointStateMode.AddPointDone)
                 {
-                    extGain.FireEvent(changeReasonTableEditor.ExtGainChanged);
+                    extGain.FireEvent(changeReasonTableEditor.RealTimeValueChanged);
                 }
                 return;
             }
 
             if (extGain.AddPointState == AddPointStateMode.EditZDone)
             {
-                extGain.AddPointState = AddPointStateMode.NotEditZDone;
+                extGain.AddPointState = AddPointStateMode.FocusedIndexToEditZ;
                 UpdateTable(false);
-                extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                extGain.AddPointState = AddPointStateMode.Complete;
                 extGain.InsertMode = false;
                 extGain.NumOfOkToEndEditing = 0;
                 extGain.AddPointState = AddPointStateMode.AddPointDone;
                 // 3rd column is inputted
-                extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                 return;
             }
 
             // NotEditZDone is the last step and always ends insert mode, whether or not the key
             // turned out to be a duplicate.
-            if (extGain.AddPointState == AddPointStateMode.NotEditZDone)
+            if (extGain.AddPointState == AddPointStateMode.FocusedIndexToEditZ)
             {
                 double firstNonDuplicatePointVal2 = 0;
                 extGain.SortPoint(/* sort = */true, /* undoPoints = */true,
@@ -877,16 +877,16 @@ namespace Zalrotor.RF.RSA.HI
                     extGain.FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, firstNonDuplicatePointVal2);
                 }
                 UpdateTable(false);
-                extGain.AddPointState = AddPointStateMode.MustNotInputting;
+                extGain.AddPointState = AddPointStateMode.Complete;
                 extGain.InsertMode = false;
                 extGain.NumOfOkToEndEditing = 0;
                 extGain.AddPointState = AddPointStateMode.AddPointDone;
                 // 3rd column is inputted
-                extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                 return;
             }
 
-            if (extGain.AddPointState == AddPointStateMode.MustNotInputting)
+            if (extGain.AddPointState == AddPointStateMode.Complete)
             {
                 // A duplicate found in insert mode, or a scroll during input, cancels the point
                 // first. CancelAddPointDone then stops the second duplicate check below from
@@ -921,10 +921,10 @@ namespace Zalrotor.RF.RSA.HI
                 m_LossFocusByWM_VSCROLL = false;
                 extGain.InsertMode = false;
                 extGain.AddPointState = AddPointStateMode.AddPointDone;
-                // If Y or Z, background cell is reselected, but no need to set Z (AddPointStateMode.Z again),
+                // If Y or Z, background cell is reselected, but no need to set Z (AddPointStateMode.EditZStart again),
                 // Because AddpointStateMode is controled by each "if".
                 // 3rd column is inputted
-                extGain.FireEvent(changeReasonTableEditor.SelectedIndicesChanged);
+                extGain.FireEvent(changeReasonTableEditor.SelectedSubitemPosChanged);
                 return;
             }
 
@@ -1002,16 +1002,16 @@ namespace Zalrotor.RF.RSA.HI
                     && pt.Selected)
                 {
                     // don't erase cell value until add point is done
-                    if (extGain.AddPointState >= AddPointStateMode.X
-                    && extGain.AddPointState < AddPointStateMode.Z)
+                    if (extGain.AddPointState >= AddPointStateMode.EditXStart
+                    && extGain.AddPointState < AddPointStateMode.EditZStart)
                     {
                         if (extGain.MetaDataHolder.NumberColumns == 3)
                         {
                             Items[i].SubItems[2].Text = "";
                         }
                     }                   
-                    if (extGain.AddPointState >= AddPointStateMode.X
-                         && extGain.AddPointState < AddPointStateMode.Y)
+                    if (extGain.AddPointState >= AddPointStateMode.EditXStart
+                         && extGain.AddPointState < AddPointStateMode.EditYStart)
                     {
                         Items[i].SubItems[1].Text = "";
                     }

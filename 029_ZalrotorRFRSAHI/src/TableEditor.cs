@@ -634,7 +634,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 
 			switch(e.Request)
 			{
-				case changeReasonTableEditor.segmentAdded:
+				case changeReasonTableEditor.SelectedSegmentIndexChanged:
 
 					// A selected segment index of -1 means the last segment was removed, so the
 					// segment and point controls are hidden.
@@ -652,13 +652,13 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 					break;
 
 				//list is updated. 
-				case changeReasonTableEditor.pointsChanged:
+				case changeReasonTableEditor.ValueChanged:
 
 					RefreshListView();
 
 					break;
 
-				case changeReasonTableEditor.pointEditedConfirmed:
+				case changeReasonTableEditor.EditDoneToRefreshDisplay:
 
 					RefreshListView();
 
@@ -677,23 +677,23 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 					RefreshRadioButtonLimitType();
 					break;
 
-				case changeReasonTableEditor.newPointsAdded:
+				case changeReasonTableEditor.SegemntIsFullPoints:
 
 					buttonAdd.Visible = false;
 					break;
 
-				case changeReasonTableEditor.newPointsRemoved:
+				case changeReasonTableEditor.SegmentIsFewToDeletePoint:
 
 					buttonDeletePoint.Visible = false;	
 					break;
 
-				case  changeReasonTableEditor.segmentDeleted:
+				case  changeReasonTableEditor.PointsNumChanged:
 					
 					RefreshAddDeleteButton();
 					RefreshListView();
 					break;
 
-				case changeReasonTableEditor.TooManyPointsLoaded:
+				case changeReasonTableEditor.TooManyPoints:
 		
 					// The point limit in this message comes from the metadata held by extGain, not
 					// from the file.
@@ -729,7 +729,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
                      
                     break;
 
-				case changeReasonTableEditor.continuousPointsAtAxys:
+				case changeReasonTableEditor.SortKeyValIsDuplicated:
 
 					// A rejected edit still refreshes the list, so the cell stops showing the
 					// rejected value.
@@ -739,7 +739,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 
 					break;
 
-				case changeReasonTableEditor.apdEditedBecauseOfSamePointsAtAxy: 
+				case changeReasonTableEditor.SortKeyValIsDuplicatedAfterAdjusted: 
 					DisplayTableEditorDialog("Edit/Add operation rejected. Can't have two points at the same X axis value.", true);
 					
 					RefreshListView(); 
@@ -1005,7 +1005,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
                 extGainCell.OnChangeRequest += new InternalTableEditorCell.changeRequest(extGainCell_OnChangeRequest);
             }
 
-            extGain.FireEvent(changeReasonTableEditor.SetInitialTable);
+            extGain.FireEvent(changeReasonTableEditor.EditDoneToRefreshDisplay);
 
             RefreshAfterLoad();
 
@@ -1165,9 +1165,9 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 		{
 			if (extGain != null)
 			{
-				extGain.FireEvent(changeReasonTableEditor.segmentChanged);
-				extGain.FireEvent(changeReasonTableEditor.pointsChanged);
-				extGain.FireEvent(changeReasonTableEditor.segmentAdded);
+				extGain.FireEvent(changeReasonTableEditor.SelectedLimitTypeChanged);
+				extGain.FireEvent(changeReasonTableEditor.ValueChanged);
+				extGain.FireEvent(changeReasonTableEditor.SelectedSegmentIndexChanged);
 			}
 
 		}
@@ -1253,8 +1253,8 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			}
 
 			//-------------- GUI -------------------
-			extGain.FireEvent(changeReasonTableEditor.segmentAdded);
-			extGain.FireEvent(changeReasonTableEditor.pointsChanged); 
+			extGain.FireEvent(changeReasonTableEditor.SelectedSegmentIndexChanged);
+			extGain.FireEvent(changeReasonTableEditor.ValueChanged); 
 		}
 		//this is function of GUI
 		private void RefreshAddDeleteButton()
@@ -1419,7 +1419,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 		{
 			extGain.ClearDeletedPointsStack();					
 
-			extGain.AddPointState = AddPointStateMode.idle;
+			extGain.AddPointState = AddPointStateMode.AddPointDone;
 			// Clearing the deleted-points stack first means Undo cannot restore a deleted point
 			// into the middle of an insert. The new point starts at zero in the selected segment,
 			// with editing on the first column.
@@ -1553,7 +1553,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			// If the current edit is not yet confirmed, the add is only flagged. It is carried out
 			// later in the pointEditedConfirmed branch of extGainCell_OnChangeRequest, which then
 			// clears the flag.
-			if (extGain.AddPointState != AddPointStateMode.eventEditingPointNotConfirmedByValidBox)
+			if (extGain.AddPointState != AddPointStateMode.AddPointDone)
 			{
 				extGain.WaitePreviousAddPoint = true;
 			}

@@ -72,22 +72,7 @@ namespace Zalrotor.RF.RSA.Shared
         FocusedIndexToEditZ,// --> EditZDone;
         EditZDone,          // --> Complete;
         Complete,           // --> Nothing, we are done; 
-        None,                // --> Not Add Point Dialog is open;
-        // States of the HI table editor's in-place add and edit of a point:
-        idle,
-        NoEntryYet,
-        XTBD,
-        X,
-        Y,
-        Z,
-        NotInputtedX,
-        NotInputtedY,
-        NotInputtedZ,
-        NotEditXDone,
-        NotEditYDone,
-        NotEditZDone,
-        MustNotInputting,
-        eventEditingPointNotConfirmedByValidBox
+        None                // --> Not Add Point Dialog is open; 
     }
 
     /// <summary>

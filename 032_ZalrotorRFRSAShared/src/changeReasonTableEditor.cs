@@ -38,21 +38,6 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// The duplicate only shows up once the table has been reordered.
         /// </summary>
-        SortKeyValIsDuplicatedAfterAdjusted = 16, //Input SortKey Value is duplicated with one in existence table after adjusting the orders of the table
-        // Raised by the HI table editor and its list view:
-        ExtGainChanged = 17,
-        SelectedIndicesChanged = 18,
-        BeginEditing = 19,
-        SetInitialTable = 20,
-        TooManyPointsLoaded = 21,
-        apdEditedBecauseOfSamePointsAtAxy = 22,
-        continuousPointsAtAxys = 23,
-        newPointsAdded = 24,
-        newPointsRemoved = 25,
-        pointEditedConfirmed = 26,
-        pointsChanged = 27,
-        segmentAdded = 28,
-        segmentChanged = 29,
-        segmentDeleted = 30
+        SortKeyValIsDuplicatedAfterAdjusted = 16 //Input SortKey Value is duplicated with one in existence table after adjusting the orders of the table
     }
 }
