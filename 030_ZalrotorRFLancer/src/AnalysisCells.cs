@@ -1,8 +1,5 @@
 using System;
 using System.Xml.XPath;
-using HIUtilities;
-using Zalrotor.Lab41.DSPL;
-using Zalrotor.RF.DataFile;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Server;
@@ -108,22 +105,22 @@ namespace Zalrotor.RF.Lancer
         {
             base.CreateChildren();
 
-            this.SaveSubsetMembership |= SaveSubset.Application;
+            this.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
             // The frequency cells start with a value of 1000000000. They belong to both the
             // Performance and Application save subsets, while the step size and range belong only
             // to Application.
             m_freqCells = new FrequencyControlCells(ISDB, 1000000000, false, "global", true);
-            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.Application;
-            m_freqCells.RangeCell.SaveSubsetMembershipDontInherit = SaveSubset.Application;
-            m_freqCells.SaveSubsetMembership |= SaveSubset.Performance | SaveSubset.Application;
+            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_freqCells.RangeCell.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_freqCells.SaveSubsetMembership |= SaveSubset.SavedSetup | SaveSubset.ApplicationSetup;
             m_freqCells.CenterCell.SetDisplayAttributes("Frequency");
             // The center frequency is truncated to the increment step instead of being rounded.
-            m_freqCells.CenterCell.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.Truncate;
+            m_freqCells.CenterCell.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.Always;
             base.AddChild(m_freqCells);
 
             m_run = new BooleanCell(this.ISDB, "run", false, true);
-            m_run.SaveSubsetMembership = SaveSubset.SessionOrRestorable;
+            m_run.SaveSubsetMembership = SaveSubset.AllPersistent;
             m_run.IncludeValueWhenChanged = true;
             m_run.UpdateFunction = this.UpdateRun;
             base.AddChild(m_run);
@@ -169,7 +166,7 @@ namespace Zalrotor.RF.Lancer
             // Setting freerun to true also sets run.
             m_freeRun.MakeDependentOn(m_freeRun);
             m_freeRun.UpdateFunction = UpdateFreeRun;
-            m_freeRun.SaveSubsetMembership |= SaveSubset.SessionOrRestorable;
+            m_freeRun.SaveSubsetMembership |= SaveSubset.AllPersistent;
             base.AddChild(m_freeRun);
 
             // One results cell per data source instance. Completion is tracked in the same order,
@@ -222,16 +219,16 @@ namespace Zalrotor.RF.Lancer
             base.AddChild(m_spectrumSpan);
 
             m_refLevel = new ReflevelCell(ISDB, "refLvl", 0, 0);
-            m_refLevel.SaveSubsetMembership |= SaveSubset.Performance | SaveSubset.Application;
-            m_refLevel.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.AmplitudeRelative);
-            m_refLevel.InitIncrementSize(IncrementPolicySet.Nudge, 1);
-            m_refLevel.InitIncrementSize(IncrementPolicySet.Centre, 10);
+            m_refLevel.SaveSubsetMembership |= SaveSubset.SavedSetup | SaveSubset.ApplicationSetup;
+            m_refLevel.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.dBm);
+            m_refLevel.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_refLevel.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             m_refLevel.SetDisplayAttributes("Reference Level");
             m_refLevel.UpdateFunction = this.UpdateReferenceLevel;
             base.AddChild(m_refLevel);
 
             m_powerUnits = new EnumCell<AnalysisPowerUnits>(ISDB, "powerUnits", AnalysisPowerUnits.dBm, AnalysisPowerUnits.dBm);
-            m_powerUnits.SaveSubsetMembership |= SaveSubset.Application;
+            m_powerUnits.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
             base.AddChild(m_powerUnits);
 
@@ -249,11 +246,11 @@ namespace Zalrotor.RF.Lancer
 
             // 10e-3m is 0.01 as a decimal.
             m_timingCells = new AnalysisTimingCells(ISDB, m_analysis, 10e-3m, null, null, m_run, plugin);
-            m_timingCells.SaveSubsetMembership |= SaveSubset.Application;
+            m_timingCells.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             base.AddChild(m_timingCells);
 
             m_hiParams = new HIAnalysisCells(ISDB, "hiAnalysisParams");
-            m_hiParams.SaveSubsetMembership |= SaveSubset.Application;
+            m_hiParams.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             base.AddChild(m_hiParams);
 
             m_iqAutoSave = new BooleanCell(this.ISDB, "iqAutoSave", false, false);
@@ -278,7 +275,7 @@ namespace Zalrotor.RF.Lancer
             };
 
             m_markers = new MarkersCell(ISDB, supportedMarkerXDomains);
-            m_markers.SaveSubsetMembership |= SaveSubset.Application;
+            m_markers.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             base.AddChild(m_markers);
 
             // Re-analysis parameters
@@ -362,14 +359,14 @@ namespace Zalrotor.RF.Lancer
             base.AddChild(m_replaySpeed);
 
             m_searchSystem = new SearchSystemCell(ISDB,"srchSys", m_analysis.ID);
-            m_searchSystem.SaveSubsetMembership |= SaveSubset.Application;
+            m_searchSystem.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             base.AddChild(m_searchSystem);
 
             m_searchDependencies = new SearchDependenciesCell(ISDB, "srchDependencies", m_analysis, this);
             base.AddChild(m_searchDependencies);
 
             m_externalCorrections = new ExternalCorrectionsCells(ISDB, "extCor", m_analysis);
-            m_externalCorrections.SaveSubsetMembership |= SaveSubset.Application;
+            m_externalCorrections.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             base.AddChild(m_externalCorrections);
         }
 
@@ -426,8 +423,8 @@ namespace Zalrotor.RF.Lancer
             // The spectrum CF follows the measurement frequency for center, limits and step size.
             // The reverse link starts with no tracking. The lock handler below adds or removes
             // center and limit tracking on both links together.
-            m_linkCFtoMF = new LinkCell(this.ISDB, "LinkSpectrumCFtoMeasurementFrequency", m_spectrumCF, MeasurementFrequency as NumericCell, LinkCell.TrackWhat.CfMinMax | LinkCell.TrackWhat.StepSize);
-            m_linkMFtoCF = new LinkCell(this.ISDB, "LinkMeasurementFrequencyToSpectrumCF", MeasurementFrequency as NumericCell, m_spectrumCF, LinkCell.TrackWhat.None);
+            m_linkCFtoMF = new LinkCell(this.ISDB, "LinkSpectrumCFtoMeasurementFrequency", m_spectrumCF, MeasurementFrequency as NumericCell, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum | LinkCell.TrackWhat.IncrementSize);
+            m_linkMFtoCF = new LinkCell(this.ISDB, "LinkMeasurementFrequencyToSpectrumCF", MeasurementFrequency as NumericCell, m_spectrumCF, (LinkCell.TrackWhat)0);
 
             base.AddChild(m_linkCFtoMF);
             base.AddChild(m_linkMFtoCF);
@@ -436,9 +433,9 @@ namespace Zalrotor.RF.Lancer
             // The tracking flags change only when the lock value itself changed, not on other
             // updates of this cell.
             m_lockCFToMF.UpdateFunction = delegate(Cell cell) {
-                if (this.ISDB.CellChangeReasonIncludes(m_lockCFToMF, ChangeReason.Value))
+                if (this.ISDB.CellChangeReasonIncludes(m_lockCFToMF, ChangeReason.ValueChanged))
                 {
-                    LinkCell.TrackWhat flags = LinkCell.TrackWhat.CfMinMax;
+                    LinkCell.TrackWhat flags = LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum;
                     if (this.m_lockCFToMF.Value)
                     {
                         m_linkCFtoMF.AddTracking(flags);
@@ -493,8 +490,8 @@ namespace Zalrotor.RF.Lancer
             // set back to the priority read here from m_linkCFtoMF. This puts the two links back
             // at the same priority even if they started at different ones.
             NotifyPriority priority = m_linkCFtoMF.ConstraintPriority;
-            m_linkCFtoMF.ConstraintPriority = NotifyPriority.One;
-            m_linkMFtoCF.ConstraintPriority = NotifyPriority.One;
+            m_linkCFtoMF.ConstraintPriority = NotifyPriority.MinPriority;
+            m_linkMFtoCF.ConstraintPriority = NotifyPriority.MinPriority;
             try
             {
                 base.Restore(archive, restoreWhat);
@@ -538,7 +535,7 @@ namespace Zalrotor.RF.Lancer
                 // While the lock is on, a span change, or switching the lock on, pushes the span
                 // into the measurement bandwidth and records the transaction in which that
                 // happened.
-                if (ISDB.ParameterChangeReasonIncludes(this.SpectrumSpan, ChangeReason.Value) || this.ISDB.CellChangeReasonIncludes(this.m_lockSpanToMBW, ChangeReason.Value))
+                if (ISDB.ParameterChangeReasonIncludes(this.SpectrumSpan, ChangeReason.ValueChanged) || this.ISDB.CellChangeReasonIncludes(this.m_lockSpanToMBW, ChangeReason.ValueChanged))
                 {
                     this.MeasurementBandwidth.Value = this.SpectrumSpan.Value;
                     this.m_spanChangeTransaction = this.ISDB.TransactionID;
@@ -547,25 +544,25 @@ namespace Zalrotor.RF.Lancer
                 // span-to-bandwidth copy above would be copied back onto the span in the same
                 // transaction. Only a bandwidth change from a different transaction flows back to
                 // the span.
-                if (ISDB.ParameterChangeReasonIncludes(this.MeasurementBandwidth, ChangeReason.Value) && this.m_spanChangeTransaction != this.ISDB.TransactionID)
+                if (ISDB.ParameterChangeReasonIncludes(this.MeasurementBandwidth, ChangeReason.ValueChanged) && this.m_spanChangeTransaction != this.ISDB.TransactionID)
                 {
                     this.SpectrumSpan.Value = this.MeasurementBandwidth.Value;
                 }
             }
             if (m_timeScaleCells.ScaleCell.Auto)
             {
-                if (this.ISDB.ParameterChangeReasonIncludes(this.m_timingCells.LengthActual, ChangeReason.Value) || this.ISDB.ParameterChangeReasonIncludes(this.m_timingCells.Offset, ChangeReason.Value))
+                if (this.ISDB.ParameterChangeReasonIncludes(this.m_timingCells.LengthActual, ChangeReason.ValueChanged) || this.ISDB.ParameterChangeReasonIncludes(this.m_timingCells.Offset, ChangeReason.ValueChanged))
                 {
                     this.m_timeScaleCells.SetAnalysisTime(this.m_timingCells.Offset.Value, this.m_timingCells.LengthActual.Value);
                 }
             }
             if (m_acqHistoryProvider != null)
             {
-                if (this.ISDB.ParameterChangeReasonIncludes(m_acqHistoryProvider.NumberAcquisitions, ChangeReason.Value))
+                if (this.ISDB.ParameterChangeReasonIncludes(m_acqHistoryProvider.NumberAcquisitions, ChangeReason.ValueChanged))
                 {
                     SetupAcquisitionStartStop();
                 }
-                if (this.ISDB.ParameterChangeReasonIncludes(m_acqHistoryProvider.NumberFastFramesPerAcquisition, ChangeReason.Value))
+                if (this.ISDB.ParameterChangeReasonIncludes(m_acqHistoryProvider.NumberFastFramesPerAcquisition, ChangeReason.ValueChanged))
                 {
                     SetupFrameStartStop();
                 }
@@ -578,7 +575,7 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateReferenceLevel(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_powerUnits, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_powerUnits, ChangeReason.ValueChanged))
             {
                 AnalysisPowerUnits units = this.m_powerUnits.Value;
 
@@ -611,7 +608,7 @@ namespace Zalrotor.RF.Lancer
         {
             // The bandwidth is only set when RF source settings exist. Otherwise the request is
             // ignored.
-            if (this.ISDB.CellChangeReasonIncludes(this.m_maxRealtimeSpan, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_maxRealtimeSpan, ChangeReason.ValueChanged))
             {
                 if (m_rfSrcSettings != null)
                 {
@@ -622,7 +619,7 @@ namespace Zalrotor.RF.Lancer
 
         private void UpdateFreeRun(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(m_freeRun, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(m_freeRun, ChangeReason.ValueChanged))
             {
                 if (m_freeRun.Value)
                 {
@@ -633,7 +630,7 @@ namespace Zalrotor.RF.Lancer
 
         private void UpdateRun(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_resume, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_resume, ChangeReason.ValueChanged))
             {
                 // Resume and abort only move run when they started the transaction. A resume or
                 // abort value carried along by some other change leaves run as it is.
@@ -643,7 +640,7 @@ namespace Zalrotor.RF.Lancer
                 }
             }
 
-            if (this.ISDB.CellChangeReasonIncludes(this.m_abort, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_abort, ChangeReason.ValueChanged))
             {
                 if (this.m_abort.Value && this.ISDB.TransactionInitiator == m_abort)
                 {
@@ -654,7 +651,7 @@ namespace Zalrotor.RF.Lancer
 
         private void UpdateResume(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.ValueChanged))
             {
                 // Any run change not started by resume clears resume, so a stale resume cannot
                 // start run again later.
@@ -669,7 +666,7 @@ namespace Zalrotor.RF.Lancer
         {
             // A change to run or to reanalyze clears abort, unless abort itself started the
             // transaction.
-            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.Value) || this.ISDB.CellChangeReasonIncludes(this.m_reanalyze, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.ValueChanged) || this.ISDB.CellChangeReasonIncludes(this.m_reanalyze, ChangeReason.ValueChanged))
             {
                 if (this.ISDB.TransactionInitiator != m_abort)
                 {
@@ -687,18 +684,18 @@ namespace Zalrotor.RF.Lancer
         {
 
             //Cancel out of Reanalysis
-            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.Value) && this.m_run.Value)
+            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.ValueChanged) && this.m_run.Value)
                 this.m_isReanalysing.Value = false;
             
             //Check Transitions on Reanalyze and Results Complete
-            if (this.ISDB.CellChangeReasonIncludes(this.m_reanalyze, ChangeReason.Value) && m_reanalyze.Value)
+            if (this.ISDB.CellChangeReasonIncludes(this.m_reanalyze, ChangeReason.ValueChanged) && m_reanalyze.Value)
             {
                 // Starting Reanalyzing
                 this.m_isReanalysing.Value = true;
                 for(int resultIndex = 0;resultIndex < m_resultsComplete.Length;resultIndex++)
                     m_resultsComplete[resultIndex] = false;
             }
-            if (this.ISDB.CellChangeReasonIncludes(this.m_stopReanalyze, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_stopReanalyze, ChangeReason.ValueChanged))
             {
                 this.m_isReanalysing.Value = false;
             }
@@ -714,7 +711,7 @@ namespace Zalrotor.RF.Lancer
                     // changed. Otherwise it keeps the last flag it had.
                     if (resCell.ProducerAvailable)
                     {
-                        if (this.ISDB.CellChangeReasonIncludes(resCell, ChangeReason.Results))
+                        if (this.ISDB.CellChangeReasonIncludes(resCell, (ChangeReason.Change1 | ChangeReason.Change2)))
                             m_resultsComplete[resultIndex] = resCell.ResultsAreComplete;
                     }
                     else
@@ -738,13 +735,13 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateStartAcquisition(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_stopAcquisition, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_stopAcquisition, ChangeReason.ValueChanged))
                 this.m_startAcquisition.MaximumDecimal = this.m_stopAcquisition.ValueDecimal;
         }
 
         private void UpdateStopAcquisition(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_startAcquisition, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_startAcquisition, ChangeReason.ValueChanged))
                 this.m_stopAcquisition.MinimumDecimal = this.m_startAcquisition.ValueDecimal;
         }
 
@@ -756,14 +753,14 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateStartFrame(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_startAcquisition, ChangeReason.Value) ||
-                this.ISDB.CellChangeReasonIncludes(this.m_stopAcquisition, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_startAcquisition, ChangeReason.ValueChanged) ||
+                this.ISDB.CellChangeReasonIncludes(this.m_stopAcquisition, ChangeReason.ValueChanged))
             {
                 // This flag is shared with UpdateStopFrame, and both of them recompute it, so
                 // either may run first.
                 this.m_startStopAcqEqual = this.m_startAcquisition.ValueDecimal == this.m_stopAcquisition.ValueDecimal;
             }
-            if (this.ISDB.CellChangeReasonIncludes(this.m_stopFrame, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_stopFrame, ChangeReason.ValueChanged))
             {
                 if (this.m_startStopAcqEqual)
                     this.m_startFrame.MaximumDecimal = this.m_stopFrame.ValueDecimal;
@@ -774,14 +771,14 @@ namespace Zalrotor.RF.Lancer
 
         private void UpdateStopFrame(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_startAcquisition, ChangeReason.Value) ||
-                this.ISDB.CellChangeReasonIncludes(this.m_stopAcquisition, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_startAcquisition, ChangeReason.ValueChanged) ||
+                this.ISDB.CellChangeReasonIncludes(this.m_stopAcquisition, ChangeReason.ValueChanged))
             {
                 this.m_startStopAcqEqual = this.m_startAcquisition.ValueDecimal == this.m_stopAcquisition.ValueDecimal;
             }
             // When start and stop acquisition are equal, the stop frame may not be below the start
             // frame. Across several acquisitions any frame from 1 upward is allowed.
-            if (this.ISDB.CellChangeReasonIncludes(this.m_startFrame, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_startFrame, ChangeReason.ValueChanged))
             {
                 if (this.m_startStopAcqEqual)
                     this.m_stopFrame.MinimumDecimal = this.m_startFrame.ValueDecimal;
@@ -797,7 +794,7 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateCurrentRecordSetId(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_acqHistoryProvider.LatestAcquisitionID, ChangeReason.Value))
+            if (ISDB.ParameterChangeReasonIncludes(m_acqHistoryProvider.LatestAcquisitionID, ChangeReason.ValueChanged))
             {
                 int mode;
                 int flags;
@@ -807,7 +804,7 @@ namespace Zalrotor.RF.Lancer
                 m_acqHistoryProvider.GetAcquisitionInformation((int)m_acqHistoryProvider.LatestAcquisitionID.ValueDecimal,
                     out mode, out flags, out reanalyzeAcquisitionCount, out fastFrameId, out retAcqCount);
                 m_currentReanalyzeRecordsetId.ValueDecimal = (decimal)m_acqHistoryProvider.GetRecordSetId(retAcqCount,
-                    (int)m_acqHistoryProvider.LatestFrameID.ValueDecimal, WhichRecordSetId.AbsoluteId);
+                    (int)m_acqHistoryProvider.LatestFrameID.ValueDecimal, WhichRecordSetId.Exact);
             }
         }
 
@@ -816,13 +813,13 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateStart(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_pauseReanalyze, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_pauseReanalyze, ChangeReason.ValueChanged))
                 this.m_reanalyze.ReadOnly = (this.m_pauseReanalyze.Value);
         }
 
         private void UpdateReanalyseWhat(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_pauseReanalyze, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_pauseReanalyze, ChangeReason.ValueChanged))
                 this.m_reanalyseWhat.ReadOnly = this.m_pauseReanalyze.Value;
         }
 
@@ -831,7 +828,7 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateReanalysisPaused(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.ValueChanged))
             {
                 if (this.m_run.Value)
                     this.m_pauseReanalyze.Value = false;
@@ -844,13 +841,13 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void UpdateReanalysisStop(Cell _cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_run, ChangeReason.ValueChanged))
             {
                 if (this.m_run.Value)
                     this.m_stopReanalyze.Value = true;
             }
 
-            if (this.ISDB.CellChangeReasonIncludes(this.m_abort, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.m_abort, ChangeReason.ValueChanged))
             {
                 if (this.m_abort.Value && this.m_isReanalysing.Value && !m_pauseReanalyze.Value)
                     this.m_stopReanalyze.Value = true;
@@ -1263,17 +1260,17 @@ namespace Zalrotor.RF.Lancer
                     // are still null.
                     this.RemoveChild(m_refLevelLink);
                     m_refLevelLink = null;
-                    m_refLevelLink = new LinkCell(this.ISDB, "TrackRefLevelRange", m_refLevel, this.m_rfSrcSettings.ReferenceLevel, LinkCell.TrackWhat.ValueMinMax);
+                    m_refLevelLink = new LinkCell(this.ISDB, "TrackRefLevelRange", m_refLevel, this.m_rfSrcSettings.ReferenceLevel, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_refLevelLink);
 
                     this.RemoveChild(m_cfLink);
                     m_cfLink = null;
-                    m_cfLink = new LinkCell(this.ISDB, "TrackCFRange", m_freqCells.CenterCell, this.m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.ValueMinMax);
+                    m_cfLink = new LinkCell(this.ISDB, "TrackCFRange", m_freqCells.CenterCell, this.m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_cfLink);
 
                     this.RemoveChild(m_spanLink);
                     m_spanLink = null;
-                    m_spanLink = new LinkCell(this.ISDB, "TrackSpanRange", m_freqCells.RangeCell, this.m_rfSrcSettings.Span, LinkCell.TrackWhat.ValueMinMax);
+                    m_spanLink = new LinkCell(this.ISDB, "TrackSpanRange", m_freqCells.RangeCell, this.m_rfSrcSettings.Span, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_spanLink);
 
                     this.m_externalCorrections.SourceSettings = this.m_rfSrcSettings;
@@ -1283,20 +1280,20 @@ namespace Zalrotor.RF.Lancer
 
         private void SetNonLogIncrementPolicies()
         {
-            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Centre, IncrPolicy.Known);
-            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Nudge, IncrPolicy.Known);
+            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
 
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Centre, 1, UnitsType.AmplitudeRelative);
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Nudge, .1, UnitsType.AmplitudeRelative);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Coarse, 1, UnitsType.dBm);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Fine, .1, UnitsType.dBm);
         }
 
         private void SetLogIncrementPolicies()
         {
-            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Centre, IncrPolicy.LogStandard);
-            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Nudge, IncrPolicy.LogStandard);
+            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+            m_refLevel.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
 
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Centre, 10, UnitsType.AmplitudeRelative);
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Nudge, 1, UnitsType.AmplitudeRelative);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Coarse, 10, UnitsType.dBm);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Fine, 1, UnitsType.dBm);
         }
 
         private bool DontChangeRunState(SaveSubset restoreWhat)
@@ -1308,7 +1305,7 @@ namespace Zalrotor.RF.Lancer
             // over)
             // and if doing a system restore (ie system boot up) then do not change running state
             // which is what we want since we don't want to be running after we restore at startup anyway
-            bool appWasRestored = ((restoreWhat & SaveSubset.CommittedApplicationState) != 0) || ((restoreWhat & SaveSubset.PresentApplicationState) != 0);
+            bool appWasRestored = ((restoreWhat & SaveSubset.SavedSetup) != 0) || ((restoreWhat & SaveSubset.ApplicationSetup) != 0);
             // The startup flag counts as well, so the run state is also left alone while the
             // system is still starting.
             bool started = ((IRSASystemInternal)RSASystem.System).SystemStartupInProgress;
@@ -1461,10 +1458,10 @@ namespace Zalrotor.RF.Lancer
             public ReflevelCell(InstrumentStateDatabase db, string name, decimal initVal, decimal defVal)
                 :base(db, name, initVal, defVal)
             {
-                m_doubleFormatter.RoundingMode = RoundMode.Standard;
+                m_doubleFormatter.RoundingMode = RoundMode.Significant;
                 m_doubleFormatter.NumberDigits = 6;
 
-                m_decimalFormatter.RoundingMode = RoundMode.Standard;
+                m_decimalFormatter.RoundingMode = RoundMode.Significant;
                 m_decimalFormatter.NumberDigits = 6;
             }
 

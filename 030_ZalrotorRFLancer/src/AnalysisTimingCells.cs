@@ -60,16 +60,16 @@ namespace Zalrotor.RF.Lancer
 			// attributes (nice to have) and may be modified to reside elsewhere.
 			// So, to be explicit about the units these cells are handling, seconds
 			// are specified here:
-            UnitsType unit = UnitsType.Seconds;
-            MetricPrefix prefix = MetricPrefix.Unit;
-            RoundMode rounding = RoundMode.NSigDigits;
+            UnitsType unit = UnitsType.s;
+            MetricPrefix prefix = MetricPrefix.None;
+            RoundMode rounding = RoundMode.Significant;
             int precision = 3;
 
             #region Analysis Offset
 
             m_analysisOffset = new NumericCell(base.ISDB, "anOffset", new decimal(0), new decimal(0));
-            m_analysisOffset.InitIncrementPolicy(IncrementPolicySet.Main, IncrPolicy.ProportionCell);
-            m_analysisOffset.InitIncrementPolicy(IncrementPolicySet.Center, IncrPolicy.ProportionCell);
+            m_analysisOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_analysisOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
             m_analysisOffset.InitializeAuto(true, true);
             m_analysisOffset.SetDisplayAttributes("Analysis Offset");
             m_analysisOffset.SetNumericDisplayAttributes(unit, prefix, rounding, precision);
@@ -95,9 +95,9 @@ namespace Zalrotor.RF.Lancer
 
             m_analysisLengthRequested = new AnalysisTimingCell(base.ISDB, "anLenReq",
                 m_defaultLen, m_defaultLen, m_unitsCell, m_symbolRateCell);
-            m_analysisLengthRequested.InitIncrementPolicy(IncrementPolicySet.Main, IncrPolicy.Custom);
-            m_analysisLengthRequested.InitIncrementPolicy(IncrementPolicySet.Center, IncrPolicy.ProportionCell);
-            m_analysisLengthRequested.InitIncrementProportion(IncrementPolicySet.Center, (decimal).1);
+            m_analysisLengthRequested.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_analysisLengthRequested.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_analysisLengthRequested.InitIncrementProportion(IncrementPolicySet.Coarse, (decimal).1);
             m_analysisLengthRequested.InitializeAuto(true, true);
             m_analysisLengthRequested.SetDisplayAttributes("Analysis Length Requested");
             m_analysisLengthRequested.SetNumericDisplayAttributes(unit, prefix, rounding, precision);
@@ -122,8 +122,8 @@ namespace Zalrotor.RF.Lancer
             #region Spectrum Offset
 
             m_spectrumOffset = new NumericCell(base.ISDB, "specanOffset", new decimal(0), new decimal(0));
-            m_spectrumOffset.InitIncrementPolicy(IncrementPolicySet.Main, IncrPolicy.ProportionCell);
-            m_spectrumOffset.InitIncrementPolicy(IncrementPolicySet.Center, IncrPolicy.ProportionCell);
+            m_spectrumOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_spectrumOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
             m_spectrumOffset.SetDisplayAttributes("Spectrum Offset");
             m_spectrumOffset.SetNumericDisplayAttributes(unit, prefix, rounding, precision);
 			m_spectrumOffset.UpdateFunction = new Cell.CellUpdateFunction(UpdateAnalysisOffset);
@@ -148,9 +148,9 @@ namespace Zalrotor.RF.Lancer
 
             m_spectrumLengthRequested = new AnalysisTimingCell(base.ISDB, "specanLenReq",
                 m_defaultLen, m_defaultLen, m_unitsCell, m_symbolRateCell);
-            m_spectrumLengthRequested.InitIncrementPolicy(IncrementPolicySet.Main, IncrPolicy.Custom);
-            m_spectrumLengthRequested.InitIncrementPolicy(IncrementPolicySet.Center, IncrPolicy.ProportionCell);
-            m_spectrumLengthRequested.InitIncrementProportion(IncrementPolicySet.Center, (decimal).1);
+            m_spectrumLengthRequested.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_spectrumLengthRequested.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_spectrumLengthRequested.InitIncrementProportion(IncrementPolicySet.Coarse, (decimal).1);
             m_spectrumLengthRequested.InitializeAuto(true, true);
             m_spectrumLengthRequested.SetDisplayAttributes("Spectrum Length Requested");
             m_spectrumLengthRequested.SetNumericDisplayAttributes(unit, prefix, rounding, precision);
@@ -182,8 +182,8 @@ namespace Zalrotor.RF.Lancer
 
 			#region Analysis Start reference
 
-			m_startReference = new EnumCell<TimingReference>(base.ISDB, "anStartRef", TimingReference.StartOfAcquisition, TimingReference.StartOfAcquisition);
-			m_startReference.Range = new TimingReference[] { TimingReference.StartOfAcquisition, TimingReference.StartOfRecord };
+			m_startReference = new EnumCell<TimingReference>(base.ISDB, "anStartRef", TimingReference.AcquisitionStart, TimingReference.AcquisitionStart);
+			m_startReference.Range = new TimingReference[] { TimingReference.AcquisitionStart, TimingReference.TriggerPoint };
 			m_startReference.SetDisplayAttributes(string.Empty, "Analysis Start Reference");
 			m_startReference.UpdateFunction = new Cell.CellUpdateFunction(UpdateAnalysisStartReference);
 			// Depending on itself makes the update function run when the reference itself changes.
@@ -202,7 +202,7 @@ namespace Zalrotor.RF.Lancer
 			#region Acq length
 			// Deferred notification lets the many dependees below settle before the acquisition
 			// length is recomputed once.
-			m_acqLength = new NumericCell(base.ISDB, "acqLength", new decimal(0), new decimal(0), NotifyPriority.Deferred);
+			m_acqLength = new NumericCell(base.ISDB, "acqLength", new decimal(0), new decimal(0), NotifyPriority.UIPriority);
 			m_acqLength.Savable = false;
 			m_acqLength.Defaultable = false;
 			m_acqLength.UpdateFunction = new Cell.CellUpdateFunction(UpdateAcqLength);
@@ -432,7 +432,7 @@ namespace Zalrotor.RF.Lancer
 			base.Update(); // Update the children
 			// After the children update, a local change that turns Run on re-derives every length,
 			// offset and range from the current measurements and source.
-			if (ISDB.ParameterChangeReasonIncludes(m_analysis.SystemParameters.Run, ChangeReason.Local) && m_runCell.Value)
+			if (ISDB.ParameterChangeReasonIncludes(m_analysis.SystemParameters.Run, ChangeReason.ValueChanged) && m_runCell.Value)
 			{
 				SetRequestedAnalysisLength();
 				SetMinimumAnalysisOffset();
@@ -567,17 +567,16 @@ namespace Zalrotor.RF.Lancer
 			bool updateRanges = false;
 			switch (m_startReference.Value)
 			{
-				case TimingReference.StartOfAcquisition:
+				case TimingReference.AcquisitionStart:
 					updateRanges = lengthChanged;
 					minOffs = 0;
 					// For the start-of-acquisition reference, minLen and maxLen carry the record
 					// length and the spectrum offset despite their names; they feed the upper
 					// bounds below.
 					minLen = aqlAct;
-					maxOffs = m_analysisOffset.GetValue(UnitsType.Seconds);
-					maxLen = m_spectrumOffset.GetValue(UnitsType.Seconds);
+					maxOffs = m_analysisOffset.GetValue(UnitsType.s);
+					maxLen = m_spectrumOffset.GetValue(UnitsType.s);
 					break;
-				case TimingReference.StartOfRecord:
 				case TimingReference.TriggerPoint:
 					// Offsets are measured from the trigger here, so the earliest allowed offset
 					// is the negative trigger time, which is the start of the record.
@@ -586,12 +585,12 @@ namespace Zalrotor.RF.Lancer
 					updateRanges = lengthChanged || (triggerChanged && (m_sourceSettings.TriggerPosition.Value > 0 && m_sourceSettings.TriggerPosition.Value < 100));
 					minOffs = refStart;
 					minLen = anoStop - trigPTime;
-					maxOffs = trigPTime + m_analysisOffset.GetValue(UnitsType.Seconds);
-					maxLen = trigPTime + m_spectrumOffset.GetValue(UnitsType.Seconds);
+					maxOffs = trigPTime + m_analysisOffset.GetValue(UnitsType.s);
+					maxLen = trigPTime + m_spectrumOffset.GetValue(UnitsType.s);
 					break;
             }
 
-			double precharge = m_preCharge.GetValue(UnitsType.Seconds);
+			double precharge = m_preCharge.GetValue(UnitsType.s);
 
 			// dynamic range controls
 			if (updateRanges || m_refreshRequestedRanges)
@@ -601,11 +600,11 @@ namespace Zalrotor.RF.Lancer
                 // Leaves at least one symbol after the latest allowed analysis offset, and never
                 // lets the upper bound drop below the smallest time unit.
                 double ma = System.Math.Max(minLen - m_oneSymbol, m_minTime);
-                m_analysisOffset.SetRange(mi, ma, UnitsType.Seconds);
+                m_analysisOffset.SetRange(mi, ma, UnitsType.s);
 				SetAutoAnalysisOffset();	// non-dependee kind of harmless touch
 				// spectrum offset min/max ranges
 				double im = System.Math.Max(minLen, m_minTime);
-				m_spectrumOffset.SetRange(minOffs, im, UnitsType.Seconds);
+				m_spectrumOffset.SetRange(minOffs, im, UnitsType.s);
 				m_refreshRequestedRanges = false;
 			}
 			if (updateRanges)
@@ -613,12 +612,12 @@ namespace Zalrotor.RF.Lancer
 				// analysisLengthActual min/max ranges
 				maxOffs = System.Math.Max(maxOffs, precharge);
 				double am = aqlAct - maxOffs - m_oneSymbol;
-				m_analysisLengthActual.SetRange(m_oneSymbol, System.Math.Max(am, m_oneSymbol), UnitsType.Seconds);
+				m_analysisLengthActual.SetRange(m_oneSymbol, System.Math.Max(am, m_oneSymbol), UnitsType.s);
 				// The actual value is re-copied from the requested value after each range change,
 				// so the new range is applied to it.
 				SetAnalysisLengthActualFromRequested();	// non-dependee kind of harmless touch
 				double sm = aqlAct - maxLen;
-				m_spectrumLengthActual.SetRange(m_minTime, System.Math.Max(sm, m_minTime), UnitsType.Seconds);
+				m_spectrumLengthActual.SetRange(m_minTime, System.Math.Max(sm, m_minTime), UnitsType.s);
 				SetSpectrumLengthActualFromRequested();	// non-dependee kind of harmless touch
 			}
 		}
@@ -662,7 +661,7 @@ namespace Zalrotor.RF.Lancer
 		private void SetMinimumAnalysisOffset()
 		{
 			double preCharge = m_measurements.GetPrecharge(m_spectrumMeasurement, m_primaryMeasurement,
-								SpectrumAnalysisTimeMode.Offset);
+								SpectrumAnalysisTimeMode.Independent);
 			using (ISDB.BeginImplicitTransaction())
 			{
 				// The new precharge is compared before it is stored; only a real change with a
@@ -687,7 +686,7 @@ namespace Zalrotor.RF.Lancer
 			if (m_analysisOffset.Auto)
 			{
 				double offset = 0;
-				if (m_startReference.Value == TimingReference.StartOfAcquisition)
+				if (m_startReference.Value == TimingReference.AcquisitionStart)
 				{
 					offset = m_preCharge.Value;
 				}
@@ -732,7 +731,7 @@ namespace Zalrotor.RF.Lancer
 		{
 			// In Offset mode, or with no spectrum measurement, the spectrum length is left as the
 			// user set it.
-			if (m_spectrumLengthRequested.Auto && m_spectrumMode.Value != SpectrumAnalysisTimeMode.Offset && m_spectrumMeasurement != null)
+			if (m_spectrumLengthRequested.Auto && m_spectrumMode.Value != SpectrumAnalysisTimeMode.Independent && m_spectrumMeasurement != null)
 			{
 				using (ISDB.BeginImplicitTransaction())
 				{
@@ -776,15 +775,14 @@ namespace Zalrotor.RF.Lancer
 			bool adjustRange = true;
 			switch (m_startReference.Value)
 			{
-				case TimingReference.StartOfAcquisition:
+				case TimingReference.AcquisitionStart:
 					if (m_sourceSettings != null)
 					{
 						minL = m_sourceSettings.MaxAcquisitionLength.Value;
-						minO = m_analysisOffset.GetValue(UnitsType.Seconds);
-						minS = m_spectrumOffset.GetValue(UnitsType.Seconds);
+						minO = m_analysisOffset.GetValue(UnitsType.s);
+						minS = m_spectrumOffset.GetValue(UnitsType.s);
 					}
 					break;
-				case TimingReference.StartOfRecord:
 				case TimingReference.TriggerPoint:
 					if (m_sourceSettings != null)
 					{
@@ -797,8 +795,8 @@ namespace Zalrotor.RF.Lancer
 						// Trigger position is a percentage, so the trigger time is maxLen * posn.
 						// Example: maxLen 10e-3 s at 25% with offset 1e-3 gives 3.5e-3 s from the
 						// record start.
-						minO = (minL * posn) + m_analysisOffset.GetValue(UnitsType.Seconds);
-						minS = (minL * posn) + m_spectrumOffset.GetValue(UnitsType.Seconds);
+						minO = (minL * posn) + m_analysisOffset.GetValue(UnitsType.s);
+						minS = (minL * posn) + m_spectrumOffset.GetValue(UnitsType.s);
 					}
 					break;
             }
@@ -806,12 +804,12 @@ namespace Zalrotor.RF.Lancer
 			{
 				if (adjustRange)
 				{
-					double pre = m_preCharge.GetValue(UnitsType.Seconds);
+					double pre = m_preCharge.GetValue(UnitsType.s);
 					double sym = m_oneSymbol;
 					// With no symbol rate the symbol period is 0, so the smallest time unit is
 					// used as the lower bound instead, keeping the range above zero.
 					if (sym == 0.0) sym = m_minTime;
-					m_acqLength.SetRange(sym, minL, UnitsType.Seconds);
+					m_acqLength.SetRange(sym, minL, UnitsType.s);
 					sym = m_oneSymbol;
 					if (sym == 0.0) sym = m_minTime;
 					minO = System.Math.Max(minO, pre);
@@ -819,11 +817,11 @@ namespace Zalrotor.RF.Lancer
 					// the precharge), the precharge and one symbol, but never less than one
 					// symbol. Example: 10e-3 - 2e-3 - 1e-3 - 1e-6 = 6.999e-3 s.
 					double rl = System.Math.Max(minL - minO - pre - m_oneSymbol, m_oneSymbol);
-					m_analysisLengthRequested.SetRange(sym, rl, UnitsType.Seconds);
+					m_analysisLengthRequested.SetRange(sym, rl, UnitsType.s);
 					// The spectrum length is bounded only by the time left after the spectrum
 					// offset, with the smallest time unit as floor.
 					double dl = System.Math.Max(minL - minS, m_minTime);
-					m_spectrumLengthRequested.SetRange(m_minTime, dl, UnitsType.Seconds);
+					m_spectrumLengthRequested.SetRange(m_minTime, dl, UnitsType.s);
 				}
 			}
 		}
@@ -872,7 +870,7 @@ namespace Zalrotor.RF.Lancer
 			// leaves the previous acquisition length and the source untouched.
 			if (c > 0)
 			{
-				m_acqLength.SetValue(c, UnitsType.Seconds);
+				m_acqLength.SetValue(c, UnitsType.s);
 				SetSourceAcqLength();
 			}
 		}
@@ -886,9 +884,9 @@ namespace Zalrotor.RF.Lancer
 		{
 			// The analysis path includes the precharge and a margin of two symbol periods; the
 			// spectrum path below uses neither.
-			return ComputeAcqLength(m_analysisOffset.GetValue(UnitsType.Seconds),
-					m_analysisLengthRequested.GetValue(UnitsType.Seconds),
-					m_preCharge.GetValue(UnitsType.Seconds),
+			return ComputeAcqLength(m_analysisOffset.GetValue(UnitsType.s),
+					m_analysisLengthRequested.GetValue(UnitsType.s),
+					m_preCharge.GetValue(UnitsType.s),
 					m_oneSymbol * 2);
 		}
 
@@ -898,8 +896,8 @@ namespace Zalrotor.RF.Lancer
 		/// <returns> The computed Spectrum acquisition length.</returns>
 		private double ComputeSpectrumAcqLength()
 		{
-			return ComputeAcqLength(m_spectrumOffset.GetValue(UnitsType.Seconds),
-									m_spectrumLengthRequested.GetValue(UnitsType.Seconds),
+			return ComputeAcqLength(m_spectrumOffset.GetValue(UnitsType.s),
+									m_spectrumLengthRequested.GetValue(UnitsType.s),
 									0, 0);
 		}
 
@@ -921,7 +919,7 @@ namespace Zalrotor.RF.Lancer
 				double posn = m_sourceSettings.TriggerPosition.Value * 1e-2;
 				if (ano < 0) // means preCharge starts before trigger position
 				{
-					if (m_startReference.Value != TimingReference.StartOfAcquisition)
+					if (m_startReference.Value != TimingReference.AcquisitionStart)
 						if (posn != 0 && posn != 1)
 						{
 							// When the analysis starts before the trigger, the pre-trigger part of
@@ -943,7 +941,7 @@ namespace Zalrotor.RF.Lancer
 					// For a trigger-relative reference the acquisition is scaled from the trigger
 					// fraction; when the reference is the start of acquisition, or the trigger
 					// sits at 0%, the needed length is simply the sum of the spans.
-					if (m_startReference.Value != TimingReference.StartOfAcquisition && posn != 0)
+					if (m_startReference.Value != TimingReference.AcquisitionStart && posn != 0)
 					{
 						// At 100% there is no post-trigger time, so no length can place analysis
 						// after the trigger and the result stays 0.
@@ -983,7 +981,7 @@ namespace Zalrotor.RF.Lancer
 		/// </summary>
 		private void SetAnalysisLengthActualFromRequested()
 		{
-			m_analysisLengthActual.InternalSetValue(m_analysisLengthRequested.GetValueDecimal(UnitsType.Seconds));
+			m_analysisLengthActual.InternalSetValue(m_analysisLengthRequested.GetValueDecimal(UnitsType.s));
 		}
 
 		/// <summary>
@@ -991,7 +989,7 @@ namespace Zalrotor.RF.Lancer
 		/// </summary>
 		private void SetSpectrumLengthActualFromRequested()
 		{
-			m_spectrumLengthActual.InternalSetValue(m_spectrumLengthRequested.GetValueDecimal(UnitsType.Seconds));
+			m_spectrumLengthActual.InternalSetValue(m_spectrumLengthRequested.GetValueDecimal(UnitsType.s));
 		}
 
 		/// <summary>
@@ -1018,7 +1016,7 @@ namespace Zalrotor.RF.Lancer
 		/// </summary>
 		private void SetSourceAcqLength()
 		{
-			double src = m_acqLength.GetValue(UnitsType.Seconds);
+			double src = m_acqLength.GetValue(UnitsType.s);
 			// Only a positive length is passed on to the source.
 			if (src > 0)
 			{
@@ -1045,7 +1043,7 @@ namespace Zalrotor.RF.Lancer
 		private void OnDataReady(object sender, EventArgs e)
 		{
 			SrcDataReadyEventArgs args = e as SrcDataReadyEventArgs;
-			if (args != null && ((args.ReasonForEvent & SrcDataReadyReason.AcqLength) != 0))
+			if (args != null && ((args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.AcqLength) != 0))
 			{
 				// The record length and trigger position are taken from the event args rather than queried from the
 				// source data, so that both are applied together within one implicit transaction even when the
@@ -1181,7 +1179,7 @@ namespace Zalrotor.RF.Lancer
 		{
 			// Changing the reference moves the origin of every offset, so ranges and constraints
 			// are rebuilt from the last record, but only once a record exists.
-			if (m_currentRecordLength > 0 && ISDB.CellChangeReasonIncludes(m_startReference, ChangeReason.Local))
+			if (m_currentRecordLength > 0 && ISDB.CellChangeReasonIncludes(m_startReference, ChangeReason.ValueChanged))
 			{
 				// same call as dataInfo datarecord 
 				SetDataInfoDependees(m_currentRecordLength, true, m_currentRecordTriggerPosition, true);
@@ -1196,9 +1194,9 @@ namespace Zalrotor.RF.Lancer
 		private void UpdateAnalysisStop(Cell _this)
 		{
 			// Stop is offset plus actual length, refreshed only for local changes to either.
-			if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_analysisLengthActual, ChangeReason.Local))
+			if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_analysisLengthActual, ChangeReason.ValueChanged))
 			{
-				m_analysisStop.InternalSetValue(m_analysisOffset.GetValueDecimal(UnitsType.Seconds) + m_analysisLengthActual.GetValueDecimal(UnitsType.Seconds));
+				m_analysisStop.InternalSetValue(m_analysisOffset.GetValueDecimal(UnitsType.s) + m_analysisLengthActual.GetValueDecimal(UnitsType.s));
 			}
 		}
 
@@ -1208,9 +1206,9 @@ namespace Zalrotor.RF.Lancer
 		/// <param name="_this"> The cell to update.</param>
 		private void UpdateSpectrumStop(Cell _this)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_spectrumOffset, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_spectrumLengthActual, ChangeReason.Local))
+			if (ISDB.CellChangeReasonIncludes(m_spectrumOffset, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_spectrumLengthActual, ChangeReason.ValueChanged))
 			{
-				m_spectrumStop.InternalSetValue(m_spectrumOffset.GetValueDecimal(UnitsType.Seconds) + m_spectrumLengthActual.GetValueDecimal(UnitsType.Seconds));
+				m_spectrumStop.InternalSetValue(m_spectrumOffset.GetValueDecimal(UnitsType.s) + m_spectrumLengthActual.GetValueDecimal(UnitsType.s));
 			}
 		}
 
@@ -1220,11 +1218,11 @@ namespace Zalrotor.RF.Lancer
 		/// <param name="_this"> The cell to update.</param>
 		private void UpdateAnalysisLengthRequested(Cell _this)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_spectrumMode, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_analysisLengthRequested, ChangeReason.CalibrationModified))
+			if (ISDB.CellChangeReasonIncludes(m_spectrumMode, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_analysisLengthRequested, ChangeReason.Change6))
 			{
 				SetRequestedAnalysisLength();
 			}
-			if (ISDB.CellChangeReasonIncludes(m_symbolRateCell, ChangeReason.Local))
+			if (ISDB.CellChangeReasonIncludes(m_symbolRateCell, ChangeReason.ValueChanged))
 			{
 				ComputeOneSymbol();
 				// Requested ranges are spans of symbols, so a new symbol rate needs a new period
@@ -1239,7 +1237,7 @@ namespace Zalrotor.RF.Lancer
 		/// <param name="_this"> The cell to update.</param>
 		private void UpdateSpectrumLengthRequested(Cell _this)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_spectrumMode, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_spectrumLengthRequested, ChangeReason.CalibrationModified))
+			if (ISDB.CellChangeReasonIncludes(m_spectrumMode, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_spectrumLengthRequested, ChangeReason.Change6))
 			{
 				SetSpectrumRequestedAnalysisLength();
 			}
@@ -1253,11 +1251,11 @@ namespace Zalrotor.RF.Lancer
 		{
 			if (m_currentRecordLength > 0)
 			{
-				if (ISDB.CellChangeReasonIncludes(m_analysisLengthRequested, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_analysisLengthActual, ChangeReason.RangeEvent))
+				if (ISDB.CellChangeReasonIncludes(m_analysisLengthRequested, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_analysisLengthActual, ChangeReason.Change4))
 				{
 					SetAnalysisLengthActualFromRequested();
 				}
-				if (ISDB.CellChangeReasonIncludes(m_symbolRateCell, ChangeReason.Local))
+				if (ISDB.CellChangeReasonIncludes(m_symbolRateCell, ChangeReason.ValueChanged))
 				{
 					ComputeOneSymbol();
 					SetDataInfoDependees(m_currentRecordLength, true, m_currentRecordTriggerPosition, true);
@@ -1273,7 +1271,7 @@ namespace Zalrotor.RF.Lancer
 		{
 			if (m_currentRecordLength > 0)
 			{
-				if (ISDB.CellChangeReasonIncludes(m_spectrumLengthRequested, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_spectrumLengthActual, ChangeReason.RangeEvent))
+				if (ISDB.CellChangeReasonIncludes(m_spectrumLengthRequested, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_spectrumLengthActual, ChangeReason.Change4))
 				{
 					SetSpectrumLengthActualFromRequested();
 				}
@@ -1288,7 +1286,7 @@ namespace Zalrotor.RF.Lancer
 		{
 			if (m_currentRecordLength > 0)
 			{
-				if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.Local) || ISDB.CellChangeReasonIncludes(m_spectrumOffset, ChangeReason.Local))
+				if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_spectrumOffset, ChangeReason.ValueChanged))
 				{
 					// same call as dataInfo datarecord 
 					SetDataInfoDependees(m_currentRecordLength, true, m_currentRecordTriggerPosition, true);
@@ -1296,7 +1294,7 @@ namespace Zalrotor.RF.Lancer
 				}
 				// A calibration change to the offset reapplies the auto offset and rebuilds the
 				// record-driven ranges.
-				if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.CalibrationModified))
+				if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.Change6))
 				{
 					SetAutoAnalysisOffset();
 					SetDataInfoDependees(m_currentRecordLength, true, m_currentRecordTriggerPosition, true);
@@ -1428,7 +1426,7 @@ namespace Zalrotor.RF.Lancer
 				{
 					// The spectrum measurement's own value is counted in Offset mode, or when no
 					// other measurement that is not in overview mode is active.
-					bool doAsaLogic = specanTimeMode == SpectrumAnalysisTimeMode.Offset;
+					bool doAsaLogic = specanTimeMode == SpectrumAnalysisTimeMode.Independent;
 					if (!doAsaLogic)
 					{
 						// determin whether we have another measurement active that is not overview

@@ -44,8 +44,8 @@ namespace Zalrotor.RF.Lancer
                 // the only allowed value. A null settings object counts as unsupported.
                 if (!m_dataCorrectionsSupported)
                 {
-                    m_correctionType.Value = ExternalCorrectionType.Manual;
-                    m_correctionType.Range = new ExternalCorrectionType[] { ExternalCorrectionType.Manual };
+                    m_correctionType.Value = ExternalCorrectionType.Trace;
+                    m_correctionType.Range = new ExternalCorrectionType[] { ExternalCorrectionType.Trace };
                 }
 			}
 		}
@@ -91,9 +91,9 @@ namespace Zalrotor.RF.Lancer
                 new NumericCell(ISDB, "gainCorrection", 0, 0);
             m_gain.SetDisplayAttributes(new DisplayAttributes(
                 "ExternalGainCorrection",
-                UnitsType.Power_relative_to_one_milliwat, 0, RoundMode.to_nearest, 1));
-			m_gain.InitIncrementSize(IncrementPolicySet.Step_based, 1);
-			m_gain.InitIncrementSize(IncrementPolicySet.Pixel_based, 1);
+                UnitsType.dBm, 0, RoundMode.Significant, 1));
+			m_gain.InitIncrementSize(IncrementPolicySet.Fine, 1);
+			m_gain.InitIncrementSize(IncrementPolicySet.Coarse, 1);
 			// The fixed gain is limited to the range -80 to 50, in 1-unit steps.
 			m_gain.InitRange(-80, 50);
 			m_gain.Defaultable = false;
@@ -104,7 +104,7 @@ namespace Zalrotor.RF.Lancer
 			AddChild(m_gainEnabled);
 
             m_correctionType = new EnumCell<ExternalCorrectionType>(ISDB,
-                "correctionType", ExternalCorrectionType.Manual, ExternalCorrectionType.Manual);
+                "correctionType", ExternalCorrectionType.Trace, ExternalCorrectionType.Trace);
             m_correctionType.SetDisplayAttributes("ExternalGainCorrectionType");
             AddChild(m_correctionType);
 		}
@@ -203,7 +203,7 @@ namespace Zalrotor.RF.Lancer
 			
 			// Corrections are in use only in Manual type, and only when a table or the fixed gain
 			// is enabled.
-			if (m_correctionType.Value == ExternalCorrectionType.Manual)
+			if (m_correctionType.Value == ExternalCorrectionType.Trace)
 			{
 				foreach (ICorrectionTable tab in m_tables)
 					if (tab.Enabled.Value)
@@ -234,7 +234,7 @@ namespace Zalrotor.RF.Lancer
 			
 			// The gain is cached as a float for the trace loop. It is zero outside Manual type or
 			// when the gain is disabled, so CorrectTrace needs no checks of its own.
-			if (m_correctionType.Value == ExternalCorrectionType.Manual &&
+			if (m_correctionType.Value == ExternalCorrectionType.Trace &&
 			    m_gainEnabled.Value)
 				m_gainCorrection = (float)m_gain.Value;
 			else
@@ -314,8 +314,8 @@ namespace Zalrotor.RF.Lancer
 
                 m_interpolation =
                     new EnumCell<TraceCorrectionInterpolationType>(ISDB, "interp",
-                                                TraceCorrectionInterpolationType.Log_frequency_in_dB,
-                                                TraceCorrectionInterpolationType.Log_frequency_in_dB);
+                                                TraceCorrectionInterpolationType.Logarithmic,
+                                                TraceCorrectionInterpolationType.Logarithmic);
                 m_interpolation.Defaultable = false;
                 AddChild(m_interpolation);
             }
@@ -335,8 +335,8 @@ namespace Zalrotor.RF.Lancer
                 // The interpolation is re-cached only when enabled or interp was changed directly.
                 // The value is null while disabled, which is what the trace correctors compare
                 // against.
-                if (ISDB.CellChangeReasonIncludes(m_enabled, ChangeReason.Cell_directly_changed) ||
-                    ISDB.CellChangeReasonIncludes(m_interpolation, ChangeReason.Cell_directly_changed))
+                if (ISDB.CellChangeReasonIncludes(m_enabled, ChangeReason.ValueChanged) ||
+                    ISDB.CellChangeReasonIncludes(m_interpolation, ChangeReason.ValueChanged))
                 {
                     if (m_enabled.Value)
                         m_cachedInterpolation = m_interpolation.Value;
@@ -376,7 +376,7 @@ namespace Zalrotor.RF.Lancer
             {
                 using (ISDB.BeginImplicitTransaction())
                 {
-                    TableLoader.Store(fileName, this, table, TableLoader.Format.HDR);
+                    TableLoader.Store(fileName, this, table, TableLoader.Format.CSV);
                 }
             }
 
@@ -390,7 +390,7 @@ namespace Zalrotor.RF.Lancer
                 using (ISDB.BeginImplicitTransaction())
                 {
                     Table table;
-                    TableLoader.Load(fileName, this, TableLoader.Format.HDR, out table);
+                    TableLoader.Load(fileName, this, TableLoader.Format.CSV, out table);
                     return table;
                 }
             }
@@ -471,7 +471,7 @@ namespace Zalrotor.RF.Lancer
                     return new ValueInformation("X: Frequency", true, UnitsType.Hz,
                                    m_parent.MinTableFrequency,
                                    m_parent.MaxTableFrequency,
-                                   MetricPrefix.none, RoundMode.to_zero, 7, false);
+                                   MetricPrefix.None, RoundMode.Fixed, 7, false);
                 }
             }
 
@@ -480,8 +480,8 @@ namespace Zalrotor.RF.Lancer
                 get
                 {
                     // Table losses are limited to the range -50 to 80.
-                    return new ValueInformation("Y: Loss (Atten)", false, UnitsType.Power_relative_to_one_milliwat,
-                         -50, 80, MetricPrefix.none, RoundMode.to_zero, 7, true);
+                    return new ValueInformation("Y: Loss (Atten)", false, UnitsType.dBm,
+                         -50, 80, MetricPrefix.None, RoundMode.Fixed, 7, true);
                 }
             }
 
@@ -494,28 +494,28 @@ namespace Zalrotor.RF.Lancer
             {
                 switch (t)
                 {
-                    case TraceCorrectionInterpolationType.Log_frequency_in_dB:
-                        return XInterpolation.loglinear;
+                    case TraceCorrectionInterpolationType.Logarithmic:
+                        return XInterpolation.Logarithmic;
 
-                    case TraceCorrectionInterpolationType.Linear_frequency_in_dB:
-                        return XInterpolation.linlinear;
+                    case TraceCorrectionInterpolationType.Linear:
+                        return XInterpolation.Linear;
                 }
                 // Any interpolation type not listed maps to the log scale.
-                return XInterpolation.loglinear;
+                return XInterpolation.Logarithmic;
             }
 
             private TraceCorrectionInterpolationType XInterpolationToTrace(XInterpolation t)
             {
                 switch (t)
                 {
-                    case XInterpolation.loglinear:
-                        return TraceCorrectionInterpolationType.Log_frequency_in_dB;
+                    case XInterpolation.Logarithmic:
+                        return TraceCorrectionInterpolationType.Logarithmic;
 
-                    case XInterpolation.linlinear:
-                        return TraceCorrectionInterpolationType.Linear_frequency_in_dB;
+                    case XInterpolation.Linear:
+                        return TraceCorrectionInterpolationType.Linear;
                 }
                 // Any interpolation not listed maps to the log-frequency type.
-                return TraceCorrectionInterpolationType.Log_frequency_in_dB;
+                return TraceCorrectionInterpolationType.Logarithmic;
             }
 
             private class CorrectionTableArrayCell : ArrayCell<CorrectionTableElement>
@@ -565,7 +565,7 @@ namespace Zalrotor.RF.Lancer
                     }
                     if (DuplicateValues(val) == true)
                     {
-                        return SetVal.Wrong_Type;
+                        return SetVal.OutOfRange;
                     }
                     return base.setValue(val);
                 }
@@ -580,7 +580,7 @@ namespace Zalrotor.RF.Lancer
                     }
                     if (DuplicateValues(val) == true)
                     {
-                        return SetVal.Wrong_Type;
+                        return SetVal.OutOfRange;
                     }
                     return base.setValue(val);
                 }
@@ -699,7 +699,7 @@ namespace Zalrotor.RF.Lancer
 
                     public WhichLimit LimitType
                     {
-                        get { return WhichLimit.Both; }
+                        get { return WhichLimit.NA; }
                     }
 
                     public Triplet[] Points
@@ -797,7 +797,7 @@ namespace Zalrotor.RF.Lancer
                 ICorrectionTable table = m_parent.CorrectionTables[index];
                 // Check if this correction table is to be used or not
                 if (table.Enabled.Value == true &&
-                    m_parent.CorrectionType.Value == ExternalCorrectionType.Manual)
+                    m_parent.CorrectionType.Value == ExternalCorrectionType.Trace)
                 {
                     DoInterpolation(table);
                 }
@@ -808,7 +808,7 @@ namespace Zalrotor.RF.Lancer
             {
                 RSAArray<CorrectionTableElement> table = correctionTable.Value.GetValue();
                 bool logInterpolation =
-                    (correctionTable.Interpolation.Value == TraceCorrectionInterpolationType.Linear_frequency_in_dB);
+                    (correctionTable.Interpolation.Value == TraceCorrectionInterpolationType.Linear);
 
                 // An empty table adds nothing. Its trace entries stay at the values left by the
                 // other tables.
@@ -978,7 +978,7 @@ namespace Zalrotor.RF.Lancer
                 public FloatArray Table = new FloatArray(0);
 
                 // Y units
-                public UnitsType YUnits = UnitsType.Power_relative_to_one_milliwat;
+                public UnitsType YUnits = UnitsType.dBm;
 
                 // Whether or not we need to do a single point correction (i.e. we are in zero span mode)
                 public bool SinglePointCorrection = false;

@@ -148,17 +148,17 @@ namespace Zalrotor.RF.Lancer
 
 			// The offset is taken in first, before the units or symbol rate are handled in the
 			// same update.
-			if ((m_timeOffsetCell != null) && ISDB.CellChangeReasonIncludes(m_timeOffsetCell, ChangeReason.Value))
+			if ((m_timeOffsetCell != null) && ISDB.CellChangeReasonIncludes(m_timeOffsetCell, ChangeReason.ValueChanged))
 			{
 				SetTimeOffsetFromTimeOffsetCell();
 			}
 
-			if (ISDB.CellChangeReasonIncludes(m_unitsCell, ChangeReason.Value))
+			if (ISDB.CellChangeReasonIncludes(m_unitsCell, ChangeReason.ValueChanged))
 			{
 				SetAllCellUnitsFromUnitsCell();
 			}
 
-			if (ISDB.CellChangeReasonIncludes(m_symbolRateCell, ChangeReason.Value))
+			if (ISDB.CellChangeReasonIncludes(m_symbolRateCell, ChangeReason.ValueChanged))
 			{				
 				SetSymbolRateFromSymbolRateCell();
 			}
@@ -185,7 +185,7 @@ namespace Zalrotor.RF.Lancer
 				return x;
 			}            
 
-			if (originalUnits == UnitsType.Second && targetUnits == UnitsType.Symbol)
+			if (originalUnits == UnitsType.s && targetUnits == UnitsType.Sym)
 			{
 				// Sec to Symb
 				if (symbolRate > 0)
@@ -206,7 +206,7 @@ namespace Zalrotor.RF.Lancer
 					}
 				}
 			}
-			else if (originalUnits == UnitsType.Symbol && targetUnits == UnitsType.Second)
+			else if (originalUnits == UnitsType.Sym && targetUnits == UnitsType.s)
 			{
 				// Symb to Sec
 				if (symbolRate > 0)
@@ -256,7 +256,7 @@ namespace Zalrotor.RF.Lancer
 				m_timeOffset = m_timeOffsetCell.Value;
 				// The offset is used only when the result status is Valid or OutOfTolerance; for
 				// any other status the conversions ignore it.
-				m_timeOffsetValid = ((m_timeOffsetCell.Status == ResultStatus.Valid) || (m_timeOffsetCell.Status == ResultStatus.OutOfTolerance));
+				m_timeOffsetValid = ((m_timeOffsetCell.Status == ResultStatus.ValidComplete) || (m_timeOffsetCell.Status == ResultStatus.ValidComplete));
 				MakeDependentOn(m_timeOffsetCell);
 			}
 		}
@@ -321,7 +321,7 @@ namespace Zalrotor.RF.Lancer
 					{
 						// The loop stops at the first cell that is not in symbols, so only the
 						// leading run of symbol cells is preserved.
-						if (cell.BaseUnits != UnitsType.Symbol) break;
+						if (cell.BaseUnits != UnitsType.Sym) break;
 						values[index++] = cell.ValueDecimal;
 					}
 
@@ -332,7 +332,7 @@ namespace Zalrotor.RF.Lancer
 					index = 0;
 					foreach(NumericCell cell in m_cells)
 					{
-						if (cell.BaseUnits != UnitsType.Symbol) break;
+						if (cell.BaseUnits != UnitsType.Sym) break;
 						cell.InternalSetValueDecimal(values[index++], cell.BaseUnits, false);
 					}
 				}
@@ -341,12 +341,12 @@ namespace Zalrotor.RF.Lancer
 					symbolRate = newSymbolRate;
 					// Waveform and result cells are not re-set; raising Changed makes them convert
 					// again with the new rate.
-					foreach(Cell cell in m_wfmCells) cell.Changed(ChangeReason.Value);
+					foreach(Cell cell in m_wfmCells) cell.Changed(ChangeReason.ValueChanged);
 				}
 				if (m_resultCells != null)
 				{
 					symbolRate = newSymbolRate;
-					foreach(Cell cell in m_resultCells) cell.Changed(ChangeReason.Value);
+					foreach(Cell cell in m_resultCells) cell.Changed(ChangeReason.ValueChanged);
 				}
 			}
 
@@ -363,19 +363,19 @@ namespace Zalrotor.RF.Lancer
 			if (newTimeOffset != m_timeOffset)
 			{
 				m_timeOffset = newTimeOffset;
-				m_timeOffsetValid = ((m_timeOffsetCell.Status == ResultStatus.Valid) || (m_timeOffsetCell.Status == ResultStatus.OutOfTolerance));
+				m_timeOffsetValid = ((m_timeOffsetCell.Status == ResultStatus.ValidComplete) || (m_timeOffsetCell.Status == ResultStatus.ValidComplete));
 				
 				if (m_cells != null)
 				{
-					foreach (Cell cell in m_cells) cell.Changed(ChangeReason.Value);
+					foreach (Cell cell in m_cells) cell.Changed(ChangeReason.ValueChanged);
 				}
 				if (m_wfmCells != null)
 				{
-					foreach (Cell cell in m_wfmCells) cell.Changed(ChangeReason.Value);
+					foreach (Cell cell in m_wfmCells) cell.Changed(ChangeReason.ValueChanged);
 				}
 				if (m_resultCells != null)
 				{
-					foreach (Cell cell in m_resultCells) cell.Changed(ChangeReason.Value);
+					foreach (Cell cell in m_resultCells) cell.Changed(ChangeReason.ValueChanged);
 				}
 			}
 		}
@@ -386,7 +386,7 @@ namespace Zalrotor.RF.Lancer
 		private void SetupCell(NumericCell cell) 
 		{
 			// Initialize the cell to convert from Seconds to Symbols
-			cell.InitializeDynamicUnits(this, UnitsType.Second);
+			cell.InitializeDynamicUnits(this, UnitsType.s);
 		}
 		
 		/// <summary>
@@ -395,7 +395,7 @@ namespace Zalrotor.RF.Lancer
 		private void SetupCell(WaveformCell cell) 
 		{
 			// Initialize the cell to convert from Seconds to Symbols
-			cell.InitializeDynamicXUnits(this, UnitsType.Second);
+			cell.InitializeDynamicXUnits(this, UnitsType.s);
 		}
 		
 		/// <summary>
@@ -412,8 +412,8 @@ namespace Zalrotor.RF.Lancer
 		/// </summary>
 		private void SetUnitsSeconds(NumericCell cell) 
 		{
-			cell.SetUnits(UnitsType.Second);
-			cell.SetNumericDisplayAttributes(UnitsType.Second, MetricPrefix.NoPrefix, RoundMode.Normal, 3);
+			cell.SetUnits(UnitsType.s);
+			cell.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3);
 		}
 
 		/// <summary>
@@ -422,8 +422,8 @@ namespace Zalrotor.RF.Lancer
 		private void SetUnitsSeconds(ScalarResultCell cell) 
 		{
 			// Set seconds mode
-			cell.SetUnits(UnitsType.Second);
-			cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Second, MetricPrefix.NoPrefix, RoundMode.Normal, 3));
+			cell.SetUnits(UnitsType.s);
+			cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
 		}
 
 		/// <summary>
@@ -432,8 +432,8 @@ namespace Zalrotor.RF.Lancer
 		private void SetUnitsSeconds(WaveformCell cell) 
 		{
 			// Set seconds mode
-			cell.SetXUnits(UnitsType.Second);
-			cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Second, MetricPrefix.NoPrefix, RoundMode.Normal, 3));
+			cell.SetXUnits(UnitsType.s);
+			cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
 		}
 		
 		/// <summary>
@@ -441,11 +441,11 @@ namespace Zalrotor.RF.Lancer
 		/// </summary>
 		private void SetUnitsSymbols(NumericCell cell) 
 		{
-			cell.SetUnits(UnitsType.Symbol);
+			cell.SetUnits(UnitsType.Sym);
 			// Writes the current value back tagged as symbols after the switch. This shows seconds
 			// as three decimals and symbols as two.
-			cell.InternalSetValueDecimal(cell.ValueDecimal, UnitsType.Symbol, false);
-			cell.SetNumericDisplayAttributes(UnitsType.Symbol, MetricPrefix.NoPrefix, RoundMode.Normal, 2);
+			cell.InternalSetValueDecimal(cell.ValueDecimal, UnitsType.Sym, false);
+			cell.SetNumericDisplayAttributes(UnitsType.Sym, MetricPrefix.None, RoundMode.Decimal, 2);
 		}
 		
 		/// <summary>
@@ -454,8 +454,8 @@ namespace Zalrotor.RF.Lancer
 		private void SetUnitsSymbols(ScalarResultCell cell) 
 		{
 			// Set symbols mode
-			cell.SetUnits(UnitsType.Symbol);
-			cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Symbol, MetricPrefix.NoPrefix, RoundMode.Normal, 2));
+			cell.SetUnits(UnitsType.Sym);
+			cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Sym, MetricPrefix.None, RoundMode.Decimal, 2));
 		}
 
 		/// <summary>
@@ -464,8 +464,8 @@ namespace Zalrotor.RF.Lancer
 		private void SetUnitsSymbols(WaveformCell cell) 
 		{
 			// Set symbols mode
-			cell.SetXUnits(UnitsType.Symbol);
-			cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Symbol, MetricPrefix.NoPrefix, RoundMode.Normal, 2));
+			cell.SetXUnits(UnitsType.Sym);
+			cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Sym, MetricPrefix.None, RoundMode.Decimal, 2));
 		}
 	}
 }

@@ -29,8 +29,8 @@ namespace Zalrotor.RF.Lancer
                 return x;
             }
             
-            if ((originalUnits == UnitsType.Seconds) &&
-                (targetUnits == UnitsType.Symbols))
+            if ((originalUnits == UnitsType.s) &&
+                (targetUnits == UnitsType.Sym))
             {
                 // When the rate is zero or less, the value is passed through unconverted rather
                 // than dividing by zero.
@@ -47,8 +47,8 @@ namespace Zalrotor.RF.Lancer
                 }
             }
             else if (
-                (originalUnits == UnitsType.Symbols) &&
-                (targetUnits == UnitsType.Seconds))
+                (originalUnits == UnitsType.Sym) &&
+                (targetUnits == UnitsType.s))
             {
                 if (symbolRate > 0.0)
                 {

@@ -57,12 +57,12 @@ namespace Zalrotor.RF.Lancer
         {
             add
             {
-                addEvent(value, ChangeReason.Value);
+                addEvent(value, ChangeReason.ValueChanged);
             }
 
             remove
             {
-                removeEvent(value, ChangeReason.Value);
+                removeEvent(value, ChangeReason.ValueChanged);
             }
         }
 
@@ -81,7 +81,7 @@ namespace Zalrotor.RF.Lancer
                 if (this.m_value != window)
                 {
                     this.m_value = window;
-                    Changed(ChangeReason.Value);
+                    Changed(ChangeReason.ValueChanged);
                 }
             }
         }

@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.Server
     /// Named node of the settings tree kept by the InstrumentStateDatabase.  A change is recorded in
     /// the current transaction; dependants are updated and clients notified when it ends.
     /// </summary>
-    public abstract class Cell : RemotableObject, IParameter
+    public abstract partial class Cell : RemotableObject, IParameter
     {
         private const string s_valueElementName = "Value";
         private const string s_unitsElementName = "Units";
@@ -91,7 +91,7 @@ namespace Zalrotor.RF.RSA.Server
             get { return ConstraintPriority; }
         }
 
-        public SaveSubset SaveSubsetMembership { get; set; }
+        public virtual SaveSubset SaveSubsetMembership { get; set; }
 
         public CompositeCell Parent
         {
@@ -164,7 +164,7 @@ namespace Zalrotor.RF.RSA.Server
             using (m_isdb.BeginImplicitTransaction())
             {
                 m_isdb.RecordChange(this, userData, reason);
-                if (m_parent != null && m_parent.NotifiesOnChildChange)
+                if (m_parent != null && (m_parent.NotifiesOnChildChange || NotifyParent))
                 {
                     m_parent.Changed(ChangeReason.ChildChanged);
                 }
@@ -202,7 +202,13 @@ namespace Zalrotor.RF.RSA.Server
             m_dependees.Remove(dependee);
         }
 
-        public virtual void Update() { }
+        public virtual void Update()
+        {
+            if (UpdateFunction != null)
+            {
+                UpdateFunction(this);
+            }
+        }
 
         public virtual void Touch()
         {

@@ -8,7 +8,7 @@ namespace Zalrotor.RF.RSA.Server
     /// The XML archive handed to Cell.Save and Cell.Restore.  A cell is saved as an element named
     /// after its cell type with a name attribute; cells held in a collection sit inside a Cells element.
     /// </summary>
-    public class CellArchive : XmlArchive
+    public partial class CellArchive : XmlArchive
     {
         public const string NameAttribute = "name";
         private const string s_collectionElement = "Cells";

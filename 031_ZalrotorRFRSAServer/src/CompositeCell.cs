@@ -8,7 +8,7 @@ namespace Zalrotor.RF.RSA.Server
     /// <summary>
     /// A cell that owns child cells and saves, restores, defaults and dumps them with itself.
     /// </summary>
-    public class CompositeCell : Cell
+    public partial class CompositeCell : Cell
     {
         private List<Cell> m_children = new List<Cell>();
         private CollectionNotifyPolicy m_policy = CollectionNotifyPolicy.AddDeleteNotify;
@@ -46,6 +46,7 @@ namespace Zalrotor.RF.RSA.Server
         public void AddChild(Cell cell)
         {
             m_children.Add(cell);
+            InheritSaveSubsetMembership(cell);
             if (m_makeParent)
             {
                 cell.Parent = this;
@@ -99,10 +100,10 @@ namespace Zalrotor.RF.RSA.Server
 
         public override void Save(CellArchive archive, SaveSubset saveWhat)
         {
-            base.Save(archive, saveWhat);
+            BaseSave(archive, saveWhat);
             foreach (Cell c in m_children)
             {
-                if (c.Savable && (c.SaveSubsetMembership & saveWhat) != 0)
+                if (c.Savable && (c.SaveSubsetMembership & saveWhat) != 0 && ChildShouldPersist(c, saveWhat, true))
                 {
                     c.Save(archive, saveWhat);
                     c.EndSave(archive);
@@ -115,7 +116,7 @@ namespace Zalrotor.RF.RSA.Server
         /// </summary>
         public override void Restore(CellArchive archive, SaveSubset restoreWhat)
         {
-            RestoreCells(archive, restoreWhat, (type, name) => FindChild(name));
+            RestoreCells(archive, restoreWhat, (type, name) => FindChildForRestore(type, name, restoreWhat));
         }
 
         internal static void RestoreCells(CellArchive archive, SaveSubset restoreWhat, Func<string, string, Cell> find)

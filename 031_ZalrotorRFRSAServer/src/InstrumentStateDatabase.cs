@@ -11,7 +11,7 @@ namespace Zalrotor.RF.RSA.Server
     /// are collected; when the outermost transaction ends the dependants of the changed cells are
     /// updated and then the clients are notified once per cell, highest priority first.
     /// </summary>
-    public class InstrumentStateDatabase : RemotableObject, IStateDatabase
+    public partial class InstrumentStateDatabase : RemotableObject, IStateDatabase
     {
         private const string s_rootElement = "InstrumentStateDatabase";
 
@@ -122,6 +122,7 @@ namespace Zalrotor.RF.RSA.Server
                     {
                         ResolveConstraints();
                     }
+                    m_initiator = null;
                     if (m_changed.Count > 0)
                     {
                         changes = m_changed;
@@ -195,6 +196,10 @@ namespace Zalrotor.RF.RSA.Server
 
         internal void RecordChange(Cell cell, object userData, ChangeReason reason)
         {
+            if (m_initiator == null)
+            {
+                m_initiator = cell;
+            }
             m_changed.Add(cell, userData, reason);
         }
 
@@ -272,6 +277,7 @@ namespace Zalrotor.RF.RSA.Server
             using (BeginTransaction())
             {
                 m_restoring = true;
+                m_restoreWhat = restoreWhat;
                 try
                 {
                     reader.MoveToContent();
@@ -292,6 +298,7 @@ namespace Zalrotor.RF.RSA.Server
                 finally
                 {
                     m_restoring = false;
+                    m_restoreWhat = SaveSubset.None;
                 }
             }
         }
@@ -299,6 +306,7 @@ namespace Zalrotor.RF.RSA.Server
         public void Default(SaveSubset defaultWhat)
         {
             using (BeginTransaction())
+            using (new DefaultingScope(this))
             {
                 foreach (Cell c in m_cells.ToArray())
                 {

@@ -6,7 +6,7 @@ namespace Zalrotor.RF.RSA.Shared
 	/// A helper class that specifies display attributes such as formatting info for remoted measurement data
 	/// </summary>
     [Serializable]
-	public class DisplayAttributes
+	public partial class DisplayAttributes
 	{
 		#region Public Members
 

@@ -10,6 +10,7 @@ namespace Zalrotor.RF.RSA.Shared
         /// </summary>
         CurrentAcquisition = 0,
         RestoreFromFile = 1,
-        File = 2
+        File = 2,
+        Off = 3
     }
 }

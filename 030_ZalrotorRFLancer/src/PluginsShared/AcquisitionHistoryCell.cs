@@ -154,7 +154,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             TimeStamp stamp = TimeStamp.Invalid;
             if (m_recordSets != null)
             {
-                int id = GetRecordSetId(acquisitionId, fastFrameRecordId, WhichRecordSetId.RecordSet);
+                int id = GetRecordSetId(acquisitionId, fastFrameRecordId, WhichRecordSetId.Exact);
                 IRecord record = GetRecord(m_recordSets.GetRecordSet(id));
                 if (record != null)
                 {
@@ -284,11 +284,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             base.Update();
             // m_settings is dereferenced without a null check, although CreateDependencies allows
             // it to be null.
-            if (ISDB.ParameterChangeReasonIncludes(m_settings.Reanalysis, ChangeReason.Value))
+            if (ISDB.ParameterChangeReasonIncludes(m_settings.Reanalysis, ChangeReason.ValueChanged))
             {
                 // Refreshes only on the Off to non-Off transition; switching between two non-Off
                 // reanalysis states does not refresh.
-                if (m_reanalysisState == ReanalysisState.Off && m_settings.Reanalysis.Value != ReanalysisState.Off)
+                if (m_reanalysisState == ReanalysisState.Disabled && m_settings.Reanalysis.Value != ReanalysisState.Disabled)
                 {
                     RefreshInformation();
                 }
@@ -364,7 +364,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         m_oldestFrameId.Value = -1;
                         m_numberAcqs.Value = 0;
                         m_numFastFrames.Value = 0;
-                        m_acqInfo.SetValue(null);
+                        m_acqInfo.SetValue((Setting[])null);
                         ISDB.SuspendConstraintResolution = false;
                     }
                 }

@@ -354,7 +354,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // A null reader with the Basic subset is what this class passes to CellArchive to mean
             // "reset to defaults".
-            Restore(this.Info.SourceType, analysisId, null, SaveSubset.Basic);
+            Restore(this.Info.SourceType, analysisId, null, SaveSubset.ApplicationSetup);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {
-    public class AcquisitionSourceStateMachine : ThreadStateMachine
+    public partial class AcquisitionSourceStateMachine : ThreadStateMachine
     {
         #region Member variables
         private AcquisitionSourceState m_curState;
@@ -64,14 +64,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         internal void SendDataSourceMachineStoppedMessage(int machineId, int stopMessageId)
         {
-            BlindInvoke(m_dataSourceMachineStoppedDelegate, machineId, stopMessageId);
+            BlindInvoke(m_dataSourceMachineStoppedDelegate, new object[] { machineId, stopMessageId });
         }
         #endregion
 
         #region Overridden messages
         public void SendRunMessage(bool run, bool abortOnStop)
         {
-            BlindInvoke(m_runStopDelegate, run, abortOnStop);
+            BlindInvoke(m_runStopDelegate, new object[] { run, abortOnStop });
         }
 
         private void SendSuspendMessage(bool blocking)

@@ -1,7 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {
@@ -87,7 +86,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Start.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Closest));
+              RoundMode.Significant));
             // Start and stop are not saved, defaulted or touchable. They are restored through
             // centre and span.
             m_start.Defaultable = false;
@@ -100,7 +99,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Stop.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Closest));
+              RoundMode.Significant));
             m_stop.Defaultable = false;
             m_stop.Touchable = false;
             m_stop.Savable = false;
@@ -111,7 +110,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Center.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Closest));
+              RoundMode.Significant));
             // Whether centre is saved depends on the caller. Span keeps the base cell's defaults.
             m_center.Defaultable = m_parameters.CenterSavable;
             m_center.Touchable = m_parameters.CenterSavable;
@@ -120,22 +119,22 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // Unlike the centre cell, span also takes RangeMaxTrackCenterRange.
             m_range = new CenterRangeCell(base.ISDB, false, m_parameters.CellNamePrefix + "range", new decimal(m_parameters.Range.Default), new decimal(m_parameters.Range.Default), m_parameters.RangeMaxTrackCenterRange, m_parameters.decimalDigits);
-            m_range.InitIncrementPolicy(IncrementPolicySet.DefaultSet, IncrPolicy.Binary);
-            m_range.InitIncrementPolicy(IncrementPolicySet.TouchSet, IncrPolicy.Decimal);
+            m_range.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr124);
+            m_range.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Decade);
             m_range.SetDisplayAttributes(new DisplayAttributes(string.Empty,
               m_parameters.Range.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Closest));
+              RoundMode.Significant));
             AddChild(m_range);
 
             // Used when other cells need to track the span while quantized to the step size.
             m_quantizedRange = new NumericCell(base.ISDB, m_parameters.CellNamePrefix + "quantRange", new decimal(0), new decimal(0));
             m_quantizedRange.UpdateFunction = UpdateRangeForStepSize;
-            m_quantizedRange.InitIncrementPolicy(IncrementPolicySet.DefaultSet, IncrPolicy.Binary); // increment defaults
+            m_quantizedRange.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr124); // increment defaults
             // Values are always rounded down to an increment step. The copy of the span therefore
             // never exceeds the span itself.
-            m_quantizedRange.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.AlwaysDecreaseValueToIncrement;
+            m_quantizedRange.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.Always;
             m_quantizedRange.Savable = false;
             m_quantizedRange.Defaultable = false;
             AddChild(m_quantizedRange);
@@ -147,12 +146,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // The step size must be at least 1 in base units. Its touch increment is 1% of the
                 // span, for example 0.4 MHz on a 40 MHz span.
                 m_stepSize.SetMinimum(1.0);
-                m_stepSize.InitIncrementPolicy(IncrementPolicySet.DefaultSet, IncrPolicy.Binary); // increment defaults
-                m_stepSize.InitIncrementPolicy(IncrementPolicySet.TouchSet, IncrPolicy.Ratio);
-                m_stepSize.SetIncrementProportion(IncrementPolicySet.TouchSet, 0.01);
+                m_stepSize.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr124); // increment defaults
+                m_stepSize.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+                m_stepSize.SetIncrementProportion(IncrementPolicySet.Coarse, 0.01);
                 m_stepSize.ProportionIncrementCell = m_range;
                 m_stepSize.SetDisplayAttributes(new DisplayAttributes(string.Empty, m_parameters.StepSize.Name, m_parameters.BaseUnits, m_parameters.Prefix
-                  , RoundMode.NextLarger, 4));
+                  , RoundMode.Significant, 4));
                 m_stepSize.UpdateFunction = UpdateStepSize;
                 AddChild(m_stepSize);
             }
@@ -170,7 +169,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             base.CreateDependencies(); // so they get their dependees
 
-            LinkCell.TrackWhat flags2 = LinkCell.TrackWhat.MinimumTrackMaximum; // if SA start track min, and this always tracks start
+            LinkCell.TrackWhat flags2 = LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum; // if SA start track min, and this always tracks start
             // Each link uses a fresh GUID as its cell name, so names stay unique across instances.
             LinkCell link1 = new LinkCell(base.ISDB, "Link-" + System.Guid.NewGuid().ToString(), (INumericParameter) m_start, (INumericSetting) m_center, flags2);
             AddChild(link1);
@@ -191,7 +190,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void UpdateRangeForStepSize(Cell thisCell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_range, ChangeReason.Local))
+            if (ISDB.CellChangeReasonIncludes(m_range, ChangeReason.ValueChanged))
             {
                 NumericCell cell = thisCell as NumericCell;
                 if (cell != null)
@@ -207,7 +206,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void UpdateStepSize(Cell thisCell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_center, ChangeReason.Internal))
+            if (ISDB.CellChangeReasonIncludes(m_center, ChangeReason.ValueChanged))
             {
                 m_stepSize.MaximumDecimal = m_center.MaximumDecimal;
             }

@@ -102,13 +102,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // previous pivot.
             switch (mode)
             {
-                case OffsetMode.Normal:
+                case OffsetMode.Beginning:
                     (this as IAxisWindow).PivotPosition = 0.0;
                     break;
-                case OffsetMode.Center:
+                case OffsetMode.Mid:
                     (this as IAxisWindow).PivotPosition = 0.5;
                     break;
-                case OffsetMode.Top:
+                case OffsetMode.End:
                     (this as IAxisWindow).PivotPosition = 1.0;
                     break;
             }

@@ -176,7 +176,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             bool stopped = false;
             if (CheckRegistration(id))
             {
-                SendStopMessage(abort == true ? StopWhen.Immediately : StopWhen.WhenDone);
+                SendStopMessage(abort == true ? StopWhen.Abort : StopWhen.Normally);
                 stopped = true;
             }
             return stopped;
@@ -493,7 +493,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                 // The flag is set only after the event has fired, and only when RecordSetAvailable
                 // is among the reason bits.
-                if ((reason & SrcDataReadyEventArgs.DataReadyReason.RecordSetAvailable) != 0)
+                if ((reason & SrcDataReadyEventArgs.DataReadyReason.RecordSetComplete) != 0)
                 {
                     recordSet.RecordSetReadyFired = true;
                 }

@@ -9,7 +9,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// Implements the required methods for a DataSourceStateMachine so that derived classes can
     /// be created for specific acquisition integration.
     /// </summary>
-    public class DataSourceStateMachine : ThreadStateMachine
+    public partial class DataSourceStateMachine : ThreadStateMachine
     {
         #region Private members
 
@@ -158,7 +158,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 // None and Init count as stopped, so the source reads as stopped before the thread
                 // has finished initializing.
-                return CurState == (AnState)DataSourceState.None || CurState == (AnState)DataSourceState.Init || CurState == AnState.Stopped;
+                return CurState == (AnState)DataSourceState.None || CurState == (AnState)DataSourceState.Init || CurState == (AnState)DataSourceState.Stopped;
             }
         }
 
@@ -392,7 +392,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // When already stopped there is no acquisition to unwind. The parent is answered at
             // once with the stored stop message id, and Running is cleared.
-            if (CurState == AnState.Stopped)
+            if (CurState == (AnState)DataSourceState.Stopped)
             {
                 InformParentWhileStopped();
                 Running = false;
@@ -473,7 +473,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // A completion that arrives outside WaitForAction is dropped. Otherwise a stale
             // completion could end the next WaitForAction early.
-            if (CurState == AnState.WaitForAction)
+            if (CurState == (AnState)DataSourceState.WaitForAction)
             {
                 ActionComplete = true;
                 RunStateMachine();
@@ -714,7 +714,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 StopDigitizer();
             }
-            MeasOnEnterState(AnState.WaitForDigitizerStop, prevState);
+            MeasOnEnterState((AnState)DataSourceState.WaitForDigitizerStop, prevState);
             return (AnState)(DataSourceState.WaitForDigitizerStop);
         }
         /// <summary>
@@ -741,7 +741,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <param name="nextState"></param>
         private void OnExitWaitForDigitizerStopState(AnState nextState)
         {
-            MeasOnExitState(AnState.WaitForDigitizerStop, nextState);
+            MeasOnExitState((AnState)DataSourceState.WaitForDigitizerStop, nextState);
         }
 
         /// <summary>
@@ -754,10 +754,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // did not return.
             if (ExitRcvFlag || !DigitizerRunning)
             {
-                return AnState.Stopped;
+                return (AnState)DataSourceState.Stopped;
             }
             {
-                return AnState.WaitForDigitizerStop;
+                return (AnState)DataSourceState.WaitForDigitizerStop;
             }
         }
 
@@ -788,7 +788,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_stopNotRunnable = false;
             DigitizerRunning = false;
             DataSyncComplete = false;
-            MeasOnEnterState(AnState.Stopped, prevState);
+            MeasOnEnterState((AnState)DataSourceState.Stopped, prevState);
             return (AnState)(DataSourceState.Stopped);
         }
 
@@ -815,7 +815,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             StopFlag = false;
             StopWhenFlag = StopWhen.Normally;
-            MeasOnExitState(AnState.Stopped, nextState);
+            MeasOnExitState((AnState)DataSourceState.Stopped, nextState);
         }
 
         private AnState NextStoppedState()
@@ -843,7 +843,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Clears any data notice left from the previous cycle, so only data from this start
             // moves the machine to GetData.
             DataAvailable = false;
-            MeasOnEnterState(AnState.WaitForAcquisition, prevState);
+            MeasOnEnterState((AnState)DataSourceState.WaitForAcquisition, prevState);
             return (AnState)(DataSourceState.WaitForAcquisition);
         }
 
@@ -867,7 +867,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private void OnExitWaitForAcquisitionState(AnState nextState)
         {
-            MeasOnExitState(AnState.WaitForAcquisition, nextState);
+            MeasOnExitState((AnState)DataSourceState.WaitForAcquisition, nextState);
         }
 
         private AnState NextWaitForAcquisitionState()
@@ -893,7 +893,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private AnState OnEnterGetDataState(AnState prevState)
         {
-            MeasOnEnterState(AnState.GetData, prevState);
+            MeasOnEnterState((AnState)DataSourceState.GetData, prevState);
             // The flag is cleared before GetData so that a consumer's finished notice for this
             // record set, and not one from earlier, releases WaitForFinishedWithData.
             FinishedWithDataFlag = false;
@@ -909,7 +909,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private void OnExitGetDataState(AnState nextState)
         {
-            MeasOnExitState(AnState.GetData, nextState);
+            MeasOnExitState((AnState)DataSourceState.GetData, nextState);
         }
 
         private AnState NextGetDataState()
@@ -923,13 +923,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             else
             {
                 // Probably timeout in retrieving data.
-                return AnState.WaitForDigitizerStop;
+                return (AnState)DataSourceState.WaitForDigitizerStop;
             }
         }
 
         private AnState OnEnterWaitForFinishedWithDataState(AnState prevState)
         {
-            MeasOnEnterState(AnState.WaitForFinishedWithData, prevState);
+            MeasOnEnterState((AnState)DataSourceState.WaitForFinishedWithData, prevState);
             return (AnState)(DataSourceState.WaitForFinishedWithData);
         }
 
@@ -948,7 +948,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private void OnExitWaitForFinishedWithDataState(AnState nextState)
         {
-            MeasOnExitState(AnState.WaitForFinishedWithData, nextState);
+            MeasOnExitState((AnState)DataSourceState.WaitForFinishedWithData, nextState);
         }
 
         private AnState NextWaitForFinishedWithDataState()
@@ -969,7 +969,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // The parent is notified on entry, but only when data sync is enabled.
             InformParentSynchronized();
-            MeasOnEnterState(AnState.WaitForSync, prevState);
+            MeasOnEnterState((AnState)DataSourceState.WaitForSync, prevState);
             return (AnState)(DataSourceState.WaitForSync);
         }
 
@@ -991,7 +991,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Cleared on exit so that a completion left from this cycle cannot satisfy the next
             // WaitForSync.
             DataSyncComplete = false;
-            MeasOnExitState(AnState.WaitForSync, nextState);
+            MeasOnExitState((AnState)DataSourceState.WaitForSync, nextState);
         }
 
         private AnState NextWaitForSyncState()
@@ -1000,17 +1000,17 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // it, so the machine can move toward WaitForDigitizerStop.
             if (!DataSyncEnabled || DataSyncComplete || ExitRcvFlag || StopFlag || RequestSuspend)
             {
-                return AnState.WaitForAction;
+                return (AnState)DataSourceState.WaitForAction;
             }
             else
             {
-                return AnState.WaitForSync;
+                return (AnState)DataSourceState.WaitForSync;
             }
         }
 
         private AnState OnEnterWaitForActionState(AnState prevState)
         {
-            MeasOnEnterState(AnState.WaitForAction, prevState);
+            MeasOnEnterState((AnState)DataSourceState.WaitForAction, prevState);
             return (AnState)(DataSourceState.WaitForAction);
         }
 
@@ -1030,7 +1030,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private void OnExitWaitForActionState(AnState nextState)
         {
             ActionComplete = false;
-            MeasOnExitState(AnState.WaitForAction, nextState);
+            MeasOnExitState((AnState)DataSourceState.WaitForAction, nextState);
         }
 
         private AnState NextWaitForActionState()
@@ -1051,7 +1051,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
             else
             {
-                return AnState.WaitForAction;
+                return (AnState)DataSourceState.WaitForAction;
             }
         }
 

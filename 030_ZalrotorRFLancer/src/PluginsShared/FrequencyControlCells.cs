@@ -1,7 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {
@@ -41,7 +40,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // int.MaxValue is passed as the decimal digit count for every frequency cell.
             AxisControlCellsParameters parameters = new AxisControlCellsParameters(int.MaxValue);
             parameters.BaseUnits = UnitsType.Hz;
-            parameters.Prefix = MetricPrefix.Giga;
+            parameters.Prefix = MetricPrefix.G;
             parameters.Start = new AxisControlCellParameters(defaultFreq, "Start Frequency");
             parameters.Stop = new AxisControlCellParameters(defaultFreq, "Stop Frequency");
             parameters.Center = new AxisControlCellParameters(defaultFreq, "Center Frequency");

@@ -43,8 +43,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 true);
 
             // setting the attributes
-            this.OffsetCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Offset", UnitsType.None, MetricPrefix.Weird, RoundMode.Legacy, 0));
-            this.ScaleCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Scale", UnitsType.None, MetricPrefix.Weird, RoundMode.Legacy, 0));
+            this.OffsetCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Offset", UnitsType.None, MetricPrefix.Auto, RoundMode.None, 0));
+            this.ScaleCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Scale", UnitsType.None, MetricPrefix.Auto, RoundMode.None, 0));
         }
 
         /// <summary>
@@ -106,19 +106,19 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Start and stop are not saved with the setup; they are always rebuilt from offset and
             // scale, which are.
             this.dispStart = new NumericCell(this.ISDB, "dispStart", 1.0m, 1.0m);
-            this.dispStart.SetDisplayAttributes(new DisplayAttributes("Display Start", UnitsType.None, MetricPrefix.Weird, RoundMode.Normal, 4));
-            this.dispStart.SetIncrementPolicy(IncrementPolicySet.Primary, IncrPolicy.Additive);
-            this.dispStart.SetIncrementPolicy(IncrementPolicySet.Secondary, IncrPolicy.Percent);
-            this.dispStart.SetIncrementProportion(IncrementPolicySet.Secondary, 0.01);
+            this.dispStart.SetDisplayAttributes(new DisplayAttributes("Display Start", UnitsType.None, MetricPrefix.Auto, RoundMode.Decimal, 4));
+            this.dispStart.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            this.dispStart.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            this.dispStart.SetIncrementProportion(IncrementPolicySet.Coarse, 0.01);
             this.dispStart.UpdateFunction = new Cell.CellUpdateFunction(this.UpdateDisplayStartStop);
             this.dispStart.Savable = false;
             this.AddChild(this.dispStart);
 
             this.dispStop = new NumericCell(this.ISDB, "dispStop", 10.0m, 10.0m);
-            this.dispStop.SetDisplayAttributes(new DisplayAttributes("Display Stop", UnitsType.None, MetricPrefix.Weird, RoundMode.Normal, 4));
-            this.dispStop.SetIncrementPolicy(IncrementPolicySet.Primary, IncrPolicy.Additive);
-            this.dispStop.SetIncrementPolicy(IncrementPolicySet.Secondary, IncrPolicy.Percent);
-            this.dispStop.SetIncrementProportion(IncrementPolicySet.Secondary, 0.01);
+            this.dispStop.SetDisplayAttributes(new DisplayAttributes("Display Stop", UnitsType.None, MetricPrefix.Auto, RoundMode.Decimal, 4));
+            this.dispStop.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            this.dispStop.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            this.dispStop.SetIncrementProportion(IncrementPolicySet.Coarse, 0.01);
             this.dispStop.UpdateFunction = new Cell.CellUpdateFunction(this.UpdateDisplayStartStop);
             this.dispStop.Savable = false;
             this.AddChild(this.dispStop);
@@ -194,7 +194,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             base.Update();
             // Runs only when the log flag value itself changed, not on every update.
-            if (this.ISDB.ParameterChangeReasonIncludes(this.logFrequencyDisplay, ChangeReason.Value))
+            if (this.ISDB.ParameterChangeReasonIncludes(this.logFrequencyDisplay, ChangeReason.ValueChanged))
             {
                 this.logMode = this.logFrequencyDisplay.Value;
                                
@@ -222,8 +222,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <param name="cell">Cell that is updated.</param>
         private void UpdateDisplayOffsetScale(Cell cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.dispStart, ChangeReason.Value) ||
-                this.ISDB.CellChangeReasonIncludes(this.dispStop, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.dispStart, ChangeReason.ValueChanged) ||
+                this.ISDB.CellChangeReasonIncludes(this.dispStop, ChangeReason.ValueChanged))
             {
                 // In log mode offset and scale follow the edges on every change, not only when the
                 // user zooms.
@@ -245,8 +245,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <param name="cell">Cell that is updated.</param>
         private void UpdateDisplayStartStop(Cell cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.OffsetCell, ChangeReason.Value) ||
-                this.ISDB.CellChangeReasonIncludes(this.ScaleCell, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(this.OffsetCell, ChangeReason.ValueChanged) ||
+                this.ISDB.CellChangeReasonIncludes(this.ScaleCell, ChangeReason.ValueChanged))
             {
                 double offset = this.OffsetCell.Value;
                 double scale = this.ScaleCell.Value;
@@ -259,7 +259,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // also rounds, the view is marked as zoomed.
                 double setStart = System.Math.Round(start, 3);
                 SetVal ret = this.dispStart.SetValue(setStart);
-                if (ret == SetVal.RoundUp || ret == SetVal.RoundDown)
+                if (ret == SetVal.Quantized || ret == SetVal.Quantized)
                 {
                     Zoomed.Value = true;
                 }

@@ -93,7 +93,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 switch(value)
                 {
-                    case MaxSpanType.MaxRealTime:
+                    case MaxSpanType.MaxRealtimeSpan:
                         buttonMaxSpan.Text = "Max Realtime Span";
                         break;
                     default:

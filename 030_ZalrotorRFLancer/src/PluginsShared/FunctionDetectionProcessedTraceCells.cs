@@ -1,7 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {
@@ -30,13 +29,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_multiTraceProcessing = new EnumCell<TraceProcessing>(base.ISDB, TraceProcessingCellName, DefaultProcessing, DefaultProcessing);
             // The Range limits the function cell to these four choices, whatever the enum itself
             // may define.
-            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.Normal, TraceProcessing.Average, TraceProcessing.Min, TraceProcessing.Max };
+            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.None, TraceProcessing.Average, TraceProcessing.MinHold, TraceProcessing.MaxHold };
             m_multiTraceProcessing.SetDisplayAttributes("Function");
             AddChild(m_multiTraceProcessing);
 
             // Detection
             m_detection = new EnumCell<TraceDetection>(base.ISDB, DetectionCellName, DefaultDetection, DefaultDetection);
-            m_detection.Range = new TraceDetection[] { TraceDetection.Normal, TraceDetection.Average, TraceDetection.PosPeak, TraceDetection.NegPeak, TraceDetection.Sample };
+            m_detection.Range = new TraceDetection[] { TraceDetection.PositiveAndNegativePeak, TraceDetection.Average, TraceDetection.PositivePeak, TraceDetection.NegativePeak, TraceDetection.Sample };
             m_detection.SetDisplayAttributes("Detection");
             AddChild(m_detection);
         }
@@ -74,11 +73,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     {
                         result += "Avg " + numProcessedTraceString;
                     }
-                    else if (m_multiTraceProcessing.Value == TraceProcessing.Max)
+                    else if (m_multiTraceProcessing.Value == TraceProcessing.MaxHold)
                     {
                         result += "Max " + numProcessedTraceString;
                     }
-                    else if (m_multiTraceProcessing.Value == TraceProcessing.Min)
+                    else if (m_multiTraceProcessing.Value == TraceProcessing.MinHold)
                     {
                         result += "Min " + numProcessedTraceString;
                     }
@@ -96,8 +95,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <summary>
         /// Subclasses may override these defaults. They are read while CreateChildren runs.
         /// </summary>
-        protected virtual TraceProcessing DefaultProcessing { get { return TraceProcessing.Normal; } }
-        protected virtual TraceDetection DefaultDetection { get { return TraceDetection.PosPeak; } }
+        protected virtual TraceProcessing DefaultProcessing { get { return TraceProcessing.None; } }
+        protected virtual TraceDetection DefaultDetection { get { return TraceDetection.PositivePeak; } }
 
         //Cell names are overwritable to maintain backwards compatibility
         protected virtual string TraceProcessingCellName { get { return "multiTrace"; } }

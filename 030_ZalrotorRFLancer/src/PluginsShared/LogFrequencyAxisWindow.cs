@@ -101,7 +101,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 			// Create the actual axis window that is used to track the start and stop offset/scale,
 			// respecting reset scale.
-			m_xAxisWindow = new AxisWindow(m_dispOffsetLog, m_dispScaleLog, OffsetMode.LOGARITHMIC, m_resetScale);
+			m_xAxisWindow = new AxisWindow(m_dispOffsetLog, m_dispScaleLog, OffsetMode.Mid, m_resetScale);
 		}
 
 		public override void CreateDependencies()
@@ -130,9 +130,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 			// Log
 			if	(
-				ISDB.CellChangeReasonIncludes(m_dispOffsetLog, ChangeReason.VALUE)
+				ISDB.CellChangeReasonIncludes(m_dispOffsetLog, ChangeReason.ValueChanged)
 				|| 
-				ISDB.CellChangeReasonIncludes(m_dispScaleLog, ChangeReason.VALUE)
+				ISDB.CellChangeReasonIncludes(m_dispScaleLog, ChangeReason.ValueChanged)
 				)
 			{
 				// Compute log version
@@ -152,9 +152,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 			// Regular
 			if	(
-				ISDB.CellChangeReasonIncludes(m_dispStart, ChangeReason.VALUE)
+				ISDB.CellChangeReasonIncludes(m_dispStart, ChangeReason.ValueChanged)
 				|| 
-				ISDB.CellChangeReasonIncludes(m_dispStop, ChangeReason.VALUE)
+				ISDB.CellChangeReasonIncludes(m_dispStop, ChangeReason.ValueChanged)
 				)
 			{
 				// Prevent unnecessary operation upon change to a specific point after remote control					

@@ -144,20 +144,20 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 return m_impl.Request_ProcessRecord(this, dataSourceType, dataSourceIndex, recordSets, recordInfo, singleShotMode, out lastInRecordSet);
 
             lastInRecordSet = true;
-            return ProcessDataResult.DISCARDED;
+            return ProcessDataResult.NoResults;
         }
         public sealed override ProcessDataResult ProcessRecordSet(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordSetInfo)
         {
             if (ImplementationAvailable)
                 return m_impl.Request_ProcessRecordSet(this, dataSourceType, dataSourceIndex, recordSets, recordSetInfo);
 
-            return ProcessDataResult.DISCARDED;
+            return ProcessDataResult.NoResults;
         }
         protected sealed override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, bool recordSet, out bool lastInRecordSet)
         {
             lastInRecordSet = true;
             // This should never happen when we are fascading -- we always outsource the above two IMeasurement.Process*() methods
-            return ProcessDataResult.DISCARDED; 
+            return ProcessDataResult.NoResults; 
         }
         public override void SetupForNextMultiAcquisition()
         {
@@ -196,7 +196,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             base.Save(writer, saveWhat);
 
-            if (ImplementationAvailable && (saveWhat & SaveSubset.PLUGIN) != 0)
+            if (ImplementationAvailable && (saveWhat & SaveSubset.AllPersistent) != 0)
                 m_impl.Save(writer, saveWhat);
         }
         #endregion

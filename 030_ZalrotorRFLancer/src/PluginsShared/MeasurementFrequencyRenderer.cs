@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Plot;
+using static Zalrotor.RF.RSA.HI.Plot;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {

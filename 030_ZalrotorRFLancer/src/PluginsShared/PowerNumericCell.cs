@@ -36,7 +36,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // The base update runs first, then the units are changed.
             base.Update();
 
-            if (ISDB.ParameterChangeReasonIncludes(m_powerUnits, ChangeReason.Local))
+            if (ISDB.ParameterChangeReasonIncludes(m_powerUnits, ChangeReason.ValueChanged))
             {
                 ChangeUnits();
             }

@@ -27,7 +27,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             base.Update();
             // Units are rebuilt only when the power-units parameter changed for an Operate reason,
             // not on every update.
-            if (base.ISDB.ParameterChangeReasonIncludes(this.analysisPowerUnits, ChangeReason.Operate))
+            if (base.ISDB.ParameterChangeReasonIncludes(this.analysisPowerUnits, ChangeReason.ValueChanged))
             {
                 this.updateUnits();
             }
@@ -45,9 +45,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private void updateUnits()
         {
-            UnitsType internalUnits = UnitsType.Watts;
-            MetricPrefix base10Exponent = MetricPrefix.One;
-            RoundMode roundMode = RoundMode.FloatingNative;
+            UnitsType internalUnits = UnitsType.W;
+            MetricPrefix base10Exponent = MetricPrefix.None;
+            RoundMode roundMode = RoundMode.None;
             int displayPrecision = 0;
             // The chosen power unit decides both the internal units and the prefix, rounding and
             // precision shown.

@@ -38,13 +38,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_numProcessed = new NumericCell(ISDB, "numAvg", 10, 10);
             m_numProcessed.IntegerMode = true;
             m_numProcessed.SetDisplayAttributes("NumAvg", "Number of Averages");
-            m_numProcessed.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_numProcessed.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             m_numProcessed.InitRange(1, 10000);
             // Default stepping follows a 1-3-10 pattern with size 10; the Defined policy steps by
             // 1.
-            m_numProcessed.SetIncrementPolicy(IncrementPolicySet.Default, IncrPolicy.Range1_3_10);
-            m_numProcessed.SetIncrementSize(IncrementPolicySet.Default, 10);
-            m_numProcessed.SetIncrementSize(IncrementPolicySet.Defined, 1);
+            m_numProcessed.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr1235);
+            m_numProcessed.SetIncrementSize(IncrementPolicySet.Fine, 10);
+            m_numProcessed.SetIncrementSize(IncrementPolicySet.Fine, 1);
             m_numProcessed.Sensitive = false;
             AddChild(m_numProcessed);
 
@@ -58,11 +58,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_resetProcessing = new TriggerCell(ISDB, "ResetProcessing");
             m_resetProcessing.Defaultable = false;
             m_resetProcessing.Touchable = false;
-            m_resetProcessing.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_resetProcessing.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_resetProcessing);
 
             m_enableCounting = new BooleanCell(ISDB, "enableCount", true, true);
-            m_enableCounting.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_enableCounting.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_enableCounting);
 
         }
@@ -81,7 +81,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // A trace shown from a file keeps the file summary from the base class and shows no
             // count.
-            if (this.EnableCountedTraceProcessing.Value == true && this.TraceContent.Value != TraceDataSource.saved)
+            if (this.EnableCountedTraceProcessing.Value == true && this.TraceContent.Value != TraceDataSource.RestoreFromFile)
             {
                 // Values are rounded before display, so 2.6 is shown as 3.
                 int currentNum = (int)Math.Round(this.CurrentProcessedTraceNumber.Value);
@@ -99,9 +99,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Only average, maximum and minimum with counting enabled can be incomplete; every
             // other mode, or counting off, counts as done at once.
             Boolean traceCompleted = this.EnableCountedTraceProcessing.Value == true
-                && (processing == TraceProcessing.average
-                    || processing == TraceProcessing.maximum
-                    || processing == TraceProcessing.minimum);
+                && (processing == TraceProcessing.Average
+                    || processing == TraceProcessing.MaxHold
+                    || processing == TraceProcessing.MinHold);
             if (traceCompleted)
             {
                 // Done when the current count reaches the target; for example 10 of 10 is complete

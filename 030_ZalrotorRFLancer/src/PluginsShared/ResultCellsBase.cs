@@ -72,11 +72,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // The Selected flag is tested before Id. When both are set, only the active trace
             // persists and the limit-id match is never checked.
-            if ((saveWhat & SaveSubset.Selected) != 0)
+            if ((saveWhat & SaveSubset.SelectedTrace) != 0)
             {
                 return (child == SelectedTrace);
             }
-            if ((saveWhat & SaveSubset.Id) != 0)
+            if ((saveWhat & SaveSubset.SelectedResults) != 0)
             {
                 // get the corresponding limit id
                 ResultLimitInformation limitInfo = ISDB.System.SaveParameter as ResultLimitInformation;
@@ -108,7 +108,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // A Selected restore always goes to whichever trace is active now, whatever type or
             // name was saved. It yields null if no trace is active.
-            if ((restoreWhat & SaveSubset.Selected) != 0)
+            if ((restoreWhat & SaveSubset.SelectedTrace) != 0)
             {
                 return this.SelectedTrace;
             }
@@ -148,9 +148,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 ChildrenInheritSaveSubsetMembership = true;
                 // Children inherit this membership, so every child takes part in Id, Selected and
                 // Normal saves. ChildShouldPersist then filters the Id and Selected cases.
-                SaveSubsetMembership = SaveSubset.Id
-                    | SaveSubset.Selected
-                    | SaveSubset.Normal
+                SaveSubsetMembership = SaveSubset.SelectedResults
+                    | SaveSubset.SelectedTrace
+                    | SaveSubset.Result
                     ;
                 // Children are created inside the same transaction as the membership flags, so
                 // they are created with inheritance already on.
@@ -168,12 +168,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 Cell result = null;
                 // Returns the first active waveform result in m_children enumeration order, or
                 // null if none is active. Children that are not waveform results are ignored.
-                foreach (KeyValuePair<string, Cell> kvp in m_children)
+                foreach (Cell child in Children)
                 {
-                    IWaveformResult waveformResult = kvp.Value as IWaveformResult;
+                    IWaveformResult waveformResult = child as IWaveformResult;
                     if (waveformResult != null && waveformResult.Parameters.Active.Value)
                     {
-                        result = kvp.Value;
+                        result = child;
                         break;
                     }
                 }

@@ -27,8 +27,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 base.Restore(archive, restoreWhat);
 
                 // A trace shown from file is read from the file again after a restore
-                if (Value == TraceDataSource.saved)
-                    Value = TraceDataSource.loadedFromFile;
+                if (Value == TraceDataSource.RestoreFromFile)
+                    Value = TraceDataSource.File;
 
             }
         }
@@ -91,13 +91,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // The trace shows live data by default; "saved" means data restored from a file is
             // currently shown.
-            m_traceContent = new MyTraceSourceCell(ISDB, "source", TraceDataSource.live, TraceDataSource.live);
-            m_traceContent.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_traceContent = new MyTraceSourceCell(ISDB, "source", TraceDataSource.CurrentAcquisition, TraceDataSource.CurrentAcquisition);
+            m_traceContent.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             m_traceContent.UpdateFunction = new CellUpdateFunction(UpdateDoRestore);
             AddChild(m_traceContent);
 
             m_sourceFilename = new StringCell(ISDB, "file", String.Empty, String.Empty);
-            m_sourceFilename.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_sourceFilename.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             m_sourceFilename.UpdateFunction = new CellUpdateFunction(UpdateDoRestore);
             AddChild(m_sourceFilename);
 
@@ -131,7 +131,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         protected override String GetDerivedSettingsDescription()
         {
             String returnValue = String.Empty;
-            if (this.TraceContent.Value == TraceDataSource.saved)
+            if (this.TraceContent.Value == TraceDataSource.RestoreFromFile)
             {
                 String sourceFile = this.SourceFilename.Value;
                 // An empty filename gives an empty summary. Only the file name is shown, for
@@ -150,48 +150,48 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
 
             // If filename changed by file dialog, move to normal mode
-            if (ISDB.CellChangeReasonIncludes(m_sourceFilename, ChangeReason.validate))
+            if (ISDB.CellChangeReasonIncludes(m_sourceFilename, ChangeReason.ValueChanged))
             {
                 // Clearing the filename always returns to live data. A new name switches to
                 // loading only when the filename cell itself started the transaction.
                 if (m_sourceFilename.Value == String.Empty)
                 {
-                    m_traceContent.Value = TraceDataSource.live;
+                    m_traceContent.Value = TraceDataSource.CurrentAcquisition;
                 }
                 else if (ISDB.TransactionInitiator == m_sourceFilename)
                 {
-                    m_traceContent.Value = TraceDataSource.loadedFromFile;
+                    m_traceContent.Value = TraceDataSource.File;
                 }
             }
 
             // If content changed by file dialog, do restore
-            if (ISDB.CellChangeReasonIncludes(_cell, ChangeReason.validate))
+            if (ISDB.CellChangeReasonIncludes(_cell, ChangeReason.ValueChanged))
             {
-                if (m_traceContent.Value == TraceDataSource.loadedFromFile && m_sourceFilename.Value != String.Empty)
+                if (m_traceContent.Value == TraceDataSource.File && m_sourceFilename.Value != String.Empty)
                 {
                     // State order: loadedFromFile requests a load, and after DoTraceRestore runs
                     // the state becomes saved, so the next update does not restore again.
                     DoTraceRestore();
-                    m_traceContent.Value = TraceDataSource.saved;
+                    m_traceContent.Value = TraceDataSource.RestoreFromFile;
                 }
             }
 
             // Check the box if we are doing a restore on the trace
-            if (ISDB.CellChangeReasonIncludes(m_showSavedTrace, ChangeReason.validate))
+            if (ISDB.CellChangeReasonIncludes(m_showSavedTrace, ChangeReason.ValueChanged))
             {
                 if (m_showSavedTrace.Value == true)
                 {
                     // Checking the box restores the file only when saved data is not already
                     // shown; unchecking always returns to live data.
-                    if (m_traceContent.Value != TraceDataSource.saved)
+                    if (m_traceContent.Value != TraceDataSource.RestoreFromFile)
                     {
                         DoTraceRestore();
-                        m_traceContent.Value = TraceDataSource.saved;
+                        m_traceContent.Value = TraceDataSource.RestoreFromFile;
                     }
                 }
                 else
                 {
-                    m_traceContent.Value = TraceDataSource.live;
+                    m_traceContent.Value = TraceDataSource.CurrentAcquisition;
                 }
 
 
@@ -201,11 +201,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private void UpdateShowSavedTrace(Cell _cell)
         {
             // Update the 'saved' trace checkbox to reflect the current status of the cell
-            if (ISDB.CellChangeReasonIncludes(m_traceContent, ChangeReason.validate))
+            if (ISDB.CellChangeReasonIncludes(m_traceContent, ChangeReason.ValueChanged))
             {
                 // This only reflects the source state. It does not itself cause a restore, because
                 // UpdateDoRestore checks the change reason of the checkbox.
-                m_showSavedTrace.Value = (m_traceContent.Value == TraceDataSource.saved);
+                m_showSavedTrace.Value = (m_traceContent.Value == TraceDataSource.RestoreFromFile);
             }
         }
 
@@ -233,11 +233,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             try
             {
                 doc = new PersistDocument();
-                if (doc.Open(m_sourceFilename.Value, PersistDocument.OpenMode.read) == true)
+                if (doc.Open(m_sourceFilename.Value, PersistDocument.OpenMode.Read) == true)
                 {
                     FindSpec findSpec = new FindSpec(FindSpec.PathSeparator, root.Name);
                     // Only the trace-data subset is read from the file, starting at the root path.
-                    m_cellArchive.RestoreCell(doc.Reader, root, findSpec, SaveSubset.SaveTraceData);
+                    m_cellArchive.RestoreCell(doc.Reader, root, findSpec, SaveSubset.SelectedTrace);
                 }
                 else
                 {

@@ -256,7 +256,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             IScalarAlgorithm algorithm = null;
             switch (processing)
             {
-                case TraceProcessing.Normal:
+                case TraceProcessing.None:
                     algorithm = new NormalScalar(parameters);
                     break;
 
@@ -362,10 +362,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             protected int AddBase()
             {
-                // When counting is off, or the target is reached, the count stops growing and the
+                // When counting is on and the target is reached, the count stops growing and the
                 // current count is returned unchanged.
                 int adds = countCurrent;
-                if (countEnabled && (countCurrent < countTarget))
+                if (countCurrent < (countEnabled ? countTarget : int.MaxValue))
                 {
                     adds = ++countCurrent;
                 }
@@ -388,7 +388,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             public void Add(double input, ref double running, UnitsType units)
             {
-                // n is the weight for this reading; with counting off it stays 0.
+                // n is the weight for this reading.
                 int n = AddBase();
                 running = AddToRunningAverage(input, running, n, units);
             }
@@ -408,12 +408,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 double newAve;
                 if (AmplitudeConverter.SupportsUnits(units) == true)
                 {
-                    double inValue = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(input), units, UnitsType.Watts);
-                    double aveValue = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(average), units, UnitsType.Watts);
+                    double inValue = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(input), units, UnitsType.W);
+                    double aveValue = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(average), units, UnitsType.W);
                     // Averages in linear power, then converts back: in dBm, readings of 0 and 10
                     // with n = 2 give (1 + 10) / 2 = 5.5 mW, about 7.4 dBm.
                     decimal aveWatts = RSAMath.SafeConvert((inValue + (((double)n - 1) * aveValue)) / n);
-                    newAve = (double)AmplitudeConverter.convert(aveWatts, UnitsType.Watts, units);
+                    newAve = (double)AmplitudeConverter.convert(aveWatts, UnitsType.W, units);
                 }
                 else
                 {

@@ -158,7 +158,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 		private void OnResultChanged(object sender, EventArgs e)
 		{
 			IResult result = sender as IResult;
-			if (result != null && result.Status != ResultStatus.Acquiring && result.Status != ResultStatus.BaseAcquiring && m_resultsChanged)
+			if (result != null && result.Status != ResultStatus.ValidPartial && result.Status != ResultStatus.ValidPartial && m_resultsChanged)
 			{
 				m_resultsChanged = false;
 				RefreshItems();

@@ -2,7 +2,6 @@ using System;
 
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Diagnostics;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {

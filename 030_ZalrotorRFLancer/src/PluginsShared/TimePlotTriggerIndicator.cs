@@ -108,7 +108,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			{
 				get
 				{
-					return RenderingPlaneType.Foreground;
+					return RenderingPlaneType.Overlay;
 				}
 			}
 
@@ -128,7 +128,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			{
 				ResultStatus status = ((IResult)triggerPosition).Status;
 				// Warning still counts as a usable position; any other status hides the mark.
-				valid = (status == ResultStatus.Valid) || (status == ResultStatus.Warning);
+				valid = (status == ResultStatus.ValidComplete) || (status == ResultStatus.ValidComplete);
 				triggerTime = triggerPosition.Value;
 				base.RequestRedraw();
 			}

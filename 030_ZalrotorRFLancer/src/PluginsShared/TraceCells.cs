@@ -78,11 +78,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Current value and default are the same value, so resetting to defaults restores the
             // constructor's enabled state.
             m_enable = new BooleanCell(ISDB, "enable", m_defaultEnabled, m_defaultEnabled);
-            m_enable.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_enable.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_enable);
 
             m_freezeInView = new BooleanCell(ISDB, "freeze", false, false);
-            m_freezeInView.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_freezeInView.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_freezeInView);
 
 
@@ -99,7 +99,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // The update runs after enable or freeze changes (see CreateDependencies), so the
             // summary text is always derived and never set directly.
             m_settingsDescription.UpdateFunction = new CellUpdateFunction(UpdateSettingsDescription);
-            m_settingsDescription.SaveSubsetMembershipDontInherit = SaveSubset.SaveTraceSettings;
+            m_settingsDescription.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_settingsDescription);
 
             // Starts true and is never saved, so each session begins with the trace marked valid.
@@ -120,7 +120,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // This is a bit test on the flags value: any save that includes trace settings writes
             // this object under the "TraceParameters" tuple and skips the plain base save.
-            if ((saveWhat & SaveSubset.SaveTraceSettings) > 0)
+            if ((saveWhat & SaveSubset.SelectedTrace) > 0)
             {
                 base.Save(archive, saveWhat, new StringTuple("TraceParameters", ShortDescription));
             }
@@ -145,7 +145,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 else
                 {
                     // If we are disabled, then we don't want to save ourselves.
-                    return base.SaveSubsetMembership & ~(SaveSubset.SaveTraceSettings);
+                    return base.SaveSubsetMembership & ~(SaveSubset.SelectedTrace);
                 }
             }
             set
@@ -280,7 +280,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Children created later pick up this object's save-subset flags unless they set their
             // own through SaveSubsetMembershipDontInherit.
             this.ChildrenInheritSaveSubsetMembership = true;
-            this.SaveSubsetMembership |= SaveSubset.SaveTraceSettings;
+            this.SaveSubsetMembership |= SaveSubset.SelectedTrace;
             // The self dependency makes this composite's update rerun whenever it changes itself.
             this.MakeDependentOn(this);
         }
@@ -330,7 +330,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // Setting false is rejected with the UnfrozenByParent result and does not change
                 // the value; true goes through normally.
                 if (val == false)
-                    return SetVal.UnfrozenByParent;
+                    return SetVal.NoChangeDisabled;
                 else
                     return base.setValue(val);
             }

@@ -410,7 +410,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			SaveFileDialog dlg = new SaveFileDialog();
 			if (FileNames.GeneratedSaveFilenameEnable)
 			{
-				FileNames.DefaultSaveAction = SaveAction.SpectrumTraceToFile;
+				FileNames.DefaultSaveAction = SaveAction.SaveTrace;
 				string generatedFilename = FileNames.GenerateSaveFilename(null, null);
 				System.IO.FileInfo fi = new System.IO.FileInfo(generatedFilename);
 				// Only the file name is used, because InitialDirectory below supplies the folder.
@@ -421,7 +421,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			dlg.Filter = filesTypes.Substring(filesTypes.IndexOf('|') + 1);
 			if (DialogResult.OK == dlg.ShowDialog())
 			{
-				RSASystem.System.Save(dlg.FileName, SaveSubset.SpectrumTracesSubset, null);
+				RSASystem.System.Save(dlg.FileName, SaveSubset.SelectedTrace, null);
 			}
 		}
 		#endregion //Event handling for save-related controls
@@ -469,9 +469,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 				// A count applies only to the averaging modes, so the count controls are shown for
 				// those alone.
 				show =
-					(TraceProcessing.AverageLog == traceProcessingMode)
-					|| (TraceProcessing.AverageLinear == traceProcessingMode)
-					|| (TraceProcessing.VectorScalarAverage == traceProcessingMode);
+					(TraceProcessing.Average == traceProcessingMode)
+					|| (TraceProcessing.Average == traceProcessingMode)
+					|| (TraceProcessing.Average == traceProcessingMode);
 			}
 			ShowFunctionParameterControls(show);
 		}

@@ -47,7 +47,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         public override RenderingPlaneType RenderingPlane
         {
-            get { return RenderingPlaneType.ForegroundImageMap; }
+            get { return RenderingPlaneType.Overlay; }
         }
 
         protected override void UpdateColors()
@@ -193,7 +193,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             //Only show the trigger level line if free run mode is not turned on and when the trigger source is the RF input.
             bool trigStateOk = (this.ts != null && this.ts.FreeRunModeSetting.Value == false &&
-                            this.ts.Source.Value == TriggerSource.RFPower);
+                            this.ts.Source.Value == TriggerSource.RFInput);
             //Power trigger
             this.powerTriggerActive = trigStateOk && this.ts.SelectionSetting.Value == TriggerType.Power;
             //Runt trigger

@@ -61,7 +61,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 				minBottomOfGraph + (decimal)(minScale/2),
 				maxBottomOfGraph + (decimal)(maxScale/2),
 				units,
-				OffsetMode.GraphBottom,
+				OffsetMode.Beginning,
 				int.MaxValue);
 		}
 		
@@ -142,7 +142,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 				minBottomOfGraph + (decimal)(minScale/2),
 				maxBottomOfGraph + (decimal)(maxScale/2),
 				units,
-				OffsetMode.GraphBottom,
+				OffsetMode.Beginning,
 				int.MaxValue);
 		}
 		
@@ -369,7 +369,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 				switch(cells.Mode)
 				{
-					case OffsetMode.GraphBottom:
+					case OffsetMode.Beginning:
 					{
 						// Bottom mode puts the graph bottom one margin below min; top mode puts
 						// the top one margin above max; center mode uses the midpoint.
@@ -377,13 +377,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 						cells.BeginningOfGraphCell.ValueDecimal = boottomOfGraphOffset;
 						break;
 					}
-					case OffsetMode.GraphCenter:
+					case OffsetMode.Mid:
 					{
 						decimal graphCenterOffset = RSAMath.SafeConvert((max+min)/2);
 						cells.OffsetCell.ValueDecimal = graphCenterOffset;
 						break;
 					}
-					case OffsetMode.GraphTop:
+					case OffsetMode.End:
 					{
 						decimal topOfGraphOffset = RSAMath.SafeConvert(max) + max2;
 						cells.EndOfGraphCell.ValueDecimal = topOfGraphOffset;
@@ -464,9 +464,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 				m_mode = value;
 				m_cells.Mode = m_mode;
 				NumericCell winCell = OffsetCell;
-				if(m_mode == OffsetMode.GraphBottom)
+				if(m_mode == OffsetMode.Beginning)
 					winCell = BottomOfGraphCell;
-				else if(m_mode == OffsetMode.GraphTop)
+				else if(m_mode == OffsetMode.End)
 					winCell = TopOfGraphCell;
 				m_yAxisWindow.SetParameters(winCell,ScaleCell,m_mode);
 			}
@@ -498,18 +498,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 			MetricPrefix prefix = MetricPrefix.None;
 			if(m_units == UnitsType.dBm)
-				prefix = MetricPrefix.Unity;
+				prefix = MetricPrefix.None;
 
-			m_cells.ScaleCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Standard,3);
+			m_cells.ScaleCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Significant,3);
             m_cells.ScaleCell.InitRange(m_minScale, m_maxScale);
 
-			m_cells.BeginningOfGraphCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Standard,3);
+			m_cells.BeginningOfGraphCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Significant,3);
 			m_cells.BeginningOfGraphCell.InitRange(m_minBottomOfGraph,m_maxBottomOfGraph);
 
-			m_cells.EndOfGraphCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Standard,3);
+			m_cells.EndOfGraphCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Significant,3);
 			m_cells.EndOfGraphCell.InitRange(m_minTopOfGraph,m_maxTopOfGraph);
 
-			m_cells.OffsetCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Standard,3);
+			m_cells.OffsetCell.SetNumericDisplayAttributes(m_units,prefix,RoundMode.Significant,3);
 			m_cells.OffsetCell.InitRange(m_minOffset,m_maxOffset);
 
 			AddChild(m_cells);
@@ -537,9 +537,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			AddChild(m_autoScale);
 			
 			NumericCell winCell = OffsetCell;
-			if(m_mode == OffsetMode.GraphBottom)
+			if(m_mode == OffsetMode.Beginning)
 				winCell = BottomOfGraphCell;
-			else if(m_mode == OffsetMode.GraphTop)
+			else if(m_mode == OffsetMode.End)
 				winCell = TopOfGraphCell;
 			// The window must be built after the cells, since it binds to the cell chosen for the
 			// current mode.
@@ -566,7 +566,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 				foreach(IWaveformResult r in m_results)
 				{
 					// Only results changed by an update in this transaction count as fresh data.
-					if(ISDB.CellChangeReasonIncludes(r as Cell,ChangeReason.Update))
+					if(ISDB.CellChangeReasonIncludes(r as Cell,ChangeReason.ValueChanged))
 					{
 						usable = true;
 					}
@@ -600,7 +600,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 		private void UpdateAutoScale(Cell _cell)
 		{
 			// Runs only when the cell changed through an update, not through other change reasons.
-			if(ISDB.CellChangeReasonIncludes(AutoScaleCell,ChangeReason.Update))
+			if(ISDB.CellChangeReasonIncludes(AutoScaleCell,ChangeReason.ValueChanged))
 				DoAutoScale();
 		}
 		

@@ -115,7 +115,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 case DecimationMethod.Average:
                     // The units are only a placeholder here; inquiry computes counts and reads
                     // neither the units nor the arrays.
-                    outputCount = DecimateAvg(totalInputPoints, null, null, decimationFactor, UnitsType.Volts, null, true);
+                    outputCount = DecimateAvg(totalInputPoints, null, null, decimationFactor, UnitsType.V, null, true);
                     break;
 
                 case DecimationMethod.MinMax:
@@ -239,8 +239,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         {
                             // Log amplitudes are turned into volts before they are summed, so the
                             // average is taken in linear terms and not in dB.
-                            nextValAsDouble = AmplitudeConverter.convert(RSAMath.SafeConvert(nextValAsDouble),
-                                units, UnitsType.Volts);
+                            nextValAsDouble = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(nextValAsDouble),
+                                units, UnitsType.V);
                         }
 
                         sum += nextValAsDouble;
@@ -256,7 +256,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                             // Converting back to log units needs a positive value; an average of
                             // zero or less becomes NaN.
                             avg = (avg > 0) 
-                                ? AmplitudeConverter.convert(RSAMath.SafeConvert(avg), UnitsType.Volts, units)
+                                ? (double)AmplitudeConverter.convert(RSAMath.SafeConvert(avg), UnitsType.V, units)
                                 : double.NaN;                            
                         }
 

@@ -25,7 +25,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         // Processed Trace params
         IWaveformResult result;
         IEnumParameter<TraceProcessing> traceProcessingParameter;
-        TraceProcessing traceProcessing = TraceProcessing.Normal;
+        TraceProcessing traceProcessing = TraceProcessing.None;
         INumericParameter numberAveragesParameter;
         IProcessedTraceParameters processedTraceParameters;
 
@@ -764,14 +764,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         {
                             // Points are averaged in the linear domain and converted back to the
                             // waveform's units at the end. Invalid and NaN points are skipped.
-                            sum  += (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(pt.yMaximum), units, UnitsType.Amps);
+                            sum  += (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(pt.yMaximum), units, UnitsType.A);
                             nonInvalidCount += 1; 
                         }
                     }
                     // If no point is valid, the average stays at ScalarResult.InvalidValue.
                     if (0 < nonInvalidCount)
                     {
-                        average = (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(sum / (double)nonInvalidCount), UnitsType.Amps, units);
+                        average = (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(sum / (double)nonInvalidCount), UnitsType.A, units);
                     }
 
                 }
@@ -832,7 +832,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             ITraceAlgorithm algo = null; 
             switch(processing)
             {
-                case TraceProcessing.Normal: 
+                case TraceProcessing.None: 
                     algo = new NormalTrace(parameters);
                     break; 
 
@@ -1135,15 +1135,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     return yInput; 
                 }
                 float rtn; 
-                if (AmplitudeConverter.SupportsUnits(units) && units != UnitsType.Amps)
+                if (AmplitudeConverter.SupportsUnits(units) && units != UnitsType.A)
                 {
-                    double dInput = (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(yInput), units, UnitsType.Amps); 
-                    double dAverage = (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(yAverage), units, UnitsType.Amps); 
+                    double dInput = (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(yInput), units, UnitsType.A); 
+                    double dAverage = (double)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert(yAverage), units, UnitsType.A); 
                     // The running mean is taken in the linear domain, not in the display units.
                     // Each value is converted to Amps and combined as (input + (n-1)*average)/n,
                     // then converted back. For example, with n=3, average 2 and input 5 (both in
                     // Amps), the result is (5 + 2*2)/3 = 3.
-                    rtn = (float)(float)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert((dInput + ((n-1) * dAverage)) / n), UnitsType.Amps, units);
+                    rtn = (float)(float)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert((dInput + ((n-1) * dAverage)) / n), UnitsType.A, units);
                 }
                 else
                 {

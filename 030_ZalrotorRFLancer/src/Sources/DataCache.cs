@@ -3,8 +3,6 @@ using System.Threading;
 using System.IO;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Shared.Database;
-using DSPLComputationDeviceWrapper;
-using DataFile;
 
 namespace Zalrotor.RF.Lancer.Sources
 {
@@ -15,7 +13,7 @@ namespace Zalrotor.RF.Lancer.Sources
 		}
 	}
 
-	public class DataCache : IDataCache, IDisposable
+	public partial class DataCache : IDataCache, IDisposable
 	{
 		public const long DataCacheFileSize = 1073741824L;
 		public const long InMemFileSize		= 10485760L;
@@ -331,8 +329,8 @@ namespace Zalrotor.RF.Lancer.Sources
 					}
 
 					RecordSetInfo recordSetInfo = null;
-					RecordSetInfo removedRecordSetInfo;
-					recordSetInfo = m_recordSetCollectionInfo.CreateAndAddRecordSetInfo(out removedRecordSetInfo, recordSetID);
+					RecordSetInfo removedRecordSetInfo = null;
+					recordSetInfo = m_recordSetCollectionInfo.CreateAndAddRecordSetInfo(ref removedRecordSetInfo, recordSetID);
 					if(m_removeRecordSetsDelegate != null)
 					{
 						if(removedRecordSetInfo != null)
@@ -408,8 +406,8 @@ namespace Zalrotor.RF.Lancer.Sources
 					}
 
 					RecordSetInfo recordSetInfo = null;
-					RecordSetInfo removedRecordSetInfo;
-					recordSetInfo = m_recordSetCollectionInfo.CreateAndAddRecordSetInfo(out removedRecordSetInfo, recordSetID);
+					RecordSetInfo removedRecordSetInfo = null;
+					recordSetInfo = m_recordSetCollectionInfo.CreateAndAddRecordSetInfo(ref removedRecordSetInfo, recordSetID);
 					if(m_removeRecordSetsDelegate != null)
 					{
 						if(removedRecordSetInfo != null)
@@ -734,7 +732,10 @@ namespace Zalrotor.RF.Lancer.Sources
 				DirectoryInfo dirInfo;
 				Directory.CreateDirectory(CacheDir);
 				dirInfo = new DirectoryInfo(CacheDir);
-				dirInfo.Attributes = dirInfo.Attributes | FileAttributes.Hidden;
+				if(IsWindows)
+				{
+					dirInfo.Attributes = dirInfo.Attributes | FileAttributes.Hidden;
+				}
 
 				cachefile = GetCacheFileName();
 				// An existing cache file that is at least full size is kept as it is.
@@ -757,7 +758,7 @@ namespace Zalrotor.RF.Lancer.Sources
 					}
 				}
 
-				int errNumber = CreateCacheFile(cachefile);
+				int errNumber = IsWindows ? CreateCacheFile(cachefile) : CreateCacheFileManaged(cachefile);
 
                 // fsutil can exit with 0 and still leave the file too small, so the check is
                 // repeated and reported as error 131.
@@ -776,7 +777,7 @@ namespace Zalrotor.RF.Lancer.Sources
 			{
 				// The access rule is added on every path, including after an exception, but only
 				// if a full-size file exists.
-				if(CheckCachefile())
+				if(IsWindows && CheckCachefile())
 				{
 					System.Security.AccessControl.FileSecurity accessControl = File.GetAccessControl(cachefile);
 					accessControl.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("Users", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));

@@ -97,6 +97,8 @@ namespace Zalrotor.RF.Lancer.Sources
 					i += wordLength - i;
 				}
 			}
+			// Readers of the cache file open their own stream, so the data goes to the file now.
+			myFStream.Flush();
 
 			return i * 4;
 		}

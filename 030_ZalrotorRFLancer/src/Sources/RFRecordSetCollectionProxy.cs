@@ -1,8 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.Utilities;
-using Zalrotor.RF.HI.DPX;
 
 namespace Zalrotor.RF.Lancer.Sources
 {

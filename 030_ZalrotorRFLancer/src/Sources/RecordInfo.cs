@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices; // for DLL import
 using System.Windows.Forms;
-using EDSS.Hi.Error;
 
 
 

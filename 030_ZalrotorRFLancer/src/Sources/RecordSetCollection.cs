@@ -418,7 +418,7 @@ namespace Zalrotor.RF.Lancer.Sources
                 {
                     switch (which)
                     {
-                        case WhichRecordSetId.Earliest:
+                        case WhichRecordSetId.EarliestValid:
                             for (int i = recordSetId; i >= m_firstRecordSetId; --i)
                             {
                                 rs = InternalGetRecordSet(i);
@@ -429,7 +429,7 @@ namespace Zalrotor.RF.Lancer.Sources
                                 }
                             }
                             break;
-                        case WhichRecordSetId.Latest:
+                        case WhichRecordSetId.LatestValid:
                             for (int i = recordSetId; i <= m_latestRecordSetId; ++i)
                             {
                                 rs = InternalGetRecordSet(i);

@@ -606,7 +606,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             if (m_notifiesEnabled)
             {
-                this.setNumericRange(sender, cellCenterFrequency, UnitsType.Frequency);
+                this.setNumericRange(sender, cellCenterFrequency, UnitsType.Hz);
             }
         }
 
@@ -617,7 +617,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             if (m_notifiesEnabled)
             {
-                setNumericRange(sender, cellNextCenterFrequencyHint, UnitsType.Frequency);
+                setNumericRange(sender, cellNextCenterFrequencyHint, UnitsType.Hz);
             }
         }
 
@@ -628,7 +628,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             if (m_notifiesEnabled)
             {
-                setNumericRange(sender, cellSpan, UnitsType.Frequency);
+                setNumericRange(sender, cellSpan, UnitsType.Hz);
             }
         }
 
@@ -650,7 +650,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             if (m_notifiesEnabled)
             {
-                setNumericRange(sender, fastFrameInterval, UnitsType.Time);
+                setNumericRange(sender, fastFrameInterval, UnitsType.s);
             }
         }
 
@@ -675,7 +675,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             // Need to get a clean ~(-change in any direction) feedback. So, filter it.
             // We do not want to send changes on measurement startup.
-            if (Measurement != null && cell.ISDB.CellChangeReasonIncludes(cell, ChangeReason.Touch))
+            if (Measurement != null && cell.ISDB.CellChangeReasonIncludes(cell, ChangeReason.ValueChanged))
             {
                 manager.RequestChange(what, this);
             }

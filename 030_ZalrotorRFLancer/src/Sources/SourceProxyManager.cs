@@ -11,7 +11,7 @@ namespace Zalrotor.RF.Lancer.Sources
     /// s_instances. Each measurement's view of a record is cut down from the raw acquisition
     /// through the digital down-converter (digitalSource), which is reconfigured before each use.
     /// </summary>
-    public class SourceProxyManager : IDisposable
+    public partial class SourceProxyManager : IDisposable
     {
         #region Basic ProxyManager Implementation
 
@@ -315,7 +315,7 @@ namespace Zalrotor.RF.Lancer.Sources
             // During reanalysis with new measurements the span comes from the stored record,
             // because the hardware is not acquiring and the accomodated span would not match the
             // data on disk.
-            if ( source.Reanalysis.Value == ReanalysisState.ReanalyzingWithNewMeasurements )
+            if ( source.Reanalysis.Value == ReanalysisState.Active )
             {
                 actualSpan = GetAcquisitionSpanForReanalysis ( p, 0 );
             }
@@ -871,7 +871,7 @@ namespace Zalrotor.RF.Lancer.Sources
                 }
                 // The status condition is written on every read, so a later in-range read clears
                 // the flag an earlier one set.
-                proxyData.Proxy.RFProxy.StatusCondition ( SYSTEM_STATUS.failureOnHardwareDataSourceCall , outOfBounds , String.Empty ); // copying in ddc data failed
+                proxyData.Proxy.RFProxy.StatusCondition ( (int)LancerPIErrors.CantGetAcquisitionData , outOfBounds , String.Empty ); // copying in ddc data failed
 
                 return boolResult;
             }
@@ -1221,7 +1221,7 @@ namespace Zalrotor.RF.Lancer.Sources
 
         #region Logical Record IQ Data Class
 
-        public class IQData : IIQData , IUnsynchronizedTrigger
+        public partial class IQData : IIQData , IUnsynchronizedTrigger
         {
             public IQData ( RFRecordSetCollectionProxy proxy , SourceProxyManager manager , IIQData data )
             {
@@ -1389,7 +1389,7 @@ namespace Zalrotor.RF.Lancer.Sources
 
                     // Trigger position is moved onto the sample grid and measured from the end of
                     // the raw pre-acquisition segment.
-                    return m_triggerPositionNearestSample - m_iqData.PreAcquisitionLength.SafeConvert();
+                    return m_triggerPositionNearestSample - RSAMath.SafeConvert(m_iqData.PreAcquisitionLength);
                 }
             }
 
@@ -1524,11 +1524,11 @@ namespace Zalrotor.RF.Lancer.Sources
                 if ( !m_triggerPositionValid )
                 {
                     var dataSettings = m_iqData.GetDataSettingsObject ( ) as IRFInputDataSettings;
-                    var sampleFrequency = dataSettings.SamplingFrequency.SafeConvert ( );
+                    var sampleFrequency = RSAMath.SafeConvert ( dataSettings.SamplingFrequency );
                     try
                     {
                         // the number of samples is the number you get with division
-                        var samples = ( m_iqData.TriggerPosition * sampleFrequency ).RoundInt ( );
+                        var samples = RSAMath.RoundInt ( m_iqData.TriggerPosition * sampleFrequency );
 
                         // pull it out as exact nearest sample time
                         m_triggerPositionNearestSample = ( decimal ) samples / sampleFrequency;

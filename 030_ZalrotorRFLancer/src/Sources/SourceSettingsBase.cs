@@ -230,7 +230,7 @@ namespace Zalrotor.RF.Lancer.Sources
 
             this.AddChild(m_settingsChanged);
             
-            m_reanalysis = new EnumCell<ReanalysisState>(this.ISDB, "rean", ReanalysisState.IDLE, ReanalysisState.IDLE);
+            m_reanalysis = new EnumCell<ReanalysisState>(this.ISDB, "rean", ReanalysisState.Enabled, ReanalysisState.Enabled);
             
             m_reanalysis.Savable = false;
 

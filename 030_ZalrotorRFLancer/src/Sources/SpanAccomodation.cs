@@ -144,7 +144,7 @@ namespace Zalrotor.RF.Lancer.Sources
 				SetVal sv = (SetVal)m_source.Span.SetValue(span);
 				// The flag records whether the source actually took a new value, including a
 				// coerced one. It is read and cleared through AccomodatedSpanChanged.
-				m_accomodatedSpanChanged = ((sv == SetVal.CHANGED) || (sv == SetVal.CHANGED_AND_COERCED));                    
+				m_accomodatedSpanChanged = ((sv == SetVal.OK) || (sv == SetVal.Quantized));                    
                 
                 if (m_commitOccurred != null)
                 {

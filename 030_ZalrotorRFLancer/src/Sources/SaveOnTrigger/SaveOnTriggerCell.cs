@@ -175,7 +175,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
             m_selSaveDataFormat = new NumericCell(ISDB, "selDataF", 0.0M, 0.0M);
             AddChild(m_selSaveDataFormat);
 
-            m_selSavePictureFormat = new EnumCell<ImageFileFormat>(ISDB, "selPixF", ImageFileFormat.glpkImageFilePNG, ImageFileFormat.glpkImageFilePNG);
+            m_selSavePictureFormat = new EnumCell<ImageFileFormat>(ISDB, "selPixF", ImageFileFormat.Png, ImageFileFormat.Png);
             AddChild(m_selSavePictureFormat);
 
             m_enableMaxSaves = new BooleanCell(ISDB, "enableMaxSaves", true, true);
@@ -186,11 +186,11 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
             // left.
             m_maxSaves.InitRange(1, 10000);
             m_maxSaves.IntegerMode = true;
-            m_maxSaves.SetNumericDisplayAttributes(UnitsType.unitsNone, MetricPrefix.prefixNone, RoundMode.RoundNormal, 0);
-            m_maxSaves.InitIncrementPolicy(IncrementPolicySet.IncrementPolicySetRight, IncrPolicy.incrPolOctave);
-            m_maxSaves.InitIncrementSize(IncrementPolicySet.IncrementPolicySetRight, 1);
-            m_maxSaves.InitIncrementPolicy(IncrementPolicySet.IncrementPolicySetLeft, IncrPolicy.incrPolOctave);
-            m_maxSaves.InitIncrementSize(IncrementPolicySet.IncrementPolicySetLeft, 10);
+            m_maxSaves.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 0);
+            m_maxSaves.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr124);
+            m_maxSaves.InitIncrementSize(IncrementPolicySet.Coarse, 1);
+            m_maxSaves.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr124);
+            m_maxSaves.InitIncrementSize(IncrementPolicySet.Fine, 10);
             AddChild(m_maxSaves);
         }
 
@@ -212,7 +212,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
         {
             base.Update();
 
-            if (m_runParameter != null && ISDB.ParameterChangeReasonIncludes(m_runParameter, ChangeReason.Trigger))
+            if (m_runParameter != null && ISDB.ParameterChangeReasonIncludes(m_runParameter, ChangeReason.ValueChanged))
             {
                 if (m_runParameter.Value)
                 {
@@ -248,7 +248,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
             if (m_actionThread != null)
             {
                 // delegate application.exit to the thread
-                m_actionThreadExitDelegate.BlindInvoke(this, EventArgs.Empty);
+                m_actionThreadExitDelegate.BlindInvoke(new object[] { this, EventArgs.Empty });
                 m_actionThread.Join(20000);
             }
         }
@@ -425,13 +425,13 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
         {
             // Set the default save action before every save, because data and picture saves use
             // different defaults.
-            FileNames.DefaultSaveAction = SaveAction.ShowFileNameDialog;
+            FileNames.DefaultSaveAction = SaveAction.SaveSetup;
 
             // use the same file name, append the file extension (Spectrum ACPR -> Spectrum ACPR.tiq)
             string sTargetFileName = FileNames.GenerateSaveFilename(m_analysisId, null, null, fileExtension, true);
             RSASystem.System.SaveData(sTargetFileName, true,
                 // don't save display settings data formats
-                DataFormat.SAF,
+                DataFormat.Internal,
                 // the analysis should format its own data for display
                 m_analysisId);
 
@@ -440,13 +440,13 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
 
         protected virtual void PerformSavePicture(ImageFileFormat format)
         {
-            FileNames.DefaultSaveAction = SaveAction.SaveImageAutoName;
+            FileNames.DefaultSaveAction = SaveAction.ExportScreenDump;
 
             // use the same file name, append the file extension (Spectrum ACPR -> Spectrum ACPR.png)
             string sTargetFileName = FileNames.GenerateSaveFilename(m_analysisId, null, null, format.ToString(), true);
             RSASystem.System.Save(sTargetFileName,
                 // image
-                SaveSubset.SaveSubsetImage,
+                SaveSubset.Screen,
                 // the analysis image
                 m_analysisId);
 

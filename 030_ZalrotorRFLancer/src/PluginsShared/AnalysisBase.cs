@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using Zalrotor.RF.RSA.RTL;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.PluginsShared
+{
+    /// <summary>
+    /// An analysis: its settings (system parameters), its measurements and the control state
+    /// machine that connects sources, adds and removes measurements and runs them.
+    /// </summary>
+    public abstract class AnalysisBase : RemotableObject, IAnalysisInternal
+    {
+        private IRSASystem m_system;
+        private AnalysisInformation m_info;
+        private Identifier m_id;
+        private int m_index;
+        private IAnalysisParameters m_parameters;
+        private AnalysisControlStateMachine m_stateMachine;
+        private List<IMeasurementInternal> m_measurements = new List<IMeasurementInternal>();
+        private string m_primaryMeasurement;
+        private bool m_primary;
+
+        protected AnalysisBase(IRSASystem system, string name, string analysisType)
+        {
+            m_system = system;
+            m_info = new AnalysisInformation(analysisType, name, null);
+        }
+
+        /// <remarks>Derived classes can override this to create alternative state machines</remarks>
+        protected virtual AnalysisControlStateMachine CreateStateMachine(IRSASystem system)
+        {
+            return new AnalysisControlStateMachine();
+        }
+
+        public Identifier ID { get { return m_id; } }
+        public IAnalysisInformation Info { get { return m_info; } }
+        public int Index { get { return m_index; } }
+        public IAnalysisParameters SystemParameters { get { return m_parameters; } }
+        public AnalysisControlStateMachine StateMachine { get { return m_stateMachine; } }
+        public bool Disposing { get; set; }
+        public event EventHandler PrimaryAnalysisChanged;
+
+        public bool PrimaryAnalysis
+        {
+            get { return m_primary; }
+            set
+            {
+                if (m_primary != value)
+                {
+                    m_primary = value;
+                    if (PrimaryAnalysisChanged != null)
+                    {
+                        PrimaryAnalysisChanged(this, EventArgs.Empty);
+                    }
+                }
+            }
+        }
+
+        public IMeasurementInternal[] Measurements
+        {
+            get { lock (m_measurements) return m_measurements.ToArray(); }
+        }
+
+        public string PrimaryMeasurement { get { return m_primaryMeasurement; } }
+
+        public void SetIdentifier(Identifier id) { m_id = id; }
+        public void SetIndex(int index) { m_index = index; }
+        public void SetSystemParameters(IAnalysisParameters sysParameters) { m_parameters = sysParameters; }
+
+        public virtual void Initialize()
+        {
+            IAnalysisPluginsInternal analyses = m_system.Analyses as IAnalysisPluginsInternal;
+            m_stateMachine = CreateStateMachine(m_system);
+            m_stateMachine.ISDB = m_system.ISDB;
+            m_stateMachine.Initialize(this, m_index, analyses == null ? null : analyses.GetConfiguration(m_info.AnalysisType));
+        }
+
+        public virtual void CreationComplete() { }
+
+        public void ConnectAcquisitionSource(IAcquisitionSourceInternal src)
+        {
+            m_stateMachine.ConnectAcquisitionSource(src);
+        }
+
+        public void DisconnectAcquisitionSource(IAcquisitionSourceInternal src)
+        {
+            m_stateMachine.DisconnectAcquisitionSource(src);
+        }
+
+        public void AddMeasurement(IMeasurementInternal measurement, AddRemoveMeasurement finishCreateDelegate, bool makePrimary, bool defaulting)
+        {
+            m_stateMachine.AddMeasurement(measurement, delegate(Identifier analysisId, IMeasurementInternal m, bool d)
+            {
+                lock (m_measurements) m_measurements.Add(m);
+                if (makePrimary)
+                {
+                    m_primaryMeasurement = m.Type.MeasurementIdentifier;
+                }
+                if (finishCreateDelegate != null)
+                {
+                    finishCreateDelegate(analysisId, m, d);
+                }
+            }, makePrimary, defaulting);
+        }
+
+        public void RemoveMeasurement(MeasurementAddRemoveRequest request, AddRemoveMeasurement finishRemoveDelegate)
+        {
+            m_stateMachine.RemoveMeasurement(request, delegate(Identifier analysisId, IMeasurementInternal m, bool d)
+            {
+                lock (m_measurements) m_measurements.Remove(m);
+                if (m != null && m.Type.MeasurementIdentifier == m_primaryMeasurement)
+                {
+                    m_primaryMeasurement = null;
+                }
+                if (finishRemoveDelegate != null)
+                {
+                    finishRemoveDelegate(analysisId, m, d);
+                }
+            });
+        }
+
+        public void SetPrimaryMeasurement(string measurementIdentifier)
+        {
+            if (m_stateMachine.SetPrimaryMeasurement(measurementIdentifier))
+            {
+                m_primaryMeasurement = measurementIdentifier;
+            }
+        }
+
+        public IMeasurementInternal GetMeasurement(string measurementIdentifier)
+        {
+            lock (m_measurements)
+                return m_measurements.Find(m => m.Type.MeasurementIdentifier == measurementIdentifier);
+        }
+
+        public virtual void Save(XmlWriter writer, SaveSubset saveWhat)
+        {
+            foreach (IMeasurementInternal m in Measurements)
+            {
+                m.Save(writer, saveWhat);
+            }
+        }
+
+        public virtual void Restore(XmlReader reader, SaveSubset restoreWhat)
+        {
+            foreach (IMeasurementInternal m in Measurements)
+            {
+                m.Restore(reader, restoreWhat);
+            }
+        }
+
+        public virtual void Default(SaveSubset defaultWhat)
+        {
+            foreach (IMeasurementInternal m in Measurements)
+            {
+                m.Default(defaultWhat);
+            }
+        }
+
+        public virtual void Dispose()
+        {
+            Disposing = true;
+            if (m_stateMachine != null)
+            {
+                m_stateMachine.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,299 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using Zalrotor.RF.Lancer.Sources;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.PluginsShared
+{
+    /// <summary>
+    /// Base of every measurement: its identity and analysis, the sources it is connected to
+    /// (RF sources through a source proxy of the analysis' SourceProxyManager), the stopped and
+    /// reanalysis state, and the record processing entry points that end in InternalProcessRecord.
+    /// </summary>
+    public abstract class MeasurementBase : RemotableObject, IMeasurementInternal
+    {
+        private IRSASystem m_system;
+        private Identifier m_id = Identifier.NewIdentifier();
+        private IMeasurementViewInformation m_type;
+        private IAnalysis m_analysis;
+        private int m_dataStreamIndex;
+        private bool m_primary;
+        private bool m_optimized;
+        private bool m_reanalyzing;
+        private bool m_reanalyzingPaused;
+        private bool m_stopped;
+        private bool m_disposed;
+        private TimeStamp m_latestRecordProcessed;
+        private Dictionary<IAcquisitionSourceInternal, SourceProxy> m_proxies = new Dictionary<IAcquisitionSourceInternal, SourceProxy>();
+        private EventHandler m_setupChanged;
+        private EventHandler m_dataSourcesUsedChanged;
+        private CompositeCell m_cells;
+        private List<IDisposable> m_disposables = new List<IDisposable>();
+
+        protected MeasurementBase(IRSASystem system)
+        {
+            m_system = system;
+        }
+
+        public IRSASystem Sys { get { return m_system; } }
+        public Identifier ID { get { return m_id; } }
+        public IAnalysis Analysis { get { return m_analysis; } }
+        public IAnalysisParameters SystemParameters { get { return m_analysis == null ? null : m_analysis.SystemParameters; } }
+        public bool Stopped { get { return m_stopped; } }
+        public bool Reanalyzing { get { return m_reanalyzing; } }
+        public bool ReanalyzingPaused { get { return m_reanalyzingPaused; } }
+
+        public IMeasurementViewInformation Type
+        {
+            get { return m_type; }
+            set { m_type = value; }
+        }
+
+        /// <summary>The source proxy of the measurement on its RF source, null without one.</summary>
+        public SourceProxy SourceProxy
+        {
+            get
+            {
+                lock (m_proxies)
+                    foreach (SourceProxy p in m_proxies.Values) return p;
+                return null;
+            }
+        }
+
+        public virtual int DataStreamIndex
+        {
+            get { return m_dataStreamIndex; }
+            set { m_dataStreamIndex = value; }
+        }
+
+        public virtual int NumberAcquisitionsNeeded { get { return 1; } }
+        public virtual IMarkerTrace[] Traces { get { return new IMarkerTrace[0]; } }
+        public virtual double AnalysisLength { get { return 0.0; } }
+        public virtual double MinimumAnalysisOffset { get { return 0.0; } }
+        public virtual string SaveTraceFileExtension { get { return null; } }
+        public virtual string RecallTraceFileExtension { get { return null; } }
+        public virtual bool IsOverview { get { return false; } }
+        public virtual bool IsSpectrumOverview { get { return false; } }
+        public virtual IAcquisitionDataProperties AcquisitionDataProperties { get { return null; } }
+        public virtual DataSourceInstance[] DataSourcesUsed { get { return null; } }
+        public virtual Type[] SupportedSourcesSettings { get { return null; } }
+        public virtual bool ParametersForSettingsChanged { get { return false; } }
+
+        public virtual bool Primary
+        {
+            get { return m_primary; }
+            set { m_primary = value; }
+        }
+
+        public virtual bool Optimized { get { return m_optimized; } }
+
+        protected virtual void SetOptimized(bool optimized)
+        {
+            if (m_optimized != optimized)
+            {
+                m_optimized = optimized;
+                if (OptimizedChanged != null)
+                {
+                    OptimizedChanged(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public virtual TimeStamp LatestRecordProcessed
+        {
+            get { return m_latestRecordProcessed; }
+        }
+
+        protected void SetLatestRecordProcessed(TimeStamp timeStamp)
+        {
+            m_latestRecordProcessed = timeStamp;
+        }
+
+        public virtual void SetReanalyzing(bool reanalysisActive, bool reanalysisPaused)
+        {
+            m_reanalyzing = reanalysisActive;
+            m_reanalyzingPaused = reanalysisPaused;
+        }
+
+        /// <summary>The settings and results cells of the measurement (made by CreateCells).</summary>
+        public CompositeCell Cells { get { return m_cells; } }
+
+        protected virtual ParameterCellsBase ParameterCells { get { return null; } }
+
+        /// <summary>Adds the measurement's cells to the collection.</summary>
+        protected virtual void CreateCells(InstrumentStateDatabase db, CompositeCell collection) { }
+
+        /// <summary>The object is disposed with the measurement.</summary>
+        protected void MakeDisposable(IDisposable disposable)
+        {
+            m_disposables.Add(disposable);
+        }
+
+        public virtual void Initialize(IAnalysis analysis)
+        {
+            m_analysis = analysis;
+            InstrumentStateDatabase db = (InstrumentStateDatabase)m_system.ISDB;
+            using (db.BeginImplicitTransaction())
+            {
+                m_cells = new CompositeCell(db, "meas" + m_id);
+                m_cells.Savable = false;
+                CreateCells(db, m_cells);
+            }
+        }
+
+        public virtual void CreationComplete() { }
+        public virtual void ActivationComplete() { }
+        public virtual void Setup() { }
+        public virtual void SetupComplete() { }
+        public virtual void SetupForNextMultiAcquisition() { }
+        public virtual void ClearResults() { }
+        public virtual void Abort() { }
+        public virtual void ResetTraces() { }
+
+        /// <summary>An RF source is reached through a source proxy of the analysis.</summary>
+        public virtual void AddSource(IAcquisitionSourceInternal source, ISourceSettings settings)
+        {
+            IRFInputSourceSettings rfSettings = settings as IRFInputSourceSettings;
+            IAnalysisInternal analysis = m_analysis as IAnalysisInternal;
+            if (rfSettings != null && analysis != null)
+            {
+                SourceProxy proxy = SourceProxyManager.Create(m_system, rfSettings, analysis).AllocateProxy(m_system, settings);
+                lock (m_proxies) m_proxies[source] = proxy;
+            }
+        }
+
+        public virtual void RemoveSource(IAcquisitionSourceInternal source)
+        {
+            SourceProxy proxy;
+            lock (m_proxies)
+            {
+                if (!m_proxies.TryGetValue(source, out proxy))
+                {
+                    return;
+                }
+                m_proxies.Remove(source);
+            }
+            proxy.Dispose();
+        }
+
+        public virtual ProcessDataResult ProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShotMode, out bool lastInRecordSet)
+        {
+            return InternalProcessRecord(dataSourceType, dataSourceIndex, recordSets, recordInfo, singleShotMode, false, out lastInRecordSet);
+        }
+
+        public virtual ProcessDataResult ProcessRecordSet(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordSetInfo)
+        {
+            bool last;
+            return InternalProcessRecord(dataSourceType, dataSourceIndex, recordSets, recordSetInfo, false, true, out last);
+        }
+
+        /// <summary>The measurement's own processing of one record (or a whole record set).</summary>
+        protected abstract ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, bool recordSet, out bool lastInRecordSet);
+
+        public virtual void EnteringStoppedState() { m_stopped = true; }
+        public virtual void LeavingStoppedState(bool resuming) { m_stopped = false; }
+        public virtual void InitializeStopState(bool stop) { m_stopped = stop; }
+
+        public virtual void Save(XmlWriter writer, SaveSubset saveWhat)
+        {
+            if (m_cells != null)
+            {
+                m_cells.Save(new CellArchive(writer), saveWhat);
+            }
+        }
+
+        public virtual void Restore(XmlReader reader, SaveSubset restoreWhat)
+        {
+            if (m_cells != null)
+            {
+                CellArchive archive = new CellArchive(reader);
+                if (archive.SkipToElementContent())
+                {
+                    m_cells.Restore(archive, restoreWhat);
+                }
+            }
+            FinishRestore(reader, restoreWhat);
+        }
+
+        public virtual void FinishRestore(XmlReader reader, SaveSubset restoreWhat) { }
+
+        public virtual void Default(SaveSubset defaultWhat)
+        {
+            if (m_cells != null)
+            {
+                m_cells.MakeDefaultCurrent();
+            }
+        }
+
+        public virtual bool Export(ExportWhat what, ExportFormat format, out string title, out byte[] export)
+        {
+            title = null;
+            export = null;
+            return false;
+        }
+
+        protected virtual void SubscribeSetupChangedEvent(EventHandler handler) { m_setupChanged += handler; }
+        protected virtual void UnsubscribeSetupChangedEvent(EventHandler handler) { m_setupChanged -= handler; }
+        protected virtual void SubscribeDataSourcesUsedChangedEvent(EventHandler handler) { m_dataSourcesUsedChanged += handler; }
+        protected virtual void UnsubscribeDataSourcesUsedChangedEvent(EventHandler handler) { m_dataSourcesUsedChanged -= handler; }
+
+        /// <summary>Tells the analysis the measurement's setup changed.</summary>
+        protected void OnSetupChanged()
+        {
+            EventHandler h = m_setupChanged;
+            if (h != null) h(this, EventArgs.Empty);
+        }
+
+        protected void OnDataSourcesUsedChanged()
+        {
+            EventHandler h = m_dataSourcesUsedChanged;
+            if (h != null) h(this, EventArgs.Empty);
+        }
+
+        public event EventHandler SetupChanged
+        {
+            add { SubscribeSetupChangedEvent(value); }
+            remove { UnsubscribeSetupChangedEvent(value); }
+        }
+
+        public event EventHandler DataSourcesUsedChanged
+        {
+            add { SubscribeDataSourcesUsedChangedEvent(value); }
+            remove { UnsubscribeDataSourcesUsedChangedEvent(value); }
+        }
+
+        public event EventHandler SetupChangedSetupAndReanalysis;
+        public event EventHandler AnalysisLengthChanged;
+        public event EventHandler MinimumAnalysisOffsetChanged;
+        public event EventHandler NumberAcquisitionsNeededChanged;
+        public event EventHandler OptimizedChanged;
+        public event EventHandler Disposed;
+
+        public virtual void Dispose()
+        {
+            if (m_disposed)
+            {
+                return;
+            }
+            m_disposed = true;
+            foreach (IAcquisitionSourceInternal source in new List<IAcquisitionSourceInternal>(m_proxies.Keys))
+            {
+                RemoveSource(source);
+            }
+            if (m_cells != null)
+            {
+                m_cells.Dispose();
+            }
+            foreach (IDisposable d in m_disposables)
+            {
+                d.Dispose();
+            }
+            if (Disposed != null)
+            {
+                Disposed(this, EventArgs.Empty);
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.PluginsShared
+{
+    /// <summary>
+    /// Scale settings of a power display: the vertical position is the top of graph (the
+    /// parameter carries the analysis power units) with its scale and auto scale.
+    /// </summary>
+    public class PowerVerticalScaleControl : ScaleControl
+    {
+        private IBooleanParameter m_vertReset;
+
+        public PowerVerticalScaleControl()
+        {
+            labelVertOffset.Text = "Top";
+        }
+
+        public IBooleanParameter VerticalResetScaleParameter
+        {
+            get { return m_vertReset; }
+            set { m_vertReset = value; }
+        }
+
+        public void SetPowerVerticalScaling(INumericParameter topOfGraph, INumericParameter bottomOfGraph, INumericParameter scale,
+            IBooleanParameter autoScale, IEnumParameter<AnalysisPowerUnits> powerUnits)
+        {
+            SetVerticalParamters(topOfGraph, scale, autoScale);
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer
+{
+    /// <summary>
+    /// The search (limit test) system of one analysis: the results it may test (sources), the
+    /// current search definition, its enable and the actions taken on matches.
+    /// </summary>
+    public class SearchSystemCell : CompositeCell, ISearchSystemInternal
+    {
+        private Identifier m_analysisId;
+        private BooleanCell m_enabled;
+        private SearchActionsCell m_actions;
+        private SearchDefinitionCell m_definition;
+        private List<ResultLimitInformation> m_sources = new List<ResultLimitInformation>();
+        private Dictionary<ResultLimitInformation, IResult> m_results = new Dictionary<ResultLimitInformation, IResult>();
+        private INumericParameter m_referenceFrequency;
+
+        private class Subscription
+        {
+            public object Item;
+            public EventInfo Event;
+            public EventHandler Handler;
+        }
+
+        public SearchSystemCell(InstrumentStateDatabase db, string name, Identifier analysisId)
+            : base(db, name)
+        {
+            m_analysisId = analysisId;
+            m_enabled = new BooleanCell(db, "srchEnabled", false, false);
+            AddChild(m_enabled);
+            m_actions = new SearchActionsCell(db, "srchActions", analysisId);
+            AddChild(m_actions);
+            m_definition = new SearchDefinitionCell(db, "srchDef", this);
+            AddChild(m_definition);
+        }
+
+        public ResultLimitInformation[] Sources
+        {
+            get { lock (m_sources) return m_sources.ToArray(); }
+        }
+
+        public ISearchDefinition CurrentSearch { get { return m_definition; } }
+        public IBooleanParameter SearchEnabled { get { return m_enabled; } }
+        public ISearchActions SearchActions { get { return m_actions; } }
+        public Identifier AnalysisId { get { return m_analysisId; } }
+
+        public INumericParameter ReferenceFrequency
+        {
+            get { return m_referenceFrequency; }
+            set { m_referenceFrequency = value; }
+        }
+
+        public event EventHandler SourcesChanged;
+
+        /// <summary>
+        /// Replaces the results that can be searched; SourcesChanged is raised when the set differs.
+        /// </summary>
+        public void SetSources(IResult[] results)
+        {
+            lock (m_sources)
+            {
+                List<ResultLimitInformation> sources = new List<ResultLimitInformation>();
+                m_results.Clear();
+                foreach (IResult r in results)
+                {
+                    if (r.ResultInformation != null)
+                    {
+                        sources.Add(r.ResultInformation);
+                        m_results[r.ResultInformation] = r;
+                    }
+                }
+                if (sources.Count == m_sources.Count && sources.TrueForAll(m_sources.Contains))
+                {
+                    return;
+                }
+                m_sources = sources;
+            }
+            if (SourcesChanged != null)
+            {
+                SourcesChanged(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>No search operation types are installed, so no source offers operations.</summary>
+        public ISearchOperation[] GetOperations(ResultLimitInformation source)
+        {
+            return new ISearchOperation[0];
+        }
+
+        public ISearchOperationInternal CreateSearchOperation(string searchOpTypeName, string searchOutput)
+        {
+            Type t = string.IsNullOrEmpty(searchOpTypeName) ? null : Type.GetType(searchOpTypeName);
+            if (t == null)
+            {
+                return null;
+            }
+            ISearchOperationInternal op = (ISearchOperationInternal)Activator.CreateInstance(t, ISDB, searchOpTypeName, this);
+            op.ChangeOutput(searchOutput);
+            return op;
+        }
+
+        public IResult GetResult(string measurementId, int resultId)
+        {
+            lock (m_sources)
+            {
+                foreach (KeyValuePair<ResultLimitInformation, IResult> r in m_results)
+                {
+                    if (r.Key.MeasurementName == measurementId && r.Key.Id == resultId)
+                    {
+                        return r.Value;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Adds the handler to the named event of the item; initialize calls it once at once.
+        /// </summary>
+        public object Subscribe(object item, string eventName, EventHandler handler, bool initialize)
+        {
+            Subscription s = new Subscription();
+            s.Item = item;
+            s.Event = item.GetType().GetEvent(eventName);
+            s.Handler = handler;
+            s.Event.AddEventHandler(item, handler);
+            if (initialize)
+            {
+                handler(item, EventArgs.Empty);
+            }
+            return s;
+        }
+
+        public void Unsubscribe(object subscription)
+        {
+            Subscription s = subscription as Subscription;
+            if (s != null)
+            {
+                s.Event.RemoveEventHandler(s.Item, s.Handler);
+            }
+        }
+
+        public void PerformMatchActions(ISearchResult[] matches)
+        {
+            m_actions.PerformActions(matches);
+        }
+    }
+}
