@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.RSASystem;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.RSASystem;
 
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer;

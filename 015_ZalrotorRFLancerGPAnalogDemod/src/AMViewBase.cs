@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Commands;
-using Zalrotor.RF.RSA.Shared.Window;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.Lancer.PluginsShared;
 using System.ComponentModel;

@@ -128,7 +128,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                     m_requestedMeasBW = Parameters.MeasurementBandwidth.Value;
 
                     //get reference level off spectrum's system parameters
-                    m_refLevel = SystemParameters.RFReferenceLevel.GetValue(UnitsType.Dbm);
+                    m_refLevel = SystemParameters.RFReferenceLevel.GetValue(UnitsType.dBm);
 
                     m_amplUnits = UnitsType.Percent;
                 }
@@ -184,13 +184,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
           bool singleShot, bool recordSet, out bool lastInRecordSet)
         {
             // Stays InvalidData unless an analysis window is found and processed.
-            ProcessDataResult result = ProcessDataResult.InvalidData;
+            ProcessDataResult result = ProcessDataResult.NoResults;
             lastInRecordSet = true;
 
             IIQData iqRecord = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, m_requestedSpan);
             if (iqRecord == null)
             {
-                return ProcessDataResult.InvalidData;
+                return ProcessDataResult.NoResults;
             }
 
             IRFInputDataSettings iqDataSettings = iqRecord.GetDataSettingsObject() as IRFInputDataSettings;
@@ -226,7 +226,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // Extract the IQ to be used when post analysis data is required.
                 if (m_iq.Count != analysisLength)
                 {
-                    return ProcessDataResult.InvalidData;
+                    return ProcessDataResult.NoResults;
                 }
 
                 // Get start reference
@@ -235,9 +235,9 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // previous-vsplit timing reference the window start, so the position is 0.
                 switch (pointsSettings.AnalysisTiming.StartReference.Value)
                 {
-                    case TimingReference.Capture: m_triggerPosition = iqRecord.TriggerPosition; break;
-                    case TimingReference.FrameStart: 
-                    case TimingReference.PreviousVsplit: m_triggerPosition = 0; break;
+                    case TimingReference.TriggerPoint: m_triggerPosition = iqRecord.TriggerPosition; break;
+                    case TimingReference.AcquisitionStart: 
+                    case TimingReference.EXT2RisingEdge: m_triggerPosition = 0; break;
                 }
 
                 AcquisitionTimeSpan timeSpan =
@@ -255,7 +255,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             // An invalid result with fewer than two IQ samples is reported as too short,
             // overriding any failure message from ProcessWindow.
-            if ((result == ProcessDataResult.InvalidData) && (m_iq.Count < 2))
+            if ((result == ProcessDataResult.NoResults) && (m_iq.Count < 2))
             {
                 MeasurementStatusCondition(ConditionID.AnalysisLength, true, "Analysis Length too short"); 
             }
@@ -280,8 +280,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
                 truncFraction = 1;
                 // Any detect type other than LeastSquares falls back to Average.
-                if (m_cells.ParameterCells.CarrierAmplitudeDetectType.Value == CarrierAmplitudeDetect.LeastSquares)
-                    cd = CarrierAmpDetect.LeastSquares;
+                if (m_cells.ParameterCells.CarrierAmplitudeDetectType.Value == CarrierAmplitudeDetect.Median)
+                    cd = CarrierAmpDetect.Median;
                 else
                     cd = CarrierAmpDetect.Average;
             }
@@ -292,7 +292,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             int TraceNumber = (int)m_cells.ParameterCells.TraceParams.CurrentProcessedTraceNumber.Value;
             // The assignment on the next line overrides this branch, so trace number 0 is always
             // passed to the demodulator.
-            if (m_lastFullResultComplete != ProcessDataResult.FullResult2)
+            if (m_lastFullResultComplete != ProcessDataResult.FullResultsComplete)
                 TraceNumber = 0;
             TraceNumber = 0;
             //undefined if TotalAM, 0 is default
@@ -343,7 +343,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             int count = ar.Count;
             //Reallocate when reset (e.g. file re-loaded) or "first trace" happens
-            if (ResetTracesPending || m_lastFullResultComplete != ProcessDataResult.FullResult2)
+            if (ResetTracesPending || m_lastFullResultComplete != ProcessDataResult.FullResultsComplete)
             {
                 if (count != m_processedWaveform.Count)
                     m_processedWaveform.Reset(count);
@@ -355,13 +355,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             //set trace horizontal scaling
             if (resultArray.Count >= m_minSufficientResultlength)
             {
-                m_processedWaveform.SetXScaling(timeSpan.Start, dfSampleRate, UnitsType.Seconds);
+                m_processedWaveform.SetXScaling(timeSpan.Start, dfSampleRate, UnitsType.s);
             }
 
             m_processedWaveform.AddTrace(ar, 0, timeSpan, false);
 
             //Prevent the last result from sticking when now recieving zero result arrays
-            if (resultArray.Count < m_minSufficientResultlength && m_lastFullResultComplete == ProcessDataResult.FullResult2)
+            if (resultArray.Count < m_minSufficientResultlength && m_lastFullResultComplete == ProcessDataResult.FullResultsComplete)
             {
                 IWaveform waveform = m_cells.ResultCells.ResultTrace.GetValue();
                 waveform.SetCount(0);
@@ -380,8 +380,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                     Results.TriggerPosition.SetValue((double)triggerPosition, timeSpan);
                     m_processedWaveform.SetValue(timeSpan);
                     m_paramCells.DecimationFactorParameter.Value = decimationFactor;
-                    m_paramCells.AcquisitionStart.SetValue(timeSpan.Start, UnitsType.Seconds);
-                    m_paramCells.AcquisitionLength.SetValue(stopTime - timeSpan.Start, UnitsType.Seconds);
+                    m_paramCells.AcquisitionStart.SetValue(timeSpan.Start, UnitsType.s);
+                    m_paramCells.AcquisitionLength.SetValue(stopTime - timeSpan.Start, UnitsType.s);
                 }
             }
 
@@ -448,7 +448,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
           decimal triggerPositionSubsampleRemainder,
           out bool analysisFailure, out string analysisFailureMessage)
         {
-            ProcessDataResult result = ProcessDataResult.InvalidData;
+            ProcessDataResult result = ProcessDataResult.NoResults;
             analysisFailure = false;
             analysisFailureMessage = null;
 
@@ -531,11 +531,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
                 if (SendResultToISDB(m_resultArray, timeSpan, stopTime, m_triggerPosition))
                 {
-                    result = ProcessDataResult.FullResult1;
+                    result = ProcessDataResult.FullResultsComplete;
                 }
                 else
                 {
-                    result = ProcessDataResult.FullResult2;
+                    result = ProcessDataResult.FullResultsComplete;
                 }
             }
 
@@ -549,9 +549,9 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             IWaveformResult waveformResult = null;
             switch (selection)
             {
-                case TraceSelection.Selection1: waveformResult = Results.Trace1; break;
-                case TraceSelection.Selection2: waveformResult = Results.Trace2; break;
-                case TraceSelection.Selection3: waveformResult = Results.Trace3; break;
+                case TraceSelection.Trace1: waveformResult = Results.Trace1; break;
+                case TraceSelection.Trace2: waveformResult = Results.Trace2; break;
+                case TraceSelection.Trace3: waveformResult = Results.Trace3; break;
             }
             return waveformResult;
         }

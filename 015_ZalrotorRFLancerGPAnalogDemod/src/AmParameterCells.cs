@@ -39,25 +39,25 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             // Carrier amplitude detection starts with NoDetection and is also reset to
             // NoDetection.
-            m_carrierAmplitudeDetectType = new EnumCell<CarrierAmplitudeDetect>(ISDB, "CarrierAmplitudeDetectType", CarrierAmplitudeDetect.NoDetection, CarrierAmplitudeDetect.NoDetection);
+            m_carrierAmplitudeDetectType = new EnumCell<CarrierAmplitudeDetect>(ISDB, "CarrierAmplitudeDetectType", CarrierAmplitudeDetect.Average, CarrierAmplitudeDetect.Average);
             m_carrierAmplitudeDetectType.SetDisplayAttributes("Carrier Amplitude Detect Type");
-            m_carrierAmplitudeDetectType.SaveSubsetMembership |= SaveSubset.ExceptI | SaveSubset.ExceptFile;
+            m_carrierAmplitudeDetectType.SaveSubsetMembership |= SaveSubset.InheritedAnyAnalysisType | SaveSubset.InheritedSameAnalysisType;
             m_carrierAmplitudeDetectType.SaveSubsetMembershipDontInherit = SaveSubset.None;
             AddChild(m_carrierAmplitudeDetectType);
 
             // AM bandwidth starts at 10000 Hz (10 kHz), one tenth of the 100 kHz used by FM and
             // PM.
             m_ammeasBW = new NumericCell(ISDB, "ammeasBW", 10000, 10000);
-            m_ammeasBW.InitIncrementPolicy(IncrementPolicySet.LeftArrowKey, IncrPolicy.MultiplyDivide);
-            m_ammeasBW.InitIncrementProportion(IncrementPolicySet.LeftArrowKey, 0.01M);
+            m_ammeasBW.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_ammeasBW.InitIncrementProportion(IncrementPolicySet.Fine, 0.01M);
 
-            m_ammeasBW.InitIncrementPolicy(IncrementPolicySet.Scpi, IncrPolicy.DefaultIncrement);
-            m_ammeasBW.SetDisplayAttributes(new DisplayAttributes("AM Measurement Bandwidth", UnitsType.Hertz, MetricPrefix.Kilo, RoundMode.Normal, 4));
-            m_ammeasBW.SaveSubsetMembership |= SaveSubset.ExceptI | SaveSubset.ExceptFile;
+            m_ammeasBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+            m_ammeasBW.SetDisplayAttributes(new DisplayAttributes("AM Measurement Bandwidth", UnitsType.Hz, MetricPrefix.k, RoundMode.Decimal, 4));
+            m_ammeasBW.SaveSubsetMembership |= SaveSubset.InheritedAnyAnalysisType | SaveSubset.InheritedSameAnalysisType;
             m_ammeasBW.SaveSubsetMembershipDontInherit = SaveSubset.None;
             AddChild(m_ammeasBW);
 
-            m_trace = new AnalogDemodVsTimeTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace_1, MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
+            m_trace = new AnalogDemodVsTimeTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace1, MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
             AddChild(m_trace);
             
             m_traceParameters = new TraceParametersCollection(ISDB, new TraceCells[]

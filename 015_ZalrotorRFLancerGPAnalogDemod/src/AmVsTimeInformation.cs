@@ -217,7 +217,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 TraceIndex,
                 new DisplayAttributes("Trace 1",
                                       UnitsType.Percent,
-                                      MetricPrefix.None, RoundMode.Automatic, 2));
+                                      MetricPrefix.None, RoundMode.Significant, 2));
 
             s_resultInfos[Trace2Index] = new ResultLimitInformation(
                 MeasurementId,
@@ -225,7 +225,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 Trace2Index,
                 new DisplayAttributes("Trace 2",
                                       UnitsType.Percent,
-                                      MetricPrefix.None, RoundMode.Automatic, 2));
+                                      MetricPrefix.None, RoundMode.Significant, 2));
 
             s_resultInfos[Trace3Index] = new ResultLimitInformation(
                 MeasurementId,
@@ -233,7 +233,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 Trace3Index,
                 new DisplayAttributes("Trace 3",
                                       UnitsType.Percent,
-                                      MetricPrefix.None, RoundMode.Automatic, 2));
+                                      MetricPrefix.None, RoundMode.Significant, 2));
 
             // Trace4Name is reported as "Math", but the limit information uses the label "Trace
             // 4".
@@ -243,7 +243,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
               Trace4Index,
               new DisplayAttributes("Trace 4",
                                     UnitsType.Percent,
-                                    MetricPrefix.None, RoundMode.Automatic, 2));
+                                    MetricPrefix.None, RoundMode.Significant, 2));
 
             // The amplitude result uses a micro prefix, three significant digits and a precision
             // of 3, while the traces use precision 2.
@@ -253,7 +253,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 AmIndex,
                 new DisplayAttributes("AM Amplitude",
                                       UnitsType.Percent,
-                                      MetricPrefix.Micro, RoundMode.ThreeSigDigits, 3));
+                                      MetricPrefix.u, RoundMode.Significant, 3));
 
             // PmIndex and AverageIndex are left null, so AverageInfo always returns null for this
             // measurement.

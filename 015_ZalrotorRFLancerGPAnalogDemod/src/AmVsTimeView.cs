@@ -1,7 +1,6 @@
 using System.Windows.Forms;
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
+using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Window;
 
 namespace Zalrotor.RF.Lancer.GPAnalogDemod
 {

@@ -3,8 +3,6 @@ using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.Shared.Calculation;
-using Zalrotor.RF.RSA.Shared.RSASystem;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
 

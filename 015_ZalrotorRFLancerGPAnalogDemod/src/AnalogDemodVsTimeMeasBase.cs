@@ -14,7 +14,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
     /// m_resultArray in ProcessResult, and this class handles windowing, status messages,
     /// decimation and publishing results.
     /// </summary>
-    internal abstract class AnalogDemodVsTimeMeasBase : MeasurementBase, IAcceptLowerSpan
+    internal abstract partial class AnalogDemodVsTimeMeasBase : MeasurementBase, IAcceptLowerSpan
     {
         protected const int MaxAnalysisLength = 500000;
         protected const int MinAnalysisLength = 2;
@@ -57,7 +57,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         {
             m_measurement = measurement;
             // Starts as COMPLETE so that the first result resizes the processed waveform.
-            m_lastFullResultComplete = ProcessDataResult.COMPLETE;
+            m_lastFullResultComplete = ProcessDataResult.FullResultsComplete;
             m_minSufficientResultlength = 2;
             m_HorizontalStart = 0;
             m_HorizontalScale = 1e-3;
@@ -101,7 +101,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.Y | AvailableMarkerCapabilities.Next | AvailableMarkerCapabilities.Previous; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.NextRightLeft | AvailableMarkerCapabilities.NextSmallerLarger; }
         }
 
         public virtual bool Enabled { get { return true; } }
@@ -186,7 +186,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // The processed waveform is resized only on a pending trace reset, or after a result
             // that was not INCOMPLETE. This way, accumulation across INCOMPLETE passes keeps its
             // length.
-            if (ResetTracesPending || m_lastFullResultComplete != ProcessDataResult.INCOMPLETE)
+            if (ResetTracesPending || m_lastFullResultComplete != ProcessDataResult.PartialResultsComplete)
             {
                 if (decimatedArray.Count != m_processedWaveform.Count)
                 {
@@ -199,12 +199,12 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // only for the minimum valid length.
             if (resultArray.Count >= m_minSufficientResultlength)
             {
-                m_processedWaveform.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.TIME);
+                m_processedWaveform.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.s);
             }  
             m_processedWaveform.AddTrace(decimatedArray, 0, timeSpan, false);
             // If the previous pass was INCOMPLETE and this result is too short, an empty trace is
             // published so the display shows the failure instead of stale data.
-            if (resultArray.Count < m_minSufficientResultlength && m_lastFullResultComplete == ProcessDataResult.INCOMPLETE)
+            if (resultArray.Count < m_minSufficientResultlength && m_lastFullResultComplete == ProcessDataResult.PartialResultsComplete)
             {
                 IWaveform waveform = m_resultCells.ResultTrace.GetValue();
                 waveform.SetCount(0);
@@ -226,8 +226,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
                     //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms, algorithm is adopted from PR 332792
                     //Horizontal Start is start time for waveform with margin and Horizontal Scale is difference between Horizontal stop and Horizontal Start
-                    m_paramCells.AcquisitionStart.SetValue(m_HorizontalStart, UnitsType.TIME);
-                    m_paramCells.AcquisitionLength.SetValue(m_HorizontalScale, UnitsType.TIME);
+                    m_paramCells.AcquisitionStart.SetValue(m_HorizontalStart, UnitsType.s);
+                    m_paramCells.AcquisitionLength.SetValue(m_HorizontalScale, UnitsType.s);
 
                     if (m_paramCells.CarrierFrequencyDetection != null && m_paramCells.CarrierFrequencyDetection.Value)
                     {
@@ -290,14 +290,14 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, bool recordSet,
             out bool lastInRecordSet)
         {
-            ProcessDataResult result = ProcessDataResult.CANCELED;
+            ProcessDataResult result = ProcessDataResult.NoResults;
 
             lastInRecordSet = true;
 
             // A missing record or missing RF data settings cancel processing for this record.
             IIQData record = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, m_requestedSpan);
             if (record == null)
-                return ProcessDataResult.CANCELED;
+                return ProcessDataResult.NoResults;
             IRFInputDataSettings inData = record.GetDataSettingsObject() as IRFInputDataSettings;
             if (inData == null)
                 return result;
@@ -328,7 +328,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // A short read cancels processing instead of analysing a partial window.
                 if (m_iq.Count != analysisWindowLength)
                 {
-                    return ProcessDataResult.CANCELED;
+                    return ProcessDataResult.NoResults;
                 }
 
                 ILancerAnalysisParameters lancerParams = Analysis.SystemParameters as ILancerAnalysisParameters;
@@ -337,11 +337,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // other reference not listed keeps the previous value.
                 switch (lancerParams.AnalysisTiming.StartReference.Value)
                 {
-                    case TimingReference.TRIGGER:
+                    case TimingReference.TriggerPoint:
                         m_triggerPosition = record.TriggerPosition;
                         break;
-                    case TimingReference.ASOURCE:
-                    case TimingReference.FIRSTDATA:
+                    case TimingReference.AcquisitionStart:
+                    case TimingReference.EXT2RisingEdge:
                         m_triggerPosition = 0;
                         break;
                 }
@@ -376,7 +376,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         protected ProcessDataResult ProcessAnalysisWindow(double sampleRate,IQArray iqArray, AcquisitionTimeSpan timeSpan, double stopTime,
             int analysisStart, int analysisLength)
         {
-            ProcessDataResult result = ProcessDataResult.CANCELED;
+            ProcessDataResult result = ProcessDataResult.NoResults;
             bool hasException = false;
             string exceptionString = null;
             
@@ -505,11 +505,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                         stopTime: stopTime,
                         triggerPosition: m_triggerPosition))
                 {
-                    result = ProcessDataResult.COMPLETE;
+                    result = ProcessDataResult.FullResultsComplete;
                 }
                 else
                 {
-                    result = ProcessDataResult.INCOMPLETE;
+                    result = ProcessDataResult.PartialResultsComplete;
                 }
             }
             // The stored result controls on the next call whether SendResultToISDB resizes the
@@ -539,22 +539,22 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // 0.999 ms over 1000 points gives a spacing of 1 µs. An input of one point divides
                 // by zero here.
                 originalDx = (stopTime - startTime) / (input.Count - 1);
-                WaveformDecimate.DecimationMethod method = WaveformDecimate.DecimationMethod.TWO_POINT_MIN_MAX_PEAK;
+                WaveformDecimate.DecimationMethod method = WaveformDecimate.DecimationMethod.MinMax;
                 // Detection modes not listed keep the two-point min/max peak method that was set
                 // above.
                 switch (detection)
                 {
-                    case TraceDetection.AVG:
-                        method = WaveformDecimate.DecimationMethod.TWO_POINT_MIN_MAX_PEAK;
+                    case TraceDetection.Average:
+                        method = WaveformDecimate.DecimationMethod.MinMax;
                         break;
-                    case TraceDetection.NORMAL:
-                        method = WaveformDecimate.DecimationMethod.MIN_MAX_PEAK;
+                    case TraceDetection.PositiveAndNegativePeak:
+                        method = WaveformDecimate.DecimationMethod.MinMax;
                         break;
-                    case TraceDetection.POS_PEAK:
-                        method = WaveformDecimate.DecimationMethod.MIN_KEEP;
+                    case TraceDetection.PositivePeak:
+                        method = WaveformDecimate.DecimationMethod.Max;
                         break;
-                    case TraceDetection.NEG_PEAK:
-                        method = WaveformDecimate.DecimationMethod.MAX_KEEP;
+                    case TraceDetection.NegativePeak:
+                        method = WaveformDecimate.DecimationMethod.Min;
                         break;
                 }
                 decimationInterval = WaveformDecimate.Decimate(input, output, maxOutputCount, method, yUnits, validator);
@@ -611,7 +611,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // appended.
                 statusMessage = SystemParameters.MeasurementBandwidth.ToStrings(acqBW)[0] +
                                 SystemParameters.MeasurementBandwidth.ToStrings(acqBW)[1] +
-                                UnitsType.HZ.ToString();
+                                UnitsType.Hz.ToString();
             }
             MeasurementStatusCondition(MeasurementStatus.DSP_STATUS_BW_RESTRICTED, !status, statusMessage);
         }

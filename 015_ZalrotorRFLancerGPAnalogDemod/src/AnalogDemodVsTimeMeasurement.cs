@@ -101,14 +101,14 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         {
             s_resultInfos = new ResultLimitInformation[4];
             s_resultInfos[TraceIndex] = new ResultLimitInformation(MeasurementId, "Phase", TraceIndex,
-                new DisplayAttributes("Phase", UnitsType.Radians, MetricPrefix.One, RoundMode.Normal, 3));
+                new DisplayAttributes("Phase", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
             // The FM slot is left null, so FmIndex must not be used to look up a PM result.
             s_resultInfos[FmIndex] = null; // FM result
             s_resultInfos[PmIndex] = new ResultLimitInformation(MeasurementId, "PM Phase", PmIndex,
-                new DisplayAttributes("PM Phase", UnitsType.Radians, MetricPrefix.Milli, RoundMode.Floor, 3));
+                new DisplayAttributes("PM Phase", UnitsType.deg, MetricPrefix.m, RoundMode.Fixed, 3));
             s_resultInfos[FreqOffsetIndex] =
                 new ResultLimitInformation(MeasurementId, "Frequency Offset", FreqOffsetIndex,
-                    new DisplayAttributes("Frequency Offset", UnitsType.Hertz, MetricPrefix.Milli, RoundMode.Floor, 4));
+                    new DisplayAttributes("Frequency Offset", UnitsType.Hz, MetricPrefix.m, RoundMode.Fixed, 4));
             // The icon resource name must match an embedded resource in the assembly holding
             // PmVsTimeView.
             System.Drawing.Icon icon = PluginsShared.MeasurementBase.GetIcon(typeof(PmVsTimeView), "Zalrotor.RF.Lancer.GPAnalogDemod.GPAnalogDemod.AnalogDemodVsTime.HI.pm.ico");
@@ -138,7 +138,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         public decimal MaxVerticalOffset { get { return 180.00M; }  }
         public decimal MinVerticalScale { get { return 10.0M; }  }
         public decimal MaxVerticalScale { get { return 400.00M; }  }
-        public UnitsType VerticalUnits { get { return UnitsType.Radians; } }
+        public UnitsType VerticalUnits { get { return UnitsType.deg; } }
 
         public ResultLimitInformation TraceInfo
         {
@@ -260,13 +260,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                     phaseErr = m_phaserrAvgDeg = m_paramCells.PhaseOffset.Value;
                 }
                 
-                freqPhaseErrDetect = FreqPhaseErrDetect.BothDetectOff;
+                freqPhaseErrDetect = FreqPhaseErrDetect.ManualBoth;
 
                 // FM uses only the carrier switch; when it is on both detections are requested,
                 // otherwise both are off.
                 if (useCarrierFreqDetection)
                 {
-                    freqPhaseErrDetect = FreqPhaseErrDetect.BothDetectOn;
+                    freqPhaseErrDetect = FreqPhaseErrDetect.AutoBoth;
                 }
             }
       
@@ -281,7 +281,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             {
                 //To avoid overlay issues, don't show prev acq (only show acq and prev overlay)
                 int processedTraceIndex = (int)m_paramCells.TraceParams.CurrentProcessedTraceNumber.Value;
-                if (m_lastFullResultComplete != ProcessDataResult.ProcessedResultComplete)
+                if (m_lastFullResultComplete != ProcessDataResult.FullResultsComplete)
                 {
                     processedTraceIndex = 0;
                 }
@@ -357,13 +357,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         protected override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo,
                                                   bool singleShot, bool recordSet, out bool lastInRecordSet)
         {
-            ProcessDataResult result = ProcessDataResult.ProcessedGetMoreData;
+            ProcessDataResult result = ProcessDataResult.PartialResultsComplete;
             lastInRecordSet = true;
 
             IIQData dataRecord = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, m_requestedSpan);
             if (dataRecord == null)
             {
-                return ProcessDataResult.ProcessedGetMoreData;
+                return ProcessDataResult.PartialResultsComplete;
             }
 
             var inDataSettings = ((IRecord)dataRecord).GetDataSettingsObject() as Zalrotor.RF.Lancer.Sources.IRFInputDataSettings;
@@ -395,17 +395,17 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // Incomplete reads skip the record rather than analyzing a partial window.
                 if (m_iq.Count != length)
                 {
-                    return ProcessDataResult.ProcessedGetMoreData;
+                    return ProcessDataResult.PartialResultsComplete;
                 }
 
                 ILancerAnalysisParameters lancerAnalysisParameters = Analysis.SystemParameters as ILancerAnalysisParameters;
                 switch (lancerAnalysisParameters.AnalysisTiming.StartReference.Value)
                 {
-                    case TimingReference.RecordTrigger:
+                    case TimingReference.TriggerPoint:
                         m_triggerPosition = ((IRecord)dataRecord).TriggerPosition;
                         break;
-                    case TimingReference.Carrier:
-                    case TimingReference.Burst:
+                    case TimingReference.AcquisitionStart:
+                    case TimingReference.EXT2RisingEdge:
                         m_triggerPosition = 0;
                         break;
                 }
@@ -427,7 +427,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             }
 
             // Fewer than two samples cannot be demodulated, so the too-short status is raised.
-            if (result == ProcessDataResult.ProcessedGetMoreData && m_iq.Count < 2)
+            if (result == ProcessDataResult.PartialResultsComplete && m_iq.Count < 2)
             {
                 MeasurementStatusCondition((int)RuntimeStatus.AnalsisLengthTooShort, true, "Analysis Length too short");
             }

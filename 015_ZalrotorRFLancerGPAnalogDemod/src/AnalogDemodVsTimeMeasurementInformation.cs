@@ -1,9 +1,7 @@
 #region
 
 
-using DSPLWrapper;
 
-using Zalrotor.RF.Lancer.GPAnalogDemodShared;
 using Zalrotor.RF.RSA.Shared;
 
 #endregion

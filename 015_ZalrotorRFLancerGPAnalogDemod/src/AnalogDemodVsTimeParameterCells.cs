@@ -253,13 +253,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_rangeCell.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
             AddChild(m_rangeCell);
 
-            m_hScaleCells = new HorizontalScaleCells(ISDB, "horizScale", (int)MeasurementScalePlotEnum.TimeScaleRight, UnitsType.Time);
+            m_hScaleCells = new HorizontalScaleCells(ISDB, "horizScale", (int)MeasurementScalePlotEnum.TimeScaleRight, UnitsType.s);
             // The horizontal scale cells take over the acquisition start and length cells, so
             // changing the offset or scale moves the acquisition window.
             m_hScaleCells.InitializeStart(m_startCell, m_rangeCell, 
                 m_startCell.DefaultValueDecimal, m_rangeCell.DefaultValueDecimal,false);
-            m_hScaleCells.OffsetCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Offset", UnitsType.Time, MetricPrefix.Uno, RoundMode.DecimalPlaces, 3));
-            m_hScaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.Time, MetricPrefix.Uno, RoundMode.DecimalPlaces, 3));
+            m_hScaleCells.OffsetCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Offset", UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
+            m_hScaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
             // These limits are kept the same as the acquisition-length limits, so the horizontal
             // scale can never show more time than is acquired.
             m_hScaleCells.ScaleCell.SetRange((double)1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value);
@@ -280,7 +280,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 m_measurement.MinVerticalOffset,
                 m_measurement.MaxVerticalOffset,
                 m_measurement.VerticalUnits,
-                OffsetMode.Scaled,
+                OffsetMode.Mid,
                 int.MaxValue);
 
             AddChild(m_verticalCells);
@@ -293,14 +293,14 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             AddChild(m_decimationFactor);
 
             m_burstDetectThreshold = new NumericCell(ISDB, "burstDetectThreshold", -100, -100);
-            m_burstDetectThreshold.SetDisplayAttributes(new DisplayAttributes("Burst Detect Threshold", UnitsType.Power));
+            m_burstDetectThreshold.SetDisplayAttributes(new DisplayAttributes("Burst Detect Threshold", UnitsType.dBm));
             // The threshold is saved with the analysis-type subset.
             // SaveSubsetNoneBurstDetectThreshold can later remove it from every saved subset.
-            m_burstDetectThreshold.SaveSubsetMembership |= SaveSubset.AnalysisType;
+            m_burstDetectThreshold.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             // The threshold is limited to -100 to -10, in power units.
             m_burstDetectThreshold.InitRange(-100, -10);
-            m_burstDetectThreshold.InitIncrementSize(IncrementPolicySet.Dynamic, 1);
-            m_burstDetectThreshold.InitIncrementSize(IncrementPolicySet.Fixed, 10);
+            m_burstDetectThreshold.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_burstDetectThreshold.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             AddChild(m_burstDetectThreshold);
 
             m_EnableAverage = new BooleanCell(ISDB, "EnableAverage", false, false);
@@ -316,28 +316,28 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_numberOfAverages.SaveSubsetMembership = SaveSubset.None;
             // The number of averages is a whole number from 1 to 10000, with a default of 10.
             m_numberOfAverages.InitRange(1,10000);
-            m_numberOfAverages.InitIncrementSize(IncrementPolicySet.Dynamic, 1);
-            m_numberOfAverages.InitIncrementSize(IncrementPolicySet.Fixed, 10);
+            m_numberOfAverages.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_numberOfAverages.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             AddChild(m_numberOfAverages);
 
             m_carrierFrequencyDetection = new BooleanCell(ISDB, "CarrierFrequencyDetectionType", true, true);
             m_carrierFrequencyDetection.SetDisplayAttributes("CarrierFrequencyDetectionType");
-            m_carrierFrequencyDetection.SaveSubsetMembership |= SaveSubset.AnalysisType;
+            m_carrierFrequencyDetection.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_carrierFrequencyDetection);
 
             m_frequencyOffset = new NumericCell(ISDB, "FrequencyOffset", 0, 0, 6);
             m_frequencyOffset.InitializeAuto(true, true);
-            m_frequencyOffset.SetDisplayAttributes(new DisplayAttributes("Frequency Offset", UnitsType.Frequency, MetricPrefix.Uno, RoundMode.SignificantDigits, 4));
-            m_frequencyOffset.SaveSubsetMembership |= SaveSubset.AnalysisType;
+            m_frequencyOffset.SetDisplayAttributes(new DisplayAttributes("Frequency Offset", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
+            m_frequencyOffset.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             m_frequencyOffset.InitRange(-50000, 50000);
             // The limits set when the cell is created are replaced by half the measurement
             // bandwidth on each side of zero. A 100 kHz bandwidth gives a range of -50000 Hz to
             // 50000 Hz.
             m_frequencyOffset.SetRange(-((double)AnalysisParameters.MeasurementBandwidth.Value) * .5, ((double)AnalysisParameters.MeasurementBandwidth.Value) * .5);
-            m_frequencyOffset.InitIncrementPolicy(IncrementPolicySet.Dynamic, IncrPolicy.Fixed_MVRSigFig);
-            m_frequencyOffset.InitIncrementProportion(IncrementPolicySet.Dynamic, .05m);
-            m_frequencyOffset.InitIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Fixed_MVRSigFig);
-            m_frequencyOffset.InitIncrementProportion(IncrementPolicySet.Fixed, .5m);
+            m_frequencyOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_frequencyOffset.InitIncrementProportion(IncrementPolicySet.Fine, .05m);
+            m_frequencyOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_frequencyOffset.InitIncrementProportion(IncrementPolicySet.Coarse, .5m);
             // Proportional increments apply only once the value magnitude reaches 20. Below that,
             // the fixed policy sets the step.
             m_frequencyOffset.MinimumValueForProportionalIncrement = 20;
@@ -345,19 +345,19 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             m_phaseDetection = new BooleanCell(ISDB, "PhaseDetectionType", true, true);
             m_phaseDetection.SetDisplayAttributes("PhaseDetectionType");
-            m_phaseDetection.SaveSubsetMembership |= SaveSubset.AnalysisType;
+            m_phaseDetection.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_phaseDetection);
 
             m_phaseOffset = new NumericCell(ISDB, "phaseOffset", 0, 0);
             m_phaseOffset.InitializeAuto(true, true);
-            m_phaseOffset.SetDisplayAttributes(new DisplayAttributes("Phase Offset", UnitsType.Angle, MetricPrefix.Uno, RoundMode.SignificantDigits, 3));
-            m_phaseOffset.SaveSubsetMembership |= SaveSubset.AnalysisType;
+            m_phaseOffset.SetDisplayAttributes(new DisplayAttributes("Phase Offset", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 3));
+            m_phaseOffset.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             // The phase offset is limited to one full turn, from -180 to 180.
             m_phaseOffset.SetRange(-180, 180);
-            m_phaseOffset.InitIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Fixed_MVRSigFig);
-            m_phaseOffset.InitIncrementProportion(IncrementPolicySet.Fixed, .01m);
-            m_phaseOffset.InitIncrementPolicy(IncrementPolicySet.Dynamic, IncrPolicy.Fixed_MVRSigFig);
-            m_phaseOffset.InitIncrementProportion(IncrementPolicySet.Dynamic, .001m);
+            m_phaseOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_phaseOffset.InitIncrementProportion(IncrementPolicySet.Coarse, .01m);
+            m_phaseOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_phaseOffset.InitIncrementProportion(IncrementPolicySet.Fine, .001m);
             AddChild(m_phaseOffset);
 
 
@@ -365,16 +365,16 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_loadFromMarker.SetDisplayAttributes("Load From Marker");
             AddChild(m_loadFromMarker);
 
-            m_loadFromMarkerPI = new EnumCell<LoadFromMarkerPIStatusType>(this.ISDB, "LoadFromMarkerPI", LoadFromMarkerPIStatusType.NoMarkers, LoadFromMarkerPIStatusType.NoMarkers);
+            m_loadFromMarkerPI = new EnumCell<LoadFromMarkerPIStatusType>(this.ISDB, "LoadFromMarkerPI", LoadFromMarkerPIStatusType.NotAvailable, LoadFromMarkerPIStatusType.NotAvailable);
             m_loadFromMarkerPI.SetDisplayAttributes("Load From Marker PI");
             AddChild(m_loadFromMarkerPI);
 
-            m_loadFromMarkerPhasPI = new EnumCell<LoadFromMarkerPIStatusType>(this.ISDB, "LoadFromMarkerPhasPI", LoadFromMarkerPIStatusType.NoMarkers, LoadFromMarkerPIStatusType.NoMarkers);
+            m_loadFromMarkerPhasPI = new EnumCell<LoadFromMarkerPIStatusType>(this.ISDB, "LoadFromMarkerPhasPI", LoadFromMarkerPIStatusType.NotAvailable, LoadFromMarkerPIStatusType.NotAvailable);
             m_loadFromMarkerPhasPI.SetDisplayAttributes("Load From Marker Phase PI");
             AddChild(m_loadFromMarkerPhasPI);
 
             m_sampleFrequency = new NumericCell(ISDB, "sampleFrequency", 0, 0);
-            m_sampleFrequency.SetDisplayAttributes(new DisplayAttributes("sample frequency", UnitsType.Frequency, MetricPrefix.Uno, RoundMode.SignificantDigits, 3));
+            m_sampleFrequency.SetDisplayAttributes(new DisplayAttributes("sample frequency", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 3));
             // The sample frequency may be from 0 to 1e9 Hz. Its default of 0 means no rate has
             // been set.
             m_sampleFrequency.SetRange(0, 1e9);
@@ -386,7 +386,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             m_acqBW = new NumericCell(this.ISDB, "AcqBW", 0, 0, 6);
             m_acqBW.InitializeAuto(true, true);
-            m_acqBW.SetDisplayAttributes(new DisplayAttributes("Acq BW", UnitsType.Frequency, MetricPrefix.Uno, RoundMode.SignificantDigits, 4));
+            m_acqBW.SetDisplayAttributes(new DisplayAttributes("Acq BW", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
             // The acquisition bandwidth is left out of saved setups and is always derived from the
             // measurement bandwidth instead.
             m_acqBW.SaveSubsetMembership = SaveSubset.None;
@@ -467,12 +467,12 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // The time-axis limits are rebuilt only when the actual analysis length changed its
             // range, not on every change to that cell. If the actual length is 2e-3 s, both the
             // scale and the acquisition length are limited to the span from 1e-9 s to 2e-3 s.
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.Range))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.Change4))
             {
                 m_hScaleCells.ScaleCell.SetRangeDecimal((decimal)1e-9,
-                    AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.Time));
+                    AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.s));
                 m_rangeCell.SetRangeDecimal((decimal)1e-9,
-                    AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.Time));
+                    AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.s));
 
             }
         }

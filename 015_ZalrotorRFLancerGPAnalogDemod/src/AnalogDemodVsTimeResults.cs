@@ -1,5 +1,4 @@
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.RSA.HIShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
@@ -194,7 +193,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             // Trigger position takes plain time units rather than limit information and is marked
             // not savable.
-            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Time);
+            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.s);
             m_triggerPosition.Savable = false;
             AddChild(m_triggerPosition);
             
@@ -203,7 +202,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_frequencyOffsetOut.SetDisplayAttributes("FrequencyOffsetOut");
             // Uses |= so that the FreqOffset flag is added without clearing any save-subset flags
             // the cell already has.
-            m_frequencyOffsetOut.SaveSubsetMembership |= SaveSubset.FreqOffset;
+            m_frequencyOffsetOut.SaveSubsetMembership |= SaveSubset.Result;
             AddChild(m_frequencyOffsetOut);
 
             // The carrier detection output is shown but marked not savable.
@@ -253,7 +252,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             ImplicitXWaveform termWave = new ImplicitXWaveform(0, false);
             termWave.YUnitsInternal = info.ResultAttributes.BaseUnits;
             WaveformCell newCell = new WaveformCell(ISDB, name, termWave, MarkerX.Time, trace, info);
-            newCell.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Time, MetricPrefix.None, RoundMode.Round, 3));
+            newCell.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
 
             // Markers on each trace search features using the analysis marker settings.
             newCell.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
@@ -279,7 +278,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         protected ScalarResultCell m_rms = null;
         protected ScalarResultCell m_pkPk_2 = null;
         protected AcquisitionTimeSpan m_timeSpan = AcquisitionTimeSpan.InvalidTimeSpan;
-        protected TraceSelection m_activeTrace = TraceSelection.ActiveTrace;
+        protected TraceSelection m_activeTrace = TraceSelection.Trace1;
         protected IAnalogDemodVsTimeMeasurementInformation m_measInfo;
         protected ScalarResultCell m_phaseOffset;
 
@@ -397,16 +396,16 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
         private WaveformCell CreateTraceCell_NOTUSE(string name, ITraceParameters trace, ResultLimitInformation info)
         {
-            if(trace.Trace == TraceSelection.TotalAM)
+            if(trace.Trace == TraceSelection.Trace4)
             {
                 return base.CreateTraceCell(name, trace, info);
             }
             
             ImplicitXWaveform termWave = new ImplicitXWaveform(0, false);
             termWave.InitializeDynamicYUnits(new AmplitudeConverter(), info.ResultAttributes.BaseUnits);
-            termWave.XUnitsInternal = UnitsType.Time;
+            termWave.XUnitsInternal = UnitsType.s;
             WaveformCell newCell = new PowerWaveformCell(AnalysisParameters.PowerUnits, ISDB, name, termWave, MarkerX.Time, trace, info);
-            newCell.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Time, MetricPrefix.None, RoundMode.Round, 3));
+            newCell.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
             
             newCell.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
 

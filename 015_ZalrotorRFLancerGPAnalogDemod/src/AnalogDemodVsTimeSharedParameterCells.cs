@@ -33,11 +33,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             base.CreateChildren();
 
             // Create the cell
-            m_maxTracePoints = new EnumCell<MaxTracePoints>(ISDB, "maxTracePoints", MaxTracePoints._2K, MaxTracePoints._2K);
+            m_maxTracePoints = new EnumCell<MaxTracePoints>(ISDB, "maxTracePoints", MaxTracePoints.TenK, MaxTracePoints.TenK);
             // Only these four values are accepted; NeverDecimate sits beside the fixed point
             // limits.
-            m_maxTracePoints.Range = new MaxTracePoints[] { MaxTracePoints.NeverDecimate,
-                MaxTracePoints._1K, MaxTracePoints._2K, MaxTracePoints._4K };
+            m_maxTracePoints.Range = new MaxTracePoints[] { MaxTracePoints.NoLimit,
+                MaxTracePoints.OneK, MaxTracePoints.TenK, MaxTracePoints.OneHundredK };
             m_maxTracePoints.SetDisplayAttributes("Max trace points");
             AddChild(m_maxTracePoints);
 

@@ -38,10 +38,10 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             // Clear is the only multi-trace processing allowed, so traces are not combined across
             // acquisitions.
-            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.Clear };
+            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.None };
             // Detection is limited to Peak, Average and Normal; other detector types from the base
             // are not offered for this trace.
-            m_detection.Range = new TraceDetection[] { TraceDetection.Peak, TraceDetection.Average, TraceDetection.Normal };
+            m_detection.Range = new TraceDetection[] { TraceDetection.PositivePeak, TraceDetection.Average, TraceDetection.PositiveAndNegativePeak };
         }
 
         #region IAnalogDemodVsTimeTraceParameters Members

@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer;
-using Zalrotor.RF.Lancer.AnalogDemodShared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 
 namespace Zalrotor.RF.Lancer.GPAnalogDemod
 {

@@ -42,7 +42,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             set
             {
                 decimationFactor = value;
-                helper.Add(decimationFactor, nameof(INotifyController.ValueChanged), OnDecimationFactorChange, true);
+                helper.Add(decimationFactor, nameof(IReadOnlyNumericSetting.ValueChanged), OnDecimationFactorChange, true);
                 helper.Initialize();
             }
         }

@@ -534,19 +534,19 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             {
                 // Runs when the button is enabled or when the request came from a source other
                 // than Plugin1. A Plugin1 request while no usable marker exists is ignored.
-                if (loadFromMarker.Enabled || analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Plugin1LoadFromMarkerPI)
+                if (loadFromMarker.Enabled || analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Requested)
                 {
                     // Only requests that are not Idle, Plugin2 or Plugin3 perform the load.
                     // Afterwards the parameter is reset to Idle, so the same request is not
                     // handled twice.
-                    if (analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Plugin2LoadFromMarkerPI &&
-                        analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Plugin3LoadFromMarkerPI
-                        && analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Idle)
+                    if (analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Waite &&
+                        analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.NotAvailable
+                        && analogDemodVsTimeParams.LoadFromMarkerPI.Value != LoadFromMarkerPIStatusType.Done)
                     {
                         loadFromMarker_Click_func();
                         // This SetValue raises this handler again; the Idle value then fails the
                         // inner test, so no second load occurs.
-                        analogDemodVsTimeParams.LoadFromMarkerPI.SetValue(LoadFromMarkerPIStatusType.Idle);
+                        analogDemodVsTimeParams.LoadFromMarkerPI.SetValue(LoadFromMarkerPIStatusType.Done);
                     }
                 }
             }

@@ -22,13 +22,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         {
 
             // Fixed offset steps are used: 200 Hz for the arrow keys and 2 kHz over SCPI.
-            VerticalOffset.SetIncrementSize(IncrementPolicySet.LeftArrowKey, 200, UnitsType.Hertz);
-            VerticalOffset.SetIncrementSize(IncrementPolicySet.Scpi, 2000, UnitsType.Hertz);
+            VerticalOffset.SetIncrementSize(IncrementPolicySet.Fine, 200, UnitsType.Hz);
+            VerticalOffset.SetIncrementSize(IncrementPolicySet.Coarse, 2000, UnitsType.Hz);
 
-            (VerticalScale as NumericCell).SetIncrementPolicy(IncrementPolicySet.Scpi, IncrPolicy.DefaultIncrement);
+            (VerticalScale as NumericCell).SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
             // The arrow-key step for the scale is fixed at 1% of the scale value at construction
             // time; later scale changes do not update it.
-            VerticalScale.SetIncrementSize(IncrementPolicySet.LeftArrowKey, VerticalScale.Value * 0.01);
+            VerticalScale.SetIncrementSize(IncrementPolicySet.Fine, VerticalScale.Value * 0.01);
         }
 
         /// <summary>
@@ -54,17 +54,17 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             base.CreateChildren();
 
             m_fmmeasBW = new NumericCell(ISDB, "fmmeasBW", 100000, 100000);
-            m_fmmeasBW.InitIncrementPolicy(IncrementPolicySet.LeftArrowKey, IncrPolicy.MultiplyDivide);
-            m_fmmeasBW.InitIncrementProportion(IncrementPolicySet.LeftArrowKey, 0.01M);
+            m_fmmeasBW.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_fmmeasBW.InitIncrementProportion(IncrementPolicySet.Fine, 0.01M);
 
-            m_fmmeasBW.InitIncrementPolicy(IncrementPolicySet.Scpi, IncrPolicy.DefaultIncrement);
-            m_fmmeasBW.SetDisplayAttributes(new DisplayAttributes("FM Measurement Bandwidth", UnitsType.Hertz, MetricPrefix.Kilo, RoundMode.Normal, 4));
-            m_fmmeasBW.SaveSubsetMembership |= SaveSubset.ExceptI | SaveSubset.ExceptFile;
+            m_fmmeasBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+            m_fmmeasBW.SetDisplayAttributes(new DisplayAttributes("FM Measurement Bandwidth", UnitsType.Hz, MetricPrefix.k, RoundMode.Decimal, 4));
+            m_fmmeasBW.SaveSubsetMembership |= SaveSubset.InheritedAnyAnalysisType | SaveSubset.InheritedSameAnalysisType;
             m_fmmeasBW.SaveSubsetMembershipDontInherit = SaveSubset.None;
             AddChild(m_fmmeasBW);
             
-            m_trace = new AnalogDemodVsTimeTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace_1, MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
-            m_trace.SaveSubsetMembership |= SaveSubset.ExceptI | SaveSubset.ExceptFile;
+            m_trace = new AnalogDemodVsTimeTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace1, MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
+            m_trace.SaveSubsetMembership |= SaveSubset.InheritedAnyAnalysisType | SaveSubset.InheritedSameAnalysisType;
             AddChild(m_trace);
 
             m_traceParameters = new TraceParametersCollection(ISDB, new TraceCells[]

@@ -1,7 +1,5 @@
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HICommon;
-using Zalrotor.RF.RSA.HIShared;
 using Zalrotor.RF.RSA.Shared;
 namespace Zalrotor.RF.Lancer.GPAnalogDemod
 {
@@ -134,7 +132,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         {
             get
             {
-                return UnitsType.Hertz;
+                return UnitsType.Hz;
             }
         }
 
@@ -216,15 +214,15 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             new ResultLimitInformation[]
                 {
                     new ResultLimitInformation(MeasurementId, "FmDemod", TraceIndex,
-                      new DisplayAttributes("FmDemod", UnitsType.Hertz,
-                        MetricPrefix.None, RoundMode.Round, 3)),
+                      new DisplayAttributes("FmDemod", UnitsType.Hz,
+                        MetricPrefix.None, RoundMode.Decimal, 3)),
                     new ResultLimitInformation(MeasurementId, "FM Frequency", FmIndex,
-                     new DisplayAttributes("Max Frequency", UnitsType.Hertz,
-                        MetricPrefix.None, RoundMode.NoRound, 3)),
+                     new DisplayAttributes("Max Frequency", UnitsType.Hz,
+                        MetricPrefix.None, RoundMode.None, 3)),
                     null,
                     new ResultLimitInformation(MeasurementId, "Frequency Offset", FreqOffsetIndex,
-                     new DisplayAttributes("Frequency Offset", UnitsType.Hertz,
-                        MetricPrefix.None, RoundMode.NoRound, 4))
+                     new DisplayAttributes("Frequency Offset", UnitsType.Hz,
+                        MetricPrefix.None, RoundMode.None, 4))
                 };
 
         public ResultLimitInformation FreqOffsetInfo

@@ -2,9 +2,8 @@ using System.Windows.Forms;
 using System.Runtime.Versioning;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Util.Resources;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
+using static Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 using Zalrotor.RF.RSA.HI;
 
 namespace Zalrotor.RF.Lancer.GPAnalogDemod

@@ -1,5 +1,4 @@
 using System.Collections.Specialized;
-using Zalrotor.Shared;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;

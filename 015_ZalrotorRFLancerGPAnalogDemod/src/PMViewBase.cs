@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Settings;
-using Zalrotor.Util;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
 

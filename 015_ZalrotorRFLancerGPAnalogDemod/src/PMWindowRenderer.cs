@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Limits;
 
 namespace Zalrotor.RF.Lancer.GPAnalogDemod
 {
@@ -46,7 +45,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
 		public override RenderingPlaneType RenderingPlane
 		{
-			get { return RenderingPlaneType.Display; }
+			get { return RenderingPlaneType.Background; }
 		}
 		#endregion
 

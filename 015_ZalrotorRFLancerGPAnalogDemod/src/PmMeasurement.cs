@@ -80,7 +80,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             FreqPhaseErrDetect freqPhaseErrDetect;
             using (ITransaction t = Sys.ISDB.BeginTransaction())
             {
-                IRFAnalysisParameters p = Analysis.SystemParameters as IRFAnalysisParameters;
+                ILancerAnalysisParameters p = Analysis.SystemParameters as ILancerAnalysisParameters;
 
                 burstDetectThreshold = m_paramCells.BurstDetectThreshold.Value;
                 useCarrierFreqDetection = m_paramCells.CarrierFrequencyDetection.Value;
@@ -92,21 +92,21 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 phaseErr = m_phaserrAvgDeg = m_paramCells.PhaseOffset.Value;             
                 // Maps the two detection switches to one mode: both on, carrier only, phase only,
                 // or both off when neither is set.
-                freqPhaseErrDetect = FreqPhaseErrDetect.BothDetectOff;
+                freqPhaseErrDetect = FreqPhaseErrDetect.ManualBoth;
 
                 if (useCarrierFreqDetection && usePhaseDetection == true)
                 {
-                    freqPhaseErrDetect = FreqPhaseErrDetect.BothDetectOn;
+                    freqPhaseErrDetect = FreqPhaseErrDetect.AutoBoth;
                 }
                 else if (useCarrierFreqDetection && usePhaseDetection == false)
                 {
-                    freqPhaseErrDetect = FreqPhaseErrDetect.CarrierFreqDetectOnly;
+                    freqPhaseErrDetect = FreqPhaseErrDetect.AutoFreqErrManualPhaseErr;
                 }
                 else if (!useCarrierFreqDetection)
                 {
                     if (usePhaseDetection == true)
                     {
-                        freqPhaseErrDetect = FreqPhaseErrDetect.PhaseDetectOnly;
+                        freqPhaseErrDetect = FreqPhaseErrDetect.ManualFreqErrAutoPhaseErr;
                     }
                 }
             }
@@ -116,6 +116,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             int numBursts;
             m_dsplMeas.PmPiWrapped(resultArray, out m_bursts, out numBursts, out m_frequencyErrAvgHz, out m_phaserrAvgDeg, data, sampleRate, start, length, timeSpan.Start, timeSpan.Length, m_phaseRef, burstDetectThreshold, freqPhaseErrDetect);
+            // The DSP trace is wrapped to +-180 degrees; the unwrapped Y axis setting joins the turns.
+            for (int k = 1; m_phaseWrap == PhaseWrap.PhaseUnwrapped && k < resultArray.Count; k++)
+            {
+                resultArray[k] = resultArray[k - 1] + (float)Math.IEEERemainder(resultArray[k] - resultArray[k - 1], 360);
+            }
             
             if (resultArray.Count > 0)
             {
@@ -123,7 +128,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 int processedTraceIndex = (int)m_cells.ParameterCells.TraceParams.CurrentProcessedTraceNumber.Value;
                 // Until one full result has completed, trace index 0 is used so an earlier
                 // acquisition is not overlaid.
-                if (m_lastFullResultComplete != ProcessDataResult.ProcessedResultComplete)
+                if (m_lastFullResultComplete != ProcessDataResult.FullResultsComplete)
                 {
                     processedTraceIndex = 0;
                 }
@@ -211,7 +216,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         protected override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets,
                                                                    IRecordInformation recordInfo, bool singleShot, bool recordSet, out bool lastInRecordSet)
         {
-            ProcessDataResult result = ProcessDataResult.ProcessedGetMoreData;
+            ProcessDataResult result = ProcessDataResult.PartialResultsComplete;
             lastInRecordSet = true;
 
             // Returns null when no usable IQ record is available; that case just asks for more
@@ -219,7 +224,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             IIQData dataRecord = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, m_requestedSpan);
             if (dataRecord == null)
             {
-                return ProcessDataResult.ProcessedGetMoreData;
+                return ProcessDataResult.PartialResultsComplete;
             }
 
             IRFInputDataSettings inDataSettings = ((IRecord)dataRecord).GetDataSettingsObject() as IRFInputDataSettings;
@@ -257,7 +262,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // skipped rather than analyzed partially.
                 if (m_iq.Count != length)
                 {
-                    return ProcessDataResult.ProcessedGetMoreData;
+                    return ProcessDataResult.PartialResultsComplete;
                 }
 
                 ILancerAnalysisParameters lancerAnalysisParameters = Analysis.SystemParameters as ILancerAnalysisParameters;
@@ -265,11 +270,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // carrier and burst references use zero.
                 switch (lancerAnalysisParameters.AnalysisTiming.StartReference.Value)
                 {
-                    case TimingReference.RecordTrigger:
+                    case TimingReference.TriggerPoint:
                         m_triggerPosition = ((IRecord)dataRecord).TriggerPosition;
                         break;
-                    case TimingReference.Carrier:
-                    case TimingReference.Burst:
+                    case TimingReference.AcquisitionStart:
+                    case TimingReference.EXT2RisingEdge:
                         m_triggerPosition = 0;
                         break;
                 }
@@ -294,7 +299,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             // Fewer than two IQ samples cannot be analyzed, so the too-short status is raised
             // while waiting for more data.
-            if (result == ProcessDataResult.ProcessedGetMoreData && m_iq.Count < 2)
+            if (result == ProcessDataResult.PartialResultsComplete && m_iq.Count < 2)
             {
                 MeasurementStatusCondition((int)RuntimeStatus.AnalsisLengthTooShort, true, "Analysis Length too short");
             }

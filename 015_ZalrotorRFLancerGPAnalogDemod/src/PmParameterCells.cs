@@ -33,18 +33,18 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // Both the initial and the default measurement bandwidth are 100000 Hz, shown as 100
             // kHz with four significant digits.
             m_pmmeasBW = new NumericCell(ISDB, "pmmeasBW", 100000, 100000);
-            m_pmmeasBW.InitIncrementPolicy(IncrementPolicySet.LeftArrowKey, IncrPolicy.MultiplyDivide);
+            m_pmmeasBW.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
             // With multiply/divide stepping at a proportion of 0.01, one arrow-key step scales the
             // value by about 1%, so 100 kHz moves by roughly 1 kHz.
-            m_pmmeasBW.InitIncrementProportion(IncrementPolicySet.LeftArrowKey, 0.01M);
+            m_pmmeasBW.InitIncrementProportion(IncrementPolicySet.Fine, 0.01M);
 
-            m_pmmeasBW.InitIncrementPolicy(IncrementPolicySet.Scpi, IncrPolicy.DefaultIncrement);
-            m_pmmeasBW.SetDisplayAttributes(new DisplayAttributes("PM Measurement Bandwidth", UnitsType.Hertz, MetricPrefix.Kilo, RoundMode.Normal, 4));
-            m_pmmeasBW.SaveSubsetMembership |= SaveSubset.ExceptI | SaveSubset.ExceptFile;
+            m_pmmeasBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+            m_pmmeasBW.SetDisplayAttributes(new DisplayAttributes("PM Measurement Bandwidth", UnitsType.Hz, MetricPrefix.k, RoundMode.Decimal, 4));
+            m_pmmeasBW.SaveSubsetMembership |= SaveSubset.InheritedAnyAnalysisType | SaveSubset.InheritedSameAnalysisType;
             m_pmmeasBW.SaveSubsetMembershipDontInherit = SaveSubset.None;
             AddChild(m_pmmeasBW);
             
-            m_trace = new AnalogDemodVsTimeTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace_1, MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
+            m_trace = new AnalogDemodVsTimeTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace1, MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
             AddChild(m_trace);
             
             m_traceParameters = new TraceParametersCollection(ISDB, new TraceCells[]
@@ -53,20 +53,20 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             });
             AddChild(m_traceParameters);
 
-            m_phaseWrap = new EnumCell<PhaseWrap>(ISDB, "wrap", PhaseWrap.On, PhaseWrap.On);
+            m_phaseWrap = new EnumCell<PhaseWrap>(ISDB, "wrap", PhaseWrap.ModuloPi, PhaseWrap.ModuloPi);
             m_phaseWrap.SetDisplayAttributes("YAxis Wrap");
             AddChild(m_phaseWrap);
 
             m_phaseReference = new NumericCell(ISDB, "phaseRef", 0,0);
-            m_phaseReference.InitIncrementPolicy(IncrementPolicySet.Scpi, IncrPolicy.MultiplyDivide);
-            m_phaseReference.InitIncrementProportion(IncrementPolicySet.Scpi, 0.01M);
-            m_phaseReference.InitIncrementPolicy(IncrementPolicySet.LeftArrowKey, IncrPolicy.MultiplyDivide);
-            m_phaseReference.InitIncrementProportion(IncrementPolicySet.LeftArrowKey, 0.001M);
+            m_phaseReference.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_phaseReference.InitIncrementProportion(IncrementPolicySet.Coarse, 0.01M);
+            m_phaseReference.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_phaseReference.InitIncrementProportion(IncrementPolicySet.Fine, 0.001M);
 
             // Increments are proportional to the actual analysis length rather than to the
             // reference itself, so stepping still moves the value when it is 0 s.
             m_phaseReference.ProportionIncrementCell = AnalysisParameters.AnalysisTiming.LengthActual as NumericCell;
-            m_phaseReference.SetDisplayAttributes(new DisplayAttributes("PhaseRef", "Phase Reference", UnitsType.Seconds, MetricPrefix.Kilo, RoundMode.Normal, 3));
+            m_phaseReference.SetDisplayAttributes(new DisplayAttributes("PhaseRef", "Phase Reference", UnitsType.s, MetricPrefix.k, RoundMode.Decimal, 3));
             // Dependence on length and offset reruns UpdatePhaseReference whenever either one
             // changes.
             m_phaseReference.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
@@ -134,8 +134,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         /// </summary>
         private void UpdatePhaseReference(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.Load) ||
-                ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.Offset, ChangeReason.Load))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.Offset, ChangeReason.ValueChanged))
             {
                 SetPhaseReferenceRange();
             }
@@ -147,8 +147,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         /// </summary>
         private void SetPhaseReferenceRange()
         {
-            var offset = AnalysisParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.Seconds);
-            var analysisLength = AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.Seconds) + offset;
+            var offset = AnalysisParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.s);
+            var analysisLength = AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.s) + offset;
 
             m_phaseReference.SetRangeDecimal(offset, analysisLength);
         }

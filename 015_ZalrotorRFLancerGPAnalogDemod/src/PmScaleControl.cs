@@ -1,7 +1,5 @@
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Util.Units;
-using Zalrotor.RF.RSA.Shared.Util.Resources;
 using Zalrotor.RF.RSA.HI;
 
 namespace Zalrotor.RF.Lancer.GPAnalogDemod

@@ -75,7 +75,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
                 // The window renderer is only created when the vertical offset is in radians, and
                 // only once per instance; other units leave it null and no window is drawn.
-                if (this.parameters.VerticalOffset.BaseUnits == UnitsType.Radians && this.timeWindowRenderer == null)
+                if (this.parameters.VerticalOffset.BaseUnits == UnitsType.deg && this.timeWindowRenderer == null)
                 {
                     // We're always going to be used for PM, so create time window zoom renderer here.
                     this.timeWindowRenderer = new PMWindowRenderer();

@@ -64,7 +64,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             public override RenderingPlaneType RenderingPlane
             {
-                get { return RenderingPlaneType.Results; }
+                get { return RenderingPlaneType.Background; }
             }
 
             public ITimeWindowResult ResultsTimeWindow

@@ -10,6 +10,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
     public enum PhaseWrap
     {
         [ValueDescriptionAttribute("Modulo +/-PI (wrapped)")]
-        ModuloPi = 0
+        ModuloPi = 0,
+        [ValueDescriptionAttribute("Unwrapped")]
+        PhaseUnwrapped = 1
     }
 }

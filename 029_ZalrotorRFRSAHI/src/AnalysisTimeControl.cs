@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.HI
 	/// <summary>
 	/// Entries for the analysis offset and requested length, with the actual length beside them.
 	/// </summary>
-	public class AnalysisTimeControl : UserControl
+	public partial class AnalysisTimeControl : UserControl
 	{
 		private UnstackedTEC tecOffset = new UnstackedTEC();
 		private UnstackedTEC tecLength = new UnstackedTEC();

@@ -323,7 +323,7 @@ namespace Zalrotor.RF.RSA.Server
 
         public virtual void MakeCurrentDefault() { }
 
-        public void ResetToDefaults()
+        public virtual void ResetToDefaults()
         {
             using (m_isdb.BeginImplicitTransaction())
             {

@@ -28,6 +28,11 @@ namespace Zalrotor.RF.RSA.Server
         public int Count
         {
             get { return m_values.Count; }
+            set
+            {
+                while (m_values.Count < value) AddElement(0);
+                while (m_values.Count > value) RemoveElement();
+            }
         }
 
         /// <summary>Appends an element holding val (in the internal units).</summary>

@@ -7,15 +7,15 @@ namespace Zalrotor.RF.RSA.Shared
     /// the record's time reference, and the ids of the record and its record set.
     /// </summary>
     [Serializable]
-    public partial class AcquisitionTimeSpan
+    public partial struct AcquisitionTimeSpan
     {
         public static readonly AcquisitionTimeSpan InvalidTimeSpan = new AcquisitionTimeSpan(default(TimeStamp), 0, 0, -1, -1);
 
-        private readonly TimeStamp m_timeReference;
-        private readonly double m_start;
-        private readonly double m_length;
-        private readonly int m_recordId;
-        private readonly int m_recordSetId;
+        private TimeStamp m_timeReference;
+        private double m_start;
+        private double m_length;
+        private int m_recordId;
+        private int m_recordSetId;
 
         public AcquisitionTimeSpan(TimeStamp timeReference, double start, double length, int recordId, int recordSetId)
         {
@@ -26,12 +26,12 @@ namespace Zalrotor.RF.RSA.Shared
             m_recordSetId = recordSetId;
         }
 
-        public TimeStamp TimeReference { get { return m_timeReference; } }
-        public double Start { get { return m_start; } }
-        public double Length { get { return m_length; } }
+        public TimeStamp TimeReference { get { return m_timeReference; } set { m_timeReference = value; } }
+        public double Start { get { return m_start; } set { m_start = value; } }
+        public double Length { get { return m_length; } set { m_length = value; } }
         public double End { get { return m_start + m_length; } }
-        public int RecordId { get { return m_recordId; } }
-        public int RecordSetId { get { return m_recordSetId; } }
+        public int RecordId { get { return m_recordId; } set { m_recordId = value; } }
+        public int RecordSetId { get { return m_recordSetId; } set { m_recordSetId = value; } }
         public bool Valid { get { return m_recordSetId >= 0; } }
     }
 }

@@ -171,7 +171,9 @@ Zalrotor.RF.RSA.Shared
 		{
 			get
 			{
-				return System.IO.Path.Combine( @"C:\", m_appDir );
+				// Mono has no drive letters: there the files go under the user's home folder.
+				return System.IO.Path.Combine( Environment.OSVersion.Platform == PlatformID.Unix
+					? Environment.GetFolderPath( Environment.SpecialFolder.Personal ) : @"C:\", m_appDir );
 			}
 		}
 

@@ -218,7 +218,12 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         User1,
         User2,
         User3,
-        UserOther
+        UserOther,
+        /// <summary>
+        /// Not a filter: the choice that opens the manage user filters dialog.
+        /// </summary>
+        [ValueDescription("Manage user filters...")]
+        ManageUserFilters = int.MaxValue
     }
 
     public enum GPFrequencyErrorType

@@ -8,7 +8,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// Display settings of a view: graticule, marker readout and trace legend on or off. Views
     /// add their own settings below these.
     /// </summary>
-    public class DisplayUserControl : UserControl
+    public partial class DisplayUserControl : UserControl
     {
         protected ParameterCheckBox pcbShowGraticule;
         protected ParameterCheckBox pcbShowMarkerReadout;

@@ -12,7 +12,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// (RF sources through a source proxy of the analysis' SourceProxyManager), the stopped and
     /// reanalysis state, and the record processing entry points that end in InternalProcessRecord.
     /// </summary>
-    public abstract class MeasurementBase : RemotableObject, IMeasurementInternal
+    public abstract partial class MeasurementBase : RemotableObject, IMeasurementInternal
     {
         private IRSASystem m_system;
         private Identifier m_id = Identifier.NewIdentifier();
@@ -40,12 +40,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public IRSASystem Sys { get { return m_system; } }
         public Identifier ID { get { return m_id; } }
         public IAnalysis Analysis { get { return m_analysis; } }
-        public IAnalysisParameters SystemParameters { get { return m_analysis == null ? null : m_analysis.SystemParameters; } }
+        public ILancerAnalysisParameters SystemParameters { get { return m_analysis == null ? null : m_analysis.SystemParameters as ILancerAnalysisParameters; } }
         public bool Stopped { get { return m_stopped; } }
         public bool Reanalyzing { get { return m_reanalyzing; } }
         public bool ReanalyzingPaused { get { return m_reanalyzingPaused; } }
 
-        public IMeasurementViewInformation Type
+        public virtual IMeasurementViewInformation Type
         {
             get { return m_type; }
             set { m_type = value; }
@@ -68,10 +68,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             set { m_dataStreamIndex = value; }
         }
 
-        public virtual int NumberAcquisitionsNeeded { get { return 1; } }
+        public virtual int NumberAcquisitionsNeeded { get { return m_numberAcquisitionsNeeded; } }
         public virtual IMarkerTrace[] Traces { get { return new IMarkerTrace[0]; } }
-        public virtual double AnalysisLength { get { return 0.0; } }
-        public virtual double MinimumAnalysisOffset { get { return 0.0; } }
+        public virtual double AnalysisLength { get { return m_neededLength; } }
+        public virtual double MinimumAnalysisOffset { get { return m_neededOffset; } }
         public virtual string SaveTraceFileExtension { get { return null; } }
         public virtual string RecallTraceFileExtension { get { return null; } }
         public virtual bool IsOverview { get { return false; } }

@@ -9,7 +9,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// facades forward their requests here; a record is processed once, then each facade takes
     /// the result through its callback.
     /// </summary>
-    public abstract class MeasurementImplementation : MeasurementBase
+    public abstract partial class MeasurementImplementation : MeasurementBase
     {
         private List<MeasurementFacade> m_facades = new List<MeasurementFacade>();
         private List<MeasurementFacade> m_pendingFacades = new List<MeasurementFacade>();

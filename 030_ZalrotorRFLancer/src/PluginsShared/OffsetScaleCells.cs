@@ -8,7 +8,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// end (top). The edited position moves the others; a scale change keeps the position the
     /// mode anchors (bottom, middle or top).
     /// </summary>
-    public class OffsetScaleCells : CompositeCell
+    public partial class OffsetScaleCells : CompositeCell
     {
         private NumericCell m_scale;
         private NumericCell m_offset;

@@ -7,7 +7,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// Base class for the parameter (settings) cells of a measurement. ParametersForSettingsChanged
     /// says whether a setting changed since the measurement last read its settings.
     /// </summary>
-    public class ParameterCellsBase : CompositeCell
+    public partial class ParameterCellsBase : CompositeCell
     {
         private IAnalysis m_analysis;
         private ILancerAnalysisParameters m_systemParameters;

@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         }
 
-        private void updateUnits()
+        protected virtual void updateUnits()
         {
             UnitsType units;
             MetricPrefix base10Exponent;

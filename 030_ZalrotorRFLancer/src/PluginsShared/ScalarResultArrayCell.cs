@@ -9,7 +9,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// A result holding a list of scalar values of one kind (one per pulse, spur, ...). Each
     /// element is reached as an IScalarResult through GetElement; all share units and format.
     /// </summary>
-    public class ScalarResultArrayCell : ResultCellBase
+    public partial class ScalarResultArrayCell : ResultCellBase
     {
         private List<double> m_values = new List<double>();
         private IUnitsConverter m_unitsConverter;

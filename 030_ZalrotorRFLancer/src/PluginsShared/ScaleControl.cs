@@ -9,7 +9,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// Settings of a view's scales: horizontal offset and scale with a reset button (groupBox1),
     /// vertical offset and scale with an auto scale button (groupBox2).
     /// </summary>
-    public class ScaleControl : UserControl
+    public partial class ScaleControl : UserControl
     {
         protected GroupBox groupBox1;
         protected GroupBox groupBox2;

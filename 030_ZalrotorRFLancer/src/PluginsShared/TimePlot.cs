@@ -10,7 +10,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// from bottom to top of graph and the horizontal axis from a start over a scale, and the
     /// current status condition of the measurement.
     /// </summary>
-    public class TimePlot : Plot
+    public partial class TimePlot : Plot
     {
         /// <summary>A trace to draw: its settings and its waveform result.</summary>
         public class TraceInformation

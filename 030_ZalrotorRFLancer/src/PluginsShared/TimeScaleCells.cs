@@ -7,7 +7,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// Time axis of an analysis: starts at the analysis offset and spans the analysis length
     /// while the scale is on Auto.
     /// </summary>
-    public class TimeScaleCells : HorizontalScaleCells
+    public partial class TimeScaleCells : HorizontalScaleCells
     {
         public TimeScaleCells(InstrumentStateDatabase db, string name, INumericParameter length, INumericParameter offset, int numDigits)
             : base(db, name, numDigits, UnitsType.s)

@@ -7,7 +7,7 @@ namespace Zalrotor.RF.RSA.Server
     /// <summary>
     /// A cell holding an array of T; derived cells say how one element is saved and restored.
     /// </summary>
-    public abstract class ArrayCell<T> : Cell, IArrayParameter<T>
+    public abstract partial class ArrayCell<T> : Cell, IArrayParameter<T>
     {
         protected RSAArray<T> m_value;
         protected RSAArray<T> m_defaultValue;

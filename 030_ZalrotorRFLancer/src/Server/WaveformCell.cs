@@ -7,7 +7,7 @@ namespace Zalrotor.RF.RSA.Server
     /// A result cell holding one waveform (a trace): the measurement sets it, views and markers
     /// read it. The x domain says what markers on the trace measure.
     /// </summary>
-    public class WaveformCell : ResultCellBase, IWaveformResult
+    public partial class WaveformCell : ResultCellBase, IWaveformResult
     {
         private const ChangeReason s_countChanged = ChangeReason.Change1;
         private const ChangeReason s_valueChanged2 = ChangeReason.Change2;
@@ -104,7 +104,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             using (ISDB.BeginImplicitTransaction())
             {
-                TimeStamp reference = TimeSpan == null ? default(TimeStamp) : TimeSpan.TimeReference;
+                TimeStamp reference = TimeSpan.TimeReference;
                 startTimestamp = TimeStamp.Add(reference, (decimal)startX);
                 endTimestamp = TimeStamp.Add(reference, (decimal)endX);
             }

@@ -4,7 +4,7 @@ using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 {
-    unsafe public class ACPRDSP :IDisposable 
+    unsafe public partial class ACPRDSP :IDisposable 
     {
         
         /// <summary>

@@ -1338,6 +1338,11 @@ namespace Zalrotor.RF.Lancer
 					}//Nothing to do for a null object.
 				}
 			}
+			catch (PlatformNotSupportedException)
+			{
+				// No access control lists on this platform (Mono): the directory being there is enough.
+				result = true;
+			}
 			catch
 			{
 				//Nothing can be done if current logged on User doesn't have rights on the directory

@@ -1,0 +1,10 @@
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.GPAnalogDemod
+{
+    /// <summary>Status conditions of the FM and PM measurements (LancerPIErrors numbers).</summary>
+    internal enum RuntimeStatus
+    {
+        AnalsisLengthTooShort = LancerPIErrors.InsufficientAnalysisLength
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zalrotor.RF.Lancer.PluginsShared
+{
+    public partial class DisplayUserControl
+    {
+        public bool ShowGraticuleControl
+        {
+            get { return pcbShowGraticule.Visible; }
+            set { pcbShowGraticule.Visible = value; }
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.PluginsShared
+{
+    public partial class ParameterCellsBase
+    {
+        /// <summary>True while a saved setup is being restored into the cells.</summary>
+        protected bool RestoringSetup
+        {
+            get { return ISDB.RestoreInProgress != SaveSubset.None; }
+        }
+
+        /// <summary>A change of this parameter (possibly outside these cells) counts as a settings change.</summary>
+        protected void AddParameterForSettingsChange(IParameter parameter)
+        {
+            MakeDependentOn(parameter);
+        }
+
+        /// <summary>
+        /// The maximum (or, with maximum false, the minimum) of the parameter follows the value of
+        /// limit from now on; applyNow sets it at once.
+        /// </summary>
+        protected void SetupRangeDependency(INumericParameter parameter, INumericSetting limit, bool maximum, bool applyNow)
+        {
+            NumericCell cell = (NumericCell)parameter;
+            EventHandler follow = delegate
+            {
+                if (maximum)
+                {
+                    cell.SetRange(cell.Minimum, limit.Value);
+                }
+                else
+                {
+                    cell.SetRange(limit.Value, cell.Maximum);
+                }
+            };
+            limit.ValueChanged += follow;
+            if (applyNow)
+            {
+                follow(this, EventArgs.Empty);
+            }
+        }
+    }
+}
