@@ -267,7 +267,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             showDecodingFormat = false;
 
             showForFSKMod = demodParams.IsFSK(demodParams.ModulationType.Value);
-            bool showForPSK8Mod = (demodParams.ModulationType.Value == GPModulationType.PSK8);
+            bool showForPSK8Mod = (demodParams.ModulationType.Value == GPModulationType.EightPSK);
 
 			showEVMNormalize = !showForFSKMod;
 			

@@ -4,13 +4,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
-    using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis.Properties;
     using Zalrotor.RF.RSA.HI;
-    using SharedGP = Zalrotor.RF.Lancer.GPDigitalDemodAnalysisShared;
     using RSA.Shared;
-    using RSA.Shared.Signal;
     using PluginShared = Zalrotor.RF.Lancer.PluginsShared;
-    using Zalrotor.RF.Lancer.RSAPluginsShared;   
 
     /// <summary>
     /// Settings panel for the constellation view. Each tab control is bound to shared parameter
@@ -426,7 +422,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // The phase multiplier applies only to VSB; for every other modulation the combo box
             // and its label are hidden together.
-            bool inPhaseMultiplier = analysisParams.ModulationType.Value == GPModulationType.VSB;
+            bool inPhaseMultiplier = analysisParams.ModulationType.Value == GPModulationType.CPM;
             gpConstellationPhaseMultiplierControl1.Visible = inPhaseMultiplier;
             lblPhaseMultiplier.Visible = inPhaseMultiplier;
             
@@ -442,7 +438,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // Points per symbol applies only to Traditional drawing; in any other mode it is
             // disabled but stays visible.
-            if (constellationParams.TraceSettings.ConstellationTrace.ConstellationDrawing.Value == ConstellationTraceDrawing.Traditional)
+            if (constellationParams.TraceSettings.ConstellationTrace.ConstellationDrawing.Value == ConstellationTraceDrawing.Points)
             {
                 pointsPerSymbolControl1.Enabled = true;
                 labelPointsPerSymbol.Enabled = true;

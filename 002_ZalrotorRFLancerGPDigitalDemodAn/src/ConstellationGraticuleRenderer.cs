@@ -99,7 +99,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         public override RenderingPlaneType RenderingPlane
         {
-            get { return RenderingPlaneType.BehindTrace; }
+            get { return RenderingPlaneType.Background; }
         }
 
         protected override void UpdateColors()
@@ -167,22 +167,22 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         this.landingPointsProvider = new OQPSKZeroGraticule();
                     }
                     break;
-                case GPModulationType.OQPSK8pt:
+                case GPModulationType.SOQPSK:
                     // In OQPSK8pt, the 8-point set is used only with the offset kept and phase
                     // positioning. Time positioning gives the 4-point set, and any other case,
                     // including no parameter, gives the hash marks.
                     if( !this.results.IsRemovedQOffset.Value && this.symbolPositionLocationParameter != null &&
-                        this.symbolPositionLocationParameter.Value == GPSymbolPositionType.Phase )
+                        this.symbolPositionLocationParameter.Value == GPSymbolPositionType.PulseCenter )
                     {
                         this.landingPointsProvider = new OQPSK8ptGraticule();
                     }
                     else if(this.results.IsRemovedQOffset.Value && this.symbolPositionLocationParameter != null &&
-                            this.symbolPositionLocationParameter.Value == GPSymbolPositionType.Time)
+                            this.symbolPositionLocationParameter.Value == GPSymbolPositionType.PulseEnd)
                     {
                         this.landingPointsProvider = new OQPSKGraticule();
                     }
                     else if(!this.results.IsRemovedQOffset.Value && this.symbolPositionLocationParameter != null &&
-                            this.symbolPositionLocationParameter.Value == GPSymbolPositionType.Time )
+                            this.symbolPositionLocationParameter.Value == GPSymbolPositionType.PulseEnd )
                     {
                         this.landingPointsProvider = new OQPSKGraticule();
                     }
@@ -213,10 +213,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 case GPModulationType.FSK4:
                 case GPModulationType.FSK8:
                 case GPModulationType.FSK16:
-                case GPModulationType.GMSK:
+                case GPModulationType.C4FM:
                     this.landingPointsProvider = new FSKGraticule(this.results.GetFSKNumber(this.results.ModulationType.Value));
                     break;
-                case GPModulationType.CPM4:
+                case GPModulationType.CPM:
                     if ( this.constellationPhaseMultiplier != null )
                     {
                         // The base of 32 points is divided by the multiplier. For example, a value

@@ -299,8 +299,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 		private void UpdateMarkerValues(IMeasurementMarkerParameter marker) {
 			IMeasurementMarkerParameterExtension extension = marker.Extension;
 			if ((extension != null) && (m_constellationResults != null)) {
-				ExtendedMarkerResultAttribute attribute2 = ExtendedMarkerResultAttribute.PRIMARY;
-				string[] textArray2 = marker.X[MarkerX.Time].ToStrings(MarkerAttribute.PRIMARY);
+				ExtendedMarkerResultAttribute attribute2 = ExtendedMarkerResultAttribute.Value;
+				string[] textArray2 = marker.X[MarkerX.Time].ToStrings(MarkerAttribute.MarkerX);
                 // ToStrings gives the value in [0] and the units in [1]. Magnitude and symbol
                 // value use only [0].
                 string label0Text = redactor.RedactString(textArray2[0] + " " + textArray2[1]);

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Graphics;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
@@ -26,7 +25,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // horizontal axis at the converted deviation with y pinned to zero.
             if (this.fskUnitDev.Value != ScalarResult.InvalidValue)
             {
-                x = (double)this.fskConverter.Convert(RSAMath.SafeConvert(x), this.trace.YUnits, UnitsType.FskUnitDev);
+                x = (double)this.fskConverter.Convert(RSAMath.SafeConvert(x), this.trace.YUnits, UnitsType.Hz);
                 y = 0.0;
             }
 

@@ -4,7 +4,6 @@ using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.SourcesShared;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
@@ -45,18 +44,18 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             m_system = system;
             m_waveform = new ImplicitXWaveform( 0, true );
-            m_waveform.YUnitsInternal = UnitsType.MillivoltsNormalized;
-            m_waveform.SetYUnits( UnitsType.MillivoltsNormalized );
+            m_waveform.YUnitsInternal = UnitsType.None;
+            m_waveform.SetYUnits( UnitsType.None );
             m_waveformRemovedQOffset = new ImplicitXWaveform( 0, true );
-            m_waveformRemovedQOffset.YUnitsInternal = UnitsType.MillivoltsNormalized;
-            m_waveformRemovedQOffset.SetYUnits( UnitsType.MillivoltsNormalized );
+            m_waveformRemovedQOffset.YUnitsInternal = UnitsType.None;
+            m_waveformRemovedQOffset.SetYUnits( UnitsType.None );
 
             m_refWaveform = new ImplicitXWaveform( 0, true );
-            m_refWaveform.YUnitsInternal = UnitsType.MillivoltsNormalized;
-            m_refWaveform.SetYUnits( UnitsType.MillivoltsNormalized );
+            m_refWaveform.YUnitsInternal = UnitsType.None;
+            m_refWaveform.SetYUnits( UnitsType.None );
             m_decodedSymbolWaveform = new ImplicitXWaveform( 0, false);
-            m_decodedSymbolWaveform.YUnitsInternal = UnitsType.MillivoltsNormalized;
-            m_decodedSymbolWaveform.SetYUnits(UnitsType.MillivoltsNormalized);
+            m_decodedSymbolWaveform.YUnitsInternal = UnitsType.None;
+            m_decodedSymbolWaveform.SetYUnits(UnitsType.None);
         }
 
         internal static MeasurementViewInformation Information
@@ -91,7 +90,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.PeakOnly; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum; }
         }
 
         public override void ResetTraces()
@@ -194,10 +193,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             bool isWithVectorFrequencyDeviationAuto = false;
             double withVectorUnitDeviationInHz = ScalarResult.InvalidValue;
             var symbolDeviations = new FSKSymbolDeviationValue[0];
-            GPModulationType withVectorModulationType = GPModulationType.NoneSelected; 
+            GPModulationType withVectorModulationType = GPModulationType.ArbLibrary; 
             
 
-            if(result == ProcessDataResult.ResultsComputed || result == ProcessDataResult.ResultsComputedWithErrors)
+            if(result == ProcessDataResult.FullResultsComplete || result == ProcessDataResult.PartialResultsComplete)
             {
                 if(m_demodMeasurement != null && m_demodAnalysis != null)
                 {
@@ -215,17 +214,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     {
                         results.GetIQAtResultPoints(m_iq);
                         count = m_iq.Count;
-                        if (withVectorModulationType == GPModulationType.ReferenceOnly)
+                        if (withVectorModulationType == GPModulationType.ArbLibrary)
                         {
                             results.GetRefIQAtResultPoints(m_refIQ);
                             refcount = m_refIQ.Count;
                             if (count != refcount)
-                                return ProcessDataResult.PostTriggeredDataNotFound;
+                                return ProcessDataResult.NoResults;
                         }
                     }
 
                     if(count == 0)
-                        return ProcessDataResult.PostTriggeredDataNotFound;
+                        return ProcessDataResult.NoResults;
                     
                     GPDemodScalarResults scalarResults = m_demodMeasurement.ScalarResults;
                     pointsPerSymbol = scalarResults.PointsPerSymbol;
@@ -237,7 +236,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     m_waveform.SetXScaling(
                         m_demodMeasurement.ArrayOffset,
                         m_demodMeasurement.ArrayOffset + (count - 1) * m_demodMeasurement.SecondsPerResultPoint,
-                        UnitsType.Seconds);
+                        UnitsType.s);
                     WaveformPoint tempWaveformPoint = new WaveformPoint();
                     if (m_demodAnalysis.IsFSK(withVectorModulationType))
                     {
@@ -246,7 +245,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         // Guards the division below; a zero deviation would make every point
                         // infinite.
                         if (freqDev == 0)
-                            return ProcessDataResult.PostTriggeredDataNotFound;
+                            return ProcessDataResult.NoResults;
                         int fskDimensions = m_demodAnalysis.GetFSKNumber(withVectorModulationType);
                         // Normalizes so adjacent FSK levels are one unit apart, e.g. 4-FSK with 3
                         // kHz deviation gives 1 kHz per unit, and points land near -3, -1, 1, 3.
@@ -305,14 +304,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         {
                             int count_removed_qoff = m_iq.Count;
                             if (count_removed_qoff == 0)
-                                return ProcessDataResult.PostTriggeredDataNotFound;
+                                return ProcessDataResult.NoResults;
                             m_waveformRemovedQOffset.SetCount(count_removed_qoff);
                             // This trace has its own start offset, so its X scaling is not shared
                             // with the main trace.
                             m_waveformRemovedQOffset.SetXScaling(
                                 m_demodMeasurement.ArrayOffsetRemovedQOffset,
                                 m_demodMeasurement.ArrayOffsetRemovedQOffset + (count_removed_qoff - 1) * m_demodMeasurement.SecondsPerResultPoint,
-                                UnitsType.Seconds);
+                                UnitsType.s);
                             for (int i = 0; i < count_removed_qoff; i++)
                             {
                                 if (!float.IsInfinity(m_iq[i].I))
@@ -330,13 +329,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         {
                             m_waveformRemovedQOffset.SetCount(0);
                         }
-                        if (withVectorModulationType == GPModulationType.ReferenceOnly)
+                        if (withVectorModulationType == GPModulationType.ArbLibrary)
                         {
                             m_refWaveform.SetCount(count);
                             m_refWaveform.SetXScaling(
                                 m_demodMeasurement.ArrayOffset,
                                 m_demodMeasurement.ArrayOffset + (count - 1) * m_demodMeasurement.SecondsPerResultPoint,
-                                UnitsType.Seconds);
+                                UnitsType.s);
                             for (int i = 0; i < count; i++)
                             {
                                 if (!float.IsInfinity(m_refIQ[i].I))
@@ -355,7 +354,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     count = m_shortArray.Count;
                     // Two points are needed for a nonzero X span from 0 to count-1.
                     if (count < 2)
-                        return ProcessDataResult.PostTriggeredDataNotFound;
+                        return ProcessDataResult.NoResults;
                     m_decodedSymbolWaveform.SetCount(count);
                     // X is the symbol index, not time.
                     m_decodedSymbolWaveform.SetXScaling(0, (double)(count - 1));
@@ -397,7 +396,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     this.Results.PointsPerSymbol.SetValue(pointsPerSymbol, reference);
                     this.Results.NumberSymbols.SetValue(symbolsProcessed, reference);
                     this.Results.Peak.SetValue(withVectorPeakEvm, reference);
-                    this.Results.PeakLocation.SetValue(withVectorPeakEvmLoc, reference, UnitsType.Seconds);
+                    this.Results.PeakLocation.SetValue(withVectorPeakEvmLoc, reference, UnitsType.s);
                     this.Results.RMS.SetValue(withVectorRmsEvm, reference);
                     this.Results.FrequencyError.SetValue(withVectorFrequencyError, reference);
                     this.Results.FrequencyErrorType.SetValue(this.m_demodAnalysis.FrequencyErrorType.Value);
@@ -428,7 +427,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             var cached = Analysis.SystemParameters.Markers.Mode.Value;
             // Toggling the mode and restoring it forces markers to re-evaluate with the new
             // extension, ending in the original mode.
-            Analysis.SystemParameters.Markers.Mode.SetValue(cached == MarkerMode.Continuous ? MarkerMode.Discrete : MarkerMode.Continuous);
+            Analysis.SystemParameters.Markers.Mode.SetValue(cached == MarkerMode.Absolute ? MarkerMode.Delta : MarkerMode.Absolute);
             Analysis.SystemParameters.Markers.Mode.SetValue(cached);
         }
 

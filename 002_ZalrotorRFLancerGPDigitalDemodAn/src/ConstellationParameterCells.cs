@@ -74,11 +74,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             AddChild(m_traceParameters);
 
             //Constellation Phase Multiplier.
-            m_phaseMultiplier = new EnumCell<GPConstellationPhaseMultiplier>(ISDB, "phaseMultiplier", GPConstellationPhaseMultiplier.Multiply_1, GPConstellationPhaseMultiplier.Multiply_1);
+            m_phaseMultiplier = new EnumCell<GPConstellationPhaseMultiplier>(ISDB, "phaseMultiplier", GPConstellationPhaseMultiplier.X1, GPConstellationPhaseMultiplier.X1);
             m_phaseMultiplier.SetDisplayAttributes("Constellation Phase Multiplier");
             // The multiplier starts in the DisplayVals save subset whatever the modulation type.
             // Update is the only place that removes it.
-            m_phaseMultiplier.SaveSubsetMembership |= SaveSubset.DisplayVals;
+            m_phaseMultiplier.SaveSubsetMembership |= SaveSubset.SavedSetup;
             AddChild(m_phaseMultiplier);
         }
 
@@ -95,11 +95,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             base.Update();
 
             //Check if the shared modulation type cell has been changed & accordingly include or exclude from Save set
-            if (ISDB.CellChangeReasonIncludes(m_sharedCells.ParameterCells.ModType, ChangeReason.Value))
-                if (m_sharedCells.ParameterCells.ModType.Value == GPModulationType.GSM)
-                    m_phaseMultiplier.SaveSubsetMembership |= SaveSubset.DisplayVals;
+            if (ISDB.CellChangeReasonIncludes(m_sharedCells.ParameterCells.ModType, ChangeReason.ValueChanged))
+                if (m_sharedCells.ParameterCells.ModType.Value == GPModulationType.CPM)
+                    m_phaseMultiplier.SaveSubsetMembership |= SaveSubset.SavedSetup;
                 else
-                    m_phaseMultiplier.SaveSubsetMembership &= ~SaveSubset.DisplayVals;
+                    m_phaseMultiplier.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
         }
         # endregion
     }

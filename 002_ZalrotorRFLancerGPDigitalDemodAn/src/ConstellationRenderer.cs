@@ -30,7 +30,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                  this.TraceResult == null || 
                  !this.TraceParameters.Valid.Value || 
                  this.TraceResult.Count == 0 || 
-                 this.TraceResult.Status == ResultStatus.Error )
+                 this.TraceResult.Status == ResultStatus.Invalid )
             {
                 return;
             }
@@ -60,7 +60,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             }
             else
             {
-                x = (double)this.fskConverter.Convert(RSAMath.SafeConvert(wfm.yMaximum), this.trace.YUnits, UnitsType.GPFrequency);
+                x = (double)this.fskConverter.Convert(RSAMath.SafeConvert(wfm.yMaximum), this.trace.YUnits, UnitsType.Hz);
                 y = 0;
             }
         }
@@ -146,13 +146,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             Double offset = 0;
 
             // All scalar values are read inside one transaction so they come from the same update.
-            using (ISDBEntry e = RSASystem.System.ISDB.BeginTransaction())
+            using (ITransaction e = RSASystem.System.ISDB.BeginTransaction())
             {
                 symbol = (Int32)this.pointsPerSymbol.Value;
                 mark = (Int32)this.pointsPerSymbolMark.Value;
-                validMark = pointsPerSymbolMark.Status != ResultStatus.Error;
+                validMark = pointsPerSymbolMark.Status != ResultStatus.Invalid;
                 numMark = (Int32)this.numberSymbolMarks.Value;
-                validNum = numberSymbolMarks.Status != ResultStatus.Error;
+                validNum = numberSymbolMarks.Status != ResultStatus.Invalid;
                 offset = this.symbolOffset.Value;
             }
 
@@ -162,7 +162,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 return;
             }
             //remove the offset if we are in sym/s units
-            if ( this.waveform.XUnits == UnitsType.Symbols )
+            if ( this.waveform.XUnits == UnitsType.Sym )
             {
                 offset = 0.0;
             }

@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 double symOffset = this.SymbolOffset.Value;
 
                 // Symbol trace is time domain with a symbol offset for the output.
-                if (m_trace.XUnits == UnitsType.Symbols)
+                if (m_trace.XUnits == UnitsType.Sym)
                 {
                     // When the x axis is already in symbols, the offset is treated as zero before
                     // it is converted to an index.
@@ -274,7 +274,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             base.CreateChildren();
 
             this.m_fskunitdeviation = new ScalarResultCell(ISDB, "fskunitdeviation");
-            this.m_fskunitdeviation.SetDisplayAttributes(new DisplayAttributes("FSK Unit Deviation", UnitsType.Scalar, MetricPrefix.U, RoundMode.Off, 4));
+            this.m_fskunitdeviation.SetDisplayAttributes(new DisplayAttributes("FSK Unit Deviation", UnitsType.None, MetricPrefix.u, RoundMode.None, 4));
             this.m_fskunitdeviation.Savable = false;
 
             this.AddChild(this.m_fskunitdeviation);
@@ -282,11 +282,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ImplicitXWaveform waveform = new ImplicitXWaveform(0, true);
             m_trace = new WaveformCell(ISDB, "trace", waveform, MarkerX.Time, m_paramCells.TraceSettings.ConstellationTrace);
             // Initialize the trace's y units to FSKUnitDeviation
-            this.m_trace.InitializeDynamicYUnits(new FSKResultConverter(m_fskunitdeviation), UnitsType.EVM_Symbol);
-            m_trace.SetYDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.EVM_Symbol, MetricPrefix.U, RoundMode.Off, 3));
-            m_trace.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.SymbolTime, MetricPrefix.U, RoundMode.Normal, 2));
+            this.m_trace.InitializeDynamicYUnits(new FSKResultConverter(m_fskunitdeviation), UnitsType.None);
+            m_trace.SetYDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.None, MetricPrefix.u, RoundMode.None, 3));
+            m_trace.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.s, MetricPrefix.u, RoundMode.Decimal, 2));
             m_trace.SearchHelper = new MarkerFeatureSearch(this);
-            m_trace.SetYUnits(UnitsType.EVM_Symbol);
+            m_trace.SetYUnits(UnitsType.None);
             m_trace.UpdateFunction = UpdateTrace;
             
             AddChild(m_trace);
@@ -299,26 +299,26 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_numberSymbols.SetDisplayAttributes("Number of Symbols");
             // The symbol count is kept only in the Python save subset, regardless of the parent's
             // subset.
-            m_numberSymbols.SaveSubsetMembershipDontInherit = SaveSubset.Python;
+            m_numberSymbols.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_numberSymbols);
 
             m_peak = new ScalarResultCell(ISDB, "peak");
-            m_peak.SetDisplayAttributes(new DisplayAttributes("Peak EVM", UnitsType.EVM, MetricPrefix.Null, RoundMode.Normal, 3));
+            m_peak.SetDisplayAttributes(new DisplayAttributes("Peak EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
             AddChild(m_peak);
 
             // This is a temporary unit (SymbolTime) is chosen.
             // Once the cell is created, this cell is then added as a child to TimeDynamicUnitsCellAdaptor cell,
             // so the unit is changed to auto selected ( i.e. RBW or User-specified Unit for Time Domain traces ).
-            m_peakLocation = new ScalarResultCell(ISDB, "peakLoc", UnitsType.SymbolTime);
+            m_peakLocation = new ScalarResultCell(ISDB, "peakLoc", UnitsType.s);
             m_peakLocation.SetDisplayAttributes(new DisplayAttributes("Peak Location"));
             AddChild(m_peakLocation);
 
             m_rms = new ScalarResultCell(ISDB, "rms");
-            m_rms.SetDisplayAttributes(new DisplayAttributes("RMS EVM", UnitsType.EVM, MetricPrefix.Null, RoundMode.Normal, 3));
+            m_rms.SetDisplayAttributes(new DisplayAttributes("RMS EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
             AddChild(m_rms);
 
             m_freqErr = new ScalarResultCell(ISDB, "freqErr");
-            m_freqErr.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Scalar, MetricPrefix.U, RoundMode.Off, 4));
+            m_freqErr.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.None, MetricPrefix.u, RoundMode.None, 4));
             m_freqErr.Savable = false;
             AddChild(m_freqErr);
 
@@ -347,22 +347,22 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             AddChild(m_numberSymbolMarks);
 
             waveform = new ImplicitXWaveform(0, false);
-            m_decodedSymbols = new WaveformCell(ISDB, "decodedSyms", waveform, MarkerX.Time, new TraceCells(ISDB, "decodedSymbolsTrace", "Decoded Symbols Trace", TraceSelection.W4, false, true));
+            m_decodedSymbols = new WaveformCell(ISDB, "decodedSyms", waveform, MarkerX.Time, new TraceCells(ISDB, "decodedSymbolsTrace", "Decoded Symbols Trace", TraceSelection.Trace4, false, true));
             AddChild(m_decodedSymbols);
 
             waveform = new ImplicitXWaveform(0, true);
-            m_unwrappedTrace = new WaveformCell(ISDB, "unwrappedTrace", waveform, MarkerX.Time, new TraceCells(ISDB, "unwrappedTrace", "Unwrapped Trace", TraceSelection.W4, false, true));
-            m_unwrappedTrace.SaveSubsetMembershipDontInherit = SaveSubset.Python;
+            m_unwrappedTrace = new WaveformCell(ISDB, "unwrappedTrace", waveform, MarkerX.Time, new TraceCells(ISDB, "unwrappedTrace", "Unwrapped Trace", TraceSelection.Trace4, false, true));
+            m_unwrappedTrace.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_unwrappedTrace);
 
             waveform = new ImplicitXWaveform(0, true);
-            m_unwrappedTraceRemovedQOffset = new WaveformCell(ISDB, "unwrappedTraceRemovedQOffset", waveform, MarkerX.Time, new TraceCells(ISDB, "unwrappedTraceRemovedQOffset", "Unwrapped Trace Removed Q Offset", TraceSelection.W4, false, true));
-            m_unwrappedTraceRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.Python;
+            m_unwrappedTraceRemovedQOffset = new WaveformCell(ISDB, "unwrappedTraceRemovedQOffset", waveform, MarkerX.Time, new TraceCells(ISDB, "unwrappedTraceRemovedQOffset", "Unwrapped Trace Removed Q Offset", TraceSelection.Trace4, false, true));
+            m_unwrappedTraceRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_unwrappedTraceRemovedQOffset);
 
             waveform = new ImplicitXWaveform(0, true);
-            m_unwrappedRefTrace = new WaveformCell(ISDB, "unwrappedRefTrace", waveform, MarkerX.Time, new TraceCells(ISDB, "unwrappedRefTrace", "Unwrapped Reference Trace", TraceSelection.W4, false, true));
-            m_unwrappedRefTrace.SaveSubsetMembershipDontInherit = SaveSubset.Python;
+            m_unwrappedRefTrace = new WaveformCell(ISDB, "unwrappedRefTrace", waveform, MarkerX.Time, new TraceCells(ISDB, "unwrappedRefTrace", "Unwrapped Reference Trace", TraceSelection.Trace4, false, true));
+            m_unwrappedRefTrace.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_unwrappedRefTrace);
             
             m_fsksymboldeviations = new FSKSymbolDeviationsCell(ISDB, "fsksymboldeviations");
@@ -410,7 +410,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             base.CreateDependencies();
 
-            m_readout = this.MeasurementsFactory.GetGPDigitalDemodParameters(this.Analysis).SymbolReadout;
+            m_readout = MeasurementsFactory.GetGPDigitalDemodParameters(this.Analysis).SymbolReadout;
             MakeDependentOn(m_readout);
             MakeDependentOn(m_modType);
             MakeDependentOn(m_paramCells.ConstellationPhaseMultiplier);
@@ -435,12 +435,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // A new symbol readout setting forces the trace to report a changed waveform, so
             // dependents re-read it.
-            if (this.ISDB.ParameterChangeReasonIncludes(m_readout, ChangeReason.Measure))
+            if (this.ISDB.ParameterChangeReasonIncludes(m_readout, ChangeReason.ValueChanged))
             {
-                m_trace.WaveformChanged(ChangeReason.Measure);
+                m_trace.WaveformChanged(ChangeReason.ValueChanged);
             }
 
-            if (this.ISDB.CellChangeReasonIncludes(m_modType, ChangeReason.Measure))
+            if (this.ISDB.CellChangeReasonIncludes(m_modType, ChangeReason.ValueChanged))
             {
                 // Only the results that apply to the current modulation family are saved. EVM
                 // results are saved for non-FSK, and symbol deviations for FSK.
@@ -453,7 +453,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // The symbol offsets are copied from the measurement's results whenever a new
             // unwrapped trace arrives, together with its time span.
-            if (this.ISDB.ParameterChangeReasonIncludes(m_unwrappedTrace, ChangeReason.Measure))
+            if (this.ISDB.ParameterChangeReasonIncludes(m_unwrappedTrace, ChangeReason.ValueChanged))
             {
                 // Set the symbol offset and locations
                 m_symbolOffset.SetValue(this.Measurement.ResultCells.SymbolOffset.Value, ((ResultCellBase)this.Measurement.ResultCells.SymbolOffset).TimeSpan);
@@ -462,9 +462,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             
             // The trace is rebuilt when the phase multiplier, the Q-offset setting or the
             // unwrapped trace changes for a measurement.
-            if (this.ISDB.ParameterChangeReasonIncludes(m_paramCells.ConstellationPhaseMultiplier, ChangeReason.Measure) ||
-                this.ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.RemoveQOffset, ChangeReason.Measure) ||
-                this.ISDB.ParameterChangeReasonIncludes(m_unwrappedTrace, ChangeReason.Measure))
+            if (this.ISDB.ParameterChangeReasonIncludes(m_paramCells.ConstellationPhaseMultiplier, ChangeReason.ValueChanged) ||
+                this.ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.RemoveQOffset, ChangeReason.ValueChanged) ||
+                this.ISDB.ParameterChangeReasonIncludes(m_unwrappedTrace, ChangeReason.ValueChanged))
             {
                 //only update if already valid
                 if (this.m_unwrappedTrace.Status == ResultStatus.Invalid)
@@ -481,7 +481,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 double numberSymbols = m_numberSymbols.Value;
 
                 // QPSK is a special case for now, we generate our own unwrapped trace.
-                if (m_modType.Value == GPModulationType.p4QPSK)
+                if (m_modType.Value == GPModulationType.PIOverFourDQPSK)
                 {
                 	AcquisitionTimeSpan timeSpan = m_unwrappedTrace.TimeSpan;
 
@@ -497,7 +497,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // m_waveform is a scratch buffer reused on every update. Resizing and
                     // rescaling it here keeps it matching the current unwrapped trace.
                     this.m_waveform.SetCount(count);
-                    this.m_waveform.SetXScaling(xStart, xEnd, UnitsType.SymbolTime);
+                    this.m_waveform.SetXScaling(xStart, xEnd, UnitsType.s);
                     // The multiplier is truncated to an integer before the phase is scaled.
                     int constellationMultiplier = (int)this.m_paramCells.ConstellationPhaseMultiplier.Value;
 
@@ -590,21 +590,21 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// <param name="_cell">cell that needs update</param>
         private void UpdateTrace(Cell _cell)
         {
-            if (this.ISDB.ParameterChangeReasonIncludes(this.m_trace, ChangeReason.Measure) ||
-                this.ISDB.ParameterChangeReasonIncludes(this.m_modType, ChangeReason.Measure) ||
-                this.ISDB.ParameterChangeReasonIncludes(this.m_fskunitdeviation, ChangeReason.Measure))
+            if (this.ISDB.ParameterChangeReasonIncludes(this.m_trace, ChangeReason.ValueChanged) ||
+                this.ISDB.ParameterChangeReasonIncludes(this.m_modType, ChangeReason.ValueChanged) ||
+                this.ISDB.ParameterChangeReasonIncludes(this.m_fskunitdeviation, ChangeReason.ValueChanged))
             {
                 // The FSK unit deviation scale is shown only when the modulation is FSK and a
                 // valid unit deviation exists. Otherwise EVM per symbol units are kept.
                 if (this.IsFSK(this.m_modType.Value) && this.m_fskunitdeviation.Value != ScalarResult.InvalidValue)
                 {
-                    this.m_trace.SetYDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Scalar,
-                        MetricPrefix.U, RoundMode.Normal, 3));
+                    this.m_trace.SetYDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.None,
+                        MetricPrefix.u, RoundMode.Decimal, 3));
                 }
                 else
                 {
-                    this.m_trace.SetYDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.EVM_Symbol,
-                        MetricPrefix.U, RoundMode.Off, 3));
+                    this.m_trace.SetYDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.None,
+                        MetricPrefix.u, RoundMode.None, 3));
                 }
             }
         }
@@ -617,7 +617,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // The offset is refreshed only when the symbol position setting changes for a
             // measurement. New unwrapped traces are handled in Update.
-            if (this.ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolPositionLocation, ChangeReason.Measure))
+            if (this.ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolPositionLocation, ChangeReason.ValueChanged))
             {
                 this.m_symbolOffset.SetValue(this.Measurement.ResultCells.SymbolOffset.Value, ((ResultCellBase)this.Measurement.ResultCells.SymbolOffset).TimeSpan);
             }

@@ -1,11 +1,10 @@
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.SourcesShared;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
-    [SaveSubset(SaveSubset.SplitMemory)]
+    [SaveSubset(SaveSubset.SelectedTrace)]
     public class ConstellationTraceParameterCells : SavableTraceCells, IConstellationTraceParameters
     {
         private EnumCell<ConstellationTraceDrawing> m_drawing;
@@ -24,7 +23,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             base.CreateChildren();
             m_drawing = new EnumCell<ConstellationTraceDrawing>(this.ISDB, "drawing",
-                ConstellationTraceDrawing.IQ,ConstellationTraceDrawing.IQ);
+                ConstellationTraceDrawing.Vectors,ConstellationTraceDrawing.Vectors);
             m_drawing.UpdateFunction = UpdateConstellationDrawing;
             AddChild(m_drawing);
         }
@@ -46,10 +45,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // Acts only on an explicit value set, so other change reasons leave Enable as the user
             // left it.
-            if (ISDB.CellChangeReasonIncludes(m_drawing,ChangeReason.ValueSet))
+            if (ISDB.CellChangeReasonIncludes(m_drawing,ChangeReason.ValueChanged))
             {
                 // The trace is enabled only for IQ drawing; any other drawing mode disables it.
-                Enable.Value = m_drawing.Value == ConstellationTraceDrawing.IQ;
+                Enable.Value = m_drawing.Value == ConstellationTraceDrawing.Vectors;
             }
         }
         #endregion drawing update function

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.SourcesShared;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
@@ -24,10 +23,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             base.CreateChildren();
             m_traces = new TraceCells[1];
             string name = "Constellation Trace";
-            m_trace = new ConstellationTraceParameterCells( ISDB, name, name, TraceSelection.First, true, true);
+            m_trace = new ConstellationTraceParameterCells( ISDB, name, name, TraceSelection.Trace1, true, true);
             // This trace is removed from the split-menu instrument state subset even though the
             // class attribute marks it as split memory.
-            m_trace.SaveSubsetMembership &= ~(SaveSubset.SplitMemuInstrumentState);
+            m_trace.SaveSubsetMembership &= ~(SaveSubset.ApplicationSetup);
             m_traces[ 0 ] = m_trace;
             AddChild( m_trace );
         }

@@ -3,16 +3,10 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer;
-using Zalrotor.RF.Lancer.GPDigitalDemodAnalysisPlugin.ThirdParty.DSPL;
-using Zalrotor.RF.Lancer.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.RSAHardware;
-using Utility = Zalrotor.RF.RSA.Shared.Utility;
-using Zalrotor.RF.RSA.Shared.DataTypes;
-using Zalrotor.RF.RSA.Shared.Procedures;
 using RF = Zalrotor.RF.RSA.Shared;
 
 

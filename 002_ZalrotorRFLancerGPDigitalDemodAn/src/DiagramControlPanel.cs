@@ -388,11 +388,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private void ModulationTypeChanged(object sender, EventArgs e)
         {
             // now update element visibility conditions
-            CheckBoxRemoveQOffset.Visible = analysisParams.IsOffsetQPSK((ModulationType)analysisParams.ModulationType.Value);
+            CheckBoxRemoveQOffset.Visible = analysisParams.IsOffsetQPSK((GPModulationType)analysisParams.ModulationType.Value);
             // The symbol point location combo and its label are shown or hidden together; they
             // must stay in step or a label would sit beside nothing.
             bool isLocation = analysisParams.IsSymbolPositionLocationIssued
-                ((ModulationType)analysisParams.ModulationType.Value);
+                ((GPModulationType)analysisParams.ModulationType.Value);
             SymbolPointLocatContrl.Visible = isLocation;
             SymbolPointLocLabel.Visible = isLocation;
         }

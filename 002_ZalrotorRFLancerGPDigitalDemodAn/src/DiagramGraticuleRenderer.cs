@@ -2,7 +2,6 @@ using System;
 using Zalrotor.RF.RSA.HI;
 using System.Drawing;
 using Zalrotor.RF.RSA.Shared;
-using DigitalDemod = Zalrotor.RF.Lancer.DigitalDemod;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
@@ -70,7 +69,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 		public override Zalrotor.RF.RSA.HI.RenderingPlaneType RenderingPlane
 		{
-			get { return RenderingPlaneType.DataArea; }
+			get { return RenderingPlaneType.Data; }
 		}
 
 		protected override void UpdateColors()

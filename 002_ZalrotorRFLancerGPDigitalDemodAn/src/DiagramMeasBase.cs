@@ -44,7 +44,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.Max | AvailableMarkerCapabilities.Min | AvailableMarkerCapabilities.Span; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.MarkerToCenter; }
         }
 
         protected override void CreateCells( InstrumentStateDatabase db, CompositeCell collection )

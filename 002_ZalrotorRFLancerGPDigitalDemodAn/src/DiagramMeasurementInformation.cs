@@ -29,11 +29,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private static ResultLimitInformation[] s_resultInfos = new ResultLimitInformation[ 3 ]
         {
             new ResultLimitInformation( MeasurementId,"I", TraceIndex, 
-                new DisplayAttributes( "I", UnitsType.NoUnits, MetricPrefix.NoPrefix, RoundMode.Trim, 3 )),
+                new DisplayAttributes( "I", UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 3 )),
             new ResultLimitInformation( MeasurementId,"Q", Trace2Index, 
-                new DisplayAttributes( "Q", UnitsType.NoUnits, MetricPrefix.NoPrefix, RoundMode.Trim, 3 )),
+                new DisplayAttributes( "Q", UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 3 )),
             new ResultLimitInformation( MeasurementId,"FreqDev", Trace3Index, 
-                new DisplayAttributes( "FreqDev", UnitsType.Hertz, MetricPrefix.NoPrefix, RoundMode.Trim, 3 ))
+                new DisplayAttributes( "FreqDev", UnitsType.Hz, MetricPrefix.None, RoundMode.Fixed, 3 ))
         };
 
         // fill in the MeasurementViewInformation information
@@ -75,7 +75,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         public decimal MinVerticalScale { get { return 0.000001M;} }
         public decimal MaxVerticalScale { get { return 100; } }
 
-        public UnitsType VerticalUnits { get { return UnitsType.NoUnits; } } 
+        public UnitsType VerticalUnits { get { return UnitsType.None; } } 
 
         public ResultLimitInformation TraceInfo { get { return s_resultInfos[TraceIndex]; } }
         public ResultLimitInformation Trace2Info { get { return s_resultInfos[Trace2Index]; } }
@@ -103,7 +103,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private static ResultLimitInformation[] s_resultInfos = new ResultLimitInformation[ 1 ]
         {
             new ResultLimitInformation( MeasurementId,"Trace", TraceIndex, 
-                new DisplayAttributes( "Trace", UnitsType.Degrees, default( MetricPrefix ), RoundMode.Trim, 3 ))
+                new DisplayAttributes( "Trace", UnitsType.deg, default( MetricPrefix ), RoundMode.Fixed, 3 ))
         };
 
         // fill in the MeasurementViewInformation information
@@ -145,7 +145,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         public decimal MinVerticalScale { get { return 1; } }
         public decimal MaxVerticalScale { get { return 1000000000000M; } }
 
-        public UnitsType VerticalUnits { get { return UnitsType.Degrees; } } 
+        public UnitsType VerticalUnits { get { return UnitsType.deg; } } 
 
         public ResultLimitInformation TraceInfo { get { return s_resultInfos[TraceIndex]; } }
         public ResultLimitInformation Trace2Info { get { return null; } }

@@ -105,7 +105,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 m_measInfo.MinVerticalOffset,
                 m_measInfo.MaxVerticalOffset,
                 m_measInfo.VerticalUnits,
-                OffsetMode.Individual,
+                OffsetMode.Beginning,
                 int.MaxValue);
             AddChild(m_verticalCells);
         }

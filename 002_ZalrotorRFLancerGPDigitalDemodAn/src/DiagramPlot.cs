@@ -1,15 +1,9 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using DSPL.Design;
-using DSPL.Structs;
-using DSPL.DrawArea;
 using System.Drawing;
 using System.ComponentModel;
-using DigitalDemod = Zalrotor.RF.Lancer.DigitalDemod;
 using System.Windows.Forms;
-using Zalrotor.RF.Lancer.DigitalDemodAnalysis;
-using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis.Properties;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {

@@ -332,14 +332,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Now for the max only trace set
             m_maxOnlyTrace = CreateTraceCell(false, "maxOnlyTrace", m_traceParameters[0], m_measInfo.TraceInfo);
             // Why would this one need to go out to UI clients? I suppose we don't need to save it.
-            m_maxOnlyTrace.SaveSubsetMembershipDontInherit = SaveSubset.User;
+            m_maxOnlyTrace.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_maxOnlyTrace);
 
             if (m_traceParameters.Length >= 2)
             {
                 m_maxOnlyTrace2 = CreateTraceCell(false, "maxOnlyTrace2", m_traceParameters[1], m_measInfo.Trace2Info);
                 // Why would this one need to go out to UI clients? I suppose we don't need to save it.
-                m_maxOnlyTrace2.SaveSubsetMembershipDontInherit = SaveSubset.User;
+                m_maxOnlyTrace2.SaveSubsetMembershipDontInherit = SaveSubset.Result;
                 AddChild(m_maxOnlyTrace2);
             }
 
@@ -347,7 +347,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
                 m_maxOnlyTrace3 = CreateTraceCell(false, "maxOnlyTrace3", m_traceParameters[2], m_measInfo.Trace3Info);
                 // Why would this one need to go out to UI clients? I suppose we don't need to save it.
-                m_maxOnlyTrace3.SaveSubsetMembershipDontInherit = SaveSubset.User;
+                m_maxOnlyTrace3.SaveSubsetMembershipDontInherit = SaveSubset.Result;
                 AddChild(m_maxOnlyTrace3);
             }
 
@@ -355,7 +355,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
                 m_maxOnlyTrace4 = CreateTraceCell(false, "maxOnlyTrace4", m_traceParameters[3], m_measInfo.Trace4Info);
                 // Kept out of the user save subset, the same as the other max-only traces.
-                m_maxOnlyTrace4.SaveSubsetMembershipDontInherit = SaveSubset.User;
+                m_maxOnlyTrace4.SaveSubsetMembershipDontInherit = SaveSubset.Result;
                 AddChild(m_maxOnlyTrace4);
             }
 
@@ -371,11 +371,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // unless your really really sure
             m_freqErr = new ScalarResultCell(this.ISDB, "freqErr");
             m_freqErr.SetDisplayAttributes(
-                    new DisplayAttributes("Frequency Error", UnitsType.Freq, MetricPrefix.METRIC_PREFIX_UNIT, RoundMode.Auto, 4)
+                    new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4)
             );
 
             // Excluded from the user save subset so that the saved layout stays as before.
-            m_freqErr.SaveSubsetMembershipDontInherit = SaveSubset.User; // for back compatability
+            m_freqErr.SaveSubsetMembershipDontInherit = SaveSubset.Result; // for back compatability
 
             AddChild(m_freqErr);
 
@@ -434,8 +434,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // set up the features
             waveformCell.SetXDisplayAttributes(
                     new DisplayAttributes(String.Empty,
-                                           UnitsType.Time,
-                                           MetricPrefix.METRIC_PREFIX_UNIT,
+                                           UnitsType.s,
+                                           MetricPrefix.None,
                                            RoundMode.Fixed,
                                            3)
             );

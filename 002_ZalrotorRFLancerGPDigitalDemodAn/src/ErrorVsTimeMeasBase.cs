@@ -34,8 +34,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       switch (m_measurement.Measurement)
       {
       case ErrorVsTimeMeasurement.PhaseError:
-        m_waveform.YUnitsInternal = UnitsType.DegreesPhase;
-        m_waveform.SetYUnits(UnitsType.DegreesPhase);
+        m_waveform.YUnitsInternal = UnitsType.deg;
+        m_waveform.SetYUnits(UnitsType.deg);
         break;
 
       case ErrorVsTimeMeasurement.MagnitudeError:
@@ -73,7 +73,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       // Enable trace processing.
       bool enablePersistence = m_demodAnalysisParams.EnableTraceAveraging.Value;
       // With averaging off, each new trace replaces the previous one instead of accumulating.
-      m_traceProcessing.MultiTraceProcessing = enablePersistence ? TraceProcessing.Averaging : TraceProcessing.Clear;
+      m_traceProcessing.MultiTraceProcessing = enablePersistence ? TraceProcessing.Average : TraceProcessing.None;
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     protected override AvailableMarkerCapabilities MarkerSearchSupport
     {
       // Supports Max and Min Search
-      get { return AvailableMarkerCapabilities.Max | AvailableMarkerCapabilities.Min; }
+      get { return AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.MinimumMaximum; }
     }
 
     #endregion
@@ -169,10 +169,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       double rms               = ScalarResult.InvalidValue;
       double freqErr           = ScalarResult.InvalidValue;
       double symOffset         = ScalarResult.InvalidValue;
-      GPModulationType modType = GPModulationType.Unknown;
+      GPModulationType modType = GPModulationType.ArbLibrary;
 
-      if (result == ProcessDataResult.PreliminaryResults ||
-          result == ProcessDataResult.FullResults)
+      if (result == ProcessDataResult.PartialResultsComplete ||
+          result == ProcessDataResult.FullResultsComplete)
       {
         if (m_demodMeasurement != null && m_demodAnalysisParams != null)
         {
@@ -236,7 +236,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
           {
             // The span length is symbols × points per symbol × seconds per point. For example, 100
             // × 4 × 1e-6 s gives 400e-6 s.
-            RSA.AcquisitionTimeSpan timeSpan = new RSA.AcquisitionTimeSpan(
+            AcquisitionTimeSpan timeSpan = new AcquisitionTimeSpan(
                                   m_demodMeasurement.TimeSpan.TimeReference,
                                   m_demodMeasurement.TimeOffset,
                                   m_demodMeasurement.ScalarResults.DataLength *
@@ -247,7 +247,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // The trace span reuses the record identity of the main measurement span, but starts
             // at ArrayOffset instead of TimeOffset.
-            RSA.AcquisitionTimeSpan mainSpan = m_demodMeasurement.TimeSpan;
+            AcquisitionTimeSpan mainSpan = m_demodMeasurement.TimeSpan;
 
             Results.PointsPerSymbol.SetValue(pointsPerSymbol, timeSpan);
             Results.NumberSymbols.SetValue(dataLength, timeSpan);
@@ -256,17 +256,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
               // Peak location is reported in seconds, and only for non-FSK. The FSK branch
               // invalidates it so no stale value stays visible.
-              Results.PeakLocation.SetValue(symOffset, timeSpan, UnitsType.Seconds);
+              Results.PeakLocation.SetValue(symOffset, timeSpan, UnitsType.s);
             }
             else
             {
               ((IResult)Results.PeakLocation).Invalidate();
             }
             Results.RMS.SetValue(rms, timeSpan);
-            Results.AnalysisStart.SetValue(m_demodMeasurement.AnalysisStartReference, UnitsType.Seconds);
+            Results.AnalysisStart.SetValue(m_demodMeasurement.AnalysisStartReference, UnitsType.s);
             Results.FrequencyError.SetValue(freqErr, timeSpan);
             Results.FrequencyErrorType.SetValue(m_demodAnalysisParams.FrequencyErrorType.Value);
-            Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timeSpan, UnitsType.Seconds);
+            Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timeSpan, UnitsType.s);
             Results.ModulationType.SetValue(modType);
             Results.SymbolOffset.SetValue(
                          m_demodMeasurement.ResultCells.SymbolOffset.Value,
@@ -276,7 +276,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                          m_demodMeasurement.ResultCells.SymbolOffsetPrimary.TimeSpan);
 
             // Update trace.
-            RSA.AcquisitionTimeSpan vecSpan = new RSA.AcquisitionTimeSpan(
+            AcquisitionTimeSpan vecSpan = new AcquisitionTimeSpan(
                                   m_demodMeasurement.TimeSpan.TimeReference,
                                   m_demodMeasurement.ArrayOffset,
                                   m_vector.Count * m_demodMeasurement.SecondsPerResultPoint,
@@ -293,13 +293,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
               // Clear all track processing results when the points per symbol changed 
               // since the frequency setting or filter type might have been changed.
-              m_traceProcessing.Reset(m_vector.Count, vecSpan.Start, vecEnd, RSA.UnitsType.Seconds);
+              m_traceProcessing.Reset(m_vector.Count, vecSpan.Start, vecEnd, UnitsType.s);
               ResetTracesPending = false;
             }
             else
             {
               // At the same length, only the X axis is moved, so the accumulated average is kept.
-              m_traceProcessing.SetXScaling(vecSpan.Start, vecEnd, RSA.UnitsType.Seconds);
+              m_traceProcessing.SetXScaling(vecSpan.Start, vecEnd, UnitsType.s);
             }
 
             m_traceProcessing.AddTrace(m_vector, 0, timeSpan);
@@ -309,7 +309,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
               // Keeps the measurement reporting preliminary results until averaging has gathered
               // its full count of traces.
-              retVal = ProcessDataResult.PreliminaryResults;
+              retVal = ProcessDataResult.PartialResultsComplete;
             }
           }
           finally

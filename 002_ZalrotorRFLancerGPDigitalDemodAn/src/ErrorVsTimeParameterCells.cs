@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.ISA;
 
 using Zalrotor.RF.Lancer.PluginsShared;
 
@@ -120,7 +119,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_verticalCells = new VerticalCells(ISDB, 
                 m_measurement.MinVerticalStart, m_measurement.MaxVerticalStart,
                 m_measurement.MinVerticalPerDiv * 10, m_measurement.MaxVerticalPerDiv * 10,
-                m_measurement.VerticalUnits, OffsetMode.Centered2);
+                m_measurement.VerticalUnits, OffsetMode.Mid);
             AddChild(m_verticalCells);
         }
 

@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     drawTrace = TraceParameters.Enable.Value &&
                         TraceParameters.Valid.Value &&
                         TraceResult.Count > 0 &&
-                        TraceResult.Status != ResultStatus.NaN;
+                        TraceResult.Status != ResultStatus.Invalid;
                 }
             }
             if (drawTrace)
@@ -93,9 +93,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 // All three results are read in one transaction so the points-per-symbol step,
                 // count and offset come from one analysis result.
                 pt = (int)(pointsPerSymbol.Value);
-                isndgPoints = pointsPerSymbol.Status != ResultStatus.NaN;
+                isndgPoints = pointsPerSymbol.Status != ResultStatus.Invalid;
                 nsym = (int)(numberSymbols.Value);
-                isndgSym = numberSymbols.Status != ResultStatus.NaN;
+                isndgSym = numberSymbols.Status != ResultStatus.Invalid;
                 off = symbolOffset.Value;
             }
 
@@ -104,7 +104,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             if (!isndgPoints || pt <= 0 || !isndgSym) 
                 return;
 
-            if (waveform.XUnits == UnitsType.Distance)
+            if (waveform.XUnits == UnitsType.Sym)
             {
                 // With a distance x axis the offset in time does not apply, so markers start at
                 // the first point.

@@ -5,9 +5,7 @@ using System;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 
-using HIUtilities.Cells;
 
-using Zalrotor.RF.RTSA.Shared;
 using Zalrotor.RF.Lancer;
 
 #endregion
@@ -206,7 +204,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_trace = new WaveformCell(ISDB, "trace", waveform, MarkerX.Time, m_paramCells.Traces.Trace, m_measInfo.TraceInfo);
             sym.Add(m_trace);
             // Time axis shown in milliseconds to three significant digits.
-            m_trace.SetXDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Time, MetricPrefix.Milli, RoundMode.Sig, 3));
+            m_trace.SetXDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.s, MetricPrefix.m, RoundMode.Significant, 3));
             m_trace.SetYDisplayAttributes(m_measInfo.TraceInfo.ResultAttributes);
             m_trace.SearchHelper = search;
             this.AddChild(m_trace);
@@ -218,13 +216,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_numberSymbols = new ScalarResultCell(ISDB, "numSym");
             m_numberSymbols.SetDisplayAttributes("Number of Symbols");
             // Saved in every subset except IQ files.
-            m_numberSymbols.SaveSubsetMembershipDontInherit = SaveSubset.All & ~SaveSubset.IQFile;
+            m_numberSymbols.SaveSubsetMembershipDontInherit = SaveSubset.All & ~SaveSubset.AcquisitionData;
             this.AddChild(m_numberSymbols);
 
             m_peak = new ScalarResultCell(ISDB, "peak", m_measInfo.PeakInfo);
             this.AddChild(m_peak);
 
-            m_peakLocation = new ScalarResultCell(ISDB, "peakLoc", UnitsType.Time);
+            m_peakLocation = new ScalarResultCell(ISDB, "peakLoc", UnitsType.s);
             m_peakLocation.SetDisplayAttributes("Peak Location");
             // Peak location follows the primary-channel offset, not the measurement offset used
             // for the trace and trigger position.
@@ -235,13 +233,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             this.AddChild(m_rms);
 
             m_freqErr = new ScalarResultCell(ISDB, "freqErr");
-            m_freqErr.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Freq, MetricPrefix.Milli, default(RoundMode), 4));
+            m_freqErr.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.m, default(RoundMode), 4));
             // Saved in every subset except IQ files.
-            m_freqErr.SaveSubsetMembershipDontInherit = SaveSubset.All & ~SaveSubset.IQFile;
+            m_freqErr.SaveSubsetMembershipDontInherit = SaveSubset.All & ~SaveSubset.AcquisitionData;
             this.AddChild(m_freqErr);
 
             // Defaults to Calculated and is not saved, so it is never restored from a saved state.
-            m_freqErrType = new EnumCell<GPFrequencyErrorType>(ISDB, "freqErrType", GPFrequencyErrorType.Calculated, GPFrequencyErrorType.Calculated);
+            m_freqErrType = new EnumCell<GPFrequencyErrorType>(ISDB, "freqErrType", GPFrequencyErrorType.Auto, GPFrequencyErrorType.Auto);
             m_freqErrType.Savable = false;
             this.AddChild(m_freqErrType);
 
@@ -252,15 +250,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             sym.Add(m_analysisStart);
             this.AddChild(m_analysisStart);
 
-            m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Time);
+            m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", UnitsType.s);
             // Saved in every subset except IQ files.
-            m_triggerPos.SaveSubsetMembershipDontInherit = SaveSubset.All & ~SaveSubset.IQFile;
+            m_triggerPos.SaveSubsetMembershipDontInherit = SaveSubset.All & ~SaveSubset.AcquisitionData;
             sym.Add(m_triggerPos);
             this.AddChild(m_triggerPos);
 
             // Defaults to QPSK and is not saved, so peak and RMS stay savable until an FSK type is
             // applied.
-            m_modType = new EnumCell<GPModulationType>(ISDB, "modType", GPModulationType.PSK_QPSK, GPModulationType.PSK_QPSK);
+            m_modType = new EnumCell<GPModulationType>(ISDB, "modType", GPModulationType.QPSK, GPModulationType.QPSK);
             m_modType.Savable = false;
             this.AddChild(m_modType);
         }
@@ -282,7 +280,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Savability is recomputed only when the modulation type's definition changes, not on
             // every update, so peak, peak location and RMS are excluded from saves exactly while
             // the modulation is FSK.
-            if (ISDB.ParameterChangeReasonIncludes(m_modType, ChangeReason.DefinitionChanged))
+            if (ISDB.ParameterChangeReasonIncludes(m_modType, ChangeReason.ValueChanged))
             {
                 bool fsk = IsFSK(m_modType.Value);
                 m_peak.Savable = !fsk;
@@ -296,7 +294,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // The offset is copied from the measurement's own symbol offset only when the symbol
             // position location definition changes; other updates leave the previous value in
             // place.
-            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolPositionLocation, ChangeReason.DefinitionChanged))
+            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolPositionLocation, ChangeReason.ValueChanged))
             {
                 m_symbolOffset.SetValue(Measurement.ResultCells.SymbolOffset.Value, Measurement.ResultCells.SymbolOffset.TimeSpan);
             }

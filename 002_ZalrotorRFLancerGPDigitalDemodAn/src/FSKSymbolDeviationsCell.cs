@@ -64,16 +64,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         public override void CreateChildren()
         {
             base.CreateChildren();
-            m_max = new ScalarResultArrayCell(this.ISDB, "max", UnitsType.NONE);
-            m_max.SetDisplayAttributes(new DisplayAttributes("Max Deviation", UnitsType.NONE, MetricPrefix.FEMTO, RoundMode.ENG, 3));
+            m_max = new ScalarResultArrayCell(this.ISDB, "max", UnitsType.None);
+            m_max.SetDisplayAttributes(new DisplayAttributes("Max Deviation", UnitsType.None, MetricPrefix.f, RoundMode.Significant, 3));
             this.AddChild(m_max);
 
-            m_min = new ScalarResultArrayCell(this.ISDB, "min", UnitsType.NONE);
-            m_min.SetDisplayAttributes(new DisplayAttributes("Min Deviation", UnitsType.NONE, MetricPrefix.FEMTO, RoundMode.ENG, 3));
+            m_min = new ScalarResultArrayCell(this.ISDB, "min", UnitsType.None);
+            m_min.SetDisplayAttributes(new DisplayAttributes("Min Deviation", UnitsType.None, MetricPrefix.f, RoundMode.Significant, 3));
             this.AddChild(m_min);
 
-            m_avg = new ScalarResultArrayCell(this.ISDB, "avg", UnitsType.NONE);
-            m_avg.SetDisplayAttributes(new DisplayAttributes("Avg Deviation", UnitsType.NONE, MetricPrefix.FEMTO, RoundMode.ENG, 3));
+            m_avg = new ScalarResultArrayCell(this.ISDB, "avg", UnitsType.None);
+            m_avg.SetDisplayAttributes(new DisplayAttributes("Avg Deviation", UnitsType.None, MetricPrefix.f, RoundMode.Significant, 3));
             this.AddChild(m_avg);
         }
 
@@ -81,7 +81,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // A results save writes BaseSave output, then one header row and one row per visible
             // deviation. The archive is cast to XmlArchive, so any other archive type throws here.
-            if ((saveWhat & SaveSubset.ForResults) != 0)
+            if ((saveWhat & SaveSubset.Result) != 0)
             {
                 BaseSave(archive, saveWhat);
                 SaveForResults(((XmlArchive)archive).Writer);
@@ -138,8 +138,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         public event EventHandler ValueChanged
         {
-            add { addEvent(value, ChangeReason.ResultsChanged); }
-            remove { removeEvent(value, ChangeReason.ResultsChanged); }
+            add { addEvent(value, ChangeReason.ValueChanged); }
+            remove { removeEvent(value, ChangeReason.ValueChanged); }
         }
         #endregion IFSKSymbolDeviations Members
 
@@ -272,7 +272,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     m_visibleDeviations.Add(dev);
                 }
             }
-            Changed(ChangeReason.ResultsChanged);
+            Changed(ChangeReason.ValueChanged);
         }
 
         private void UpdateExistingDev(FSKSymbolDeviation existingDev, FSKSymbolDeviationValue updatedDev, AcquisitionTimeSpan timeSpan)
@@ -360,9 +360,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Every child gets two columns, its name plus an empty units column. For the three
             // children this gives six comma-terminated fields.
             string value = "";
-            foreach (KeyValuePair<string, Cell> pair in Children)
+            foreach (Cell child in Children)
             {
-                value = value + pair.Value.LongName + ",,";  // Extra comma for the units column of each value.
+                value = value + child.LongName + ",,";  // Extra comma for the units column of each value.
             }
             writer.WriteElementString(ValueElementName, value);
             writer.WriteEndElement();

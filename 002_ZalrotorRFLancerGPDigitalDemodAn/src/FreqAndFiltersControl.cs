@@ -233,7 +233,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             
             // A Full selection disables the numeric bandwidth entry; every other selection enables
             // it.
-            necMeasurementBW.Enabled = !(demodParams.MeasurementBWSelection.Value == MeasurementBWType.Full);
+            necMeasurementBW.Enabled = !(demodParams.MeasurementBWSelection.Value == MeasurementBWType.Auto);
         }
 
     }

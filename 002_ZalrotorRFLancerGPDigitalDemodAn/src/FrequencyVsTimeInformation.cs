@@ -29,7 +29,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                                         new DisplayAttributes("FreqDev",
                                                               UnitsType.Hz, 
                                                               MetricPrefix.None, 
-                                                              RoundMode.ToPrecision, 
+                                                              RoundMode.Significant, 
                                                               3))
         };
 

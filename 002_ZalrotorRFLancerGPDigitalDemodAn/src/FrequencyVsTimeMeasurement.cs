@@ -68,8 +68,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Only Normal and AcquisitionDataDiscarded produce results; any other status is
             // returned unchanged and nothing is published.
-            if (result == ProcessDataResult.Normal ||
-                result == ProcessDataResult.AcquisitionDataDiscarded)
+            if (result == ProcessDataResult.FullResultsComplete ||
+                result == ProcessDataResult.PartialResultsComplete)
             {
                 if (m_demodMeasurement != null && m_demodAnalysisParams != null)
                 {
@@ -84,7 +84,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     int frequencyCount = m_freqArray.Count;
 
                     // check for valid measurement, otherwise measurement is invalid
-                    if (frequencyCount == 0) return ProcessDataResult.Failed;
+                    if (frequencyCount == 0) return ProcessDataResult.ErrorEncountered;
 
                     GPDemodScalarResults scalar = m_demodMeasurement.ScalarResults;
                     pointsPerSymbol = scalar.PointsPerSymbol;
@@ -95,7 +95,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // The X axis starts at ArrayOffset and steps SecondsPerResultPoint per point;
                     // for example, 100 points at 1 µs starting at 0 span 0 to 99 µs.
                     m_waveform.SetXScaling(m_demodMeasurement.ArrayOffset,
-                        m_demodMeasurement.ArrayOffset + (frequencyCount - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.Seconds);
+                        m_demodMeasurement.ArrayOffset + (frequencyCount - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.s);
 
                     WaveformPoint value = new WaveformPoint();
                     for (int i = 0; i < frequencyCount; i++)
@@ -128,7 +128,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         Results.FrequencyError.SetValue(frequencyError, timeSpan);
                         Results.FrequencyErrorType.SetValue(m_demodAnalysisParams.FrequencyErrorType.Value);
 
-                        Results.TriggerPosition.SetValue(m_demodMeasurement.TriggerPosition, timeSpan, UnitsType.Seconds);
+                        Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timeSpan, UnitsType.s);
                         // SymbolOffset keeps the time span of its source cell rather than the one
                         // built above.
                         Results.SymbolOffset.SetValue(m_demodMeasurement.ResultCells.SymbolOffset.Value, m_demodMeasurement.ResultCells.SymbolOffset.TimeSpan);

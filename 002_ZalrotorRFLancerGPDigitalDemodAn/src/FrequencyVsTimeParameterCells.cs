@@ -54,7 +54,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_trace = new SignalVsTimeTraceParameterCells(this.ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace1, true, true);
             // The trace is left out of the Traces save subset, so saving or restoring traces does
             // not include this trace's settings.
-            m_trace.SaveSubsetMembership &= ~SaveSubset.Traces;
+            m_trace.SaveSubsetMembership &= ~SaveSubset.SelectedTrace;
             this.AddChild(m_trace);
 
             // update the generic traces collection

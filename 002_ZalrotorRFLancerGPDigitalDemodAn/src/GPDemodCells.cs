@@ -40,7 +40,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			: base(db, name)
 		{
 			// The user subset indicates that everthing in this class is to be saved for user presets
-			SaveSubsetMembership |= SaveSubset.User;
+			SaveSubsetMembership |= SaveSubset.Result;
 
 			//now with the Measurement stuff being dynamically created, the GP Demod Params must be made before graph cells.
 			//So now create the params first, then the result cells

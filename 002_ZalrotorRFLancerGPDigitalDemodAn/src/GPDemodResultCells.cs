@@ -107,13 +107,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "1")]
         private void UpdateSymbolOffset(Cell thisCell)
         {
-            if (m_parameterCells != null && ISDB.CellChangeReasonIncludes(m_parameterCells.SymbolPositionLocation, ChangeReason.ValueChange) && m_modType.HasValue && m_primary.HasValue && m_secondary.HasValue)
+            if (m_parameterCells != null && ISDB.CellChangeReasonIncludes(m_parameterCells.SymbolPositionLocation, ChangeReason.ValueChanged) && m_modType.HasValue && m_primary.HasValue && m_secondary.HasValue)
             {
                 // Only Bluetooth with a trailing-edge symbol position uses the secondary offset.
                 // Every other combination uses the primary offset.
-                if (m_modType == GPModulationType.Bluetooth && 
+                if (m_modType == GPModulationType.Gfsk && 
                     m_parameterCells.SymbolPositionLocation.Value ==
-                    GPSymbolPositionType.LlTrailingEdge)
+                    GPSymbolPositionType.PulseEnd)
                 {
                     m_symbolOffset.SetValue(m_secondary.Value, m_symbolOffset.TimeSpan);
                 }

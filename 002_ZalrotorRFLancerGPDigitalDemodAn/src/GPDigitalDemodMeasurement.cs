@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.PluginSDK;
-using Zalrotor.RF.PluginSDK.StandardFramework;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Server;
@@ -13,7 +11,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 	/// <summary>
 	/// Class that implements Digital Demod measurement.
 	/// </summary>
-	public class GPDigitalDemodMeasurement : MeasurementImplementation
+	public partial class GPDigitalDemodMeasurement : MeasurementImplementation
 	{
 		public GPDigitalDemodMeasurement(IRSASystem sys)
 			: base(sys)
@@ -241,7 +239,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		/// </summary>
 		protected override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, bool recordSet, out bool lastInRecordSet)
 		{
-			ProcessDataResult result = ProcessDataResult.Delay;
+			ProcessDataResult result = ProcessDataResult.NoResults;
 			lastInRecordSet = true;
 			string analysisFailureMessage = string.Empty;
 			try
@@ -279,11 +277,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			// measure from zero.
 			switch (analysisParams.AnalysisTiming.StartReference.Value)
 			{
-				case TimingReference.Absolute:
+				case TimingReference.AcquisitionStart:
 					m_triggerPosition = iqData.TriggerPosition;
 					break;
-				case TimingReference.Trigger:
-				case TimingReference.StartTime:
+				case TimingReference.TriggerPoint:
+				case TimingReference.EXT2RisingEdge:
 					m_triggerPosition = 0M;
 					break;
 			}
@@ -330,21 +328,18 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 							GPDDErrorCode errCode = m_dsplDemod.Analyze(m_iq);
 
-							if (errCode == GPDDErrorCode.NoError)
+							if (errCode == GPDDErrorCode.DSPLSuccess)
 							{
 								// The span is filled before ProcessResults because that method
 								// adds TimeSpan.Start to every offset it publishes.
-								m_acqTimeSpan.TimeReference = iqData.Timestamp;
-								m_acqTimeSpan.Start = analysisStartTime;
-								m_acqTimeSpan.Length = analysisLengthSamples * samplingInterval;
+								m_acqTimeSpan = new AcquisitionTimeSpan(iqData.Timestamp, analysisStartTime, analysisLengthSamples * samplingInterval, m_acqTimeSpan.RecordId, m_acqTimeSpan.RecordSetId);
 
 								ProcessResults();
 
-								result = ProcessDataResult.Good;
+								result = ProcessDataResult.FullResultsComplete;
 								// The record IDs are set only after ProcessResults, and only when
 								// analysis succeeds.
-								m_acqTimeSpan.RecordSetId = iqData.RecordSetID;
-								m_acqTimeSpan.RecordId = iqData.ID;
+								m_acqTimeSpan = new AcquisitionTimeSpan(m_acqTimeSpan.TimeReference, m_acqTimeSpan.Start, m_acqTimeSpan.Length, iqData.ID, iqData.RecordSetID);
 							}
 							else
 							{
@@ -417,7 +412,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 				// For 64-QAM with the pre-DFE position selected, the published symbol offset uses
 				// the secondary offset. Every other case uses the primary.
-				if (modulationType == GPModulationType.QAM64 && m_parameters.SymbolPositionLocation.Value == GPSymbolPositionType.GPSymPositionEqmPreDfe)
+				if (modulationType == GPModulationType.QAM64 && m_parameters.SymbolPositionLocation.Value == GPSymbolPositionType.PulseEnd)
 					m_results.SymbolOffset.SetValue(m_symbolOffsetSecondary, TimeSpan);
 				else
 					m_results.SymbolOffset.SetValue(m_symbolOffsetPrimary, TimeSpan);
@@ -629,7 +624,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			m_dsplDemod.SetCPMModulationIndex(cpmModIndexNumAuto, cpmModIndex);
 			// The position is always set to post-DFE here, whatever the parameter says. The
 			// parameter is used only when choosing which offset to publish in ProcessResults.
-			m_dsplDemod.SetSymbolPositionLocation(SymbolPositionType.GPSymPositionEqmPostDfe); // Hardcode to always use Post-DFE
+			m_dsplDemod.SetSymbolPositionLocation(SymbolPositionType.PulseCenter); // Hardcode to always use Post-DFE
 
 			if (IsUserFilter(measFilter) == true)
 			{
@@ -684,10 +679,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			bool retVal = false;
 			switch (filterType)
 			{
-				case GPFilterType.UserFilt1:
-				case GPFilterType.UserFilt2:
-				case GPFilterType.UserFilt3:
-				case GPFilterType.UserFilt4:
+				case GPFilterType.User1:
+				case GPFilterType.User2:
+				case GPFilterType.User3:
+				case GPFilterType.UserOther:
 					retVal = true;
 					break;
 				default:
@@ -704,16 +699,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			IUserFilter userFilter;
 			switch (filterType)
 			{
-				case GPFilterType.UserFilt1:
+				case GPFilterType.User1:
 					userFilter = m_demodAnalysis.UserFilters.UserMeasFilter1;
 					break;
-				case GPFilterType.UserFilt2:
+				case GPFilterType.User2:
 					userFilter = m_demodAnalysis.UserFilters.UserMeasFilter2;
 					break;
-				case GPFilterType.UserFilt3:
+				case GPFilterType.User3:
 					userFilter = m_demodAnalysis.UserFilters.UserMeasFilter3;
 					break;
-				case GPFilterType.UserFilt4:
+				case GPFilterType.UserOther:
 					userFilter = m_demodAnalysis.UserFilters.UserMeasFilterOther;
 					break;
 				default:
@@ -729,13 +724,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				if (userFilter.FileName.Value == string.Empty)
 				{
 					// If user chose user filter but did not pick a file, set the analysis to rrc
-					filterType = GPFilterType.Rrc;
+					filterType = GPFilterType.RootRaisedCosine;
 					dataCheck = true;
 					analysisFailureMessage = s_userFilterNotIdentified;
 				}
 				else if (userFilter.ErrorMessage.Value != string.Empty)
 				{
-					filterType = GPFilterType.Rrc;
+					filterType = GPFilterType.RootRaisedCosine;
 					dataCheck = true;
 					analysisFailureMessage = userFilter.ErrorMessage.Value;
 				}
@@ -767,16 +762,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			IUserFilter userFilter;
 			switch (filterType)
 			{
-				case GPFilterType.UserFilt1:
+				case GPFilterType.User1:
 					userFilter = m_demodAnalysis.UserFilters.UserRefFilter1;
 					break;
-				case GPFilterType.UserFilt2:
+				case GPFilterType.User2:
 					userFilter = m_demodAnalysis.UserFilters.UserRefFilter2;
 					break;
-				case GPFilterType.UserFilt3:
+				case GPFilterType.User3:
 					userFilter = m_demodAnalysis.UserFilters.UserRefFilter3;
 					break;
-				case GPFilterType.UserFilt4:
+				case GPFilterType.UserOther:
 					userFilter = m_demodAnalysis.UserFilters.UserRefFilterOther;
 					break;
 				default:
@@ -790,13 +785,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				if (userFilter.FileName.Value == string.Empty)
 				{
 					// If user chose user filter but did not pick a file, set the analysis to rrc
-					filterType = GPFilterType.Rrc;
+					filterType = GPFilterType.RootRaisedCosine;
 					dataCheck = true;
 					analysisFailureMessage = s_userFilterNotIdentified;
 				}
 				else if (userFilter.ErrorMessage.Value != string.Empty)
 				{
-					filterType = GPFilterType.Rrc;
+					filterType = GPFilterType.RootRaisedCosine;
 					dataCheck = true;
 					analysisFailureMessage = userFilter.ErrorMessage.Value;
 				}
@@ -967,12 +962,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		private double GetAnalysisStartSeconds()
 		{
 			// The value is returned in microseconds, despite the method name.
-			return m_lancerAnalysisParams.AnalysisTiming.Offset.GetValue(UnitsType.Microseconds);
+			return m_lancerAnalysisParams.AnalysisTiming.Offset.GetValue(UnitsType.s);
 		}
 
 		private double GetAnalysisLengthSeconds()
 		{
-			return m_lancerAnalysisParams.AnalysisTiming.LengthActual.GetValue(UnitsType.Microseconds);
+			return m_lancerAnalysisParams.AnalysisTiming.LengthActual.GetValue(UnitsType.s);
 		}
 
 		private double ComputeSpan(IRFInputSourceSettings settings)
@@ -1153,7 +1148,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		{           
 			// The two burst error codes are turned into messages only in auto burst mode. Any
 			// other error code leaves the status clear.
-			if (m_demodAnalysis.BurstMode.Value == GPBurstMode.Auto)
+			if (m_demodAnalysis.BurstMode.Value == GPBurstMode.On)
 			{
 				/// Change the Error Message for the two specific cases described below
 				if ((int)errCode == 8011)

@@ -61,13 +61,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             //
             m_symbolRate = new NumericCell(ISDB, "symRate", 3840000, 3840000, 0);
             m_symbolRate.Minimum = 100;
-            m_symbolRate.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Proportional);
+            m_symbolRate.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
             m_symbolRate.InitIncrementProportion(IncrementPolicySet.Fine, 0.01m);
-            m_symbolRate.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Proportional);
+            m_symbolRate.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
             m_symbolRate.InitIncrementProportion(IncrementPolicySet.Coarse, 0.1m);
             m_symbolRate.SetDisplayAttributes(new DisplayAttributes("Symbol Rate",
-                UnitsType.Hertz, MetricPrefix.Default));
-            m_symbolRate.SaveSubsetMembership |= SaveSubset.Analysis;
+                UnitsType.Hz, MetricPrefix.Auto));
+            m_symbolRate.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_symbolRate);
 
             // Converts lengths between seconds and symbols using the live symbol rate.
@@ -79,7 +79,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_timeUnits = new EnumCell<AnalysisTimeUnits>(ISDB, "timeUnits",
                 AnalysisTimeUnits.Symbols, AnalysisTimeUnits.Symbols);
             m_timeUnits.SetDisplayAttributes("Time Units");
-            m_timeUnits.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_timeUnits.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_timeUnits);
 
             //
@@ -102,7 +102,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ModType = new EnumCell<GPModulationType>(ISDB, "modType",
                 GPModulationType.QPSK, GPModulationType.QPSK);
             ModType.SetDisplayAttributes("Modulation Type");
-            ModType.SaveSubsetMembership |= SaveSubset.Analysis;
+            ModType.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             // Without the option, these modulation types are removed from the selectable range.
             // The default QPSK stays valid.
             if (!isKeyEnabled)
@@ -122,7 +122,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             PointsPerSymbol = new EnumCell<GPPointsPerSymbol>(ISDB,
                 "ptsPerSym", GPPointsPerSymbol.Four, GPPointsPerSymbol.Four);
             PointsPerSymbol.SetDisplayAttributes("Points Per Symbol");
-            PointsPerSymbol.SaveSubsetMembership |= SaveSubset.Analysis;
+            PointsPerSymbol.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             PointsPerSymbol.UpdateFunction =
                 new Cell.CellUpdateFunction(UpdatePointsPerSymbol);
             PointsPerSymbol.MakeDependentOn(this.ModType);
@@ -148,9 +148,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Symbol Coding
 
             SymbolCoding = new EnumCell<GPSymbolCoding>(ISDB,
-                "symCod", GPSymbolCoding.Normal, GPSymbolCoding.Normal);
+                "symCod", GPSymbolCoding.None, GPSymbolCoding.None);
             SymbolCoding.SetDisplayAttributes("Symbol Coding");
-            SymbolCoding.SaveSubsetMembership |= SaveSubset.Analysis;
+            SymbolCoding.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(SymbolCoding);
 
             // Sync Word
@@ -163,7 +163,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ShortArray sync_array = new ShortArray();
             SyncWord = new ShortArrayCell(ISDB, "sync", sync_array, sync_array);
             SyncWord.SetDisplayAttributes("Sync Word");
-            SyncWord.SaveSubsetMembership |= SaveSubset.Analysis;
+            SyncWord.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(SyncWord);
 
             // Channelization Filter Bandwidth
@@ -177,8 +177,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             ChannelizationFilterBW.InitializeAuto(false, false);
 
-            this.ChannelizationFilterBW.SetDisplayAttributes(new DisplayAttributes("Chan Filter BW", UnitsType.Hertz,
-				MetricPrefix.Default, RoundMode.UpOrDown, 0));
+            this.ChannelizationFilterBW.SetDisplayAttributes(new DisplayAttributes("Chan Filter BW", UnitsType.Hz,
+				MetricPrefix.Auto, RoundMode.Significant, 0));
 
             this.ChannelizationFilterBW.MinimumDecimal = 100;
             this.ChannelizationFilterBW.InitIncrementSize(IncrementPolicySet.Coarse, 100000m);
@@ -196,7 +196,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             MeasurementFilter = new EnumCell<GPFilterType>(ISDB, "measFil",
                 GPFilterType.RootRaisedCosine, GPFilterType.RootRaisedCosine);
             MeasurementFilter.SetDisplayAttributes("Meas Filter");
-            MeasurementFilter.SaveSubsetMembership |= SaveSubset.Analysis;
+            MeasurementFilter.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             MeasurementFilter.UpdateFunction = new Cell.CellUpdateFunction(UpdateMeasurementFilter);
             AddChild(MeasurementFilter);
 
@@ -213,7 +213,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ReferenceFilter = new EnumCell<GPFilterType>(ISDB, "refFil",
                 GPFilterType.RaisedCosine, GPFilterType.RaisedCosine);
             ReferenceFilter.SetDisplayAttributes("Ref Filter");
-            ReferenceFilter.SaveSubsetMembership |= SaveSubset.Analysis;
+            ReferenceFilter.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             ReferenceFilter.UpdateFunction = new Cell.CellUpdateFunction(UpdateReferenceFilter);
             AddChild(ReferenceFilter);
 
@@ -232,9 +232,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             DisplayAttributes FilterParameterAtt =
 				new DisplayAttributes(
                 "filtParam", "Filter Param",
-                UnitsType.None, MetricPrefix.None, RoundMode.Nice, -3);
+                UnitsType.None, MetricPrefix.None, RoundMode.Significant, -3);
             FilterParameter.SetDisplayAttributes(FilterParameterAtt);
-            FilterParameter.SaveSubsetMembership |= SaveSubset.Analysis;
+            FilterParameter.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             // The filter parameter is limited to 0.001..1.
             FilterParameter.InitRange(0.001m, 1);
@@ -272,15 +272,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             DisplayAttributes measBWParameterAtt =
                 new DisplayAttributes(
                 "measurementBW", "Measurement BW",
-                UnitsType.Hertz, MetricPrefix.Default,
+                UnitsType.Hz, MetricPrefix.Auto,
                 RoundMode.None, 4);
             m_measurementBW.SetDisplayAttributes(measBWParameterAtt);
 
-            m_measurementBW.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_measurementBW.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
-            m_measurementBW.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Proportional);
+            m_measurementBW.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
             m_measurementBW.InitIncrementProportion(IncrementPolicySet.Fine, 0.01m);
-            m_measurementBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Logarithmic);
+            m_measurementBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
             m_measurementBW.UpdateFunction =
                 new Cell.CellUpdateFunction(UpdateMeasurementBW);
 
@@ -301,9 +301,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             //
             // Burst Mode
             //
-            BurstMode = new EnumCell<GPBurstMode>(ISDB, "burstMode", GPBurstMode.Signal, GPBurstMode.Signal);
+            BurstMode = new EnumCell<GPBurstMode>(ISDB, "burstMode", GPBurstMode.Off, GPBurstMode.Off);
             BurstMode.SetDisplayAttributes("Burst Mode");
-            BurstMode.SaveSubsetMembership |= SaveSubset.Analysis;
+            BurstMode.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             AddChild(BurstMode);
 
@@ -314,8 +314,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             BurstThreshold.SetDisplayAttributes(
                 "burstTh", "Burst Threshold",
-                UnitsType.DBM);
-            BurstThreshold.SaveSubsetMembership |= SaveSubset.Analysis;
+                UnitsType.dBm);
+            BurstThreshold.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             // The burst threshold is limited to −100..−10 dBm.
             BurstThreshold.InitRange(-100, -10);
@@ -329,10 +329,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Freq Offset Mode
             //
             FreqErrorType = new EnumCell<GPFrequencyErrorType>(ISDB,
-                "fErrTyp", GPFrequencyErrorType.Acquired, GPFrequencyErrorType.Acquired);
+                "fErrTyp", GPFrequencyErrorType.Auto, GPFrequencyErrorType.Auto);
 
             FreqErrorType.SetDisplayAttributes("Freq Offset Mode");
-            FreqErrorType.SaveSubsetMembership |= SaveSubset.Analysis;
+            FreqErrorType.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             FreqErrorType.UpdateFunction = new Cell.CellUpdateFunction(UpdateFreqErrorType);
             AddChild(FreqErrorType);
@@ -347,9 +347,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
           
             ManualFreqError.SetDisplayAttributes(new DisplayAttributes(
                 "manFErr", "Freq Offset",
-                UnitsType.Hertz,
-                MetricPrefix.Default, RoundMode.None, 4));
-            ManualFreqError.SaveSubsetMembership |= SaveSubset.Analysis;
+                UnitsType.Hz,
+                MetricPrefix.Auto, RoundMode.None, 4));
+            ManualFreqError.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             ManualFreqError.InitIncrementSize(IncrementPolicySet.Fine, 1);
             ManualFreqError.InitIncrementSize(IncrementPolicySet.Coarse, 1000);
@@ -361,10 +361,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // EVM Normalize
             //
             EVMNormalization = new EnumCell<GPEVMNormalization>(ISDB,
-                "evmNorm", GPEVMNormalization.PointToPointRef, GPEVMNormalization.PointToPointRef);
+                "evmNorm", GPEVMNormalization.MaxSymbolMagnitude, GPEVMNormalization.MaxSymbolMagnitude);
 
             EVMNormalization.SetDisplayAttributes("EVM Normalize");
-            EVMNormalization.SaveSubsetMembership |= SaveSubset.Analysis;
+            EVMNormalization.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             AddChild(EVMNormalization);
             //
@@ -373,17 +373,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             EnableTraceAveraging = new BooleanCell(ISDB,
                 "traceAvg", false, false);
             EnableTraceAveraging.SetDisplayAttributes("Trace Averaging");
-            EnableTraceAveraging.SaveSubsetMembership |= SaveSubset.Analysis;
+            EnableTraceAveraging.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(EnableTraceAveraging);
 
             // Trace Count
 
             m_processedTraceCells = new ProcessedTraceCells(ISDB,
                 "gpDemodTraceParams", "gpDemodUnused",
-                TraceSelection.One, null, null,
+                TraceSelection.Trace1, null, null,
                 true, true);
             // The trace settings are excluded from the analysis save subset.
-            m_processedTraceCells.SaveSubsetMembership &= ~SaveSubset.Analysis;
+            m_processedTraceCells.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
             this.AddChild(m_processedTraceCells);
 
             //
@@ -417,7 +417,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             }
 
             // The list is fixed at creation: read-only, not saved, and not reset by defaults.
-            WirelessStandards = new StringArrayCell(ISDB, "stds", wirelessStandards, wirelessStandards);
+            WirelessStandards = new StringArrayCell(ISDB, "stds", wirelessStandards.ToArray(), wirelessStandards.ToArray());
             WirelessStandards.ReadOnly = true;
             WirelessStandards.Savable = false;
             WirelessStandards.Touchable = false;
@@ -429,7 +429,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             SymReadout = new EnumCell<GPSymbolReadout>(ISDB,
                 "symReadout", GPSymbolReadout.Binary, GPSymbolReadout.Binary);
             SymReadout.SetDisplayAttributes("Radix");
-            SymReadout.SaveSubsetMembership |= SaveSubset.Analysis;
+            SymReadout.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(SymReadout);
 
             //
@@ -457,8 +457,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_diagramHorizontalScale.InitIncrementSize(IncrementPolicySet.Fine, 1);
             m_diagramHorizontalScale.InitIncrementSize(IncrementPolicySet.Coarse, 1);
 
-            m_diagramHorizontalScale.SetDisplayAttributes(new DisplayAttributes("Diagram Horizontal Scale", UnitsType.Numeric, MetricPrefix.None));
-            m_diagramHorizontalScale.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_diagramHorizontalScale.SetDisplayAttributes(new DisplayAttributes("Diagram Horizontal Scale", UnitsType.None, MetricPrefix.None));
+            m_diagramHorizontalScale.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             AddChild(m_diagramHorizontalScale);
 
@@ -476,7 +476,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_diagramHorizontalOffset.InitIncrementSize(IncrementPolicySet.Fine, 0.1m);
             m_diagramHorizontalOffset.InitIncrementSize(IncrementPolicySet.Coarse, 1);
 
-            m_diagramHorizontalOffset.SetDisplayAttributes(new DisplayAttributes("Diagram Horizontal Offset", UnitsType.Numeric, MetricPrefix.None));
+            m_diagramHorizontalOffset.SetDisplayAttributes(new DisplayAttributes("Diagram Horizontal Offset", UnitsType.None, MetricPrefix.None));
             m_diagramHorizontalOffset.ReadOnly = true;
             m_diagramHorizontalOffset.Savable = false;
 
@@ -499,7 +499,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_diagramHorizontalAxisWindow = new AxisWindow(
                 this.m_diagramHorizontalOffset,
                 this.m_diagramHorizontalScale,
-                OffsetMode.Center,
+                OffsetMode.Mid,
                 this.m_resetDiagramHorizontalScale);
             
             /* Swap IQ
@@ -507,7 +507,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             SwapIQ = new BooleanCell(ISDB, "swapIQ",
                 false, false);
             SwapIQ.SetDisplayAttributes("Swap IQ");
-            SwapIQ.SaveSubsetMembership |= SaveSubset.Analysis;
+            SwapIQ.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(SwapIQ);
 
             /*
@@ -518,7 +518,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             m_demodBW.SetDisplayAttributes(new DisplayAttributes(
                 "demodBW", "Demod BW",
-                UnitsType.Hertz, MetricPrefix.Default,
+                UnitsType.Hz, MetricPrefix.Auto,
                 RoundMode.None, 4));
             // Demod BW is not saved and has no range set here.
             m_demodBW.Savable = false;
@@ -545,9 +545,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
           
             m_fskFreqDeviation.SetDisplayAttributes(new DisplayAttributes(
                 "fskFreqDev", "FSK Freq Deviation",
-                UnitsType.Hertz,
-                MetricPrefix.Default, RoundMode.None, 4));
-            m_fskFreqDeviation.SaveSubsetMembership |= SaveSubset.Analysis;
+                UnitsType.Hz,
+                MetricPrefix.Auto, RoundMode.None, 4));
+            m_fskFreqDeviation.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
             // The FSK deviation must be at least 1 Hz. Its maximum follows the measurement BW.
             m_fskFreqDeviation.MinimumDecimal = 1;
@@ -564,11 +564,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             //
 			m_fskDecFormat = new EnumCell<GPFSKDecodingFormat>(ISDB,
                 "fskDecFormat",
-				GPFSKDecodingFormat.Hard,
-				GPFSKDecodingFormat.Hard);
+				GPFSKDecodingFormat.NRZ,
+				GPFSKDecodingFormat.NRZ);
 
             m_fskDecFormat.SetDisplayAttributes("FSK Decoding Format");
-            m_fskDecFormat.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_fskDecFormat.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
 
 			AddChild(m_fskDecFormat);
 
@@ -578,17 +578,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_fskSymTimSearch = new BooleanCell(ISDB,
                 "fskSymTimSearch", true, true);
             m_fskSymTimSearch.SetDisplayAttributes("FSK Symbol Timing Search");
-            m_fskSymTimSearch.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_fskSymTimSearch.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_fskSymTimSearch);
 
             //
             // CPM Modulation Index
             //
             m_cpmModIndex = new EnumCell<GPCPMModulationIndex>(ISDB,
-                "cpmModIndex", GPCPMModulationIndex.Index1, GPCPMModulationIndex.Index1);
+                "cpmModIndex", GPCPMModulationIndex.INDEX_4_16_5_16, GPCPMModulationIndex.INDEX_4_16_5_16);
 
             m_cpmModIndex.SetDisplayAttributes("CPM Modulation Index");
-            m_cpmModIndex.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_cpmModIndex.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             // The index enum is not saved; it is linked to the number cell, which has its own save
             // settings.
             m_cpmModIndex.Savable = false;
@@ -605,7 +605,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_cpmModIndexNumber.IntegerMode = true;
             m_cpmModIndexNumber.SetDisplayAttributes(new DisplayAttributes("CPM Modulation Index Number", UnitsType.None, MetricPrefix.None));
             // The number cell leaves the analysis subset and can take only 1..6.
-            this.m_cpmModIndexNumber.SaveSubsetMembership &= ~SaveSubset.Analysis;
+            this.m_cpmModIndexNumber.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
             m_cpmModIndexNumber.InitRange(1, 6);
             m_cpmModIndexNumber.InitIncrementSize(IncrementPolicySet.Fine, 1);
             m_cpmModIndexNumber.InitIncrementSize(IncrementPolicySet.Coarse, 1);
@@ -618,14 +618,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // UserFilters
             //
             m_userFilters = new UserFiltersCell(ISDB, "userFilters", this);
-            m_userFilters.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_userFilters.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_userFilters);
 
             m_userSymbolMapParameters = new UserSymbolMapParametersCells(ISDB,
                 "userSymbolMapParameters",
                 m_analysis);
 
-            m_userSymbolMapParameters.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_userSymbolMapParameters.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_userSymbolMapParameters);
 
             //
@@ -634,16 +634,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_removeQOffset = new BooleanCell(ISDB,
                 "removeQOffset", false, false);
             m_removeQOffset.SetDisplayAttributes("Remove Q Offset");
-            m_removeQOffset.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_removeQOffset.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_removeQOffset);
 
             //
             // Symbol Position Location
             //
             m_symbolPositionLocation = new EnumCell<GPSymbolPositionType>(ISDB,
-                    "symbolPositionType", GPSymbolPositionType.EndOfPulse, GPSymbolPositionType.EndOfPulse);
+                    "symbolPositionType", GPSymbolPositionType.PulseEnd, GPSymbolPositionType.PulseEnd);
             m_symbolPositionLocation.SetDisplayAttributes("Symbol Position Type");
-            m_symbolPositionLocation.SaveSubsetMembership |= SaveSubset.Analysis;
+            m_symbolPositionLocation.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
             AddChild(m_symbolPositionLocation);
 
             
@@ -1059,7 +1059,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Reset first writes the default and then clears the modified state, for both scale
             // and offset, so the diagram returns to 4 symbols centred on zero.
-            if (ISDB.CellChangeReasonIncludes(m_resetDiagramHorizontalScale, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_resetDiagramHorizontalScale, ChangeReason.ValueChanged))
             {
                 m_diagramHorizontalScale.InternalSetValue(m_diagramHorizontalScale.DefaultValue);
                 m_diagramHorizontalScale.ResetToDefaults();
@@ -1067,7 +1067,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 m_diagramHorizontalOffset.ResetToDefaults();
             }
 
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged))
             {
                 // bitsPerSymbol is refreshed only when ModType changes. Until the first such
                 // change it keeps its field default.
@@ -1078,43 +1078,43 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // Only settings that apply to the chosen modulation are kept in the analysis
                     // save subset. FSK saves deviation and decoding format instead of EVM
                     // normalization.
-                    EVMNormalization.SaveSubsetMembership &= ~SaveSubset.Analysis;
-                    m_fskFreqDeviation.SaveSubsetMembership |= SaveSubset.Analysis;
-                    m_fskDecFormat.SaveSubsetMembership |= SaveSubset.Analysis;
+                    EVMNormalization.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
+                    m_fskFreqDeviation.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
+                    m_fskDecFormat.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
                 }
                 else
                 {
-                    EVMNormalization.SaveSubsetMembership |= SaveSubset.Analysis;
-                    m_fskFreqDeviation.SaveSubsetMembership &= ~SaveSubset.Analysis;
-                    m_fskDecFormat.SaveSubsetMembership &= ~SaveSubset.Analysis;
+                    EVMNormalization.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
+                    m_fskFreqDeviation.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
+                    m_fskDecFormat.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
                 }
 
                 // DiscreteFSK counts as FSK but is excluded from the timing-search setting.
-                if (IsFSK(ModType.Value) && ModType.Value != GPModulationType.DiscreteFSK)
-                    m_fskSymTimSearch.SaveSubsetMembership |= SaveSubset.Analysis;
+                if (IsFSK(ModType.Value) && ModType.Value != GPModulationType.C4FM)
+                    m_fskSymTimSearch.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
                 else
-                    m_fskSymTimSearch.SaveSubsetMembership &= ~SaveSubset.Analysis;
+                    m_fskSymTimSearch.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
 
                 if (ModType.Value == GPModulationType.CPM)
-                    m_cpmModIndex.SaveSubsetMembership |= SaveSubset.Analysis;
+                    m_cpmModIndex.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
                 else
-                    m_cpmModIndex.SaveSubsetMembership &= ~SaveSubset.Analysis;
+                    m_cpmModIndex.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
 
                 if (IsOffsetQPSK(ModType.Value))
-                    m_removeQOffset.SaveSubsetMembership |= SaveSubset.Analysis;
+                    m_removeQOffset.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
                 else
-                    m_removeQOffset.SaveSubsetMembership &= ~SaveSubset.Analysis;
+                    m_removeQOffset.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
 
                 if (IsSymbolPositionLocationIssued(ModType.Value))
-                    m_symbolPositionLocation.SaveSubsetMembership |= SaveSubset.Analysis;
+                    m_symbolPositionLocation.SaveSubsetMembership |= SaveSubset.InheritedSameAnalysisType;
                 else
-                    m_symbolPositionLocation.SaveSubsetMembership &= ~SaveSubset.Analysis;
+                    m_symbolPositionLocation.SaveSubsetMembership &= ~SaveSubset.InheritedSameAnalysisType;
             }
 
             // This runs after the ModType block above, so a modulation change sees the new
             // bitsPerSymbol. Reordering the two blocks would compute digits from the old value.
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(SymReadout, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(SymReadout, ChangeReason.ValueChanged))
             {
                 if (SymReadout.Value == GPSymbolReadout.Binary)
                     digitsPerSymbol = bitsPerSymbol;
@@ -1125,9 +1125,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdatePointsPerSymbol(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged))
             {
-                if (ModulationType.Value == GPModulationType.SQPSK ||
+                if (ModulationType.Value == GPModulationType.OQPSK ||
                     ModulationType.Value == GPModulationType.SBPSK)
                 {
                     // Only values from the current Range are selectable, so a narrowed range can
@@ -1147,9 +1147,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateFilterParameter(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(MeasurementFilter, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(ReferenceFilter, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(MeasurementFilter, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(ReferenceFilter, ChangeReason.ValueChanged))
             {
                 bool userParameter =
                     MeasurementFilter.Value == GPFilterType.Gaussian ||
@@ -1165,10 +1165,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                 if (!userParameter)
                 {
-                    if (MeasurementFilter.Value == GPFilterType.SOQPSKMIL ||
-                        MeasurementFilter.Value == GPFilterType.SBPSKMIL ||
-                        ReferenceFilter.Value == GPFilterType.SOQPSKMIL ||
-                        ReferenceFilter.Value == GPFilterType.SBPSKMIL)
+                    if (MeasurementFilter.Value == GPFilterType.SOQPSK_MIL ||
+                        MeasurementFilter.Value == GPFilterType.SBPSK_MIL ||
+                        ReferenceFilter.Value == GPFilterType.SOQPSK_MIL ||
+                        ReferenceFilter.Value == GPFilterType.SBPSK_MIL)
                     {
                         // The MIL filters force 0.5. InternalSetValue writes it directly even
                         // though the cell is Auto.
@@ -1180,9 +1180,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateVisibleFilterParameter(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(MeasurementFilter, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(ReferenceFilter, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(MeasurementFilter, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(ReferenceFilter, ChangeReason.ValueChanged))
             {
                 bool visible = false;
                 if (MeasurementFilter.Value == GPFilterType.Gaussian ||
@@ -1196,10 +1196,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // For any other pair it is hidden.
                     visible = true;
                 }
-                else if (MeasurementFilter.Value == GPFilterType.SOQPSKMIL ||
-                    MeasurementFilter.Value == GPFilterType.SBPSKMIL ||
-                    ReferenceFilter.Value == GPFilterType.SOQPSKMIL ||
-                    ReferenceFilter.Value == GPFilterType.SBPSKMIL)
+                else if (MeasurementFilter.Value == GPFilterType.SOQPSK_MIL ||
+                    MeasurementFilter.Value == GPFilterType.SBPSK_MIL ||
+                    ReferenceFilter.Value == GPFilterType.SOQPSK_MIL ||
+                    ReferenceFilter.Value == GPFilterType.SBPSK_MIL)
                 {
                     visible = true;
                 }
@@ -1214,11 +1214,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             if (RestoringSetup)
                 return;
 
-            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_symbolRate, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_symbolRate, ChangeReason.ValueChanged))
             {
                 decimal freqError = ManualFreqError.ValueDecimal;
                 bool freqErrorAuto = ManualFreqError.Auto;
@@ -1226,7 +1226,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 bool measBWAuto = m_measurementBW.Auto;
                 decimal symbolRate = m_symbolRate.ValueDecimal;
 
-                if (m_measBWSelection.Value == MeasurementBWType.Span)
+                if (m_measBWSelection.Value == MeasurementBWType.LinkToSpan)
                 {
                     // In Span mode the BW copies the spectrum span and the minimum check is
                     // skipped entirely.
@@ -1242,7 +1242,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // offset.
                     if (freqErrorAuto)
                         minimumBW = symbolRate;
-                    else if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Value))
+                    else if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.ValueChanged))
                         minimumBW = symbolRate;
                     else
                         minimumBW = 2 * (Math.Abs(freqError) + symbolRate / 2);
@@ -1258,14 +1258,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // An Auto change on the BW wins over a selection change in the same pass. Turning Auto
             // off moves the selection to Manual only if it was Auto, so Span is kept.
-            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Auto))
+            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change6))
             {
                 if (m_measurementBW.Auto)
                     m_measBWSelection.Value = MeasurementBWType.Auto;
                 else if (m_measBWSelection.Value == MeasurementBWType.Auto)
                     m_measBWSelection.Value = MeasurementBWType.Manual;
             }
-            else if (ISDB.CellChangeReasonIncludes(m_measBWSelection, ChangeReason.Value))
+            else if (ISDB.CellChangeReasonIncludes(m_measBWSelection, ChangeReason.ValueChanged))
             {
                 // Picking Span or Manual turns Auto off, and picking Auto turns it on.
                 m_measurementBW.Auto = m_measBWSelection.Value == MeasurementBWType.Auto;
@@ -1275,10 +1275,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private void UpdateFreqErrorType(Cell cell)
         {
             // The offset mode follows the Auto flag of the offset cell: Auto means Acquired.
-            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Auto))
+            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Change6))
             {
                 if (ManualFreqError.Auto)
-                    FreqErrorType.Value = GPFrequencyErrorType.Acquired;
+                    FreqErrorType.Value = GPFrequencyErrorType.Auto;
                 else
                     FreqErrorType.Value = GPFrequencyErrorType.Manual;
             }
@@ -1286,13 +1286,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateManualFreqError(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(FreqErrorType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(FreqErrorType, ChangeReason.ValueChanged))
             {
                 // The reverse direction: choosing Acquired makes the offset Auto.
-                ManualFreqError.Auto = FreqErrorType.Value == GPFrequencyErrorType.Acquired;
+                ManualFreqError.Auto = FreqErrorType.Value == GPFrequencyErrorType.Auto;
             }
 
-            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Range))
+            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change4))
             {
                 decimal maximumBW = m_measurementBW.MaximumDecimal;
                 // The offset range is symmetric around zero and half the widest BW. Example: a 40
@@ -1306,12 +1306,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             if (RestoringSetup)
                 return;
 
-            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_demodBW, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(m_symbolRate, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_demodBW, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_symbolRate, ChangeReason.ValueChanged))
             {
                 decimal freqError = ManualFreqError.ValueDecimal;
                 bool freqErrorAuto = ManualFreqError.Auto;
@@ -1328,7 +1328,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // MHz, the limit is 20 − 2 = 18 MHz.
                     if (measBWAuto)
                         maximumOffset = m_measurementBW.MaximumDecimal / 2 - demodBW / 2;
-                    else if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Value))
+                    else if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.ValueChanged))
                         maximumOffset = m_measurementBW.MaximumDecimal / 2 - symbolRate / 2;
                     else
                         maximumOffset = measBW / 2 - symbolRate / 2;
@@ -1354,7 +1354,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateChannelizationFilterBW(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(EnableChannelFilterBandwidth, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(EnableChannelFilterBandwidth, ChangeReason.ValueChanged))
             {
                 // The channel filter BW is Auto whenever the channel filter is switched off.
                 ChannelizationFilterBW.Auto = !EnableChannelFilterBandwidth.Value;
@@ -1366,17 +1366,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // This is the update function for both length adaptors, so the cell is assumed to be a
             // CellUnitsAdaptor.
             CellUnitsAdaptor adaptor = cell as CellUnitsAdaptor;
-            if (ISDB.CellChangeReasonIncludes(m_timeUnits, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_timeUnits, ChangeReason.ValueChanged))
             {
                 // Only Seconds and Symbols change the adaptor. Any other unit leaves BaseUnits as
                 // it was.
                 switch (m_timeUnits.Value)
                 {
                     case AnalysisTimeUnits.Seconds:
-                        adaptor.BaseUnits = UnitsType.Seconds;
+                        adaptor.BaseUnits = UnitsType.s;
                         break;
                     case AnalysisTimeUnits.Symbols:
-                        adaptor.BaseUnits = UnitsType.Numeric;
+                        adaptor.BaseUnits = UnitsType.None;
                         break;
                 }
             }
@@ -1387,8 +1387,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // A manually set time scale is never overwritten by analysis timing changes.
             if (m_timeCells.ScaleCell.Auto)
             {
-                if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.Value) ||
-                    ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.Offset, ChangeReason.Value))
+                if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.ValueChanged) ||
+                    ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.Offset, ChangeReason.ValueChanged))
                 {
                     m_timeCells.SetAnalysisTime(AnalysisParameters.AnalysisTiming.Offset.Value,
                         AnalysisParameters.AnalysisTiming.LengthActual.Value);
@@ -1404,26 +1404,26 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Any Auto flip, or a value change while manual, on these four cells fires the
             // trigger. The trigger is itself registered as a settings change.
-            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_fskFreqDeviation, ChangeReason.Auto) ||
-                ISDB.CellChangeReasonIncludes(m_cpmModIndexNumber, ChangeReason.Auto))
+            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_fskFreqDeviation, ChangeReason.Change6) ||
+                ISDB.CellChangeReasonIncludes(m_cpmModIndexNumber, ChangeReason.Change6))
             {
                 m_settingsAutoChanged.Value = true;
             }
-            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Value) && !ManualFreqError.Auto)
+            if (ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.ValueChanged) && !ManualFreqError.Auto)
             {
                 m_settingsAutoChanged.Value = true;
             }
-            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Value) && !m_measurementBW.Auto)
+            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.ValueChanged) && !m_measurementBW.Auto)
             {
                 m_settingsAutoChanged.Value = true;
             }
-            if (ISDB.CellChangeReasonIncludes(m_fskFreqDeviation, ChangeReason.Value) && !m_fskFreqDeviation.Auto)
+            if (ISDB.CellChangeReasonIncludes(m_fskFreqDeviation, ChangeReason.ValueChanged) && !m_fskFreqDeviation.Auto)
             {
                 m_settingsAutoChanged.Value = true;
             }
-            if (ISDB.CellChangeReasonIncludes(m_cpmModIndexNumber, ChangeReason.Value) && !m_cpmModIndexNumber.Auto)
+            if (ISDB.CellChangeReasonIncludes(m_cpmModIndexNumber, ChangeReason.ValueChanged) && !m_cpmModIndexNumber.Auto)
             {
                 m_settingsAutoChanged.Value = true;
             }
@@ -1431,7 +1431,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateFSKFrequencyDeviation(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Range))
+            if (ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change4))
             {
                 // The FSK deviation can never exceed the widest measurement BW.
                 m_fskFreqDeviation.MaximumDecimal = m_measurementBW.MaximumDecimal;
@@ -1440,29 +1440,29 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateCPMModulationIndex(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_cpmModIndexNumber, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_cpmModIndexNumber, ChangeReason.ValueChanged))
             {
                 // The value is truncated to int. Anything outside 2..6 falls back to Index1, and
                 // the cell range is 1..6.
                 switch ((int)m_cpmModIndexNumber.Value)
                 {
                     case 2:
-                        m_cpmModIndex.Value = GPCPMModulationIndex.Index2;
+                        m_cpmModIndex.Value = GPCPMModulationIndex.INDEX_5_16_6_16;
                         break;
                     case 3:
-                        m_cpmModIndex.Value = GPCPMModulationIndex.Index3;
+                        m_cpmModIndex.Value = GPCPMModulationIndex.INDEX_6_16_7_16;
                         break;
                     case 4:
-                        m_cpmModIndex.Value = GPCPMModulationIndex.Index4;
+                        m_cpmModIndex.Value = GPCPMModulationIndex.INDEX_7_16_10_16;
                         break;
                     case 5:
-                        m_cpmModIndex.Value = GPCPMModulationIndex.Index5;
+                        m_cpmModIndex.Value = GPCPMModulationIndex.INDEX_12_16_13_16;
                         break;
                     case 6:
-                        m_cpmModIndex.Value = GPCPMModulationIndex.Index6;
+                        m_cpmModIndex.Value = GPCPMModulationIndex.INDEX_8_16_8_16;
                         break;
                     default:
-                        m_cpmModIndex.Value = GPCPMModulationIndex.Index1;
+                        m_cpmModIndex.Value = GPCPMModulationIndex.INDEX_4_16_5_16;
                         break;
                 }
             }
@@ -1470,26 +1470,26 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateCPMModulationIndexNumber(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_cpmModIndex, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_cpmModIndex, ChangeReason.ValueChanged))
             {
                 switch (m_cpmModIndex.Value)
                 {
-                    case GPCPMModulationIndex.Index2:
+                    case GPCPMModulationIndex.INDEX_5_16_6_16:
                         // InternalSetValue is used here so the number is set without marking it as
                         // a user edit. The index and number update each other, and this keeps the
                         // change from being treated as a manual one.
                         m_cpmModIndexNumber.InternalSetValue(2m);
                         break;
-                    case GPCPMModulationIndex.Index3:
+                    case GPCPMModulationIndex.INDEX_6_16_7_16:
                         m_cpmModIndexNumber.InternalSetValue(3m);
                         break;
-                    case GPCPMModulationIndex.Index4:
+                    case GPCPMModulationIndex.INDEX_7_16_10_16:
                         m_cpmModIndexNumber.InternalSetValue(4m);
                         break;
-                    case GPCPMModulationIndex.Index5:
+                    case GPCPMModulationIndex.INDEX_12_16_13_16:
                         m_cpmModIndexNumber.InternalSetValue(5m);
                         break;
-                    case GPCPMModulationIndex.Index6:
+                    case GPCPMModulationIndex.INDEX_8_16_8_16:
                         m_cpmModIndexNumber.InternalSetValue(6m);
                         break;
                     default:
@@ -1501,7 +1501,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateMeasurementFilter(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged))
             {
                 // Changing the modulation replaces the allowed filters, so the current value may
                 // have to move to one in the new range.
@@ -1509,8 +1509,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             }
             // The UI copy carries an extra Max entry that the real filter never has. Max is not
             // passed on, and the UI cell snaps back to the real value below.
-            if (ISDB.CellChangeReasonIncludes(m_measurementFilterForUI, ChangeReason.Value) &&
-                m_measurementFilterForUI.Value != GPFilterType.Max)
+            if (ISDB.CellChangeReasonIncludes(m_measurementFilterForUI, ChangeReason.ValueChanged) &&
+                m_measurementFilterForUI.Value != GPFilterType.ManageUserFilters)
             {
                 MeasurementFilter.Value = m_measurementFilterForUI.Value;
             }
@@ -1518,41 +1518,41 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateMeasurementFilterForUI(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged))
             {
                 m_measurementFilterForUI.Range = CreateMeasurementFilterForUIRange(ModType.Value).ToArray();
             }
             // Keeps the UI copy mirroring the real filter after any non-UI change, for example a
             // preset.
-            if (ISDB.CellChangeReasonIncludes(MeasurementFilter, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(MeasurementFilter, ChangeReason.ValueChanged))
             {
                 m_measurementFilterForUI.Value = MeasurementFilter.Value;
             }
             // Selecting Max in the UI restores the current real filter, so the real cell is never
             // left on Max.
-            if (ISDB.CellChangeReasonIncludes(m_measurementFilterForUI, ChangeReason.Value) &&
-                m_measurementFilterForUI.Value == GPFilterType.Max)
+            if (ISDB.CellChangeReasonIncludes(m_measurementFilterForUI, ChangeReason.ValueChanged) &&
+                m_measurementFilterForUI.Value == GPFilterType.ManageUserFilters)
             {
                 m_measurementFilterForUI.Value = MeasurementFilter.Value;
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilter1.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilter1.Label, ChangeReason.ValueChanged))
             {
                 // Labels for the numbered user filters are shown as "User " plus the label, even
                 // when the label is empty.
                 string label = "User " + m_userFilters.UserMeasFilter1.Label.Value;
                 m_measurementFilterForUI.SetAlternateStringRep(GPFilterType.User1, label);
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilter2.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilter2.Label, ChangeReason.ValueChanged))
             {
                 string label = "User " + m_userFilters.UserMeasFilter2.Label.Value;
                 m_measurementFilterForUI.SetAlternateStringRep(GPFilterType.User2, label);
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilter3.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilter3.Label, ChangeReason.ValueChanged))
             {
                 string label = "User " + m_userFilters.UserMeasFilter3.Label.Value;
                 m_measurementFilterForUI.SetAlternateStringRep(GPFilterType.User3, label);
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilterOther.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserMeasFilterOther.Label, ChangeReason.ValueChanged))
             {
                 string label = m_userFilters.UserMeasFilterOther.Label.Value;
                 // An empty label shows only the generic text, never empty brackets.
@@ -1566,12 +1566,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateReferenceFilter(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged))
             {
                 ReferenceFilter.Range = CreateReferenceFilterRange(ModType.Value).ToArray();
             }
-            if (ISDB.CellChangeReasonIncludes(m_referenceFilterForUI, ChangeReason.Value) &&
-                m_referenceFilterForUI.Value != GPFilterType.Max)
+            if (ISDB.CellChangeReasonIncludes(m_referenceFilterForUI, ChangeReason.ValueChanged) &&
+                m_referenceFilterForUI.Value != GPFilterType.ManageUserFilters)
             {
                 ReferenceFilter.Value = m_referenceFilterForUI.Value;
             }
@@ -1579,35 +1579,35 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateReferenceFilterForUI(Cell cell)
         {
-            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ModType, ChangeReason.ValueChanged))
             {
                 m_referenceFilterForUI.Range = CreateReferenceFilterForUIRange(ModType.Value).ToArray();
             }
-            if (ISDB.CellChangeReasonIncludes(ReferenceFilter, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(ReferenceFilter, ChangeReason.ValueChanged))
             {
                 m_referenceFilterForUI.Value = ReferenceFilter.Value;
             }
-            if (ISDB.CellChangeReasonIncludes(m_referenceFilterForUI, ChangeReason.Value) &&
-                m_referenceFilterForUI.Value == GPFilterType.Max)
+            if (ISDB.CellChangeReasonIncludes(m_referenceFilterForUI, ChangeReason.ValueChanged) &&
+                m_referenceFilterForUI.Value == GPFilterType.ManageUserFilters)
             {
                 m_referenceFilterForUI.Value = ReferenceFilter.Value;
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilter1.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilter1.Label, ChangeReason.ValueChanged))
             {
                 string label = "User " + m_userFilters.UserRefFilter1.Label.Value;
                 m_referenceFilterForUI.SetAlternateStringRep(GPFilterType.User1, label);
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilter2.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilter2.Label, ChangeReason.ValueChanged))
             {
                 string label = "User " + m_userFilters.UserRefFilter2.Label.Value;
                 m_referenceFilterForUI.SetAlternateStringRep(GPFilterType.User2, label);
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilter3.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilter3.Label, ChangeReason.ValueChanged))
             {
                 string label = "User " + m_userFilters.UserRefFilter3.Label.Value;
                 m_referenceFilterForUI.SetAlternateStringRep(GPFilterType.User3, label);
             }
-            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilterOther.Label, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_userFilters.UserRefFilterOther.Label, ChangeReason.ValueChanged))
             {
                 string label = m_userFilters.UserRefFilterOther.Label.Value;
                 if (label == string.Empty)
@@ -1991,11 +1991,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             switch (modType)
             {
-                case GPModulationType.BFSK:
-                case GPModulationType.QFSK:
-                case GPModulationType._8FSK:
-                case GPModulationType._16FSK:
-                case GPModulationType.DiscreteFSK:
+                case GPModulationType.FSK2:
+                case GPModulationType.FSK4:
+                case GPModulationType.FSK8:
+                case GPModulationType.FSK16:
+                case GPModulationType.C4FM:
                     return true;
 
                 default:
@@ -2012,16 +2012,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		{
 			switch (modType)
 			{
-				case GPModulationType.BFSK:
+				case GPModulationType.FSK2:
 					return 2;
-				case GPModulationType.QFSK:
+				case GPModulationType.FSK4:
 					return 4;
-				case GPModulationType._8FSK:
+				case GPModulationType.FSK8:
 					return 8;
-				case GPModulationType._16FSK:
+				case GPModulationType.FSK16:
 					return 16;
                 // DiscreteFSK is treated as a four-level FSK. Non-FSK types return 0.
-                case GPModulationType.DiscreteFSK:
+                case GPModulationType.C4FM:
                     return 4;
 				default:
 					return 0;
@@ -2036,7 +2036,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             switch (modType)
             {
-            case GPModulationType.SQPSK:
+            case GPModulationType.OQPSK:
             case GPModulationType.SOQPSK:
                 return true;
             default:
@@ -2072,17 +2072,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				{
 					LinkCell.TrackWhat trackWhat = 0;
 					if (updateSpan)
-						trackWhat = LinkCell.TrackWhat.Target;
+						trackWhat = LinkCell.TrackWhat.Value;
 
 					// With updateRange and linkToMaximum both true, this branch is always taken,
 					// so the link tracks only the parent maximum. The ParentMin and ParentRange
 					// branches are reached only if those local flags change.
 					if (updateRange && linkToMaximum != false)
-						trackWhat |= LinkCell.TrackWhat.ParentMax;
+						trackWhat |= LinkCell.TrackWhat.Maximum;
 					else if (linkToMaximum)
-						trackWhat |= LinkCell.TrackWhat.ParentMin;
+						trackWhat |= LinkCell.TrackWhat.Minimum;
 					else if (updateRange)
-						trackWhat |= LinkCell.TrackWhat.ParentRange;
+						trackWhat |= LinkCell.TrackWhat.Range;
 
 					// The previous link must be removed before a new one is added, or both would
 					// keep driving the measurement BW.
@@ -2117,8 +2117,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             unitsConverter, "gpdd");
 
             // decimal places, rounding, and prefix etc
-            adaptor.SetNumericDisplayAttributes(UnitsType.Numeric,
-                 MetricPrefix.None, RoundMode.Nice, 0);
+            adaptor.SetNumericDisplayAttributes(UnitsType.None,
+                 MetricPrefix.None, RoundMode.Significant, 0);
 
             return adaptor;
         }
@@ -2134,11 +2134,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             List<GPFilterType> measurementFilterRange = new List<GPFilterType>();
             switch (modType)
             {
-                case GPModulationType.SQPSK:
+                case GPModulationType.OQPSK:
                     measurementFilterRange.Add(GPFilterType.None);
                     measurementFilterRange.Add(GPFilterType.RootRaisedCosine);
-                    measurementFilterRange.Add(GPFilterType.IS95TXMeas);
-                    measurementFilterRange.Add(GPFilterType.IS95BaseTXEQMeas);
+                    measurementFilterRange.Add(GPFilterType.IS95TX_MEA);
+                    measurementFilterRange.Add(GPFilterType.IS95TXEQ_MEA);
                     break;
                 case GPModulationType.SOQPSK:
                     measurementFilterRange.Add(GPFilterType.None);
@@ -2146,23 +2146,23 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 case GPModulationType.CPM:
                     measurementFilterRange.Add(GPFilterType.None);
                     break;
-                case GPModulationType.BFSK:
-                case GPModulationType.QFSK:
-                case GPModulationType._8FSK:
-                case GPModulationType._16FSK:
+                case GPModulationType.FSK2:
+                case GPModulationType.FSK4:
+                case GPModulationType.FSK8:
+                case GPModulationType.FSK16:
                     measurementFilterRange.Add(GPFilterType.None);
                     measurementFilterRange.Add(GPFilterType.Gaussian);
                     measurementFilterRange.Add(GPFilterType.RootRaisedCosine);
                     measurementFilterRange.Add(GPFilterType.RaisedCosine);
                     measurementFilterRange.Add(GPFilterType.Rectangular);
                     break;
-                case GPModulationType.DiscreteFSK:
-                    measurementFilterRange.Add(GPFilterType.GenRootRaisedCos);
+                case GPModulationType.C4FM:
+                    measurementFilterRange.Add(GPFilterType.C4FM_P25);
                     break;
                 case GPModulationType.SBPSK:
                     measurementFilterRange.Add(GPFilterType.None);
                     break;
-                case GPModulationType.GMSK:
+                case GPModulationType.Gfsk:
                     measurementFilterRange.Add(GPFilterType.None);
                     measurementFilterRange.Add(GPFilterType.RootRaisedCosine);
                     measurementFilterRange.Add(GPFilterType.RaisedCosine);
@@ -2175,13 +2175,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     measurementFilterRange.Add(GPFilterType.RaisedCosine);
                     measurementFilterRange.Add(GPFilterType.Gaussian);
                     measurementFilterRange.Add(GPFilterType.Rectangular);
-                    measurementFilterRange.Add(GPFilterType.IS95TXMeas);
-                    measurementFilterRange.Add(GPFilterType.IS95BaseTXEQMeas);
+                    measurementFilterRange.Add(GPFilterType.IS95TX_MEA);
+                    measurementFilterRange.Add(GPFilterType.IS95TXEQ_MEA);
                     break;
             }
             // DiscreteFSK offers only its one filter, with no user filters. Its UI range also
             // omits Max.
-            if (modType != GPModulationType.DiscreteFSK)
+            if (modType != GPModulationType.C4FM)
             {
                 // user filters do not depend on the modulation type
                 measurementFilterRange.Add(GPFilterType.User1);
@@ -2201,8 +2201,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             List<GPFilterType> measurementFilterForUIRange = CreateMeasurementFilterRange(modType);
             // Without Max here, the DiscreteFSK UI range equals the real range.
-            if(modType!=GPModulationType.DiscreteFSK)
-                measurementFilterForUIRange.Add(GPFilterType.Max);
+            if(modType!=GPModulationType.C4FM)
+                measurementFilterForUIRange.Add(GPFilterType.ManageUserFilters);
             return measurementFilterForUIRange;
         }
 
@@ -2211,34 +2211,34 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             List<GPFilterType> referenceFilterRange = new List<GPFilterType>();
             switch (modType)
             {
-                case GPModulationType.SQPSK:
+                case GPModulationType.OQPSK:
                     referenceFilterRange.Add(GPFilterType.None);
                     referenceFilterRange.Add(GPFilterType.HalfSine);
                     referenceFilterRange.Add(GPFilterType.RaisedCosine);
                     referenceFilterRange.Add(GPFilterType.IS95Ref);
                     break;
                 case GPModulationType.SOQPSK:
-                    referenceFilterRange.Add(GPFilterType.SOQPSKMIL);
-                    referenceFilterRange.Add(GPFilterType.SOQPSKTG);
+                    referenceFilterRange.Add(GPFilterType.SOQPSK_MIL);
+                    referenceFilterRange.Add(GPFilterType.SOQPSK_TG);
                     break;
                 case GPModulationType.CPM:
                     referenceFilterRange.Add(GPFilterType.None);
                     break;
-                case GPModulationType.BFSK:
-                case GPModulationType.QFSK:
-                case GPModulationType._8FSK:
-                case GPModulationType._16FSK:
+                case GPModulationType.FSK2:
+                case GPModulationType.FSK4:
+                case GPModulationType.FSK8:
+                case GPModulationType.FSK16:
                     referenceFilterRange.Add(GPFilterType.None);
                     referenceFilterRange.Add(GPFilterType.Gaussian);
                     referenceFilterRange.Add(GPFilterType.RaisedCosine);
                     break;
-                case GPModulationType.DiscreteFSK:
+                case GPModulationType.C4FM:
                     referenceFilterRange.Add(GPFilterType.RaisedCosine);
                     break;
                 case GPModulationType.SBPSK:
-                    referenceFilterRange.Add(GPFilterType.SBPSKMIL);
+                    referenceFilterRange.Add(GPFilterType.SBPSK_MIL);
                     break;
-                case GPModulationType.GMSK:
+                case GPModulationType.Gfsk:
                     referenceFilterRange.Add(GPFilterType.None);
                     referenceFilterRange.Add(GPFilterType.Gaussian);
                     break;
@@ -2269,7 +2269,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             List<GPFilterType> measurementFilterForUIRange = CreateReferenceFilterRange(modType);
             // Unlike the measurement side, the reference UI range always gets Max, DiscreteFSK
             // included.
-            measurementFilterForUIRange.Add(GPFilterType.Max);
+            measurementFilterForUIRange.Add(GPFilterType.ManageUserFilters);
             return measurementFilterForUIRange;
         }
 
@@ -2367,7 +2367,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			else
 				info = e.Message;
 
-			Error error = new Error(info, Severity.Error);
+			Error error = new Error(info, Severity.High);
 			// The error is fired against this analysis's ID.
 			error.Fire(this.Analysis.ID);
 		}
@@ -2411,7 +2411,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             if (settings.DataDifferential)
                 SymbolCoding.Value = GPSymbolCoding.Differential;
             else
-                SymbolCoding.Value = GPSymbolCoding.Normal;
+                SymbolCoding.Value = GPSymbolCoding.None;
 
             BurstMode.Value = settings.BurstMode;
             BurstThreshold.Value = settings.BurstDetectThreshold;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
-using Zalrotor.RF.Lancer.Measurements.GPDigitalDemod.HI;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA;
 using Zalrotor.RF.RSA.Server;
@@ -29,7 +28,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     private TabPage tabPageFind;
     private FindControl findControl1;
     private TabPage tabPageAnalysisTime;
-    private AnalysisTimeControl analysisTimeControl1;
+    private Zalrotor.RF.RSA.HI.AnalysisTimeControl analysisTimeControl1;
     private TabPage tabPageTraces;
     private TabPage tabPageScale;
     private DiagramScaleControl scaleControl1;

@@ -42,7 +42,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Initialize the display mode
             GPModulationType gpDigitalModulationType = 0;
 
-            if( ( result == ProcessDataResult.Success ) || ( result == ProcessDataResult.PassFail ) )
+            if( ( result == ProcessDataResult.FullResultsComplete ) || ( result == ProcessDataResult.PartialResultsComplete ) )
             {
                 if( ( m_demodMeasurement != null ) && ( m_demodAnalysisParams != null ) )
                 {
@@ -65,7 +65,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // An empty result gives Failure before any cell is written, so the previous
                     // traces stay on display.
                     if( numberOfPoints == 0 )
-                        return ProcessDataResult.Failure;
+                        return ProcessDataResult.ErrorEncountered;
 
                     GPDemodScalarResults demodScalarResults = m_demodMeasurement.ScalarResults;
                     numberOfPointsPerSymbol = demodScalarResults.PointsPerSymbol;
@@ -76,7 +76,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // points at 1 µs it ends 99 µs after the offset.
                     m_waveform.SetXScaling( m_demodMeasurement.ArrayOffset,
                         m_demodMeasurement.ArrayOffset + ( numberOfPoints - 1 ) * m_demodMeasurement.SecondsPerResultPoint,
-                        UnitsType.Seconds );
+                        UnitsType.s );
                     WaveformPoint point = new WaveformPoint();
 
                     if( m_demodAnalysisParams.IsFSK( gpDigitalModulationType ) == true )
@@ -85,7 +85,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         // A zero deviation would make every point divide by zero, so the run is
                         // failed instead.
                         if( freqDevHz == 0 )
-                            return ProcessDataResult.Failure;
+                            return ProcessDataResult.ErrorEncountered;
                         int fskNumber = m_demodAnalysisParams.GetFSKNumber( gpDigitalModulationType );
                         // Unit deviation is the reported deviation split across the gaps between
                         // the FSK states; for 4-FSK and 3000 Hz this gives 1000 Hz, so the symbol
@@ -93,7 +93,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         freqDev = freqDevHz / ( fskNumber - 1 );
                         // Still checked because the division is in floating point.
                         if( freqDev == 0 )
-                            return ProcessDataResult.Failure;
+                            return ProcessDataResult.ErrorEncountered;
 
                         for( int i = 0; i < numberOfPoints; i++ )
                         {
@@ -133,14 +133,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                             // An empty array after a true return fails the run after m_waveform is
                             // already rebuilt but before anything is published.
                             if( numberOfPointsPreservedQOffset == 0 )
-                                return ProcessDataResult.Failure;
+                                return ProcessDataResult.ErrorEncountered;
 
                             m_waveformRemovedQOffset.SetCount( numberOfPointsPreservedQOffset );
                             // This trace has its own start offset but the same point spacing as
                             // the main trace.
                             m_waveformRemovedQOffset.SetXScaling( m_demodMeasurement.ArrayOffsetRemovedQOffset,
                                 m_demodMeasurement.ArrayOffsetRemovedQOffset + ( numberOfPointsPreservedQOffset - 1 ) * m_demodMeasurement.SecondsPerResultPoint,
-                                UnitsType.Seconds );
+                                UnitsType.s );
                             for( int i = 0; i < numberOfPointsPreservedQOffset; i++ )
                             {
                                 if( !float.IsInfinity( m_iq[i].I ) )

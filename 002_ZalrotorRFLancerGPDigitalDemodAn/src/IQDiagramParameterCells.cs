@@ -67,10 +67,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 if (m_iqResultCells != null)
                 {
                     FSKParamConverter converter = new FSKParamConverter(FSKScaleUnitDeviation);
-                    m_verticalCells.ScaleCell.InitializeDynamicUnits(converter, UnitsType.FSKUnit);
-                    m_verticalCells.TopOfGraphCell.InitializeDynamicUnits(converter, UnitsType.FSKUnit);
-                    m_verticalCells.BottomOfGraphCell.InitializeDynamicUnits(converter, UnitsType.FSKUnit);
-                    m_verticalCells.OffsetCell.InitializeDynamicUnits(converter, UnitsType.FSKUnit);
+                    m_verticalCells.ScaleCell.InitializeDynamicUnits(converter, UnitsType.None);
+                    m_verticalCells.TopOfGraphCell.InitializeDynamicUnits(converter, UnitsType.None);
+                    m_verticalCells.BottomOfGraphCell.InitializeDynamicUnits(converter, UnitsType.None);
+                    m_verticalCells.OffsetCell.InitializeDynamicUnits(converter, UnitsType.None);
 
                     MakeDependentOn(m_iqResultCells.ModulationType);
                     MakeDependentOn(FSKScaleUnitDeviation);
@@ -85,7 +85,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             base.Update();
 
-            if (ISDB.CellChangeReasonIncludes(m_iqResultCells.ModulationType, ChangeReason.Pending))
+            if (ISDB.CellChangeReasonIncludes(m_iqResultCells.ModulationType, ChangeReason.ValueChanged))
             {
                 bool isFSK = m_iqResultCells.IsFSK(m_iqResultCells.ModulationType.Value);
                 // When the mode flips, the trace that stays valid is made active before the others
@@ -131,19 +131,19 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             }
 
             // Update the FSK units
-            if (ISDB.ParameterChangeReasonIncludes(m_iqResultCells.ModulationType, ChangeReason.Pending) ||
-                ISDB.ParameterChangeReasonIncludes(FSKScaleUnitDeviation, ChangeReason.Pending))
+            if (ISDB.ParameterChangeReasonIncludes(m_iqResultCells.ModulationType, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(FSKScaleUnitDeviation, ChangeReason.ValueChanged))
             {
                 UnitsType units;
                 // Linear is chosen only in FSK mode with a valid unit deviation; otherwise
                 // FSKUnit.
                 if (m_iqResultCells.IsFSK(m_iqResultCells.ModulationType.Value) && FSKScaleUnitDeviation.Value != Constants.InvalidValue)
                 {
-                    units = UnitsType.Linear;
+                    units = UnitsType.Hz;
                 }
                 else
                 {
-                    units = UnitsType.FSKUnit;
+                    units = UnitsType.None;
                 }
 
                 m_verticalCells.ScaleCell.SetUnits(units);
@@ -161,9 +161,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void UpdateFSKScaleUnitDeviation(Cell cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_iqResultCells.FSKUnitDeviation, ChangeReason.Pending) ||
-                ISDB.ParameterChangeReasonIncludes(m_iqResultCells.ModulationType, ChangeReason.Pending) ||
-                ISDB.ParameterChangeReasonIncludes(m_sharedCells.FSKFrequencyDeviation, ChangeReason.Pending))
+            if (ISDB.ParameterChangeReasonIncludes(m_iqResultCells.FSKUnitDeviation, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_iqResultCells.ModulationType, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_sharedCells.FSKFrequencyDeviation, ChangeReason.ValueChanged))
             {
                 // The measured unit deviation is preferred. Otherwise it falls back to the
                 // frequency deviation divided by the gaps between tones; for example 4-FSK at 3

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;
-using IGPDigitalDemodAnalysisShared=Zalrotor.RF.Lancer.GPDigitalDemodAnalysisShared.IGPDigitalDemodAnalysis;
 
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
@@ -112,21 +111,21 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             base.CreateChildren();
             m_fskunitdeviation = new ScalarResultCell(ISDB, ("fskunitdeviation"));
             m_fskunitdeviation.SetDisplayAttributes(new DisplayAttributes("FSK Unit Deviation",
-                                                    UnitsType.None, MetricPrefix.Unity, RoundMode.None, 4));
+                                                    UnitsType.None, MetricPrefix.None, RoundMode.None, 4));
             m_fskunitdeviation.Savable = false;
             AddChild(m_fskunitdeviation);
 
             FSKResultConverter FSKConverter = new FSKResultConverter(m_fskunitdeviation);
             // The frequency-deviation trace uses dynamic y units. The converter relates hertz to
             // multiples of the FSK unit deviation.
-            m_trace3.InitializeDynamicYUnits(FSKConverter, UnitsType.Hertz);
-            m_trace3.SetYDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Hertz, MetricPrefix.Unity,
+            m_trace3.InitializeDynamicYUnits(FSKConverter, UnitsType.Hz);
+            m_trace3.SetYDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Hz, MetricPrefix.None,
                 RoundMode.None, 3));
             // This update function switches the y display between unitless and hertz whenever the
             // trace, the modulation type or the unit deviation changes.
             m_trace3.UpdateFunction = new Cell.CellUpdateFunction(UpdateFreqDevTrace);
             
-            m_maxOnlyTrace3.InitializeDynamicYUnits(FSKConverter, UnitsType.Hertz);
+            m_maxOnlyTrace3.InitializeDynamicYUnits(FSKConverter, UnitsType.Hz);
             m_maxOnlyTrace3.UpdateFunction = new Cell.CellUpdateFunction(UpdateMaxOnlyResultTrace3);
 
             // The modulation type and Q-offset flag are runtime results, not settings, so they are
@@ -142,19 +141,19 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             ImplicitXWaveform unwrappedTraceWaveform = new ImplicitXWaveform(0, true);
             TraceCells unwrappedTraceCells = new TraceCells( ISDB, "unwrappedTrace", "Unwrapped Trace",
-                TraceSelection.Both, false, true );
+                TraceSelection.Default, false, true );
             m_unwrappedTrace = new WaveformCell( ISDB, "unwrappedTrace", unwrappedTraceWaveform,
                 MarkerX.Time, unwrappedTraceCells );
             // Unwrapped traces are saved only as part of the final-result subset.
-            m_unwrappedTrace.SaveSubsetMembershipDontInherit = SaveSubset.FinalResult;
+            m_unwrappedTrace.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild( m_unwrappedTrace );
 
             unwrappedTraceWaveform = new ImplicitXWaveform(0, true);
             unwrappedTraceCells = new TraceCells( ISDB, "unwrappedTraceRemovedQOffset", "Unwrapped Trace Removed Q Offset",
-                TraceSelection.Both, false, true );
+                TraceSelection.Default, false, true );
             m_unwrappedTraceRemovedQOffset = new WaveformCell( ISDB, "unwrappedTraceRemovedQOffset",
                 unwrappedTraceWaveform, MarkerX.Time, unwrappedTraceCells );
-            m_unwrappedTraceRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.FinalResult;
+            m_unwrappedTraceRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild( m_unwrappedTraceRemovedQOffset );
         }//CreateChildren
 
@@ -243,14 +242,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                 m_waveform.SetCount(count);
                 m_waveform2.SetCount(count);
-                m_waveform.SetXScaling(xStart, xStop, UnitsType.Time);
-                m_waveform2.SetXScaling(xStart, xStop, UnitsType.Time);
+                m_waveform.SetXScaling(xStart, xStop, UnitsType.s);
+                m_waveform2.SetXScaling(xStart, xStop, UnitsType.s);
                 WaveformPoint point = new WaveformPoint();
 
                 m_maxOnlyWaveform.SetCount(count);
                 m_maxOnlyWaveform2.SetCount(count);
-                m_maxOnlyWaveform.SetXScaling(xStart, xStop, UnitsType.Time);
-                m_maxOnlyWaveform2.SetXScaling(xStart, xStop, UnitsType.Time);
+                m_maxOnlyWaveform.SetXScaling(xStart, xStop, UnitsType.s);
+                m_maxOnlyWaveform2.SetXScaling(xStart, xStop, UnitsType.s);
                 WaveformPoint maxOnlyPoint = new WaveformPoint();
 
                 for( int i = 0; i < count; i++ )
@@ -327,12 +326,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 // Otherwise the trace is shown in hertz.
                 if ( this.IsFSK( m_modType.Value ) && ( m_fskunitdeviation.Value != ScalarResult.InvalidValue ) )
                 {
-                    m_trace3.SetYDisplayAttributes( new DisplayAttributes( String.Empty, UnitsType.None, MetricPrefix.Unity,
-                        RoundMode.DecimalPlaces, 3 ) );
+                    m_trace3.SetYDisplayAttributes( new DisplayAttributes( String.Empty, UnitsType.None, MetricPrefix.None,
+                        RoundMode.Decimal, 3 ) );
                 }
                 else
                 {
-                    m_trace3.SetYDisplayAttributes( new DisplayAttributes( String.Empty, UnitsType.Hertz, MetricPrefix.Unity,
+                    m_trace3.SetYDisplayAttributes( new DisplayAttributes( String.Empty, UnitsType.Hz, MetricPrefix.None,
                         RoundMode.None, 3 ) );
                 }
             }
@@ -355,7 +354,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 }
                 else
                 {
-                    units = UnitsType.Hertz;
+                    units = UnitsType.Hz;
                 }
                 m_maxOnlyTrace3.SetYUnits(units);
             }

@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                                         new DisplayAttributes("I",
                                                               UnitsType.None, 
                                                               MetricPrefix.None, 
-                                                              RoundMode.ToPrecision, 
+                                                              RoundMode.Significant, 
                                                               3)),
             new ResultLimitInformation (MeasurementId, 
                                         "Q", 
@@ -42,7 +42,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                                         new DisplayAttributes("Q",
                                                               UnitsType.None, 
                                                               MetricPrefix.None, 
-                                                              RoundMode.ToPrecision, 
+                                                              RoundMode.Significant, 
                                                               3))
         };
 

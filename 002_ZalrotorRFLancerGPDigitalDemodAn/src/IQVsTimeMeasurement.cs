@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Plugins;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
@@ -71,8 +70,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Only Normal and AcquisitionDataDiscarded produce results; any other status is
             // returned unchanged.
-            if (result == ProcessDataResult.Normal ||
-                result == ProcessDataResult.AcquisitionDataDiscarded)
+            if (result == ProcessDataResult.FullResultsComplete ||
+                result == ProcessDataResult.PartialResultsComplete)
             {
                 if (m_demodMeasurement != null && m_demodAnalysisParams != null)
                 {
@@ -82,7 +81,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     int iqCount = m_iq.Count;
 
                     // check for valid measurement, otherwise measurement is invalid
-                    if (iqCount == 0) return ProcessDataResult.Failed;
+                    if (iqCount == 0) return ProcessDataResult.ErrorEncountered;
 
                     GPDemodScalarResults scalar = m_demodMeasurement.ScalarResults;
                     pointsPerSymbol = scalar.PointsPerSymbol;
@@ -93,9 +92,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     m_waveformQ.SetCount(iqCount);
 
                     m_waveform.SetXScaling(m_demodMeasurement.ArrayOffset,
-                        m_demodMeasurement.ArrayOffset + (iqCount - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.Seconds);
+                        m_demodMeasurement.ArrayOffset + (iqCount - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.s);
                     m_waveformQ.SetXScaling(m_demodMeasurement.ArrayOffset,
-                        m_demodMeasurement.ArrayOffset + (iqCount - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.Seconds);
+                        m_demodMeasurement.ArrayOffset + (iqCount - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.s);
                     WaveformPoint value = new WaveformPoint();
                     
                     for (int i = 0; i < iqCount; i++)
@@ -134,7 +133,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         waveformRemovedQOffset = m_iq.Count;
 
                         // check for valid measurement, otherwise measurement is invalid
-                        if (waveformRemovedQOffset == 0) return ProcessDataResult.Failed;
+                        if (waveformRemovedQOffset == 0) return ProcessDataResult.ErrorEncountered;
 
                         m_waveformRemovedQOffset.SetCount(waveformRemovedQOffset);
                         m_waveformQRemovedQOffset.SetCount(waveformRemovedQOffset);
@@ -142,9 +141,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         // These traces start at ArrayOffsetRemovedQOffset instead of ArrayOffset,
                         // with the same point spacing.
                         m_waveformRemovedQOffset.SetXScaling(m_demodMeasurement.ArrayOffsetRemovedQOffset,
-                            m_demodMeasurement.ArrayOffsetRemovedQOffset + (waveformRemovedQOffset - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.Seconds);
+                            m_demodMeasurement.ArrayOffsetRemovedQOffset + (waveformRemovedQOffset - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.s);
                         m_waveformQRemovedQOffset.SetXScaling(m_demodMeasurement.ArrayOffsetRemovedQOffset,
-                            m_demodMeasurement.ArrayOffsetRemovedQOffset + (waveformRemovedQOffset - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.Seconds);
+                            m_demodMeasurement.ArrayOffsetRemovedQOffset + (waveformRemovedQOffset - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.s);
 
                         for (int i = 0; i < waveformRemovedQOffset; i++)
                         {
@@ -193,7 +192,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         Results.FrequencyError.SetValue(frequencyError, timeSpan);
                         Results.FrequencyErrorType.SetValue(m_demodAnalysisParams.FrequencyErrorType.Value);
 
-                        Results.TriggerPosition.SetValue(m_demodMeasurement.TriggerPosition, timeSpan, UnitsType.Seconds);
+                        Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timeSpan, UnitsType.s);
                         
                         // All four traces are published under the same time span in one
                         // transaction.

@@ -70,29 +70,29 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             AddChild(m_isRemovedQOffset);
 
             ImplicitXWaveform w = new ImplicitXWaveform(0, false);
-            ITraceParameters s = new TraceCells(ISDB, "iTraceBuffer", "I Trace Buffer", TraceSelection.One, false, true);
+            ITraceParameters s = new TraceCells(ISDB, "iTraceBuffer", "I Trace Buffer", TraceSelection.Trace1, false, true);
             m_iTraceBuffer = new WaveformCell(ISDB, "iTraceBuffer", w, MarkerX.Time, s);
             // The four buffers below belong to the mock-data save subset. They are set explicitly
             // rather than inherited from the parent cell.
-            m_iTraceBuffer.SaveSubsetMembershipDontInherit = SaveSubset.MockData;
+            m_iTraceBuffer.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_iTraceBuffer);
 
             w = new ImplicitXWaveform(0, false);
-            s = new TraceCells(ISDB, "qTraceBuffer", "Q Trace Buffer", TraceSelection.One, false, true);
+            s = new TraceCells(ISDB, "qTraceBuffer", "Q Trace Buffer", TraceSelection.Trace1, false, true);
             m_qTraceBuffer = new WaveformCell(ISDB, "qTraceBuffer", w, MarkerX.Time, s);
-            m_qTraceBuffer.SaveSubsetMembershipDontInherit = SaveSubset.MockData;
+            m_qTraceBuffer.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_qTraceBuffer);
 
             w = new ImplicitXWaveform(0, false);
-            s = new TraceCells(ISDB, "iTraceBufferRemovedQOffset", "I Trace Buffer Removed Q Offset", TraceSelection.One, false, true);
+            s = new TraceCells(ISDB, "iTraceBufferRemovedQOffset", "I Trace Buffer Removed Q Offset", TraceSelection.Trace1, false, true);
             m_iTraceBufferRemovedQOffset = new WaveformCell(ISDB, "iTraceBufferRemovedQOffset", w, MarkerX.Time, s);
-            m_iTraceBufferRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.MockData;
+            m_iTraceBufferRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_iTraceBufferRemovedQOffset);
 
             w = new ImplicitXWaveform(0, false);
-            s = new TraceCells(ISDB, "qTraceBufferRemovedQOffset", "Q Trace Buffer Removed Q Offset", TraceSelection.One, false, true);
+            s = new TraceCells(ISDB, "qTraceBufferRemovedQOffset", "Q Trace Buffer Removed Q Offset", TraceSelection.Trace1, false, true);
             m_qTraceBufferRemovedQOffset = new WaveformCell(ISDB, "qTraceBufferRemovedQOffset", w, MarkerX.Time, s);
-            m_qTraceBufferRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.MockData;
+            m_qTraceBufferRemovedQOffset.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_qTraceBufferRemovedQOffset);
 
             m_copyWaveform = ITrace.GetValue() as ImplicitXWaveform;
@@ -112,7 +112,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // A new Q buffer means new demodulated data, so the symbol offset and its time span
             // are taken from the measurement's result cells.
-            if (ISDB.ParameterChangeReasonIncludes(m_qTraceBuffer, ChangeReason.DataMarkedInvalid))
+            if (ISDB.ParameterChangeReasonIncludes(m_qTraceBuffer, ChangeReason.ValueChanged))
             {
                 m_symbolOffset.SetValue(Measurement.ResultCells.SymbolOffset.Value, Measurement.ResultCells.SymbolOffset.TimeSpan);
             }
@@ -120,12 +120,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // The displayed traces are rebuilt when either the Remove Q Offset setting or the Q
             // buffer is marked invalid. CreateDependencies registers both, and that is what brings
             // these change reasons here.
-            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.RemoveQOffset,ChangeReason.DataMarkedInvalid) ||
-                ISDB.ParameterChangeReasonIncludes(m_qTraceBuffer,ChangeReason.DataMarkedInvalid))
+            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.RemoveQOffset,ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_qTraceBuffer,ChangeReason.ValueChanged))
             {
                 // A Q buffer with status None holds no result, so the displayed traces keep their
                 // previous contents.
-                if (m_qTraceBuffer.Status != ResultStatus.None)
+                if (m_qTraceBuffer.Status != ResultStatus.Invalid)
                 {
                     AcquisitionTimeSpan ats;
                     if(Measurement.Parameters.RemoveQOffset.Value &&  0 < m_iTraceBufferRemovedQOffset.Count)

@@ -107,14 +107,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // with the position still zero.
             switch (mode)
             {
-                case MarkerNextPeakMode.OnNextPeak:
+                case MarkerNextPeakMode.Right:
                     type = GetSymbolPointType.Next;
                     break;
-                case MarkerNextPeakMode.OnPrevPeak:
+                case MarkerNextPeakMode.Left:
                     type = GetSymbolPointType.Previous;
                     break;
-                case MarkerNextPeakMode.OnNextPeakOffset:
-                case MarkerNextPeakMode.OnPrevPeakOffset:
+                case MarkerNextPeakMode.Larger:
+                case MarkerNextPeakMode.Smaller:
                     break;
             }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Specialized;
-using Zalrotor.RF.RSA.Client;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer;
@@ -52,8 +51,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             s_factory = this;
             // Measurements and views are registered only with the basic digital demod option or
             // the PVT measurement option; without both, base.Initialize runs with nothing added.
-            if (system.Options.EnabledOptions.SoftwareOptionEnabled(SoftwareOptions.GPDigitalDemodBasic) ||
-                system.Options.EnabledOptions.SoftwareOptionEnabled(SoftwareOptions.LancerPVTMeasurement))
+            if (system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemod) ||
+                system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemodStinger))
             {
                 base.AddMeasInfo(typeof(ConstellationMeasurement), ConstellationMeasurement.Information);
                 // These views offer several view descriptions and each one is registered; the

@@ -30,7 +30,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     /// <summary>
     /// The measurement view information accessor.
     /// </summary>
-    public static RSA.MeasurementViewInformation Information
+    public static MeasurementViewInformation Information
     {
       get { return s_info; }
     }
@@ -90,7 +90,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
     public UnitsType VerticalUnits
     {
-      get { return UnitsType.DegreesPhase; }
+      get { return UnitsType.deg; }
     }
 
     public ResultLimitInformation TraceInfo
@@ -111,7 +111,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     /// <summary>
     /// The static measurement view information accessor.
     /// </summary>
-    public RSA.MeasurementViewInformation MeasViewInformation
+    public MeasurementViewInformation MeasViewInformation
     {
       get { return s_info; }
     }
@@ -147,19 +147,19 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         MeasurementId,
         "Phase Error",
         TraceIndex,
-        new DisplayAttributes("Phase Error", UnitsType.DegreesPhase, MetricPrefix.None, RoundMode.Normal, 3));
+        new DisplayAttributes("Phase Error", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
 
       s_resultInfos[PeakIndex] = new ResultLimitInformation(
         MeasurementId,
         "Peak Phase Error",
         PeakIndex,
-        new DisplayAttributes("Peak Phase Error", UnitsType.DegreesPhase, MetricPrefix.None, RoundMode.Normal, 3));
+        new DisplayAttributes("Peak Phase Error", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
 
       s_resultInfos[RMSIndex] = new ResultLimitInformation(
         MeasurementId,
         "RMS Phase Error",
         RMSIndex,
-        new DisplayAttributes("RMS Phase Error", UnitsType.DegreesPhase, MetricPrefix.None, RoundMode.Normal, 3));
+        new DisplayAttributes("RMS Phase Error", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
 
       // The icon is looked up by this manifest resource name in the assembly of
       // PhaseErrorVsTimeView. The name must match the embedded resource exactly.

@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.Time; }
+            get { return AvailableMarkerCapabilities.None; }
         }
 
         /// <summary>
@@ -154,12 +154,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             bool signalQualityFSKSymbolTimingSearch = false;
             FSKSymbolDeviationValue[] signalQualityFSKSymbolDeviationArray = new FSKSymbolDeviationValue[0];
             double signalQualityNumberSymbols = ScalarResult.InvalidValue;
-            GPModulationType signalQualityModulationType = GPModulationType.Unknown;
+            GPModulationType signalQualityModulationType = GPModulationType.ArbLibrary;
 
             // Only fresh results or a fresh trace are read and published; any other result passes
             // through unchanged, leaving every result cell as it was.
-            if (result == ProcessDataResult.NewResults ||
-                result == ProcessDataResult.NewTrace)
+            if (result == ProcessDataResult.FullResultsComplete ||
+                result == ProcessDataResult.PartialResultsComplete)
             {
                 // Both are set in Initialize; if either is missing, nothing is written and the
                 // incoming result is returned.
@@ -189,7 +189,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         // before the transaction, so the previous cell values stay on screen.
                         if (signalQualityFSKFrequencyDeviation == 0.0)
                         {
-                            return ProcessDataResult.NoResult;
+                            return ProcessDataResult.NoResults;
                         }
 
                         double symbolPeriod = m_scalarResults.SymbolPeriod;
@@ -323,21 +323,21 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         Results.RMSEVMDB.SetValue(signalQualityRMSEVMDB, ts);
                         Results.PeakEVM.SetValue(signalQualityPeakEVM, ts);
                         Results.PeakEVMDB.SetValue(signalQualityPeakEVMDB, ts);
-                        Results.PeakEVMLocation.SetValue(signalQualityPeakEVMLocation, ts, UnitsType.Sample);
+                        Results.PeakEVMLocation.SetValue(signalQualityPeakEVMLocation, ts, UnitsType.Samples);
                         Results.RMSOffsetEVM.SetValue(signalQualityRMSOffsetEVM, ts);
                         Results.RMSOffsetEVMDB.SetValue(signalQualityRMSOffsetEVMDB, ts);
                         Results.PeakOffsetEVM.SetValue(signalQualityPeakOffsetEVM, ts);
                         Results.PeakOffsetEVMDB.SetValue(signalQualityPeakOffsetEVMDB, ts);
-                        Results.PeakOffsetEVMLocation.SetValue(signalQualityPeakOffsetEVMLocation, ts, UnitsType.Sample);
+                        Results.PeakOffsetEVMLocation.SetValue(signalQualityPeakOffsetEVMLocation, ts, UnitsType.Samples);
                         Results.RMSMERDB.SetValue(signalQualityRMSMERDB, ts);
                         Results.RMSMagnitudeError.SetValue(signalQualityRMSMagnitudeError, ts);
                         Results.RMSMagnitudeErrorDB.SetValue(signalQualityRMSMagnitudeErrorDB, ts);
                         Results.PeakMagnitudeError.SetValue(signalQualityPeakMagnitudeError, ts);
                         Results.PeakMagnitudeErrorDB.SetValue(signalQualityPeakMagnitudeErrorDB, ts);
-                        Results.PeakMagnitudeErrorLocation.SetValue(signalQualityPeakMagnitudeErrorLocation, ts, UnitsType.Sample);
+                        Results.PeakMagnitudeErrorLocation.SetValue(signalQualityPeakMagnitudeErrorLocation, ts, UnitsType.Samples);
                         Results.RMSPhaseError.SetValue(signalQualityRMSPhaseError, ts);
                         Results.PeakPhaseError.SetValue(signalQualityPeakPhaseError, ts);
-                        Results.PeakPhaseErrorLocation.SetValue(signalQualityPeakPhaseErrorLocation, ts, UnitsType.Sample);
+                        Results.PeakPhaseErrorLocation.SetValue(signalQualityPeakPhaseErrorLocation, ts, UnitsType.Samples);
                         Results.FrequencyError.SetValue(signalQualityFrequencyError, ts);
                         Results.FrequencyErrorType.SetValue(m_demodAnalysisParams.FrequencyErrorType.Value);
                         Results.GainImbalance.SetValue(signalQualityGainImbalance, ts);

@@ -1,4 +1,3 @@
-using Zalrotor.RF.Lancer.ServerPluginsShared;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;

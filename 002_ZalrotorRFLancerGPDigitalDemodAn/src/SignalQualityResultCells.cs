@@ -130,26 +130,26 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Every index from 0 to NumberSymbolsIndex is filled here. CreateChildren reads these
             // entries by index, so an unfilled slot would reach a cell constructor as null.
-            SetResultInfo(RMSEvmIndex, new DisplayAttributes("RMS EVM", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(PeakEvmIndex, new DisplayAttributes("Peak EVM", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(RMSOffsetEvmIndex, new DisplayAttributes("RMS Offset EVM", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(PeakOffsetEvmIndex, new DisplayAttributes("Peak Offset EVM", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(RMSMagIndex, new DisplayAttributes("RMS MagError", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(PeakMagIndex, new DisplayAttributes("Peak MagError", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(RMSPhaseIndex, new DisplayAttributes("RMS PhaseError", UnitsType.degrees, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(PeakPhaseIndex, new DisplayAttributes("Peak PhaseError", UnitsType.degrees, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RMSEvmIndex, new DisplayAttributes("RMS EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(PeakEvmIndex, new DisplayAttributes("Peak EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RMSOffsetEvmIndex, new DisplayAttributes("RMS Offset EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(PeakOffsetEvmIndex, new DisplayAttributes("Peak Offset EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RMSMagIndex, new DisplayAttributes("RMS MagError", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(PeakMagIndex, new DisplayAttributes("Peak MagError", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RMSPhaseIndex, new DisplayAttributes("RMS PhaseError", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(PeakPhaseIndex, new DisplayAttributes("Peak PhaseError", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
             SetResultInfo(FreqErrorIndex, new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
             SetResultInfo(GainImbalanceIndex, new DisplayAttributes("Gain Imbalance", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(QuadErrorIndex, new DisplayAttributes("Quadrature Error", UnitsType.degrees, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(RhoIndex, new DisplayAttributes("Rho", UnitsType.unitless, MetricPrefix.None, RoundMode.Decimal, 6));
+            SetResultInfo(QuadErrorIndex, new DisplayAttributes("Quadrature Error", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RhoIndex, new DisplayAttributes("Rho", UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 6));
             SetResultInfo(CarrierFeedthroughIndex, new DisplayAttributes("Origin Offset", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(RMSMerIndex, new DisplayAttributes("RMS MER", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RMSMerIndex, new DisplayAttributes("RMS MER", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
             SetResultInfo(FSKFrequencyDeviationIndex, new DisplayAttributes("FSK Frequency Deviation", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
-            SetResultInfo(FSKSymbolTimingErrorIndex, new DisplayAttributes("FSK Symbol Timing Error", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(FSKSymbolTimingErrorIndex, new DisplayAttributes("FSK Symbol Timing Error", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
             SetResultInfo(FSKCalculatedSymbolRateIndex, new DisplayAttributes("FSK Calculated Symbol Rate", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
-            SetResultInfo(PeakFSKErrorIndex, new DisplayAttributes("Peak FSK Error", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(RMSFSKErrorIndex, new DisplayAttributes("RMS FSK Error", UnitsType.percent, MetricPrefix.None, RoundMode.Decimal, 3));
-            SetResultInfo(NumberSymbolsIndex, new DisplayAttributes("Number of Symbols", UnitsType.symbols, MetricPrefix.None, RoundMode.Decimal, 0));
+            SetResultInfo(PeakFSKErrorIndex, new DisplayAttributes("Peak FSK Error", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(RMSFSKErrorIndex, new DisplayAttributes("RMS FSK Error", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 3));
+            SetResultInfo(NumberSymbolsIndex, new DisplayAttributes("Number of Symbols", UnitsType.Sym, MetricPrefix.None, RoundMode.Decimal, 0));
         }
 
         /// <summary>
@@ -588,7 +588,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             AddChild(m_peakevmdb);
             // Location cells are created with time units and a label only, with no limit entry.
             // Their display is handled by the offset adaptor they are added to.
-            m_peakevmloc = new ScalarResultCell(ISDB, "peakevmloc", UnitsType.time);
+            m_peakevmloc = new ScalarResultCell(ISDB, "peakevmloc", UnitsType.s);
             m_peakevmloc.SetDisplayAttributes(new DisplayAttributes("Peak EVM location"));
             AddChild(m_peakevmloc);
             m_rmsOffsetevm = new ScalarResultCell(ISDB, "rmsOffsetevm", s_resultInfos[RMSOffsetEvmIndex]);
@@ -601,7 +601,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_peakOffsetevmdb = new ScalarResultCell(ISDB, "peakOffsetevmdb");
             m_peakOffsetevmdb.SetDisplayAttributes(new DisplayAttributes("Peak Offset EVM", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3));
             AddChild(m_peakOffsetevmdb);
-            m_peakOffsetevmloc = new ScalarResultCell(ISDB, "peakOffsetevmloc", UnitsType.time);
+            m_peakOffsetevmloc = new ScalarResultCell(ISDB, "peakOffsetevmloc", UnitsType.s);
             m_peakOffsetevmloc.SetDisplayAttributes(new DisplayAttributes("Peak Offset EVM location"));
             AddChild(m_peakOffsetevmloc);
             m_rmsmerdb = new ScalarResultCell(ISDB, "rmsmerdb");
@@ -617,14 +617,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_peakmagdb = new ScalarResultCell(ISDB, "peakmagdb");
             m_peakmagdb.SetDisplayAttributes(new DisplayAttributes("Peak MagError", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3));
             AddChild(m_peakmagdb);
-            m_peakmagloc = new ScalarResultCell(ISDB, "peakmagloc", UnitsType.time);
+            m_peakmagloc = new ScalarResultCell(ISDB, "peakmagloc", UnitsType.s);
             m_peakmagloc.SetDisplayAttributes(new DisplayAttributes("Peak MagError location"));
             AddChild(m_peakmagloc);
             m_rmsphase = new ScalarResultCell(ISDB, "rmsphase", s_resultInfos[RMSPhaseIndex]);
             AddChild(m_rmsphase);
             m_peakphase = new ScalarResultCell(ISDB, "peakphase", s_resultInfos[PeakPhaseIndex]);
             AddChild(m_peakphase);
-            m_peakphaseloc = new ScalarResultCell(ISDB, "peakphaseloc", UnitsType.time);
+            m_peakphaseloc = new ScalarResultCell(ISDB, "peakphaseloc", UnitsType.s);
             m_peakphaseloc.SetDisplayAttributes(new DisplayAttributes("Peak PhaseErr location"));
             AddChild(m_peakphaseloc);
             m_freqerror = new ScalarResultCell(ISDB, "freqerror", s_resultInfos[FreqErrorIndex]);
@@ -641,7 +641,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_currentavg = new ScalarResultCell(ISDB, "currentavg");
             // This cell sets its save subset membership to traces directly instead of inheriting
             // it.
-            m_currentavg.SaveSubsetMembershipDontInherit = SaveSubset.Traces;
+            m_currentavg.SaveSubsetMembershipDontInherit = SaveSubset.SelectedTrace;
             AddChild(m_currentavg);
             m_rho = new ScalarResultCell(ISDB, "rho", s_resultInfos[RhoIndex]);
             AddChild(m_rho);
@@ -689,13 +689,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Savability is recomputed only when the modulation type value itself was set. Updates
             // for other reasons leave the current flags as they are.
-            if (ISDB.ParameterChangeReasonIncludes(m_modType, ChangeReason.ValueSet))
+            if (ISDB.ParameterChangeReasonIncludes(m_modType, ChangeReason.ValueChanged))
             {
                 // RMS and Peak EVM should not be shown on FSK signals
                 bool isFSK = IsFSK(m_modType.Value);
                 // GFSK is also expected to count as FSK here, and several FSK rules below further
                 // exclude it.
-                bool isGFSK = (m_modType.Value == GPModulationType.GFSK);
+                bool isGFSK = (m_modType.Value == GPModulationType.Gfsk);
                 m_rmsevm.Savable = !isFSK;
                 m_rmsevmdb.Savable = !isFSK;
                 m_peakevm.Savable = !isFSK;
@@ -784,7 +784,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
                 // Threshold text is considered only for results that are not valid. A valid result
                 // always uses the base formatting, even outside the thresholds.
-                if (Status != ResultStatus.Valid)
+                if (Status != ResultStatus.ValidComplete)
                 {
                     // An invalid value inside the thresholds, for example 3.0 with a maximum of
                     // 5.0, falls through to the base string.

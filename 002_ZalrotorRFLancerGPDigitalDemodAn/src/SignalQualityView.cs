@@ -4,13 +4,9 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Programmability;
-using Zalrotor.RF.RSA.EventTunnel;
-using Zalrotor.RF.RSA.Utilities;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
 
-using SSignalProcessingUtilities = Zalrotor.RF.RSA.SignalProcessingUtilities;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
@@ -62,7 +58,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             ILancerSystem lancerSystem = RSASystem as ILancerSystem;
 
-            IHardwareIndependentParameters hiParams = lancerSystem.GlobalHIParameters;
+            IGlobalHIParameters hiParams = lancerSystem.GlobalHIParameters;
 
             IFilteredStatusConditions filteredConditions = systemParameters.StatusManager.GetFilteredConditionsInterface();
             // Limits the status conditions shown to those of this measurement type.
@@ -366,7 +362,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // Any type other than Error is shown as an offset. The label wording differs per
             // panel, with a shorter form on the FSK panel.
-            if (results.FrequencyErrorType.Value == GPFrequencyErrorType.Error)
+            if (results.FrequencyErrorType.Value == GPFrequencyErrorType.Auto)
             {
                 //GPBasic
                 signalQualityControl.labelFreqError.Text = "Frequency Error:";

@@ -4,7 +4,6 @@ using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using System.Windows.Forms;
 
-using Zalrotor.RF.RSA.Plugins;
 
 
 using Zalrotor.RF.Lancer.Sources;
@@ -74,9 +73,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
             // Markers support X, Y and XY searches on every trace.
-            get { return AvailableMarkerCapabilities.CapabilityX | 
-                         AvailableMarkerCapabilities.CapabilityY |
-                         AvailableMarkerCapabilities.CapabilityXY; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum | 
+                         AvailableMarkerCapabilities.NextRightLeft |
+                         AvailableMarkerCapabilities.NextSmallerLarger; }
         }
 
         protected override void CreateCells(InstrumentStateDatabase db, CompositeCell collection)

@@ -136,7 +136,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         m_measInfo.MinVerticalOffset,
                         m_measInfo.MaxVerticalOffset,
                         m_measInfo.VerticalUnits,
-                        OffsetMode.Center,
+                        OffsetMode.Mid,
                         int.MaxValue);
             this.AddChild(m_verticalCells);            
         }

@@ -31,7 +31,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
                 using (RSASystem.System.ISDB.BeginTransaction())
                 {
-                    valid = TraceParameters.Enable.Value && TraceParameters.Valid.Value && (TraceResult.Count > 0) && (TraceResult.Status != ResultStatus.OutOfTolerance);
+                    valid = TraceParameters.Enable.Value && TraceParameters.Valid.Value && (TraceResult.Count > 0) && (TraceResult.Status != ResultStatus.ValidComplete);
                 }
             }
             if (valid)
@@ -108,9 +108,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             using (RSASystem.System.ISDB.BeginTransaction())
             {
                 pointsPerSym = (int)pointsPerSymbol.Value;
-                pointsPerSymInvalid = (pointsPerSymbol.Status == ResultStatus.OutOfTolerance);
+                pointsPerSymInvalid = (pointsPerSymbol.Status == ResultStatus.ValidComplete);
                 numSyms = (int)numberSymbols.Value;
-                numSymsInvalid = (numberSymbols.Status == ResultStatus.OutOfTolerance);
+                numSymsInvalid = (numberSymbols.Status == ResultStatus.ValidComplete);
                 offset = symbolOffset.Value;
             }
 
@@ -120,7 +120,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 return;
 
             // With a sample-based x axis, the first marker sits on the first point.
-            if (waveform.XUnits == UnitsType.SAMPLES)
+            if (waveform.XUnits == UnitsType.Samples)
                 offset = 0;  // Offset only works with TIME - assume trace has been decimated in demod, and this trace supplies decimated TIMEs.
 
             int traceCount = waveform.Count;

@@ -186,20 +186,20 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             m_numberSymbols = new ScalarResultCell(ISDB, "numSym");
             m_numberSymbols.SetDisplayAttributes("Number of Symbols");
-            m_numberSymbols.SaveSubsetMembershipDontInherit = SaveSubset.Commandline;
+            m_numberSymbols.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_numberSymbols);
 
             m_freqErr = new ScalarResultCell(ISDB, "freqErr");
-            m_freqErr.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.Giga, RoundMode.None, 4));
-            m_freqErr.SaveSubsetMembershipDontInherit = SaveSubset.Commandline;
+            m_freqErr.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.G, RoundMode.None, 4));
+            m_freqErr.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             AddChild(m_freqErr);
 
-            m_freqErrType = new EnumCell<GPFrequencyErrorType>(ISDB, "freqErrType", GPFrequencyErrorType.TxCenter, GPFrequencyErrorType.TxCenter);
+            m_freqErrType = new EnumCell<GPFrequencyErrorType>(ISDB, "freqErrType", GPFrequencyErrorType.Auto, GPFrequencyErrorType.Auto);
             m_freqErrType.Savable = false;
             AddChild(m_freqErrType);
 
-            m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Sample);
-            m_triggerPos.SaveSubsetMembershipDontInherit = SaveSubset.Commandline;
+            m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Samples);
+            m_triggerPos.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             // The trigger position follows the same time-unit adaptor as the traces.
             symOffsetTimeAdaptor.Add(m_triggerPos);
             AddChild(m_triggerPos);
@@ -247,9 +247,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 info);
 
             resultCell.SetXDisplayAttributes(new DisplayAttributes(String.Empty,
-                UnitsType.Sample,
-                MetricPrefix.Giga,
-                RoundMode.Prefix,
+                UnitsType.Samples,
+                MetricPrefix.G,
+                RoundMode.BaseUnits,
                 3));
 
             resultCell.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);

@@ -3,8 +3,6 @@ using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
-using TWrappers = Zalrotor.RF.Lancer.DSPLWrapperShared.DSPLLancerResultTypes;
 using Zalrotor.RF.Lancer;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis

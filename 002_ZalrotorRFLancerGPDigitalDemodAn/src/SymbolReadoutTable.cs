@@ -378,7 +378,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     IMeasurementMarkerParameter measurementMarker = marker.GetMeasurementMarker(SymbolTableMeasurement.MeasId);
                     // Any failure while locating the marker yields -1, meaning no cell.
                     m_results.GetMarkerLocationQuantizedToResultPoints(measurementMarker, out xValue, out isOffLeft);
-                    double xDomainValue = measurementMarker.X[MarkerX.Time].ConvertToTrace(xValue, UnitsType.Time);
+                    double xDomainValue = measurementMarker.X[MarkerX.Time].ConvertToTrace(xValue, UnitsType.s);
                     index = symbolWaveform.GetIndexOfClosestPoint(xDomainValue);
                 }
                 catch { }

@@ -217,7 +217,7 @@ public class SymbolTableMarkerReadoutControl : UserControl {
 			// string is shown.
 			m_results.GetMarkerLocationQuantizedToResultPoints(activeMeasurementMarker, out trace, out outOfRange);
 			IMeasurementMarkerXDomain xdomain = activeMeasurementMarker.X[MarkerX.Time];
-			double seconds = xdomain.ConvertToTrace(trace, UnitsType.Time);
+			double seconds = xdomain.ConvertToTrace(trace, UnitsType.s);
 
 			string[] textArray2;
 
@@ -226,9 +226,9 @@ public class SymbolTableMarkerReadoutControl : UserControl {
 			// symbols, the test always fails and the marker's own time is shown.
 			if ((0 <= Math.Floor(seconds))
 				&& (Math.Ceiling(seconds) <= (m_results.Symbols.Count - 1))) {
-				textArray2 = xdomain.ToStrings(new MarkerXValue(MarkerX.Time, seconds), MarkerAttribute.PRIMARY);
+				textArray2 = xdomain.ToStrings(new MarkerXValue(MarkerX.Time, seconds), MarkerAttribute.MarkerX);
 			} else {
-				textArray2 = activeMeasurementMarker.X[MarkerX.Time].ToStrings(MarkerAttribute.PRIMARY);
+				textArray2 = activeMeasurementMarker.X[MarkerX.Time].ToStrings(MarkerAttribute.MarkerX);
 			}
 
 			labelMkrTime.Text = redactor.RedactString(textArray2[0] + " " + textArray2[1]);
@@ -237,11 +237,11 @@ public class SymbolTableMarkerReadoutControl : UserControl {
 			if ( extension != null ) {
 
 				IExtendedMarkerResult result = extension.GetExtendedResult(SymbolTableMeasurementMarkerExtension.SymbolNumberExtendedResult.name);
-				textArray2 = result.ToString(ExtendedMarkerResultAttribute.PRIMARY);
+				textArray2 = result.ToString(ExtendedMarkerResultAttribute.Value);
 				// The symbol number is left unredacted, as in the constellation readout.
 				labelMkrSymbolNum.Text = textArray2[0];
 				result = extension.GetExtendedResult(SymbolTableMeasurementMarkerExtension.SymbolExtendedResult.name);
-				textArray2 = result.ToString(ExtendedMarkerResultAttribute.PRIMARY);
+				textArray2 = result.ToString(ExtendedMarkerResultAttribute.Value);
 				labelMkrSymSymbol.Text = redactor.RedactString(textArray2[0]);
 			}
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Zalrotor.RF.RSA.Database;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Sources;
@@ -9,7 +8,6 @@ using Zalrotor.RF.Lancer.DSPLWrapper;
 
 using System.Drawing;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.ServerPluginsShared;
 
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
@@ -83,7 +81,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             get
             {
-                return AvailableMarkerCapabilities.MeasurementMarkers | AvailableMarkerCapabilities.MarkerSearch;
+                return AvailableMarkerCapabilities.MarkerToCenter | AvailableMarkerCapabilities.MinimumMaximum;
             }
         }
         #endregion
@@ -134,8 +132,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // The symbol result is expected to hold an ImplicitXWaveform; its Y units are set to
             // symbols for both internal and display use.
             m_symbolWaveform = m_cells.ResultCells.Symbols.GetValue( ) as ImplicitXWaveform;
-            m_symbolWaveform.YUnitsInternal = UnitsType.Symbols;
-            m_symbolWaveform.SetYUnits( UnitsType.Symbols );
+            m_symbolWaveform.YUnitsInternal = UnitsType.Sym;
+            m_symbolWaveform.SetYUnits( UnitsType.Sym );
         }
         #endregion
 
@@ -145,8 +143,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         protected override ProcessDataResult ProcessResults( ProcessDataResult result )
         {
-            if ( ( result == ProcessDataResult.Acquired ) ||
-                ( result == ProcessDataResult.ReProcessed ) )
+            if ( ( result == ProcessDataResult.FullResultsComplete ) ||
+                ( result == ProcessDataResult.PartialResultsComplete ) )
             {
                 if ( m_demodMeasurement != null )
                 {
@@ -164,7 +162,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     m_symbolWaveform.SetCount( sCnt );
                     // X spans sCnt − 1 symbol periods from the symbol offset; for example, 100
                     // symbols at 1e3 symbols per second cover 0.099 s.
-                    m_symbolWaveform.SetXScaling( minTime, minTime + (sCnt - 1) / DemodScalarResults.SymbolFrequency, UnitsType.Seconds );
+                    m_symbolWaveform.SetXScaling( minTime, minTime + (sCnt - 1) / DemodScalarResults.SymbolFrequency, UnitsType.s );
                     WaveformPoint p = new WaveformPoint( );
                     // Only yMaximum is set per point because the table reads the symbol value from
                     // that field.

@@ -44,7 +44,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			public static string name = "Sym Num";
 
 			public SymbolNumberExtendedResult(SymbolTableMeasurementMarkerExtension parent) :
-				base(0, RoundMode.FormattedOutputSignificantDigits, MetricPrefix.General,
+				base(0, RoundMode.Significant, MetricPrefix.Auto,
 					UnitsType.None, false, false, name)
 			{
 				m_parent = parent;
@@ -67,7 +67,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					// record it in the return argument
 					int pointIndex = 
 						RSAMath.RoundInt(m_parent.MeasurementMarker.X[MarkerX.Time].Convert(markerXValue,
-						UnitsType.Seconds, UnitsType.NumberOfResultPoints));
+						UnitsType.s, UnitsType.Sym));
 					// The marker time is converted to a result point index and rounded to the
 					// nearest whole point before the symbol lookup.
 					int symbolNumber;
@@ -86,12 +86,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			/// These explicit interface members pass through to the base class so the marker
 			/// framework sees the base values.
 			/// </summary>
-			void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+			void IExtendedMarkerResult.GetValue(out bool valid, out double val)
 			{
 				base.GetValue(out valid, out val);
 			}
 
-			void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double deltaVal)
+			void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double deltaVal)
 			{
 				base.GetDeltaValue(out valid, out deltaVal);
 			}
@@ -147,7 +147,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			public static string name = SymbolTableMeasurement.Information.DisplayName;
 
 			public SymbolExtendedResult(SymbolTableMeasurementMarkerExtension parent, SymbolNumberExtendedResult symbolNumberResult) :
-				base(0, RoundMode.FormattedOutputSignificantDigits, MetricPrefix.General, 
+				base(0, RoundMode.Significant, MetricPrefix.Auto, 
 					UnitsType.None, false, true, name)
 			{
 				m_parent = parent;
@@ -207,12 +207,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 			#region IExtendedMarkerResult members
 
-			void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+			void IExtendedMarkerResult.GetValue(out bool valid, out double val)
 			{
 				base.GetValue(out valid, out val);
 			}
 
-			void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double deltaVal)
+			void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double deltaVal)
 			{
 				base.GetDeltaValue(out valid, out deltaVal);
 			}

@@ -7,7 +7,7 @@ using Zalrotor.RF.RSA.Shared;
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
     public class SymbolTableResultCells : GPDemodResultCellsBase, 
-                                               ISymbolTableResults
+                                               ISymbolTableResults, ISymbolResult
     {
         #region Member Variables
 
@@ -172,7 +172,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             waveform.YUnitsInternal = UnitsType.None;
             waveform.SetYUnits(UnitsType.None);
 
-            TraceCells traceParams = new TraceCells(ISDB, "symbolTableTrace", "Symbol Table Trace", TraceSelection.ALL, true, true);
+            TraceCells traceParams = new TraceCells(ISDB, "symbolTableTrace", "Symbol Table Trace", TraceSelection.Default, true, true);
             m_decodedSymbols = new WaveformCell(ISDB, "decodedSyms", waveform, MarkerX.Time, traceParams);
             m_decodedSymbols.SetDisplayAttributes("Decoded Symbols");
             m_decodedSymbols.SearchHelper = new MarkerFeatureSearch(this);
@@ -223,15 +223,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             base.Update();
 
             // Update decoded symbols.
-            if (ISDB.ParameterChangeReasonIncludes(m_readout, ChangeReason.ValueChange))
+            if (ISDB.ParameterChangeReasonIncludes(m_readout, ChangeReason.ValueChanged))
             {
-                m_decodedSymbols.WaveformChanged(ChangeReason.ValueChange);
+                m_decodedSymbols.WaveformChanged(ChangeReason.ValueChanged);
             }
 
             // Update symbol offset cell. 
             if (ISDB.ParameterChangeReasonIncludes(m_symbolOffset,
-                                                   ChangeReason.ValueChange) &&
-                m_symbolOffset.Status != ResultStatus.Overrange)
+                                                   ChangeReason.ValueChanged) &&
+                m_symbolOffset.Status != ResultStatus.Invalid)
             {
                 m_resultPointOffset = m_symbolOffset.Value;
                 m_decodedSymbols.GetValue(m_copyWaveform);
@@ -242,7 +242,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                                            m_resultPointOffset +
                                            ((nLen - 1) * (m_secPerResultPoint *
                                                           m_numResultPoints)),
-                                           UnitsType.Second);
+                                           UnitsType.s);
 
                 AcquisitionTimeSpan time = m_decodedSymbols.TimeSpan;
                 Symbols.SetValue(m_copyWaveform, time);
@@ -258,7 +258,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         {
             // Copies the measurement-level symbol offset, but only when the symbol position
             // location has changed.
-            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolPositionLocation, ChangeReason.ValueChange)) 
+            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolPositionLocation, ChangeReason.ValueChanged)) 
             {
                 // _cell was already assigned to m_symbolOffset at Cell creation.
                 m_symbolOffset.SetValue(
@@ -270,8 +270,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0")]
         private void UpdateDecodedSymbols(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolReadout, ChangeReason.ValueChange) ||
-                ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.ModType, ChangeReason.ValueChange))
+            if (ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.SymbolReadout, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(Measurement.Parameters.ModType, ChangeReason.ValueChanged))
             {
                 // _cell was already assigned to m_decodedSymbols at Cell creation.
                 DecodedSymbolWaveform waveform = m_decodedSymbols.Waveform as DecodedSymbolWaveform;

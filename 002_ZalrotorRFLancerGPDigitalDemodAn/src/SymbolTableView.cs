@@ -80,7 +80,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			Results = ((SymbolTableMeasurement)m_Meas).Results;
 
 			ILancerSystem system1 = RSASystem as ILancerSystem;
-			GlobalHIParameters hardwareParams = system1.GlobalHIParameters;
+			IGlobalHIParameters hardwareParams = system1.GlobalHIParameters;
 
 			// The table and the marker readout read the same systemParameters.Markers object as
 			// the view.

@@ -46,7 +46,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // trace is published.
             int numberOfPointsAtSymbolMiddle = 0;
 
-            if( ( result == ProcessDataResult.Success ) || ( result == ProcessDataResult.PassFail ) )
+            if( ( result == ProcessDataResult.FullResultsComplete ) || ( result == ProcessDataResult.PartialResultsComplete ) )
             {
                 if( ( m_demodMeasurement != null ) && ( m_demodAnalysisParams != null ) )
                 {
@@ -64,12 +64,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         results.GetPhaseAtResultPoints( m_phaseArray );
                         int numberOfPoints = m_phaseArray.Count;
                         if( numberOfPoints == 0 )
-                            return ProcessDataResult.Failure;
+                            return ProcessDataResult.ErrorEncountered;
 
                         numberOfPointsPerSymbol = demodScalarResults.PointsPerSymbol;
                         // At one point per symbol the trace only shows phase at symbol boundaries,
                         // so the symbol-middle phases are fetched as a second trace.
-                        if( gpDigitalModulationType != GPModulationType.NoMod &&
+                        if( gpDigitalModulationType != GPModulationType.ArbLibrary &&
                             numberOfPointsPerSymbol == 1 )
                         {
                             results.GetPhaseAtSymbolMiddle( m_phaseArrayAtSymbolMiddle );
@@ -78,13 +78,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                             // that means the data does not line up with the main trace.
                             if( ( numberOfPointsAtSymbolMiddle == 0 ) ||
                                 ( numberOfPointsAtSymbolMiddle < ( numberOfPoints - 1 ) ) )
-                                return ProcessDataResult.Failure;
+                                return ProcessDataResult.ErrorEncountered;
                         }
 
                         m_waveform.SetCount( numberOfPoints );
                         m_waveform.SetXScaling( m_demodMeasurement.ArrayOffset,
                             m_demodMeasurement.ArrayOffset + ( numberOfPoints - 1 ) * m_demodMeasurement.SecondsPerResultPoint,
-                            UnitsType.Seconds );
+                            UnitsType.s );
                         WaveformPoint point = new WaveformPoint();
 
                         for( int i = 0; i < numberOfPoints; i++ )
@@ -105,7 +105,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                             // 0.5 µs.
                             m_waveformAtSymbolMiddle.SetXScaling( m_demodMeasurement.SymbolOffsetPrimary + 0.5 * m_demodMeasurement.SecondsPerResultPoint,
                                 m_demodMeasurement.SymbolOffsetPrimary + ( 0.5 + numberOfPointsAtSymbolMiddle - 1.0 ) * m_demodMeasurement.SecondsPerResultPoint,
-                                UnitsType.Seconds );
+                                UnitsType.s );
                             for( int i = 0; i < numberOfPointsAtSymbolMiddle; i++ )
                             {
                                 if( !float.IsInfinity( m_phaseArrayAtSymbolMiddle[i] ) )

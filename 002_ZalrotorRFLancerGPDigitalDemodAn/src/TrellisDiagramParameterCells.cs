@@ -23,7 +23,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             m_trace = new DiagramTraceParameterCells(ISDB, "trace", MeasurementInfo.Trace1Name, TraceSelection.Trace1, true, true);
             // Regions of interest are not saved or restored for this trace.
-            m_trace.SaveSubsetMembership &= ~SaveSubset.RegionsOfInterest;
+            m_trace.SaveSubsetMembership &= ~SaveSubset.Search;
             AddChild(m_trace);
 
             m_traceParameters = new TraceParametersCollection(ISDB, new TraceCells[] { m_trace });

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.SIR;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {

@@ -1,11 +1,7 @@
 using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.DigitalDemod;
-using Zalrotor.RF.Lancer.GPDigitalDemod;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis.Properties;
-using Zalrotor.RF.Lancer.DigitalDemodAnalysis;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
     public class TrellisDiagramResultCells : DiagramResultCells, ITrellisDiagramResults {
@@ -45,13 +41,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
         {
             switch (modType)
             {
-                case GPModulationType.Pi_4_DQPSK:
+                case GPModulationType.PIOverFourDQPSK:
                     return 180.0;
-                case GPModulationType.GFSK:
+                case GPModulationType.Gfsk:
                     return 45.0;
-                case GPModulationType.GMSK:
+                case GPModulationType.MSK_HP:
                     return 90.0;
-                case GPModulationType.QFSK:
+                case GPModulationType.FSK4:
                     return 45.0;
                 case GPModulationType.QPSK:
                     return 90.0;
@@ -80,8 +76,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
             base.CreateChildren();
 
             ImplicitXWaveform wfmForWrap = new ImplicitXWaveform(0, true);
-            m_traceForWrap = new WaveformCell(ISDB, "traceForWrap", wfmForWrap, MarkerX.Time, new TraceCells(ISDB, "traceForWrap", "Trace For Wrap", TraceSelection.HIDDEN, false, true));
-            m_traceForWrap.SaveSubsetMembershipDontInherit = SaveSubset.Secondary;
+            m_traceForWrap = new WaveformCell(ISDB, "traceForWrap", wfmForWrap, MarkerX.Time, new TraceCells(ISDB, "traceForWrap", "Trace For Wrap", TraceSelection.None, false, true));
+            m_traceForWrap.SaveSubsetMembershipDontInherit = SaveSubset.SelectedResults;
             AddChild(m_traceForWrap);
 
             // Not saved with instrument state; BPSK is both the default and initial value.
@@ -90,14 +86,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
             AddChild(m_modType);
 
             ImplicitXWaveform wfm = new ImplicitXWaveform(0, false);
-            m_unwrappedTrace = new WaveformCell(ISDB, "unwrappedTrace", wfm, MarkerX.Time, new TraceCells(ISDB, "unwrappedTrace", "Unwrapped Trace", TraceSelection.HIDDEN, false, true));
-            m_unwrappedTrace.SaveSubsetMembershipDontInherit = SaveSubset.Secondary;
+            m_unwrappedTrace = new WaveformCell(ISDB, "unwrappedTrace", wfm, MarkerX.Time, new TraceCells(ISDB, "unwrappedTrace", "Unwrapped Trace", TraceSelection.None, false, true));
+            m_unwrappedTrace.SaveSubsetMembershipDontInherit = SaveSubset.SelectedResults;
             AddChild(m_unwrappedTrace);
 
             wfm = new ImplicitXWaveform(0, false);
             m_unwrappedTraceAtSymbolMiddle = new WaveformCell(ISDB, "unwrappedTraceAtSymbolMiddle"
-                                                    , wfm, MarkerX.Time, new TraceCells(ISDB, "unwrappedTraceAtSymbolMiddle", "Unwrapped Trace At Symbol Middle", TraceSelection.HIDDEN, false, true));
-            m_unwrappedTraceAtSymbolMiddle.SaveSubsetMembershipDontInherit = SaveSubset.Secondary;
+                                                    , wfm, MarkerX.Time, new TraceCells(ISDB, "unwrappedTraceAtSymbolMiddle", "Unwrapped Trace At Symbol Middle", TraceSelection.None, false, true));
+            m_unwrappedTraceAtSymbolMiddle.SaveSubsetMembershipDontInherit = SaveSubset.SelectedResults;
             AddChild(m_unwrappedTraceAtSymbolMiddle);
         }
 
@@ -130,7 +126,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 			{
 				// Without access to the unwrapped trace nothing is recalculated and the earlier
 				// outputs stay as they are.
-				if (m_unwrappedTrace.Status != ResultStatus.NoAccess)
+				if (m_unwrappedTrace.Status != ResultStatus.Invalid)
 				{
 					// -[ Get Names of Cells To Use In The Calculation ]--------
 					int m_unwrappedTraceWFMCount = m_unwrappedTrace.Count;
@@ -173,10 +169,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 					this.m_maxOnlyWaveform.SetCount(destinationCount);
 					if (destinationCount > 0) // if count is zero then skip calculated values.
 					{
-						m_waveform.SetXScaling(symbolOffset, unWrappedXStop, UnitsType.Time);
-						m_waveformForWrap.SetXScaling(symbolOffset, unWrappedXStop, UnitsType.Time);
+						m_waveform.SetXScaling(symbolOffset, unWrappedXStop, UnitsType.s);
+						m_waveformForWrap.SetXScaling(symbolOffset, unWrappedXStop, UnitsType.s);
 						WaveformPoint point = new WaveformPoint();
-						m_maxOnlyWaveform.SetXScaling(symbolOffset, unWrappedXStop, UnitsType.Time);
+						m_maxOnlyWaveform.SetXScaling(symbolOffset, unWrappedXStop, UnitsType.s);
 						WaveformPoint maxPoint = new WaveformPoint();
 
 						// -[ Get Wrap Value For Vertical ]-------
@@ -205,7 +201,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 
 								// Offset is snapped to the nearest multiple of the wrap range so
 								// the kept remainder stays within half a range of zero.
-								if (modulationType == GPModulationType.Pi_2_BPSK)
+								if (modulationType == GPModulationType.PIOverTwoDBPSK)
 								{
 									// Pi/2 BPSK has two alternating constellations.
 									offset = verticalWrapRange * Math.Floor(point_yMaximum / verticalWrapRange);
@@ -312,7 +308,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
         {
 			switch (modType)
 			{
-				case GPModulationType.Pi_2_BPSK:
+				case GPModulationType.PIOverTwoDBPSK:
 					return 11.25;
 				default:
 					return 90.0;

@@ -145,7 +145,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Set label for Other user meas filter
             if (ISDB.CellChangeReasonIncludes(
-                m_userMeasFilterOther.FileName, ChangeReason.ValueChange))
+                m_userMeasFilterOther.FileName, ChangeReason.ValueChanged))
             {
                 // For example, a file path ending in mytaps.txt gives the label "mytaps"; an empty
                 // path gives an empty label.
@@ -155,7 +155,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Set label for Other user ref filter
             if (ISDB.CellChangeReasonIncludes(
-                m_userRefFilterOther.FileName, ChangeReason.ValueChange))
+                m_userRefFilterOther.FileName, ChangeReason.ValueChanged))
             {
                 string filterLabel = Path.GetFileNameWithoutExtension(m_userRefFilterOther.FileName.Value);
                 m_userRefFilterOther.Label.Value = filterLabel;
@@ -168,29 +168,29 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // Only the filter currently selected keeps the ItemSelfReference save flag, so a save
             // holds just the user filter in use.
             if (ISDB.CellChangeReasonIncludes(
-                m_gpddParams.MeasurementFilter, ChangeReason.ValueChange))
+                m_gpddParams.MeasurementFilter, ChangeReason.ValueChanged))
             {
                 // turn off all meas saves
-                m_userMeasFilter1.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
-                m_userMeasFilter2.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
-                m_userMeasFilter3.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
-                m_userMeasFilterOther.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
+                m_userMeasFilter1.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
+                m_userMeasFilter2.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
+                m_userMeasFilter3.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
+                m_userMeasFilterOther.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
 
                 // Selecting a built-in filter matches no case and leaves every measurement slot
                 // cleared.
                 switch (m_gpddParams.MeasurementFilter.Value)
                 {
-                    case GPFilterType.MeasFilter1:
-                        m_userMeasFilter1.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.User1:
+                        m_userMeasFilter1.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
-                    case GPFilterType.MeasFilter2:
-                        m_userMeasFilter2.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.User2:
+                        m_userMeasFilter2.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
-                    case GPFilterType.MeasFilter3:
-                        m_userMeasFilter3.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.User3:
+                        m_userMeasFilter3.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
-                    case GPFilterType.OtherUserMeasFilter:
-                        m_userMeasFilterOther.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.UserOther:
+                        m_userMeasFilterOther.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
                 }
             }
@@ -201,27 +201,27 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // The reference filters follow the same rule as the measurement filters.
             if (ISDB.CellChangeReasonIncludes(
-                m_gpddParams.ReferenceFilter, ChangeReason.ValueChange))
+                m_gpddParams.ReferenceFilter, ChangeReason.ValueChanged))
             {
                 // turn off all ref saves
-                m_userRefFilter1.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
-                m_userRefFilter2.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
-                m_userRefFilter3.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
-                m_userRefFilterOther.SaveSubsetMembership &= ~SaveSubset.ItemSelfReference;
+                m_userRefFilter1.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
+                m_userRefFilter2.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
+                m_userRefFilter3.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
+                m_userRefFilterOther.SaveSubsetMembership &= ~SaveSubset.SavedSetup;
 
                 switch (m_gpddParams.ReferenceFilter.Value)
                 {
-                    case GPFilterType.RefFilter1:
-                        m_userRefFilter1.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.User1:
+                        m_userRefFilter1.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
-                    case GPFilterType.RefFilter2:
-                        m_userRefFilter2.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.User2:
+                        m_userRefFilter2.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
-                    case GPFilterType.RefFilter3:
-                        m_userRefFilter3.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.User3:
+                        m_userRefFilter3.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
-                    case GPFilterType.OtherUserRefFilter:
-                        m_userRefFilterOther.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+                    case GPFilterType.UserOther:
+                        m_userRefFilterOther.SaveSubsetMembership |= SaveSubset.SavedSetup;
                         break;
                 }
             }
@@ -399,7 +399,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_fileName.SetDisplayAttributes(m_longName + " File");
             // The file name is saved, while the rate, taps and error message are not; they are
             // rebuilt by reloading the file when the file name is restored.
-            m_fileName.SaveSubsetMembership |= SaveSubset.ItemSelfReference;
+            m_fileName.SaveSubsetMembership |= SaveSubset.SavedSetup;
             AddChild(m_fileName);
 
             m_rate = new NumericCell(ISDB, "rate", NoRateValue, NoRateValue);
@@ -439,7 +439,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         public override void Update()
         {
-            if (ISDB.CellChangeReasonIncludes(m_fileName, ChangeReason.ValueChange))
+            if (ISDB.CellChangeReasonIncludes(m_fileName, ChangeReason.ValueChanged))
             {
                 // An empty file name clears the rate, taps and error instead of attempting a load.
                 if (m_fileName.Value == string.Empty) 

@@ -31,14 +31,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             UserSymbolMapUse = new BooleanCell(ISDB, "userSymbolMapUse", false, false);
             UserSymbolMapUse.SetDisplayAttributes("User Symbol Map Use");
             // Need to save the value to get Trace output to match the automation process requirements 
-            UserSymbolMapUse.SaveSubsetMembership |= SaveSubset.Setup; 
+            UserSymbolMapUse.SaveSubsetMembership |= SaveSubset.SavedSetup; 
             this.AddChild(UserSymbolMapUse);
 
             // Every instance names its child "file"; the parent cell's name makes each one
             // distinct.
             m_userSymbolMapFilename = new StringCell(ISDB, "file", string.Empty, string.Empty); // every mod type instrcell has the same prop value displayname (the same in ISDB but different prop value in symbol)
             // DNS
-            m_userSymbolMapFilename.SaveSubsetMembershipDontInherit |= SaveSubset.Setup;
+            m_userSymbolMapFilename.SaveSubsetMembershipDontInherit |= SaveSubset.SavedSetup;
             this.AddChild(m_userSymbolMapFilename);
             #endregion UserInputSymbolMap
         }

@@ -2,7 +2,6 @@ using System;
 
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Plugins.Shared;
 using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis;
 using System.Resources;
 
@@ -44,12 +43,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_userInputSymbolMapUse = new BooleanCell(ISDB, "userInputSymbolMapUse", false, false);
             m_userInputSymbolMapUse.SetDisplayAttributes("User Input Symbol Map Use");
             // Need to save the value of User Input Symbol Map Use to get Trace output to match the automation process requirements 
-            m_userInputSymbolMapUse.SaveSubsetMembership = m_userInputSymbolMapUse.SaveSubsetMembership | SaveSubset.UniversalSaved;
+            m_userInputSymbolMapUse.SaveSubsetMembership = m_userInputSymbolMapUse.SaveSubsetMembership | SaveSubset.AllPersistent;
             this.AddChild(m_userInputSymbolMapUse);
             m_userInputSymbolMapFilename = new StringCell(ISDB, "userInputSymbolMapFileName", string.Empty, string.Empty);
             m_userInputSymbolMapFilename.SetDisplayAttributes("User Input Symbol Map FileName");
             // Need to save the value of User Input Symbol Map to get Trace output to match the automation process requirements 
-            m_userInputSymbolMapFilename.SaveSubsetMembership = m_userInputSymbolMapFilename.SaveSubsetMembership | SaveSubset.UniversalSaved;
+            m_userInputSymbolMapFilename.SaveSubsetMembership = m_userInputSymbolMapFilename.SaveSubsetMembership | SaveSubset.AllPersistent;
             this.AddChild(m_userInputSymbolMapFilename);
             m_userInputSymbolMapFilenameForPIMMEMory = new StringCell(ISDB, "userInputSymbolMapFileNameForPIMMEMory", "fromHI", "fromHI");
             m_userInputSymbolMapFilenameForPIMMEMory.SetDisplayAttributes("User Input Symbol Map FileName for PI MMEMory");
@@ -153,7 +152,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private void UpdateDoRestoreUserSymbolMapToRUN(Cell _cell)
         {
             // If User Symbol Map use-to-RUN is True then we need to load the file.
-            if (ISDB.CellChangeReasonIncludes(m_userInputSymbolMapUseToRUN, ChangeReason.Attributes) && m_userInputSymbolMapUseToRUN.Value)
+            if (ISDB.CellChangeReasonIncludes(m_userInputSymbolMapUseToRUN, ChangeReason.ValueChanged) && m_userInputSymbolMapUseToRUN.Value)
             {
                 // All three flags are true here: both per-type settings are copied, and the file
                 // is read.
@@ -368,7 +367,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Every block starts in binary mode; it switches to hex only after a token that is not
             // binary.
-            m_digitMode = GPSymbolReadout.Bin;
+            m_digitMode = GPSymbolReadout.Binary;
 
 
             while (true)
@@ -423,7 +422,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                                         m_userSymVal.Clear();
                                         modLineFound = false;
 
-                                        m_digitMode = GPSymbolReadout.Bin;
+                                        m_digitMode = GPSymbolReadout.Binary;
                                     }
                                 }
                             }
@@ -486,7 +485,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 return false;
             int symVal = -1;
 
-            if (m_digitMode == GPSymbolReadout.Bin) // hex number can have 0(or 1) followed by Hex Value Num
+            if (m_digitMode == GPSymbolReadout.Binary) // hex number can have 0(or 1) followed by Hex Value Num
             { 
                 // All-binary values so far are also kept reread as hex in m_symValhexBackup. On
                 // the first token that is not binary, that backup replaces the list, so earlier
@@ -717,7 +716,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     symValmax = (int)(symNum - 1);
                     symValmin = (int)(0);
                     break;
-                case GPModulationType.QPSK8: // 8PSK
+                case GPModulationType.EightPSK: // 8PSK
                     label = new string(("8PSK").ToCharArray());
                     symNum = (int)(0x1 << 3);
                     symValmax = (int)(symNum - 1);
@@ -735,13 +734,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     symValmax = (int)(symNum - 1);
                     symValmin = (int)(0);
                     break;
-                case GPModulationType.PIby4QPSK:
+                case GPModulationType.PIOverFourDQPSK:
                     label = new string(("PI/4DQPSK").ToCharArray());
                     symNum = (int)(0x1 << 2);
                     symValmax = (int)(symNum - 1);
                     symValmin = (int)(0);
                     break;
-                case GPModulationType.PIby2BPSK:
+                case GPModulationType.PIOverTwoDBPSK:
                     label = new string(("PI/2DBPSK").ToCharArray());
                     symNum = (int)(0x1 << 1);
                     symValmax = (int)(symNum - 1);
@@ -799,7 +798,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     symValmax = (int)(symNum - 1);
                     symValmin = (int)(0);
                     break;
-                case GPModulationType.MSK:
+                case GPModulationType.MSK_HP:
                     label = new string(("MSK").ToCharArray());
                     symNum = (int)(0x1 << 1);
                     symValmax = (int)(symNum - 1);

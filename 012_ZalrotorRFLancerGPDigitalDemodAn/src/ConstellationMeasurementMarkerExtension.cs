@@ -58,7 +58,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ConstellationMeasurementMarkerExtension m_parent;
 
             public MagnitudeExtendedResult(ConstellationMeasurementMarkerExtension parent, bool showInTable)
-                : base(-3, RoundMode.Round5, MetricPrefix.None, UnitsType.String, false, showInTable, name)
+                : base(-3, RoundMode.Decimal, MetricPrefix.None, UnitsType.None, false, showInTable, name)
             {
                 m_parent = parent;
             }
@@ -86,12 +86,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             #region IExtended implementation
 
-            void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetValue(out bool valid, out double val)
             {
                 base.GetValue(out valid, out val);
             }
 
-            void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double val)
             {
                 base.GetDeltaValue(out valid, out val);
             }
@@ -126,7 +126,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ConstellationMeasurementMarkerExtension m_parent;
 
             public PhaseExtendedResult(ConstellationMeasurementMarkerExtension parent, bool showInTable)
-                : base(-1, RoundMode.Round5, MetricPrefix.None, UnitsType.Degree, false, showInTable, name)
+                : base(-1, RoundMode.Decimal, MetricPrefix.None, UnitsType.deg, false, showInTable, name)
             {
                 m_parent = parent;
             }
@@ -155,12 +155,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             #region IExtended implementation
 
-            void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetValue(out bool valid, out double val)
             {
                 base.GetValue(out valid, out val);
             }
 
-            void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double val)
             {
                 base.GetDeltaValue(out valid, out val);
             }
@@ -195,7 +195,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ConstellationMeasurementMarkerExtension m_parent;
 
             public FrequencyExtendedResult(ConstellationMeasurementMarkerExtension parent, bool showInTable)
-                : base(3, RoundMode.Round5Sigfigs, MetricPrefix.Mega, UnitsType.Hertz, false, showInTable, name)
+                : base(3, RoundMode.Significant, MetricPrefix.M, UnitsType.Hz, false, showInTable, name)
             {
                 m_parent = parent;
             }
@@ -221,12 +221,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             #region IExtended implementation
 
-            void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetValue(out bool valid, out double val)
             {
                 base.GetValue(out valid, out val);
             }
 
-            void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double val)
             {
                 base.GetDeltaValue(out valid, out val);
             }
@@ -261,7 +261,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ConstellationMeasurementMarkerExtension m_parent;
 
             public SymbolNumberExtendedResult(ConstellationMeasurementMarkerExtension parent)
-                : base(0, RoundMode.Round, MetricPrefix.None, UnitsType.String, false, false, name)
+                : base(0, RoundMode.Decimal, MetricPrefix.None, UnitsType.None, false, false, name)
             {
                 m_parent = parent;
             }
@@ -282,12 +282,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             #region IExtended implementation
 
-            void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetValue(out bool valid, out double val)
             {
                 base.GetValue(out valid, out val);
             }
 
-            void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double val)
             {
                 base.GetDeltaValue(out valid, out val);
             }
@@ -324,7 +324,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             public SymbolExtendedResult(ConstellationMeasurementMarkerExtension parent,
                                         SymbolNumberExtendedResult symbolNumberResult)
-                : base(0, RoundMode.Round, MetricPrefix.None, UnitsType.String, false, false, name)
+                : base(0, RoundMode.Decimal, MetricPrefix.None, UnitsType.None, false, false, name)
             {
                 m_parent = parent;
                 m_symbolNumberResult = symbolNumberResult;
@@ -369,12 +369,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             #region IExtended implementation
 
-            void IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetValue(out bool valid, out double val)
             {
                 base.GetValue(out valid, out val);
             }
 
-            void IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double val)
+            void IExtendedMarkerResult.GetDeltaValue(out bool valid, out double val)
             {
                 base.GetDeltaValue(out valid, out val);
             }

@@ -36,6 +36,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         None
     }
 
+    // The GP enums inside #if GP_ENUMS_012 duplicate the wrapper's (014, Zalrotor.RF.Lancer.DSPLWrapper), the copy that is built.
+#if GP_ENUMS_012
     /// <summary>
     /// Determines whether burst mode is on or off.
     /// </summary>
@@ -291,6 +293,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         C4FM
     }
+#endif
 
     /// <summary>
     /// Controls the sampling rate of symbols in the TDOM result.
@@ -382,6 +385,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         X32 = 32,
     }
 
+#if GP_ENUMS_012
     /// <summary>
     /// Provides options for identifying the frequency error of the constellation
     /// </summary>
@@ -398,6 +402,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         Manual
     }
+#endif
 
     /// <summary>
     /// Symbol position.
@@ -417,6 +422,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         PulseCenter = 1
     }
 
+#if GP_ENUMS_012
     /// <summary>
     /// Each value names a pair of CPM modulation indices as sixteenths, as shown in its
     /// description.
@@ -468,4 +474,5 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		[ValueDescriptionAttribute("RMS Symbol Magnitude")]
 		RMSSymbolMagnitude = 1
 	}
+#endif
 }

@@ -35,8 +35,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				return x;            // no change
 			}
 
-			if ((originalUnits == UnitsType.String)
-				&& (targetUnits == UnitsType.Hertz))
+			if ((originalUnits == UnitsType.None)
+				&& (targetUnits == UnitsType.Hz))
 			{
 				// With no valid unit deviation the value passes through, so 2 units stays 2.
 				if (calValue == Constants.InvalidValue)
@@ -60,8 +60,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					}
 				}
 			}
-			else if ((originalUnits == UnitsType.Hertz)
-					&& (targetUnits == UnitsType.String))
+			else if ((originalUnits == UnitsType.Hz)
+					&& (targetUnits == UnitsType.None))
 			{
 				if (calValue == Constants.InvalidValue)
 				{
@@ -147,8 +147,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				return x;            // no change
 			}
 
-			if ((originalUnits == UnitsType.String)
-				&& (targetUnits == UnitsType.Hertz))
+			if ((originalUnits == UnitsType.None)
+				&& (targetUnits == UnitsType.Hz))
 			{
 
 				if (calValue == ScalarResult.InvalidValue)
@@ -162,8 +162,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					y = timeValue * calValue;
 				}
 			}
-			else if ((originalUnits == UnitsType.Hertz)
-					&& (targetUnits == UnitsType.String))
+			else if ((originalUnits == UnitsType.Hz)
+					&& (targetUnits == UnitsType.None))
 			{
 				if (calValue == ScalarResult.InvalidValue)
 				{

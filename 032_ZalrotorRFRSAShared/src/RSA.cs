@@ -53,7 +53,9 @@ Zalrotor.RF.RSA.Shared
 		{
 			get
 			{
-				return "RSA\\";
+				// The platform's separator: on Mono a backslash path loads a second copy of an assembly
+				// that probing already loaded.
+				return "RSA" + Path.DirectorySeparatorChar;
 			}
 		}
 

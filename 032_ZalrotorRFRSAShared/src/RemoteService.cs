@@ -8,6 +8,8 @@ namespace Zalrotor.RF.RSA.Shared
 	{
 		public static bool Wait(string serverExeName, WaitHandle abort, string syncName)
 		{
+			// Mono shares no named kernel objects between processes: the caller's connection attempts wait instead.
+			if (System.Type.GetType("Mono.Runtime") != null) return !abort.WaitOne(0);
 			bool success = true;
 
 			// NOTE: Normally we here when the remote server is not running

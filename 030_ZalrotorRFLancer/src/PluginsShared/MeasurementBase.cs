@@ -77,7 +77,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public virtual bool IsOverview { get { return false; } }
         public virtual bool IsSpectrumOverview { get { return false; } }
         public virtual IAcquisitionDataProperties AcquisitionDataProperties { get { return null; } }
-        public virtual DataSourceInstance[] DataSourcesUsed { get { return null; } }
+        public virtual DataSourceInstance[] DataSourcesUsed { get { return m_dataSourcesUsed.Count == 0 ? null : m_dataSourcesUsed.ToArray(); } }
         public virtual Type[] SupportedSourcesSettings { get { return null; } }
         public virtual bool ParametersForSettingsChanged { get { return false; } }
 

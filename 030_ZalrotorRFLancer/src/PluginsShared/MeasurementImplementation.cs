@@ -11,7 +11,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// </summary>
     public abstract partial class MeasurementImplementation : MeasurementBase
     {
-        private List<MeasurementFacade> m_facades = new List<MeasurementFacade>();
+        protected List<MeasurementFacade> m_facades = new List<MeasurementFacade>();
         private List<MeasurementFacade> m_pendingFacades = new List<MeasurementFacade>();
         private Dictionary<IAcquisitionSourceInternal, int> m_sourceUsers = new Dictionary<IAcquisitionSourceInternal, int>();
         private bool m_initialized;
@@ -70,6 +70,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 m_pendingFacades.Remove(facade);
                 m_facades.Remove(facade);
             }
+            OnFacadeRemoved();
         }
 
         public DataSourceInstance[] Request_DataSourcesUsed { get { return DataSourcesUsed; } }

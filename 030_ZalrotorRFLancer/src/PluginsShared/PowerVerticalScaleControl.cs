@@ -10,10 +10,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     public class PowerVerticalScaleControl : ScaleControl
     {
         private IBooleanParameter m_vertReset;
+        protected System.Windows.Forms.Button buttonResetScale = new System.Windows.Forms.Button();
 
         public PowerVerticalScaleControl()
         {
             labelVertOffset.Text = "Top";
+            buttonResetScale.Text = "Reset Scale";
+            buttonResetScale.Size = new System.Drawing.Size(100, 24);
+            buttonResetScale.Click += delegate { if (m_vertReset != null) m_vertReset.Value = true; };
+            Controls.Add(buttonResetScale);
         }
 
         public IBooleanParameter VerticalResetScaleParameter

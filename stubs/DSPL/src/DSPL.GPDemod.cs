@@ -276,6 +276,12 @@ public static unsafe partial class DSPL
         /// <summary>Reference pulse at t symbols, scaled so a constant symbol stream gives 1.</summary>
         double RefPulse(double t, double norm)
         {
+            if (RefFilter >= GPFilter.User1 && RefTaps != null && RefTaps.Length > 1 && RefTapRate > 0)
+            {
+                double x = t * RefTapRate / SymbolRate + (RefTaps.Length - 1) / 2.0;
+                int i = (int)Math.Floor(x);
+                return i < 0 || i >= RefTaps.Length - 1 ? 0 : (RefTaps[i] + (RefTaps[i + 1] - RefTaps[i]) * (x - i)).Real / norm;
+            }
             GPFilter f = RefFilter == GPFilter.None ? GPFilter.Rectangular : RefFilter;
             return Math.Abs(t) > Span(f) + 0.5 ? 0 : Pulse(f >= GPFilter.User1 ? GPFilter.RaisedCosine : f, FilterParameter, t) / norm;
         }
@@ -408,11 +414,12 @@ public static unsafe partial class DSPL
             Complex pm = pts.Aggregate(Complex.Zero, (s, p) => s + Complex.Pow(p, power));
             double norm = RmsNormalization ? Math.Sqrt(pts.Average(p => p.Magnitude * p.Magnitude)) : 1;
             double fErr = ManualFrequency ? FrequencyError : PowerLine(y, a0, a1, power, fs);
-            double phi = 0, tau = 0, best = double.MaxValue;
+            double phi = 0, tau = 0;
             int probe = Math.Min(n, 2000), grid = 32;
-            Func<double, double, double, Complex[]> symbols = (tt, f, ph) =>
+            // Symbols from tt on, carrier (f, ph) removed; offset QPSK takes Q half a symbol later.
+            Func<double, double, double, int, Complex[]> symbols = (tt, f, ph, count) =>
             {
-                Complex[] s = new Complex[probe == 0 ? n : probe];
+                Complex[] s = new Complex[count];
                 for (int k = 0; k < s.Length; k++)
                 {
                     double t = tt + k * sps;
@@ -436,7 +443,7 @@ public static unsafe partial class DSPL
                     for (int t = (int)t0; t < (int)(t0 + probe * sps); t++) s4 += Complex.Pow(y[t] * Complex.FromPolarCoordinates(1, -2 * Math.PI * fErr * (t - t0 - g * sps / grid) / fs), 4);
                     ph = Math.IEEERemainder(s4.Phase - pm.Phase, 2 * Math.PI) / 4;
                 }
-                Complex[] s = symbols(t0 + g * sps / grid, fErr, ph);
+                Complex[] s = symbols(t0 + g * sps / grid, fErr, ph, probe);
                 if (!offset)
                 {
                     ph = Math.IEEERemainder(s.Aggregate(Complex.Zero, (acc, v) => acc + Complex.Pow(v, power)).Phase - pm.Phase, 2 * Math.PI) / power;
@@ -456,14 +463,13 @@ public static unsafe partial class DSPL
             tau = (gb + (den > 0 ? 0.5 * (m0 - m2) / den : 0)) * sps / grid;
             phi = phases[gb];
             double tFirst = t0 + tau;
-            probe = 0;
             // Decision directed carrier: phase of each symbol against its decision, fitted by a line.
             Complex[] sy = null;
             int[] idx = new int[n];
             Complex gainC = 1;
             for (int it = 0; it < 3; it++)
             {
-                sy = symbols(tFirst, fErr, phi);
+                sy = symbols(tFirst, fErr, phi, n);
                 double g = sy.Average(v => v.Magnitude) / pts.Average(p => p.Magnitude);
                 double[] th = new double[n];
                 for (int k = 0; k < n; k++)
@@ -491,7 +497,7 @@ public static unsafe partial class DSPL
             {
                 for (int rot = 0; rot < sym && r->syncPos < 0; rot++)
                 {
-                    Complex[] s = symbols(tFirst, fErr, phi + 2 * Math.PI * rot / sym);
+                    Complex[] s = symbols(tFirst, fErr, phi + 2 * Math.PI * rot / sym, n);
                     double g = s.Average(v => v.Magnitude) / pts.Average(p => p.Magnitude);
                     short[] dec = Decode(s.Select(v => Nearest(pts, v / g)).ToArray(), map, pts.Length);
                     r->syncPos = Find(dec, SyncWord);
@@ -503,7 +509,7 @@ public static unsafe partial class DSPL
                 }
                 r->syncPos2 = offset ? r->syncPos : -1;
             }
-            sy = symbols(tFirst, fErr, phi);
+            sy = symbols(tFirst, fErr, phi, n);
             double g0 = sy.Average(v => v.Magnitude) / pts.Average(p => p.Magnitude);
             for (int k = 0; k < n; k++) idx[k] = Nearest(pts, sy[k] / g0);
             // r = alpha dI + beta dQ + c: gain, IQ imbalance, quadrature error and origin offset.
@@ -542,7 +548,7 @@ public static unsafe partial class DSPL
             r->frequencyError = (float)fErr;
             r->phaseOffset = (float)(Math.IEEERemainder(phi, 2 * Math.PI) * 180 / Math.PI);
             r->symbolAmplitude = (float)amp;
-            sy = symbols(tFirst, fErr, phi);
+            sy = symbols(tFirst, fErr, phi, n);
             // Errors at the symbols (offset QPSK: I and Q instants, counted in half symbols).
             double se = 0, sm = 0, sp = 0, sd = 0, cr = 0;
             Complex cc = 0;
@@ -569,7 +575,7 @@ public static unsafe partial class DSPL
             // Result points: measured and reference signal, errors, phase and frequency.
             int pps = Math.Max(1, PointsPerSymbol), np = n * pps;
             double rnorm = 0;
-            for (int k = -20; k <= 20; k++) rnorm += Pulse(RefFilter == GPFilter.None ? GPFilter.Rectangular : (RefFilter >= GPFilter.User1 ? GPFilter.RaisedCosine : RefFilter), FilterParameter, k);
+            for (int k = -20; k <= 20; k++) rnorm += RefPulse(k, 1);
             Complex[] iqOut = new Complex[np], refOut = new Complex[np];
             float[] evm = new float[np], mag = new float[np], phe = new float[np], pha = new float[np], frq = new float[np], mid = new float[n - 1];
             Func<double, Complex> corr = t => At(y, t) * Complex.FromPolarCoordinates(1, -(2 * Math.PI * fErr * (t - tFirst) / fs + phi));
