@@ -65,9 +65,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
 
             // Draw some subLines depending on the measurement type
             switch (prt) {
-                case PulseResultType.AvgOn:
+                case PulseResultType.AvgON:
                     DrawBestFitLines(g, ct, r, details, details2, false);
-                    double avgOn = m_results.SinglePulseResultsArray.GetResult(PulseResultType.AvgOn, pulseNum).Value;
+                    double avgOn = m_results.SinglePulseResultsArray.GetResult(PulseResultType.AvgON, pulseNum).Value;
                     DrawAvgONSubLines(g, ct, r, avgOn, details);
                     break;
 
@@ -97,56 +97,56 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
                     DrawFallSubLines(g, ct, r, details);
                     break;
 
-                case PulseResultType.RepetitionInterval:
-                case PulseResultType.Cycle:
+                case PulseResultType.RepInt:
+                case PulseResultType.RepRate:
                     DrawBestFitLines(g, ct, r, details, details2, true);
                     DrawRepIntSubLines(g, ct, r, details, details2);
                     break;
 
-                case PulseResultType.DutyPercent:
-                case PulseResultType.DutyFactor:
+                case PulseResultType.DutyPct:
+                case PulseResultType.DutyRatio:
                     DrawBestFitLines(g, ct, r, details, details2, true);
                     DrawDutyPctSubLines(g, ct, r, details, details2);
                     break;
 
-                case PulseResultType.PkPkRipple:
-                case PulseResultType.TopRipple:
+                case PulseResultType.Ripple:
+                case PulseResultType.RippleDB:
                     DrawBestFitLines(g, ct, r, details, details2, false);
                     DrawRippleSubLines(g, ct, r, details);
                     break;
 
                 case PulseResultType.Droop:
-                case PulseResultType.PkPkDroop:
+                case PulseResultType.DroopDB:
                     DrawBestFitLines(g, ct, r, details, details2, false);
                     DrawDroopSubLines(g, ct, r, details);
                     break;
 
                 case PulseResultType.Overshoot:
-                case PulseResultType.Undershoot:
+                case PulseResultType.OvershootDB:
                     DrawBestFitLines(g, ct, r, details, details2, false);
                     DrawOvershootSubLines(g, ct, r, details);
                     break;
 
-                case PulseResultType.PkPkPhase:
-                case PulseResultType.PkPkFreq:
+                case PulseResultType.PpPhase:
+                case PulseResultType.PpFreq:
                     DrawBestFitLines(g, ct, r, details, details2, false);
                     DrawPpPhaseFreqSubLines(g, ct, r, details);
                     break;
 
-                case PulseResultType.FreqDeviationPos:
-                case PulseResultType.FreqDeviationNeg:
+                case PulseResultType.PhaseDev:
+                case PulseResultType.FreqDev:
                     drawThresholdArrow = false;
                     DrawDeviationSubLines(g, ct, r, details, prt);
                     break;
 
-                case PulseResultType.FreqErrorNeg:
-                case PulseResultType.FreqErrorPos:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.PkFreqErr:
                     drawThresholdArrow = false;
                     DrawPeakErrorSubLines(g, ct, r, details, prt);
                     break;
 
-                case PulseResultType.RMSFreqError:
-                case PulseResultType.RMSPhaseError:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.RMSPhaseErr:
                     drawThresholdArrow = false;
                     DrawRMSErrorSubLines(g, ct, r, details, prt);
                     break;
@@ -154,10 +154,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
                 // The mainlobe level comes from the pulse details, while the sidelobe level is
                 // always taken from the ImpulseResponse result, even when the selection is
                 // ImpulseResponsePk.
-                case PulseResultType.ImpulseResponse:
-                case PulseResultType.ImpulseResponsePk:
+                case PulseResultType.IPRSidelobeAmplitude:
+                case PulseResultType.IPRSidelobeOffsetTime:
                     double mainlobe = details.YMainlobe;
-                    double sidelobe = m_results.SinglePulseResultsArray.GetResult(PulseResultType.ImpulseResponse, pulseNum).Value;
+                    double sidelobe = m_results.SinglePulseResultsArray.GetResult(PulseResultType.IPRSidelobeAmplitude, pulseNum).Value;
                     DrawImpulseResponseSubLines(g, ct, r, details, mainlobe, sidelobe);
                     drawThresholdArrow = false;
                     break;
@@ -185,7 +185,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
         /// </summary>
         public override RenderingPlaneType RenderingPlane
         {
-            get { return RenderingPlaneType.AboveAll; }
+            get { return RenderingPlaneType.Overlay; }
         }
 
         /// <summary>
@@ -318,12 +318,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
             double valOne = 0.0;
             double valTwo = 0.0;
             switch (resultType) {
-                case PulseResultType.FreqDeviationNeg:
+                case PulseResultType.FreqDev:
                     if(details.FreqDeviationValid == PulseValueStatus.Invalid) { return; }
                     valOne = details.PosFreqDeviation;
                     valTwo = details.NegFreqDeviation;
                     break;
-                case PulseResultType.FreqDeviationPos:
+                case PulseResultType.PhaseDev:
                     if(details.PhaseDeviationValid == PulseValueStatus.Invalid) { return; }
                     valOne = details.PosPhaseDeviation;
                     valTwo = details.NegPhaseDeviation;
@@ -340,7 +340,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
             double x = 0.0;
             double y = 0.0;
             switch (resultType) {
-                case PulseResultType.FreqErrorPos:
+                case PulseResultType.PkFreqErr:
                     if(details.FreqErrorValid == PulseValueStatus.Invalid) { return; }
                     // The arrow marks whichever signed peak has the larger magnitude; on a tie the
                     // negative peak is used. posError then decides whether the arrow points up
@@ -355,7 +355,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
                         y = details.NegFreqError;
                     }
                     break;
-                case PulseResultType.FreqErrorNeg:
+                case PulseResultType.PkPhaseErr:
                     if(details.PhaseErrorValid == PulseValueStatus.Invalid) { return; }
                     if(Math.Abs(details.PosPhaseError) > Math.Abs(details.NegPhaseError)) {
                         posError = true;
@@ -382,11 +382,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
             PulseResultType resultType) {
             double yValue = 0.0;
             switch (resultType) {
-                case PulseResultType.RMSFreqError:
+                case PulseResultType.RMSFreqErr:
                     if(details.FreqErrorValid == PulseValueStatus.Invalid) { return; }
                     yValue = details.RMSFreqError;
                     break;
-                case PulseResultType.RMSPhaseError:
+                case PulseResultType.RMSPhaseErr:
                     if(details.PhaseErrorValid == PulseValueStatus.Invalid) { return; }
                     yValue = details.RMSPhaseError;
                     break;
@@ -456,7 +456,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
             PulseDetails details, PulseDetails? details2, bool twoPulses) {
             // Best-fit edge lines are drawn only when the display unit is Volts. In other units
             // the returned early, so the four corners and their ellipses are not shown.
-            if(m_powerUnits != UnitsType.Volts) { return; }
+            if(m_powerUnits != UnitsType.V) { return; }
             if(details.LinesAndIntersectionsValid == PulseValueStatus.Invalid) { return; }
 
             // Extension length is 5% of the smaller plot dimension, truncated, so a 600x400 plot
@@ -697,7 +697,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis {
         /// timing lines so they follow the selected display unit.
         /// </summary>
         private double ZeroVoltsInPowerUnits() {
-            return AmplitudeConverter.convert(0.0, UnitsType.Volts, m_powerUnits);
+            return AmplitudeConverter.convert(0.0, UnitsType.V, m_powerUnits);
         }
 
         #endregion Helper Functions

@@ -5,17 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Application.PresentationLayer;
-using Zalrotor.RF.RSA.Shared.Application;
-using Zalrotor.RF.RSA.Shared.Application.Parameter;
-using Zalrotor.RF.RSA.HI.ParameterFeedbackWidgets.LabelWidgets;
-using Zalrotor.RF.RSA.HI.ParameterFeedbackWidgets.ControlWidgets;
-using Zalrotor.RF.RSA.HI.Dialogs;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Tip;
-using Zalrotor.RF.RSA.ApplicationFramework;
-using Zalrotor.RF.RSA.ApplicationFramework.View;
-using HIControlCentral=Zalrotor.RF.RSA.HI.ParameterFeedbackWidgets.HIControls.Control;
 using Zalrotor.RF.Lancer.PulseAnalysis;
 using Zalrotor.RF.Lancer;
 #endregion
@@ -90,33 +80,33 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			InitializeComponent();
 
             //Set the text to the corresponding enum text.
-            pcbEnableAverageOnPower.Text = AttributedEnum.ToString(PulseResultType.AVERAGEON);
-            pcbEnablePeakPower.Text = AttributedEnum.ToString(PulseResultType.PEAK);
-            pcbEnableAverageTransmittedPower.Text = AttributedEnum.ToString(PulseResultType.AVERAGE);
-            pcbEnablePulseWidth.Text = AttributedEnum.ToString(PulseResultType.PULSEWIDTH);
-            pcbEnableRiseTime.Text = AttributedEnum.ToString(PulseResultType.RISETIME);
-            pcbEnableFallTime.Text = AttributedEnum.ToString(PulseResultType.FALLTIME);
-            pcbEnableRepetitionInterval.Text = AttributedEnum.ToString(PulseResultType.REPETITIONINTERVAL);
-            pcbEnableRepetitionRate.Text = AttributedEnum.ToString(PulseResultType.REPETITIONRATE);
-            pcbEnableDutyFactorPercent.Text = AttributedEnum.ToString(PulseResultType.DUTYFACTORPERCENT);
-            pcbEnableDutyFactorRatio.Text = AttributedEnum.ToString(PulseResultType.DUTYFACTORRATIO);
-            pcbEnableRipple.Text = AttributedEnum.ToString(PulseResultType.RIPPLEPERCENT);
-            pcbEnableRippleDB.Text = AttributedEnum.ToString(PulseResultType.RIPPLEDB);
-            pcbEnableDroop.Text = AttributedEnum.ToString(PulseResultType.DROOPPERCENT);
-            pcbEnableDroopDB.Text = AttributedEnum.ToString(PulseResultType.DROOPDB);
-            pcbEnableOvershoot.Text = AttributedEnum.ToString(PulseResultType.OVERSHOOTPERCENT);
-            pcbEnableOvershootDB.Text = AttributedEnum.ToString(PulseResultType.OVERSHOOTDB);
-            pcbEnablePulseToPulseCarrierPhase.Text = AttributedEnum.ToString(PulseResultType.PULSETOPULSECARRIERPHASE);
-            pcbEnablePulseToPulseCarrierFreq.Text = AttributedEnum.ToString(PulseResultType.PULSETOPULSECARRIERFREQ);
-            pcbEnableRMSFreqErr.Text = AttributedEnum.ToString(PulseResultType.RMSFREQERR);
-            pcbEnablePkFreqErr.Text = AttributedEnum.ToString(PulseResultType.PKFREQERR);
-            pcbEnableRMSPhaseErr.Text = AttributedEnum.ToString(PulseResultType.RMSPHASEERR);
-            pcbEnablePkPhaseErr.Text = AttributedEnum.ToString(PulseResultType.PKPHASEERR);
-            pcbEnableFreqDev.Text = AttributedEnum.ToString(PulseResultType.FREQDEV);
-            pcbEnablePhaseDev.Text = AttributedEnum.ToString(PulseResultType.PHASEDEV);
-            pcbEnableIPRSidelobeAmplitude.Text = AttributedEnum.ToString(PulseResultType.IPRSIDELOBEAMPLITUDE);
-            pcbEnableIPRSidelobeOffsetTime.Text = AttributedEnum.ToString(PulseResultType.IPRSIDELOBEOFFSETTIME);
-            pcbEnableTime.Text = AttributedEnum.ToString(PulseResultType.TIMESTAMP);
+            pcbEnableAverageOnPower.Text = AttributedEnum.ToString(PulseResultType.AvgON);
+            pcbEnablePeakPower.Text = AttributedEnum.ToString(PulseResultType.PkPower);
+            pcbEnableAverageTransmittedPower.Text = AttributedEnum.ToString(PulseResultType.AvgTx);
+            pcbEnablePulseWidth.Text = AttributedEnum.ToString(PulseResultType.Width);
+            pcbEnableRiseTime.Text = AttributedEnum.ToString(PulseResultType.Rise);
+            pcbEnableFallTime.Text = AttributedEnum.ToString(PulseResultType.Fall);
+            pcbEnableRepetitionInterval.Text = AttributedEnum.ToString(PulseResultType.RepInt);
+            pcbEnableRepetitionRate.Text = AttributedEnum.ToString(PulseResultType.RepRate);
+            pcbEnableDutyFactorPercent.Text = AttributedEnum.ToString(PulseResultType.DutyPct);
+            pcbEnableDutyFactorRatio.Text = AttributedEnum.ToString(PulseResultType.DutyRatio);
+            pcbEnableRipple.Text = AttributedEnum.ToString(PulseResultType.Ripple);
+            pcbEnableRippleDB.Text = AttributedEnum.ToString(PulseResultType.RippleDB);
+            pcbEnableDroop.Text = AttributedEnum.ToString(PulseResultType.Droop);
+            pcbEnableDroopDB.Text = AttributedEnum.ToString(PulseResultType.DroopDB);
+            pcbEnableOvershoot.Text = AttributedEnum.ToString(PulseResultType.Overshoot);
+            pcbEnableOvershootDB.Text = AttributedEnum.ToString(PulseResultType.OvershootDB);
+            pcbEnablePulseToPulseCarrierPhase.Text = AttributedEnum.ToString(PulseResultType.PpPhase);
+            pcbEnablePulseToPulseCarrierFreq.Text = AttributedEnum.ToString(PulseResultType.PpFreq);
+            pcbEnableRMSFreqErr.Text = AttributedEnum.ToString(PulseResultType.RMSFreqErr);
+            pcbEnablePkFreqErr.Text = AttributedEnum.ToString(PulseResultType.PkFreqErr);
+            pcbEnableRMSPhaseErr.Text = AttributedEnum.ToString(PulseResultType.RMSPhaseErr);
+            pcbEnablePkPhaseErr.Text = AttributedEnum.ToString(PulseResultType.PkPhaseErr);
+            pcbEnableFreqDev.Text = AttributedEnum.ToString(PulseResultType.FreqDev);
+            pcbEnablePhaseDev.Text = AttributedEnum.ToString(PulseResultType.PhaseDev);
+            pcbEnableIPRSidelobeAmplitude.Text = AttributedEnum.ToString(PulseResultType.IPRSidelobeAmplitude);
+            pcbEnableIPRSidelobeOffsetTime.Text = AttributedEnum.ToString(PulseResultType.IPRSidelobeOffsetTime);
+            pcbEnableTime.Text = AttributedEnum.ToString(PulseResultType.Time);
         }
 
 		/// <summary>
@@ -155,33 +145,33 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // from the constructor. resultsTableParams must not be null, since it is dereferenced
             // once per box. Adding a measurement needs a field, a designer entry, a label line, a
             // binding line here and a line in SetAllMeasurements.
-            pcbEnableAverageOnPower.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.AVERAGEON);
-            pcbEnablePeakPower.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PEAK);
-            pcbEnableAverageTransmittedPower.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.AVERAGE);
-            pcbEnablePulseWidth.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PULSEWIDTH);
-            pcbEnableRiseTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RISETIME);
-            pcbEnableFallTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.FALLTIME);
-            pcbEnableRepetitionInterval.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.REPETITIONINTERVAL);
-            pcbEnableRepetitionRate.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.REPETITIONRATE);
-            pcbEnableDutyFactorPercent.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DUTYFACTORPERCENT);
-            pcbEnableDutyFactorRatio.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DUTYFACTORRATIO);
-            pcbEnableRipple.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RIPPLEPERCENT);
-            pcbEnableRippleDB.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RIPPLEDB);
-            pcbEnableDroop.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DROOPPERCENT);
-            pcbEnableDroopDB.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DROOPDB);
-            pcbEnableOvershoot.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.OVERSHOOTPERCENT);
-            pcbEnableOvershootDB.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.OVERSHOOTDB);
-            pcbEnablePulseToPulseCarrierPhase.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PULSETOPULSECARRIERPHASE);
-            pcbEnablePulseToPulseCarrierFreq.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PULSETOPULSECARRIERFREQ);
-            pcbEnableRMSFreqErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RMSFREQERR);
-            pcbEnablePkFreqErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PKFREQERR);
-            pcbEnableRMSPhaseErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RMSPHASEERR);
-            pcbEnablePkPhaseErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PKPHASEERR);
-            pcbEnableFreqDev.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.FREQDEV);
-            pcbEnablePhaseDev.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PHASEDEV);
-            pcbEnableIPRSidelobeAmplitude.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.IPRSIDELOBEAMPLITUDE);
-            pcbEnableIPRSidelobeOffsetTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.IPRSIDELOBEOFFSETTIME);
-            pcbEnableTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.TIMESTAMP);
+            pcbEnableAverageOnPower.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.AvgON);
+            pcbEnablePeakPower.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PkPower);
+            pcbEnableAverageTransmittedPower.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.AvgTx);
+            pcbEnablePulseWidth.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Width);
+            pcbEnableRiseTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Rise);
+            pcbEnableFallTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Fall);
+            pcbEnableRepetitionInterval.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RepInt);
+            pcbEnableRepetitionRate.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RepRate);
+            pcbEnableDutyFactorPercent.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DutyPct);
+            pcbEnableDutyFactorRatio.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DutyRatio);
+            pcbEnableRipple.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Ripple);
+            pcbEnableRippleDB.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RippleDB);
+            pcbEnableDroop.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Droop);
+            pcbEnableDroopDB.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.DroopDB);
+            pcbEnableOvershoot.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Overshoot);
+            pcbEnableOvershootDB.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.OvershootDB);
+            pcbEnablePulseToPulseCarrierPhase.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PpPhase);
+            pcbEnablePulseToPulseCarrierFreq.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PpFreq);
+            pcbEnableRMSFreqErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RMSFreqErr);
+            pcbEnablePkFreqErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PkFreqErr);
+            pcbEnableRMSPhaseErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.RMSPhaseErr);
+            pcbEnablePkPhaseErr.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PkPhaseErr);
+            pcbEnableFreqDev.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.FreqDev);
+            pcbEnablePhaseDev.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.PhaseDev);
+            pcbEnableIPRSidelobeAmplitude.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.IPRSidelobeAmplitude);
+            pcbEnableIPRSidelobeOffsetTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.IPRSidelobeOffsetTime);
+            pcbEnableTime.Parameter = resultsTableParams.GetEnableParameter(PulseResultType.Time);
 		}
 
 		#endregion //Public Methods

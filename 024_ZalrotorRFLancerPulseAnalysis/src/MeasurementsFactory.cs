@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.Measurements.Configuration;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
@@ -33,7 +32,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
         }
 
-        protected override Server.Cell CreateCells(IAnalysis analysis)
+        protected override Cell CreateCells(IAnalysis analysis)
         {
             // Every analysis gets its own PulseCells named "Pulse", built on the system state
             // database; CreateMeasImpl later reads it back through GetAnalysisState as the shared

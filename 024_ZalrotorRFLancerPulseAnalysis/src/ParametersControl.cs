@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Zalrotor.RF.Lancer.PluginsShared.Common;
 
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
@@ -82,7 +81,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             IEnumParameter<PulseMeasurementFilter> en = sender as IEnumParameter<PulseMeasurementFilter>;
             // The user filter edits its own bandwidth parameter; every other filter shows and
             // edits the general measurement bandwidth.
-            if (en.Value == PulseMeasurementFilter.User)
+            if (en.Value == PulseMeasurementFilter.Gaussian)
             {
                 necMeasurementFilterBW.Parameter = m_pulseParams.MeasurementFilterBW;
             }
@@ -95,7 +94,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private void MeasurementBWAutoChanged(object sender, EventArgs e)
         {
             // The box is enabled only while the bandwidth it currently shows is not on Auto.
-            if (m_pulseParams.MeasurementFilter.Value == PulseMeasurementFilter.User)
+            if (m_pulseParams.MeasurementFilter.Value == PulseMeasurementFilter.Gaussian)
             {
                 necMeasurementFilterBW.Enabled = !m_pulseParams.MeasurementFilterBW.Auto;
             }

@@ -25,7 +25,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 	/// top-of-graph are range-checked here.
 	/// </summary>
 	public PulseDbVerticalCells(InstrumentStateDatabase db, string name, decimal minScale, decimal maxScale, decimal minTopOfGraph, decimal maxTopOfGraph, decimal defaultTopOfGraph, decimal defaultScale, UnitsType units, int numDigits) 
-	  : base(db, name, decimal.MinValue, decimal.MaxValue, minScale, maxScale, minTopOfGraph, maxTopOfGraph, decimal.MinValue, decimal.MaxValue, units, OffsetMode.None, numDigits) 
+	  : base(db, name, decimal.MinValue, decimal.MaxValue, minScale, maxScale, minTopOfGraph, maxTopOfGraph, decimal.MinValue, decimal.MaxValue, units, OffsetMode.Undefined, numDigits) 
 	{
 		this.m_defaultTopOfGraph = defaultTopOfGraph;
 		this.m_defaultScale = defaultScale;
@@ -85,13 +85,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
       decimal minimum = (decimal)(this.ScaleCell.Minimum / 10.0);
       decimal maximum = (decimal)(this.ScaleCell.Maximum / 10.0);
       numericCell.InitRange(minimum, maximum);
-      dBperDiv.SetIncrementPolicy(IncrementPolicySet.Knob, IncrPolicy.Fixed);
-      dBperDiv.SetIncrementPolicy(IncrementPolicySet.Arrows, IncrPolicy.Proportional);
+      dBperDiv.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+      dBperDiv.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
       // Arrow keys step by 10% of the current value, while the knob uses fixed steps.
-      dBperDiv.SetIncrementProportion(IncrementPolicySet.Arrows, 0.1);
-      dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div", UnitsType.Decibels, MetricPrefix.Unity, RoundMode.Normal, 3));
+      dBperDiv.SetIncrementProportion(IncrementPolicySet.Coarse, 0.1);
+      dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3));
       dBperDiv.UpdateFunction = new Cell.CellUpdateFunction(this.UpdateDbPerDiv);
-      dBperDiv.ConstraintPriority = NotifyPriority.NormalPriority;
+      dBperDiv.ConstraintPriority = NotifyPriority.StatePriority;
       this.m_dBperDiv = dBperDiv;
       this.AddChild(this.m_dBperDiv);
       // Replaces the base update for the scale cell, so scale now follows dB/div.
@@ -109,7 +109,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
     private void UpdateResetScale(Cell _cell)
     {
-      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.m_resetScale, ChangeReason.Changed))
+      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.m_resetScale, ChangeReason.ValueChanged))
         return;
       this.DoResetScale();
     }
@@ -124,14 +124,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
     private void UpdateScale(Cell _cell)
     {
-      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.m_dBperDiv, ChangeReason.Changed))
+      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.m_dBperDiv, ChangeReason.ValueChanged))
         return;
       this.ScaleCell.ValueDecimal = this.m_dBperDiv.ValueDecimal * 10.0M;
     }
 
     private void UpdateDbPerDiv(Cell _cell)
     {
-      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.ScaleCell, ChangeReason.Changed))
+      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.ScaleCell, ChangeReason.ValueChanged))
         return;
       this.m_dBperDiv.ValueDecimal = this.ScaleCell.ValueDecimal / 10.0M;
     }

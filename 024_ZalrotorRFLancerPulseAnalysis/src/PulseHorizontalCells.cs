@@ -190,9 +190,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             this.AddChild(m_scaleCells);
 
             m_scaleCells.OffsetCell.SetDisplayAttributes(
-                new DisplayAttributes(String.Empty, "Offset", m_units, MetricPrefix.Unity, RoundMode.Round, 3));
+                new DisplayAttributes(String.Empty, "Offset", m_units, MetricPrefix.None, RoundMode.Significant, 3));
             m_scaleCells.ScaleCell.SetDisplayAttributes(
-                new DisplayAttributes(String.Empty, "Scale", m_units, MetricPrefix.Unity, RoundMode.Round, 3));
+                new DisplayAttributes(String.Empty, "Scale", m_units, MetricPrefix.None, RoundMode.Significant, 3));
         }
 
         public override void CreateDependencies()

@@ -77,41 +77,41 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			m_refLevelCell = new NumericCell(ISDB, "refLevel", m_defaultRefLevel, m_defaultRefLevel);
 			// Reference level is a percentage limited to 50 through 100.
 			m_refLevelCell.InitRange(50M, 100M);
-			m_refLevelCell.SetIncrementPolicy(IncrementPolicySet.MoreResolution, IncrPolicy.NearestValue);
-			m_refLevelCell.SetIncrementPolicy(IncrementPolicySet.LessResolution, IncrPolicy.NearestValue);
+			m_refLevelCell.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
+			m_refLevelCell.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
 			// A coarse step moves by a tenth of the value, rounded to the nearest value; from 80
 			// that is a step of about 8.
-			m_refLevelCell.SetIncrementProportion(IncrementPolicySet.LessResolution, 0.1);
+			m_refLevelCell.SetIncrementProportion(IncrementPolicySet.Coarse, 0.1);
 			m_refLevelCell.SetDisplayAttributes(new DisplayAttributes("Ref level", parent + "Ref level percent", UnitsType.Percent));
 			AddChild(m_refLevelCell);
 
 			m_startOffsetCell = new NumericCell(ISDB, "startOffset", m_defaultStartOffset, m_defaultStartOffset);
 			// Start offset is in seconds and may be negative, limited to plus or minus 0.1 s.
 			m_startOffsetCell.InitRange(-0.1M, 0.1M);
-			m_startOffsetCell.SetIncrementPolicy(IncrementPolicySet.MoreResolution, IncrPolicy.UseIncrement);
-			m_startOffsetCell.SetIncrementPolicy(IncrementPolicySet.LessResolution, IncrPolicy.Normal);
+			m_startOffsetCell.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+			m_startOffsetCell.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
 			// A coarse step is a fixed 1 ns.
-			m_startOffsetCell.SetIncrementSize(IncrementPolicySet.LessResolution, 1e-9);
-			m_startOffsetCell.SetDisplayAttributes(new DisplayAttributes("Start offset", parent + "Start offset", UnitsType.Second));
+			m_startOffsetCell.SetIncrementSize(IncrementPolicySet.Coarse, 1e-9);
+			m_startOffsetCell.SetDisplayAttributes(new DisplayAttributes("Start offset", parent + "Start offset", UnitsType.s));
 			AddChild(m_startOffsetCell);
 
 			m_absoluteLengthCell = new NumericCell(ISDB, "absoluteLength", m_defaultAbsoluteLength, m_defaultAbsoluteLength);
 			// Absolute length runs from 1 ns to 100 s; the lower bound keeps the length above
 			// zero.
 			m_absoluteLengthCell.InitRange(1e-9M, 100M);
-			m_absoluteLengthCell.SetIncrementPolicy(IncrementPolicySet.MoreResolution, IncrPolicy.UseIncrement);
-			m_absoluteLengthCell.SetIncrementPolicy(IncrementPolicySet.LessResolution, IncrPolicy.NearestValue);
+			m_absoluteLengthCell.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+			m_absoluteLengthCell.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
 			// A coarse step is 1 percent of the current value, e.g. 10 ns from 1 us.
-			m_absoluteLengthCell.SetIncrementProportion(IncrementPolicySet.LessResolution, 0.01);
-			m_absoluteLengthCell.SetDisplayAttributes(new DisplayAttributes("Absolute length", parent + "Absolute length", UnitsType.Second));
+			m_absoluteLengthCell.SetIncrementProportion(IncrementPolicySet.Coarse, 0.01);
+			m_absoluteLengthCell.SetDisplayAttributes(new DisplayAttributes("Absolute length", parent + "Absolute length", UnitsType.s));
 			AddChild(m_absoluteLengthCell);
 
 			m_relativeLengthCell = new NumericCell(ISDB, "relativeLength", m_defaultRelativeLength, m_defaultRelativeLength);
 			// Relative length is a percentage limited to 10 through 100.
 			m_relativeLengthCell.InitRange(10M, 100M);
-			m_relativeLengthCell.SetIncrementPolicy(IncrementPolicySet.MoreResolution, IncrPolicy.UseIncrement);
-			m_relativeLengthCell.SetIncrementPolicy(IncrementPolicySet.LessResolution, IncrPolicy.NearestValue);
-			m_relativeLengthCell.SetIncrementProportion(IncrementPolicySet.LessResolution, 0.01);
+			m_relativeLengthCell.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+			m_relativeLengthCell.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+			m_relativeLengthCell.SetIncrementProportion(IncrementPolicySet.Coarse, 0.01);
 			m_relativeLengthCell.SetDisplayAttributes(new DisplayAttributes("Relative length", parent + "Relative length", UnitsType.Percent));
 			AddChild(m_relativeLengthCell);
 		}

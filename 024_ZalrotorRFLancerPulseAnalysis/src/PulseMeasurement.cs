@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Zalrotor.RF.RSAServer;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSAPlugins;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.Interop.HIUtilities;
-using Zalrotor.RF.Lancer.PulseWrapper;
 
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
-    public class PulseMeasurement : MeasurementImplementation
+    public partial class PulseMeasurement : MeasurementImplementation
     {
         private PulseParameterCells m_parameters;
         private PulseResultCells m_results;
@@ -60,7 +56,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         private class MeasTimeInfo
         {
-            public PulseMeasurementTimeMethodType MeasTimeMethodType = PulseMeasurementTimeMethodType.First;
+            public PulseMeasurementTimeMethodType MeasTimeMethodType = PulseMeasurementTimeMethodType.Absolute;
             public decimal RefLevel = 0.0m;
             public decimal StartOffset = 0.0m;
             public decimal AbsoluteLength = 0.0m;
@@ -126,7 +122,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private float m_riseFallHigh = 0.0f;
         private float m_riseFallLow = 0.0f;
         private float m_phaseMeasurementLocation = 0;
-        private PulseReferenceMode m_pointLocationMethod = PulseReferenceMode.TopPower;
+        private PulseReferenceMode m_pointLocationMethod = PulseReferenceMode.AVERAGE;
         private bool m_enableMaxNumberOfPulses = false;
         private int m_maxNumberOfPulses = 0;
         private bool m_markedGap = false;
@@ -135,7 +131,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private bool m_chirpSlopeAuto = false;
         private bool m_enableIPRAmpCorrection = false;
         private float m_iprKeepOutTime = 0.0f;
-        private PulseMeasurementTimeType m_measTimeType = PulseMeasurementTimeType.FreqDomain;
+        private PulseMeasurementTimeType m_measTimeType = PulseMeasurementTimeType.FreqDomainLinearity;
         private Dictionary<PulseMeasurementTimeType, MeasTimeInfo> m_measTimeInfo = new Dictionary<PulseMeasurementTimeType, MeasTimeInfo>();
         private int m_currentRecordsetId = -1;
         #endregion
@@ -146,7 +142,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // All four timing types must be present, because Setup, SetupDSPL and
             // AnalysisParameterChanged use the indexer without checking.
-            m_measTimeInfo.Add(PulseMeasurementTimeType.FreqDomain, new MeasTimeInfo());
+            m_measTimeInfo.Add(PulseMeasurementTimeType.FreqDomainLinearity, new MeasTimeInfo());
             m_measTimeInfo.Add(PulseMeasurementTimeType.Ripple, new MeasTimeInfo());
             m_measTimeInfo.Add(PulseMeasurementTimeType.Overshoot, new MeasTimeInfo());
             m_measTimeInfo.Add(PulseMeasurementTimeType.ImpulseResponse, new MeasTimeInfo());
@@ -355,43 +351,43 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                 // Both the min and max bandwidth filters use a Gaussian filter; only Specified
                 // uses root raised cosine.
-                measurementFilterType = PulseFilterType.Gauss;
+                measurementFilterType = PulseFilterType.PULSE_FILTER_NONE;
                 switch (measurementFilter)
                 {
-                    case PulseMeasurementFilter.MinBW:
-                    case PulseMeasurementFilter.MaxBW:
-                        measurementFilterType = PulseFilterType.Gauss;
+                    case PulseMeasurementFilter.NoFilter:
+                    case PulseMeasurementFilter.NoFilterMaxBW:
+                        measurementFilterType = PulseFilterType.PULSE_FILTER_NONE;
                         break;
-                    case PulseMeasurementFilter.Specified:
-                        measurementFilterType = PulseFilterType.RootRaisedCosine;
+                    case PulseMeasurementFilter.Gaussian:
+                        measurementFilterType = PulseFilterType.PULSE_GAUSSIAN;
                         break;
                 }
 
-                carrierType = PulseCarrierType.NoChange;
+                carrierType = PulseCarrierType.CW;
                 switch (m_pulseParameters.SignalType.Value)
                 {
-                    case PulseSignalType.Amplitude:
-                        carrierType = PulseCarrierType.Amplitude;
+                    case PulseSignalType.CWChangingPhase:
+                        carrierType = PulseCarrierType.CW_UNKNOWN_PHASE;
                         break;
-                    case PulseSignalType.Cw:
-                        carrierType = PulseCarrierType.NoChange;
+                    case PulseSignalType.CWConstantPhase:
+                        carrierType = PulseCarrierType.CW;
                         break;
-                    case PulseSignalType.Chirp:
-                        carrierType = PulseCarrierType.Chirp;
+                    case PulseSignalType.LinearChirp:
+                        carrierType = PulseCarrierType.LINEAR_FM;
                         break;
-                    case PulseSignalType.EasyOok:
-                        carrierType = PulseCarrierType.EasyOOK;
+                    case PulseSignalType.Other:
+                        carrierType = PulseCarrierType.OTHER;
                         break;
                 }
 
-                intensityMode = PulseIntensityMode.Power;
+                intensityMode = PulseIntensityMode.SQUARE;
                 switch (m_pulseParameters.FiftyPercentLevel.Value)
                 {
-                    case PulseFiftyPercentLevel.Amplitude:
-                        intensityMode = PulseIntensityMode.Amplitude;
+                    case PulseFiftyPercentLevel.Voltage:
+                        intensityMode = PulseIntensityMode.LINEAR;
                         break;
                     case PulseFiftyPercentLevel.Power:
-                        intensityMode = PulseIntensityMode.Power;
+                        intensityMode = PulseIntensityMode.SQUARE;
                         break;
                 }
 
@@ -400,11 +396,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 riseFallLow = 0.0f;
                 switch (m_pulseParameters.RiseFall.Value)
                 {
-                    case PulseRiseFall.Ninety_Ten:
+                    case PulseRiseFall.TenNinety:
                         riseFallHigh = .9f;
                         riseFallLow = .1f;
                         break;
-                    case PulseRiseFall.Eighty_Twenty:
+                    case PulseRiseFall.TwentyEighty:
                         riseFallHigh = .8f;
                         riseFallLow = .2f;
                         break;
@@ -412,14 +408,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                 // The mapping is crossed over: Max selects the bottom power reference and Min
                 // selects the top.
-                pointLocationMethod = PulseReferenceMode.BottomPower;
+                pointLocationMethod = PulseReferenceMode.INDIVIDUAL;
                 switch (m_pulseParameters.PointLocationMethod.Value)
                 {
-                    case PulsePointLocationMethod.Max:
-                        pointLocationMethod = PulseReferenceMode.BottomPower;
+                    case PulsePointLocationMethod.Independent:
+                        pointLocationMethod = PulseReferenceMode.INDIVIDUAL;
                         break;
-                    case PulsePointLocationMethod.Min:
-                        pointLocationMethod = PulseReferenceMode.TopPower;
+                    case PulsePointLocationMethod.PulseAverageAmplitude:
+                        pointLocationMethod = PulseReferenceMode.AVERAGE;
                         break;
                 }
 
@@ -464,7 +460,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 m_iprKeepOutTime = iprKeepOutTime;
 
                 m_measTimeType = measTimeType;
-                m_measTimeInfo[PulseMeasurementTimeType.FreqDomain].CopyFrom(freqDomainMeasTimeInfo);
+                m_measTimeInfo[PulseMeasurementTimeType.FreqDomainLinearity].CopyFrom(freqDomainMeasTimeInfo);
                 m_measTimeInfo[PulseMeasurementTimeType.Ripple].CopyFrom(rippleMeasTimeInfo);
                 m_measTimeInfo[PulseMeasurementTimeType.Overshoot].CopyFrom(overshootMeasTimeInfo);
                 m_measTimeInfo[PulseMeasurementTimeType.ImpulseResponse].CopyFrom(impulseResponseMeasTimeInfo);
@@ -544,14 +540,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 bool recordSet,
                 out bool lastInRecordSet)
         {
-            ProcessDataResult result = ProcessDataResult.Ignored;
+            ProcessDataResult result = ProcessDataResult.NoResults;
             lastInRecordSet = true;
 
             // The bandwidth passed to the recordset fetch is the inverse of the one passed to the
             // bandwidth check further down. MinBW requests 0 here but checks against the requested
             // span there, and every other filter mode does the opposite. Keep the two expressions
             // in step when changing either.
-            double measurementBw = m_measurementFilter == PulseMeasurementFilter.MinBW ? 0.0 : m_requestedSpan;
+            double measurementBw = m_measurementFilter == PulseMeasurementFilter.NoFilter ? 0.0 : m_requestedSpan;
 
             bool newAcquisition, discontinuity;
             IIQData iqData = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, measurementBw, out newAcquisition, out discontinuity);
@@ -570,7 +566,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // Only in MinBW mode is the acquisition bandwidth checked against the requested span.
             // A value of 0 can never exceed the acquisition bandwidth, so the restricted-bandwidth
             // status is cleared in every other mode.
-            double measurementFilterBw = m_measurementFilter == PulseMeasurementFilter.MinBW ? m_requestedSpan : 0.0;
+            double measurementFilterBw = m_measurementFilter == PulseMeasurementFilter.NoFilter ? m_requestedSpan : 0.0;
             AddBwRestrictedStatusMessage(inputSettings.AcquisitionBandwidth, measurementFilterBw);
             int numSamples = (int)inputSettings.AcquisitionSamples;
             double samplingFrequency = inputSettings.SamplingFrequency;
@@ -590,10 +586,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             bool nyquistWarning = false;
             // The warning is checked only for a chirp with a manual frequency offset. It uses the
             // previous results for the selected pulse.
-            if (!m_frequencyOffsetAuto && m_carrierType == PulseCarrierType.Chirp && m_results != null)
+            if (!m_frequencyOffsetAuto && m_carrierType == PulseCarrierType.LINEAR_FM && m_results != null)
             {
                 PulseDetails? pd = m_results.SinglePulseResultsArray.GetDetails(m_zeroBasedPulseNumber);
-                bool slopeValid = m_results.TrainResults.EstimatedChirpSlope.Status == ResultStatus.OK ? true : false;
+                bool slopeValid = m_results.TrainResults.EstimatedChirpSlope.Status == ResultStatus.ValidComplete ? true : false;
 
                 if (slopeValid && pd != null)
                 {
@@ -614,7 +610,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 m_skipFastFrame = true;
             }
 
-            DSPLErrorCode dsplResult = DSPLErrorCode.NoError;
+            DSPLErrorCode dsplResult = DSPLErrorCode.DSPLSuccess;
             SetupDSPL(m_samplingFrequency);
 
             int acqStart;
@@ -658,7 +654,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     {
                         // A skipped record still reports Done when the analysis has already
                         // finished, so the caller does not keep waiting on it.
-                        return (m_analysisComplete) ? ProcessDataResult.Done : ProcessDataResult.Ignored;
+                        return (m_analysisComplete) ? ProcessDataResult.FullResultsComplete : ProcessDataResult.NoResults;
                     }
 
                     // The record offset must be known before any gulp, because every DSP call and
@@ -700,7 +696,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         if (this.Aborting)
                         {
                             m_analysisComplete = true;
-                            return ProcessDataResult.Ignored;
+                            return ProcessDataResult.NoResults;
                         }
                         earlyLimitTermination = ReachedNumberSampleLimit();
 
@@ -731,7 +727,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         if (m_iq.Count != currentAcqLength)
                         {
                             m_analysisComplete = true;
-                            return ProcessDataResult.Ignored;
+                            return ProcessDataResult.NoResults;
                         }
 
                         m_dsplPulse.SetAnalysisWindow(analysisWindowStart, analysisWindowLength);
@@ -749,16 +745,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                         // When the DSP reports no pulses, the method returns at once. The status
                         // conditions below are then not updated for this record.
-                        if (dsplResult == DSPLErrorCode.NoPulses)
+                        if (dsplResult == DSPLErrorCode.ErrorPulseAmbiguousPulseTrain)
                         {
                             m_analysisComplete = true;
-                            return ProcessDataResult.Ignored;
+                            return ProcessDataResult.NoResults;
                         }
 
                         // All was OK, so we look for next fragment and since there are
                         // Results, we need to deal with them, or if there is a Complete 
                         // Pulse, move to next step
-                        if (dsplResult == DSPLErrorCode.NoError)
+                        if (dsplResult == DSPLErrorCode.DSPLSuccess)
                         {
                             resultFragmentComplete = true;
                             // The DSP is given the end of this record's data in the analysis time
@@ -768,12 +764,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             switch (nextGulp)
                             {
                                 // No more to do, we FinishAnalysis and quit
-                                case Pls_Demodulation.NextFragmentStatus.NoMoreGulps:
+                                case Pls_Demodulation.NextFragmentStatus.MaxPulsesReached:
                                     m_analysisComplete = true;
                                     noPulses = true;
                                     break;
                                 // no probem - learn new start (lastIndex)
-                                case Pls_Demodulation.NextFragmentStatus.GulpOk:
+                                case Pls_Demodulation.NextFragmentStatus.Continue:
                                     // A negative next start from the DSP means there is nothing
                                     // left to fetch, so it is treated like the end of the gulps.
                                     if (nextGulpStart < 0)
@@ -784,8 +780,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                     break;
 
                                 // noPulses means no new threshold for Burst exist, end of analysis
-                                case Pls_Demodulation.NextFragmentStatus.NoPulsesDetected:
-                                case Pls_Demodulation.NextFragmentStatus.NoMoreGulpsandResultFragmentComplete:
+                                case Pls_Demodulation.NextFragmentStatus.Error:
+                                case Pls_Demodulation.NextFragmentStatus.InsufficientData:
                                     noPulses = true;
                                     break;
                             }
@@ -848,7 +844,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     dsplFail = true;
                     dsplWarning = ex.Message;
                     m_analysisComplete = true;
-                    result = ProcessDataResult.Ignored;
+                    result = ProcessDataResult.NoResults;
                 }
                 catch (OutOfMemoryException ex)
                 {
@@ -856,7 +852,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // so OutOfMemory reads true afterwards.
                     m_notEnoughMemory = true;
                     m_analysisComplete = true;
-                    result = ProcessDataResult.Ignored;
+                    result = ProcessDataResult.NoResults;
                     ReleaseResultsMemory();
                     throw ex;
                 }
@@ -871,7 +867,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // A DSP failure or lack of memory leaves the result as Ignored. Otherwise the
                 // result reports whether the analysis has finished.
                 if (!dsplFail && !m_notEnoughMemory)
-                    result = m_analysisComplete ? ProcessDataResult.Done : ProcessDataResult.NotDone;
+                    result = m_analysisComplete ? ProcessDataResult.FullResultsComplete : ProcessDataResult.PartialResultsComplete;
             }
 
             return result;
@@ -901,7 +897,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // Any DSP exception during finishing is absorbed here. Only a BufferDistorted
                     // error code is reported back as early termination; every other code leaves it
                     // false.
-                    earlyTermination = (ex.ErrorCode == (int)DSPLErrorCode.BufferDistorted ? true : false);
+                    earlyTermination = (ex.ErrorCode == (int)DSPLErrorCode.DSPLEarlyTermination ? true : false);
                 }
 
                 // This latch makes the DSP finish and the reference update run at most once per
@@ -919,7 +915,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             if (processResults)
             {
                 // Fragment 0 inserts fresh results; every later fragment overwrites existing ones.
-                PulseProcessResultsType processModel = (fragmentNumber == 0) ? PulseProcessResultsType.InsertFirst : PulseProcessResultsType.Overwrite;
+                PulseProcessResultsType processModel = (fragmentNumber == 0) ? PulseProcessResultsType.ClearAndAppend : PulseProcessResultsType.AppendOnly;
                 ProcessFragmentResults(processModel, fragmentNumber, iqData.RecordSetID, fragmentStartIndex, fragmentStartIndex + fragmentLength - 1, windowStart, windowStart + windowLength - 1,
                      firstFragmentOfRecord, referenceSamples, ref earlyTermination);
             }
@@ -953,7 +949,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         m_pulseParameters.PulseNumber.MaximumDecimal = m_pulseParameters.PulseNumber.MinimumDecimal;
                         if (m_parameters.ManualFrequencyOffset.Auto)
                         {
-                            m_parameters.ManualFrequencyOffset.InternalSetValue(0);
+                            m_parameters.ManualFrequencyOffset.InternalSetValue(0d);
                         }
 
                         return;
@@ -1029,11 +1025,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                 m_analysisComplete);
                             this.m_results.SinglePulseResultsArray.SetScalars(iSetPulse, scalars, this.TimeSpan, m_analysisComplete);
 
-                            GetPhaseFreqVector(PulseVectors.Phase, iSetPulse);
-                            GetPhaseFreqVector(PulseVectors.Freq, iSetPulse);
-                            GetPhaseFreqVector(PulseVectors.VectorError, iSetPulse);
-                            GetPhaseFreqVector(PulseVectors.MagError, iSetPulse);
-                            GetPhaseFreqVector(PulseVectors.Profile, iSetPulse);
+                            GetPhaseFreqVector(PulseVectors.PhaseDeviation, iSetPulse);
+                            GetPhaseFreqVector(PulseVectors.FreqDeviation, iSetPulse);
+                            GetPhaseFreqVector(PulseVectors.FreqError, iSetPulse);
+                            GetPhaseFreqVector(PulseVectors.PhaseError, iSetPulse);
+                            GetPhaseFreqVector(PulseVectors.ImpulseResponse, iSetPulse);
                         }
                     }
                 }
@@ -1097,19 +1093,19 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                     double centerFrequencyOffset = 0;
                     // A frequency error that was not computed is published as 0.
-                    if (m_results.TrainResults.FrequencyError.Status != ResultStatus.NotComputed)
+                    if (m_results.TrainResults.FrequencyError.Status != ResultStatus.Invalid)
                     {
                         centerFrequencyOffset = m_results.TrainResults.FrequencyError.Value;
                     }
                     m_parameters.FrequencyError.InternalSetValue(centerFrequencyOffset);
                 }
 
-                if (m_parameters.SignalType.Value == PulseSignalType.Chirp)
+                if (m_parameters.SignalType.Value == PulseSignalType.LinearChirp)
                 {
                     double estChirpSlope = 0.0;
                     // The estimated chirp slope is updated only with a valid result. Otherwise the
                     // previous value stays.
-                    if (m_results.TrainResults.EstimatedChirpSlope.Status == ResultStatus.OK)
+                    if (m_results.TrainResults.EstimatedChirpSlope.Status == ResultStatus.ValidComplete)
                     {
                         estChirpSlope = m_results.TrainResults.EstimatedChirpSlope.Value;
                         m_parameters.EstimatedChirpSlope.Value = estChirpSlope;
@@ -1192,16 +1188,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // the results with this index are
                     // not yet complete, complete them!
                     PulseScalars scalars = new PulseScalars();
-                    this.m_results.SinglePulseResultsArray.GetFragmentInfo(iSinglePulseResult, ref fragmentStart, ref fragmentNumber);
+                    this.m_results.SinglePulseResultsArray.GetFragmentInfo(iSinglePulseResult, out fragmentStart, out fragmentNumber);
                     this.m_dsplPulse.GetSinglePulseResults(iSinglePulseResult, fragmentStart, ref pulseDetails, ref scalars);
                     this.m_results.SinglePulseResultsArray.SetDetails(iSinglePulseResult, pulseDetails, fragmentNumber, this.m_samplingInterval, fragmentStart, true);
                     this.m_results.SinglePulseResultsArray.SetScalars(iSinglePulseResult, scalars, this.TimeSpan, true);
 
-                    GetPhaseFreqVector(PulseVectors.Phase, iSinglePulseResult);
-                    GetPhaseFreqVector(PulseVectors.Freq, iSinglePulseResult);
-                    GetPhaseFreqVector(PulseVectors.VectorError, iSinglePulseResult);
-                    GetPhaseFreqVector(PulseVectors.MagError, iSinglePulseResult);
-                    GetPhaseFreqVector(PulseVectors.Profile, iSinglePulseResult);
+                    GetPhaseFreqVector(PulseVectors.PhaseDeviation, iSinglePulseResult);
+                    GetPhaseFreqVector(PulseVectors.FreqDeviation, iSinglePulseResult);
+                    GetPhaseFreqVector(PulseVectors.FreqError, iSinglePulseResult);
+                    GetPhaseFreqVector(PulseVectors.PhaseError, iSinglePulseResult);
+                    GetPhaseFreqVector(PulseVectors.ImpulseResponse, iSinglePulseResult);
                 }
             }
         }
@@ -1216,7 +1212,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 double maxBW;
                 double minBW;
                 source.Span.GetRange(out minBW, out maxBW);
-                double recFilterMaxBW = m_dsplPulse.GetRecommendedFilterBW(PulseFilterType.RootRaisedCosine, (float)maxBW);
+                double recFilterMaxBW = m_dsplPulse.GetRecommendedFilterBW(PulseFilterType.PULSE_GAUSSIAN, (float)maxBW);
                 double dummy;
                 double samplingFrequency;
                 double bwFactor;
@@ -1226,7 +1222,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 
                 // MaxBW uses the source's maximum real-time span, and its sampling frequency
                 // replaces the one computed for the full span.
-                if (m_pulseParameters.MeasurementFilter.Value == PulseMeasurementFilter.MaxBW)
+                if (m_pulseParameters.MeasurementFilter.Value == PulseMeasurementFilter.NoFilterMaxBW)
                 {
                     m_requestedSpan = source.MaximumRealtimeSpan;
                     source.GetSampleFreqAndSpanLimit(m_requestedSpan, centerFreq, out dummy, out bwFactor, out centerFreqDummy);                    
@@ -1235,11 +1231,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     using (base.Sys.ISDB.BeginTransaction())
                         m_parameters.MeasurementBW.InternalSetValue(m_requestedSpan);
                 }
-                else if (m_pulseParameters.MeasurementFilter.Value == PulseMeasurementFilter.Specified)
+                else if (m_pulseParameters.MeasurementFilter.Value == PulseMeasurementFilter.Gaussian)
                 {
                     // For the Specified filter, the span comes from the DSP's recommended
                     // bandwidth for the chosen filter width.
-                    m_requestedSpan = m_dsplPulse.GetRecommendedBW(PulseFilterType.RootRaisedCosine, (float)m_pulseParameters.MeasurementFilterBW.Value); 
+                    m_requestedSpan = m_dsplPulse.GetRecommendedBW(PulseFilterType.PULSE_GAUSSIAN, (float)m_pulseParameters.MeasurementFilterBW.Value); 
                     source.GetSampleFreqAndSpanLimit(m_requestedSpan, centerFreq, out samplingFrequency, out bwFactor, out centerFreqDummy);
                 }
                 else
@@ -1285,7 +1281,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_dsplPulse.SetIPRAmpCorrection(m_enableIPRAmpCorrection);
             m_dsplPulse.SetIPRKeepOutTime(m_iprKeepOutTime);
 
-            MeasTimeInfo freqDomainMeasTimeInfo = m_measTimeInfo[PulseMeasurementTimeType.FreqDomain];
+            MeasTimeInfo freqDomainMeasTimeInfo = m_measTimeInfo[PulseMeasurementTimeType.FreqDomainLinearity];
             // Reference level and relative length are stored in percent and passed to the DSP as
             // fractions, so 50 becomes 0.5.
             m_dsplPulse.SetPhaseFreqTimings(
@@ -1293,7 +1289,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 (float)freqDomainMeasTimeInfo.StartOffset,
                 (float)freqDomainMeasTimeInfo.AbsoluteLength,
                 (float)(freqDomainMeasTimeInfo.RelativeLength / 100m),
-                (freqDomainMeasTimeInfo.MeasTimeMethodType == PulseMeasurementTimeMethodType.First) ? true : false);
+                (freqDomainMeasTimeInfo.MeasTimeMethodType == PulseMeasurementTimeMethodType.Absolute) ? true : false);
 
             MeasTimeInfo overshootMeasTimeInfo = m_measTimeInfo[PulseMeasurementTimeType.Overshoot];
             m_dsplPulse.SetOvershootTimings(
@@ -1301,7 +1297,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 (float)overshootMeasTimeInfo.StartOffset,
                 (float)overshootMeasTimeInfo.AbsoluteLength,
                 (float)(overshootMeasTimeInfo.RelativeLength / 100m),
-                (overshootMeasTimeInfo.MeasTimeMethodType == PulseMeasurementTimeMethodType.First) ? true : false);
+                (overshootMeasTimeInfo.MeasTimeMethodType == PulseMeasurementTimeMethodType.Absolute) ? true : false);
 
             MeasTimeInfo rippleMeasTimeInfo = m_measTimeInfo[PulseMeasurementTimeType.Ripple];
             // Only the relative length of the ripple timing is used.
@@ -1313,7 +1309,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 (float)impulseResponseMeasTimeInfo.StartOffset,
                 (float)impulseResponseMeasTimeInfo.AbsoluteLength,
                 (float)(impulseResponseMeasTimeInfo.RelativeLength / 100m),
-                (impulseResponseMeasTimeInfo.MeasTimeMethodType == PulseMeasurementTimeMethodType.First) ? true : false);
+                (impulseResponseMeasTimeInfo.MeasTimeMethodType == PulseMeasurementTimeMethodType.Absolute) ? true : false);
         }
 
         private bool GetDataWindows(IRecord record, double samplingInterval, int numSamplesAvailable,
@@ -1529,7 +1525,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     enableIPRAmpCorrection != m_enableIPRAmpCorrection ||
                     iprKeepOutTime != m_iprKeepOutTime ||
                     measTimeType != m_measTimeType ||
-                    freqDomainMeasTimeInfo.IsEqual(m_measTimeInfo[PulseMeasurementTimeType.FreqDomain]) == false ||
+                    freqDomainMeasTimeInfo.IsEqual(m_measTimeInfo[PulseMeasurementTimeType.FreqDomainLinearity]) == false ||
                     rippleMeasTimeInfo.IsEqual(m_measTimeInfo[PulseMeasurementTimeType.Ripple]) == false ||
                     overshootMeasTimeInfo.IsEqual(m_measTimeInfo[PulseMeasurementTimeType.Overshoot]) == false ||
                     impulseResponseMeasTimeInfo.IsEqual(m_measTimeInfo[PulseMeasurementTimeType.ImpulseResponse]) == false);

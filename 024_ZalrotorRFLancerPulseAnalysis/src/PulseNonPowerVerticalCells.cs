@@ -22,7 +22,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             UnitsType units, int numDigits)
             :base(db, name, minBottomOfGraph, maxBottomOfGraph, minScale, maxScale, 
             minBottomOfGraph + minScale, maxBottomOfGraph + maxScale, minBottomOfGraph + minScale / 2.0m, maxBottomOfGraph + maxScale / 2.0m,
-            units, OffsetMode.TopBottomSum, numDigits)
+            units, OffsetMode.Mid, numDigits)
         {
             m_defaultBottomOfGraph = minBottomOfGraph;
             // Defaults are the lowest bottom with the widest scale.
@@ -35,7 +35,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             UnitsType units, int numDigits)
             : base(db, name, minBottomOfGraph, maxBottomOfGraph, minScale, maxScale, 
             minBottomOfGraph + minScale, maxBottomOfGraph + maxScale, minBottomOfGraph + minScale / 2.0m, maxBottomOfGraph + maxScale / 2.0m,
-            units, OffsetMode.TopBottomSum, numDigits)
+            units, OffsetMode.Mid, numDigits)
         {
             m_defaultBottomOfGraph = defaultBottomOfGraph;
             m_defaultScale = defaultScale;
@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private void UpdateResetScale(Cell _cell)
         {
-            if(ISDB.CellChangeReasonIncludes(m_resetScale, ChangeReason.Changed))
+            if(ISDB.CellChangeReasonIncludes(m_resetScale, ChangeReason.ValueChanged))
             {
                 DoResetScale();
             }

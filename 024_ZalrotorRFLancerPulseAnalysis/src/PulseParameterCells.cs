@@ -150,163 +150,163 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             maxBottom = 0;
             minScale = 0;
             maxScale = 0;
-            prefix = MetricPrefix.NONE;
-            units = UnitsType.NONE;
-            rounding = RoundMode.AUTO;
+            prefix = MetricPrefix.None;
+            units = UnitsType.None;
+            rounding = RoundMode.Significant;
             numDigits = 0;
-            offsetMode = OffsetMode.NONE;
+            offsetMode = OffsetMode.Undefined;
 
             switch (resultType)
             {
-                case PulseResultType.PULSE_WIDTH:
-                case PulseResultType.RISE_TIME:
-                case PulseResultType.FALL_TIME:
-                case PulseResultType.REP_INTERVAL:
+                case PulseResultType.Width:
+                case PulseResultType.Rise:
+                case PulseResultType.Fall:
+                case PulseResultType.RepInt:
 					minBottom = 0;
 					maxBottom = maxTimeScale;
 					minScale = minTimeScale;
 					maxScale = maxTimeScale;
-					prefix = MetricPrefix.AUTO;
-					units = UnitsType.SECOND;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.Auto;
+					units = UnitsType.s;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.REP_RATE:
-                case PulseResultType.PULSE_FREQ_DIFF:
-                case PulseResultType.RMS_FREQ_ERROR:
-                case PulseResultType.MAX_FREQ_ERROR:
-                case PulseResultType.FREQ_DEVIATION:
+                case PulseResultType.RepRate:
+                case PulseResultType.PpFreq:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.FreqDev:
 					// This is a symmetric ±15 GHz span. Its full width, 30 GHz, matches
 					// maxFrequencyScale.
 					minBottom = -15000000000M;
 					maxBottom = 15000000000M;
 					minScale = minFrequencyScale;
 					maxScale = maxFrequencyScale;
-					prefix = MetricPrefix.AUTO;
-					units = UnitsType.HERTZ;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.Auto;
+					units = UnitsType.Hz;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
-					offsetMode = OffsetMode.RELATIVE;
+					offsetMode = OffsetMode.Mid;
 					break;
-                case PulseResultType.DUTY_PERCENT:
-                case PulseResultType.RIPPLE_PERCENT:
+                case PulseResultType.DutyPct:
+                case PulseResultType.Ripple:
 					minBottom = 0;
 					maxBottom = 100;
 					minScale = 0.01M;
 					maxScale = 100;
-					prefix = MetricPrefix.NONE;
-					units = UnitsType.PERCENT;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.None;
+					units = UnitsType.Percent;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.DUTY_RATIO:
+                case PulseResultType.DutyRatio:
 					minBottom = 0;
 					maxBottom = 1;
 					minScale = 0.0001M;
 					maxScale = 1;
-					prefix = MetricPrefix.NONE;
-					units = UnitsType.NONE;
-					rounding = RoundMode.ONE_SIG_DIGIT;
+					prefix = MetricPrefix.None;
+					units = UnitsType.None;
+					rounding = RoundMode.Significant;
 					// A negative digit count goes with ONE_SIG_DIGIT rounding for the 0..1 ratio.
 					numDigits = -4;
 					break;
-                case PulseResultType.RIPPLE_DB:
+                case PulseResultType.RippleDB:
 					minBottom = 0;
 					maxBottom = 1000;
 					minScale = 0.01M;
 					maxScale = 1000;
-					prefix = MetricPrefix.NONE;
+					prefix = MetricPrefix.None;
 					units = UnitsType.dB;
-					rounding = RoundMode.UNROUNDED;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.DROOP_PERCENT:
+                case PulseResultType.Droop:
 					minBottom = -100;
 					maxBottom = 100;
 					minScale = 0.01M;
 					maxScale = 200;
-					prefix = MetricPrefix.NONE;
-					units = UnitsType.PERCENT;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.None;
+					units = UnitsType.Percent;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.DROOP_DB:
+                case PulseResultType.DroopDB:
 					minBottom = -100;
 					maxBottom = 1000;
 					minScale = 0.01M;
 					maxScale = 1000;
-					prefix = MetricPrefix.NONE;
+					prefix = MetricPrefix.None;
 					units = UnitsType.dB;
-					rounding = RoundMode.UNROUNDED;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.OVERSHOOT_PERCENT:
+                case PulseResultType.Overshoot:
 					minBottom = 0;
 					maxBottom = 1000;
 					minScale = 0.0001M;
 					maxScale = 1000;
-					prefix = MetricPrefix.NONE;
-					units = UnitsType.PERCENT;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.None;
+					units = UnitsType.Percent;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.OVERSHOOT_DB:
+                case PulseResultType.OvershootDB:
 					minBottom = 0;
 					maxBottom = 1000;
 					minScale = 0.0001M;
 					maxScale = 1000;
-					prefix = MetricPrefix.NONE;
+					prefix = MetricPrefix.None;
 					units = UnitsType.dB;
-					rounding = RoundMode.UNROUNDED;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
 					break;
-                case PulseResultType.PULSE_PHASE_DIFF:
+                case PulseResultType.PpPhase:
 					minBottom = -180;
 					maxBottom = 180;
 					minScale = 0.01M;
 					maxScale = 360;
-					prefix = MetricPrefix.NONE;
-					units = UnitsType.DEGREE;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.None;
+					units = UnitsType.deg;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
-					offsetMode = OffsetMode.RELATIVE;
+					offsetMode = OffsetMode.Mid;
 					break;
-                case PulseResultType.RMS_PHASE_ERROR:
-                case PulseResultType.MAX_PHASE_ERROR:
-                case PulseResultType.PHASE_DEVIATION:
+                case PulseResultType.RMSPhaseErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.PhaseDev:
 					// Phase error has no fixed range. Dividing decimal.MaxValue by 10 leaves
 					// headroom, so arithmetic on bottom plus scale does not overflow decimal.
 					minBottom = -(decimal.MaxValue / 10);
 					maxBottom = decimal.MaxValue / 10;
 					minScale = 0.01M;
 					maxScale = decimal.MaxValue / 10;
-					prefix = MetricPrefix.NONE;
-					units = UnitsType.DEGREE;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.None;
+					units = UnitsType.deg;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
-					offsetMode = OffsetMode.RELATIVE;
+					offsetMode = OffsetMode.Mid;
 					break;
-                case PulseResultType.IMPULSE_RESPONSE_DB:
+                case PulseResultType.IPRSidelobeAmplitude:
 					minBottom = -1000;
 					maxBottom = 0;
 					minScale = 0.01M;
 					maxScale = 1000;
-					prefix = MetricPrefix.NONE;
+					prefix = MetricPrefix.None;
 					units = UnitsType.dB;
-					rounding = RoundMode.UNROUNDED;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
-					offsetMode = OffsetMode.ABSOLUTE;
+					offsetMode = OffsetMode.Beginning;
 					break;
-                case PulseResultType.IMPULSE_RESPONSE_TIME:
+                case PulseResultType.IPRSidelobeOffsetTime:
 					minBottom = -10000;
 					maxBottom = 10000;
 					minScale = minTimeScale;
 					maxScale = 10000;
-					prefix = MetricPrefix.AUTO;
-					units = UnitsType.SECOND;
-					rounding = RoundMode.UNROUNDED;
+					prefix = MetricPrefix.Auto;
+					units = UnitsType.s;
+					rounding = RoundMode.Significant;
 					numDigits = 3;
-					offsetMode = OffsetMode.ABSOLUTE;
+					offsetMode = OffsetMode.Beginning;
 					break;
 			}
 		}
@@ -322,31 +322,31 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			MeasurementFilter = new EnumCell<PulseMeasurementFilter>(
 				ISDB,
 				"measurementFilter",
-				PulseMeasurementFilter.GAUSS_BB,
-				PulseMeasurementFilter.GAUSS_BB);
+				PulseMeasurementFilter.Gaussian,
+				PulseMeasurementFilter.Gaussian);
 
 			MeasurementFilter.SetDisplayAttributes("Measurement Filter");
-			MeasurementFilter.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			MeasurementFilter.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(MeasurementFilter);
 
 			MeasurementBW = new NumericCell(ISDB, "measurementBW", 20e6M, 20e6M);
             MeasurementBW.InitializeAuto(true, true);
-			MeasurementBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.HERTZ, MetricPrefix.AUTO));
+			MeasurementBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hz, MetricPrefix.Auto));
             MeasurementBW.InitRange(152, 110e6M);
-			MeasurementBW.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.DECADE);
-            MeasurementBW.InitIncrementProportion(IncrementPolicySet.DECIMAL, 0.01M);
+			MeasurementBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Decade);
+            MeasurementBW.InitIncrementProportion(IncrementPolicySet.Fine, 0.01M);
 			MeasurementBW.UpdateFunction = UpdateMeasurementBW;
 			MeasurementBW.MakeDependentOn(MeasurementFilter);
 			AddChild(MeasurementBW);
 
 			MeasurementFilterBW = new NumericCell(ISDB, "measurementFilterBW", 20e6M, 20e6M);
             MeasurementFilterBW.InitializeAuto(false, false);
-			MeasurementFilterBW.SetDisplayAttributes(new DisplayAttributes("Filter Bandwidth", UnitsType.HERTZ, MetricPrefix.AUTO));
-			MeasurementFilterBW.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			MeasurementFilterBW.SetDisplayAttributes(new DisplayAttributes("Filter Bandwidth", UnitsType.Hz, MetricPrefix.Auto));
+			MeasurementFilterBW.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			MeasurementFilterBW.InitRange(100, 55e6M);
-			MeasurementFilterBW.InitIncrementPolicy(IncrementPolicySet.DECIMAL, IncrPolicy.PROPORTIONAL);
-			MeasurementFilterBW.InitIncrementProportion(IncrementPolicySet.DECIMAL, 0.01M);
-			MeasurementFilterBW.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.DECADE);
+			MeasurementFilterBW.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			MeasurementFilterBW.InitIncrementProportion(IncrementPolicySet.Fine, 0.01M);
+			MeasurementFilterBW.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Decade);
 			MeasurementFilterBW.UpdateFunction = UpdateMeasurementFilterBW;
 			MeasurementFilterBW.MakeDependentOn(MeasurementFilter);
 			AddChild(MeasurementFilterBW);
@@ -354,11 +354,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			SignalType = new EnumCell<PulseSignalType>(
 				ISDB,
 				"signalType",
-				PulseSignalType.SFR,
-				PulseSignalType.SFR);
+				PulseSignalType.CWConstantPhase,
+				PulseSignalType.CWConstantPhase);
 
 			SignalType.SetDisplayAttributes("Modulation Type");
-			SignalType.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			SignalType.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(SignalType);
 
 			PowerThreshold = new NumericCell(
@@ -370,10 +370,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			PowerThreshold.SetDisplayAttributes(new DisplayAttributes(
 				"Power Threshold",
 				UnitsType.dBm));
-			PowerThreshold.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			PowerThreshold.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			PowerThreshold.InitRange(-70, -3);
-			PowerThreshold.InitIncrementSize(IncrementPolicySet.DECIMAL, 1.0M);
-			PowerThreshold.InitIncrementSize(IncrementPolicySet.INTEGER, 10.0M);
+			PowerThreshold.InitIncrementSize(IncrementPolicySet.Fine, 1.0M);
+			PowerThreshold.InitIncrementSize(IncrementPolicySet.Coarse, 10.0M);
 			AddChild(PowerThreshold);
 
 			EnableMaxNumberOfPulses = new BooleanCell(
@@ -383,7 +383,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 				false);
 
 			EnableMaxNumberOfPulses.SetDisplayAttributes("Enable Max Pulses");
-			EnableMaxNumberOfPulses.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			EnableMaxNumberOfPulses.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(EnableMaxNumberOfPulses);
 
 			MaxNumberOfPulses = new NumericCell(
@@ -395,10 +395,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			MaxNumberOfPulses.SetDisplayAttributes(new DisplayAttributes(
 				"Max Pulses"));
-			MaxNumberOfPulses.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			MaxNumberOfPulses.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			MaxNumberOfPulses.InitRange(1, MaxNumberPulses);
-			MaxNumberOfPulses.InitIncrementSize(IncrementPolicySet.DECIMAL, 1.0M);
-			MaxNumberOfPulses.InitIncrementSize(IncrementPolicySet.INTEGER, 10.0M);
+			MaxNumberOfPulses.InitIncrementSize(IncrementPolicySet.Fine, 1.0M);
+			MaxNumberOfPulses.InitIncrementSize(IncrementPolicySet.Coarse, 10.0M);
 			AddChild(MaxNumberOfPulses);
 
 			TimeThreshold = new NumericCell(
@@ -409,35 +409,35 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			TimeThreshold.SetDisplayAttributes(new DisplayAttributes(
 				"Mimimum OFF time",
-				UnitsType.SECOND,
-				MetricPrefix.AUTO,
-				RoundMode.FIXED,
+				UnitsType.s,
+				MetricPrefix.Auto,
+				RoundMode.Fixed,
 				3));
-			TimeThreshold.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			TimeThreshold.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			TimeThreshold.InitRange(1*1e-9M, 0.1M);
-			TimeThreshold.InitIncrementPolicy(IncrementPolicySet.DECIMAL, IncrPolicy.PROPORTIONAL);
-			TimeThreshold.InitIncrementProportion(IncrementPolicySet.DECIMAL, .05M);
-			TimeThreshold.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.PROPORTIONAL);
-			TimeThreshold.InitIncrementProportion(IncrementPolicySet.INTEGER, .5M);
+			TimeThreshold.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			TimeThreshold.InitIncrementProportion(IncrementPolicySet.Fine, .05M);
+			TimeThreshold.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			TimeThreshold.InitIncrementProportion(IncrementPolicySet.Coarse, .5M);
 			AddChild(TimeThreshold);
 
 			FrequencyOffsetType = new ObsoleteEnumCell<PulseFrequencyOffsetType>(
 				ISDB,
 				"frequencyOffsetType",
-				PulseFrequencyOffsetType.AUTOMATIC,
-				PulseFrequencyOffsetType.AUTOMATIC);
+				PulseFrequencyOffsetType.Auto,
+				PulseFrequencyOffsetType.Auto);
 
 			FrequencyOffsetType.SetDisplayAttributes("Pulse Frequency Reference");
-			FrequencyOffsetType.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			FrequencyOffsetType.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
 			// When the offset cell is reset, this writes its Auto state back into the legacy type.
 			// A restored type still overrides Auto through UpdateManualFrequencyOffsetCell.
 			FrequencyOffsetType.UpdateFunction = (cell) =>
 				{
-					if (ISDB.CellChangeReasonIncludes(ManualFrequencyOffset, ChangeReason.RESET))
+					if (ISDB.CellChangeReasonIncludes(ManualFrequencyOffset, ChangeReason.DefaultChanged))
 					{
 						FrequencyOffsetType.Value = ManualFrequencyOffset.Auto ?
-							PulseFrequencyOffsetType.AUTOMATIC : PulseFrequencyOffsetType.MANUAL;
+							PulseFrequencyOffsetType.Auto : PulseFrequencyOffsetType.Manual;
 					}
 				};
 			AddChild(FrequencyOffsetType);
@@ -451,18 +451,18 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			ManualFrequencyOffset.InitializeAuto(true, true);
 			ManualFrequencyOffset.SetDisplayAttributes(new DisplayAttributes(
 				"Pulse Frequency Ref Offset",
-				UnitsType.HERTZ,
-				MetricPrefix.AUTO,
-				RoundMode.UNROUNDED,
+				UnitsType.Hz,
+				MetricPrefix.Auto,
+				RoundMode.Significant,
 				4));
-			ManualFrequencyOffset.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			ManualFrequencyOffset.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			ManualFrequencyOffset.InitRange(
 				-50*1000M,
 				50*1000M);
-			ManualFrequencyOffset.InitIncrementPolicy(IncrementPolicySet.DECIMAL, IncrPolicy.PROPORTIONAL);
-			ManualFrequencyOffset.InitIncrementProportion(IncrementPolicySet.DECIMAL, 0.05M);
-			ManualFrequencyOffset.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.PROPORTIONAL);
-			ManualFrequencyOffset.InitIncrementProportion(IncrementPolicySet.INTEGER, 0.5M);
+			ManualFrequencyOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			ManualFrequencyOffset.InitIncrementProportion(IncrementPolicySet.Fine, 0.05M);
+			ManualFrequencyOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			ManualFrequencyOffset.InitIncrementProportion(IncrementPolicySet.Coarse, 0.5M);
 			ManualFrequencyOffset.MinimumValueForProportionalIncrement = 20M;
 			// The cell depends on itself so that its own RESET, for example an Auto toggle, runs
 			// UpdateManualFrequencyOffsetCell.
@@ -481,9 +481,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			FrequencyError.Savable = false;
 			FrequencyError.SetDisplayAttributes(new DisplayAttributes(
 				"Frequency Error",
-				UnitsType.HERTZ,
-				MetricPrefix.AUTO,
-				RoundMode.UNROUNDED,
+				UnitsType.Hz,
+				MetricPrefix.Auto,
+				RoundMode.Significant,
 				4));
 			FrequencyError.UpdateFunction = UpdateFrequencyError;
 			AddChild(FrequencyError);
@@ -491,21 +491,21 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			FiftyPercentLevel = new EnumCell<PulseFiftyPercentLevel>(
 				ISDB,
 				"fiftyPercentLevel",
-				PulseFiftyPercentLevel.HALF_MAX_MIN,
-				PulseFiftyPercentLevel.HALF_MAX_MIN);
+				PulseFiftyPercentLevel.Voltage,
+				PulseFiftyPercentLevel.Voltage);
 
 			FiftyPercentLevel.SetDisplayAttributes("50% Level");
-			FiftyPercentLevel.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			FiftyPercentLevel.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(FiftyPercentLevel);
 
 			RiseFall = new EnumCell<PulseRiseFall>(
 				ISDB,
 				"riseFall",
-				PulseRiseFall.BETWEEN_LVL,
-				PulseRiseFall.BETWEEN_LVL);
+				PulseRiseFall.TenNinety,
+				PulseRiseFall.TenNinety);
 
 			RiseFall.SetDisplayAttributes("Rise/Fall");
-			RiseFall.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			RiseFall.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(RiseFall);
 
 			RipplePortionOfPulseTop = new ObsoleteNumericCell(
@@ -516,11 +516,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			RipplePortionOfPulseTop.SetDisplayAttributes(new DisplayAttributes(
 				"Ripple Portion of Pulse Top",
-				UnitsType.PERCENT));
-			RipplePortionOfPulseTop.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+				UnitsType.Percent));
+			RipplePortionOfPulseTop.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			RipplePortionOfPulseTop.InitRange(10, 100);
-			RipplePortionOfPulseTop.InitIncrementSize(IncrementPolicySet.DECIMAL, 1.0M);
-			RipplePortionOfPulseTop.InitIncrementSize(IncrementPolicySet.INTEGER, 10.0M);
+			RipplePortionOfPulseTop.InitIncrementSize(IncrementPolicySet.Fine, 1.0M);
+			RipplePortionOfPulseTop.InitIncrementSize(IncrementPolicySet.Coarse, 10.0M);
 			AddChild(RipplePortionOfPulseTop);
 
 			PhaseMeasurementLocation = new NumericCell(
@@ -531,36 +531,36 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			PhaseMeasurementLocation.SetDisplayAttributes(new DisplayAttributes(
 				"Phase Measurement Location",
-				UnitsType.SECOND,
-				MetricPrefix.AUTO,
-				RoundMode.FIXED,
+				UnitsType.s,
+				MetricPrefix.Auto,
+				RoundMode.Fixed,
 				3));
-			PhaseMeasurementLocation.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			PhaseMeasurementLocation.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			PhaseMeasurementLocation.InitRange(5e-9M, .1M);
-			PhaseMeasurementLocation.InitIncrementPolicy(IncrementPolicySet.DECIMAL, IncrPolicy.PROPORTIONAL);
-			PhaseMeasurementLocation.InitIncrementProportion(IncrementPolicySet.DECIMAL, .05M);
-			PhaseMeasurementLocation.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.PROPORTIONAL);
-			PhaseMeasurementLocation.InitIncrementProportion(IncrementPolicySet.INTEGER, .5M);
+			PhaseMeasurementLocation.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			PhaseMeasurementLocation.InitIncrementProportion(IncrementPolicySet.Fine, .05M);
+			PhaseMeasurementLocation.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			PhaseMeasurementLocation.InitIncrementProportion(IncrementPolicySet.Coarse, .5M);
 			AddChild(PhaseMeasurementLocation);
 
 			PointLocationMethod = new EnumCell<PulsePointLocationMethod>(
 				ISDB,
 				"pointLocationMethod",
-				PulsePointLocationMethod.DEFINED_BY_FIT,
-				PulsePointLocationMethod.DEFINED_BY_FIT);
+				PulsePointLocationMethod.Independent,
+				PulsePointLocationMethod.Independent);
 
 			PointLocationMethod.SetDisplayAttributes("100% Level");
-			PointLocationMethod.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			PointLocationMethod.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(PointLocationMethod);
 
 			ResultType = new EnumCell<PulseResultType>(
 				ISDB,
 				"resultType",
-				PulseResultType.CF,
-				PulseResultType.CF);
+				PulseResultType.AvgON,
+				PulseResultType.AvgON);
 
 			ResultType.SetDisplayAttributes("Selected Result");
-			ResultType.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			ResultType.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			// ResultType is not touchable, so Touch does not re-run its update chain.
 			ResultType.Touchable = false;
 
@@ -570,7 +570,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			foreach (PulseResultType resultType in ResultType.Range)
 			{
-				if (resultType != PulseResultType.PULSE_CLUSTER)
+				if (resultType != PulseResultType.Time)
 					resultTypes.Add(resultType);
 			}
 			ResultType.Range = resultTypes.ToArray();
@@ -584,12 +584,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 				0);
 			PulseNumber.IntegerMode = true;
 			PulseNumber.SetDisplayAttributes("Pulse Number");
-			PulseNumber.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			PulseNumber.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			// This is a placeholder range of 1..1. The range is expected to be widened later,
 			// which then resyncs ZeroBasedPulseNumber.
 			PulseNumber.InitRange(1, 1);
-			PulseNumber.InitIncrementSize(IncrementPolicySet.DECIMAL, 1.0M);
-			PulseNumber.InitIncrementSize(IncrementPolicySet.INTEGER, 10.0M);
+			PulseNumber.InitIncrementSize(IncrementPolicySet.Fine, 1.0M);
+			PulseNumber.InitIncrementSize(IncrementPolicySet.Coarse, 10.0M);
 			PulseNumber.UpdateFunction = UpdatePulseNumber;
 			AddChild(PulseNumber);
 
@@ -604,8 +604,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			ZeroBasedPulseNumber.SetDisplayAttributes(
 				new DisplayAttributes("Zero Based Pulse Number"));
 			ZeroBasedPulseNumber.InitRange(0, 0);
-			ZeroBasedPulseNumber.InitIncrementSize(IncrementPolicySet.DECIMAL, 1.0M);
-			ZeroBasedPulseNumber.InitIncrementSize(IncrementPolicySet.INTEGER, 10.0M);
+			ZeroBasedPulseNumber.InitIncrementSize(IncrementPolicySet.Fine, 1.0M);
+			ZeroBasedPulseNumber.InitIncrementSize(IncrementPolicySet.Coarse, 10.0M);
 			ZeroBasedPulseNumber.UpdateFunction = UpdateZeroBasedPulseNumber;
 			ZeroBasedPulseNumber.MakeDependentOn(PulseNumber);
 			AddChild(ZeroBasedPulseNumber);
@@ -634,26 +634,26 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             EstimatedChirpLength.SetDisplayAttributes("Estimated Chirp Length");
 			EstimatedChirpLength.Savable = false;
 			EstimatedChirpLength.SetNumericDisplayAttributes(
-				UnitsType.SECOND,
-				MetricPrefix.AUTO,
-				RoundMode.FIXED,
+				UnitsType.s,
+				MetricPrefix.Auto,
+				RoundMode.Fixed,
 				3);
 			AddChild(EstimatedChirpLength);
 
 			ChirpSlope = new NumericCell(ISDB, "chirpSlope", 0, 0, 6);
 			ChirpSlope.InitRange(-100e9M, 100e9M);
 			ChirpSlope.SetDisplayAttributes("Chirp Slope");
-			ChirpSlope.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			ChirpSlope.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			ChirpSlope.SetNumericDisplayAttributes(
-				UnitsType.HERTZ_PER_SECOND,
-				MetricPrefix.AUTO,
-				RoundMode.UNROUNDED,
+				UnitsType.None,
+				MetricPrefix.Auto,
+				RoundMode.Significant,
 				4);
 
-			ChirpSlope.InitIncrementPolicy(IncrementPolicySet.DECIMAL, IncrPolicy.PROPORTIONAL);
-			ChirpSlope.InitIncrementSize(IncrementPolicySet.DECIMAL, 0.01M);
+			ChirpSlope.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			ChirpSlope.InitIncrementSize(IncrementPolicySet.Fine, 0.01M);
 
-			ChirpSlope.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.TEMPLATE);
+			ChirpSlope.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
 
 			ChirpSlope.MinimumValueForProportionalIncrement = 20M;
 
@@ -672,40 +672,40 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			EstimatedChirpSlope.SetDisplayAttributes("Estimated Chirp Slope");
 			EstimatedChirpSlope.Savable = false;
 			EstimatedChirpSlope.SetNumericDisplayAttributes(
-				UnitsType.HERTZ_PER_SECOND,
-				MetricPrefix.AUTO,
-				RoundMode.UNROUNDED,
+				UnitsType.None,
+				MetricPrefix.Auto,
+				RoundMode.Significant,
 				4);
 			AddChild(EstimatedChirpSlope);
 
 			AutoFreqPhaseMeasurementTime = new ObsoleteBooleanCell(ISDB, "autoMeasTime", true, true);
 
 			AutoFreqPhaseMeasurementTime.SetDisplayAttributes("Meas Time Auto");
-			AutoFreqPhaseMeasurementTime.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			AutoFreqPhaseMeasurementTime.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
 			AddChild(AutoFreqPhaseMeasurementTime);
 
 			EnableIPRAmpCorrection = new BooleanCell(ISDB, "enableIPRAmpCorrection", true, true);
 
 			EnableIPRAmpCorrection.SetDisplayAttributes("Enable IPR amplitude correction");
-			EnableIPRAmpCorrection.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			EnableIPRAmpCorrection.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
 			AddChild(EnableIPRAmpCorrection);
 
 			IPRKeepOutTime = new NumericCell(ISDB, "iprKeepOutTime", 0, 0);
 			IPRKeepOutTime.InitRange(0, 100);
 			IPRKeepOutTime.SetDisplayAttributes("IPR keep out time");
-			IPRKeepOutTime.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			IPRKeepOutTime.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			IPRKeepOutTime.SetNumericDisplayAttributes(
-				UnitsType.SECOND,
-				MetricPrefix.AUTO,
-				RoundMode.FIXED,
+				UnitsType.s,
+				MetricPrefix.Auto,
+				RoundMode.Fixed,
 				3);
 
-			IPRKeepOutTime.InitIncrementPolicy(IncrementPolicySet.DECIMAL, IncrPolicy.PROPORTIONAL);
-			IPRKeepOutTime.InitIncrementSize(IncrementPolicySet.DECIMAL, 0.01M);
+			IPRKeepOutTime.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			IPRKeepOutTime.InitIncrementSize(IncrementPolicySet.Fine, 0.01M);
 
-			IPRKeepOutTime.InitIncrementPolicy(IncrementPolicySet.INTEGER, IncrPolicy.TEMPLATE);
+			IPRKeepOutTime.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
 			AddChild(IPRKeepOutTime);
 
 			#endregion
@@ -714,65 +714,65 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			MeasTimeType = new EnumCell<PulseMeasurementTimeType>(
 				ISDB,
 				"measTimeType",
-				PulseMeasurementTimeType.FULL_PULSE,
-				PulseMeasurementTimeType.FULL_PULSE);
+				PulseMeasurementTimeType.FreqDomainLinearity,
+				PulseMeasurementTimeType.FreqDomainLinearity);
 			AddChild(MeasTimeType);
 
 			FreqDomainMeasTime = new PulseMeasTimeCells(
 				ISDB,
 				"freqDomainMeasTime",
 				"Frequency domain measurement time",
-				PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME,
+				PulseMeasurementTimeMethodType.Relative,
 				100,
 				0,
 				1e-6M,
 				100);
 
 			FreqDomainMeasTime.UpdateFunction = UpdateFreqDomainMeasTimeCell;
-			FreqDomainMeasTime.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			FreqDomainMeasTime.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(FreqDomainMeasTime);
 
 			RippleMeasTime = new PulseMeasTimeCells(
 				ISDB,
 				"rippleMeasTime",
 				"Ripple measurement time",
-				PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME,
+				PulseMeasurementTimeMethodType.Relative,
 				100,
 				0,
 				1e-6M,
 				50);
 			// The method is set again to PERCENT_OF_PULSE_ON_TIME, which is the value given to the
 			// constructor.
-			RippleMeasTime.TimeMethodCell.Value = PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME;
+			RippleMeasTime.TimeMethodCell.Value = PulseMeasurementTimeMethodType.Relative;
 
 			RippleMeasTime.RelativeLengthCell.UpdateFunction = UpdateRippleMeasTimeRelativeLengthCell;
-			RippleMeasTime.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			RippleMeasTime.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(RippleMeasTime);
 
 			OvershootMeasTime = new PulseMeasTimeCells(
 				ISDB,
 				"overshootMeasTime",
 				"Overshoot measurement time",
-				PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME,
+				PulseMeasurementTimeMethodType.Relative,
 				100,
 				0,
 				1e-6M,
 				25);
 			// The lower bound is raised to 0.01 so the overshoot window can never be zero length.
 			OvershootMeasTime.RelativeLengthCell.InitRange(0.01M, 100);
-			OvershootMeasTime.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			OvershootMeasTime.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(OvershootMeasTime);
 
 			ImpulseResponseMeasTime = new PulseMeasTimeCells(
 				ISDB,
 				"iprMeasTime",
 				"Impulse response measurement time",
-				PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME,
+				PulseMeasurementTimeMethodType.Relative,
 				100,
 				0,
 				1e-6M,
 				100);
-			ImpulseResponseMeasTime.SaveSubsetMembership |= SaveSubset.ANALYSIS;
+			ImpulseResponseMeasTime.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 			AddChild(ImpulseResponseMeasTime);
 			#endregion
 
@@ -917,9 +917,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				MeasurementFilter,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
-				if (MeasurementFilter.Value == PulseMeasurementFilter.ARB_FILTER)
+				if (MeasurementFilter.Value == PulseMeasurementFilter.NoFilter)
 				{
 					MeasurementBW.Auto = false;
 				}
@@ -938,9 +938,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				MeasurementFilter,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
-				if (MeasurementFilter.Value == PulseMeasurementFilter.GAUSS_BB)
+				if (MeasurementFilter.Value == PulseMeasurementFilter.Gaussian)
 				{
 					MeasurementFilterBW.Auto = false;
 				}
@@ -955,7 +955,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		private void UpdateFrequencyError(Cell _cell)
 		{
 			if (ISDB.CellChangeReasonIncludes(
-					ManualFrequencyOffset, ChangeReason.CURRENT))
+					ManualFrequencyOffset, ChangeReason.ValueChanged))
 			{
 				if (!ManualFrequencyOffset.Auto)
 					FrequencyError.ValueDecimal = ManualFrequencyOffset.ValueDecimal;
@@ -970,7 +970,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				ZeroBasedPulseNumber,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
 				PulseNumber.ValueDecimal = ZeroBasedPulseNumber.ValueDecimal + PulseNumber.MinimumDecimal;
 			} 
@@ -985,7 +985,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				PulseNumber,
-				ChangeReason.RANGE))
+				ChangeReason.Change4))
 			{
 				ZeroBasedPulseNumber.SetRangeDecimal(0m, (PulseNumber.MaximumDecimal - PulseNumber.MinimumDecimal));
 				ZeroBasedPulseNumber.ValueDecimal = PulseNumber.ValueDecimal - PulseNumber.MinimumDecimal;
@@ -993,7 +993,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			if (ISDB.CellChangeReasonIncludes(
 				PulseNumber,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
                 ZeroBasedPulseNumber.ValueDecimal = PulseNumber.ValueDecimal - PulseNumber.MinimumDecimal;
 			}
@@ -1008,11 +1008,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				RipplePortionOfPulseTop,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
 				if (RipplePortionOfPulseTop.Restored)
 				{
-					RippleMeasTime.TimeMethod.Value = PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME;
+					RippleMeasTime.TimeMethod.Value = PulseMeasurementTimeMethodType.Relative;
 					RippleMeasTime.RelativeLengthCell.Value = RipplePortionOfPulseTop.Value;
 					RipplePortionOfPulseTop.Restored = false;
 				}
@@ -1027,11 +1027,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				AutoFreqPhaseMeasurementTime,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
 				if (AutoFreqPhaseMeasurementTime.Restored)
 				{
-					FreqDomainMeasTime.TimeMethodCell.Value = PulseMeasurementTimeMethodType.PERCENT_OF_PULSE_ON_TIME;
+					FreqDomainMeasTime.TimeMethodCell.Value = PulseMeasurementTimeMethodType.Relative;
 					FreqDomainMeasTime.RelativeLengthCell.Value = 100;
 					AutoFreqPhaseMeasurementTime.Restored = false;
 				}
@@ -1046,16 +1046,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		private void UpdateManualFrequencyOffsetCell(Cell _cell)
 		{
 			bool freqTypeWasRestored = ISDB.CellChangeReasonIncludes(
-				FrequencyOffsetType, ChangeReason.CURRENT)
+				FrequencyOffsetType, ChangeReason.ValueChanged)
 				&& FrequencyOffsetType.Restored;
 
 			if (freqTypeWasRestored || ISDB.CellChangeReasonIncludes(
-				SignalType, ChangeReason.CURRENT))
+				SignalType, ChangeReason.ValueChanged))
 			{
 
 				// Auto is allowed only when the offset type is AUTOMATIC and the signal is not
 				// CHIRP. For a chirp the offset is always manual, so the user can enter it.
-				bool offsetTypeAuto = FrequencyOffsetType.Value == PulseFrequencyOffsetType.AUTOMATIC && (SignalType.Value != PulseSignalType.CHIRP);
+				bool offsetTypeAuto = FrequencyOffsetType.Value == PulseFrequencyOffsetType.Auto && (SignalType.Value != PulseSignalType.LinearChirp);
 
                 ManualFrequencyOffset.Auto = offsetTypeAuto;
                 if (freqTypeWasRestored)
@@ -1070,7 +1070,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			// list. A manual offset is a user setting and is put back in.
 			if (ISDB.CellChangeReasonIncludes(
 				ManualFrequencyOffset,
-				ChangeReason.RESET))
+				ChangeReason.DefaultChanged))
 			{
 				// Remove or add the manual frequency offset from the settings change list when
 				// the type changes (Indirect because of dependency)
@@ -1088,9 +1088,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			//  manual freq offset value (if the manual cell is Auto)
 			if (ISDB.CellChangeReasonIncludes(
 				ManualFrequencyOffset,
-				ChangeReason.RESET) || ISDB.CellChangeReasonIncludes(
+				ChangeReason.DefaultChanged) || ISDB.CellChangeReasonIncludes(
 				FrequencyError,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
 				// During Restore or Touch the restored offset value must not be overwritten by the
 				// current FrequencyError. The value is copied only outside those operations.
@@ -1112,9 +1112,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				ChirpSlope,
-				ChangeReason.RESET) || ISDB.CellChangeReasonIncludes(
+				ChangeReason.DefaultChanged) || ISDB.CellChangeReasonIncludes(
 				EstimatedChirpSlope,
-				ChangeReason.CURRENT))
+				ChangeReason.ValueChanged))
 			{
 				// Remove or add the chirp slope from the settings change list when
 				// the type changes (Indirect because of dependency)
@@ -1140,7 +1140,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (ISDB.CellChangeReasonIncludes(
 				ChirpSlope,
-				ChangeReason.RESET))
+				ChangeReason.DefaultChanged))
 			{
 				m_trackAutoChirpSlope.Value = ChirpSlope.Auto;
 			}

@@ -49,11 +49,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // so painting continues.
             if (m_results == null ||
                 m_parameters == null) { return; }
-            if (m_parameters.PlotType.Value == PulseStatisticsPlotType.Fft)
+            if (m_parameters.PlotType.Value == PulseStatisticsPlotType.FFT)
             {
                 if (m_results.TraceFft.Status != ResultStatus.Invalid &&
-                    m_results.FftPlotIndicatorYVal.Status == ResultStatus.Ok &&
-                    m_results.FftPlotIndicatorXValOnTrace.Status == ResultStatus.Ok)
+                    m_results.FftPlotIndicatorYVal.Status == ResultStatus.ValidComplete &&
+                    m_results.FftPlotIndicatorXValOnTrace.Status == ResultStatus.ValidComplete)
                 {
                     double yVal = m_results.FftPlotIndicatorYVal.Value;
                     double xVal = m_results.FftPlotIndicatorXValOnTrace.Value;
@@ -69,8 +69,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             else if (m_parameters.PlotType.Value == PulseStatisticsPlotType.Histogram)
             {
                 if (m_results.TraceHistogram.Status != ResultStatus.Invalid &&
-                   m_results.HistogramPlotIndicatorYVal.Status == ResultStatus.Ok &&
-                   m_results.HistogramPlotIndicatorXValOnTrace.Status == ResultStatus.Ok)
+                   m_results.HistogramPlotIndicatorYVal.Status == ResultStatus.ValidComplete &&
+                   m_results.HistogramPlotIndicatorXValOnTrace.Status == ResultStatus.ValidComplete)
                 {
                     double yVal = m_results.HistogramPlotIndicatorYVal.Value;
                     double xVal = m_results.HistogramPlotIndicatorXValOnTrace.Value;
@@ -83,8 +83,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     }
                 }
             }
-            else if (((m_parameters.PlotType.Value == PulseStatisticsPlotType.PulseNumber) ||
-                  (m_parameters.PlotType.Value == PulseStatisticsPlotType.PulsePosition)))
+            else if (((m_parameters.PlotType.Value == PulseStatisticsPlotType.Trend) ||
+                  (m_parameters.PlotType.Value == PulseStatisticsPlotType.TimeTrend)))
             {
                 // num1 is the x value on pulse-number plots; num2 is the zero-based index that
                 // selects the results.
@@ -102,12 +102,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                         switch (m_parameters.PlotType.Value)
                         {
-                            case PulseStatisticsPlotType.PulseNumber:
+                            case PulseStatisticsPlotType.Trend:
                                 if (result1.Status == ResultStatus.Invalid) { break; }
                                 DrawArrow(g, ct, r, num1, result1.Value);
                                 break;
-                            case PulseStatisticsPlotType.PulsePosition:
-                                IScalarResult result2 = results.GetResult(PulseResultType.StartTime, num2);
+                            case PulseStatisticsPlotType.TimeTrend:
+                                IScalarResult result2 = results.GetResult(PulseResultType.Time, num2);
                                 if ((result1.Status == ResultStatus.Invalid) || (result2.Status == ResultStatus.Invalid))
                                 {
                                     break;
@@ -127,7 +127,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             get
             {
-                return RenderingPlaneType.Measurement;
+                return RenderingPlaneType.Data;
             }
         }
 

@@ -126,7 +126,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private void ResultTypeValueChanged(object sender, EventArgs e)
         {
-            bool midOffset = m_parameters.VerticalScalingOffsetMode == OffsetMode.MidPoint;
+            bool midOffset = m_parameters.VerticalScalingOffsetMode == OffsetMode.Mid;
             if (midOffset)
                 tecMidOffset.Parameter = m_parameters.MidGraph;
             tecTOG.Parameter = m_parameters.TopOfGraph;
@@ -136,8 +136,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             switch (m_parameters.ResultType.Value)
             {
-                case PulseResultType.RFLeakage:
-                case PulseResultType.TurnOffDropLevel:
+                case PulseResultType.IPRSidelobeOffsetTime:
+                case PulseResultType.IPRSidelobeAmplitude:
                     m_fixedDBScale = true;
                     break;
                 default:
@@ -151,7 +151,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private void PowerUnitsChanged(object sender, EventArgs e)
         {
-            bool midOffset = m_parameters.VerticalScalingOffsetMode == OffsetMode.MidPoint;
+            bool midOffset = m_parameters.VerticalScalingOffsetMode == OffsetMode.Mid;
             LogModeChanged(midOffset);
         }
 

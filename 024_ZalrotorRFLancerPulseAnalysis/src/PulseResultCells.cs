@@ -2,10 +2,6 @@ using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.PulseAnalysis;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using PulseCommon;
-using DSPL_NET;
-using Zalrotor.RF.SPplus.Shared;
-using PulseTypes;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
@@ -139,7 +135,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             m_singlePulseResultsArrayCell = new SinglePulseResultsArrayCell(ISDB, "singlePulseResultsArray");
 
-            m_singlePulseResultsArrayCell.SaveSubsetMembership = SaveSubset.PulseConfiguration;
+            m_singlePulseResultsArrayCell.SaveSubsetMembership = SaveSubset.ApplicationSetup;
 
 
             m_singlePulseResultsArrayCell.UpdateFunction = UpdateSinglePulseArrayCell;
@@ -151,18 +147,18 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_trainResultsCell = new PulseTrainResultsCell(ISDB, "trainResults");
             // Train results start outside the PulseConfiguration save subset and do not inherit it
             // from the parent. UpdateTrainResultCell adds it back only while TrainResults is true.
-            m_trainResultsCell.SaveSubsetMembership &= ~(SaveSubset.PulseConfiguration);
-            m_trainResultsCell.SaveSubsetMembershipDontInherit = SaveSubset.PulseConfiguration;
+            m_trainResultsCell.SaveSubsetMembership &= ~(SaveSubset.ApplicationSetup);
+            m_trainResultsCell.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_trainResultsCell.UpdateFunction = UpdateTrainResultCell;
 
             this.AddChild(m_trainResultsCell);
 
-            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Time);
+            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.s);
             m_triggerPosition.Savable = false;
             this.AddChild(m_triggerPosition);
 
 
-            m_allPulsesTimeWindow = new ScalarResultCell(ISDB, "allPulsesTimeWindow", UnitsType.Time);
+            m_allPulsesTimeWindow = new ScalarResultCell(ISDB, "allPulsesTimeWindow", UnitsType.s);
             m_allPulsesTimeWindow.Savable = false;
             this.AddChild(m_allPulsesTimeWindow);
 
@@ -215,18 +211,18 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         void UpdateSinglePulseArrayCell(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_parameters.AllPulses, ChangeReason.Changed))
+            if (ISDB.ParameterChangeReasonIncludes(m_parameters.AllPulses, ChangeReason.ValueChanged))
             {
                 m_singlePulseResultsArrayCell.SaveAllPulses = m_parameters.AllPulses.Value;
             }
 
-            if (ISDB.ParameterChangeReasonIncludes(m_parameters.ZeroBasedPulseNumber, ChangeReason.Changed))
+            if (ISDB.ParameterChangeReasonIncludes(m_parameters.ZeroBasedPulseNumber, ChangeReason.ValueChanged))
             {
                 // The cast drops any fractional part of the pulse index.
                 m_singlePulseResultsArrayCell.ZeroBasedSaveIndex = (int)m_parameters.ZeroBasedPulseNumber.ValueDecimal;
             }
 
-            if (ISDB.ParameterChangeReasonIncludes(m_parameters.PulseNumber, ChangeReason.Defaulted))
+            if (ISDB.ParameterChangeReasonIncludes(m_parameters.PulseNumber, ChangeReason.DefaultChanged))
             {
                 m_singlePulseResultsArrayCell.FirstPulseNumber = (int)m_parameters.PulseNumber.MinimumDecimal;
             }
@@ -234,16 +230,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         void UpdateTrainResultCell(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_parameters.TrainResults, ChangeReason.Changed))
+            if (ISDB.ParameterChangeReasonIncludes(m_parameters.TrainResults, ChangeReason.ValueChanged))
             {
 
                 if (m_parameters.TrainResults.Value)
                 {
-                    m_trainResultsCell.SaveSubsetMembership |= SaveSubset.PulseConfiguration;
+                    m_trainResultsCell.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
                 }
                 else
                 {
-                    m_trainResultsCell.SaveSubsetMembership &= ~(SaveSubset.PulseConfiguration);
+                    m_trainResultsCell.SaveSubsetMembership &= ~(SaveSubset.ApplicationSetup);
                 }
             }
         }
@@ -260,7 +256,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             base.Update();
 
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.Changed))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.ValueChanged))
             {
                 SetGlobalPowerUnits();
             }

@@ -54,7 +54,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             get
             {
                 return m_pulseMeasurement.Parameters.MeasurementFilter.Value ==
-                    PulseMeasurementFilter.On;
+                    PulseMeasurementFilter.NoFilterMaxBW;
             }
         }
         #endregion
@@ -65,7 +65,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // ClearingResults skips all trace extraction, so the four status conditions go false
             // and the result type and pulse number are rewritten, but the existing trace is not
             // invalidated.
-            InternalProcessResults(ProcessDataResult.ClearingResults, false);
+            InternalProcessResults(ProcessDataResult.NoResults, false);
         }
 
         #region "Initialization code"
@@ -74,7 +74,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             m_system = system;
             m_waveform = new ExplicitXWaveform(0, false);
-            m_waveform.YUnitsInternal = UnitsType.Power;
+            m_waveform.YUnitsInternal = UnitsType.dBm;
         }
 
         public override void Initialize(IAnalysis analysis)
@@ -153,9 +153,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             get
             {
-                return AvailableMarkerCapabilities.Marker |
-                    AvailableMarkerCapabilities.MarkerPeak |
-                    AvailableMarkerCapabilities.MarkerDelta;
+                return AvailableMarkerCapabilities.MarkerToCenter |
+                    AvailableMarkerCapabilities.MinimumMaximum |
+                    AvailableMarkerCapabilities.NextRightLeft;
             }
         }
         #endregion
@@ -212,7 +212,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         #region "Private Methods"
 
-        private ProcessDataResult m_lastResult = ProcessDataResult.ClearingResults;
+        private ProcessDataResult m_lastResult = ProcessDataResult.NoResults;
         /// <summary>
         /// Every flag starts false and every status starts as Error, so any result other than
         /// NewResultsAvailable clears the conditions and leaves the trace as it is.
@@ -237,10 +237,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             bool statusFlagMeasureFullContentNotSelected = false;
             bool statusFlagFullContentMeasurementInvalid = false;
 
-            PulseValueStatus waveformResultStatus = PulseValueStatus.Error;
+            PulseValueStatus waveformResultStatus = PulseValueStatus.Invalid;
             bool isRecalledWaveform = false;
 
-            if (result == ProcessDataResult.NewResultsAvailable)
+            if (result == ProcessDataResult.FullResultsComplete)
             {
                 numOfPulses = (int)m_pulseMeasurement.Results.TotalNumOfPulses.ValueDecimal;
                 newDescriptor = m_pulseMeasurement.TimeSpan;
@@ -262,13 +262,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                 // Impulse results raise 1038 whenever the carrier is not NonRF, and 1039 when the
                 // scalar result is invalid.
-                if (m_pulseMeasurement.ResultType == PulseResultType.ImpulseResponse ||
-                    m_pulseMeasurement.ResultType == PulseResultType.ImpulseMask)
+                if (m_pulseMeasurement.ResultType == PulseResultType.IPRSidelobeAmplitude ||
+                    m_pulseMeasurement.ResultType == PulseResultType.IPRSidelobeOffsetTime)
                 {
                     IScalarResult sr = results.GetResult(m_pulseMeasurement.ResultType, m_pulseMeasurement.ZeroBasedPulseNumber);
                     if (sr.Status == ResultStatus.Invalid) { statusFlagFullContentMeasurementInvalid = true; }
 
-                    if (m_pulseMeasurement.CarrierType != PulseCarrierType.NonRF)
+                    if (m_pulseMeasurement.CarrierType != PulseCarrierType.LINEAR_FM)
                     {
                         statusFlagMeasureFullContentNotSelected = true;
                     }
@@ -280,7 +280,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     m_pulseMeasurement.ZeroBasedPulseNumber,
                     m_waveform);
 
-                if (waveformResultStatus == PulseValueStatus.Ok && numOfPulses > 0)
+                if (waveformResultStatus == PulseValueStatus.Valid && numOfPulses > 0)
                 {
                     // Precondition: GetDetails has a value whenever the waveform status is Ok;
                     // otherwise this cast throws.
@@ -292,28 +292,28 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     double maxPulseWidth = 0;
 
                     // Default origin is the 50% rise point; several result types replace it below.
-                    if (details.Rise50percentValid != PulseValueStatus.Error)
+                    if (details.Rise50percentValid != PulseValueStatus.Invalid)
                     {
                         horizontalOrigin = details.Rise50percent;
                     }
 
                     switch (m_pulseMeasurement.ResultType)
                     {
-                        case PulseResultType.PulseWidth:
-                        case PulseResultType.PowerVsTime:
-                        case PulseResultType.UpperPowerVsTime:
-                        case PulseResultType.LowerPowerVsTime:
-                        case PulseResultType.BurstWidth:
+                        case PulseResultType.AvgTx:
+                        case PulseResultType.RepInt:
+                        case PulseResultType.RepRate:
+                        case PulseResultType.DutyPct:
+                        case PulseResultType.DutyRatio:
                             // The span runs from this pulse's before-rise time to the next pulse's
                             // after-rise time, or to this pulse's after-fall time when there is no
                             // next pulse. If the next pulse's margins are in error, afterFall
                             // stays 0.
-                            if (details.RiseFallAndMarginValid != PulseValueStatus.Error)
+                            if (details.RiseFallAndMarginValid != PulseValueStatus.Invalid)
                             {
                                 beforeRise = details.BeforeRise;
                                 if (nextPulseDetails.HasValue)
                                 {
-                                    if (nextPulseDetails.Value.RiseFallAndMarginValid != PulseValueStatus.Error)
+                                    if (nextPulseDetails.Value.RiseFallAndMarginValid != PulseValueStatus.Invalid)
                                     {
                                         afterFall = nextPulseDetails.Value.AfterRise;
                                     }
@@ -328,51 +328,51 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                 maxPulseWidth = results.MaxRepetitionInterval;
                             }
                             break;
-                        case PulseResultType.RiseTime:
-                            if (details.RiseFallAndMarginValid != PulseValueStatus.Error)
+                        case PulseResultType.Rise:
+                            if (details.RiseFallAndMarginValid != PulseValueStatus.Invalid)
                             {
-                                GetRiseFallValues(PulseResultType.RiseTime, details.XRiseL,
+                                GetRiseFallValues(PulseResultType.Rise, details.XRiseL,
                                     details.XRiseH, results, trainResults,
                                     out beforeRise, out afterFall, out maxPulseWidth);
                             }
                             break;
-                        case PulseResultType.FallTime:
-                            if (details.RiseFallAndMarginValid != PulseValueStatus.Error)
+                        case PulseResultType.Fall:
+                            if (details.RiseFallAndMarginValid != PulseValueStatus.Invalid)
                             {
-                                GetRiseFallValues(PulseResultType.FallTime, details.XFallH,
+                                GetRiseFallValues(PulseResultType.Fall, details.XFallH,
                                     details.XFallL, results, trainResults,
                                     out beforeRise, out afterFall, out maxPulseWidth);
                             }
                             break;
-                        case PulseResultType.FreqDeviation:
-                            if (details.FreqDeviationValid != PulseValueStatus.Error)
+                        case PulseResultType.FreqDev:
+                            if (details.FreqDeviationValid != PulseValueStatus.Invalid)
                             {
                                 GetFreqPhaseValues(details, out beforeRise, out afterFall, out maxPulseWidth, out horizontalOrigin);
                             }
                             break;
-                        case PulseResultType.PhaseDeviation:
-                            if (details.PhaseDeviationValid != PulseValueStatus.Error)
+                        case PulseResultType.PhaseDev:
+                            if (details.PhaseDeviationValid != PulseValueStatus.Invalid)
                             {
                                 GetFreqPhaseValues(details, out beforeRise, out afterFall, out maxPulseWidth, out horizontalOrigin);
                             }
                             break;
-                        case PulseResultType.CarrierFreqError:
-                        case PulseResultType.InitPhaseError:
-                            if (details.FreqErrorValid != PulseValueStatus.Error)
+                        case PulseResultType.RMSFreqErr:
+                        case PulseResultType.PkFreqErr:
+                            if (details.FreqErrorValid != PulseValueStatus.Invalid)
                             {
                                 GetFreqPhaseValues(details, out beforeRise, out afterFall, out maxPulseWidth, out horizontalOrigin);
                             }
                             break;
-                        case PulseResultType.MagErrorVsTime:
-                        case PulseResultType.MagErrorVsPower:
-                            if (details.PhaseErrorValid != PulseValueStatus.Error)
+                        case PulseResultType.RMSPhaseErr:
+                        case PulseResultType.PkPhaseErr:
+                            if (details.PhaseErrorValid != PulseValueStatus.Invalid)
                             {
                                 GetFreqPhaseValues(details, out beforeRise, out afterFall, out maxPulseWidth, out horizontalOrigin);
                             }
                             break;
-                        case PulseResultType.ImpulseResponse:
-                        case PulseResultType.ImpulseMask:
-                            if (details.ImpulseResponseValid != PulseValueStatus.Error)
+                        case PulseResultType.IPRSidelobeAmplitude:
+                        case PulseResultType.IPRSidelobeOffsetTime:
+                            if (details.ImpulseResponseValid != PulseValueStatus.Invalid)
                             {
                                 GetImpulseResponseValues(details, out beforeRise, out afterFall, out maxPulseWidth, out horizontalOrigin);
 
@@ -383,7 +383,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         default:
-                            if (details.RiseFallAndMarginValid != PulseValueStatus.Error)
+                            if (details.RiseFallAndMarginValid != PulseValueStatus.Invalid)
                             {
                                 beforeRise = details.BeforeRise;
                                 afterFall = details.AfterFall;
@@ -401,7 +401,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         // after 14, max 6 and margin 0.5 give width 12, start 10 - (12 - 4) / 2 =
                         // 6 and length 12.
                         if (m_fullScaleType == null ||
-                            m_fullScaleType == PulsePulseTraceFullScaleType.Auto)
+                            m_fullScaleType == PulsePulseTraceFullScaleType.SelectedPulse)
                         {
                             start = beforeRise;
                             length = (afterFall - beforeRise);
@@ -417,51 +417,51 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         {
                             // Rise and fall put the origin at the midpoint of the two threshold
                             // crossings.
-                            case PulseResultType.RiseTime:
-                                if (details.XRiseValid != PulseValueStatus.Error)
+                            case PulseResultType.Rise:
+                                if (details.XRiseValid != PulseValueStatus.Invalid)
                                 {
                                     horizontalOrigin = (details.XRiseL + details.XRiseH) / 2.0;
                                 }
                                 break;
-                            case PulseResultType.FallTime:
-                                if (details.XFallValid != PulseValueStatus.Error)
+                            case PulseResultType.Fall:
+                                if (details.XFallValid != PulseValueStatus.Invalid)
                                 {
                                     horizontalOrigin = (details.XFallH + details.XFallL) / 2.0;
                                 }
                                 break;
-                            case PulseResultType.PowerStepUp:
-                            case PulseResultType.PowerDroop:
-                                if (details.RippleValid == PulseValueStatus.Error)
+                            case PulseResultType.Ripple:
+                            case PulseResultType.RippleDB:
+                                if (details.RippleValid == PulseValueStatus.Invalid)
                                 {
                                     break;
                                 }
                                 break;
-                            case PulseResultType.Min1Max1:
-                            case PulseResultType.Min2Max2:
-                                if (details.LinesAndIntersectionsValid == PulseValueStatus.Error)
+                            case PulseResultType.Droop:
+                            case PulseResultType.DroopDB:
+                                if (details.LinesAndIntersectionsValid == PulseValueStatus.Invalid)
                                 {
                                     break;
                                 }
                                 break;
-                            case PulseResultType.PositiveOvershoot:
-                            case PulseResultType.NegativeOvershoot:
-                                if (details.OvershootValid == PulseValueStatus.Error)
+                            case PulseResultType.Overshoot:
+                            case PulseResultType.OvershootDB:
+                                if (details.OvershootValid == PulseValueStatus.Invalid)
                                 {
                                     break;
                                 }
                                 break;
-                            case PulseResultType.ImpulseResponse:
-                            case PulseResultType.ImpulseMask:
+                            case PulseResultType.IPRSidelobeAmplitude:
+                            case PulseResultType.IPRSidelobeOffsetTime:
                                 start = beforeRise - (maxPulseWidth - (afterFall - beforeRise)) / 2;
                                 length = maxPulseWidth;
                                 break;
-                            case PulseResultType.BurstWidth:
+                            case PulseResultType.DutyRatio:
                                 break;
-                            case PulseResultType.PowerVsTime:
+                            case PulseResultType.RepInt:
                                 break;
-                            case PulseResultType.UpperPowerVsTime:
+                            case PulseResultType.RepRate:
                                 break;
-                            case PulseResultType.LowerPowerVsTime:
+                            case PulseResultType.DutyPct:
                                 break;
                             default:
                                 break;
@@ -472,7 +472,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     }
                     else
                     {
-                        waveformResultStatus = PulseValueStatus.Error;
+                        waveformResultStatus = PulseValueStatus.Invalid;
                     }
                 }
             }
@@ -488,7 +488,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // display as soon as possible.
                 Results.TraceResultType.SetValue(m_pulseMeasurement.ResultType);
 
-                if (waveformResultStatus == PulseValueStatus.Ok && numOfPulses > 0)
+                if (waveformResultStatus == PulseValueStatus.Valid && numOfPulses > 0)
                 {
                     // Horizontal rescale happens on the first record, a result-type or full-scale
                     // change, or a recalled impulse waveform. Vertical rescale happens only on the
@@ -522,9 +522,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     m_resultTypeChanged = false;
                     m_fullScaleTypeChanged = false;
                 }
-                else if (result == ProcessDataResult.NewResultsAvailable)
+                else if (result == ProcessDataResult.FullResultsComplete)
                 {
-                    if (waveformResultStatus == PulseValueStatus.Error || numOfPulses == 0)
+                    if (waveformResultStatus == PulseValueStatus.Invalid || numOfPulses == 0)
                     {
                         Results.Trace.Invalidate();
                     }
@@ -549,7 +549,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private bool m_reprocessNeeded = false;
         private void ReprocessResults()
         {
-            InternalProcessResults(ProcessDataResult.NewResultsAvailable, true);
+            InternalProcessResults(ProcessDataResult.FullResultsComplete, true);
             this.Results.ResultsReprocessed.Value = true;
         }
 
@@ -612,7 +612,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             left = 0;
             right = 0;
             horizOrigin = 0;
-            if (details.ImpulseResponseValid != PulseValueStatus.Error)
+            if (details.ImpulseResponseValid != PulseValueStatus.Invalid)
             {
                 left = details.XTraceStart;
                 right = left + details.EstimatedChirpLength;

@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.Lancer.PulseResults;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
@@ -157,20 +156,20 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // auto-scale cell of their vertical-cell group.
                 switch (m_measurement.Parameters.ResultType.Value)
                 {
-                    case PulseResultType.RippleMax:
-                    case PulseResultType.RippleMin:
-                    case PulseResultType.RiseTimeMax:
-                    case PulseResultType.RiseTimeMin:
-                    case PulseResultType.FallTimeMax:
-                    case PulseResultType.FallTimeMin:
-                    case PulseResultType.FreqErrorMax:
-                    case PulseResultType.FreqErrorMin:
-                    case PulseResultType.PhaseErrorMax:
-                    case PulseResultType.PhaseErrorMin:
-                    case PulseResultType.FreqDeviationPositiveMax:
-                    case PulseResultType.PhaseDeviationPositiveMax:
-                    case PulseResultType.ImpulseResponseLogMagnitudeMax:
-                    case PulseResultType.ImpulseResponseMagnitudeMax:
+                    case PulseResultType.Ripple:
+                    case PulseResultType.RippleDB:
+                    case PulseResultType.Droop:
+                    case PulseResultType.DroopDB:
+                    case PulseResultType.Overshoot:
+                    case PulseResultType.OvershootDB:
+                    case PulseResultType.PkFreqErr:
+                    case PulseResultType.RMSFreqErr:
+                    case PulseResultType.PkPhaseErr:
+                    case PulseResultType.RMSPhaseErr:
+                    case PulseResultType.FreqDev:
+                    case PulseResultType.PhaseDev:
+                    case PulseResultType.IPRSidelobeAmplitude:
+                    case PulseResultType.IPRSidelobeOffsetTime:
                         return m_verticalAutoScale;
                     default:
                         return PulseTraceVerticalCells.AutoScaleCell;
@@ -244,10 +243,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // offset mode outside Bottom, Top and Mid, the property returns null.
                 switch(this.VerticalScalingOffsetMode)
                 {
-                    case OffsetMode.Bottom:
+                    case OffsetMode.Beginning:
                         offset = this.BottomOfGraph;
                         break;
-                    case OffsetMode.Top:
+                    case OffsetMode.End:
                         offset = this.TopOfGraph;
                         break;
                     case OffsetMode.Mid:
@@ -291,24 +290,24 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                     switch( m_measurement.Parameters.ResultType.Value )
                     {
-                        case PulseResultType.FreqErrorMax:
-                        case PulseResultType.FreqErrorMin:
-                        case PulseResultType.PhaseErrorMax:
-                        case PulseResultType.PhaseErrorMin:
-                        case PulseResultType.FreqDeviationPositiveMax:
-                        case PulseResultType.PhaseDeviationPositiveMax:
+                        case PulseResultType.PkFreqErr:
+                        case PulseResultType.RMSFreqErr:
+                        case PulseResultType.PkPhaseErr:
+                        case PulseResultType.RMSPhaseErr:
+                        case PulseResultType.FreqDev:
+                        case PulseResultType.PhaseDev:
                             mode = m_nonPowerVerticalCells.Mode;
                             break;
-                        case PulseResultType.RippleMax:
-                        case PulseResultType.RippleMin:
-                        case PulseResultType.RiseTimeMax:
-                        case PulseResultType.RiseTimeMin:
-                        case PulseResultType.FallTimeMax:
-                        case PulseResultType.FallTimeMin:
+                        case PulseResultType.Ripple:
+                        case PulseResultType.RippleDB:
+                        case PulseResultType.Droop:
+                        case PulseResultType.DroopDB:
+                        case PulseResultType.Overshoot:
+                        case PulseResultType.OvershootDB:
                             mode = m_rippleDroopVerticalCells.OffsetMode;
                             break;
-                        case PulseResultType.ImpulseResponseLogMagnitudeMax:
-                        case PulseResultType.ImpulseResponseMagnitudeMax:
+                        case PulseResultType.IPRSidelobeAmplitude:
+                        case PulseResultType.IPRSidelobeOffsetTime:
                             mode = m_dbVerticalCells.Mode;
                             break;
                         default:
@@ -383,7 +382,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // The non-power group starts with all-zero ranges. ChangeVerticalScaling sets the real
             // ranges once the result type is known.
-            m_nonPowerVerticalCells = new PulseNonPowerVerticalCells(ISDB, "freqVertParams", 0m, 0m, 0m, 0m, UnitsType.Number, 12);
+            m_nonPowerVerticalCells = new PulseNonPowerVerticalCells(ISDB, "freqVertParams", 0m, 0m, 0m, 0m, UnitsType.None, 12);
             m_nonPowerVerticalCells.UpdateFunction = UpdateNonPowerVerticalCells;
             AddChild(m_nonPowerVerticalCells);
 
@@ -393,7 +392,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_rippleDroopVerticalCells.dBperDivCell.SetMinimumDecimal(0.01m);
             AddChild(m_rippleDroopVerticalCells);
 
-            m_dbVerticalCells = new PulseDbVerticalCells(ISDB, "dbVertParams", 0.01m, 1000m, -1000m, 10m, 10m, 100m, UnitsType.Number, 12);
+            m_dbVerticalCells = new PulseDbVerticalCells(ISDB, "dbVertParams", 0.01m, 1000m, -1000m, 10m, 10m, 100m, UnitsType.None, 12);
             m_dbVerticalCells.UpdateFunction = UpdateDbVerticalCells;
             AddChild(m_dbVerticalCells);
 
@@ -412,7 +411,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(this.m_showPoints);
 
             m_fullScaleType = new EnumCell<PulsePulseTraceFullScaleType>(ISDB,
-                "fullScaleType", PulsePulseTraceFullScaleType.Automatic, PulsePulseTraceFullScaleType.Automatic);
+                "fullScaleType", PulsePulseTraceFullScaleType.SelectedPulse, PulsePulseTraceFullScaleType.SelectedPulse);
             m_fullScaleType.SetDisplayAttributes("Full Scale Type");
             AddChild(m_fullScaleType);
         }
@@ -432,10 +431,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             cells = new PulseHorizontalCells(ISDB,
                 name,
                 lengthRequested,
-                UnitsType.Second,
+                UnitsType.s,
                 9);
 
-            cells.SetNumericDisplayAttributes(UnitsType.Second, MetricPrefix.None, RoundMode.SignificantDigits, 3);
+            cells.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.None, RoundMode.Significant, 3);
 
             // setup link of requested length to the real Analysis length
             LinkCell length;
@@ -445,7 +444,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 new LinkCell(ISDB,
                     "Link-" + name,
                     lengthRequested,
-                    AnalysisParameters.AnalysisTiming.LengthRequested, LinkCell.TrackWhat.FromSource);
+                    AnalysisParameters.AnalysisTiming.LengthRequested, LinkCell.TrackWhat.Value);
 
             AddChild(length);
 
@@ -534,7 +533,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // The scaling is only reapplied when the result type changed because of a settings
             // change. Other reasons leave the current ranges alone.
-            if (ISDB.ParameterChangeReasonIncludes(m_measurement.Parameters.ResultType, ChangeReason.Settings))
+            if (ISDB.ParameterChangeReasonIncludes(m_measurement.Parameters.ResultType, ChangeReason.ValueChanged))
             {
                 ChangeVerticalScaling(m_measurement.Parameters.ResultType.Value);
             }
@@ -542,7 +541,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private void UpdateDbVerticalCells(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_measurement.Parameters.ResultType, ChangeReason.Settings))
+            if (ISDB.ParameterChangeReasonIncludes(m_measurement.Parameters.ResultType, ChangeReason.ValueChanged))
             {
                 ChangeVerticalScaling(m_measurement.Parameters.ResultType.Value);
             }
@@ -564,7 +563,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 return;
             }
 
-            if (ISDB.CellChangeReasonIncludes(m_verticalAutoScale, ChangeReason.Settings))
+            if (ISDB.CellChangeReasonIncludes(m_verticalAutoScale, ChangeReason.ValueChanged))
             {
                 Nullable<double> length = null;
                 Nullable<double> offset = null;
@@ -574,67 +573,67 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 Nullable<PulseDetails> pulseResults = m_resultCells.SinglePulseResultsArray.GetDetails(m_measurement.ZeroBasedPulseNumber);
                 switch (m_resultCells.TraceResultType.Value)
                 {
-                    case PulseResultType.RippleMax:
-                    case PulseResultType.RippleMin:
-                        if (pulseResults.HasValue && pulseResults.Value.RippleValid != PulseValueStatus.Unknown)
+                    case PulseResultType.Ripple:
+                    case PulseResultType.RippleDB:
+                        if (pulseResults.HasValue && pulseResults.Value.RippleValid != PulseValueStatus.Invalid)
                         {
                             ComputeBottomOffsetValues(pulseResults.Value.RippleU, pulseResults.Value.RippleL, out offset, out length);
                         }
                         break;
-                    case PulseResultType.RiseTimeMax:
-                    case PulseResultType.RiseTimeMin:
-                        if (pulseResults.HasValue && pulseResults.Value.LinesAndIntersectionsValid != PulseValueStatus.Unknown)
+                    case PulseResultType.Droop:
+                    case PulseResultType.DroopDB:
+                        if (pulseResults.HasValue && pulseResults.Value.LinesAndIntersectionsValid != PulseValueStatus.Invalid)
                         {
                             ComputeBottomOffsetValues(pulseResults.Value.YRiseTop, pulseResults.Value.YTopFall, out offset, out length);
                         }
                         break;
-                    case PulseResultType.FallTimeMax:
-                    case PulseResultType.FallTimeMin:
-                        if (pulseResults.HasValue && pulseResults.Value.OvershootValid != PulseValueStatus.Unknown)
+                    case PulseResultType.Overshoot:
+                    case PulseResultType.OvershootDB:
+                        if (pulseResults.HasValue && pulseResults.Value.OvershootValid != PulseValueStatus.Invalid)
                         {
                             // Fall-time scaling spans from the overshoot level to the rise-top
                             // level.
                             ComputeBottomOffsetValues(pulseResults.Value.YOvershoot, pulseResults.Value.YRiseTop, out offset, out length);
                         }
                         break;
-                    case PulseResultType.FreqDeviationPositiveMax:
-                        if (pulseResults.HasValue && pulseResults.Value.FreqDeviationValid != PulseValueStatus.Unknown)
+                    case PulseResultType.FreqDev:
+                        if (pulseResults.HasValue && pulseResults.Value.FreqDeviationValid != PulseValueStatus.Invalid)
                         {
                             ComputeMidOffsetValues(pulseResults.Value.PosFreqDeviation, pulseResults.Value.NegFreqDeviation, out offset, out length);
                         }
                         break;
-                    case PulseResultType.PhaseDeviationPositiveMax:
-                        if (pulseResults.HasValue && pulseResults.Value.PhaseDeviationValid != PulseValueStatus.Unknown)
+                    case PulseResultType.PhaseDev:
+                        if (pulseResults.HasValue && pulseResults.Value.PhaseDeviationValid != PulseValueStatus.Invalid)
                         {
                             ComputeMidOffsetValues(pulseResults.Value.PosPhaseDeviation, pulseResults.Value.NegPhaseDeviation, out offset, out length);
                         }
                         break;
-                    case PulseResultType.FreqErrorMax:
-                        if (pulseResults.HasValue && pulseResults.Value.FreqErrorValid != PulseValueStatus.Unknown)
+                    case PulseResultType.PkFreqErr:
+                        if (pulseResults.HasValue && pulseResults.Value.FreqErrorValid != PulseValueStatus.Invalid)
                         {
                             ComputeMidOffsetValues(pulseResults.Value.PosFreqError, pulseResults.Value.NegFreqError, out offset, out length);
                         }
                         break;
-                    case PulseResultType.FreqErrorMin:
-                        if (pulseResults.HasValue && pulseResults.Value.FreqErrorValid != PulseValueStatus.Unknown)
+                    case PulseResultType.RMSFreqErr:
+                        if (pulseResults.HasValue && pulseResults.Value.FreqErrorValid != PulseValueStatus.Invalid)
                         {
                             ComputeMidOffsetValues(pulseResults.Value.PosFreqError, pulseResults.Value.NegFreqError, pulseResults.Value.RMSFreqError, out offset, out length);
                         }
                         break;
-                    case PulseResultType.PhaseErrorMax:
-                        if (pulseResults.HasValue && pulseResults.Value.PhaseErrorValid != PulseValueStatus.Unknown)
+                    case PulseResultType.PkPhaseErr:
+                        if (pulseResults.HasValue && pulseResults.Value.PhaseErrorValid != PulseValueStatus.Invalid)
                         {
                             ComputeMidOffsetValues(pulseResults.Value.PosPhaseError, pulseResults.Value.NegPhaseError, out offset, out length);
                         }
                         break;
-                    case PulseResultType.PhaseErrorMin:
-                        if (pulseResults.HasValue && pulseResults.Value.PhaseErrorValid != PulseValueStatus.Unknown)
+                    case PulseResultType.RMSPhaseErr:
+                        if (pulseResults.HasValue && pulseResults.Value.PhaseErrorValid != PulseValueStatus.Invalid)
                         {
                             ComputeMidOffsetValues(pulseResults.Value.PosPhaseError, pulseResults.Value.NegPhaseError, pulseResults.Value.RMSPhaseError, out offset, out length);
                         }
                         break;
-                    case PulseResultType.ImpulseResponseLogMagnitudeMax:
-                    case PulseResultType.ImpulseResponseMagnitudeMax:
+                    case PulseResultType.IPRSidelobeAmplitude:
+                    case PulseResultType.IPRSidelobeOffsetTime:
                         // Impulse-response scaling ignores the measurement and always uses a fixed
                         // window.
                         ComputeImpulseResponseOffsetValues(out offset, out length);
@@ -730,22 +729,22 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             switch (resultType)
             {
-                case PulseResultType.FreqErrorMax:
-                case PulseResultType.FreqErrorMin:
-                case PulseResultType.PhaseErrorMax:
-                case PulseResultType.PhaseErrorMin:
-                case PulseResultType.FreqDeviationPositiveMax:
-                case PulseResultType.PhaseDeviationPositiveMax:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.RMSPhaseErr:
+                case PulseResultType.FreqDev:
+                case PulseResultType.PhaseDev:
                     return m_nonPowerVerticalCells;
-                case PulseResultType.RippleMax:
-                case PulseResultType.RippleMin:
-                case PulseResultType.RiseTimeMax:
-                case PulseResultType.RiseTimeMin:
-                case PulseResultType.FallTimeMax:
-                case PulseResultType.FallTimeMin:
+                case PulseResultType.Ripple:
+                case PulseResultType.RippleDB:
+                case PulseResultType.Droop:
+                case PulseResultType.DroopDB:
+                case PulseResultType.Overshoot:
+                case PulseResultType.OvershootDB:
                     return m_rippleDroopVerticalCells;
-                case PulseResultType.ImpulseResponseLogMagnitudeMax:
-                case PulseResultType.ImpulseResponseMagnitudeMax:
+                case PulseResultType.IPRSidelobeAmplitude:
+                case PulseResultType.IPRSidelobeOffsetTime:
                     return m_dbVerticalCells;
                 default:
                     return m_powerVerticalCells;
@@ -756,12 +755,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             switch (resultType)
             {
-                case PulseResultType.FreqDeviationPositiveMax:
-                case PulseResultType.PhaseDeviationPositiveMax:
-                case PulseResultType.FreqErrorMax:
-                case PulseResultType.FreqErrorMin:
-                case PulseResultType.PhaseErrorMax:
-                case PulseResultType.PhaseErrorMin:
+                case PulseResultType.FreqDev:
+                case PulseResultType.PhaseDev:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.RMSPhaseErr:
                     decimal yMin;
                     decimal yMax;
                     decimal minLength;
@@ -777,18 +776,18 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     this.m_nonPowerVerticalCells.SetRanges(yMin, yMax, minLength, maxLength);
                     this.m_nonPowerVerticalCells.SetNumericDisplayAttributes(units, prefix, roundMode, precision);
                     break;
-                case PulseResultType.RippleMax:
-                case PulseResultType.RippleMin:
-                case PulseResultType.RiseTimeMax:
-                case PulseResultType.RiseTimeMin:
-                case PulseResultType.FallTimeMax:
-                case PulseResultType.FallTimeMin:
+                case PulseResultType.Ripple:
+                case PulseResultType.RippleDB:
+                case PulseResultType.Droop:
+                case PulseResultType.DroopDB:
+                case PulseResultType.Overshoot:
+                case PulseResultType.OvershootDB:
                     // The ripple/droop and power groups keep their own ranges, so only the offset
                     // mode is recorded for them.
                     m_verticalScalingOffsetMode = m_rippleDroopVerticalCells.OffsetMode;
                     break;
-                case PulseResultType.ImpulseResponseLogMagnitudeMax:
-                case PulseResultType.ImpulseResponseMagnitudeMax:
+                case PulseResultType.IPRSidelobeAmplitude:
+                case PulseResultType.IPRSidelobeOffsetTime:
                     decimal yMin2;
                     decimal yMax2;
                     decimal minLength2;
@@ -800,7 +799,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // Both impulse-response types take their display attributes from the
                     // log-magnitude scaling, and no ranges are set here. The ranges given to the
                     // group in CreateChildren stay in force.
-                    m_measurement.Parameters.GetVerticalScaling(PulseResultType.ImpulseResponseLogMagnitudeMax, out yMin2, out yMax2, out minLength2, out maxLength2, out prefix2, out units2, out roundMode2, out precision2, out m_verticalScalingOffsetMode);
+                    m_measurement.Parameters.GetVerticalScaling(PulseResultType.IPRSidelobeAmplitude, out yMin2, out yMax2, out minLength2, out maxLength2, out prefix2, out units2, out roundMode2, out precision2, out m_verticalScalingOffsetMode);
                     this.m_dbVerticalCells.Mode = m_verticalScalingOffsetMode;
                     this.m_dbVerticalCells.SetNumericDisplayAttributes(units2, prefix2, roundMode2, precision2);
                     break;

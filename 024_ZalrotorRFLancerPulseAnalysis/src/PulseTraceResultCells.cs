@@ -38,7 +38,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // An empty waveform with seconds on the x axis is held in reserve and swapped in while
             // fixed y units are in use.
             m_nonDynamicWaveform = new ExplicitXWaveform(0, false);
-            m_nonDynamicWaveform.SetXUnits(UnitsType.Seconds);
+            m_nonDynamicWaveform.SetXUnits(UnitsType.s);
         }
 
         #endregion Constructors
@@ -75,20 +75,20 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 m_dynamicUnits = true;
                 // Fixed-unit mode suppressed the base unit tracking, so the units are recomputed
                 // once the dynamic waveform is back.
-                updateVerticalUnits();
+                updateUnits();
             }
         }
 
         /// <summary>
         /// Do not update the vertical units if we arent dynamic.
         /// </summary>
-        protected override void updateVerticalUnits()
+        protected override void updateUnits()
         {
             // While fixed units are active, base updates must not replace the units chosen in
             // SetNonDynamicUnits.
             if (m_dynamicUnits)
             {
-                base.updateVerticalUnits();
+                base.updateUnits();
             }
         }
 
@@ -203,7 +203,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             string id = PulseMeasurement.MeasId;
             s_resultInfos = new ResultLimitInformation[1];
             s_resultInfos[Trace1Index] = new ResultLimitInformation(
-               id, string.Empty, Trace1Index, new DisplayAttributes("Amplitude", UnitsType.Volts, MetricPrefix.None, RoundMode.UseDigits, 3));
+               id, string.Empty, Trace1Index, new DisplayAttributes("Amplitude", UnitsType.V, MetricPrefix.None, RoundMode.Significant, 3));
         }
 
         internal static ResultLimitInformation[] ResultsInfo
@@ -374,7 +374,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             ExplicitXWaveform nullWaveform = new ExplicitXWaveform(0, false);
             // Until a result type picks fixed units, the placeholder waveform converts its y units
             // dynamically, starting from volts.
-            nullWaveform.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.Volts);
+            nullWaveform.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.V);
 
             m_trace = new PulseTraceWaveformCell(
                 AnalysisParameters.PowerUnits,
@@ -384,7 +384,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 MarkerX.Time, m_paramCells.Traces.Trace,
                 s_resultInfos[Trace1Index]);
             m_trace.SetXDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Seconds, MetricPrefix.None, RoundMode.UseDigits, 3));
+                UnitsType.s, MetricPrefix.None, RoundMode.Significant, 3));
             m_trace.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             // Changes to the result type reach the trace through the dependency set up in
             // CreateDependencies.
@@ -394,8 +394,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_traceResultType = new EnumCell<PulseResultType>(
                 ISDB,
                 "traceResultType",
-                PulseResultType.None,
-                PulseResultType.None);
+                PulseResultType.AvgON,
+                PulseResultType.AvgON);
             m_traceResultType.SetDisplayAttributes("Result Name");
             AddChild(m_traceResultType);
 
@@ -436,7 +436,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private void UpdateTrace(Cell _cell)
         {
             // Other update causes, such as new data, leave the units as they are.
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.ResultType, ChangeReason.ValueChange))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.ResultType, ChangeReason.ValueChanged))
             {
                 UpdateMyTrace();
             }
@@ -449,20 +449,20 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 // Frequency-type results show no fixed unit symbol. The numeric formatting comes
                 // from the matching train Max result.
-                case (PulseResultType.ChirpRate):
-                case (PulseResultType.FrequencyError):
-                case (PulseResultType.InitialFrequency):
-                    SetPhaseFreqUnits(UnitsType.None, resultType);
+                case (PulseResultType.RMSFreqErr):
+                case (PulseResultType.PkFreqErr):
+                case (PulseResultType.FreqDev):
+                    SetPhaseFreqUnits(UnitsType.Hz, resultType);
                     break;
-                case (PulseResultType.ChirpErrorRms):
-                case (PulseResultType.ChirpErrorPk):
-                case (PulseResultType.PhaseDeviation):
-                    SetPhaseFreqUnits(UnitsType.Degrees, resultType);
+                case (PulseResultType.RMSPhaseErr):
+                case (PulseResultType.PkPhaseErr):
+                case (PulseResultType.PhaseDev):
+                    SetPhaseFreqUnits(UnitsType.deg, resultType);
                     break;
-                case (PulseResultType.FMDev):
-                case (PulseResultType.PMDev):
+                case (PulseResultType.IPRSidelobeAmplitude):
+                case (PulseResultType.IPRSidelobeOffsetTime):
                     // PMDev is formatted using the FMDev result's display attributes, not its own.
-                    SetPhaseFreqUnits(UnitsType.Hertz, PulseResultType.FMDev);
+                    SetPhaseFreqUnits(UnitsType.dB, resultType);
                     break;
                 default:
                     // Result types not listed here go back to the power units that follow the

@@ -186,14 +186,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             switch (resultType)
             {
-                case PulseResultType.OnOffRatio:
-                case PulseResultType.TurnOffLevel:
-                case PulseResultType.PhaseL2C:
-                case PulseResultType.MagnitudeL2C:
-                case PulseResultType.AvgPhase:
-                case PulseResultType.PeakToAverage:
-                case PulseResultType.TurnOffDropLevel:
-                case PulseResultType.RFLeakage:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.RMSPhaseErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.FreqDev:
+                case PulseResultType.PhaseDev:
+                case PulseResultType.IPRSidelobeAmplitude:
+                case PulseResultType.IPRSidelobeOffsetTime:
                     return false;
                 default:
                     break;

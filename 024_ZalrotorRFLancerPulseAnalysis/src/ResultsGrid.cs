@@ -277,12 +277,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 									
 									// Without a Graphics object no width can be measured, so even
 									// valid results fall through to the plain ToString text.
-									if (result != null && result.Status != ResultStatus.NoResult && g != null)
+									if (result != null && result.Status != ResultStatus.Invalid && g != null)
 									{
 										// Fifteen digits gives the longest integer part; if the
 										// digits before the decimal point alone exceed the column
 										// width, no rounding can fit, so "..." is shown.
-										string[] s = result.ToStrings(RoundMode.NDigits, 15);
+										string[] s = result.ToStrings(RoundMode.Significant, 15);
 										int firstDecimalLoc = s[0].IndexOf('.');
 										int numChars;
 										if (firstDecimalLoc >= 0)
@@ -300,7 +300,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 										}
 										else
 										{
-											s = result.ToStrings(RoundMode.NDigits, 7); 
+											s = result.ToStrings(RoundMode.Significant, 7); 
 											cellText = s[0] + " " + s[1];
 
 											//If 7 digits causes us to overrun the width, cut precision back
@@ -322,7 +322,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 											for (int digits=precision; digits>0; digits--)
 											{
-												s = result.ToStrings(RoundMode.NDigits, digits);
+												s = result.ToStrings(RoundMode.Significant, digits);
 												cellText = s[0] + " " + s[1];
 												
 												if ((sizeOfText = DataGridViewCell.MeasureTextSize(g, cellText, Font, TextFormatFlags.Default)).Width < width)
@@ -553,7 +553,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 						SetVal res = analysisParams.ResultType.SetValue(col);
 						// A refused result type is remembered so the grid keeps showing the user's
 						// column rather than jumping back.
-						if (res == SetVal.NotAllowed)
+						if (res == SetVal.NoChangeDisabled)
 						{
 							m_resultTypeNotAllowed = col;
 						}

@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// <summary>
         /// Gets a flag indicating whether or not the Pulse Table measurement is enabled.
         /// </summary>
-        public bool Enabled { get { return m_pulseMeasurement.Parameters.MeasurementFilter.Value ==PulseMeasurementFilter.ResultsTable; }
+        public bool Enabled { get { return m_pulseMeasurement.Parameters.MeasurementFilter.Value ==PulseMeasurementFilter.NoFilterMaxBW; }
         }
         #endregion
 
@@ -100,7 +100,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.TimeDomainMarker; }
+            get { return AvailableMarkerCapabilities.All; }
         }
 
         public override void ClearResults()
@@ -108,7 +108,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             base.ClearResults();
             // An AcquisitionPending pass leaves resultsAreValid false. That invalidates the
             // frequency error and clears ResultsAreValid.
-            InternalProcessResults(ProcessDataResult.AcquisitionPending, false);
+            InternalProcessResults(ProcessDataResult.NoResults, false);
         }
 
         public override void Initialize(IAnalysis analysis)
@@ -209,7 +209,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             }
             // The out-of-memory condition is updated before the skip check, so it is reported even
             // for skipped records.
-            MeasurementStatusCondition(PulseStatusConditionsBitmap.OutOfMemory, m_pulseMeasurement.OutOfMemory);
+            MeasurementStatusCondition((int)LancerPIErrors.PulseOutOfMemory, m_pulseMeasurement.OutOfMemory);
 
             // A skipped record leaves all result cells untouched unless this is a reprocess.
             if (m_pulseMeasurement.SkipThisRecord == true && reprocess==false)
@@ -219,12 +219,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // For signal/burst carrier type analysis to proceed, a pulse train,
             // a burst or both need to be enabled
-            if (m_cells.ParameterCells.GetEnableParameter(PulseResultType.ResultRFWidth).Value ||
-                m_cells.ParameterCells.GetEnableParameter(PulseResultType.ResultRFRepeatPeriod).Value)
+            if (m_cells.ParameterCells.GetEnableParameter(PulseResultType.Width).Value ||
+                m_cells.ParameterCells.GetEnableParameter(PulseResultType.RepInt).Value)
             {
                 // The carrier condition is raised only when RF width or repeat period is enabled
                 // and the carrier is not Continuous. It is cleared on every other pass.
-                if (m_pulseMeasurement.CarrierType != PulseCarrierType.Continuous)
+                if (m_pulseMeasurement.CarrierType != PulseCarrierType.CW)
                 {
                     carrierTypeSignalBurst = true;
                 }
@@ -236,10 +236,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             bool resultsAreValid = false;
             switch (result)
             {
-                case ProcessDataResult.AcquisitionPending:
+                case ProcessDataResult.NoResults:
                     break;
-                case ProcessDataResult.RecordChanged:
-                case ProcessDataResult.PropertyChanged:
+                case ProcessDataResult.FullResultsComplete:
+                case ProcessDataResult.PartialResultsComplete:
                     Debug.Assert(m_pulseMeasurement != null);
                     timeSpan = m_pulseMeasurement.Results.AllPulsesTimeWindow.TimeSpan;
                     IPulseTrainResults trainResults = m_pulseMeasurement.Results.TrainResults;
@@ -251,7 +251,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     {
                         // We only have valid values for effective frequency and
                         // frequency error if there were any pulses found
-                        if (this.m_frequencyOffsetType == PulseFrequencyOffsetType.Automatic)
+                        if (this.m_frequencyOffsetType == PulseFrequencyOffsetType.Auto)
                         {
                             frequencyError = trainResults.FrequencyError.Value;
                         }
@@ -265,17 +265,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     }
                     resultsAreValid = true;
                     break;
-                case ProcessDataResult.AcqPeakOverload:
-                case ProcessDataResult.RefLevelChange:
-                case ProcessDataResult.SystemError:
-                case ProcessDataResult.MeasurementError:
-                case ProcessDataResult.TimeOut:
+                case ProcessDataResult.ErrorEncountered:
+                case ProcessDataResult.NoConsumerWait:
                     break;
                 default:
                     break;
             }
 
-            MeasurementStatusCondition(CommonStatusConditionsBitmap.Measure103PulseCarrierNotCW, carrierTypeSignalBurst);
+            MeasurementStatusCondition((int)LancerPIErrors.AcquisitionBandwidthTooSmall, carrierTypeSignalBurst);
 
             // All result cells are written in one transaction, so readers see the error, frequency
             // and validity flag together.
@@ -300,7 +297,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private void ReprocessResults()
         {
             // A reprocess runs as a RecordChanged pass and then flags ResultsReprocessed.
-            InternalProcessResults(ProcessDataResult.RecordChanged, true);
+            InternalProcessResults(ProcessDataResult.FullResultsComplete, true);
             Results.ResultsReprocessed.Value = true;
         }
 

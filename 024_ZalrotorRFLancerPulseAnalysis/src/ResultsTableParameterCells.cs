@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PulseResults;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
@@ -88,9 +87,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 				// Only Average, StandardDeviation and Overall are on by default.
 				switch (result)
 				{
-					case PulseResultType.Average:
-					case PulseResultType.StandardDeviation:
-					case PulseResultType.Overall:
+					case PulseResultType.AvgON:
+					case PulseResultType.PkPower:
+					case PulseResultType.Width:
 						defaultState = true;
 						break;
 				}
@@ -139,7 +138,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			// set m_trackManualFrequencyOffset to reflect the value for the current frequency
 			// but only when a new value for Manual Frequency Offset is entered (not just another freq in the list)
-			if (ISDB.CellChangeReasonIncludes(m_measurement.Parameters.ManualFrequencyOffset, ChangeReason.UserEntry))
+			if (ISDB.CellChangeReasonIncludes(m_measurement.Parameters.ManualFrequencyOffset, ChangeReason.ValueChanged))
 			{
 				// While the offset is automatic, its changes no longer trigger a settings
 				// recompute, but a manual value does. Only a user entry switches this.

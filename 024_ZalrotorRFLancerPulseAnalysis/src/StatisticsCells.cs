@@ -1,7 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.PluginsShared.Measurements.Configuration;
-using Zalrotor.RF.RSA.Shared.Configuration;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {

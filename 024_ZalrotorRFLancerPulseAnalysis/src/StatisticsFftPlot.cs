@@ -3,7 +3,6 @@ using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer;
-using Zalrotor.RF.Lancer.PulseResults;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
@@ -100,7 +99,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		{
 			if (m_parameters == null) return;
 			// Vertical grid lines are hidden while the histogram is shown.
-			gr.DisplayVerticalGridLines = !m_parameters.Traces.TraceHistogram.Enable.Value;
+			Graticule.DisplayVerticalGridLines = !m_parameters.Traces.TraceHistogram.Enable.Value;
 		}
 
 		/// <summary>

@@ -71,16 +71,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		#region Create Children
 		public override void CreateChildren()
 		{
-			m_cells = new OffsetScaleCells(base.ISDB, "pvScaleCells", 100m, 0m, OffsetMode.None);
+			m_cells = new OffsetScaleCells(base.ISDB, "pvScaleCells", 100m, 0m, OffsetMode.Undefined);
 			m_cells.BeginningOfGraphCell.UpdateFunction = UpdateBOG;
 			m_cells.ScaleCell.UpdateFunction = UpdateScale;
 			base.AddChild(m_cells);
 
 			m_dBperDiv = new NumericCell(base.ISDB, "dbPerDiv", 10m, defaultDbPerDiv);
 			m_dBperDiv.InitRange(1m, maxDbPerDiv);
-			m_dBperDiv.SetIncrementPolicy(IncrementPolicySet.DefaultManual, IncrPolicy.Automatic);
-			m_dBperDiv.InitIncrementSize(IncrementPolicySet.Manual, 1);
-			m_dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div", UnitsType.dB, MetricPrefix.None, RoundMode.Round, 2));
+			m_dBperDiv.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
+			m_dBperDiv.InitIncrementSize(IncrementPolicySet.Coarse, 1);
+			m_dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 2));
 			m_dBperDiv.UpdateFunction = UpdatedBPerDiv;
 			base.AddChild(m_dBperDiv);
 
@@ -105,7 +105,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 			// Built after the cells exist, because the window reads the top-of-graph, scale and
 			// reset cells.
-			m_yAxisWindow = new AxisWindow(TopOfGraphCell, ScaleCell, OffsetMode.None, ResetScaleCell);
+			m_yAxisWindow = new AxisWindow(TopOfGraphCell, ScaleCell, OffsetMode.Undefined, ResetScaleCell);
 		}
 
 		public override void CreateDependencies()
@@ -147,7 +147,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		private void UpdateAutoScale(Cell _cell)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_autoScale, ChangeReason.Action))
+			if (ISDB.CellChangeReasonIncludes(m_autoScale, ChangeReason.ValueChanged))
 			{
 				DoAutoScale();
 			}
@@ -155,7 +155,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		private void UpdateResetScale(Cell _cell)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_resetScale, ChangeReason.Action))
+			if (ISDB.CellChangeReasonIncludes(m_resetScale, ChangeReason.ValueChanged))
 			{
 				DoResetScale();
 			}
@@ -163,7 +163,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		private void UpdateScale(Cell _cell)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_dBperDiv, ChangeReason.Action))
+			if (ISDB.CellChangeReasonIncludes(m_dBperDiv, ChangeReason.ValueChanged))
 			{
 				// Narrows the scale range to 10..200 (20 × 10 / 20 and 20 × 10) before the write.
 				// This matches dB/div 1..20.
@@ -175,7 +175,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		private void UpdatedBPerDiv(Cell _cell)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_cells.ScaleCell, ChangeReason.Action))
+			if (ISDB.CellChangeReasonIncludes(m_cells.ScaleCell, ChangeReason.ValueChanged))
 			{
 				// Example: a span of 55 dB gives 5.5 dB/div.
 				m_dBperDiv.ValueDecimal = m_cells.ScaleCell.ValueDecimal / 10;
@@ -184,7 +184,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		private void UpdateBOG(Cell _cell)
 		{
-			if (ISDB.CellChangeReasonIncludes(m_cells.EndOfGraphCell, ChangeReason.Action))
+			if (ISDB.CellChangeReasonIncludes(m_cells.EndOfGraphCell, ChangeReason.ValueChanged))
 			{
 				SetBOGRange();
 			}
@@ -196,14 +196,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		private void Initialize(InstrumentStateDatabase db)
 		{
-			base.ConstraintPriority = NotifyPriority.Last;
+			base.ConstraintPriority = NotifyPriority.MinPriority;
 			base.ChildrenInheritSaveSubsetMembership = true;
 			using (db.BeginTransaction())
 			{
 				this.CreateChildren();
 			}
-			m_cells.Mode = OffsetMode.None;
-			m_cells.SetNumericDisplayAttributes(UnitsType.dB, UnitsType.dB, MetricPrefix.None, RoundMode.Round, 2);
+			m_cells.Mode = OffsetMode.Undefined;
+			m_cells.SetNumericDisplayAttributes(UnitsType.dB, UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 2);
 			InitRanges();
 		}
 

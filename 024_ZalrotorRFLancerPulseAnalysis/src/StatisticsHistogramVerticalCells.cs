@@ -27,7 +27,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                      decimal defaultBottomOfGraph, decimal defaultScale, int numDigits)
             : base(db, name,
             0, PulseParameterCells.MaxNumberPulses,
-            new decimal(1), PulseParameterCells.MaxNumberPulses, UnitsType.Unknown, OffsetMode.BottomOfGraph)
+            new decimal(1), PulseParameterCells.MaxNumberPulses, UnitsType.None, OffsetMode.Beginning)
         {
             m_defaultBottomOfGraph = defaultBottomOfGraph;
             m_defaultScale = defaultScale;
@@ -113,7 +113,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             AutoScaleCell.UpdateFunction = UpdateAutoScale;
 
-            m_yAxisWindow = new AxisWindow(BottomOfGraphCell, ScaleCell, OffsetMode.BottomOfGraph, ResetScaleCell);
+            m_yAxisWindow = new AxisWindow(BottomOfGraphCell, ScaleCell, OffsetMode.Beginning, ResetScaleCell);
         }
 
         public IAxisWindow VerticalAxisWindow
@@ -127,7 +127,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private void UpdateResetScale(Cell _cell)
         {
             // Resets only on a user touch, not on other change reasons.
-            if (ISDB.CellChangeReasonIncludes(m_resetScale, ChangeReason.CellTouched))
+            if (ISDB.CellChangeReasonIncludes(m_resetScale, ChangeReason.ValueChanged))
                 DoResetScale();
         }
 
@@ -140,7 +140,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private void UpdateAutoScale(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(AutoScaleCell, ChangeReason.CellTouched))
+            if (ISDB.CellChangeReasonIncludes(AutoScaleCell, ChangeReason.ValueChanged))
                 DoAutoScale();
         }
 

@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 return;
 
             // Other statistics plot types show no markers.
-            if (m_parameters.PlotType.Value != PulseStatisticsPlotType.Distributions)
+            if (m_parameters.PlotType.Value != PulseStatisticsPlotType.Trend)
                 return;
 
             base.Draw(g, ct, r);

@@ -5,7 +5,6 @@ using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;
 using System.Windows.Forms;
 
-using Zalrotor.RF.Lancer.PulseAnalysis.PulseResults;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
@@ -55,7 +54,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// <summary>
         /// Kept so the last process outcome is on hand; Abort until the first record arrives.
         /// </summary>
-        private ProcessDataResult m_lastResult = ProcessDataResult.Abort;
+        private ProcessDataResult m_lastResult = ProcessDataResult.NoResults;
         private bool m_autoScaleNeeded = true;
         private PulseMeasurement m_pulseMeasurement;
         private IPulseParameters m_pulseParameters;
@@ -83,22 +82,22 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         private int m_finishRestore = 0;
 
-        private PulseStatisticsPlotType m_plotType = PulseStatisticsPlotType.TimeTrend;
+        private PulseStatisticsPlotType m_plotType = PulseStatisticsPlotType.Trend;
         private int m_numHistogramBins = 0;
         private bool m_numHistogramBinsAuto;
-        private PulseStatisticsHistogramVerticalType m_histogramVertUnit = PulseStatisticsHistogramVerticalType.Sample;
+        private PulseStatisticsHistogramVerticalType m_histogramVertUnit = PulseStatisticsHistogramVerticalType.Count;
         private AnalysisPowerUnits m_powerUnit;
 
         public StatisticsMeasurement(IRSASystem system)
             : base(system)
         {
             m_system = system;
-            m_waveform.YUnitsInternal = UnitsType.UnitLess;
-            m_fftWaveform.YUnitsInternal = UnitsType.UnitLess;
-            m_timeTrendWaveform.XUnitsInternal = UnitsType.Seconds;
-            m_timeTrendWaveform.YUnitsInternal = UnitsType.UnitLess;
-            m_histogramWaveform.XUnitsInternal = UnitsType.UnitLess;
-            m_histogramWaveform.YUnitsInternal = UnitsType.UnitLess;
+            m_waveform.YUnitsInternal = UnitsType.None;
+            m_fftWaveform.YUnitsInternal = UnitsType.None;
+            m_timeTrendWaveform.XUnitsInternal = UnitsType.s;
+            m_timeTrendWaveform.YUnitsInternal = UnitsType.None;
+            m_histogramWaveform.XUnitsInternal = UnitsType.None;
+            m_histogramWaveform.YUnitsInternal = UnitsType.None;
         }
 
         public IStatisticsParameters Parameters
@@ -113,7 +112,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         public bool Enabled
         {
-            get { return m_pulseMeasurement.Parameters.MeasurementFilter.Value == PulseMeasurementFilter.Normal; }
+            get { return m_pulseMeasurement.Parameters.MeasurementFilter.Value == PulseMeasurementFilter.NoFilterMaxBW; }
         }
 
         public override void ClearResults()
@@ -121,7 +120,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             base.ClearResults();
             // Abort takes the path that invalidates every trace, so the plots clear along with the
             // results.
-            InternalProcessResults(ProcessDataResult.Abort, false);
+            InternalProcessResults(ProcessDataResult.NoResults, false);
         }
 
         public override void Initialize(IAnalysis analysis)
@@ -245,14 +244,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             switch (m_plotType)
             {
-                case PulseStatisticsPlotType.TimeTrend:
-                case PulseStatisticsPlotType.RFSpectrum:
+                case PulseStatisticsPlotType.Trend:
+                case PulseStatisticsPlotType.FFT:
                 case PulseStatisticsPlotType.Histogram:
                     // Only the time-versus-frequency plot has a real X axis, so it alone gets the
                     // full marker set.
-                    SetMarkerSearchSupport(AvailableMarkerCapabilities.Search);
+                    SetMarkerSearchSupport(AvailableMarkerCapabilities.MinimumMaximum);
                     break;
-                case PulseStatisticsPlotType.TimeTrendVsRFFreq:
+                case PulseStatisticsPlotType.TimeTrend:
                     SetMarkerSearchSupport(AvailableMarkerCapabilities.All);
                     break;
                 default:
@@ -380,7 +379,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // Raised before the skip check below, so the memory-limit status stays current even
             // for skipped records.
             MeasurementStatusCondition(
-                (int)PulseStatusCondition.StatisticsMemoryLimitReached,
+                (int)LancerPIErrors.PulseOutOfMemory,
                 m_pulseMeasurement.OutOfMemory);
 
             // Skipped records are dropped only on live processing; a reprocess always runs.
@@ -391,11 +390,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             int pulseNumberOfInterest = -1;
             int zeroBasedPulseNumberOfInterest = -1;
             AcquisitionTimeSpan waveformAcquisitionTimeSpan = AcquisitionTimeSpan.InvalidTimeSpan;
-            PulseResultType resultType = PulseResultType.RFPowerAvg;
+            PulseResultType resultType = PulseResultType.AvgON;
             double waveformXOriginInternal = 0;
             double waveformXIncrement = 0;
             bool plotmade = false;
-            UnitsType horizontalUnit = UnitsType.UnitLess;
+            UnitsType horizontalUnit = UnitsType.None;
             int numHistogramBins = 0;
             bool useHistogramSettings = false;
 
@@ -413,7 +412,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // Any other result leaves every local at its default, which later invalidates all
             // traces unless the result is TraceAvailable.
-            if (result == ProcessDataResult.Complete || result == ProcessDataResult.TraceAvailable)
+            if (result == ProcessDataResult.FullResultsComplete || result == ProcessDataResult.PartialResultsComplete)
             {
                 resultTimeSpan = m_pulseMeasurement.TimeSpan;
                 waveformAcquisitionTimeSpan = m_pulseMeasurement.Results.AllPulsesTimeWindow.TimeSpan;
@@ -433,8 +432,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 TriggerPositionInvalidForThisResultType = train.AverageTxInvalid(m_pulseMeasurement.ResultType);
 
                 // Top and bottom frequency results are only valid with a rectangular carrier.
-                if (m_pulseMeasurement.ResultType == PulseResultType.FrequencyTopAvg ||
-                    m_pulseMeasurement.ResultType == PulseResultType.FrequencyBottomAvg)
+                if (m_pulseMeasurement.ResultType == PulseResultType.IPRSidelobeAmplitude ||
+                    m_pulseMeasurement.ResultType == PulseResultType.IPRSidelobeOffsetTime)
                 {
                     IScalarResult triggerPositionInvalidForFreq = singleResults.GetResult(m_pulseMeasurement.ResultType, m_pulseMeasurement.ZeroBasedPulseNumber);
                     if (triggerPositionInvalidForFreq.Status == ResultStatus.Invalid)
@@ -442,7 +441,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         triggerResultInvalid = true;
                     }
 
-                    if (m_pulseMeasurement.CarrierType != PulseCarrierType.Rect)
+                    if (m_pulseMeasurement.CarrierType != PulseCarrierType.LINEAR_FM)
                     {
                         frequencyInvalidForCarrier = true;
                     }
@@ -451,8 +450,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // Constrain search below to valid pulse results only
                 switch (m_plotType)
                 {
+                    case PulseStatisticsPlotType.Trend:
                     case PulseStatisticsPlotType.TimeTrend:
-                    case PulseStatisticsPlotType.TimeTrendVsRFFreq:
                         if (totalNumOfPulses > 0)
                         {
                             pulseNumberOfInterest = m_pulseMeasurement.PulseNumber;
@@ -467,12 +466,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // Per UI spec, don't clear traces...
                 // "When results are invalid, this means no valid results were available to
                 // plot, and plot should consequently be blank."
-                if (!TriggerPositionInvalidForThisResultType && totalNumOfPulses > 0 && result == ProcessDataResult.Complete)
+                if (!TriggerPositionInvalidForThisResultType && totalNumOfPulses > 0 && result == ProcessDataResult.FullResultsComplete)
                 {
                     plotmade = true;
                     switch (m_plotType)
                     {
-                        case PulseStatisticsPlotType.TimeTrend:
+                        case PulseStatisticsPlotType.Trend:
                             {
                                 // Set up waveform
                                 int pulseminimum = m_pulseMeasurement.PulseNumberMinimum;
@@ -500,7 +499,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                     {
                                         int pulseNum = i;
                                         if (totalNumOfPulses == 1) pulseNum = 0;
-                                        IScalarResult triggerPosition = singleResults.GetResult(PulseResultType.RFPowerPos, pulseNum);
+                                        IScalarResult triggerPosition = singleResults.GetResult(PulseResultType.Time, pulseNum);
                                         if (triggerPosition != null)
                                         {
                                             double diff = Math.Abs(m_pulseMeasurement.TriggerPosition -
@@ -529,7 +528,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                 }
                             }
                             break;
-                        case PulseStatisticsPlotType.RFSpectrum:
+                        case PulseStatisticsPlotType.FFT:
                             {
                                 // Fft waveform spans the entire measurement interval (all pulses),
                                 // do likewise to satisfy constraint that marker amplitude must be
@@ -537,10 +536,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                                 FFTTraceResultStatus traceResult = train.GetFFTTraceResult(
                                     m_pulseMeasurement.ResultType, m_fftWaveform,
-                                    ref waveformXOriginInternal, ref waveformXIncrement);
+                                    out waveformXOriginInternal, out waveformXIncrement);
                                 switch (traceResult)
                                 {
-                                    case FFTTraceResultStatus.Ok:
+                                    case FFTTraceResultStatus.OK:
                                         m_cells.ParameterCells.ResultCells = m_cells.ResultCells;
                                         resultType = m_pulseMeasurement.ResultType;
 
@@ -549,11 +548,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                         // Not necessary, set at top of method, however make sure it's false.
                                         TraceFftOutsideSpan = false;
                                         break;
-                                    case FFTTraceResultStatus.NoFftWaveform:                                        
+                                    case FFTTraceResultStatus.InvalidResult:                                        
                                         TraceFftInvalid = true;
                                         TraceFftOutsideSpan = false;
                                         break;
-                                    case FFTTraceResultStatus.OutOfSpan:
+                                    case FFTTraceResultStatus.NotEnoughPulses:
                                         TraceFftInvalid = false;
                                         TraceFftOutsideSpan = true;
                                         break;
@@ -561,7 +560,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                             }
                             break;
-                        case PulseStatisticsPlotType.TimeTrendVsRFFreq:
+                        case PulseStatisticsPlotType.TimeTrend:
                             {
                                 
                                 // Set up waveform
@@ -575,16 +574,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                                 // Workaround for the implicit X issue (the X axis min and max can beb the same)
                                 // see VR-97967.
-                                IScalarResult xMinScalarResult = singleResults.GetResult(PulseResultType.RFPowerPos, 0);
-                                if (xMinScalarResult.Status == ResultStatus.OK)
+                                IScalarResult xMinScalarResult = singleResults.GetResult(PulseResultType.Time, 0);
+                                if (xMinScalarResult.Status == ResultStatus.ValidComplete)
                                 {
                                     xMin = xMinScalarResult.Value; 
                                 }
 
                                 // Workaround for the implicit X issue (the X axis min and max can be the same)
                                 // see VR-97967.
-                                IScalarResult xMaxScalarResult = singleResults.GetResult(PulseResultType.RFPowerPos, totalNumOfPulses - 1);
-                                if (xMaxScalarResult.Status == ResultStatus.OK)
+                                IScalarResult xMaxScalarResult = singleResults.GetResult(PulseResultType.Time, totalNumOfPulses - 1);
+                                if (xMaxScalarResult.Status == ResultStatus.ValidComplete)
                                 {
                                     xMax = xMaxScalarResult.Value;
                                 }
@@ -595,8 +594,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                 {
                                     pInt = 2;                   
                                     // add a pulse duration to the single axis point value, to make a range [x1, x2]
-                                    IScalarResult pulseDurationDataSingle = singleResults.GetResult(PulseResultType.PulseDurationAvg, totalNumOfPulses - 1);
-                                    double pulseDurationSingle = pulseDurationDataSingle.Status == ResultStatus.OK ? pulseDurationDataSingle.Value : resultTimeSpan.Length;
+                                    IScalarResult pulseDurationDataSingle = singleResults.GetResult(PulseResultType.Width, totalNumOfPulses - 1);
+                                    double pulseDurationSingle = pulseDurationDataSingle.Status == ResultStatus.ValidComplete ? pulseDurationDataSingle.Value : resultTimeSpan.Length;
                                     xMax = xMin + pulseDurationSingle;
                                 }                                
 
@@ -611,7 +610,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                     {
                                         int pulseNum = i;
                                         if (totalNumOfPulses == 1) pulseNum = 0;
-                                        IScalarResult triggerPosition = singleResults.GetResult(PulseResultType.RFPowerPos, pulseNum);
+                                        IScalarResult triggerPosition = singleResults.GetResult(PulseResultType.Time, pulseNum);
 
                                         // A null position leaves point.x at the previous pulse's
                                         // value.
@@ -658,7 +657,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                 for (int i = 0; i < totalNumOfPulses; i++)
                                 {
                                     IScalarResult triggerPosition = singleResults.GetResult(m_pulseMeasurement.ResultType, i);
-                                    if (triggerPosition.Status == ResultStatus.OK)
+                                    if (triggerPosition.Status == ResultStatus.ValidComplete)
                                     {
                                         singleResultsArray[numData] = RSAMath.SafeConvert(triggerPosition.Value);
                                         numData++;
@@ -689,7 +688,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                     decimal xMin, xMax, increment;
                                     double[] histogram;
                                     bool horzPercentage = false;
-                                    if (m_histogramVertUnit == PulseStatisticsHistogramVerticalType.Percentage)
+                                    if (m_histogramVertUnit == PulseStatisticsHistogramVerticalType.Percent)
                                         horzPercentage = true;
                                     bool valid = CalcHistogram(singleResultsArray, numData, numHistogramBins, 
                                         horzPercentage, out xMin, out xMax, out increment, out histogram);
@@ -739,22 +738,22 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 }
             }
 
-            MeasurementStatusCondition((int)PulseStatusCondition.PulseNumberOutOfRange, invalidForThisResultType);
+            MeasurementStatusCondition((int)LancerPIErrors.PulsePhaseMeasLocErr, invalidForThisResultType);
             // These conditions are only updated on complete records, so a TraceAvailable update
             // keeps the last state.
-            if (result == ProcessDataResult.Complete) {
-                MeasurementStatusCondition((int)PulseStatusCondition.StatisticsAllInvalid, TraceFftInvalid);
-                MeasurementStatusCondition((int)PulseStatusCondition.StatisticsAllOutOfSpan, TraceFftOutsideSpan);
+            if (result == ProcessDataResult.FullResultsComplete) {
+                MeasurementStatusCondition((int)LancerPIErrors.PulseNoFFT, TraceFftInvalid);
+                MeasurementStatusCondition((int)LancerPIErrors.PulseFFTNotEnoughPulses, TraceFftOutsideSpan);
             }
-            MeasurementStatusCondition((int)PulseStatusCondition.ResultInvalidForThisMeasurement, TriggerPositionInvalidForThisResultType);
-            MeasurementStatusCondition((int)PulseStatusCondition.FrequencyTopBottomInvalidForFM, frequencyInvalidForCarrier);
-            MeasurementStatusCondition((int)PulseStatusCondition.FrequencyTopBottomResultInvalid, triggerResultInvalid);
+            MeasurementStatusCondition((int)LancerPIErrors.AvgTxNotValidForVoltsUnits, TriggerPositionInvalidForThisResultType);
+            MeasurementStatusCondition((int)LancerPIErrors.PulseImpulseResponseRequireChirp, frequencyInvalidForCarrier);
+            MeasurementStatusCondition((int)LancerPIErrors.PulseImpulseResponseNoSidelobeFound, triggerResultInvalid);
 
             // Now set results based on plot...
 
             using (Sys.ISDB.BeginTransaction()) {
-                if (m_plotType == PulseStatisticsPlotType.TimeTrend ||
-                    m_plotType == PulseStatisticsPlotType.TimeTrendVsRFFreq) {
+                if (m_plotType == PulseStatisticsPlotType.Trend ||
+                    m_plotType == PulseStatisticsPlotType.TimeTrend) {
                     Results.ReadoutPulseNumber.SetValue((double)pulseNumberOfInterest);
                     Results.ZeroBasedReadoutPulseNumber.SetValue((double)zeroBasedPulseNumberOfInterest);
                 }
@@ -763,7 +762,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 if (plotmade) {
                     if (m_plotType == PulseStatisticsPlotType.Histogram) {
                         // VR-102158 set power, time, and frequency units
-                        m_cells.ParameterCells.SetHorizontalNumericDisplayAttributes(horizontalUnit, MetricPrefix.None, RoundMode.Nearest, 3);                        
+                        m_cells.ParameterCells.SetHorizontalNumericDisplayAttributes(horizontalUnit, MetricPrefix.None, RoundMode.Significant, 3);                        
 
                         if (useHistogramSettings) // qualify with results   
                             m_cells.ParameterCells.CurHistogramBins.Value = (double)numHistogramBins;
@@ -771,7 +770,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // The time-versus-frequency plot reports the trigger time; the others report
                     // the closest pulse number, offset by the lowest pulse number.
                     if (foundIndex.HasValue) {
-                        if (m_plotType == PulseStatisticsPlotType.TimeTrendVsRFFreq) {
+                        if (m_plotType == PulseStatisticsPlotType.TimeTrend) {
                             m_cells.ResultCells.TriggerPosition.SetValue( m_pulseMeasurement.TriggerPosition, waveformAcquisitionTimeSpan);
                         } else {
                             m_cells.ResultCells.TriggerPosition.SetValue((double)(foundIndex.Value + m_pulseMeasurement.PulseNumberMinimum), waveformAcquisitionTimeSpan);
@@ -785,7 +784,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     
                     // The FFT trace is only touched on complete records, since live TraceAvailable
                     // updates can also change it.
-                    if (result == ProcessDataResult.Complete) { // TraceFFT can be updated by live updates, VR-73950
+                    if (result == ProcessDataResult.FullResultsComplete) { // TraceFFT can be updated by live updates, VR-73950
                         if (!TraceFftInvalid && !TraceFftOutsideSpan) {
                             Results.TraceFft.SetValue(m_fftWaveform, waveformAcquisitionTimeSpan);
                         } else {
@@ -815,7 +814,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     }
 
                     // autoscale
-                    if (result == ProcessDataResult.Complete) {
+                    if (result == ProcessDataResult.FullResultsComplete) {
                         if (m_autoScaleNeeded == true) {
                             m_cells.ParameterCells.VerticalAutoScale.Value = true;
                             m_cells.ParameterCells.HorizontalAutoScale.Value = true;
@@ -835,7 +834,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     if (m_finishRestore > 0)
                         m_finishRestore--;
 
-                } else if (result != ProcessDataResult.TraceAvailable) { // Per VR-73950
+                } else if (result != ProcessDataResult.PartialResultsComplete) { // Per VR-73950
                     m_cells.ResultCells.Trace.Invalidate();
                     m_cells.ResultCells.TraceFft.Invalidate();
                     m_cells.ResultCells.TraceTimeTrend.Invalidate();
@@ -847,7 +846,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private void ReprocessResults()
         {
             // Passes true so a record that would be skipped is still processed.
-            InternalProcessResults(ProcessDataResult.Complete, true);
+            InternalProcessResults(ProcessDataResult.FullResultsComplete, true);
             m_cells.ResultCells.ResultsReprocessed.Value = true;
         }
 

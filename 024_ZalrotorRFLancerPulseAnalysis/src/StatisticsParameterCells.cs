@@ -194,16 +194,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 using (ITransaction t = ISDB.BeginImplicitTransaction())
                 {
                     if (m_plotType.Value == PulseStatisticsPlotType.Histogram)
-                        return OffsetMode.BottomOfGraph;
+                        return OffsetMode.Beginning;
 
                     switch (m_measurement.Parameters.ResultType.Value)
                     {
-                        case PulseResultType.Power:
-                        case PulseResultType.Average:
-                        case PulseResultType.Maximum:
+                        case PulseResultType.AvgON:
+                        case PulseResultType.PkPower:
+                        case PulseResultType.AvgTx:
                             return m_powerVerticalCells.OffsetMode;
                         default:
-                            return OffsetMode.BottomOfGraph;
+                            return OffsetMode.Beginning;
                     }
                 }
             }
@@ -218,9 +218,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // only for an OffsetMode value with no case here.
                 switch (VerticalScalingOffsetMode)
                 {
-                    case OffsetMode.BottomOfGraph: ret = BottomOfGraph; break;
-                    case OffsetMode.TopOfGraph: ret = TopOfGraph; break;
-                    case OffsetMode.MidGraph: ret = MidGraph; break;
+                    case OffsetMode.Beginning: ret = BottomOfGraph; break;
+                    case OffsetMode.End: ret = TopOfGraph; break;
+                    case OffsetMode.Mid: ret = MidGraph; break;
                 }
                 return ret;
             }
@@ -332,19 +332,19 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // of pulses.
             m_trendHorizontalCells = new PulseHorizontalCells(ISDB, "horizParams", 1m, PulseParameterCells.MaxNumberPulses, UnitsType.None, 0);
             m_trendHorizontalCells.IntegerMode = true;
-            m_trendHorizontalCells.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.NONE, RoundMode.Integer, 0);
+            m_trendHorizontalCells.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 0);
             AddChild(m_trendHorizontalCells);
-            m_fftHorizontalCells = new PulseHorizontalCells(ISDB, "fftHorizParams", 1, 120 * 1e6m, UnitsType.ScaledFrequency, 3);
-            m_fftHorizontalCells.SetNumericDisplayAttributes(UnitsType.ScaledFrequency, MetricPrefix.MILLI, RoundMode.Normal, 3);
+            m_fftHorizontalCells = new PulseHorizontalCells(ISDB, "fftHorizParams", 1, 120 * 1e6m, UnitsType.Hz, 3);
+            m_fftHorizontalCells.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.m, RoundMode.Decimal, 3);
             AddChild(m_fftHorizontalCells);
             // The time-trend range is fixed at construction from the measurement time span.
-            m_timeTrendHorizontalCells = new PulseHorizontalCells(ISDB, "timeTrendHorizParams", (decimal)m_measurement.TimeSpan.Start, (decimal)m_measurement.TimeSpan.End, UnitsType.Time, 9);
-            m_timeTrendHorizontalCells.SetNumericDisplayAttributes(UnitsType.Time, MetricPrefix.MILLI, RoundMode.SigDigits, 3);
+            m_timeTrendHorizontalCells = new PulseHorizontalCells(ISDB, "timeTrendHorizParams", (decimal)m_measurement.TimeSpan.Start, (decimal)m_measurement.TimeSpan.End, UnitsType.s, 9);
+            m_timeTrendHorizontalCells.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.m, RoundMode.Significant, 3);
             AddChild(m_timeTrendHorizontalCells);
             // The histogram horizontal range starts at zero and is later set through
             // SetHorizontalFullScale.
             m_histogramHorizontalCells = new PulseHorizontalCells(ISDB, "histogramHorizParams", 0m, 0m, UnitsType.None, 12);
-            m_histogramHorizontalCells.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.MILLI, RoundMode.SigDigits, 3);
+            m_histogramHorizontalCells.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.m, RoundMode.Significant, 3);
             AddChild(m_histogramHorizontalCells);
 
             m_powerVerticalCells = new PulsePowerVerticalCells(ISDB, "vertParams", Analysis.ID);
@@ -367,16 +367,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 
             m_fftPlotIndicatorXVal = new NumericCell(ISDB, "fftPlotIndicatorXVal", 0, 0);
-            m_fftPlotIndicatorXVal.SetNumericDisplayAttributes(UnitsType.ScaledFrequency, MetricPrefix.MILLI, RoundMode.Normal, 4);
+            m_fftPlotIndicatorXVal.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.m, RoundMode.Decimal, 4);
             m_fftPlotIndicatorXVal.ProposedNewValue += new NumericCell.ValidateNewValue(FftPlotIndicatorXVal_ProposedNewValue);
             AddChild(m_fftPlotIndicatorXVal);
 
             m_histogramPlotIndicatorXVal = new NumericCell(ISDB, "histogramPlotIndicatorXVal", 0, 0);
-            m_histogramPlotIndicatorXVal.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.MILLI, RoundMode.Normal, 4);
+            m_histogramPlotIndicatorXVal.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.m, RoundMode.Decimal, 4);
             m_histogramPlotIndicatorXVal.ProposedNewValue += HistogramPlotIndicatorXVal_ProposedNewValue;
             AddChild(m_histogramPlotIndicatorXVal);
 
-            m_histogramPlotIndicatorXValResultType = new EnumCell<PulseResultType>(ISDB, "histogramPlotIndicatorXValResultType", PulseResultType.Frequency, PulseResultType.Frequency);
+            m_histogramPlotIndicatorXValResultType = new EnumCell<PulseResultType>(ISDB, "histogramPlotIndicatorXValResultType", PulseResultType.AvgON, PulseResultType.AvgON);
             m_histogramPlotIndicatorXValResultType.Savable = true;
             AddChild(m_histogramPlotIndicatorXValResultType);
 
@@ -386,9 +386,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_manualHistogramBins.InitRange(5m, PulseParameterCells.MaxNumberPulses);
             m_manualHistogramBins.SetDisplayAttributes("Number of bins");
             m_manualHistogramBins.Savable = true;
-            m_manualHistogramBins.InitIncrementPolicy(IncrementPolicySet.UpDown, IncrPolicy.Linear);
-            m_manualHistogramBins.InitIncrementSize(IncrementPolicySet.UpDown, 1);
-            m_manualHistogramBins.InitIncrementPolicy(IncrementPolicySet.ON, IncrPolicy.Above);
+            m_manualHistogramBins.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_manualHistogramBins.InitIncrementSize(IncrementPolicySet.Coarse, 1);
+            m_manualHistogramBins.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
             m_manualHistogramBins.InitializeAuto(true, true);
 
             m_manualHistogramBins.IntegerMode = true;
@@ -401,8 +401,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // settings change again.
             m_manualHistogramBins.UpdateFunction = (Cell cell) =>
             {
-                if (ISDB.CellChangeReasonIncludes(m_manualHistogramBins, ChangeReason.Auto) ||
-                    ISDB.CellChangeReasonIncludes(m_curHistogramBins, ChangeReason.Default))
+                if (ISDB.CellChangeReasonIncludes(m_manualHistogramBins, ChangeReason.Change6) ||
+                    ISDB.CellChangeReasonIncludes(m_curHistogramBins, ChangeReason.DefaultChanged))
                 {
                     if (m_manualHistogramBins.Auto)
                     {
@@ -429,7 +429,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_trackAutoHistogramBins.UpdateFunction = UpdateTrackAutoHistogramBinsCell;
             AddChild(m_trackAutoHistogramBins);
 
-            m_histogramVertUnit = new EnumCell<PulseStatisticsHistogramVerticalType>(ISDB, "histogramVertUnit", PulseStatisticsHistogramVerticalType.Wfm, PulseStatisticsHistogramVerticalType.Wfm);
+            m_histogramVertUnit = new EnumCell<PulseStatisticsHistogramVerticalType>(ISDB, "histogramVertUnit", PulseStatisticsHistogramVerticalType.Count, PulseStatisticsHistogramVerticalType.Count);
             m_histogramVertUnit.SetDisplayAttributes("Vertical unit");
             m_histogramVertUnit.Savable = true;
             AddChild(m_histogramVertUnit);
@@ -496,7 +496,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // The non-power axis is rescaled only for a Default-reason change of the result type,
             // so a scale the user set by hand survives other updates.
-            if (ISDB.ParameterChangeReasonIncludes(m_measurement.Parameters.ResultType, ChangeReason.Default))
+            if (ISDB.ParameterChangeReasonIncludes(m_measurement.Parameters.ResultType, ChangeReason.DefaultChanged))
                 ChangeVerticalScaling(m_measurement.Parameters.ResultType.Value);
         }
 
@@ -505,22 +505,22 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // Units are switched only when the vertical unit changed for a Default reason. Wfm
             // maps to no unit and Ratio maps to percentage. Any other value leaves no unit.
-            if (ISDB.ParameterChangeReasonIncludes(m_histogramVertUnit, ChangeReason.Default))
+            if (ISDB.ParameterChangeReasonIncludes(m_histogramVertUnit, ChangeReason.DefaultChanged))
             {
                 UnitsType unitType = UnitsType.None;
                 switch (m_histogramVertUnit.Value)
                 {
-                    case PulseStatisticsHistogramVerticalType.Wfm:
+                    case PulseStatisticsHistogramVerticalType.Count:
                         unitType = UnitsType.None;
                         break;
-                    case PulseStatisticsHistogramVerticalType.Ratio:
-                        unitType = UnitsType.Percentage;
+                    case PulseStatisticsHistogramVerticalType.Percent:
+                        unitType = UnitsType.Percent;
                         break;
                     default:
                          break;
                 }
 
-                m_histogramVerticalCells.SetNumericDisplayAttributes(unitType, MetricPrefix.MILLI, RoundMode.Normal, 4);
+                m_histogramVerticalCells.SetNumericDisplayAttributes(unitType, MetricPrefix.m, RoundMode.Decimal, 4);
             }            
         }
 
@@ -528,7 +528,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private void UpdateTrackAutoHistogramBinsCell(Cell _cell)
         {
             // track auto bins when nubmer of bins paramerter is auto
-            if (ISDB.CellChangeReasonIncludes(m_manualHistogramBins, ChangeReason.Auto))
+            if (ISDB.CellChangeReasonIncludes(m_manualHistogramBins, ChangeReason.Change6))
                 m_trackAutoHistogramBins.Value = m_manualHistogramBins.Auto;            
         }
 
@@ -536,7 +536,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private decimal ConstraintInputToTraceLimit(decimal newVal, IWaveformResult trace)
         {
             // If array is not valid, default to 0
-            if (trace.Status != ResultStatus.Valid)
+            if (trace.Status != ResultStatus.ValidComplete)
                 return 0m;
 
             double xmin, xmax;
@@ -577,7 +577,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // While the FFT trace is valid, the indicator is held to the data. Otherwise it is
             // held to the visible horizontal window, so it stays on screen.
-            if (ResultCells.TraceFft.Status == ResultStatus.Valid)
+            if (ResultCells.TraceFft.Status == ResultStatus.ValidComplete)
                 newVal = ConstraintInputToTraceLimit(newVal, ResultCells.TraceFft);
             else
                 newVal = ConstraintInputToHorizontalLimit(newVal);
@@ -590,7 +590,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // The histogram indicator follows the same rule: data range while the trace is valid,
             // otherwise the visible window.
-            if (ResultCells.TraceHistogram.Status == ResultStatus.Valid)
+            if (ResultCells.TraceHistogram.Status == ResultStatus.ValidComplete)
                 newVal = ConstraintInputToTraceLimit(newVal, ResultCells.TraceHistogram);
             else
                 newVal = ConstraintInputToHorizontalLimit(newVal);
@@ -612,9 +612,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         public void SetHorizontalNumericDisplayAttributes(UnitsType unit, MetricPrefix prefix, RoundMode mode, int digits)
         {
             // For the offset cell, regular unit is also allowed.  For scale cell, log unit is not allowed.
-            if (unit.IsLogaramithic())
+            if (UnitsTypeHelper.IsLogaramithic(unit))
             {
-                StatisticsHorizontalCells.ScaleCell.SetNumericDisplayAttributes(UnitsType.LinearRatio, prefix, mode, digits);
+                StatisticsHorizontalCells.ScaleCell.SetNumericDisplayAttributes(UnitsType.None, prefix, mode, digits);
                 StatisticsHorizontalCells.OffsetCell.SetNumericDisplayAttributes(unit, prefix, mode, digits);
             }
             else
@@ -643,14 +643,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     case PulseStatisticsPlotType.TimeTrend:
                         switch (m_measurement.Parameters.ResultType.Value)
                         {
-                            case PulseResultType.Power:
-                            case PulseResultType.Average:
-                            case PulseResultType.Maximum:
+                            case PulseResultType.AvgON:
+                            case PulseResultType.PkPower:
+                            case PulseResultType.AvgTx:
                                 return m_powerVerticalCells;
                             default:
                                 return m_nonPowerVerticalCells;
                         }
-                    case PulseStatisticsPlotType.Fft:
+                    case PulseStatisticsPlotType.FFT:
                         return m_fftVerticalCells;
                     case PulseStatisticsPlotType.Histogram:
                         return m_histogramVerticalCells;
@@ -672,7 +672,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                     case PulseStatisticsPlotType.Trend:
                         return m_trendHorizontalCells;
-                    case PulseStatisticsPlotType.Fft:
+                    case PulseStatisticsPlotType.FFT:
                         return m_fftHorizontalCells;
                     case PulseStatisticsPlotType.TimeTrend:
                         return m_timeTrendHorizontalCells; 
@@ -698,7 +698,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // Non-power result types are always anchored at the bottom, whatever anchor mode
             // GetVerticalScaling returns.
-            m_nonPowerVerticalCells.Mode = OffsetMode.BottomOfGraph;
+            m_nonPowerVerticalCells.Mode = OffsetMode.Beginning;
             m_nonPowerVerticalCells.SetRanges(min, max, offset, scale);
             m_nonPowerVerticalCells.SetNumericDisplayAttributes(unit, prefix, mode, digits);
             

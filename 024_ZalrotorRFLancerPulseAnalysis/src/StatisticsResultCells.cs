@@ -52,13 +52,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // The slots are indexed by the Trace*Index constants, which are also passed as the
             // result index for each trace.
             s_resultInfos = new ResultLimitInformation[4];
-            DisplayAttributes resultAttr = new DisplayAttributes("Trend", UnitsType.Decibel, MetricPrefix.None, RoundMode.Normal, 3);
+            DisplayAttributes resultAttr = new DisplayAttributes("Trend", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3);
             s_resultInfos[Trace1Index] = new ResultLimitInformation(MeasurementId, string.Empty , Trace1Index, resultAttr);
-            resultAttr = new DisplayAttributes("FFT", UnitsType.Frequency, MetricPrefix.None, RoundMode.Normal, 3);
+            resultAttr = new DisplayAttributes("FFT", UnitsType.Hz, MetricPrefix.None, RoundMode.Decimal, 3);
             s_resultInfos[Trace2Index] = new ResultLimitInformation(MeasurementId, string.Empty, Trace2Index, resultAttr);
-            resultAttr = new DisplayAttributes("Time Trend", UnitsType.Time, MetricPrefix.None, RoundMode.Normal, 3);
+            resultAttr = new DisplayAttributes("Time Trend", UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3);
             s_resultInfos[Trace3Index] = new ResultLimitInformation(MeasurementId, string.Empty, Trace3Index, resultAttr);
-            resultAttr = new DisplayAttributes("Histogram", UnitsType.Decibel, MetricPrefix.None, RoundMode.Normal, 3);
+            resultAttr = new DisplayAttributes("Histogram", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3);
             s_resultInfos[Trace4Index] = new ResultLimitInformation(MeasurementId, string.Empty, Trace4Index, resultAttr);
         }
 
@@ -179,7 +179,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             base.CreateChildren();
 
-            m_traceResultType = new EnumCell<PulseResultType>(ISDB, "traceResultType", PulseResultType.None, PulseResultType.None);
+            m_traceResultType = new EnumCell<PulseResultType>(ISDB, "traceResultType", PulseResultType.AvgON, PulseResultType.AvgON);
             m_traceResultType.SetDisplayAttributes("Result");
             m_traceResultType.Savable = false;
             AddChild(m_traceResultType);
@@ -203,7 +203,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             m_totalNumOfPulses = new NumericCell(ISDB, "totalNumOfPulses", 0, 0);
             m_totalNumOfPulses.Savable = false;
-            m_totalNumOfPulses.SetDisplayAttributes(new DisplayAttributes("TotalPulses", UnitsType.Decibel, MetricPrefix.One, RoundMode.Normal, 0));
+            m_totalNumOfPulses.SetDisplayAttributes(new DisplayAttributes("TotalPulses", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 0));
             AddChild(m_totalNumOfPulses);
 
             m_maxTrend = new StringCell(ISDB, "maxTrend", "---", "---");
@@ -228,24 +228,24 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(m_resultsReprocessed);
             //Default the result to dB so the cells are initialized
             ImplicitXWaveform wfImpl = new ImplicitXWaveform(0, false); // length is not known here
-            wfImpl.YUnitsInternal = UnitsType.Decibel;
+            wfImpl.YUnitsInternal = UnitsType.dB;
             m_trace = new WaveformCell(ISDB, "trace", wfImpl, MarkerX.Time, m_paramCells.Traces.Trace, s_resultInfos[Trace1Index]);
             m_trace.SetXDisplayAttributes(new DisplayAttributes(string.Empty));
             m_trace.SetYDisplayAttributes(s_resultInfos[Trace1Index].ResultAttributes);
             m_trace.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(m_trace);
             ImplicitXWaveform wfImplFft = new ImplicitXWaveform(0, false); // length is not known here
-            wfImplFft.YUnitsInternal = UnitsType.Decibel;
+            wfImplFft.YUnitsInternal = UnitsType.dB;
             m_traceFft = new WaveformCell(ISDB, "traceFft", wfImplFft, MarkerX.Frequency, m_paramCells.Traces.TraceFft, s_resultInfos[Trace2Index]);
-            m_traceFft.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Normal, 3));
+            m_traceFft.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 3));
             m_traceFft.SetYDisplayAttributes(s_resultInfos[Trace2Index].ResultAttributes);
             m_traceFft.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             m_traceFft.ValueChanged += new EventHandler(TraceFft_ValueChanged);
             AddChild(m_traceFft);
            
             ExplicitXWaveform wfGen = new ExplicitXWaveform(0, false);
-            wfGen.XUnitsInternal = UnitsType.Time;
-            wfGen.YUnitsInternal = UnitsType.Decibel;
+            wfGen.XUnitsInternal = UnitsType.s;
+            wfGen.YUnitsInternal = UnitsType.dB;
             m_traceTimeTrend = new WaveformCell(ISDB, "traceTimeTrend", wfGen, MarkerX.Time, m_paramCells.Traces.TraceTimeTrend, s_resultInfos[Trace3Index]);
             m_traceTimeTrend.SetXDisplayAttributes(s_resultInfos[Trace3Index].ResultAttributes);
             // The time trend plots trend values over time, so its Y axis uses the Trend attributes
@@ -255,8 +255,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(m_traceTimeTrend);
 
             ExplicitXWaveform histogramWfGen = new ExplicitXWaveform(0, false);
-            histogramWfGen.XUnitsInternal = UnitsType.Decibel;
-            histogramWfGen.YUnitsInternal = UnitsType.Decibel;
+            histogramWfGen.XUnitsInternal = UnitsType.dB;
+            histogramWfGen.YUnitsInternal = UnitsType.dB;
             m_traceHistogram = new WaveformCell(ISDB, "traceHistogram", histogramWfGen, MarkerX.Time, m_paramCells.Traces.TraceHistogram, s_resultInfos[Trace4Index]);
             m_traceHistogram.SetXDisplayAttributes(s_resultInfos[Trace4Index].ResultAttributes);
             m_traceHistogram.SetYDisplayAttributes(s_resultInfos[Trace4Index].ResultAttributes);
@@ -274,21 +274,21 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             m_fftPlotIndicatorYVal = new ScalarResultCell(ISDB, "fftPlotIndicatorYVal", null);
             m_fftPlotIndicatorYVal.Savable = false;
-            m_fftPlotIndicatorYVal.SetDisplayAttributes(new DisplayAttributes("Y", UnitsType.Frequency, MetricPrefix.None, RoundMode.Truncate, 4));
+            m_fftPlotIndicatorYVal.SetDisplayAttributes(new DisplayAttributes("Y", UnitsType.Hz, MetricPrefix.None, RoundMode.Fixed, 4));
             m_fftPlotIndicatorYVal.UpdateFunction = new Cell.CellUpdateFunction(UpdateFftPlotInidcatorYVal);
             AddChild(m_fftPlotIndicatorYVal);
             m_fftPlotIndicatorXValOnTrace = new ScalarResultCell(ISDB, "fftPlotIndicatorXValOnTrace", null);
             m_fftPlotIndicatorXValOnTrace.Savable = false;
-            m_fftPlotIndicatorXValOnTrace.SetDisplayAttributes(new DisplayAttributes("X", UnitsType.None, MetricPrefix.None, RoundMode.Truncate, 4));
+            m_fftPlotIndicatorXValOnTrace.SetDisplayAttributes(new DisplayAttributes("X", UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 4));
             AddChild(m_fftPlotIndicatorXValOnTrace);
             m_histogramPlotIndicatorYVal = new ScalarResultCell(ISDB, "histogramPlotIndicatorYVal", null);
             m_histogramPlotIndicatorYVal.Savable = false;
-            m_histogramPlotIndicatorYVal.SetDisplayAttributes(new DisplayAttributes("Y", UnitsType.Decibel, MetricPrefix.One, RoundMode.Truncate, 4));
+            m_histogramPlotIndicatorYVal.SetDisplayAttributes(new DisplayAttributes("Y", UnitsType.dB, MetricPrefix.None, RoundMode.Fixed, 4));
             m_histogramPlotIndicatorYVal.UpdateFunction = new Cell.CellUpdateFunction(UpdateHistogramPlotInidcatorYVal);
             AddChild(m_histogramPlotIndicatorYVal);
             m_histogramPlotIndicatorXValOnTrace = new ScalarResultCell(ISDB, "histogramPlotIndicatorXValOnTrace", null);
             m_histogramPlotIndicatorXValOnTrace.Savable = false;
-            m_histogramPlotIndicatorXValOnTrace.SetDisplayAttributes(new DisplayAttributes("X", UnitsType.Decibel, MetricPrefix.None, RoundMode.Truncate, 4));
+            m_histogramPlotIndicatorXValOnTrace.SetDisplayAttributes(new DisplayAttributes("X", UnitsType.dB, MetricPrefix.None, RoundMode.Fixed, 4));
             AddChild(m_histogramPlotIndicatorXValOnTrace);
         }
 
@@ -305,11 +305,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // Reacts only to a new valid X value. IncludeChangeFromRange marks a change made by
             // stepping, which must snap onto a trace point.
-            if (ISDB.CellChangeReasonIncludes(m_paramCells.FftPlotIndicatorXVal, ChangeReason.NewValid))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.FftPlotIndicatorXVal, ChangeReason.ValueChanged))
             {
                 bool changed = false;
                 // User selected step right or left
-                if (ISDB.CellChangeReasonIncludes(m_paramCells.FftPlotIndicatorXVal, ChangeReason.IncludeChangeFromRange))
+                if (ISDB.ParameterChangeReasonIncludes(m_paramCells.FftPlotIndicatorXVal, ChangeReason.Change4))
                 {
                     changed = true;
                 }
@@ -384,7 +384,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // With no valid FFT points, the Y readout is invalidated. The X-on-trace readout keeps
             // its last value.
-            if (TraceFft.Status != ResultStatus.Valid || TraceFft.Count <= 0)
+            if (TraceFft.Status != ResultStatus.ValidComplete || TraceFft.Count <= 0)
             {
                 m_fftPlotIndicatorYVal.Invalidate();
                 return;
@@ -444,15 +444,15 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // A change of vertical unit switches the Y readout's units before any X change is
             // handled, so the new value is shown in the new units.
-            if (ISDB.CellChangeReasonIncludes(m_paramCells.HistogramVertUnit, ChangeReason.NewValid))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.HistogramVertUnit, ChangeReason.ValueChanged))
             {
                 UpdateHistogramIndicatorYUnit();
             }
-            if (ISDB.CellChangeReasonIncludes(m_paramCells.HistogramPlotIndicatorXVal, ChangeReason.NewValid))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.HistogramPlotIndicatorXVal, ChangeReason.ValueChanged))
             {
                 bool changed = false;
                 // User selected step right or left
-                if (ISDB.CellChangeReasonIncludes(m_paramCells.HistogramPlotIndicatorXVal, ChangeReason.IncludeChangeFromRange))
+                if (ISDB.ParameterChangeReasonIncludes(m_paramCells.HistogramPlotIndicatorXVal, ChangeReason.Change4))
                 {
                     changed = true;
                 }
@@ -476,19 +476,19 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         private void UpdateHistogramIndicatorYUnit()
         {
-            UnitsType unitType = UnitsType.Decibel;
-            RoundMode roundMode = RoundMode.Truncate;
+            UnitsType unitType = UnitsType.dB;
+            RoundMode roundMode = RoundMode.Fixed;
             int roundDigit = 4;
             switch (m_paramCells.HistogramVertUnit.Value)
             {
-                case PulseStatisticsHistogramVerticalType.Occurrence: //not in time and not in ratio, but is more similar to ratio, so use the ratio
-                    unitType = UnitsType.Decibel;
-                    roundMode = RoundMode.Normal;
+                case PulseStatisticsHistogramVerticalType.Count: //not in time and not in ratio, but is more similar to ratio, so use the ratio
+                    unitType = UnitsType.dB;
+                    roundMode = RoundMode.Decimal;
                     roundDigit = 0;
                     break;
-                case PulseStatisticsHistogramVerticalType.Time:
-                    unitType = UnitsType.Seconds;
-                    roundMode = RoundMode.Truncate;
+                case PulseStatisticsHistogramVerticalType.Percent:
+                    unitType = UnitsType.s;
+                    roundMode = RoundMode.Fixed;
                     roundDigit = 4;
                     break;
             }
@@ -517,7 +517,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // An invalid or empty trace has no point to snap to, so the Y readout is invalidated
             // and the step sizes are left as they were.
-            if (TraceHistogram.Status != ResultStatus.Valid || TraceHistogram.Count <= 0)
+            if (TraceHistogram.Status != ResultStatus.ValidComplete || TraceHistogram.Count <= 0)
             {
                 m_histogramPlotIndicatorYVal.Invalidate();
                 return;

@@ -48,7 +48,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_traces = new TraceCells[4];
 
             m_trace = new StatisticsTraceParameterCells(ISDB, "trace", "Trend",
-                TraceSelection.Normal, true, true);
+                TraceSelection.Trace1, true, true);
             m_traces[0] = m_trace;
             // Every trace shares one update handler, so whichever trace is refreshed after a plot
             // type change sets the enable state for all four.
@@ -56,19 +56,19 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(m_trace);
 
             m_traceFft = new StatisticsTraceParameterCells(ISDB, "traceFft", "FFT",
-                TraceSelection.Normal, true, true);
+                TraceSelection.Trace1, true, true);
             m_traces[1] = m_traceFft;
             m_traceFft.UpdateFunction = this.UpdateTrace;
             AddChild(m_traceFft);
 
             m_traceTimeTrend = new StatisticsTraceParameterCells(ISDB, "traceTimeTrend", "Time Trend",
-                TraceSelection.Normal, true, true);
+                TraceSelection.Trace1, true, true);
             m_traces[2] = m_traceTimeTrend;
             m_traceTimeTrend.UpdateFunction = this.UpdateTrace;
             AddChild(m_traceTimeTrend);
 
             m_traceHistogram = new StatisticsTraceParameterCells(ISDB, "traceHistogram", "Histogram",
-                TraceSelection.Normal, true, true);
+                TraceSelection.Trace1, true, true);
             m_traces[3] = m_traceHistogram;
             m_traceHistogram.UpdateFunction = this.UpdateTrace;
             AddChild(m_traceHistogram);
@@ -79,7 +79,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // The handler acts only when the plot type value itself changed, which leaves the
             // user's enable choices alone on other updates. m_plotTypeCell must be set through
             // PlotTypeCell before any update runs.
-            if (!ISDB.CellChangeReasonIncludes(m_plotTypeCell, ChangeReason.ValueChange))
+            if (!ISDB.CellChangeReasonIncludes(m_plotTypeCell, ChangeReason.ValueChanged))
             {
                 return;
             }
@@ -87,13 +87,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // enable flag as it was.
             switch (m_plotTypeCell.Value)
             {
-                case PulseStatisticsPlotType.Composite:
+                case PulseStatisticsPlotType.Trend:
                     m_trace.Enable.Value = true;
                     m_traceFft.Enable.Value = false;
                     m_traceTimeTrend.Enable.Value = false;
                     m_traceHistogram.Enable.Value = false;
                     break;
-                case PulseStatisticsPlotType.Fft:
+                case PulseStatisticsPlotType.FFT:
                     m_trace.Enable.Value = false;
                     m_traceFft.Enable.Value = true;
                     m_traceTimeTrend.Enable.Value = false;

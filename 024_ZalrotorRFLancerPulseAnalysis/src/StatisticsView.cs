@@ -4,14 +4,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Math;
-using Zalrotor.RF.RSA.Shared.Reporting;
-using Zalrotor.RF.RSA.Shared.SettingsContext;
-using Zalrotor.RF.RSA.Shared.Shared2D;
-using Zalrotor.RF.RSA.Shared2D;
 using Zalrotor.RF.RSA.HI;
 
-using Zalrotor.RF.Lancer.PulseAnalysisShared;
 using Zalrotor.RF.Lancer.PluginsShared;
 
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -539,12 +533,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         private void PlotTypeValueChanged(object sender, EventArgs e)
         {
-            bool show_result_controls = (m_parameters.PlotType.Value == PulseStatisticsPlotType.Power
-                    || m_parameters.PlotType.Value == PulseStatisticsPlotType.Phase);
+            bool show_result_controls = (m_parameters.PlotType.Value == PulseStatisticsPlotType.Trend
+                    || m_parameters.PlotType.Value == PulseStatisticsPlotType.TimeTrend);
 
             bool is_histogram = m_parameters.PlotType.Value == PulseStatisticsPlotType.Histogram;
 
-            bool is_fft = m_parameters.PlotType.Value == PulseStatisticsPlotType.Fft;
+            bool is_fft = m_parameters.PlotType.Value == PulseStatisticsPlotType.FFT;
 
             // The histogram keeps the max, min and average readouts. The pulse selector,
             // single-pulse value and trigger indicator appear only for Power and Phase.
@@ -676,7 +670,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // changes also refresh these.
                 scalarResultMaxTrend.Result = m_results.TrainResults.GetResult(m_resultType, StatisticsType.Max);
                 scalarResultMinTrend.Result = m_results.TrainResults.GetResult(m_resultType, StatisticsType.Min);
-                scalarResultAvgTrend.Result = m_results.TrainResults.GetResult(m_resultType, StatisticsType.Mean);
+                scalarResultAvgTrend.Result = m_results.TrainResults.GetResult(m_resultType, StatisticsType.Avg);
             }
         }
 
@@ -696,7 +690,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 // The plot is repainted only while the FFT plot type is active. Indicator changes
                 // for other plot types are ignored here.
-                if(m_parameters.PlotType.Value == PulseStatisticsPlotType.Fft)
+                if(m_parameters.PlotType.Value == PulseStatisticsPlotType.FFT)
                 {
                     this.fftPlot1.Invalidate();
                 }

@@ -29,7 +29,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             base.CreateChildren();
 
             m_traces = new TraceCells[] {
-                m_trace = new PulseTraceTraceParameterCells(ISDB, "trace", "Trace", TraceSelection.Trace, true, true)}; 
+                m_trace = new PulseTraceTraceParameterCells(ISDB, "trace", "Trace", TraceSelection.Trace1, true, true)}; 
 
             AddChild(m_trace);
         }

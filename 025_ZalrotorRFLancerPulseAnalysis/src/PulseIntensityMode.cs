@@ -1,4 +1,3 @@
-using Zalrotor.RF.Lancer.PulseAnalysisShared;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {

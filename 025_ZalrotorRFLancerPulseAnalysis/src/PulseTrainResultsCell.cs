@@ -48,173 +48,173 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             IUnitsConverter amplitudeConverter = new AmplitudeConverter();
 
             // 0
-            PulseTrainResult cell = new PulseTrainResult(base.ISDB, "avgOn", PulseResultType.AverageOn, UnitsType.Volts);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AverageOn), UnitsType.Volts, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            PulseTrainResult cell = new PulseTrainResult(base.ISDB, "avgOn", PulseResultType.AvgON, UnitsType.V);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AvgON), UnitsType.V, MetricPrefix.None, RoundMode.Significant, 4));
             cell.InitializeDynamicUnits(amplitudeConverter);
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.AverageOn, cell);
+            this.m_results.Add(PulseResultType.AvgON, cell);
 
             // 1
-            cell = new PulseTrainResult(base.ISDB, "pkPower", PulseResultType.PeakPower, UnitsType.Volts);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PeakPower), UnitsType.Volts, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "pkPower", PulseResultType.PkPower, UnitsType.V);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPower), UnitsType.V, MetricPrefix.None, RoundMode.Significant, 4));
             cell.InitializeDynamicUnits(amplitudeConverter);
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.PeakPower, cell);
+            this.m_results.Add(PulseResultType.PkPower, cell);
 
             // 2
-            cell = new AvgTxPulseTrainResult(base.ISDB, "avgTx", PulseResultType.AverageTransmitPower, UnitsType.Volts);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AverageTransmitPower), UnitsType.Volts, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new AvgTxPulseTrainResult(base.ISDB, "avgTx", PulseResultType.AvgTx, UnitsType.V);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AvgTx), UnitsType.V, MetricPrefix.None, RoundMode.Significant, 4));
             cell.InitializeDynamicUnits(amplitudeConverter);
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.AverageTransmitPower, cell);
+            this.m_results.Add(PulseResultType.AvgTx, cell);
 
             // 9
-            cell = new PulseTrainResult(base.ISDB, "dutyRatio", PulseResultType.DutyRatio, UnitsType.Unity);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyRatio), UnitsType.Unity, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "dutyRatio", PulseResultType.DutyRatio, UnitsType.None);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyRatio), UnitsType.None, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.DutyRatio, cell);
 
             // 8
-            cell = new PulseTrainResult(base.ISDB, "dutyPct", PulseResultType.DutyPercent, UnitsType.Percent);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyPercent), UnitsType.Percent, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "dutyPct", PulseResultType.DutyPct, UnitsType.Percent);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyPct), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.DutyPercent, cell);
+            this.m_results.Add(PulseResultType.DutyPct, cell);
 
             // 3
-            cell = new PulseTrainResult(base.ISDB, "width", PulseResultType.PulseWidth, UnitsType.Seconds);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PulseWidth), UnitsType.Seconds, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "width", PulseResultType.Width, UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Width), UnitsType.s, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.PulseWidth, cell);
+            this.m_results.Add(PulseResultType.Width, cell);
 
             // 7
-            cell = new PulseTrainResult(base.ISDB, "repRate", PulseResultType.RepetitionRate, UnitsType.Hz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepetitionRate), UnitsType.Hz, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "repRate", PulseResultType.RepRate, UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepRate), UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.RepetitionRate, cell);
+            this.m_results.Add(PulseResultType.RepRate, cell);
 
             // 6
-            cell = new PulseTrainResult(base.ISDB, "repInt", PulseResultType.RepetitionInterval, UnitsType.Seconds);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepetitionInterval), UnitsType.Seconds, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "repInt", PulseResultType.RepInt, UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepInt), UnitsType.s, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.RepetitionInterval, cell);
+            this.m_results.Add(PulseResultType.RepInt, cell);
 
             // 4
-            cell = new PulseTrainResult(base.ISDB, "rise", PulseResultType.TimeRise, UnitsType.Seconds);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.TimeRise), UnitsType.Seconds, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "rise", PulseResultType.Rise, UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Rise), UnitsType.s, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.TimeRise, cell);
+            this.m_results.Add(PulseResultType.Rise, cell);
 
             // 5
-            cell = new PulseTrainResult(base.ISDB, "fall", PulseResultType.TimeFall, UnitsType.Seconds);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.TimeFall), UnitsType.Seconds, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "fall", PulseResultType.Fall, UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Fall), UnitsType.s, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.TimeFall, cell);
+            this.m_results.Add(PulseResultType.Fall, cell);
 
             // 10
-            this.m_rippleV = new RipplePulseTrainResult(this.ISDB, "rippleV", PulseResultType.Ripple, UnitsType.Percent, UnitsType.Volts);
-            this.m_rippleV.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple), UnitsType.Percent, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            this.m_rippleV = new RipplePulseTrainResult(this.ISDB, "rippleV", PulseResultType.Ripple, UnitsType.Percent, UnitsType.V);
+            this.m_rippleV.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(this.m_rippleV);
-            this.m_rippleW = new RipplePulseTrainResult(this.ISDB, "rippleW", PulseResultType.Ripple, UnitsType.Percent, UnitsType.Watts);
-            this.m_rippleW.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple), UnitsType.Percent, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            this.m_rippleW = new RipplePulseTrainResult(this.ISDB, "rippleW", PulseResultType.Ripple, UnitsType.Percent, UnitsType.W);
+            this.m_rippleW.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(this.m_rippleW);
             // 11
-            cell = new PulseTrainResult(this.ISDB, "rippleDB", PulseResultType.RippleDb, UnitsType.Decibel);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RippleDb), UnitsType.Decibel, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(this.ISDB, "rippleDB", PulseResultType.RippleDB, UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RippleDB), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.RippleDb, cell);
+            this.m_results.Add(PulseResultType.RippleDB, cell);
 
             // 12
             cell = new PulseTrainResult(base.ISDB, "droop", PulseResultType.Droop, UnitsType.Percent);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Droop), UnitsType.Percent, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Droop), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.Droop, cell);
 
             // 13
-            cell = new PulseTrainResult(base.ISDB, "droopDB", PulseResultType.DroopDb, UnitsType.Decibel);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DroopDb), UnitsType.Decibel, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "droopDB", PulseResultType.DroopDB, UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DroopDB), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.DroopDb, cell);
+            this.m_results.Add(PulseResultType.DroopDB, cell);
 
             // 14
-            this.m_overshootV = new OvershootPulseTrainResult(this.ISDB, "overshootV", PulseResultType.Overshoot, UnitsType.Percent, UnitsType.Volts);
-            this.m_overshootV.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Overshoot), UnitsType.Percent, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            this.m_overshootV = new OvershootPulseTrainResult(this.ISDB, "overshootV", PulseResultType.Overshoot, UnitsType.Percent, UnitsType.V);
+            this.m_overshootV.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Overshoot), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(this.m_overshootV);
-            this.m_overshootW = new OvershootPulseTrainResult(this.ISDB, "overshootW", PulseResultType.Overshoot, UnitsType.Percent, UnitsType.Watts);
-            this.m_overshootW.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Overshoot), UnitsType.Percent, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            this.m_overshootW = new OvershootPulseTrainResult(this.ISDB, "overshootW", PulseResultType.Overshoot, UnitsType.Percent, UnitsType.W);
+            this.m_overshootW.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Overshoot), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(this.m_overshootW);
             // 15
-            cell = new PulseTrainResult(this.ISDB, "overshootDB", PulseResultType.OvershootDb, UnitsType.Decibel);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.OvershootDb), UnitsType.Decibel, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(this.ISDB, "overshootDB", PulseResultType.OvershootDB, UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.OvershootDB), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.OvershootDb, cell);
+            this.m_results.Add(PulseResultType.OvershootDB, cell);
 
             // 16
-            cell = new PulseTrainResult(base.ISDB, "ppPhase", PulseResultType.PpPhase, UnitsType.Radians);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpPhase), UnitsType.Radians, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "ppPhase", PulseResultType.PpPhase, UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpPhase), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.PpPhase, cell);
 
             // 17
             cell = new PulseTrainResult(base.ISDB, "ppFreq", PulseResultType.PpFreq, UnitsType.Hz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpFreq), UnitsType.Hz, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpFreq), UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.PpFreq, cell);
 
             // 18
-            cell = new PulseTrainResult(base.ISDB, "rmsFreqErr", PulseResultType.RmsFreqErr, UnitsType.Hz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RmsFreqErr), UnitsType.Hz, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "rmsFreqErr", PulseResultType.RMSFreqErr, UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSFreqErr), UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.RmsFreqErr, cell);
+            this.m_results.Add(PulseResultType.RMSFreqErr, cell);
 
             // 19
             cell = new PulseTrainResult(base.ISDB, "pkFreqErr", PulseResultType.PkFreqErr, UnitsType.Hz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkFreqErr), UnitsType.Hz, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkFreqErr), UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.PkFreqErr, cell);
 
             // 20
-            cell = new PulseTrainResult(base.ISDB, "rmsPhsErr", PulseResultType.RmsPhsErr, UnitsType.Radians);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RmsPhsErr), UnitsType.Radians, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "rmsPhsErr", PulseResultType.RMSPhaseErr, UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSPhaseErr), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.RmsPhsErr, cell);
+            this.m_results.Add(PulseResultType.RMSPhaseErr, cell);
 
             // 21
-            cell = new PulseTrainResult(base.ISDB, "pkPhsErr", PulseResultType.PkPhsErr, UnitsType.Radians);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPhsErr), UnitsType.Radians, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "pkPhsErr", PulseResultType.PkPhaseErr, UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPhaseErr), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.PkPhsErr, cell);
+            this.m_results.Add(PulseResultType.PkPhaseErr, cell);
 
             // 22
             cell = new PulseTrainResult(base.ISDB, "freqDev", PulseResultType.FreqDev, UnitsType.Hz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.FreqDev), UnitsType.Hz, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.FreqDev), UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.FreqDev, cell);
 
             // 23
-            cell = new PulseTrainResult(base.ISDB, "phsDev", PulseResultType.PhsDev, UnitsType.Radians);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PhsDev), UnitsType.Radians, MetricPrefix.Unit, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "phsDev", PulseResultType.PhaseDev, UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PhaseDev), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.PhsDev, cell);
+            this.m_results.Add(PulseResultType.PhaseDev, cell);
 
             // 24
-            cell = new PulseTrainResult(base.ISDB, "iprSidelobeLevel", PulseResultType.IprSidelobeLevel, UnitsType.Decibel);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.IprSidelobeLevel), UnitsType.Decibel, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "iprSidelobeLevel", PulseResultType.IPRSidelobeAmplitude, UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.IPRSidelobeAmplitude), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.IprSidelobeLevel, cell);
+            this.m_results.Add(PulseResultType.IPRSidelobeAmplitude, cell);
 
             // 25
-            cell = new PulseTrainResult(base.ISDB, "iprSidelobeOffsetTime", PulseResultType.IprSidelobeOffsetTime, UnitsType.Seconds);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.IprSidelobeOffsetTime), UnitsType.Seconds, MetricPrefix.None, RoundMode.SignificantDigits, 4));
+            cell = new PulseTrainResult(base.ISDB, "iprSidelobeOffsetTime", PulseResultType.IPRSidelobeOffsetTime, UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.IPRSidelobeOffsetTime), UnitsType.s, MetricPrefix.None, RoundMode.Significant, 4));
             this.AddChild(cell);
-            this.m_results.Add(PulseResultType.IprSidelobeOffsetTime, cell);
+            this.m_results.Add(PulseResultType.IPRSidelobeOffsetTime, cell);
 
             // 26
-            cell = new PulseTrainResult(base.ISDB, "time", PulseResultType.Time, UnitsType.Seconds);
+            cell = new PulseTrainResult(base.ISDB, "time", PulseResultType.Time, UnitsType.s);
             // Time uses a fixed count of decimal places, -9, rather than significant digits.
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Time), UnitsType.Seconds, MetricPrefix.None, RoundMode.NumDecimalPoints, -9));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Time), UnitsType.s, MetricPrefix.None, RoundMode.Decimal, -9));
             // The time array is saved with the waveform info subset instead of inheriting this
             // cell's subset.
-            cell.SaveSubsetMembershipDontInherit = SaveSubset.WaveformInfoSubset;
+            cell.SaveSubsetMembershipDontInherit = SaveSubset.Result;
             this.AddChild(cell);
             this.m_results.Add(PulseResultType.Time, cell);
 
@@ -227,12 +227,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             this.AddChild(this.m_freqError);
 
             // estimatedChirpSlope
-            this.m_estimatedChirpSlope = new ScalarResultCell(base.ISDB, "estimatedChirpSlope", UnitsType.HzPerSec);
+            this.m_estimatedChirpSlope = new ScalarResultCell(base.ISDB, "estimatedChirpSlope", UnitsType.None);
             this.m_estimatedChirpSlope.Savable = false;
             this.AddChild(this.m_estimatedChirpSlope);
 
             // CumPulses
-            this.m_cumPulses = new ScalarResultCell(base.ISDB, "cumPls", Zalrotor.RF.RSA.Shared.UnitsType.Unity);
+            this.m_cumPulses = new ScalarResultCell(base.ISDB, "cumPls", Zalrotor.RF.RSA.Shared.UnitsType.None);
             this.m_cumPulses.Savable = false;
             this.AddChild(this.m_cumPulses);
 
@@ -240,7 +240,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             #region Not in the results cell m_results array, but present in IPulseTrainResults
 
-            this.m_onThreshold = new ScalarResultCell(base.ISDB, "onThresh", UnitsType.Volts);
+            this.m_onThreshold = new ScalarResultCell(base.ISDB, "onThresh", UnitsType.V);
             // The on-threshold is an amplitude, so it uses the amplitude converter and later
             // follows the power-unit changes.
             this.m_onThreshold.InitializeDynamicUnits(amplitudeConverter);
@@ -276,9 +276,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         // Only the amplitude results and the on-threshold follow the power units.
                         // Ripple and overshoot keep their Percent display and are chosen by units
                         // instead.
-                        SetupDisplayAttributes(PulseResultType.AverageOn, this.m_powerUnits, prefix, rounding, numRoundingDigits);
-                        SetupDisplayAttributes(PulseResultType.PeakPower, this.m_powerUnits, prefix, rounding, numRoundingDigits);
-                        SetupDisplayAttributes(PulseResultType.AverageTransmitPower, this.m_powerUnits, prefix, rounding, numRoundingDigits);
+                        SetupDisplayAttributes(PulseResultType.AvgON, this.m_powerUnits, prefix, rounding, numRoundingDigits);
+                        SetupDisplayAttributes(PulseResultType.PkPower, this.m_powerUnits, prefix, rounding, numRoundingDigits);
+                        SetupDisplayAttributes(PulseResultType.AvgTx, this.m_powerUnits, prefix, rounding, numRoundingDigits);
 
                         SetupDisplayAttributes(m_onThreshold, this.m_powerUnits, prefix, rounding, numRoundingDigits);
                     }
@@ -456,22 +456,22 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             FloatArray data = this.GetArrayResult(resultType, out xScale);
             if ((data == null) || (xScale <= 0))
             {
-                return FFTTraceResultStatus.ResultDataNotAvailable;
+                return FFTTraceResultStatus.InvalidResult;
             }
 
             // Check that we have data
             if (this.m_cumPulses.Value < 2)
             {
-                return FFTTraceResultStatus.NoSignalDetected;
+                return FFTTraceResultStatus.NotEnoughPulses;
             }
 
             // Get the actual result info - this is a generic PulseTrainResult with statistics type AVERAGE
-            IScalarResult avg = this.GetResult(resultType, StatisticsType.AVERAGE);
+            IScalarResult avg = this.GetResult(resultType, StatisticsType.Avg);
 
             // Is the result valid
-            if (avg.Status == ResultStatus.NotAvailable)
+            if (avg.Status == ResultStatus.Invalid)
             {
-                return FFTTraceResultStatus.ResultDataNotAvailable;
+                return FFTTraceResultStatus.InvalidResult;
             }
 
             // Array size is real size of array for rising, falling, etc, but 1 for scalar cases - time, widthWaveform, etc.
@@ -480,7 +480,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // But we aren't sure this really is an array result
             if (arraySize == 0)
             {
-                return FFTTraceResultStatus.ResultDataNotAvailable;
+                return FFTTraceResultStatus.InvalidResult;
             }
 
             // Setup the waveform, single point has no scaling and you need 2 points to display correctly
@@ -510,7 +510,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // Convert ranges to percentage of full scale accounting for array of data
             xLength = m_arrayResultFullScale - xStart;
 
-            return FFTTraceResultStatus.Success;
+            return FFTTraceResultStatus.OK;
         }
 
         #endregion
@@ -544,7 +544,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         public bool AverageTxInvalid(PulseResultType resultType)
         {
             bool ret = false;
-            if (resultType == PulseResultType.AverageTransmitPower)
+            if (resultType == PulseResultType.AvgTx)
             {
                 // Average transmit power counts as invalid whenever the current units are not a
                 // power unit.
@@ -646,7 +646,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             private float m_arrayResultXScaling;
 
             /// <summary>Internal unit definition.</summary>
-            protected UnitsType m_internalUnits = UnitsType.Unity;
+            protected UnitsType m_internalUnits = UnitsType.None;
 
             /// <summary>Units Information for this result</summary>
             private ResultLimitInformation m_resultsInfo;
@@ -675,7 +675,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             public PulseTrainResult(InstrumentStateDatabase db, string name, PulseResultType resultType, ResultLimitInformation info)
                 : base(db, name)
             {
-                Initialize(resultType, UnitsType.Unity, info);
+                Initialize(resultType, UnitsType.None, info);
             }
             #endregion
 
@@ -686,11 +686,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 switch (type)
                 {
-                    case StatisticsType.AVERAGE:
+                    case StatisticsType.Avg:
                         return this.m_avg;
-                    case StatisticsType.MAXIMUM:
+                    case StatisticsType.Max:
                         return this.m_max;
-                    case StatisticsType.MINIMUM:
+                    case StatisticsType.Min:
                         return this.m_min;
                     default:
                         return null;
@@ -770,15 +770,15 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // The one attributes object is reused and its LongName rewritten for each child,
                 // so each child gets a name like "Maximum: <type>". This depends on each call
                 // taking the values it needs before the next rewrite.
-                attributes.LongName = AttributedEnum.ToString(StatisticsType.MAXIMUM) + ": "
+                attributes.LongName = AttributedEnum.ToString(StatisticsType.Max) + ": "
                     + AttributedEnum.ToString(this.m_resultType);
                 this.m_max.SetDisplayAttributes(attributes);
 
-                attributes.LongName = AttributedEnum.ToString(StatisticsType.MINIMUM) + ": "
+                attributes.LongName = AttributedEnum.ToString(StatisticsType.Min) + ": "
                     + AttributedEnum.ToString(this.m_resultType);
                 this.m_min.SetDisplayAttributes(attributes);
 
-                attributes.LongName = AttributedEnum.ToString(StatisticsType.AVERAGE) + ": "
+                attributes.LongName = AttributedEnum.ToString(StatisticsType.Avg) + ": "
                     + AttributedEnum.ToString(this.m_resultType);
                 this.m_avg.SetDisplayAttributes(attributes);
             }
@@ -874,7 +874,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // Same order rule as the other constructor: set the power units first, then run
                 // the initialization that the base constructor could not finish.
                 this.m_powerUnits = powerUnits;
-                Initialize(resultType, UnitsType.Unity, info);
+                Initialize(resultType, UnitsType.None, info);
             }
             #endregion
             /// <summary>This PulseTrainResult Initialize function... suppresses the initialization until this

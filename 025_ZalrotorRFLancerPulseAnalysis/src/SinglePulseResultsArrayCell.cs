@@ -9,7 +9,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
     /// <summary>
     /// A cell that contains the results of the pulse measurement.
     /// </summary>
-    public class SinglePulseResultsArrayCell : CompositeCell, ISinglePulseResultCollectionInternal
+    public partial class SinglePulseResultsArrayCell : CompositeCell, ISinglePulseResultCollectionInternal
         {
         #region Members...
         /// <summary>
@@ -61,142 +61,142 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             IUnitsConverter converter = new AmplitudeConverter();
             ScalarResultArrayCell cell;
 
-            cell = new ScalarResultArrayCell(ISDB, "avgOn", UnitsType.Watt);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.OnPowerLevel), UnitsType.Watt, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "avgOn", UnitsType.W);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AvgON), UnitsType.W, MetricPrefix.m, RoundMode.Significant, 4));
             cell.InitializeDynamicUnits(converter);
             AddChild(cell);
-            m_results.Add(PulseResultType.OnPowerLevel, cell);
+            m_results.Add(PulseResultType.AvgON, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "pkPower", UnitsType.Watt);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PeakPower), UnitsType.Watt, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "pkPower", UnitsType.W);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPower), UnitsType.W, MetricPrefix.m, RoundMode.Significant, 4));
             cell.InitializeDynamicUnits(converter);
             AddChild(cell);
-            m_results.Add(PulseResultType.PeakPower, cell);
+            m_results.Add(PulseResultType.PkPower, cell);
 
-            cell = new AverageTxResultArrayCell(ISDB, "avgTx", UnitsType.Watt);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AverageTxPower), UnitsType.Watt, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new AverageTxResultArrayCell(ISDB, "avgTx", UnitsType.W);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AvgTx), UnitsType.W, MetricPrefix.m, RoundMode.Significant, 4));
             cell.InitializeDynamicUnits(converter);
             AddChild(cell);
-            m_results.Add(PulseResultType.AverageTxPower, cell);
+            m_results.Add(PulseResultType.AvgTx, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "dutyRatio", UnitsType.Ratio);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyCycle), UnitsType.Ratio, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "dutyRatio", UnitsType.None);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyRatio), UnitsType.None, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.DutyCycle, cell);
+            m_results.Add(PulseResultType.DutyRatio, cell);
 
             cell = new ScalarResultArrayCell(ISDB, "dutyPct", UnitsType.Percent);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyCyclePercent), UnitsType.Percent, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyPct), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.DutyCyclePercent, cell);
+            m_results.Add(PulseResultType.DutyPct, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "width", UnitsType.Second);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PulseWidth), UnitsType.Second, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "width", UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Width), UnitsType.s, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PulseWidth, cell);
+            m_results.Add(PulseResultType.Width, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "repRate", UnitsType.Hertz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepetitionRate), UnitsType.Hertz, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "repRate", UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepRate), UnitsType.Hz, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.RepetitionRate, cell);
+            m_results.Add(PulseResultType.RepRate, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "repInt", UnitsType.Second);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepetitionInterval), UnitsType.Second, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "repInt", UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepInt), UnitsType.s, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.RepetitionInterval, cell);
+            m_results.Add(PulseResultType.RepInt, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "rise", UnitsType.Second);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RiseTime), UnitsType.Second, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "rise", UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Rise), UnitsType.s, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.RiseTime, cell);
+            m_results.Add(PulseResultType.Rise, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "fall", UnitsType.Second);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.FallTime), UnitsType.Second, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "fall", UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Fall), UnitsType.s, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.FallTime, cell);
+            m_results.Add(PulseResultType.Fall, cell);
 
             m_rippleCell = new RippleScalarResultArrayCell(ISDB, "ripple", UnitsType.Percent);
-            m_rippleCell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.TopRippleLinear), UnitsType.Percent, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            m_rippleCell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(m_rippleCell);
-            m_results.Add(PulseResultType.TopRippleLinear, m_rippleCell);
+            m_results.Add(PulseResultType.Ripple, m_rippleCell);
 
-            cell = new ScalarResultArrayCell(ISDB, "rippleDB", UnitsType.DB);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.TopRippleDB), UnitsType.DB, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "rippleDB", UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RippleDB), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.TopRippleDB, cell);
+            m_results.Add(PulseResultType.RippleDB, cell);
 
             cell = new ScalarResultArrayCell(ISDB, "droop", UnitsType.Percent);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DroopLinear), UnitsType.Percent, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Droop), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.DroopLinear, cell);
+            m_results.Add(PulseResultType.Droop, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "droopDB", UnitsType.DB);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DroopDB), UnitsType.DB, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "droopDB", UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DroopDB), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
             m_results.Add(PulseResultType.DroopDB, cell);
 
             m_overshootCell = new OvershootScalarResultArrayCell(ISDB, "overshoot", UnitsType.Percent);
-            m_overshootCell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.OvershootLinear), UnitsType.Percent, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            m_overshootCell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Overshoot), UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(m_overshootCell);
-            m_results.Add(PulseResultType.OvershootLinear, m_overshootCell);
+            m_results.Add(PulseResultType.Overshoot, m_overshootCell);
 
-            cell = new ScalarResultArrayCell(ISDB, "overshootDB", UnitsType.DB);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.OvershootDB), UnitsType.DB, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "overshootDB", UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.OvershootDB), UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
             m_results.Add(PulseResultType.OvershootDB, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "ppPhase", UnitsType.Degree);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PulseToPulsePhaseRelative), UnitsType.Degree, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "ppPhase", UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpPhase), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PulseToPulsePhaseRelative, cell);
+            m_results.Add(PulseResultType.PpPhase, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "ppFreq", UnitsType.Hertz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PulseToPulseFrequencyRelative), UnitsType.Hertz, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "ppFreq", UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpFreq), UnitsType.Hz, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PulseToPulseFrequencyRelative, cell);
+            m_results.Add(PulseResultType.PpFreq, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "rmsFreqErr", UnitsType.Hertz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSFrequencyError), UnitsType.Hertz, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "rmsFreqErr", UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSFreqErr), UnitsType.Hz, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.RMSFrequencyError, cell);
+            m_results.Add(PulseResultType.RMSFreqErr, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "pkFreqErr", UnitsType.Hertz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PeakFrequencyError), UnitsType.Hertz, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "pkFreqErr", UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkFreqErr), UnitsType.Hz, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PeakFrequencyError, cell);
+            m_results.Add(PulseResultType.PkFreqErr, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "rmsPhsErr", UnitsType.Degree);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSPhaseError), UnitsType.Degree, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "rmsPhsErr", UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSPhaseErr), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.RMSPhaseError, cell);
+            m_results.Add(PulseResultType.RMSPhaseErr, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "pkPhsErr", UnitsType.Degree);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PeakPhaseError), UnitsType.Degree, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "pkPhsErr", UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPhaseErr), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PeakPhaseError, cell);
+            m_results.Add(PulseResultType.PkPhaseErr, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "freqDev", UnitsType.Hertz);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PeakFrequencyDeviation), UnitsType.Hertz, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "freqDev", UnitsType.Hz);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.FreqDev), UnitsType.Hz, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PeakFrequencyDeviation, cell);
+            m_results.Add(PulseResultType.FreqDev, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "phsDev", UnitsType.Degree);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PeakPhaseDeviation), UnitsType.Degree, MetricPrefix.NONE, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "phsDev", UnitsType.deg);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PhaseDev), UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.PeakPhaseDeviation, cell);
+            m_results.Add(PulseResultType.PhaseDev, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "iprSidelobeLevel", UnitsType.DB);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.ImpulseResponsePeakSidelobeLevel), UnitsType.DB, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "iprSidelobeLevel", UnitsType.dB);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.IPRSidelobeAmplitude), UnitsType.dB, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.ImpulseResponsePeakSidelobeLevel, cell);
+            m_results.Add(PulseResultType.IPRSidelobeAmplitude, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "iprSidelobeOffsetTime", UnitsType.Second);
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.ImpulseResponsePeakSidelobeOffsetTime), UnitsType.Second, MetricPrefix.MILLI, RoundMode.Automatic, 4));
+            cell = new ScalarResultArrayCell(ISDB, "iprSidelobeOffsetTime", UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.IPRSidelobeOffsetTime), UnitsType.s, MetricPrefix.m, RoundMode.Significant, 4));
             AddChild(cell);
-            m_results.Add(PulseResultType.ImpulseResponsePeakSidelobeOffsetTime, cell);
+            m_results.Add(PulseResultType.IPRSidelobeOffsetTime, cell);
 
-            cell = new ScalarResultArrayCell(ISDB, "time", UnitsType.Second);
+            cell = new ScalarResultArrayCell(ISDB, "time", UnitsType.s);
             // Time uses custom rounding, unlike every other result here.
-            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Time), UnitsType.Second, MetricPrefix.MILLI, RoundMode.Custom, -9));
+            cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Time), UnitsType.s, MetricPrefix.m, RoundMode.Decimal, -9));
             AddChild(cell);
             m_results.Add(PulseResultType.Time, cell);
             }
@@ -303,7 +303,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                 // be sure to take care of yUnits;
                 // if waveform power and trace power mismatch, invalidate (there are no results for this now)
-                if (resultType == PulseResultType.AverageTxPower && !UnitsTypeHelper.IsPower(m_powerUnits))
+                if (resultType == PulseResultType.AvgTx && !UnitsTypeHelper.IsPower(m_powerUnits))
                     {
                     waveform.Invalidate();
                     }
@@ -376,7 +376,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         public bool PulsePulsePhaseInvalid(PulseResultType resultType, int pulseIndex)
             {
             bool ret = false;
-            if(resultType == PulseResultType.PulseToPulsePhaseRelative)
+            if(resultType == PulseResultType.PpPhase)
                 {
                 ret = true;
                 IScalarResult cell = GetResult(resultType, pulseIndex);
@@ -384,7 +384,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     {
                     // A missing result, or one that is invalidated, counts as invalid. Any result
                     // type other than pulse-to-pulse phase always returns false.
-                    ret = (GetResult(resultType, pulseIndex) as IScalarResult).Status == ResultStatus.Invalidated;
+                    ret = (GetResult(resultType, pulseIndex) as IScalarResult).Status == ResultStatus.Invalid;
                     }
 
                 }
@@ -481,30 +481,30 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
             using (this.ISDB.BeginImplicitTransaction())
                 {
-                SetScalar(PulseResultType.OnPowerLevel, pulseIndex, timeSpan, scalars.OnAmplitude, analysisComplete);
-                SetScalar(PulseResultType.PeakPower, pulseIndex, timeSpan,  scalars.PeakAmplitude, analysisComplete);
-                SetScalar(PulseResultType.AverageTxPower, pulseIndex, timeSpan,  scalars.AverageTXAmplitude, analysisComplete);
-                SetScalar(PulseResultType.PulseWidth, pulseIndex, timeSpan, scalars.PulseWidthTime, analysisComplete);
-                SetScalar(PulseResultType.RiseTime, pulseIndex, timeSpan,  scalars.RiseTime, analysisComplete);
-                SetScalar(PulseResultType.FallTime, pulseIndex, timeSpan,  scalars.FallTime, analysisComplete);
-                SetScalar(PulseResultType.RepetitionInterval, pulseIndex, timeSpan, scalars.RepetitionInt, analysisComplete);
-                SetScalar(PulseResultType.RepetitionRate, pulseIndex, timeSpan,  scalars.RepetitionRate, analysisComplete);
-                SetScalar(PulseResultType.DutyCyclePercent, pulseIndex, timeSpan,  scalars.DutyCyclePct, analysisComplete);
-                SetScalar(PulseResultType.DutyCycle, pulseIndex, timeSpan,  scalars.DutyCycle, analysisComplete);
-                SetScalar(PulseResultType.DroopLinear, pulseIndex, timeSpan,  scalars.Droop, analysisComplete);
+                SetScalar(PulseResultType.AvgON, pulseIndex, timeSpan, scalars.OnAmplitude, analysisComplete);
+                SetScalar(PulseResultType.PkPower, pulseIndex, timeSpan,  scalars.PeakAmplitude, analysisComplete);
+                SetScalar(PulseResultType.AvgTx, pulseIndex, timeSpan,  scalars.AverageTXAmplitude, analysisComplete);
+                SetScalar(PulseResultType.Width, pulseIndex, timeSpan, scalars.PulseWidthTime, analysisComplete);
+                SetScalar(PulseResultType.Rise, pulseIndex, timeSpan,  scalars.RiseTime, analysisComplete);
+                SetScalar(PulseResultType.Fall, pulseIndex, timeSpan,  scalars.FallTime, analysisComplete);
+                SetScalar(PulseResultType.RepInt, pulseIndex, timeSpan, scalars.RepetitionInt, analysisComplete);
+                SetScalar(PulseResultType.RepRate, pulseIndex, timeSpan,  scalars.RepetitionRate, analysisComplete);
+                SetScalar(PulseResultType.DutyPct, pulseIndex, timeSpan,  scalars.DutyCyclePct, analysisComplete);
+                SetScalar(PulseResultType.DutyRatio, pulseIndex, timeSpan,  scalars.DutyCycle, analysisComplete);
+                SetScalar(PulseResultType.Droop, pulseIndex, timeSpan,  scalars.Droop, analysisComplete);
                 SetScalar(PulseResultType.DroopDB, pulseIndex, timeSpan,  scalars.DroopDB, analysisComplete);
-                SetScalar(PulseResultType.TopRippleDB, pulseIndex, timeSpan,  scalars.TopRippleDB, analysisComplete);
+                SetScalar(PulseResultType.RippleDB, pulseIndex, timeSpan,  scalars.TopRippleDB, analysisComplete);
                 SetScalar(PulseResultType.OvershootDB, pulseIndex, timeSpan,  scalars.OvershootDB, analysisComplete);
-                SetScalar(PulseResultType.PulseToPulsePhaseRelative, pulseIndex, timeSpan, scalars.PulseToPulseCarrierPhase, analysisComplete);
-                SetScalar(PulseResultType.PulseToPulseFrequencyRelative, pulseIndex, timeSpan, scalars.PulseToPulseCarrierFreq, analysisComplete);
-                SetScalar(PulseResultType.RMSFrequencyError, pulseIndex, timeSpan, scalars.RMSFreqErr, analysisComplete);
-                SetScalar(PulseResultType.PeakFrequencyError, pulseIndex, timeSpan, scalars.PkFreqErr, analysisComplete);
-                SetScalar(PulseResultType.RMSPhaseError, pulseIndex, timeSpan, scalars.RMSPhaseErr, analysisComplete);
-                SetScalar(PulseResultType.PeakPhaseError, pulseIndex, timeSpan, scalars.PkPhaseErr, analysisComplete);
-                SetScalar(PulseResultType.PeakFrequencyDeviation, pulseIndex, timeSpan, scalars.FreqDeviation, analysisComplete);
-                SetScalar(PulseResultType.PeakPhaseDeviation, pulseIndex, timeSpan, scalars.PhaseDeviation, analysisComplete);
-                SetScalar(PulseResultType.ImpulseResponsePeakSidelobeLevel, pulseIndex, timeSpan, scalars.SidelobeLevel, analysisComplete);
-                SetScalar(PulseResultType.ImpulseResponsePeakSidelobeOffsetTime, pulseIndex, timeSpan, scalars.SidelobeOffsetTime, analysisComplete);
+                SetScalar(PulseResultType.PpPhase, pulseIndex, timeSpan, scalars.PulseToPulseCarrierPhase, analysisComplete);
+                SetScalar(PulseResultType.PpFreq, pulseIndex, timeSpan, scalars.PulseToPulseCarrierFreq, analysisComplete);
+                SetScalar(PulseResultType.RMSFreqErr, pulseIndex, timeSpan, scalars.RMSFreqErr, analysisComplete);
+                SetScalar(PulseResultType.PkFreqErr, pulseIndex, timeSpan, scalars.PkFreqErr, analysisComplete);
+                SetScalar(PulseResultType.RMSPhaseErr, pulseIndex, timeSpan, scalars.RMSPhaseErr, analysisComplete);
+                SetScalar(PulseResultType.PkPhaseErr, pulseIndex, timeSpan, scalars.PkPhaseErr, analysisComplete);
+                SetScalar(PulseResultType.FreqDev, pulseIndex, timeSpan, scalars.FreqDeviation, analysisComplete);
+                SetScalar(PulseResultType.PhaseDev, pulseIndex, timeSpan, scalars.PhaseDeviation, analysisComplete);
+                SetScalar(PulseResultType.IPRSidelobeAmplitude, pulseIndex, timeSpan, scalars.SidelobeLevel, analysisComplete);
+                SetScalar(PulseResultType.IPRSidelobeOffsetTime, pulseIndex, timeSpan, scalars.SidelobeOffsetTime, analysisComplete);
                 SetScalar(PulseResultType.Time, pulseIndex, timeSpan, scalars.Time, analysisComplete);
                 SetRippleScalars(pulseIndex, timeSpan, scalars.TopRippleV, scalars.TopRippleW, analysisComplete);
                 SetOvershootScalars(pulseIndex, timeSpan, scalars.OvershootV, scalars.OvershootW, analysisComplete);
@@ -613,10 +613,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     d = m_pulseDetails[pulseIndex];
                     switch(which)
                         {
-                        case PulseVectors.FrequencyDeviation:
+                        case PulseVectors.FreqDeviation:
                             vector = d.FreqDeviation;
                             break;
-                        case PulseVectors.FrequencyError:
+                        case PulseVectors.FreqError:
                             vector = d.FreqError;
                             break;
                         case PulseVectors.PhaseDeviation:
@@ -771,9 +771,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                        PowerUnitsFormatHelper.GetFormatParameters(value, out m_powerUnits, out prefix, out rounding, out digits);
 
                         // set up the attributes to match the new/updated units
-                        SetupDisplayAttributes(PulseResultType.OnPowerLevel, m_powerUnits, prefix, rounding, digits);
-                        SetupDisplayAttributes(PulseResultType.PeakPower, m_powerUnits, prefix, rounding, digits);
-                        SetupDisplayAttributes(PulseResultType.AverageTxPower, m_powerUnits, prefix, rounding, digits);
+                        SetupDisplayAttributes(PulseResultType.AvgON, m_powerUnits, prefix, rounding, digits);
+                        SetupDisplayAttributes(PulseResultType.PkPower, m_powerUnits, prefix, rounding, digits);
+                        SetupDisplayAttributes(PulseResultType.AvgTx, m_powerUnits, prefix, rounding, digits);
                         // Ripple and overshoot switch between their watts and volts stores based
                         // on these units.
                         m_rippleCell.PowerUnits = m_powerUnits;
@@ -835,7 +835,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 case PulseValueStatus.Valid:
                     result.SetValue(val.Value, timeSpan, val.Units);
                     break;
-                case PulseValueStatus.NotAvailable:
+                case PulseValueStatus.Incomplete:
                     // NotAvailable leaves the earlier value unchanged rather than invalidating it.
                     break;
                 case PulseValueStatus.Invalid:
@@ -874,7 +874,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     m_rippleCell.InvalidateWattsValue(pulseIndex);
                     break;
                 // NotAvailable keeps both the linear value and the watts value as they were.
-                case PulseValueStatus.NotAvailable:
+                case PulseValueStatus.Incomplete:
                     default:
                     break;
                 }
@@ -906,7 +906,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         result.Invalidate();
                     m_overshootCell.InvalidateWattsValue(pulseIndex);
                     break;
-                case PulseValueStatus.NotAvailable:
+                case PulseValueStatus.Incomplete:
                     default:
                     break;
                 }
@@ -914,7 +914,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private float ConvertOut(float val)
             {
             // The watts value is converted to the current display power units.
-            return (float)AmplitudeConverter.convert(RSAMath.SafeConvert(val), UnitsType.Watt, m_powerUnits);
+            return (float)AmplitudeConverter.convert(RSAMath.SafeConvert(val), UnitsType.W, m_powerUnits);
             }
 
         /// <summary>
@@ -995,11 +995,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                 switch(resultType)
                     {
-                    case PulseResultType.AverageTxPower:
-                    case PulseResultType.RepetitionInterval:
-                    case PulseResultType.RepetitionRate:
-                    case PulseResultType.DutyCycle:
-                    case PulseResultType.DutyCyclePercent:
+                    case PulseResultType.AvgTx:
+                    case PulseResultType.RepInt:
+                    case PulseResultType.RepRate:
+                    case PulseResultType.DutyRatio:
+                    case PulseResultType.DutyPct:
                         // Results that span the whole period end at the next pulse's after-rise
                         // point. The last pulse has no next pulse and ends at its own after-fall
                         // point instead.
@@ -1101,7 +1101,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // deal with splitting the process up into fragments; and fragmentation caused by skipping fragments during analysis
             int count = GetMaxWaveformCount(startSample, startFragment, endSample, endFragment);
             waveform.SetCount(count);
-            waveform.SetYUnits(UnitsType.Watt);
+            waveform.SetYUnits(UnitsType.W);
             int point = 0;
             try
                 {
@@ -1156,7 +1156,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                             float value = iv.Vector[k + n];
                             // if is ok to be negative, because it is relative anyway..
-                            float valueInWatts = (float)AmplitudeConverter.convert(RSAMath.SafeConvert(value), UnitsType.Watt, UnitsType.Volt);
+                            float valueInWatts = (float)AmplitudeConverter.convert(RSAMath.SafeConvert(value), UnitsType.W, UnitsType.V);
 
                             // IQA-60 via RSA 3.5 IPR features.  need to get dbm intensity vector aligned to same set of x-values.
                             // the adjusted y-value is dbV which will not align to any dbm value.  We presently track a watts intensity vector.
@@ -1250,14 +1250,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             bool ret = true;
             switch(resultType)
                 {
-                case PulseResultType.RMSFrequencyError:
-                case PulseResultType.PeakFrequencyError:
-                case PulseResultType.RMSPhaseError:
-                case PulseResultType.PeakPhaseError:
-                case PulseResultType.PeakFrequencyDeviation:
-                case PulseResultType.PeakPhaseDeviation:
-                case PulseResultType.ImpulseResponsePeakSidelobeLevel:
-                case PulseResultType.ImpulseResponsePeakSidelobeOffsetTime:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.RMSPhaseErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.FreqDev:
+                case PulseResultType.PhaseDev:
+                case PulseResultType.IPRSidelobeAmplitude:
+                case PulseResultType.IPRSidelobeOffsetTime:
                     ret = false;
                     break;
                 default:
@@ -1280,7 +1280,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // try to get the result cell for this pulse; get its status; if not valid, we have to handle things separately (we do not have an intensity vector for those)
             IScalarResult r = GetResult(resultType, pulseIndex);
-            if (r != null && r.Status == ResultStatus.Calculated)
+            if (r != null && r.Status == ResultStatus.ValidComplete)
                 {
                 // first get indices for this results
                 bool ok = GetSampleIndices(resultType, pulseIndex, out startSample, out startFragment, out endSample, out endFragment);
@@ -1309,26 +1309,26 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 double interval;
                 switch(resultType)
                     {
-                    case PulseResultType.PeakFrequencyDeviation:
+                    case PulseResultType.FreqDev:
                         ret = d.Details.FreqDeviationValid;
                         v = d.FreqDeviation;
                         break;
-                    case PulseResultType.PeakPhaseDeviation:
+                    case PulseResultType.PhaseDev:
                         ret = d.Details.PhaseDeviationValid;
                         v = d.PhaseDeviation;
                         break;
-                    case PulseResultType.RMSFrequencyError:
-                    case PulseResultType.PeakFrequencyError:
+                    case PulseResultType.RMSFreqErr:
+                    case PulseResultType.PkFreqErr:
                         ret = d.Details.FreqErrorValid;
                         v = d.FreqError;
                         break;
-                    case PulseResultType.RMSPhaseError:
-                    case PulseResultType.PeakPhaseError:
+                    case PulseResultType.RMSPhaseErr:
+                    case PulseResultType.PkPhaseErr:
                         ret = d.Details.PhaseErrorValid;
                         v = d.PhaseError;
                         break;
-                    case PulseResultType.ImpulseResponsePeakSidelobeLevel:
-                    case PulseResultType.ImpulseResponsePeakSidelobeOffsetTime:
+                    case PulseResultType.IPRSidelobeAmplitude:
+                    case PulseResultType.IPRSidelobeOffsetTime:
                         // The impulse response uses its own trace start, not the frequency and
                         // phase start time.
                         start = d.Details.XTraceStart;
@@ -1408,7 +1408,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         if (ispower != m_isPowerUnits)
                             {
                             m_isPowerUnits = ispower;
-                            Changed(ChangeReason.Results);
+                            Changed(ChangeReason.ValueChanged);
                             }
                         }
                     }
@@ -1459,7 +1459,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     if (pulseIndex >= 0 && pulseIndex < m_valuesWatts.Count)
                         {
                         m_valuesWatts[pulseIndex] = val;
-                        return SetVal.Succeed;
+                        return SetVal.OK;
                         }
                     return SetVal.NoChange;
                     }

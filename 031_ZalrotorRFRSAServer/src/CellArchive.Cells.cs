@@ -19,6 +19,12 @@ namespace Zalrotor.RF.RSA.Server
         /// </summary>
         public bool RestoreCell(XmlReader reader, Cell cell, FindSpec spec, SaveSubset restoreWhat)
         {
+            // No document (a source defaulting through Restore): the cell takes its defaults.
+            if (reader == null)
+            {
+                cell.MakeDefaultCurrent();
+                return true;
+            }
             SetReader(reader);
             foreach (string name in spec.Names)
             {

@@ -30,6 +30,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             IRFInputSourceSettings rfSettings = srcInfo.Settings as IRFInputSourceSettings;
             if (rfSettings != null)
             {
+                // The proxy manager takes the analysis' span accomodator, so it is made first.
+                SpanAccomodation.Create(m_system, rfSettings, Analysis.ID);
                 m_rfProxyManager = SourceProxyManager.Create(m_system, rfSettings, Analysis);
             }
         }

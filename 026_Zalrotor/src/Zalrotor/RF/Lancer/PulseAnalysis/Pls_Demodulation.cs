@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Security;
 using Microsoft.VisualC;
-using Zalrotor.RF.RSA.RFCore.Vector;
 using Zalrotor.RF.RSA.Shared;
 
 

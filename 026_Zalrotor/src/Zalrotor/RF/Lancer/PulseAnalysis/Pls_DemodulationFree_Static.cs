@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Security;
 using Microsoft.VisualC;
-using Zalrotor.RF.RSA.RFCore.Vector;
 using Zalrotor.RF.RSA.Shared;
 
 
