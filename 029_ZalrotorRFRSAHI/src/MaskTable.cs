@@ -148,28 +148,28 @@ namespace Zalrotor.RF.RSA.HI
             EnableXEditor();
             // The editor is opened before the step so it shows the stepped value. Each call moves
             // by one step under NoOverflow and then gives the editor focus.
-            mask.SelectedPoint.X.Increment(IncrementPolicySet.NoOverflow, 1); 
+            mask.SelectedPoint.X.Increment(IncrementPolicySet.Coarse, 1); 
             necX.Focus(); 
         }
 
         public void DecrementX()
         {
             EnableXEditor();
-            mask.SelectedPoint.X.Decrement(IncrementPolicySet.NoOverflow, 1); 
+            mask.SelectedPoint.X.Decrement(IncrementPolicySet.Coarse, 1); 
             necX.Focus(); 
         }
 
         public void IncrementY()
         {
             EnableYEditor();
-            mask.SelectedPoint.Y.Increment(IncrementPolicySet.NoOverflow, 1); 
+            mask.SelectedPoint.Y.Increment(IncrementPolicySet.Coarse, 1); 
             necY.Focus(); 
         }
 
         public void DecrementY()
         {
             EnableYEditor();
-            mask.SelectedPoint.Y.Decrement(IncrementPolicySet.NoOverflow, 1); 
+            mask.SelectedPoint.Y.Decrement(IncrementPolicySet.Coarse, 1); 
             necY.Focus(); 
         }
 

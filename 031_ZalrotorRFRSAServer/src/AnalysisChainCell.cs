@@ -1114,7 +1114,7 @@ namespace Zalrotor.RF.RSA.Server
 
         private SetVal boolSet(boolAttributes which, bool val)
         {
-            SetVal retVal = SetVal.NoAction;
+            SetVal retVal = SetVal.NoChange;
             using (ISDB.BeginImplicitTransaction())
             {
                 switch (which)
@@ -1381,7 +1381,7 @@ namespace Zalrotor.RF.RSA.Server
                 ((m_measurements.Count == 0) && mvId == string.Empty) ||
 				IsMeasurementInList(mvId, m_measViewsToBeAdded))
             {
-                retVal = SetVal.NoAction;
+                retVal = SetVal.NoChange;
                 // If the view is already primary, only the requested primary is synchronized and
                 // NoAction is returned.
                 if (m_primaryMeasurement != mvId)
@@ -1447,7 +1447,7 @@ namespace Zalrotor.RF.RSA.Server
                 this.Changed(ChangeReason.Change13);
                 return SetVal.OK;
             }
-            return SetVal.NoAction;
+            return SetVal.NoChange;
         }
 
         private void SaveMeasurementViews(CellArchive archive)

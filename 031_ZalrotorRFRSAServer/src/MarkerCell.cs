@@ -476,7 +476,7 @@ namespace Zalrotor.RF.RSA.Server
                         found = trace.NextPeak(m_number, MarkerNextPeakMode.Smaller, current, xValues);
                         break;
                     default:
-                        return SetVal.NoAction;
+                        return SetVal.NoChange;
                 }
                 return found ? Store(trace, xValues, SetVal.OK) : SetVal.NoChange;
             }

@@ -66,9 +66,7 @@ namespace Zalrotor.RF.RSA.Shared
         Coarse,
 
         /// <summary>Specifies the fine increment for any given value</summary>
-        Fine,
-        /// <summary>Steps by one fine increment, stopping at the limits instead of wrapping</summary>
-        NoOverflow
+        Fine
     }
 
     /// <summary>

@@ -27,16 +27,6 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// Currently unused. Syntax of pi file requires it.
         /// </summary>
-        InActive = 3,
-
-        /// <summary>
-        /// The record processed is not the last of a multiple acquisition.
-        /// </summary>
-        Intermediate = 4,
-
-        /// <summary>
-        /// The record processed ends a multiple acquisition.
-        /// </summary>
-        End = 5
+        InActive = 3
     }
 }

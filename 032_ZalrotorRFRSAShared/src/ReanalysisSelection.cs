@@ -57,24 +57,9 @@ namespace Zalrotor.RF.RSA.Shared
         /// Reanalyze a single record; one pass is a complete result.
         /// </summary>
         SingleRecord = 9,
-
-        /// <summary>
-        /// Replay the stored records as a trace backlog, paced by the replay speed.
-        /// </summary>
-        TraceBacklog = 10,
-
-        /// <summary>
-        /// Reanalyze consecutively after a change of the analysis settings.
-        /// </summary>
-        Consecutive = 11,
-
-        /// <summary>
-        /// Reanalyze per the reanalysis settings (the resting selection).
-        /// </summary>
-        Settings = 12,
         /// <summary>
         /// No selection made yet.
         /// </summary>
-        None = 13
+        None = 10
     }
 }

@@ -29,12 +29,8 @@ namespace Zalrotor.RF.RSA.Shared
         /// </summary>
         NotLicensed = 7,
         /// <summary>
-        /// The request needed no action.
-        /// </summary>
-        NoAction = 8,
-        /// <summary>
         /// Notification of an update, not the result of a set.
         /// </summary>
-        UpdateNotify = 9
+        UpdateNotify = 8
     }
 }

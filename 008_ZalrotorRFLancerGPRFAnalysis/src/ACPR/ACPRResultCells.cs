@@ -43,7 +43,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             DisplayAttributes disp;
 
             // Trace1, Spectrum
-            disp = new DisplayAttributes( "Power", UnitsType.dBm, MetricPrefix.None, RoundMode.RoundToNearest, 0 ); ;
+            disp = new DisplayAttributes( "Power", UnitsType.dBm, MetricPrefix.None, RoundMode.Significant, 0 ); ;
             s_resultInfos[ Trace1Index ] = new ResultLimitInformation( measId, ACPRMeasurement.Information.DisplayName, Trace1Index, disp );
         }
 
@@ -111,16 +111,16 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             channelPowers.UpdateFunction = new CellUpdateFunction( UpdateChannels );
             this.AddChild( channelPowers );
 
-            referencePower = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, "refPower", UnitsType.Watt );
+            referencePower = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, "refPower", UnitsType.W );
             referencePower.SetDisplayAttributes( "Reference Power" );
             this.AddChild( referencePower );
 
             ImplicitXWaveform wfm = new ImplicitXWaveform( 0, false );
             wfm.InitializeDynamicYUnits( new AmplitudeConverter(), UnitsType.dBm );
-            wfm.XUnitsInternal = UnitsType.Hertz;
+            wfm.XUnitsInternal = UnitsType.Hz;
 
             spectrum = new PluginsShared.PowerWaveformCell( this.AnalysisParameters.PowerUnits, ISDB, "acpr", wfm, MarkerX.Frequency, paramCells.SpectrumTrace, s_resultInfos[ Trace1Index ] );
-            spectrum.SetXDisplayAttributes( new DisplayAttributes( string.Empty, UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Expanded, 0 ) );
+            spectrum.SetXDisplayAttributes( new DisplayAttributes( string.Empty, UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 0 ) );
             spectrum.SearchHelper = new BasicFeatureSearch( AnalysisParameters.Markers );
             this.AddChild( spectrum );
             
@@ -143,9 +143,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         {
             // Cells are rebuilt only when channels are inserted or removed, or when the list or
             // reference channel changes validity. Other edits keep the existing cells.
-            if ( ISDB.ParameterChangeReasonIncludes( paramCells.ChannelParametersCollection, ChangeReason.Insert | ChangeReason.Remove )
-                || ISDB.ParameterChangeReasonIncludes( paramCells.ChannelParametersCollection, ChangeReason.Valid )
-                || ISDB.ParameterChangeReasonIncludes( paramCells.ReferenceChannel, ChangeReason.Valid ) )
+            if ( ISDB.ParameterChangeReasonIncludes( paramCells.ChannelParametersCollection, ChangeReason.Change1 | ChangeReason.Change2 )
+                || ISDB.ParameterChangeReasonIncludes( paramCells.ChannelParametersCollection, ChangeReason.ValueChanged )
+                || ISDB.ParameterChangeReasonIncludes( paramCells.ReferenceChannel, ChangeReason.ValueChanged ) )
             {
                 IACPRChannelParameters[] channels = paramCells.ChannelParametersCollection.ChannelParameters;
                 // Every cell is recreated, so cells returned earlier by GetChannelPower are no
@@ -163,14 +163,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                     // others show a unitless ratio to 2 decimals.
                     if ( paramCells.IsReferenceChannel( ch ) )
                     {
-                        cell2 = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, ch.Name, UnitsType.Watt );
+                        cell2 = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, ch.Name, UnitsType.W );
                         cell2.SetDisplayAttributes( displayName );
                     }
                     else
                     {
                         cell2 = new ScalarResultCell( ISDB, ch.Name );
                         cell2.InitializeDynamicUnits( c );
-                        cell2.SetDisplayAttributes( new DisplayAttributes( displayName, UnitsType.pure, MetricPrefix.None, RoundMode.Fixed, 2 ) );
+                        cell2.SetDisplayAttributes( new DisplayAttributes( displayName, UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 2 ) );
                     }
                     // New cells stay invalid until a measurement fills them.
                     cell2.Invalidate();

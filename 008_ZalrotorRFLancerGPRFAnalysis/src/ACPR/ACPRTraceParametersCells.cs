@@ -45,8 +45,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
             // Default and initial value are both Off.
             m_traceProcessing = new EnumCell<TraceProcessing>(this.ISDB,
-                    "process", TraceProcessing.Off,
-                    TraceProcessing.Off);
+                    "process", TraceProcessing.None,
+                    TraceProcessing.None);
             AddChild(m_traceProcessing);
         }
 
@@ -71,7 +71,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             // You would expect that for Max Hold/Min Hold the "NumberOfProcessedTraces" would be 
             // set to a meaningful value, but it is not in the trace processing, so use the value 
             // from the "Averaging" tile.
-            if (TraceContent.Value != TraceDataSource.MaxHold)
+            if (TraceContent.Value != TraceDataSource.Off)
             {
                 ACPRParameterCells parentParams = this.Parent as ACPRParameterCells;
                 // Replaced only when averaging is off or the count is complete. For example, with
@@ -82,10 +82,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 {
                     switch (parentParams.AverageMode.Value)
                     {
-                        case ACPRAverageMode.Freq:
+                        case ACPRAverageMode.FreqDomain:
                             s = "Avg Freq " + NumberOfProcessedTraces;
                             break;
-                        case ACPRAverageMode.Time:
+                        case ACPRAverageMode.TimeDomain:
                             s = "Avg Time " + NumberOfProcessedTraces;
                             break;
                         // Covers Off; only Freq and Time produce averaging text.

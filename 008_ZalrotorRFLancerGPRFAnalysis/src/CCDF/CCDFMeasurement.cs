@@ -63,11 +63,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_minimumAnalysisSample = 20;
 
             m_waveform = new ExplicitXWaveform(0, false);
-            m_waveform.XUnitsInternal = UnitsType.Time;
+            m_waveform.XUnitsInternal = UnitsType.s;
             m_waveform.YUnitsInternal = UnitsType.Percent;
 
             m_waveformGaussian = new ExplicitXWaveform(0, false);
-            m_waveformGaussian.XUnitsInternal = UnitsType.Time;
+            m_waveformGaussian.XUnitsInternal = UnitsType.s;
             m_waveformGaussian.YUnitsInternal = UnitsType.Percent;
         }
 
@@ -163,7 +163,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.MarkerToTrace; }
+            get { return AvailableMarkerCapabilities.None; }
         }
 
         public ICCDFParameters Parameters
@@ -185,7 +185,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot,
             bool recordSet, out bool lastInRecordSet)
         {
-            ProcessDataResult rval = ProcessDataResult.NotUsed;
+            ProcessDataResult rval = ProcessDataResult.NoResults;
             lastInRecordSet = false;
 
             IIQData iqData = base.GetIQDataFromRecordset(recordSets, recordInfo, recordSet, m_span);
@@ -304,14 +304,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                     // && binds tighter than ||, so this reads as complete OR (continuous AND at
                     // least 0.02 s accumulated). Adding parentheses around the || would change
                     // which continuous passes count as Used.
-                    if ((enoughIQToAnalyze == true) || (m_measurementMethod == MeasurementTimeMethodType.ContinuousAcquisition) &&
+                    if ((enoughIQToAnalyze == true) || (m_measurementMethod == MeasurementTimeMethodType.Continuous) &&
                                                         SufficientContinousTime == true)
                     {
-                        rval = ProcessDataResult.Used;
+                        rval = ProcessDataResult.FullResultsComplete;
                     }
                     else
                     {
-                        rval = ProcessDataResult.Accumulating;
+                        rval = ProcessDataResult.PartialResultsComplete;
                     }
                 }
             }
@@ -400,37 +400,37 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 peakToAvgPwr = localData;
             }
 
-            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.P10DOT00);
+            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.Pct10f);
             if (localData != InvalidValueFromDsp)
             {
                 sixFactoryPoint10Percent = localData;
             }
 
-            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.P01DOT00);
+            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.Pct1f);
             if (localData != InvalidValueFromDsp)
             {
                 sixFactoryPoint1Percent = localData;
             }
 
-            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.P00DOT10);
+            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.Pct0point1f);
             if (localData != InvalidValueFromDsp)
             {
                 sixFactoryPointPoint1Percent = localData;
             }
 
-            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.P00DOT01);
+            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.Pct0point01f);
             if (localData != InvalidValueFromDsp)
             {
                 sixFactoryPointPoint01Percent = localData;
             }
 
-            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.P0DOT001);
+            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.Pct0point001f);
             if (localData != InvalidValueFromDsp)
             {
                 sixFactoryPointPoint001Percent = localData;
             }
 
-            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.P0DOT0001);
+            localData = dsplResults.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.Pct0point0001f);
             if (localData != InvalidValueFromDsp)
             {
                 sixFactoryPointPoint0001Percent = localData;
@@ -455,7 +455,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 }
 
                 Results.Trace3.SetValue(m_waveformGaussian, m_acqTimeSpan, fullResults);
-                Results.AveragePower.SetValue(avgPwr, m_acqTimeSpan, UnitsType.Dbm, fullResults);
+                Results.AveragePower.SetValue(avgPwr, m_acqTimeSpan, UnitsType.dBm, fullResults);
                 Results.AveragePercent.SetValue(avgPerPwr, m_acqTimeSpan, fullResults);
                 Results.PeakToAverage.SetValue(peakToAvgPwr, m_acqTimeSpan, fullResults);
                 Results.Tabular10Percent.SetValue(sixFactoryPoint10Percent, m_acqTimeSpan, fullResults);
@@ -492,7 +492,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 DSPLCcdfSetupReturn result = SufficiencyOfCurrentSpanByDSPL(m_cf, sampleFreq, Math.Min(m_span, m_actualAcqSpan),
                                      m_span, m_filterChargeTime, analysisFailureMessage);
 
-                if (result == DSPLCcdfSetupReturn.INSUFFICIENT_SPAN)
+                if (result == DSPLCcdfSetupReturn.ErrorCCDFNotSufficientAcqBW)
                 {
                     m_setupFailure = true;
                 }
@@ -506,7 +506,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 settings.CenterFrequency.Value = m_cf;
                 settings.Span.Value = m_span; // since it is span/2, we have gbw.
                 settings.MultipleAcquisitions.Value = false;
-                settings.DitherControl.Value = DitherControl.ForceOff;
+                settings.DitherControl.Value = DitherControl.Off;
             }
         }
         private void SetupDSPL(double samplingFrequency)
@@ -550,11 +550,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         {
             // Single and continuous acquisitions both analyse 0.001 s per record. TotalTime uses
             // 0.02 s chunks.
-            if (m_measurementMethod == MeasurementTimeMethodType.SingleAcquisition)
+            if (m_measurementMethod == MeasurementTimeMethodType.Single)
             {
                 m_sentToAnLength = m_anLengthForSingleAndCont;
             }
-            else if (m_measurementMethod == MeasurementTimeMethodType.ContinuousAcquisition)
+            else if (m_measurementMethod == MeasurementTimeMethodType.Continuous)
             {
                 m_sentToAnLength = m_anLengthForSingleAndCont;
             }
@@ -627,7 +627,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             {
                 using (Sys.ISDB.BeginTransaction())
                 {
-                    if (m_measurementMethod == MeasurementTimeMethodType.SingleAcquisition)
+                    if (m_measurementMethod == MeasurementTimeMethodType.Single)
                     {
                         Parameters.ReadoutTotalTime.Value = m_lancerAnalysisParams.AnalysisTiming.LengthActual.Value;
                     }
@@ -671,7 +671,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
 
             // In case of continuous mode......we will be doing acquisitions continuously so we will
             // display the readouts the moment we have 20ms of IQ
-            if (m_measurementMethod == MeasurementTimeMethodType.ContinuousAcquisition)
+            if (m_measurementMethod == MeasurementTimeMethodType.Continuous)
             {
                 return false;
             }
@@ -690,7 +690,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             double centerFreq, double sampleFreq, double actualAcqSpan,
             double userReqBW, int filterChargeTime, String analysisFailureMessage)
         {
-            DSPLCcdfSetupReturn result = DSPLCcdfSetupReturn.SUCCESS;
+            DSPLCcdfSetupReturn result = DSPLCcdfSetupReturn.DSPLSuccess;
 
             try
             {
@@ -704,7 +704,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                     throw err;
                 }
 
-                result = DSPLCcdfSetupReturn.INSUFFICIENT_SPAN;
+                result = DSPLCcdfSetupReturn.ErrorCCDFNotSufficientAcqBW;
             }
 
             return result;

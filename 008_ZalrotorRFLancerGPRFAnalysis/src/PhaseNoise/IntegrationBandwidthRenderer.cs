@@ -41,7 +41,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
         public override RenderingPlaneType RenderingPlane {
             get {
-                return RenderingPlaneType.Analyzer;
+                return RenderingPlaneType.Overlay;
             }
         }
 
@@ -84,7 +84,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             // Both limits are read in one transaction, so the pair comes from the same database
             // state.
-            using ( Transaction t = RSASystem.System.ISDB.BeginTransaction() )
+            using ( ITransaction t = RSASystem.System.ISDB.BeginTransaction() )
             {
                 // The limits are cached so that Draw never reads the database while painting.
                 integrationStartFrequency = parameters.IntegrationFrequencyStart.Value;

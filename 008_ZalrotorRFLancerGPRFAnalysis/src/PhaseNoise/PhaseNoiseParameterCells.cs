@@ -350,36 +350,36 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             // 50; keypad entry steps by 1 and up/down steps by 10.
             m_carrierThreshold = new PowerNumericCell(ISDB, "carrierThreshold", -20, -20, AnalysisParameters.PowerUnits);
             m_carrierThreshold.InitRange(-170, 50);
-            m_carrierThreshold.InitIncrementPolicy(IncrementPolicySet.Keypad, IncrPolicy.SetValue);
-            m_carrierThreshold.InitIncrementSize(IncrementPolicySet.Keypad, 1);
-            m_carrierThreshold.InitIncrementPolicy(IncrementPolicySet.UpDown, IncrPolicy.SetValue);
-            m_carrierThreshold.InitIncrementSize(IncrementPolicySet.UpDown, 10);
+            m_carrierThreshold.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_carrierThreshold.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_carrierThreshold.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_carrierThreshold.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             // Entered values are snapped to the keypad step of 1, so an entry such as -20.4 is
             // held as a whole-unit value.
-            m_carrierThreshold.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.ToKeypadStep;
+            m_carrierThreshold.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.Always;
             // Marking the cell current-retrievable keeps it in that save subset; the same flag is
             // added to the other measurement settings here.
-            m_carrierThreshold.SaveSubsetMembership |= SaveSubset.CurrentRetrievable;
+            m_carrierThreshold.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_carrierThreshold);
 
             m_trackCarrierFrequency = new BooleanCell(ISDB, "trackCarrierFrequency", true, true);
             m_trackCarrierFrequency.SetDisplayAttributes("Track Carrier Frequency");
-            m_trackCarrierFrequency.SaveSubsetMembership |= SaveSubset.CurrentRetrievable;
+            m_trackCarrierFrequency.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_trackCarrierFrequency);
 
-            m_optimization = new EnumCell<PhaseNoiseOptimization>(ISDB, "optimization", PhaseNoiseOptimization.Normal, PhaseNoiseOptimization.Normal);
+            m_optimization = new EnumCell<PhaseNoiseOptimization>(ISDB, "optimization", PhaseNoiseOptimization.DynamicRange, PhaseNoiseOptimization.DynamicRange);
             AddChild(m_optimization);
 
             // Default 10 within 1 to 60; keypad steps by 0.1 and up/down steps by 1, with one
             // digit shown in the display format.
             m_spurExcursion = new NumericCell(ISDB, "spurExcursion", 10, 10);
             m_spurExcursion.InitRange(1, 60);
-            m_spurExcursion.InitIncrementPolicy(IncrementPolicySet.Keypad, IncrPolicy.SetValue);
-            m_spurExcursion.InitIncrementSize(IncrementPolicySet.Keypad, 0.1m);
-            m_spurExcursion.InitIncrementPolicy(IncrementPolicySet.UpDown, IncrPolicy.SetValue);
-            m_spurExcursion.InitIncrementSize(IncrementPolicySet.UpDown, 1);
-            m_spurExcursion.SetDisplayAttributes(new DisplayAttributes("Spur Excursion", UnitsType.Frequency, MetricPrefix.None, RoundMode.ScientificNotation, 1));
-            m_spurExcursion.SaveSubsetMembership |= SaveSubset.CurrentRetrievable;
+            m_spurExcursion.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_spurExcursion.InitIncrementSize(IncrementPolicySet.Fine, 0.1m);
+            m_spurExcursion.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_spurExcursion.InitIncrementSize(IncrementPolicySet.Coarse, 1);
+            m_spurExcursion.SetDisplayAttributes(new DisplayAttributes("Spur Excursion", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 1));
+            m_spurExcursion.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_spurExcursion);
 
             m_traces = new PhaseNoiseTracesCells(ISDB, "traceParams");
@@ -398,7 +398,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             m_averagingEnable = new BooleanCell(ISDB, "averagingEnable", false, false);
             m_averagingEnable.SetDisplayAttributes("Averaging Enable");
-            m_averagingEnable.SaveSubsetMembership |= SaveSubset.CurrentRetrievable;
+            m_averagingEnable.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_averagingEnable);
 
             // Integer count limited to 2 to 100 with default 10; Update copies it onto both
@@ -406,12 +406,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_averagingCount = new NumericCell(ISDB, "averagingCount", 10, 10);
             m_averagingCount.IntegerMode = true;
             m_averagingCount.InitRange(2, 100);
-            m_averagingCount.InitIncrementPolicy(IncrementPolicySet.Keypad, IncrPolicy.SetValue);
-            m_averagingCount.InitIncrementSize(IncrementPolicySet.Keypad, 1);
-            m_averagingCount.InitIncrementPolicy(IncrementPolicySet.UpDown, IncrPolicy.SetValue);
-            m_averagingCount.InitIncrementSize(IncrementPolicySet.UpDown, 10);
+            m_averagingCount.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_averagingCount.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_averagingCount.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_averagingCount.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             m_averagingCount.SetDisplayAttributes("Average Count");
-            m_averagingCount.SaveSubsetMembership |= SaveSubset.CurrentRetrievable;
+            m_averagingCount.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_averagingCount);
         }
 
@@ -469,8 +469,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             // Since the average enable and average count are unused cells in the frequency block,
             // We need to detect if their values are changed and manually set them to the traces
 
-            if (ISDB.CellChangeReasonIncludes(m_averagingEnable, ChangeReason.Present) ||
-                ISDB.CellChangeReasonIncludes(m_averagingCount, ChangeReason.Present))
+            if (ISDB.CellChangeReasonIncludes(m_averagingEnable, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_averagingCount, ChangeReason.ValueChanged))
             {
                 // Read both cells together so a change to either one rewrites processing and count
                 // on both traces.

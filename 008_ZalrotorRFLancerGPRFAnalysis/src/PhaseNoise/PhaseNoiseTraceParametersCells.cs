@@ -54,11 +54,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             // Trace1 defaults to Normal detection and Trace2 to Average; only those two values are
             // allowed.
-            TraceDetection detectionDefault = (Trace == TraceSelection.Trace1) ? TraceDetection.Normal : TraceDetection.Average;
+            TraceDetection detectionDefault = (Trace == TraceSelection.Trace1) ? TraceDetection.PositiveAndNegativePeak : TraceDetection.Average;
             m_detection = new EnumCell<TraceDetection>(ISDB, "m_detection", detectionDefault, detectionDefault);
             m_detection.SetDisplayAttributes("Detection", "Detection");
             EnumCell<TraceDetection> detectionCell = m_detection;
-            detectionCell.Range = new TraceDetection[] { TraceDetection.Normal, TraceDetection.Average };
+            detectionCell.Range = new TraceDetection[] { TraceDetection.PositiveAndNegativePeak, TraceDetection.Average };
             AddChild(m_detection);
 
             m_traceProcessing = new EnumCell<TraceProcessing>(ISDB, "process", TraceProcessing.None, TraceProcessing.None);
@@ -107,7 +107,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             string desc = base.GetDerivedSettingsDescription();
 
             // A blank trace keeps the base description unchanged.
-            if (TraceContent.Value != TraceDataSource.Blank)
+            if (TraceContent.Value != TraceDataSource.Off)
             {
                 // The count text is empty when counted processing is off, so the text reads, for
                 // example, "Normal Avg " with no number.
@@ -123,11 +123,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
                     {
                         desc += "Avg " + count;
                     }
-                    else if (m_traceProcessing.Value == TraceProcessing.Max)
+                    else if (m_traceProcessing.Value == TraceProcessing.MaxHold)
                     {
                         desc += "Max " + count;
                     }
-                    else if (m_traceProcessing.Value == TraceProcessing.Min)
+                    else if (m_traceProcessing.Value == TraceProcessing.MinHold)
                     {
                         desc += "Min " + count;
                     }

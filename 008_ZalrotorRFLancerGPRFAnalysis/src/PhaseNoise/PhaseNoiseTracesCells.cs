@@ -42,7 +42,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
         {
             base.CreateChildren();
 
-            this.SaveSubsetMembership |= SaveSubset.CurrentRetrievable;
+            this.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
             // Add cells to the list
             PhaseNoiseTraceParametersCells trace1 = new PhaseNoiseTraceParametersCells(ISDB, "trace1", "Trace 1", TraceSelection.Trace1, true, true);

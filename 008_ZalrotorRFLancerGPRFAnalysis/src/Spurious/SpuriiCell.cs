@@ -7,6 +7,7 @@ using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
+using ScalarResultArrayCell = Zalrotor.RF.Lancer.PluginsShared.ScalarResultArrayCell;
 
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
@@ -35,28 +36,28 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
             base.CreateChildren();
 
-            m_frequency = new ScalarResultArrayCell(ISDB, "freq", UnitsType.Frequency);
-            m_frequency.SetDisplayAttributes(new DisplayAttributes("Freq Abs", UnitsType.Frequency, MetricPrefix.Unitless, RoundMode.StandardRound, 6));
+            m_frequency = new ScalarResultArrayCell(ISDB, "freq", UnitsType.Hz);
+            m_frequency.SetDisplayAttributes(new DisplayAttributes("Freq Abs", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 6));
             AddChild(m_frequency);
 
-            m_relFrequency = new ScalarResultArrayCell(ISDB, "relFreq", UnitsType.Frequency);
-            m_relFrequency.SetDisplayAttributes(DisplayAttributes.GetDefault("Freq Rel", UnitsType.Frequency));
+            m_relFrequency = new ScalarResultArrayCell(ISDB, "relFreq", UnitsType.Hz);
+            m_relFrequency.SetDisplayAttributes(DisplayAttributes.GetDefault("Freq Rel", UnitsType.Hz));
             AddChild(m_relFrequency);
 
-            m_absAmpl = new PowerScalarResultArrayCell(ISDB, "absAmpl", UnitsType.AbsPower, m_analysisParameters.PowerUnits);
+            m_absAmpl = new PowerScalarResultArrayCell(ISDB, "absAmpl", UnitsType.dBm, m_analysisParameters.PowerUnits);
             m_absAmpl.SetDisplayAttributes("Ampl Abs");
             AddChild(m_absAmpl);
 
-            m_relAmpl = new ScalarResultArrayCell(ISDB, "relAmpl", UnitsType.RelPower);
-            m_relAmpl.SetDisplayAttributes(DisplayAttributes.GetDefault("Ampl Rel", UnitsType.RelPower, 2));
+            m_relAmpl = new ScalarResultArrayCell(ISDB, "relAmpl", UnitsType.dB);
+            m_relAmpl.SetDisplayAttributes(DisplayAttributes.GetDefault("Ampl Rel", UnitsType.dB, 2));
             AddChild(m_relAmpl);
 
-            m_limitAbs = new PowerScalarResultArrayCell(ISDB, "absLim", UnitsType.AbsPower, m_analysisParameters.PowerUnits);
+            m_limitAbs = new PowerScalarResultArrayCell(ISDB, "absLim", UnitsType.dBm, m_analysisParameters.PowerUnits);
             m_limitAbs.SetDisplayAttributes("Limit Abs");
             AddChild(m_limitAbs);
 
-            m_limitRel = new ScalarResultArrayCell(ISDB, "relLim", UnitsType.RelPower);
-            m_limitRel.SetDisplayAttributes(DisplayAttributes.GetDefault("Limit Rel", UnitsType.RelPower, 2));
+            m_limitRel = new ScalarResultArrayCell(ISDB, "relLim", UnitsType.dB);
+            m_limitRel.SetDisplayAttributes(DisplayAttributes.GetDefault("Limit Rel", UnitsType.dB, 2));
             AddChild(m_limitRel);
             }
 
@@ -76,7 +77,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
             // Result saves write the header and visible spurs as text rows in place of the normal
             // cell contents; the archive must be an XmlArchive here or the cast throws.
-            if ((saveWhat & SaveSubset.ForResults) != 0)
+            if ((saveWhat & SaveSubset.Result) != 0)
                 {
                 BaseSave(archive, saveWhat);
 
@@ -95,14 +96,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             // A change of power units alters only how values are shown, so it raises a descriptive
             // change without recomputing the visible set.
-            if (ISDB.ParameterChangeReasonIncludes(m_analysisParameters.PowerUnits, ChangeReason.DESCRIPTIVE_CHANGE))
-                Changed(ChangeReason.DESCRIPTIVE_CHANGE);
+            if (ISDB.ParameterChangeReasonIncludes(m_analysisParameters.PowerUnits, ChangeReason.ValueChanged))
+                Changed(ChangeReason.ValueChanged);
 
             // Any change to the range or spur-filter parameters can alter which spurs are visible,
             // so the visible list is rebuilt.
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.WhichRanges, ChangeReason.DESCRIPTIVE_CHANGE)
-                || ISDB.ParameterChangeReasonIncludes(m_paramCells.SelectedSingleRange, ChangeReason.DESCRIPTIVE_CHANGE)
-                || ISDB.ParameterChangeReasonIncludes(m_paramCells.IncludeSpurs, ChangeReason.DESCRIPTIVE_CHANGE))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.WhichRanges, ChangeReason.ValueChanged)
+                || ISDB.ParameterChangeReasonIncludes(m_paramCells.SelectedSingleRange, ChangeReason.ValueChanged)
+                || ISDB.ParameterChangeReasonIncludes(m_paramCells.IncludeSpurs, ChangeReason.ValueChanged))
                 UpdateVisibleSpurs();
             }
 
@@ -135,8 +136,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 foreach (Spurious s in m_spurii)
                     {
                     // make sure the reference power is valid
-                    if (referencePower.Status == ResultStatus.INVALID
-                        || referencePower.Status == ResultStatus.INVALIDATED)
+                    if (referencePower.Status == ResultStatus.Invalid
+                        || referencePower.Status == ResultStatus.Invalid)
                         {
                         s.PeakRelativeAmplitude.Invalidate();
                         s.RelativeFrequency.Invalidate();
@@ -145,7 +146,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                         {
                         // With the spur itself as reference there is no separate reference level,
                         // so relative amplitude and frequency are invalidated.
-                        if (whichReference == PowerReferenceSelection.Spur)
+                        if (whichReference == PowerReferenceSelection.None)
                             {
                             s.PeakRelativeAmplitude.Invalidate();
                             s.RelativeFrequency.Invalidate();
@@ -154,7 +155,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                             {
                             // Both powers are read in the same absolute units, so the difference
                             // is a relative power, e.g. -60 minus -10 gives -50.
-                            s.PeakRelativeAmplitude.SetValue(s.PeakAbsoluteAmplitude.GetValue(UnitsType.AbsPower) - referencePower.GetValue(UnitsType.AbsPower), timespan);
+                            s.PeakRelativeAmplitude.SetValue(s.PeakAbsoluteAmplitude.GetValue(UnitsType.dBm) - referencePower.GetValue(UnitsType.dBm), timespan);
                             // A relative frequency is only meaningful against the carrier; other
                             // references leave it invalid.
                             if (whichReference == PowerReferenceSelection.Carrier)
@@ -204,8 +205,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
         public event EventHandler ValueChanged
             {
-            add { addEvent(value, ChangeReason.DESCRIPTIVE_CHANGE); }
-            remove { removeEvent(value, ChangeReason.DESCRIPTIVE_CHANGE); }
+            add { addEvent(value, ChangeReason.ValueChanged); }
+            remove { removeEvent(value, ChangeReason.ValueChanged); }
             }
 
         public void Clear()
@@ -217,7 +218,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 }
             }
 
-        public void SetSpurs(string range, Lancer.GPRFAnalysis.Spur[] spurs, double referencePowerDbm, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
+        public void SetSpurs(string range, Spur[] spurs, double referencePowerDbm, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
             {
             using (ITransaction trans = ISDB.BeginImplicitTransaction())
                 {
@@ -365,7 +366,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             string range = null;
             // When only one range is selected, spurs of other ranges are filtered out; otherwise
             // range stays null and all ranges pass.
-            if (m_paramCells.WhichRanges.Value == FrequencyRangeSelection.SelectedOnly)
+            if (m_paramCells.WhichRanges.Value == FrequencyRangeSelection.SingleRange)
                 range = m_paramCells.SelectedSingleRange.Value;
 
             // include all spurs?
@@ -389,16 +390,16 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // sort the visible spurs
             m_visibleSpurii.Sort();
 
-            Changed(ChangeReason.DESCRIPTIVE_CHANGE);
+            Changed(ChangeReason.ValueChanged);
             }
 
         /// <summary>
         /// Set values from the spur array into the existing spur.
         /// </summary>
-        private void UpdateExistingSpur(Spurious existingSpur, Lancer.GPRFAnalysis.Spur updatedSpur, double referencePowerDbm, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
+        private void UpdateExistingSpur(Spurious existingSpur, Spur updatedSpur, double referencePowerDbm, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
             {
             existingSpur.Frequency.SetValue(updatedSpur.Frequency, timeSpan);
-            existingSpur.PeakAbsoluteAmplitude.SetValue(updatedSpur.AbsoluteAmplitudeDbm, timeSpan, UnitsType.AbsPower);
+            existingSpur.PeakAbsoluteAmplitude.SetValue(updatedSpur.AbsoluteAmplitudeDbm, timeSpan, UnitsType.dBm);
             existingSpur.Inactive = false;
 
             SetRelative(existingSpur, updatedSpur, referencePowerDbm, referencePowerStatus, timeSpan);
@@ -408,7 +409,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         /// <summary>
         /// Set values from the spur array into the new spur.
         /// </summary>
-        private void AddNewSpur(string range, Lancer.GPRFAnalysis.Spur newSpur, double referencePower, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
+        private void AddNewSpur(string range, Spur newSpur, double referencePower, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
             {
             // An inactive spur from any range is reclaimed before the arrays grow; its range is
             // overwritten with the new one.
@@ -515,12 +516,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
                 if (count != TotalCount)
                     {
-                    m_frequency.Count = count;
-                    m_relFrequency.Count = count;
-                    m_absAmpl.Count = count;
-                    m_limitAbs.Count = count;
-                    m_relAmpl.Count = count;
-                    m_limitRel.Count = count;
+                    m_frequency.SetCount(count);
+                    m_relFrequency.SetCount(count);
+                    m_absAmpl.SetCount(count);
+                    m_limitAbs.SetCount(count);
+                    m_relAmpl.SetCount(count);
+                    m_limitRel.SetCount(count);
 
                     SetInfosCount(count);
                     SetSpuriiCount(count);
@@ -533,7 +534,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 }
             }
 
-        private void SetRelative(ISpurious spur, Lancer.GPRFAnalysis.Spur updatedSpur, double referencePowerDbm, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
+        private void SetRelative(ISpurious spur, Spur updatedSpur, double referencePowerDbm, ReferencePowerStatus referencePowerStatus, AcquisitionTimeSpan timeSpan)
             {
             switch (referencePowerStatus)
                 {
@@ -580,9 +581,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // One label for Range, then two columns per child, value and units, matching the pairs
             // written by AppendValue; the child order must stay aligned with the field order in
             // SaveSpur.
-            foreach (KeyValuePair<string, Cell> child in Children)
+            foreach (Cell child in Children)
                 {
-                sb += child.Value.LongName + ",,";
+                sb += child.LongName + ",,";
                 }
 
             writer.WriteElementString(ValueElementName, sb);

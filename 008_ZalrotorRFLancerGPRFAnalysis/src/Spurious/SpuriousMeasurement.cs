@@ -280,7 +280,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     if (m_rbwDecreasedMessage == null)
                     {
                         string[] prts = Parameters.CarrierResolutionBandwidth.ToStrings(rangeSetting.ResolutionBandwidth);
-                        m_rbwDecreasedMessage = prts[0] + prts[1] + UnitsType.Hertz.ToString() + " " + rangeSetting.RangeMessage;
+                        m_rbwDecreasedMessage = prts[0] + prts[1] + UnitsType.Hz.ToString() + " " + rangeSetting.RangeMessage;
                     }
                     if (rangeSetting.CISPRMode)
                     {
@@ -347,12 +347,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_whichRanges = m_parameters.WhichRanges.Value;
             m_whichSpurs = m_parameters.IncludeSpurs.Value;
             m_whichReference = m_parameters.PowerReference.Value;
-            m_manualReferencePowerLevelWatts = m_parameters.ReferencePowerLevel.GetValue(UnitsType.Watt);
+            m_manualReferencePowerLevelWatts = m_parameters.ReferencePowerLevel.GetValue(UnitsType.W);
             m_carrierFreq = m_parameters.CarrierFrequency.Value;
             m_carrierIntegBw = m_parameters.CarrierIntegrationBandwidth.Value;
             m_carrierResolutionBw = m_parameters.CarrierResolutionBandwidth.Value;
             m_carrierDetector = m_parameters.CarrierDetector.Value;
-            m_carrierThresholdDbm = m_parameters.CarrierThreshold.GetValue(UnitsType.Dbm);
+            m_carrierThresholdDbm = m_parameters.CarrierThreshold.GetValue(UnitsType.dBm);
             m_carrierChannelWidth = m_parameters.CarrierChannelWidth.Value;
             m_singleRangeId = m_parameters.SelectedSingleRange.Value;
             m_numTracePointsPerRange = GetTracePoints(m_parameters.NumberTracePoints.Value);
@@ -392,7 +392,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     settings.ResolutionBandwidth = (float)rangeParams.FilterBandwidth.Value;
                     settings.VideoBandwidth = rangeParams.VideoBandwidth.Value;
                     settings.VideoBandwidthEnabled = rangeParams.VideoBandwidthEnable.Value;
-                    settings.RangeType = RangeType.Spur;
+                    settings.RangeType = RangeType.Spurious;
                     settings.FilterShape = rangeParams.FilterShape.Value;
                     settings.Detector = rangeParams.Detector.Value;
                     settings.TracePoints = m_numTracePointsPerRange;
@@ -416,8 +416,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 settings.StartFrequency = m_carrierFreq - m_carrierChannelWidth / 2;
                 settings.StopFrequency = m_carrierFreq + m_carrierChannelWidth / 2;
                 settings.ResolutionBandwidth = (float)m_carrierResolutionBw;
-                settings.RangeType = RangeType.Carrier;
-                settings.FilterShape = Filter.Gaussian;
+                settings.RangeType = RangeType.Reference;
+                settings.FilterShape = Filter.RBW;
                 settings.Detector = m_carrierDetector;
                 settings.TracePoints = m_numTracePointsPerRange;
 
@@ -438,7 +438,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_carrierRangeIndex = -1;
             foreach (RangeSettings it in m_rangeSettings)
             {
-                if (it.RangeType == RangeType.Carrier)
+                if (it.RangeType == RangeType.Reference)
                 {
                     m_carrierRangeIndex = index;
                     break;
@@ -461,7 +461,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             lastInRecordSet = true;
 
-            ProcessDataResult outcome = ProcessDataResult.Aborted;
+            ProcessDataResult outcome = ProcessDataResult.ErrorEncountered;
 
             RemoveCisprWaitingMessage(); // Remove message if one was set.
 
@@ -537,7 +537,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                         bool looping = m_chunkProcessor.GetNext(out start, out stop);
                                         while (looping && !breakOut)
                                         {
-                                            if (Aborting) return ProcessDataResult.Aborted;
+                                            if (Aborting) return ProcessDataResult.ErrorEncountered;
 
                                             // The trace from the previous chunk is read back
                                             // before the next chunk's data is set, so the DSP
@@ -552,15 +552,15 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                                 DSPLWrapper.DSPLErrorCode code = m_dsp.SetData(m_iqData, m_cisprSequencer.CISPRDataSetIndex, m_cisprSequencer.TuningIndex, m_cisprSequencer.CurrentRangePlanIndex);
                                                 switch (code)
                                                 {
-                                                    case DSPLWrapper.DSPLErrorCode.Success:
+                                                    case DSPLWrapper.DSPLErrorCode.DSPLSuccess:
                                                         traceValid = true;
                                                         break;
                                                     // On the carrier range, a missing carrier ends the
                                                     // chunk loop but still keeps the trace. The
                                                     // reference is then recorded as NaN with no status,
                                                     // rather than failing the analysis.
-                                                    case DSPLWrapper.DSPLErrorCode.nCarrierNotFound:
-                                                        if (rangeSettings.RangeType == RangeType.Carrier)
+                                                    case DSPLWrapper.DSPLErrorCode.ErrorSpuriousCarrierDetection:
+                                                        if (rangeSettings.RangeType == RangeType.Reference)
                                                         {
                                                             // Ignore error for direct carrier-power re-measurement.
                                                             m_carrierNotFoundError = true;
@@ -596,7 +596,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                         {
                                             m_traceLengthThisRange = 0;
                                             if (m_whichReference == PowerReferenceSelection.Carrier)
-                                                m_refPowerStatus = ReferencePowerStatus.None;
+                                                m_refPowerStatus = ReferencePowerStatus.Unknown;
                                             else
                                                 CollectReferencePower(rangePlanIndexUsed, traceUsed);
                                         }
@@ -667,7 +667,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                                     m_traceLengthThisRange += m_spectrumArray.Count;
                                                     // The carrier range holds no spur limits, so it is
                                                     // never searched for spurs.
-                                                    if (traceValid && rangeSettings.RangeType != RangeType.Carrier)
+                                                    if (traceValid && rangeSettings.RangeType != RangeType.Reference)
                                                     {
                                                         if (moreLooks)
                                                         {
@@ -765,23 +765,23 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // Trace Status Update
             if (analysisError || aborted)
             {
-                outcome = ProcessDataResult.Aborted;
+                outcome = ProcessDataResult.ErrorEncountered;
             }
             else if (fullResultsComplete)
             {
                 // A complete sweep returns Complete only when the trace also reports full results;
                 // otherwise multi-trace processing asks for more acquisitions.
                 lastInRecordSet = true;
-                if (m_iTrace.FullResultsComplete) outcome = ProcessDataResult.Complete;
-                else outcome = ProcessDataResult.MultipleAcquisitionPartialCompleteGoOn;
+                if (m_iTrace.FullResultsComplete) outcome = ProcessDataResult.FullResultsComplete;
+                else outcome = ProcessDataResult.PartialResultsComplete;
             }
             else
             {
                 // A record that did not add a trace is flagged as not read, so it can be offered
                 // again.
                 lastInRecordSet = false;
-                outcome = ProcessDataResult.MultipleAcquisitionPartialCompleteGoOn;
-                if (!traceAdded) outcome |= ProcessDataResult.RecordNotRead;
+                outcome = ProcessDataResult.PartialResultsComplete;
+                if (!traceAdded) outcome |= ProcessDataResult.NoResults;
             }
 
             return outcome;
@@ -872,8 +872,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // tunings keep the path stationary so every piece of one sweep uses the same path. The
             // path is set with the largest RBW of all ranges.
             m_signalPathObject.SignalPathAlgorithm = (m_cisprSequencer.CurrentRangePlanIndex == 0 && m_cisprSequencer.TuningIndex == 0)
-                ? SignalPathAlgorithm.EvaluateFullRange
-                : SignalPathAlgorithm.Stationary;
+                ? SignalPathAlgorithm.SingleAcquisitionMultipleAcquisitionRef
+                : SignalPathAlgorithm.MultipleAcquisitionNonReference;
 
             m_signalPathObject.MeasurementBandwidth = m_maxRBW;
             srcSettings.SetSignalPathObject(m_signalPathObject);
@@ -977,7 +977,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
                 increased = true;
                 string[] prts = m_parameters.CarrierChannelWidth.ToStrings(actualRBW);
-                additionalMessage = prts[0] + prts[1] + UnitsType.Hertz.ToString();
+                additionalMessage = prts[0] + prts[1] + UnitsType.Hz.ToString();
             }
             return increased;
         }
@@ -994,19 +994,19 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
         IRFInputSourceSignalPath GetSignalPathObject(IRFInputSourceSettings rfSS)
         {
-            SignalPathType spType = SignalPathType.Spectrum;
+            SignalPathType spType = SignalPathType.Default;
             switch (m_signalPath.Value)
             {
-                case SignalPathSelection.Normal:
+                case SignalPathSelection.RfOptimized:
                     break;
-                case SignalPathSelection.WideRangeI:
-                    spType = SignalPathType.PandPPlusWideRange2;
+                case SignalPathSelection.MidpointOptimized:
+                    spType = SignalPathType.HighestSFDR;
                     break;
-                case SignalPathSelection.WideRangeII:
-                    spType = SignalPathType.PandPPlusWideRange3;
+                case SignalPathSelection.IfOptimized:
+                    spType = SignalPathType.HighestSFDR2;
                     break;
-                case SignalPathSelection.SNR:
-                    spType = SignalPathType.PandPPlusSNR;
+                case SignalPathSelection.Interactive:
+                    spType = SignalPathType.LowestNoise;
                     break;
             }
             return rfSS.CreateSignalPathObject(spType);
@@ -1060,7 +1060,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         void GetReferencePower(out double refPowerDbm, out ReferencePowerStatus refPowerStatus)
         {
             refPowerDbm = 0.0;
-            refPowerStatus = ReferencePowerStatus.None;
+            refPowerStatus = ReferencePowerStatus.Unknown;
             switch (m_whichReference)
             {
                 case PowerReferenceSelection.Carrier:
@@ -1071,25 +1071,25 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                             // A missing carrier records NaN in the reference trace and leaves the
                             // status at None, so limits relative to the reference are not applied
                             // to that reference.
-                            m_carrierAmplProcessing.Add(double.NaN, m_timeSpan, UnitsType.Watt);
+                            m_carrierAmplProcessing.Add(double.NaN, m_timeSpan, UnitsType.W);
                             // Leave ref power status at none.
                         }
                         else
                         {
                             double carrierPower = m_dsp.GetCarrierPower(m_carrierRangeIndex);
-                            refPowerStatus = ReferencePowerStatus.MeasuredWithLimits;
-                            m_carrierAmplProcessing.Add(carrierPower, m_timeSpan, UnitsType.Watt);
+                            refPowerStatus = ReferencePowerStatus.Good;
+                            m_carrierAmplProcessing.Add(carrierPower, m_timeSpan, UnitsType.W);
                             // The reference is read back after processing, so it reflects
                             // multi-trace processing such as averaging, not just the last raw
                             // carrier power.
-                            refPowerDbm = m_results.ReferencePower.GetValue(UnitsType.Dbm);
+                            refPowerDbm = m_results.ReferencePower.GetValue(UnitsType.dBm);
                         }
                     }
                     break;
                 case PowerReferenceSelection.Manual:
-                    m_results.ReferencePower.SetValue(m_manualReferencePowerLevelWatts, AcquisitionTimeSpan.InvalidTimeSpan, UnitsType.Watt);
-                    refPowerDbm = m_results.ReferencePower.GetValue(UnitsType.Dbm);
-                    refPowerStatus = ReferencePowerStatus.MeasuredWithLimits;
+                    m_results.ReferencePower.SetValue(m_manualReferencePowerLevelWatts, AcquisitionTimeSpan.InvalidTimeSpan, UnitsType.W);
+                    refPowerDbm = m_results.ReferencePower.GetValue(UnitsType.dBm);
+                    refPowerStatus = ReferencePowerStatus.Good;
                     break;
                 case PowerReferenceSelection.None:
                     m_results.ReferencePower.Invalidate();
@@ -1208,7 +1208,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             if (m_traceCorrector != null)
             {
-                m_traceCorrector.Correct(trace, UnitsType.Dbm, startF, stopF);
+                m_traceCorrector.Correct(trace, UnitsType.dBm, startF, stopF);
             }
         }
 

@@ -105,7 +105,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             }
             // If no range is enabled, the name written here is null.
             m_selectedSingleRange.Value = lRangeName;
-            m_whichRanges.Value = FrequencyRangeSelection.singleRange;
+            m_whichRanges.Value = FrequencyRangeSelection.SingleRange;
             m_selectSingleRangeCalled = false;
          }
          finally
@@ -331,25 +331,25 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          decimal defaultSpan = AnalysisParameters.MeasurementBandwidth.DefaultValueDecimal;
          decimal defaultCenter = AnalysisParameters.MeasurementFrequency.DefaultValueDecimal;
          
-         m_whichRanges = new EnumCell<FrequencyRangeSelection>(ISDB, "whichRanges", FrequencyRangeSelection.allRange, FrequencyRangeSelection.allRange);
+         m_whichRanges = new EnumCell<FrequencyRangeSelection>(ISDB, "whichRanges", FrequencyRangeSelection.AllRanges, FrequencyRangeSelection.AllRanges);
          AddChild(m_whichRanges);
 
          m_whichSpurs = new EnumCell<SpursSelection>(ISDB, "whichSpurs", SpursSelection.spursOnly, SpursSelection.spursOnly);
          m_whichSpurs.SetDisplayAttributes("List Spurs");
-         m_whichSpurs.SaveSubsetMembership = m_whichSpurs.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_whichSpurs.SaveSubsetMembership = m_whichSpurs.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_whichSpurs);
 
-         m_whichReference = new EnumCell<PowerReferenceSelection>(ISDB, "whichRef", PowerReferenceSelection.autoPeak, PowerReferenceSelection.autoPeak);
+         m_whichReference = new EnumCell<PowerReferenceSelection>(ISDB, "whichRef", PowerReferenceSelection.Carrier, PowerReferenceSelection.Carrier);
          m_whichReference.SetDisplayAttributes("Power Reference");
-         m_whichReference.SaveSubsetMembership = m_whichReference.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_whichReference.SaveSubsetMembership = m_whichReference.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_whichReference);
 
          m_referencePower = new PowerNumericCell(ISDB, "powerRef", -10, -10, AnalysisParameters.PowerUnits);
          m_referencePower.SetDisplayAttributes("Ref Power Level");
          m_referencePower.InitRange(AnalysisParameters.RFReferenceLevel.MinimumDecimal, AnalysisParameters.RFReferenceLevel.MaximumDecimal);
-         m_referencePower.InitFixedIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, 10);
-         m_referencePower.InitFixedIncrementPolicy(IncrementPolicySet.RotateStepPolicy, 1);
-         m_referencePower.SaveSubsetMembership = m_referencePower.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_referencePower.InitFixedIncrementPolicy(IncrementPolicySet.Coarse, 10);
+         m_referencePower.InitFixedIncrementPolicy(IncrementPolicySet.Fine, 1);
+         m_referencePower.SaveSubsetMembership = m_referencePower.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_referencePower);
 
          // This places the default carrier below the default measurement center by the part of the
@@ -357,14 +357,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          // 0.75, the carrier sits 10 MHz below the center.
          decimal defaultCarrierF = defaultCenter - (defaultSpan * (1 - SpuriousMeasurementRange.DefaultSpanRatio));
          m_carrierF = new NumericCell(ISDB, "carrierF", defaultCarrierF, defaultCarrierF);
-         m_carrierF.SetDisplayAttributes(new DisplayAttributes("Carrier Freq", UnitsType.Hertz, MetricPrefix.phi, RoundMode.Mode1234, 6));
-         m_carrierF.InitIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, IncrPolicy.Fixed);
-         m_carrierF.InitProportionalIncrementPolicy(IncrementPolicySet.RotateStepPolicy, (decimal)0.1);
-         m_carrierF.SaveSubsetMembership = m_carrierF.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_carrierF.SetDisplayAttributes(new DisplayAttributes("Carrier Freq", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 6));
+         m_carrierF.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+         m_carrierF.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, (decimal)0.1);
+         m_carrierF.SaveSubsetMembership = m_carrierF.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_carrierF);
 
          // track the updating of main measurement frequency/range
-         LinkCell lCarrierFreqRangeLink = new LinkCell(ISDB, "carrierFreqRangeLink", m_carrierF, AnalysisParameters.MeasurementFrequency, LinkCell.TrackWhat.CenterOnly);
+         LinkCell lCarrierFreqRangeLink = new LinkCell(ISDB, "carrierFreqRangeLink", m_carrierF, AnalysisParameters.MeasurementFrequency, LinkCell.TrackWhat.Value);
          AddChild(lCarrierFreqRangeLink);
 
          // The default channel width is a quarter of that same leftover span, and the integration
@@ -373,53 +373,53 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          decimal defaultMeasBW = defaultSpan * (1 - SpuriousMeasurementRange.DefaultSpanRatio) / 4;
          decimal defaultIntBw = defaultMeasBW / 4;
          m_integrationBw = new NumericCell(ISDB, "intBw", defaultIntBw, defaultIntBw);
-         m_integrationBw.SetDisplayAttributes(new DisplayAttributes("Integ BW", UnitsType.Hertz, MetricPrefix.phi, RoundMode.Mode1234, 0));
+         m_integrationBw.SetDisplayAttributes(new DisplayAttributes("Integ BW", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 0));
          m_integrationBw.InitRange(AnalysisParameters.MeasurementBandwidth.MinimumDecimal, AnalysisParameters.MeasurementBandwidth.MaximumDecimal);
-         m_integrationBw.InitIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, IncrPolicy.Fixed);
-         m_integrationBw.InitProportionalIncrementPolicy(IncrementPolicySet.RotateStepPolicy, (decimal)0.1);
-         m_integrationBw.SaveSubsetMembership = m_integrationBw.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_integrationBw.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+         m_integrationBw.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, (decimal)0.1);
+         m_integrationBw.SaveSubsetMembership = m_integrationBw.SaveSubsetMembership | SaveSubset.SavedSetup;
          m_integrationBw.UpdateFunction = UpdateCarrierIntegrationBandwidth;
          AddChild(m_integrationBw);
 
          m_rbw = new NumericCell(ISDB, "rbw", 400000, 400000);
          m_rbw.UpdateFunction = UpdateCarrierResolutionBandwidth;
-         m_rbw.SetDisplayAttributes(new DisplayAttributes("Res BW", UnitsType.Hertz, MetricPrefix.phi, RoundMode.Mode1234, 0));
+         m_rbw.SetDisplayAttributes(new DisplayAttributes("Res BW", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 0));
          m_rbw.InitializeAuto(true, true);
          m_rbw.InitRange(1, 5000000);
-         m_rbw.InitIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, IncrPolicy.Step125);
-         m_rbw.InitProportionalIncrementPolicy(IncrementPolicySet.RotateStepPolicy, (decimal)0.1);
-         m_rbw.SaveSubsetMembership = m_rbw.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_rbw.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+         m_rbw.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, (decimal)0.1);
+         m_rbw.SaveSubsetMembership = m_rbw.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_rbw);
 
-         m_detector = new EnumCell<DetectorType>(ISDB, "det", DetectorType.peak, DetectorType.peak);
-         m_detector.Range = new DetectorType[] { default(DetectorType), DetectorType.peak };
+         m_detector = new EnumCell<DetectorType>(ISDB, "det", DetectorType.PlusPeak, DetectorType.PlusPeak);
+         m_detector.Range = new DetectorType[] { default(DetectorType), DetectorType.PlusPeak };
          m_detector.SetDisplayAttributes("Carrier Detection");
-         m_detector.SaveSubsetMembership = m_detector.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_detector.SaveSubsetMembership = m_detector.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_detector);
 
          m_threshold = new PowerNumericCell(ISDB, "thresh", -10, -10, AnalysisParameters.PowerUnits);
          m_threshold.SetDisplayAttributes("Carrier Threshold");
          m_threshold.InitRange(AnalysisParameters.RFReferenceLevel.MinimumDecimal, AnalysisParameters.RFReferenceLevel.MaximumDecimal);
-         m_threshold.InitFixedIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, 10);
-         m_threshold.InitFixedIncrementPolicy(IncrementPolicySet.RotateStepPolicy, 1);
-         m_threshold.SaveSubsetMembership = m_threshold.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_threshold.InitFixedIncrementPolicy(IncrementPolicySet.Coarse, 10);
+         m_threshold.InitFixedIncrementPolicy(IncrementPolicySet.Fine, 1);
+         m_threshold.SaveSubsetMembership = m_threshold.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_threshold);
 
          m_carrierWidth = new NumericCell(ISDB, "carWidth", defaultMeasBW, defaultMeasBW);
-         m_carrierWidth.SetDisplayAttributes(DisplayAttributes.GetDefault("Channel Width", UnitsType.Hertz));
-         m_carrierWidth.InitIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, IncrPolicy.Fixed);
-         m_carrierWidth.InitProportionalIncrementPolicy(IncrementPolicySet.RotateStepPolicy, (decimal)0.1);
-         m_carrierWidth.SaveSubsetMembership = m_carrierWidth.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_carrierWidth.SetDisplayAttributes(DisplayAttributes.GetDefault("Channel Width", UnitsType.Hz));
+         m_carrierWidth.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+         m_carrierWidth.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, (decimal)0.1);
+         m_carrierWidth.SaveSubsetMembership = m_carrierWidth.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_carrierWidth);
 
          m_signalPath = new EnumCell<SignalPathSelection>(ISDB, "signalPath", SignalPathSelection.RfOptimized, SignalPathSelection.RfOptimized);
          m_signalPath.SetDisplayAttributes("RF/IF Optimization");
-         m_signalPath.SaveSubsetMembership = m_signalPath.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_signalPath.SaveSubsetMembership = m_signalPath.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_signalPath);
 
          m_selectedSingleRange = new StringCell(ISDB, "singleRange", "none", "none");
          m_selectedSingleRange.SetDisplayAttributes("Selected Single Range");
-         m_selectedSingleRange.SaveSubsetMembership = m_selectedSingleRange.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_selectedSingleRange.SaveSubsetMembership = m_selectedSingleRange.SaveSubsetMembership | SaveSubset.SavedSetup;
          m_selectedSingleRange.UpdateFunction = UpdateSelectedSingleRange;
          AddChild(m_selectedSingleRange);
 
@@ -428,7 +428,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          SpuriousMeasurementRange[] lRanges = CreateRanges(20);
          m_ranges = new SpuriousMeasurementRangesCell(ISDB, "ranges", "spurious", AnalysisParameters, (ISpuriousParameters)this, lRanges);
          m_ranges.SetDisplayAttributes("Ranges");
-         m_ranges.SaveSubsetMembership = m_ranges.SaveSubsetMembership | SaveSubset.AutoloadRecallConfig;
+         m_ranges.SaveSubsetMembership = m_ranges.SaveSubsetMembership | SaveSubset.SavedSetup;
          AddChild(m_ranges);
 
          m_graph = new GraphCells(ISDB);
@@ -460,7 +460,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          m_vertScale = new PowerVerticalCells(ISDB, Analysis.ID);
          AddChild(m_vertScale);
 
-         m_numTracePoints = new EnumCell<TracePoints>(ISDB, "numPoints", TracePoints.Tp801, TracePoints.Tp801);
+         m_numTracePoints = new EnumCell<TracePoints>(ISDB, "numPoints", TracePoints.TP801, TracePoints.TP801);
          AddChild(m_numTracePoints);
 
          m_showLimits = new EnumCell<LimitsAppearance>(ISDB, "showLim", LimitsAppearance.Hidden, LimitsAppearance.Hidden);
@@ -470,8 +470,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          m_spurNumber = new NumericCell(ISDB, "spurNum", 1, 1);
          m_spurNumber.InitRange(1, 1);
          m_spurNumber.Savable = false;
-         m_spurNumber.InitFixedIncrementPolicy(IncrementPolicySet.ArrowStepPolicy, 10);
-         m_spurNumber.InitFixedIncrementPolicy(IncrementPolicySet.RotateStepPolicy, 1);
+         m_spurNumber.InitFixedIncrementPolicy(IncrementPolicySet.Coarse, 10);
+         m_spurNumber.InitFixedIncrementPolicy(IncrementPolicySet.Fine, 1);
          AddChild(m_spurNumber);
          m_reset = new TriggerCell(ISDB, "reset");
          m_reset.Savable = false;
@@ -604,12 +604,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
       {
          // A change to the range limits of the ranges cell counts as a summary change that needs a
          // rescale.
-         ChangeReason lSummaryChange = ChangeReason.Range;
+         ChangeReason lSummaryChange = ChangeReason.Change4;
          if (ISDB.CellChangeReasonIncludes(m_freqAutoScale, ChangeReason.ValueChanged))
          {
             // An explicit autoscale request first switches back to all ranges so the scale covers
             // every enabled range.
-            m_whichRanges.Value = FrequencyRangeSelection.allRange;
+            m_whichRanges.Value = FrequencyRangeSelection.AllRanges;
             DoFreqAutoScale();
          }
 
@@ -622,7 +622,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
       private void UpdateCarrierResolutionBandwidth(Cell _cell)
       {
          // This runs when the channel width changes or when RBW is switched to Auto.
-         if (ISDB.CellChangeReasonIncludes(m_carrierWidth, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.Auto))
+         if (ISDB.CellChangeReasonIncludes(m_carrierWidth, ChangeReason.ValueChanged) || ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.Change6))
          {
             double lCarrierWidth = m_carrierWidth.Value;
             // The smallest allowed RBW rises with the channel width: 1 Hz up to 1 MHz, 10 Hz up to
@@ -651,7 +651,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
          // chosen the range name.
          if (ISDB.CellChangeReasonIncludes(m_whichRanges, ChangeReason.ValueChanged) && !m_selectSingleRangeCalled)
          {
-            if (m_whichRanges.Value == FrequencyRangeSelection.singleRange)
+            if (m_whichRanges.Value == FrequencyRangeSelection.SingleRange)
             {
                // Entering single-range mode prefers the range of the currently selected spur, and
                // falls back to the first range when there is no such spur.
@@ -697,7 +697,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
       private void UpdateRangeSelectedForEditing(Cell _cell)
       {
-         if (ISDB.CellChangeReasonIncludes(m_whichRanges, ChangeReason.ValueChanged) && m_whichRanges.Value == FrequencyRangeSelection.singleRange)
+         if (ISDB.CellChangeReasonIncludes(m_whichRanges, ChangeReason.ValueChanged) && m_whichRanges.Value == FrequencyRangeSelection.SingleRange)
          {
             // just make sure that it is synced up with the right selling in the range list
             m_rangeSelectedForEditing.Value = m_selectedSingleRange.Value;

@@ -294,7 +294,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             tsmiMarker.Text = "Marker -> Sel Spur";
             tsmiMarker.Click += tsmiMarker_Click;
 
-            AddToContextMenu(new ToolStripSeparator(), tsmiMode, tsmiMarker);
+            AddToContextMenu(new ToolStripItem[] { new ToolStripSeparator(), tsmiMode, tsmiMarker });
         }
 
         private void tsmiMarker_Click(object sender, System.EventArgs e)
@@ -310,7 +310,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     ISpurious spur = results.SpurCollection[(int)parameters.SpurNumber.ValueDecimal];
                     if (spur != null)
                     {
-                        marker.SetXValues(SearchMode.SelectedSpurSweep, new MarkerXValue(MarkerX.Frequency, spur.Frequency.Value));
+                        marker.SetXValues(SearchMode.None, new MarkerXValue(MarkerX.Frequency, spur.Frequency.Value));
                     }
                 }
             }

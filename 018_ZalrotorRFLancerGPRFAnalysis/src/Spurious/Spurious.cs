@@ -97,7 +97,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         	{
         		bool ret = false;
         		
-        		if(m_absAmpl.Status != ResultStatus.Undefined)
+        		if(m_absAmpl.Status != ResultStatus.Invalid)
         		{
 	        		double spurAmp = m_absAmpl.Value;
 	        		double lim = m_absLim.Value;
@@ -120,7 +120,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         	{
         		bool ret = false;
         		
-        		if(m_relAmpl.Status != ResultStatus.Undefined)
+        		if(m_relAmpl.Status != ResultStatus.Invalid)
         		{
 	        		double spurAmp = m_relAmpl.Value;
 	        		double lim = m_relLim.Value;

@@ -1634,7 +1634,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
             }
 
-            this.OnReAnalysisActive(ReanalysisSelection.Consecutive, true);
+            this.OnReAnalysisActive(ReanalysisSelection.Current, true);
         }
 
         private void OnMeasurementSetupChanged(object sender, EventArgs e)

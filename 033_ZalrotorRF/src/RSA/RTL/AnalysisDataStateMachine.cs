@@ -934,7 +934,7 @@ namespace Zalrotor.RF.RSA.RTL
                     {
                         if (m_primaryMeasurement.Measurement.NumberAcquisitionsNeeded > 1)
                         {
-                            status = lastOfRecordSet ? MultipleAcquisitionStatus.End : MultipleAcquisitionStatus.Intermediate;
+                            status = lastOfRecordSet ? MultipleAcquisitionStatus.MultipleAcqFirstRecord : MultipleAcquisitionStatus.MultipleAcqNotFirstRecord;
                         }
                         else
                         {
@@ -1737,7 +1737,7 @@ namespace Zalrotor.RF.RSA.RTL
 
         private void DelayReanalysis()
         {
-            if(ReanalyseWhat == ReanalysisSelection.TraceBacklog)
+            if(ReanalyseWhat == ReanalysisSelection.AllOfSelected)
             {
                 // This sleep blocks the state machine thread, so messages queued to it wait for up
                 // to the replay delay, at most 1000 ms.

@@ -120,7 +120,7 @@ namespace Zalrotor.RF.RSA.RTL
 		private int      m_runChanged = (int)0;
 		private int      m_singleShot = (int)0;
 		private int      m_reanalysisActive = (int)0;
-		private ReanalysisSelection m_reanalyseWhat = ReanalysisSelection.Settings; // affects Setup and Run state
+		private ReanalysisSelection m_reanalyseWhat = ReanalysisSelection.None; // affects Setup and Run state
 
 		private bool     m_reanalysisNotifyReceived = false;
 		private bool     m_reanalyseStop = false;

@@ -1,0 +1,182 @@
+using System;
+using Xunit;
+using Zalrotor.RF.Lancer.DSPLWrapper;
+using Zalrotor.RF.Lancer.GPRFAnalysis;
+using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
+using Zalrotor.RF.Lancer.GPRFAnalysis.Spurious;
+using MeasurementsFactory = Zalrotor.RF.Lancer.GPRFAnalysis.MeasurementsFactory;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Lancer.Tests
+{
+    /// <summary>GP RF analysis: channel power/ACPR, CCDF and spurious search on IQ records made here (peak volts, 50 ohm).</summary>
+    public class RFAnalysisTests
+    {
+        static double Dbm(double w) { return 10 * Math.Log10(w * 1000); }
+        static double PeakVolts(double dBm) { return Math.Sqrt(2 * 50 * Math.Pow(10, dBm / 10) / 1000); }
+
+        /// <summary>Adds to iq a channel of many random-phase tones (noise-like, band limited) of total power dBm.</summary>
+        static void AddChannel(IQArray iq, double fs, double offset, double bw, double dBm, Random rnd)
+        {
+            int tones = Math.Max(1, (int)(0.8 * bw / 25e3));
+            double a = PeakVolts(dBm) / Math.Sqrt(tones);
+            for (int t = 0; t < tones; t++)
+            {
+                double f = offset - 0.4 * bw + t * 25e3, ph0 = rnd.NextDouble() * 2 * Math.PI;
+                for (int k = 0; k < iq.Count; k++)
+                {
+                    double ph = ph0 + 2 * Math.PI * f * k / fs;
+                    IQ s = iq[k];
+                    iq[k] = new IQ { I = s.I + (float)(a * Math.Cos(ph)), Q = s.Q + (float)(a * Math.Sin(ph)) };
+                }
+            }
+        }
+
+        static IQArray Zeros(int n)
+        {
+            IQArray iq = new IQArray();
+            iq.Count = n;
+            return iq;
+        }
+
+        /// <summary>Channel powers (dBm) of the ACPR engine for channels at offsets with bandwidth bw.</summary>
+        static double[] ChannelPowers(IQArray iq, double fs, double[] offsets, double bw, FloatArray trace)
+        {
+            using (ACPRDSP dsp = new ACPRDSP())
+            {
+                dsp.SetAverageCount(1);
+                double[] powers = new double[offsets.Length];
+                dsp.Compute(iq, fs, 3e3, 8e6, offsets, Array.ConvertAll(offsets, o => bw), ACPRFilterType.None, 0.22, 1e6, trace, powers);
+                return Array.ConvertAll(powers, Dbm);
+            }
+        }
+
+        [Fact]
+        public void AcprAndMcprGiveTheChannelPowersSetInTheSignal()
+        {
+            const double fs = 10e6;
+            FloatArray trace = new FloatArray();
+            trace.Count = 801;
+            // ACPR: a 1 MHz noise-like channel at -10 dBm and its upper adjacent channel 30 dB down.
+            IQArray acpr = Zeros(1 << 16);
+            AddChannel(acpr, fs, 0, 1e6, -10, new Random(1));
+            AddChannel(acpr, fs, 2e6, 1e6, -40, new Random(2));
+            double[] p = ChannelPowers(acpr, fs, new double[] { 0, -2e6, 2e6 }, 1e6, trace);
+            Assert.InRange(p[0], -10.3, -9.7);
+            Assert.InRange(p[2] - p[0], -30.5, -29.5);
+            Assert.True(p[1] - p[0] < -60);
+            Assert.InRange(trace[400] - trace[600], 27, 33);                    // same RBW: the spectrum shows the 30 dB too
+
+            // MCPR: two main channels (-10 and -13 dBm) and adjacent channels 35 and 40 dB below the first.
+            IQArray mcpr = Zeros(1 << 16);
+            AddChannel(mcpr, fs, -0.75e6, 0.5e6, -10, new Random(3));
+            AddChannel(mcpr, fs, 0.75e6, 0.5e6, -13, new Random(4));
+            AddChannel(mcpr, fs, -2.25e6, 0.5e6, -45, new Random(5));
+            AddChannel(mcpr, fs, 2.25e6, 0.5e6, -50, new Random(6));
+            p = ChannelPowers(mcpr, fs, new double[] { -0.75e6, 0.75e6, -2.25e6, 2.25e6 }, 0.5e6, trace);
+            Assert.InRange(p[1] - p[0], -3.5, -2.5);
+            Assert.InRange(p[2] - p[0], -35.5, -34.5);
+            Assert.InRange(p[3] - p[0], -40.5, -39.5);
+        }
+
+        [Fact]
+        public void PluginRegistersAcprMcprCcdfAndSpurious()
+        {
+            MeasurementsFactory factory = new MeasurementsFactory();
+            factory.Initialize(null);
+            Assert.Equal("GPRFAnalysis", factory.Name);
+            Assert.Equal(new[] { "acpr", "mcpr", "ccdf", "spurious" }, Array.ConvertAll(factory.SupportedMeasurementViews, v => v.MeasurementIdentifier));
+        }
+
+        [Fact]
+        public void CcdfOfToneAndOfGaussianNoise()
+        {
+            const double fs = 10e6;
+            int charge = 0;
+            CCDFAnalyzerDSP ccdf = new CCDFAnalyzerDSP();
+            Assert.Equal(DSPLCcdfSetupReturn.DSPLSuccess, ccdf.Init(1e9, fs, 8e6, 8e6, ref charge));
+            IQArray tone = Zeros(20000);
+            AddChannel(tone, fs, 1e6, 8e3, -10, new Random(2));
+            ccdf.Apply(tone);
+            CCDFResultsBlk results = new CCDFResultsBlk();
+            ccdf.GetCCDFResults(results);
+            Assert.InRange(results.peak2AveRatio, 0, 0.1);
+
+            Random rnd = new Random(3);
+            IQArray noise = Zeros(400000);
+            for (int k = 0; k < noise.Count; k++)
+            {
+                double r = Math.Sqrt(-2 * Math.Log(1 - rnd.NextDouble())) * 0.05, ph = 2 * Math.PI * rnd.NextDouble();
+                noise[k] = new IQ { I = (float)(r * Math.Cos(ph)), Q = (float)(r * Math.Sin(ph)) };
+            }
+            ccdf.Reset();
+            ccdf.Apply(noise);
+            ccdf.GetCCDFResults(results);
+            ccdf.GetGaussianReference();
+            CCDFGaussRefBlk gauss = new CCDFGaussRefBlk();
+            ccdf.GetGaussRefResults(gauss);
+            foreach (int i in new[] { 200, 400, 600, 800 })
+            {
+                Assert.Equal(gauss.xData[i], results.xData[i], 3);
+                Assert.InRange(results.yData[i] / gauss.yData[i], 0.85, 1.15);
+            }
+        }
+
+        [Fact]
+        public void SpuriousSearchFindsCarrierAndSpurAndTheLimitCatchesTheSpur()
+        {
+            const double cf = 1e9, fs = 12.5e6;
+            RangeSettings spurs = new RangeSettings { StartFrequency = cf - 5e6, StopFrequency = cf + 5e6, AcqSamplingFrequency = fs, AcqSpan = 10e6,
+                ResolutionBandwidth = 10e3f, RangeType = RangeType.Spurious, FilterShape = Filter.RBW, Detector = Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.DetectorType.PlusPeak, TracePoints = 1001 };
+            RangeSettings carrier = new RangeSettings { StartFrequency = cf + 0.5e6, StopFrequency = cf + 1.5e6, AcqSamplingFrequency = fs, AcqSpan = 10e6,
+                ResolutionBandwidth = 10e3f, RangeType = RangeType.Reference, FilterShape = Filter.RBW, Detector = Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.DetectorType.PlusPeak, TracePoints = 101 };
+            IQArray iq = Zeros(1 << 15);
+            AddChannel(iq, fs, 1e6, 1e3, -10, new Random(4));           // carrier at cf + 1 MHz, -10 dBm
+            AddChannel(iq, fs, -2e6, 1e3, -50, new Random(5));          // spur at cf - 2 MHz, 40 dB down
+            using (SpuriousDSP dsp = new SpuriousDSP())
+            {
+                RangePlan[] plans = dsp.GetRanges(new[] { spurs, carrier }, false, 0f, -30f, cf + 1e6, 100e3);
+                Assert.Equal(2, plans.Length);
+                Assert.Equal(cf, plans[0].TuningFrequency[0], 0);
+                Assert.Equal(DSPLErrorCode.DSPLSuccess, dsp.SetData(iq, 0, 0, 0));
+                FloatArray trace = new FloatArray();
+                dsp.GetTrace(trace, 0, 0, 0, Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.DetectorType.PlusPeak);
+                Assert.Equal(plans[0].Points[0], trace.Count);
+                double step = (plans[0].TraceStopFrequency[0] - plans[0].TraceStartFrequency[0]) / (trace.Count - 1);
+                Func<double, double> peakNear = f =>
+                {
+                    double m = double.MinValue;
+                    for (int i = 0; i < trace.Count; i++)
+                    {
+                        if (Math.Abs(plans[0].TraceStartFrequency[0] + i * step - f) < 20e3) m = Math.Max(m, trace[i]);
+                    }
+                    return m;
+                };
+                Assert.InRange(peakNear(cf + 1e6), -10.5, -9.5);
+                Assert.InRange(peakNear(cf - 2e6), -50.5, -49.5);
+                // The reference range is tuned to its own center, cf + 1 MHz: the carrier is at offset 0 there.
+                IQArray atCarrier = Zeros(1 << 15);
+                AddChannel(atCarrier, fs, 0, 1e3, -10, new Random(4));
+                Assert.Equal(cf + 1e6, plans[1].TuningFrequency[0], 0);
+                Assert.Equal(DSPLErrorCode.DSPLSuccess, dsp.SetData(atCarrier, 0, 0, 1));
+                Assert.InRange(Dbm(dsp.GetCarrierPower(1)), -10.2, -9.8);
+                RangePlan[] strict = dsp.GetRanges(new[] { spurs, carrier }, false, 0f, 0f, cf + 1e6, 100e3);
+                Assert.Equal(DSPLErrorCode.ErrorSpuriousCarrierDetection, dsp.SetData(atCarrier, 0, 0, 1));
+            }
+
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            Func<string, double, ScalarResultCell> value = (name, v) =>
+            {
+                ScalarResultCell c = new ScalarResultCell(db, name, UnitsType.None);
+                c.SetValue(v, AcquisitionTimeSpan.InvalidTimeSpan);
+                return c;
+            };
+            Spurious spur = new Spurious(new SpuriousInfo(), value("f", cf - 2e6), value("rf", -3e6), value("abs", -50), value("absLim", -60), value("rel", -40), value("relLim", -30));
+            spur.LimitTypeSelection = LimitType.Absolute;
+            Assert.True(spur.ViolatesLimits);
+            spur.LimitTypeSelection = LimitType.Relative;
+            Assert.False(spur.ViolatesLimits);
+        }
+    }
+}
