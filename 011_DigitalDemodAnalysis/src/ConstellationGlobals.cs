@@ -5,7 +5,7 @@ using Zalrotor.RF.RSA.PiNativeWrapperdll;
 /// Keyword maps and the measurement id for the constellation view, filled once when the type is
 /// first used.
 /// </summary>
-public class ConstellationGlobals
+public partial class ConstellationGlobals
 {
     /// <summary>
     /// This id matches the "constellation" entry in GPDemodGlobals.MapMeasurements; keep the two in

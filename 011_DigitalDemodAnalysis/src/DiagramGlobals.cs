@@ -4,7 +4,7 @@ using Zalrotor.RF.RSA.PiNativeWrapperdll;
 /// <summary>
 /// Turns a diagram selector into its measurement id.
 /// </summary>
-public class DiagramGlobals
+public partial class DiagramGlobals
 {
     /// <summary>
     /// Returns null for any enum value other than eye or trellis.
@@ -13,9 +13,9 @@ public class DiagramGlobals
     {
         switch (meas)
         {
-            case DiagramEnum.eye:
+            case DiagramEnum.EyeDiagram:
                 return "eyeDiagram";
-            case DiagramEnum.trellis:
+            case DiagramEnum.TrellisDiagram:
                 return "trellisDiagram";
         }
 

@@ -4,7 +4,7 @@ using Zalrotor.RF.RSA.PiNativeWrapperdll;
 /// <summary>
 /// Turns an error-versus-time selector into its measurement id.
 /// </summary>
-public class ErrorVsTimeGlobals
+public partial class ErrorVsTimeGlobals
 {
     public static EnumMappings MapConstellationDrawing;
     public static string MeasurementId;
@@ -19,9 +19,9 @@ public class ErrorVsTimeGlobals
         {
             case EvsTimeEnum.EVM:
                 return "evmVsTime";
-            case EvsTimeEnum.phase:
+            case EvsTimeEnum.PhaseError:
                 return "phaseErrorVsTime";
-            case EvsTimeEnum.magnitude:
+            case EvsTimeEnum.MagnitudeError:
                 return "magnitudeErrorVsTime";
         }
 

@@ -1137,7 +1137,7 @@ internal partial class Module1
 
     static internal unsafe void Func_gpibSignalQualityCmds_41(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
     {
-        readHelperQA(cp, inlist, outlist, driver, header, status, false, MeasResults.QuadratureError);
+        readHelperQA(cp, inlist, outlist, driver, header, status, true, MeasResults.QuadratureError);
     }
 
     static internal unsafe void Func_gpibSignalQualityCmds_42(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
@@ -1147,7 +1147,7 @@ internal partial class Module1
 
     static internal unsafe void Func_gpibSignalQualityCmds_43(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
     {
-        readHelperQA(cp, inlist, outlist, driver, header, status, false, MeasResults.Rho);
+        readHelperQA(cp, inlist, outlist, driver, header, status, true, MeasResults.Rho);
     }
 
     static internal unsafe void Func_gpibSignalQualityCmds_44(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
@@ -1182,7 +1182,7 @@ internal partial class Module1
 
     static internal unsafe void Func_gpibSignalQualityCmds_50(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
     {
-        readHelperQA(cp, inlist, outlist, driver, header, status, false, MeasResults.PositiveFrequencyDeviation);
+        readHelperQA(cp, inlist, outlist, driver, header, status, true, MeasResults.PositiveFrequencyDeviation);
     }
 
     static internal unsafe void Func_gpibSignalQualityCmds_51(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
@@ -1192,7 +1192,7 @@ internal partial class Module1
 
     static internal unsafe void Func_gpibSignalQualityCmds_52(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
     {
-        readHelperQA(cp, inlist, outlist, driver, header, status, false, MeasResults.NegativeFrequencyDeviation);
+        readHelperQA(cp, inlist, outlist, driver, header, status, true, MeasResults.NegativeFrequencyDeviation);
     }
 
     static internal unsafe void Func_gpibSignalQualityCmds_53(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
@@ -1202,7 +1202,7 @@ internal partial class Module1
 
     static internal unsafe void Func_gpibSignalQualityCmds_54(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
     {
-        readHelperQA(cp, inlist, outlist, driver, header, status, false, MeasResults.DeviationSymmetry);
+        readHelperQA(cp, inlist, outlist, driver, header, status, true, MeasResults.DeviationSymmetry);
     }
 
     static internal unsafe void Func_gpibSignalQualityCmds_55(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)

@@ -4,7 +4,7 @@ using Zalrotor.RF.RSA.PiNativeWrapperdll;
 /// <summary>
 /// Turns a signal-versus-time selector into its measurement id.
 /// </summary>
-public class SignalVsTimeGlobals
+public partial class SignalVsTimeGlobals
 {
     /// <summary>
     /// Returns null for any value other than IQVTime or FDVtime. The ids match the DIQVtime and
@@ -14,9 +14,9 @@ public class SignalVsTimeGlobals
     {
         switch (meas)
         {
-            case SignalVsTimeEnum.IQVTime:
+            case SignalVsTimeEnum.IQVsTime:
                 return "gpddIqVsTime";
-            case SignalVsTimeEnum.FDVtime:
+            case SignalVsTimeEnum.FrequencyVsTime:
                 return "freqDevVsTime";
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using Zalrotor.RF.RSA.ApiShims;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Measurements;
 

@@ -2,7 +2,6 @@
 using System;
 using System.Diagnostics;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using Zalrotor.RF.RSA.ApiShims;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Measurements;
 

@@ -1,5 +1,4 @@
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using Zalrotor.RF.RSA.ApiShims;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Measurements;
 

@@ -1,6 +1,5 @@
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using Zalrotor.RF.RSA.ApiShims;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF;
 

@@ -1,5 +1,6 @@
 namespace Zalrotor.RF.Lancer.Measurements
 {
+    using Zalrotor.RF.Lancer.GPAnalogDemod;
     using Zalrotor.RF.RSA.Shared;
 
     /// <summary>

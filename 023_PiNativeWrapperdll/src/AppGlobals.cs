@@ -3,7 +3,7 @@ using System.IO;
 
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 
-public class AppGlobals
+public partial class AppGlobals
 {
 	/// <summary>
 	/// Enum mapping for the different Color Scheme options

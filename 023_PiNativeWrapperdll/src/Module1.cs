@@ -36,245 +36,245 @@ internal static unsafe void* cookieHandle;
 [FixedAddressValueType]
 internal static int lockDepth;
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false)]
-public static extern unsafe void EnumListAddItem(EnumListSrun* p0, sbyte* p1);
+[CLSCompliant(false)]
+public static unsafe void EnumListAddItem(EnumListSrun* p0, sbyte* p1) => PiNative.EnumListAddItem(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false)]
-public static extern unsafe EnumListSrun* ConstructEnumList(EnumListSrun* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8, sbyte* p9, sbyte* p10, sbyte* p11, sbyte* p12, sbyte* p13, sbyte* p14, sbyte* p15, sbyte* p16, sbyte* p17, sbyte* p18, sbyte* p19, sbyte* p20, sbyte* p21, sbyte* p22, sbyte* p23, sbyte* p24, sbyte* p25, sbyte* p26, sbyte* p27, sbyte* p28, sbyte* p29, sbyte* p30, sbyte* p31, sbyte* p32, sbyte* p33, sbyte* p34, sbyte* p35, sbyte* p36, sbyte* p37, sbyte* p38, sbyte* p39, sbyte* p40, sbyte* p41, sbyte* p42, sbyte* p43, sbyte* p44, sbyte* p45, sbyte* p46, sbyte* p47, sbyte* p48);
+[CLSCompliant(false)]
+public static unsafe EnumListSrun* ConstructEnumList(EnumListSrun* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8, sbyte* p9, sbyte* p10, sbyte* p11, sbyte* p12, sbyte* p13, sbyte* p14, sbyte* p15, sbyte* p16, sbyte* p17, sbyte* p18, sbyte* p19, sbyte* p20, sbyte* p21, sbyte* p22, sbyte* p23, sbyte* p24, sbyte* p25, sbyte* p26, sbyte* p27, sbyte* p28, sbyte* p29, sbyte* p30, sbyte* p31, sbyte* p32, sbyte* p33, sbyte* p34, sbyte* p35, sbyte* p36, sbyte* p37, sbyte* p38, sbyte* p39, sbyte* p40, sbyte* p41, sbyte* p42, sbyte* p43, sbyte* p44, sbyte* p45, sbyte* p46, sbyte* p47, sbyte* p48) => PiNative.ConstructEnumList(p0, p1, p2, p3, p4, p5, p6, p7, p8, p9, p10, p11, p12, p13, p14, p15, p16, p17, p18, p19, p20, p21, p22, p23, p24, p25, p26, p27, p28, p29, p30, p31, p32, p33, p34, p35, p36, p37, p38, p39, p40, p41, p42, p43, p44, p45, p46, p47, p48);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void delete(void* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void delete(void* p0) => PiNative.delete(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* @new(uint p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* @new(uint p0) => PiNative.@new(p0);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe uint WaitForSingleObject(void* p0, uint p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe uint WaitForSingleObject(void* p0, uint p1) => PiNative.WaitForSingleObject(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void AILsetOperationComplete(int p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void AILsetOperationComplete(int p0) => PiNative.AILsetOperationComplete(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void AILsetOperationPending(int p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void AILsetOperationPending(int p0) => PiNative.AILsetOperationPending(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void FreeNativeMemory(void* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void FreeNativeMemory(void* p0) => PiNative.FreeNativeMemory(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false)]
-public static extern unsafe void AILReportError(int p0, sbyte* p1);
+[CLSCompliant(false)]
+public static unsafe void AILReportError(int p0, sbyte* p1) => PiNative.AILReportError(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* strcat(sbyte* p0, sbyte* p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* strcat(sbyte* p0, sbyte* p1) => PiNative.strcat(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* strcpy(sbyte* p0, sbyte* p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* strcpy(sbyte* p0, sbyte* p1) => PiNative.strcpy(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe uint strlen(sbyte* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe uint strlen(sbyte* p0) => PiNative.strlen(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* AllocateNativeArray(uint p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* AllocateNativeArray(uint p0) => PiNative.AllocateNativeArray(p0);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe ATL.StringHolder* ConstructArchiveString(ATL.StringHolder* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe ATL.StringHolder* ConstructArchiveString(ATL.StringHolder* p0) => PiNative.ConstructArchiveString(p0);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0) => PiNative.DeleteCriticalSection(p0);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe uint SysStringByteLen(char* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe uint SysStringByteLen(char* p0) => PiNative.SysStringByteLen(p0);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void AfxThrowOleException(int p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void AfxThrowOleException(int p0) => PiNative.AfxThrowOleException(p0);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void AfxThrowMemoryException();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void AfxThrowMemoryException() => PiNative.AfxThrowMemoryException();
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe char* SysAllocStringByteLen(sbyte* p0, uint p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe char* SysAllocStringByteLen(sbyte* p0, uint p1) => PiNative.SysAllocStringByteLen(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe int VariantCopy(tagVARIANT* p0, tagVARIANT* p1) => PiNative.VariantCopy(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe std.NarrowString* CopyStdString(std.NarrowString* p0, std.NarrowString* p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe std.NarrowString* CopyStdString(std.NarrowString* p0, std.NarrowString* p1) => PiNative.CopyStdString(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void DestroyStdString(std.NarrowString* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void DestroyStdString(std.NarrowString* p0) => PiNative.DestroyStdString(p0);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* GetStdStringChars(std.NarrowString* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* GetStdStringChars(std.NarrowString* p0) => PiNative.GetStdStringChars(p0);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe std.CppSwapHelper* AssignCppSwapHelper(std.CppSwapHelper* p0, std.CppSwapHelper* p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe std.CppSwapHelper* AssignCppSwapHelper(std.CppSwapHelper* p0, std.CppSwapHelper* p1) => PiNative.AssignCppSwapHelper(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe BoolSrun HasParseTreeError(PTErrorSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe BoolSrun HasParseTreeError(PTErrorSrun* p0) => PiNative.HasParseTreeError(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void ParseCommandTree(ParseTreeSrun* p0, sbyte* p1, int* p2, CRRSrun p3, int p4, PTErrorSrun* p5);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void ParseCommandTree(ParseTreeSrun* p0, sbyte* p1, int* p2, CRRSrun p3, int p4, PTErrorSrun* p5) => PiNative.ParseCommandTree(p0, p1, p2, p3, p4, p5);
 
-[DllImport("", CallingConvention = CallingConvention.StdCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe SuffixDTO* ConstructSuffixDto(SuffixDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe SuffixDTO* ConstructSuffixDto(SuffixDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6) => PiNative.ConstructSuffixDto(p0, p1, p2, p3, p4, p5, p6);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe EnumDTO* ConstructEnumDto(EnumDTO* p0, EnumListSrun* p1, sbyte* p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe EnumDTO* ConstructEnumDto(EnumDTO* p0, EnumListSrun* p1, sbyte* p2) => PiNative.ConstructEnumDto(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void SetStringBufValue(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void SetStringBufValue(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => PiNative.SetStringBufValue(p0, p1, p2, p3, p4);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe StringBufDTO* ConstructStringBufDto(StringBufDTO* p0, int p1, BoolSrun p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe StringBufDTO* ConstructStringBufDto(StringBufDTO* p0, int p1, BoolSrun p2) => PiNative.ConstructStringBufDto(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* GetErrorMessage(EEInfoSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* GetErrorMessage(EEInfoSrun* p0) => PiNative.GetErrorMessage(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* GetErrorDetail(EEInfoSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* GetErrorDetail(EEInfoSrun* p0) => PiNative.GetErrorDetail(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* GetErrorCommand(EEInfoSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* GetErrorCommand(EEInfoSrun* p0) => PiNative.GetErrorCommand(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe NumericDTO* ConstructNumericDto(NumericDTO* p0, double p1, NumericOutputTypesSrun p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe NumericDTO* ConstructNumericDto(NumericDTO* p0, double p1, NumericOutputTypesSrun p2) => PiNative.ConstructNumericDto(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe ErrorCodeSrun GetErrorCode(EEInfoSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe ErrorCodeSrun GetErrorCode(EEInfoSrun* p0) => PiNative.GetErrorCode(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void ReportErrorInfo(StatusHandlerSrun* p0, EEInfoSrun* p1, DriverSrun* p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void ReportErrorInfo(StatusHandlerSrun* p0, EEInfoSrun* p1, DriverSrun* p2) => PiNative.ReportErrorInfo(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe int GetStatusErrorCount(StatusHandlerSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe int GetStatusErrorCount(StatusHandlerSrun* p0) => PiNative.GetStatusErrorCount(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void DestroyErrorInfo(EEInfoSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void DestroyErrorInfo(EEInfoSrun* p0) => PiNative.DestroyErrorInfo(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe EEInfoSrun* ConstructErrorInfo(EEInfoSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe EEInfoSrun* ConstructErrorInfo(EEInfoSrun* p0) => PiNative.ConstructErrorInfo(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void DestroyParseStatus(ParseStatusSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void DestroyParseStatus(ParseStatusSrun* p0) => PiNative.DestroyParseStatus(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe ParseStatusSrun* ConstructParseStatus(ParseStatusSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe ParseStatusSrun* ConstructParseStatus(ParseStatusSrun* p0) => PiNative.ConstructParseStatus(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe int strncpy_s(sbyte* p0, uint p1, sbyte* p2, uint p3);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe int strncpy_s(sbyte* p0, uint p1, sbyte* p2, uint p3) => PiNative.strncpy_s(p0, p1, p2, p3);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe sbyte* GetEnumText(EnumDTO* p0, sbyte* p1, int p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe sbyte* GetEnumText(EnumDTO* p0, sbyte* p1, int p2) => PiNative.GetEnumText(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe DTO* GetDtoAt(DTOListSrun* p0, int p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe DTO* GetDtoAt(DTOListSrun* p0, int p1) => PiNative.GetDtoAt(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe BlockDTO* ConstructBlockDto(BlockDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe BlockDTO* ConstructBlockDto(BlockDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => PiNative.ConstructBlockDto(p0, p1, p2, p3, p4);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void SetEnumValue(EnumDTO* p0, sbyte* p1, ParseStatusSrun* p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void SetEnumValue(EnumDTO* p0, sbyte* p1, ParseStatusSrun* p2) => PiNative.SetEnumValue(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe EnumDTO* ConstructEnumDto(EnumDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe EnumDTO* ConstructEnumDto(EnumDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8) => PiNative.ConstructEnumDto(p0, p1, p2, p3, p4, p5, p6, p7, p8);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe BoolDTO* ConstructBoolDto(BoolDTO* p0, BoolSrun p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe BoolDTO* ConstructBoolDto(BoolDTO* p0, BoolSrun p1) => PiNative.ConstructBoolDto(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* memcpy(void* p0, void* p1, uint p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* memcpy(void* p0, void* p1, uint p2) => PiNative.memcpy(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe NrfArrayDTO* ConstructNrfArrayDto(NrfArrayDTO* p0, int p1, NumericOutputTypesSrun p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe NrfArrayDTO* ConstructNrfArrayDto(NrfArrayDTO* p0, int p1, NumericOutputTypesSrun p2) => PiNative.ConstructNrfArrayDto(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe NrfDTO* ConstructNrfDto(NrfDTO* p0, double p1, NumericOutputTypesSrun p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe NrfDTO* ConstructNrfDto(NrfDTO* p0, double p1, NumericOutputTypesSrun p2) => PiNative.ConstructNrfDto(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe StringBufDTO* ConstructStringBufDto(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe StringBufDTO* ConstructStringBufDto(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => PiNative.ConstructStringBufDto(p0, p1, p2, p3, p4);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe ArbAsciiDTO* ConstructArbAsciiDto(ArbAsciiDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe ArbAsciiDTO* ConstructArbAsciiDto(ArbAsciiDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => PiNative.ConstructArbAsciiDto(p0, p1, p2, p3, p4);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void AppendDto(DTOListSrun* p0, DTO* p1, ParseStatusSrun* p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void AppendDto(DTOListSrun* p0, DTO* p1, ParseStatusSrun* p2) => PiNative.AppendDto(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe NrfDTO* ConstructNrfDto(NrfDTO* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe NrfDTO* ConstructNrfDto(NrfDTO* p0) => PiNative.ConstructNrfDto(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void TraceCommandHeaders(int p0, sbyte* p1, sbyte* p2, sbyte* p3);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void TraceCommandHeaders(int p0, sbyte* p1, sbyte* p2, sbyte* p3) => PiNative.TraceCommandHeaders(p0, p1, p2, p3);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void ClearParseStatus(ParseStatusSrun* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void ClearParseStatus(ParseStatusSrun* p0) => PiNative.ClearParseStatus(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void SetParseError(ParseStatusSrun* p0, ErrorCodeSrun p1, sbyte* p2, sbyte* p3);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void SetParseError(ParseStatusSrun* p0, ErrorCodeSrun p1, sbyte* p2, sbyte* p3) => PiNative.SetParseError(p0, p1, p2, p3);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe std.exception* CopyStdException(std.exception* p0, std.exception* p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe std.exception* CopyStdException(std.exception* p0, std.exception* p1) => PiNative.CopyStdException(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* memset(void* p0, int p1, uint p2);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* memset(void* p0, int p1, uint p2) => PiNative.memset(p0, p1, p2);
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void DestroyStdException(std.exception* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void DestroyStdException(std.exception* p0) => PiNative.DestroyStdException(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* _getFiberPtrId();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* _getFiberPtrId() => PiNative._getFiberPtrId();
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void _amsg_exit(int p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void _amsg_exit(int p0) => PiNative._amsg_exit(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void __security_init_cookie();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void __security_init_cookie() => PiNative.__security_init_cookie();
 
-[DllImport("", CallingConvention = CallingConvention.StdCall), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void Sleep(uint p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void Sleep(uint p0) => PiNative.Sleep(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void ThrowModuleLoadException(string p0, Exception p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void ThrowModuleLoadException(string p0, Exception p1) => PiNative.ThrowModuleLoadException(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void ThrowModuleLoadException(string p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void ThrowModuleLoadException(string p0) => PiNative.ThrowModuleLoadException(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void ReportModuleFailure();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void ReportModuleFailure() => PiNative.ReportModuleFailure();
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void ThrowNestedModuleLoadException(Exception p0, Exception p1);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void ThrowNestedModuleLoadException(Exception p0, Exception p1) => PiNative.ThrowNestedModuleLoadException(p0, p1);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void RegisterModuleUninitializer(EventHandler p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void RegisterModuleUninitializer(EventHandler p0) => PiNative.RegisterModuleUninitializer(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void _cexit();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void _cexit() => PiNative._cexit();
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0) => PiNative.__FrameUnwindFilter(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* _encode_pointer(void* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* _encode_pointer(void* p0) => PiNative._encode_pointer(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* _decode_pointer(void* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* _decode_pointer(void* p0) => PiNative._decode_pointer(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe void* _encoded_null();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe void* _encoded_null() => PiNative._encoded_null();
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void terminate();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void terminate() => PiNative.terminate();
 
-[DllImport("", CallingConvention = CallingConvention.ThisCall, BestFitMapping = false, ThrowOnUnmappableChar = true, SetLastError = true), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern unsafe std.locale.facet* ReleaseFacet(std.locale.facet* p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static unsafe std.locale.facet* ReleaseFacet(std.locale.facet* p0) => PiNative.ReleaseFacet(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void EnterLockit(int p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void EnterLockit(int p0) => PiNative.EnterLockit(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void LeaveLockit(int p0);
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void LeaveLockit(int p0) => PiNative.LeaveLockit(p0);
 
-[DllImport("", CallingConvention = CallingConvention.Cdecl), CLSCompliant(false), SuppressUnmanagedCodeSecurity]
-public static extern void abort();
+[CLSCompliant(false), SuppressUnmanagedCodeSecurity]
+public static void abort() => PiNative.abort();
         /// <summary>
         /// The AnsiString holds two 32-bit slots: offset 0 owns an HGlobal copy made here, and
         /// offset 4 borrows a native pointer. This path clears the borrowed slot and fills only the
@@ -525,7 +525,7 @@ public static extern void abort();
         /// The status handler is read as a raw pointer from offset 1044. It may be null if it was
         /// never set.
         /// </summary>
-        internal static unsafe StatusHandlerSrun* GetStatusHandler(CPSrun* a) { StatusHandlerSrun* result = (StatusHandlerSrun*)*(int*)((byte*)a + 1044); return result; }
+        internal static unsafe StatusHandlerSrun* GetStatusHandler(CPSrun* a) { StatusHandlerSrun* result = *(StatusHandlerSrun**)((byte*)a + 1044); return result; }
 
         internal static unsafe void MarkDtoDirty(DTO* a) { *(int*)((byte*)a + 4) = 1; }
 
@@ -535,11 +535,11 @@ public static extern void abort();
         /// Returns the buffer pointer from offset 36 and writes its size, taken from offset 24,
         /// through strsiz. The buffer belongs to the DTO.
         /// </summary>
-        internal static unsafe sbyte* GetStringBufValue(StringBufDTO* a, int* strsiz) { *strsiz = *(int*)((byte*)a + 24); sbyte* result = (sbyte*)*(int*)((byte*)a + 36); return result; }
+        internal static unsafe sbyte* GetStringBufValue(StringBufDTO* a, int* strsiz) { *strsiz = *(int*)((byte*)a + 24); sbyte* result = *(sbyte**)((byte*)a + 36); return result; }
 
         internal static unsafe int GetNrfArrayCount(NrfArrayDTO* a) { int result = *(int*)((byte*)a + 56); return result; }
 
-        internal static unsafe float* GetNrfArrayData(NrfArrayDTO* a) { float* result = (float*)*(int*)((byte*)a + 48); return result; }
+        internal static unsafe float* GetNrfArrayData(NrfArrayDTO* a) { float* result = *(float**)((byte*)a + 48); return result; }
 
         internal static unsafe void SetBlockFormat(BlockDTO* a, BlockFormatSrun f) { *(int*)((byte*)a + 40) = (int)f; }
 
@@ -547,7 +547,7 @@ public static extern void abort();
         /// Writes buffer size (offset 24) and data size (offset 28), and returns the data pointer
         /// at offset 32. The data size may be smaller than the buffer size.
         /// </summary>
-        internal static unsafe sbyte* GetBlockSizes(BlockDTO* a, int* bufsiz, int* datasiz) { *bufsiz = *(int*)((byte*)a + 24); *datasiz = *(int*)((byte*)a + 28); sbyte* result = (sbyte*)*(int*)((byte*)a + 32); return result; }
+        internal static unsafe sbyte* GetBlockSizes(BlockDTO* a, int* bufsiz, int* datasiz) { *bufsiz = *(int*)((byte*)a + 24); *datasiz = *(int*)((byte*)a + 28); sbyte* result = *(sbyte**)((byte*)a + 32); return result; }
 
         internal static unsafe BoolSrun GetBoolValue(BoolDTO* a) { BoolSrun result = (BoolSrun)(*(int*)((byte*)a + 24)); return result; }
 
@@ -2457,7 +2457,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Rewind);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.FirstOfSelected);
             }
             catch (Exception ex2)
             {
@@ -2471,7 +2471,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Play);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.AllOfSelected);
             }
             catch (Exception ex2)
             {
@@ -2485,7 +2485,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Pause);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.None);
             }
             catch (Exception ex2)
             {
@@ -2499,7 +2499,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Step_Frame);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.SingleRecord);
             }
             catch (Exception ex2)
             {
@@ -2513,7 +2513,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Step_Acquisition);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Current);
             }
             catch (Exception ex2)
             {
@@ -2527,7 +2527,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Step_NextAcq);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.NextInSelected);
             }
             catch (Exception ex2)
             {
@@ -2541,7 +2541,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Step_PrevAcq);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.PreviousInSelected);
             }
             catch (Exception ex2)
             {
@@ -2555,7 +2555,7 @@ public static extern void abort();
             Exception ex = null;
             try
             {
-                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Fast_Forward);
+                Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.LastOfSelected);
             }
             catch (Exception ex2)
             {

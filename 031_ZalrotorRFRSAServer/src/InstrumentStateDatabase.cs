@@ -27,7 +27,7 @@ namespace Zalrotor.RF.RSA.Server
         private EventHandler m_beginNotifies;
         private EventHandler m_endNotifies;
 
-        private class Transaction : ITransaction
+        private class Transaction : MarshalByRefObject, ITransaction
         {
             private InstrumentStateDatabase m_db;
 

@@ -7,7 +7,6 @@ using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
-using ScalarResultArrayCell = Zalrotor.RF.Lancer.PluginsShared.ScalarResultArrayCell;
 
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
@@ -516,12 +515,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
                 if (count != TotalCount)
                     {
-                    m_frequency.SetCount(count);
-                    m_relFrequency.SetCount(count);
-                    m_absAmpl.SetCount(count);
-                    m_limitAbs.SetCount(count);
-                    m_relAmpl.SetCount(count);
-                    m_limitRel.SetCount(count);
+                    m_frequency.Count = count;
+                    m_relFrequency.Count = count;
+                    m_absAmpl.Count = count;
+                    m_limitAbs.Count = count;
+                    m_relAmpl.Count = count;
+                    m_limitRel.Count = count;
 
                     SetInfosCount(count);
                     SetSpuriiCount(count);

@@ -3,7 +3,7 @@ using System;
 using System.Windows;
 
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using GPAnalogDemodShared;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 
 
 namespace GPAnalogDemod

@@ -1,7 +1,5 @@
-using Zalrotor.RF.RSA.PiManagedLib;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using AnR.ProductOptions;
-using PulseAnalysisShared;
+using Zalrotor.RF.Lancer.PulseAnalysis;
 
 namespace PulseAnalysis
 {

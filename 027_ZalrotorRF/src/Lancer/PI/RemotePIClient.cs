@@ -677,7 +677,7 @@ namespace Zalrotor.RF.Lancer.PI
         //
         private void SetupClientContext()
         {
-            ClientContext.Initialize(ClientType.RemotePluginInterface);
+            ClientContext.Initialize(ClientType.PI);
             m_PIClientDelegator = ClientContext.ClientID.Delegator;
             m_ID = ClientContext.ClientID.ID;
         }

@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using System.Reflection;
 using Shared = Zalrotor.RF.RSA.Shared;
 
-using Zalrotor.RF.RSA.PiNativeWrapper;
+
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
@@ -128,7 +128,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
 
     }
 
-    public class PiNativeWrapper {
+    public partial class PiNativeWrapper {
 
         public static void GpibInit() {
             GPIB.MODULE1.GpibInitialize();

@@ -1,0 +1,7 @@
+/// <summary>The analog demodulation measurements.</summary>
+public enum GPAnalogDemodMeas
+{
+    AM,
+    FM,
+    PM
+}

@@ -1,0 +1,6 @@
+/// <summary>The time and the frequency overview.</summary>
+public enum OverviewType
+{
+    Time,
+    Frequency
+}

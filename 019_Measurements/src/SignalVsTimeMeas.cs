@@ -1,0 +1,7 @@
+/// <summary>The signal versus time measurements.</summary>
+public enum SignalVsTimeMeas
+{
+    IQVsTime,
+    FrequencyVsTime,
+    PhaseVsTime
+}
