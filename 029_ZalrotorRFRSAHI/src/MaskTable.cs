@@ -147,7 +147,7 @@ namespace Zalrotor.RF.RSA.HI
         {
             EnableXEditor();
             // The editor is opened before the step so it shows the stepped value. Each call moves
-            // by one step under NoOverflow and then gives the editor focus.
+            // by one step under Coarse and then gives the editor focus.
             mask.SelectedPoint.X.Increment(IncrementPolicySet.Coarse, 1); 
             necX.Focus(); 
         }

@@ -1383,7 +1383,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 retVal = SetVal.NoChange;
                 // If the view is already primary, only the requested primary is synchronized and
-                // NoAction is returned.
+                // NoChange is returned.
                 if (m_primaryMeasurement != mvId)
                 {
                     retVal = SetVal.OK;

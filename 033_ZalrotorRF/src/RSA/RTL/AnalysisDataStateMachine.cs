@@ -573,7 +573,7 @@ namespace Zalrotor.RF.RSA.RTL
                     {
                         Aborted = false;
                         // Each processed reanalysis step moves to the next stored record. For
-                        // TraceBacklog it then sleeps for the replay delay on this thread.
+                        // AllOfSelected it then sleeps for the replay delay on this thread.
                         if (ReanalysisActiveFlag && m_dataSource != null)
                         {
                             m_dataSource.AdvanceReanalysis();
@@ -849,7 +849,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
 
                 // With no primary, the multi-acquisition status resets to None. A primary needing
-                // more than one acquisition starts at End.
+                // more than one acquisition starts at MultipleAcqFirstRecord.
                 SourceMultipleAcquisitionStatus(true);
 
                 if (m_primaryMeasurement != null)
