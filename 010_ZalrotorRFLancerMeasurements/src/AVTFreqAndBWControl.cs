@@ -54,7 +54,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // In time-domain mode the time-domain BW is pushed to its maximum instead of the
             // measurement BW.
-            var UseTimeDomainBW = parameters.BandwidthMethod.Value == BandwidthMethodType.TimeDomainBandwidthMethod;
+            var UseTimeDomainBW = parameters.BandwidthMethod.Value == BandwidthMethodType.TimeDomainBW;
 
             if (UseTimeDomainBW)
             {
@@ -76,7 +76,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (parameters == null)
                 return;
 
-            var UseTimeDomainBW = parameters.BandwidthMethod.Value == BandwidthMethodType.TimeDomainBandwidthMethod;
+            var UseTimeDomainBW = parameters.BandwidthMethod.Value == BandwidthMethodType.TimeDomainBW;
 
             // Checking a radio button raises its CheckedChanged handler, which writes the same
             // method back to the parameter.
@@ -104,7 +104,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 return;
 
             if (radioButtonMBW.Checked)
-                parameters.BandwidthMethod.Value = BandwidthMethodType.MeasurementBandwidthMethod;
+                parameters.BandwidthMethod.Value = BandwidthMethodType.Span;
         }
 
         private void radioButtonTDBW_CheckedChanged(object sender, EventArgs e)
@@ -113,7 +113,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 return;
 
             if (radioButtonTDBW.Checked)
-                parameters.BandwidthMethod.Value = BandwidthMethodType.TimeDomainBandwidthMethod;
+                parameters.BandwidthMethod.Value = BandwidthMethodType.TimeDomainBW;
         }
 
         /// <summary>

@@ -1,12 +1,7 @@
 using System;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Server.HIM;
-using Zalrotor.RF.RSA.Server.Memento;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.FAS;
-using Zalrotor.RF.RSA.Server.Common;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {
@@ -61,20 +56,20 @@ namespace Zalrotor.RF.Lancer.Measurements
 			m_gain.UpdateFunction = new CellUpdateFunction(UpdateSource);
 			m_gain.MakeDependentOn(m_gain);
 			m_gain.IntegerMode = true;
-			m_gain.InitIncrementPolicy(IncrementPolicySet.SCPI, IncrPolicy.MultiplicativeDecade);
-			m_gain.InitIncrementSize(IncrementPolicySet.SCPI, 1);
-			m_gain.InitIncrementPolicy(IncrementPolicySet.RFE, IncrPolicy.MultiplicativeDecade);
-			m_gain.InitIncrementSize(IncrementPolicySet.RFE, 1);
+			m_gain.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Decade);
+			m_gain.InitIncrementSize(IncrementPolicySet.Coarse, 1);
+			m_gain.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Decade);
+			m_gain.InitIncrementSize(IncrementPolicySet.Coarse, 1);
 			AddChild(m_gain);
 
-			m_freqCtrl = new EnumCell<AudioDemodFrequencyControl>(ISDB, "freqCtrl", AudioDemodFrequencyControl.Marker, AudioDemodFrequencyControl.Marker);
+			m_freqCtrl = new EnumCell<AudioDemodFrequencyControl>(ISDB, "freqCtrl", AudioDemodFrequencyControl.SelectedMarker, AudioDemodFrequencyControl.SelectedMarker);
 			m_freqCtrl.UpdateFunction = new CellUpdateFunction(UpdateSource);
 			m_freqCtrl.MakeDependentOn(m_freqCtrl);
 			AddChild(m_freqCtrl);
 
 			m_freq = new NumericCell(ISDB, "freq", 0M, 0M);
-			m_freq.SetDisplayAttributes(new DisplayAttributes("MeasurementFrequency", UnitsType.Hertz, 
-				MetricPrefix.FRONT_PANEL, RoundMode.HzChangeShow, 0));
+			m_freq.SetDisplayAttributes(new DisplayAttributes("MeasurementFrequency", UnitsType.Hz, 
+				MetricPrefix.Auto, RoundMode.Decimal, 0));
 			m_freq.ReadOnly = true;
 			m_freq.UpdateFunction = new CellUpdateFunction(UpdateMeasurementFreq);
 			AddChild(m_freq);
@@ -82,11 +77,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 			m_ifBandwidth = new NumericCell(ISDB, "ifBW", 30000M, 30000M);
 			m_ifBandwidth.UpdateFunction = new CellUpdateFunction(UpdateSource);
 			m_ifBandwidth.MakeDependentOn(m_ifBandwidth);
-			m_ifBandwidth.SetDisplayAttributes(new DisplayAttributes("IFBandwidth", UnitsType.Hertz, 
-				MetricPrefix.FRONT_PANEL, RoundMode.ThreeSigDigit, 0));
-			m_ifBandwidth.InitIncrementPolicy(IncrementPolicySet.SCPI, IncrPolicy.Adaptive1To3To10);
-			m_ifBandwidth.InitIncrementPolicy(IncrementPolicySet.RFE, IncrPolicy.MultiplicativeOneDecade);
-			m_ifBandwidth.InitIncrementProportion(IncrementPolicySet.RFE, .1M); 
+			m_ifBandwidth.SetDisplayAttributes(new DisplayAttributes("IFBandwidth", UnitsType.Hz, 
+				MetricPrefix.Auto, RoundMode.Significant, 0));
+			m_ifBandwidth.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr1235);
+			m_ifBandwidth.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Decade);
+			m_ifBandwidth.InitIncrementProportion(IncrementPolicySet.Coarse, .1M); 
 			AddChild(m_ifBandwidth);
 		}
 
@@ -147,7 +142,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// m_markerDependee will be null when the freq control is location
 			if (m_markerDependee != null)
 			{
-				if (updateAlways || ISDB.ParameterChangeReasonIncludes(m_markerDependee, ChangeReason.XChanged))
+				if (updateAlways || ISDB.ParameterChangeReasonIncludes(m_markerDependee, ChangeReason.ValueChanged))
 				{
 					IMeasurementMarkerXDomain m_xFrequency = m_markerDependee.X[MarkerX.Frequency];
 					m_freq.InternalSetValue(m_xFrequency.XValue);
@@ -249,30 +244,30 @@ namespace Zalrotor.RF.Lancer.Measurements
 			
 			switch (m_freqCtrl.Value)
 			{
-				case AudioDemodFrequencyControl.Marker1:
+				case AudioDemodFrequencyControl.Marker0:
 					markerDependee = markers.GetMarker(0);
 					break;
-				case AudioDemodFrequencyControl.Marker2:
+				case AudioDemodFrequencyControl.Marker1:
 					markerDependee = markers.GetMarker(1);
 					break;
-				case AudioDemodFrequencyControl.Marker3:
+				case AudioDemodFrequencyControl.Marker2:
 					markerDependee = markers.GetMarker(2);
 					break;
-				case AudioDemodFrequencyControl.Marker4:
+				case AudioDemodFrequencyControl.Marker3:
 					markerDependee = markers.GetMarker(3);
 					break;
-				case AudioDemodFrequencyControl.Marker5:
+				case AudioDemodFrequencyControl.Marker4:
 					markerDependee = markers.GetMarker(4);
 					break;
 				// Marker follows whichever marker is active at this moment; a later change of
 				// active marker reaches here through the marker dependency made in
 				// CreateDependencies.
-				case AudioDemodFrequencyControl.Marker:
+				case AudioDemodFrequencyControl.SelectedMarker:
 					markerDependee = markers.ActiveMarker;
 					break;
 				// Location tunes to the measurement frequency, so no marker is followed and
 				// m_markerDependee stays null.
-				case AudioDemodFrequencyControl.Location:
+				case AudioDemodFrequencyControl.MeasFreq:
 					break;
 			}
 
@@ -348,10 +343,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 			switch (m_demodType.Value)
 			{
 				case AudioDemodType.FM:
-					audioDemodSettings.AudioDemodulationMode.Value = AudioDemodulationMode.FrequencyModulation;
+					audioDemodSettings.AudioDemodulationMode.Value = AudioDemodulationMode.FM;
 					break;
 				case AudioDemodType.AM:
-					audioDemodSettings.AudioDemodulationMode.Value = AudioDemodulationMode.AmplitudeModulation;
+					audioDemodSettings.AudioDemodulationMode.Value = AudioDemodulationMode.AM;
 					break;
 			}
 		}
@@ -397,15 +392,15 @@ namespace Zalrotor.RF.Lancer.Measurements
 		{
 			switch (status)
 			{
-				case AudioDemodulationStatus.RateTooSmall:
+				case AudioDemodulationStatus.DisabledConfigError:
 					return 1011;
-				case AudioDemodulationStatus.RateTooLarge:
-				case AudioDemodulationStatus.DecimationTooLarge:
+				case AudioDemodulationStatus.DisabledTunedOutOfRange:
+				case AudioDemodulationStatus.DisabledIFOutOfAcqBW:
 					return 1014;
-				case AudioDemodulationStatus.BandwidthTooNarrow:
-				case AudioDemodulationStatus.BandwidthTooWide:
+				case AudioDemodulationStatus.DisabledTriggerInUse:
+				case AudioDemodulationStatus.DisabledPowerTriggerInUse:
 					return 1013;
-				case AudioDemodulationStatus.TuningOutOfRange:
+				case AudioDemodulationStatus.DisabledSweptMode:
 					return 1012;
 				default:
 					return -1;

@@ -65,18 +65,18 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// gamma defaults to 1.
 			m_colorGammaDensity = new NumericCell(ISDB, "colorGammaDensity", 3, 3);
 			m_colorGammaDensity.InitRange(0.1m, 10);
-			m_colorGammaDensity.InitIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.FixedProportional);
-			m_colorGammaDensity.InitIncrementProportion(IncrementPolicySet.SmallChanges, 0.1m);
-			m_colorGammaDensity.InitIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedProportional);
-			m_colorGammaDensity.InitIncrementProportion(IncrementPolicySet.LargeChanges, 0.02m);
+			m_colorGammaDensity.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			m_colorGammaDensity.InitIncrementProportion(IncrementPolicySet.Fine, 0.1m);
+			m_colorGammaDensity.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			m_colorGammaDensity.InitIncrementProportion(IncrementPolicySet.Coarse, 0.02m);
 			AddChild(m_colorGammaDensity);
 
 			m_colorGammaLegacy = new NumericCell(ISDB, "colorGammaLegacy", 1, 1);
 			m_colorGammaLegacy.InitRange(0.1m, 10);
-			m_colorGammaLegacy.InitIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.FixedProportional);
-			m_colorGammaLegacy.InitIncrementProportion(IncrementPolicySet.SmallChanges, 0.1m);
-			m_colorGammaLegacy.InitIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedProportional);
-			m_colorGammaLegacy.InitIncrementProportion(IncrementPolicySet.LargeChanges, 0.02m);
+			m_colorGammaLegacy.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			m_colorGammaLegacy.InitIncrementProportion(IncrementPolicySet.Fine, 0.1m);
+			m_colorGammaLegacy.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			m_colorGammaLegacy.InitIncrementProportion(IncrementPolicySet.Coarse, 0.02m);
 			AddChild(m_colorGammaLegacy);
 
 			// Gamma exposed through the interface. It is neither saved nor defaulted, because
@@ -84,10 +84,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// values.
 			m_colorGamma = new NumericCell(ISDB, "colorGamma", 2, 2);
 			m_colorGamma.InitRange(0.1m, 10);
-			m_colorGamma.InitIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.FixedProportional);
-			m_colorGamma.InitIncrementProportion(IncrementPolicySet.SmallChanges, 0.1m);
-			m_colorGamma.InitIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedProportional);
-			m_colorGamma.InitIncrementProportion(IncrementPolicySet.LargeChanges, 0.02m);
+			m_colorGamma.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			m_colorGamma.InitIncrementProportion(IncrementPolicySet.Fine, 0.1m);
+			m_colorGamma.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			m_colorGamma.InitIncrementProportion(IncrementPolicySet.Coarse, 0.02m);
 			m_colorGamma.Savable = false;
 			m_colorGamma.Touchable = false;
 			m_colorGamma.Defaultable = false;
@@ -104,11 +104,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_variableDotPersistence = new NumericCell(ISDB, "dotVar", 10, 10);
             m_variableDotPersistence.IntegerMode = true;
             m_variableDotPersistence.InitRange(1, 1000);
-            m_variableDotPersistence.SetDisplayAttributes(new DisplayAttributes("DotPersistVar", "Variable Dot Persistence", UnitsType.Counts, MetricPrefix.Unity));
-            m_variableDotPersistence.InitIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.FixedProportional);
-            m_variableDotPersistence.InitIncrementProportion(IncrementPolicySet.SmallChanges, 1);
-            m_variableDotPersistence.InitIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedProportional);
-            m_variableDotPersistence.InitIncrementProportion(IncrementPolicySet.LargeChanges, 0.1m);
+            m_variableDotPersistence.SetDisplayAttributes(new DisplayAttributes("DotPersistVar", "Variable Dot Persistence", UnitsType.None, MetricPrefix.None));
+            m_variableDotPersistence.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_variableDotPersistence.InitIncrementProportion(IncrementPolicySet.Fine, 1);
+            m_variableDotPersistence.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_variableDotPersistence.InitIncrementProportion(IncrementPolicySet.Coarse, 0.1m);
             // Below 10 counts a 10% proportional step would be under one count in integer mode, so
             // steps are held at a minimum.
             m_variableDotPersistence.MinimumValueForProportionalIncrement = 10;
@@ -116,11 +116,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_variableDecayTime = new NumericCell(ISDB, "decayTime", 1, 1);
             m_variableDecayTime.InitRange(.1m, 60);
-            m_variableDecayTime.SetDisplayAttributes(new DisplayAttributes("decayTime", "Decay Time", UnitsType.Seconds, MetricPrefix.Milli, RoundMode.Normal, 1));
-            m_variableDecayTime.InitIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.FixedProportional);
-            m_variableDecayTime.InitIncrementProportion(IncrementPolicySet.SmallChanges, 1);
-            m_variableDecayTime.InitIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedProportional);
-            m_variableDecayTime.InitIncrementProportion(IncrementPolicySet.LargeChanges, 0.1m);
+            m_variableDecayTime.SetDisplayAttributes(new DisplayAttributes("decayTime", "Decay Time", UnitsType.s, MetricPrefix.m, RoundMode.Decimal, 1));
+            m_variableDecayTime.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_variableDecayTime.InitIncrementProportion(IncrementPolicySet.Fine, 1);
+            m_variableDecayTime.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_variableDecayTime.InitIncrementProportion(IncrementPolicySet.Coarse, 0.1m);
             AddChild(m_variableDecayTime);
 
 			// Value exposed as VariableDotPersistence. It mirrors either the decay time or the
@@ -142,11 +142,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 			AddChild(m_supportsDensity);
 
             m_intensity = new NumericCell(ISDB, "intensity", 25, 25);
-            m_intensity.SetIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.FixedSize);
-            m_intensity.SetIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedSize);
-            m_intensity.SetIncrementSize(IncrementPolicySet.LargeChanges, 1);
-            m_intensity.SetIncrementSize(IncrementPolicySet.SmallChanges, 10);
-            m_intensity.SetDisplayAttributes(new DisplayAttributes("Intensity", UnitsType.Percent, MetricPrefix.Unity, RoundMode.ReadResolution, -1));
+            m_intensity.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_intensity.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_intensity.SetIncrementSize(IncrementPolicySet.Coarse, 1);
+            m_intensity.SetIncrementSize(IncrementPolicySet.Fine, 10);
+            m_intensity.SetDisplayAttributes(new DisplayAttributes("Intensity", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, -1));
             AddChild(m_intensity);
             
 		}
@@ -172,7 +172,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 		public override void Update()
 		{
 			base.Update();
-			if (ISDB.CellChangeReasonIncludes(m_supportsDensity, ChangeReason.SettingChanged))
+			if (ISDB.CellChangeReasonIncludes(m_supportsDensity, ChangeReason.ValueChanged))
 			{
 				// set the min/max values for intensity and creates links to/from fake persistence
 				bool d = m_supportsDensity.Value;
@@ -186,7 +186,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// Two links in opposite directions keep the proxy and the chosen hardware cell in
 				// step. The first also copies the range, so edits through the proxy stay within
 				// that cell's limits.
-				LinkCell c = new LinkCell(ISDB, "linkToVariablePersistence", m_variablePersistence, fakePersistence, LinkCell.TrackWhat.TrackSettingAndRange);
+				LinkCell c = new LinkCell(ISDB, "linkToVariablePersistence", m_variablePersistence, fakePersistence, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Range);
 				AddChild(c);
 
 				LinkCell c2 = new LinkCell(ISDB, "linkToHwSpecificPersistence", fakePersistence, m_variablePersistence);
@@ -197,10 +197,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 				// Only the link into the exposed gamma copies the range. The link back copies just
 				// the setting, since all three gamma cells have the same 0.1 to 10 range.
-				LinkCell c3 = new LinkCell(ISDB, "linkToGamma", m_colorGamma, hwGamma, LinkCell.TrackWhat.TrackSettingAndRange);
+				LinkCell c3 = new LinkCell(ISDB, "linkToGamma", m_colorGamma, hwGamma, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Range);
 				AddChild(c3);
 
-				LinkCell c4 = new LinkCell(ISDB, "linkToHwSpecificGamma", hwGamma, m_colorGamma, LinkCell.TrackWhat.TrackSetting);
+				LinkCell c4 = new LinkCell(ISDB, "linkToHwSpecificGamma", hwGamma, m_colorGamma, LinkCell.TrackWhat.Value);
 				AddChild(c4);
 			}
 		}
@@ -211,7 +211,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			string prefix = base.GetDerivedSettingsDescription();
 
 			// When trace content is on, "On" replaces the base description.
-			if (TraceContent.Value != TraceDataSource.OFF)
+			if (TraceContent.Value != TraceDataSource.Off)
 				prefix = "On";
 
 			return prefix;
@@ -246,17 +246,17 @@ namespace Zalrotor.RF.Lancer.Measurements
 		private NumericCell CreateColorCell(InstrumentStateDatabase db, string internalName, string displayName, decimal defaultValue, bool allowZero)
 		{
             NumericCell cell = new NumericCell(ISDB, internalName, defaultValue, defaultValue);
-			cell.SetDisplayAttributes(new DisplayAttributes(displayName, UnitsType.Percent, MetricPrefix.Milli, RoundMode.Normal, 3));
-            cell.SaveSubsetMembershipDontInherit = SaveSubset.Appearance;
+			cell.SetDisplayAttributes(new DisplayAttributes(displayName, UnitsType.Percent, MetricPrefix.m, RoundMode.Decimal, 3));
+            cell.SaveSubsetMembershipDontInherit = SaveSubset.Screen;
 
-            cell.SetIncrementPolicy(IncrementPolicySet.SmallChanges, IncrPolicy.Logarithmic);
-            cell.SetIncrementPolicy(IncrementPolicySet.LargeChanges, IncrPolicy.FixedProportional);
+            cell.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Decade);
+            cell.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
 
 			// Only ColorMin may reach zero.
 			cell.SetRange(allowZero ? 0 : minColorDelta, 100);
 			cell.MinimumValueForProportionalIncrement = 0.000000000001m;
 			cell.MinimumLogarithmicIncrementValue = 0.000000000001m;
-			cell.SetIncrementProportion(IncrementPolicySet.LargeChanges, 0.1);
+			cell.SetIncrementProportion(IncrementPolicySet.Coarse, 0.1);
 			// Self-dependency makes the update function run when this cell's own setting changes.
 			cell.MakeDependentOn(cell);
 			cell.UpdateFunction = new Cell.CellUpdateFunction(UpdateColorRange);
@@ -266,7 +266,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 		private void UpdateColorRange(Cell _cell)
 		{
-            if (ISDB.CellChangeReasonIncludes(m_colorMin, ChangeReason.SettingChanged))
+            if (ISDB.CellChangeReasonIncludes(m_colorMin, ChangeReason.ValueChanged))
             {
                 double min, max;
                 m_colorMax.GetRange(out min, out max);
@@ -274,7 +274,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // at 50; min 0 uses the minColorDelta floor instead.
                 m_colorMax.SetRange(Math.Max(m_colorMin.Value * 1.25, minColorDelta), max);
             }
-            else if (ISDB.CellChangeReasonIncludes(m_colorMax, ChangeReason.SettingChanged))
+            else if (ISDB.CellChangeReasonIncludes(m_colorMax, ChangeReason.ValueChanged))
             {
                 double autoMin, autoMax;
                 m_colorMin.GetRange(out autoMin, out autoMax);

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Zalrotor.Cassandra.HI;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Server;
@@ -377,7 +376,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			if (ctSettings != null && rfSettings != null)
 			{
 				// Ensure the user can't select invalid combinations of rbw/span by forcing continuous mode.
-				ctSettings.Mode.Value = ContinuousTimeMode.Continuous;
+				ctSettings.Mode.Value = ContinuousTimeMode.FrequencyDPSA;
 
 				bool freeRun = true;
 				double verticalOffset = 0;
@@ -404,7 +403,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					rbwMax = cells.ParameterCells.MaxAutoRBW;
 					rbwAuto = Parameters.ResolutionBandwidth.Auto;
 
-					refLevel = SystemParameters.RFReferenceLevel.GetValue(UnitsType.Amplitude);
+					refLevel = SystemParameters.RFReferenceLevel.GetValue(UnitsType.dBm);
 					refLevelInUserUnits = SystemParameters.RFReferenceLevel.Value;
 					units = SystemParameters.PowerUnits.Value;
 
@@ -453,7 +452,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					traceProcessings[0] = Parameters.Traces.Trace1.MultiTraceProcessing.Value;
 					traceProcessings[1] = Parameters.Traces.Trace2.MultiTraceProcessing.Value;
 					traceProcessings[2] = Parameters.Traces.Trace3.MultiTraceProcessing.Value;
-					resetTraceAfterEachStitching = (Parameters.Traces.MaxTrace.MultiTraceProcessing.Value == TraceProcessing.NoProcessing);
+					resetTraceAfterEachStitching = (Parameters.Traces.MaxTrace.MultiTraceProcessing.Value == TraceProcessing.None);
 
 					// Inverts ComputeTracePoints: the trace-points setting is always of the form n
 					// * (width - 1) + 1, so subtracting 1 and dividing by (width - 1) recovers n.
@@ -473,7 +472,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					defaultSB.IsSignalModulated = false;
 				}
 
-				spo.SignalPathAlgorithm = SignalPathAlgorithm.SignalPathAlgorithm0;
+				spo.SignalPathAlgorithm = SignalPathAlgorithm.SingleAcquisitionMultipleAcquisitionRef;
 				rfSettings.SetSignalPathObject(spo);
 
 				IInteractiveSignalPath isps = spo as IInteractiveSignalPath;
@@ -489,7 +488,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					DitherControl d = rfSettings.DitherControl.Value;
 					// Auto is toggled to AutoOn and anything else is toggled to Auto, so the
 					// intermediate value always differs from d.
-					rfSettings.DitherControl.Value = d == DitherControl.Auto ? DitherControl.AutoOn : DitherControl.Auto;
+					rfSettings.DitherControl.Value = d == DitherControl.DoNotCare ? DitherControl.On : DitherControl.DoNotCare;
 					rfSettings.DitherControl.Value = d;
 					tweak = false;
 				}
@@ -502,51 +501,51 @@ namespace Zalrotor.RF.Lancer.Measurements
 					DPxTraceDetection detect;
 					switch (traces[i].Detection)
 					{
-						case TraceDetection.MinimumDetection:
-							detect = DPxTraceDetection.MinimumDetection;
+						case TraceDetection.NegativePeak:
+							detect = DPxTraceDetection.Min;
 							break;
-						case TraceDetection.MaximumDetection:
-							detect = DPxTraceDetection.MaximumDetection;
+						case TraceDetection.PositivePeak:
+							detect = DPxTraceDetection.Max;
 							break;
-						case TraceDetection.AverageDetection:
-							detect = DPxTraceDetection.AverageDetection;
+						case TraceDetection.Average:
+							detect = DPxTraceDetection.Sum;
 							break;
 						default:
-							detect = DPxTraceDetection.MaximumDetection;
+							detect = DPxTraceDetection.Max;
 							break;
 					}
 
 					if (traceIndependence)
 					{
-						ctSettings.FrequencyDPSA.ConfigureTrace(i, detect, traceProcessings[i] == TraceProcessing.PulseAccumulation);
+						ctSettings.FrequencyDPSA.ConfigureTrace(i, detect, traceProcessings[i] == TraceProcessing.Hold);
 					}
 
 					switch (traceProcessings[i])
 					{
-						case TraceProcessing.NoProcessing:
+						case TraceProcessing.None:
 							{
-								traces[i].MultiTraceProcessing = TraceProcessing.NoProcessing;
+								traces[i].MultiTraceProcessing = TraceProcessing.None;
 								break;
 							}
 
-						case TraceProcessing.Min:
+						case TraceProcessing.MinHold:
 							{
-								traces[i].MultiTraceProcessing = TraceProcessing.Min;
+								traces[i].MultiTraceProcessing = TraceProcessing.MinHold;
 								break;
 							}
 
-						case TraceProcessing.PulseAccumulation:
+						case TraceProcessing.Hold:
 							{
 								// Pulse accumulation becomes Max on the host when the trace uses
 								// max detection, and Avg for the other detectors, including min
 								// detection.
-								traces[i].MultiTraceProcessing = detect == DPxTraceDetection.MaximumDetection ? TraceProcessing.Max : TraceProcessing.Avg;
+								traces[i].MultiTraceProcessing = detect == DPxTraceDetection.Max ? TraceProcessing.MaxHold : TraceProcessing.Average;
 								break;
 							}
 
 						default:
 							{
-								traces[i].MultiTraceProcessing = TraceProcessing.NoProcessing;
+								traces[i].MultiTraceProcessing = TraceProcessing.None;
 								break;
 							}
 					}
@@ -653,7 +652,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					ctSettings.FrequencyDPSA.DwellTime.Value = dwellTime;
 
 					// Disable or enable dithering based on the rbw
-					rfSettings.DitherControl.Value = rbw > rbwMax ? DitherControl.AutoBypass : DitherControl.AutoOn;
+					rfSettings.DitherControl.Value = rbw > rbwMax ? DitherControl.DoNotCare : DitherControl.On;
 
 					// Use the existing reference level
 					ctSettings.FrequencyDPSA.ReferenceLevel.Value = refLevel;
@@ -682,7 +681,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 					if (dotPersistenceEnabled)
 					{
-						if (dotPersistenceType == DotPersistenceType.VariableDotPersistence)
+						if (dotPersistenceType == DotPersistenceType.Variable)
 						{
 							ctSettings.FrequencyDPSA.DecayTime.Value = dotPersistenceDecayTime; // controls exponential decay slightly below 1.0
 						}
@@ -738,7 +737,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			IRecord rec = GetRecordFromRecordset(recordSets, recordInfo, recordSet, span);
 			if (rec == null)
 			{
-				return ProcessDataResult.ResultInvalid;
+				return ProcessDataResult.ErrorEncountered;
 			}
 
 			IFrequencyDPSAData frequencyDPSAData = null;
@@ -746,20 +745,20 @@ namespace Zalrotor.RF.Lancer.Measurements
 			ICTSourceDataRecord sourceRecord = rec as ICTSourceDataRecord;
 			if (sourceRecord == null)
 			{
-				return ProcessDataResult.ResultInvalid;
+				return ProcessDataResult.ErrorEncountered;
 			}
 
-			if ((sourceRecord.DataTypesAvailable & CTSourceDataTypes.FrequencyDPSAData) != 0)
+			if ((sourceRecord.DataTypesAvailable & DataAvailable.FrequencyDPSA) != 0)
 			{
 				frequencyDPSAData = sourceRecord.FrequencyDPSAData;
 				if (frequencyDPSAData == null)
 				{
-					return ProcessDataResult.ResultInvalid;
+					return ProcessDataResult.ErrorEncountered;
 				}
 			}
 			else
 			{
-				return ProcessDataResult.ResultInvalid;
+				return ProcessDataResult.ErrorEncountered;
 			}
 
 			// Defaults for invalid plans
@@ -858,13 +857,13 @@ namespace Zalrotor.RF.Lancer.Measurements
 								// With infinite persistence, or a decay factor of exactly 1,
 								// frames add up with no decay, so dividing by the frame count
 								// gives the average.
-								if (dotPersistenceType == DotPersistenceType.InfiniteDotPersistence || decayFactor == 1.0)   // CAPTURES-59128
+								if (dotPersistenceType == DotPersistenceType.Infinite || decayFactor == 1.0)   // CAPTURES-59128
 								{
 									densityNormFactor /= (float)(totalFrames);
 								}
 								else
 								{
-									if (dotPersistenceType == DotPersistenceType.VariableDotPersistence && decayFactor > 0.0) 
+									if (dotPersistenceType == DotPersistenceType.Variable && decayFactor > 0.0) 
 									{
                                         // Multipled the scale correction factor
 										densityNormFactor *= (float)((1 - decayFactor) / (1 - System.Math.Pow(decayFactor, (double)totalFrames)));
@@ -968,16 +967,16 @@ namespace Zalrotor.RF.Lancer.Measurements
 				if (complete)
 				{
 					lastInRecordSet = true;
-					return ProcessDataResult.ResultComplete;
+					return ProcessDataResult.FullResultsComplete;
 				}
 				else
 				{
 					lastInRecordSet = false;
-					return ProcessDataResult.ResultPartial;
+					return ProcessDataResult.PartialResultsComplete;
 				}
 			}
 
-			return ProcessDataResult.ResultInvalid;
+			return ProcessDataResult.ErrorEncountered;
 		}
 
 		/// <summary>
@@ -999,7 +998,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// Assume that when we set up for multi-acq measurements that the state of the
 			// plan is identical to its state at the time the current CaptureCollection was set up.
 			// In other words, we don't call plan.Advance()
-			spo.SignalPathAlgorithm = plan.IsFirstStitch ? SignalPathAlgorithm.SignalPathAlgorithm0 : SignalPathAlgorithm.SignalPathAlgorithm1;
+			spo.SignalPathAlgorithm = plan.IsFirstStitch ? SignalPathAlgorithm.SingleAcquisitionMultipleAcquisitionRef : SignalPathAlgorithm.MultipleAcquisitionNonReference;
 
 			IRFInputSourceSettings rfSS = GetRFSettings();
 
@@ -1158,15 +1157,15 @@ namespace Zalrotor.RF.Lancer.Measurements
 			IWaveformResult results = null;
 			switch (selection)
 			{
-				case TraceSelection.MaximumTrace:
+				case TraceSelection.Trace1:
 					results = Results.MaxTrace;
 					break;
 
-				case TraceSelection.MinimumTrace:
+				case TraceSelection.Trace2:
 					results = Results.MinTrace;
 					break;
 
-				case TraceSelection.AverageTrace:
+				case TraceSelection.Trace3:
 					results = Results.AvgTrace;
 					break;
 			}
@@ -1192,14 +1191,14 @@ namespace Zalrotor.RF.Lancer.Measurements
 			{
 				switch (selection)
 				{
-					case SignalPathSelection.SFDR:
-						path = rfSS.CreateSignalPathObject(SignalPathType.BestSFDRSignalPath);
+					case SignalPathSelection.MinimizeSweep:
+						path = rfSS.CreateSignalPathObject(SignalPathType.HighestSFDR);
 						break;
-					case SignalPathSelection.Interactive:
-						path = rfSS.CreateSignalPathObject(SignalPathType.InteractiveSignalPath);
+					case SignalPathSelection.MinimizeNoise:
+						path = rfSS.CreateSignalPathObject(SignalPathType.LowestNoise);
 						break;
 					default:
-						path = rfSS.CreateSignalPathObject(SignalPathType.HighestSFDRSignalPath);
+						path = rfSS.CreateSignalPathObject(SignalPathType.Default);
 						break;
 				}
 			}

@@ -133,7 +133,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         IBooleanParameter IDPSAParameters.FrequencyAutoScale
         {
-            get { return m_freqScaleCells.AutoScaleCell; }
+            get { return m_freqScaleCells.ResetScaleCell; }
         }
 
         IBooleanParameter IDPSAParameters.FrequencyResetScale
@@ -306,8 +306,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_showTriggerFrames);
 
             m_freqCells = new FrequencyControlCells(ISDB, new decimal(1000000000), true, "dpx");
-            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.HwDepState;
-            m_freqCells.SaveSubsetMembership |= SaveSubset.HwDepState;
+            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_freqCells.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             m_freqCells.CenterCell.SetDisplayAttributes("Center Frequency");
             m_freqCells.RangeCell.SetDisplayAttributes("Span");
 
@@ -342,19 +342,19 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_spanToRBWRatio = new NumericCell(ISDB, "spanToRBWRatio", 100, 100);
             m_spanToRBWRatio.InitRange(20, 1000);
-            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Up, IncrPolicy.Fixed);
-            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Down, IncrPolicy.Dynamic);
-            m_spanToRBWRatio.InitIncrementSize(IncrementPolicySet.Down, 1);
+            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
+            m_spanToRBWRatio.InitIncrementSize(IncrementPolicySet.Fine, 1);
             m_spanToRBWRatio.IntegerMode = true;
             AddChild(m_spanToRBWRatio);
 
             m_dwell = new NumericCell(ISDB, "dwellTime", new decimal(0.1), new decimal(0.1));
-            m_dwell.SetDisplayAttributes(new DisplayAttributes("dwell", UnitsType.Time,
-                    MetricPrefix.milli, RoundMode.CEIL, 1));
+            m_dwell.SetDisplayAttributes(new DisplayAttributes("dwell", UnitsType.s,
+                    MetricPrefix.m, RoundMode.Decimal, 1));
             m_dwell.InitRange(new decimal(0.1), new decimal(100));
-            m_dwell.SetIncrementPolicy(IncrementPolicySet.Up, IncrPolicy.Fixed);
-            m_dwell.SetIncrementPolicy(IncrementPolicySet.Down, IncrPolicy.DynamicScaled);
-            m_dwell.SetIncrementProportion(IncrementPolicySet.Down, 0.1);
+            m_dwell.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_dwell.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
+            m_dwell.SetIncrementProportion(IncrementPolicySet.Fine, 0.1);
             m_dwell.InitializeAuto(true, true);
 
 
@@ -363,8 +363,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 // Dwell follows the rate only while it is in auto, and only after a state
                 // notification on dwell or an internal change to the rate.
-                if (ISDB.CellChangeReasonIncludes(m_dwell, ChangeReason.StateNotification)
-                    || ISDB.CellChangeReasonIncludes(m_rate, ChangeReason.InternalChange))
+                if (ISDB.CellChangeReasonIncludes(m_dwell, ChangeReason.ValueChanged)
+                    || ISDB.CellChangeReasonIncludes(m_rate, ChangeReason.ValueChanged))
                 {
                     if (m_dwell.Auto)
                     {
@@ -389,15 +389,15 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_rate);
 
             m_signalPath = new EnumCell<SignalPathSelection>(ISDB, "signalPath",
-                                                            SignalPathSelection.RfOptimized,
-                                                            SignalPathSelection.RfOptimized);
+                                                            SignalPathSelection.Auto,
+                                                            SignalPathSelection.Auto);
             m_signalPath.SetDisplayAttributes("RF/IF Optimization");
-            m_signalPath.SaveSubsetMembership |= SaveSubset.HwDepState;
-            m_signalPath.Range = new[] { SignalPathSelection.RfOptimized, SignalPathSelection.MidpointOptimized, SignalPathSelection.IfOptimized };
+            m_signalPath.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
+            m_signalPath.Range = new[] { SignalPathSelection.Auto, SignalPathSelection.MinimizeSweep, SignalPathSelection.MinimizeNoise };
             AddChild(m_signalPath);
 
             m_traceCells = new DPSATracesCells(ISDB, "dpsaTraceParams");
-            m_traceCells.SaveSubsetMembership |= SaveSubset.HwDepState;
+            m_traceCells.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_traceCells);
 
             // math trace is only valid in log scale
@@ -409,9 +409,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_audioDemodCells = new AudioDemodParameterCells(ISDB, "audioDemod", Analysis, DPSAMeasurement.MeasId);
             AddChild(m_audioDemodCells);
 
-            m_tracePoints = new EnumCell<DPxTracePointsType>(ISDB, "tracePoints", DPxTracePointsType.Trace801, DPxTracePointsType.Trace801);
+            m_tracePoints = new EnumCell<DPxTracePointsType>(ISDB, "tracePoints", DPxTracePointsType.Points801, DPxTracePointsType.Points801);
             m_tracePoints.SetDisplayAttributes("Trace Points");
-            m_tracePoints.SaveSubsetMembership |= SaveSubset.HwDepState;
+            m_tracePoints.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_tracePoints);
 
             // various measurements
@@ -442,7 +442,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Create and configure axiswindow for the frequency axis
             this.xAxisWindow = new AxisWindow((this as IDPSAParameters).CenterFrequency,
                                               (this as IDPSAParameters).Span,
-                                              OffsetMode.OffsetZero,
+                                              OffsetMode.Beginning,
                                               null);
 
             // Drag is suspended on this axis window.
@@ -522,11 +522,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Auto RBW is recomputed only for these causes: an internal span or ratio change, a
             // state or remote change to RBW, or recent access to the measurement bandwidth. Other
             // RBW changes keep the current value.
-            if (ISDB.CellChangeReasonIncludes(m_freqCells.RangeCell, ChangeReason.InternalChange)
-                || ISDB.CellChangeReasonIncludes(m_spanToRBWRatio, ChangeReason.InternalChange)
-                || ISDB.ParameterChangeReasonIncludes(m_rbw, ChangeReason.StateNotification)
-                || ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.RemoteChange)
-                || ISDB.ParameterChangeReasonIncludes(AnalysisParameters.MeasurementBandwidth, ChangeReason.AccessedRecently))
+            if (ISDB.CellChangeReasonIncludes(m_freqCells.RangeCell, ChangeReason.ValueChanged)
+                || ISDB.CellChangeReasonIncludes(m_spanToRBWRatio, ChangeReason.ValueChanged)
+                || ISDB.ParameterChangeReasonIncludes(m_rbw, ChangeReason.ValueChanged)
+                || ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.ValueChanged)
+                || ISDB.ParameterChangeReasonIncludes(AnalysisParameters.MeasurementBandwidth, ChangeReason.ValueChanged))
             {
                 // m_rbw stays null until FreqDPSASettings gives a numeric RBW cell, so this step
                 // is skipped until then.
@@ -536,7 +536,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                     // The value is set with the upward increment policy, so it can land on the
                     // next allowed step above the computed value.
-                    m_rbw.InternalSetValue(desiredRBW, true, IncrementPolicySet.Up);
+                    m_rbw.InternalSetValue(desiredRBW, true, IncrementPolicySet.Coarse);
                     // If the stepped value still falls below the cell minimum, it is set again
                     // without a policy so the cell can apply its own limits.
                     if (m_rbw.Value < m_rbw.Minimum)
@@ -548,7 +548,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
 
             // Math trace is only valid in log scale
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.InternalChange))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.ValueChanged))
             {
                 DPSATraces.MathTrace.Valid.Value = LogMode;
             }
@@ -556,7 +556,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Density support comes from elsewhere and is only passed on to the bitmap trace here.
             // Turning density off raises the dB/div minimum from 0.1 to 2.0. Turning it back on
             // does not lower that minimum again.
-            if (ISDB.CellChangeReasonIncludes(m_supportsDensity, ChangeReason.InternalChange))
+            if (ISDB.CellChangeReasonIncludes(m_supportsDensity, ChangeReason.ValueChanged))
             {
                 bool supportsDensity = m_supportsDensity.Value;
                 DPSATraces.BitmapTrace.SupportsDensity.Value = supportsDensity;
@@ -567,16 +567,16 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
             // Links are built each time the stitching cell reports an internal change. A second
             // such change adds another set of links under the same names.
-            if (ISDB.CellChangeReasonIncludes(m_supportsStitching, ChangeReason.InternalChange))
+            if (ISDB.CellChangeReasonIncludes(m_supportsStitching, ChangeReason.ValueChanged))
             {
                 // CF Link (local) - when CAI-based is used, sync the DPx CF to the CF from the other plugin
-                LinkCell cfLink1 = new LinkCell(ISDB, "LinkDPxCFtoMeasurementFrequency", m_freqCells.CenterCell, AnalysisParameters.SpectrumCenterFrequency as NumericCell, LinkCell.TrackWhat.ITrackValue | LinkCell.TrackWhat.ITrackMinMax | LinkCell.TrackWhat.ITrackAuto);
-                LinkCell cfLink2 = new LinkCell(ISDB, "LinkMeasurementFrequencyToDPxCF", AnalysisParameters.SpectrumCenterFrequency as NumericCell, m_freqCells.CenterCell, LinkCell.TrackWhat.ITrackValue | LinkCell.TrackWhat.ITrackMinMax | LinkCell.TrackWhat.ITrackAuto);
+                LinkCell cfLink1 = new LinkCell(ISDB, "LinkDPxCFtoMeasurementFrequency", m_freqCells.CenterCell, AnalysisParameters.SpectrumCenterFrequency as NumericCell, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum | LinkCell.TrackWhat.Auto);
+                LinkCell cfLink2 = new LinkCell(ISDB, "LinkMeasurementFrequencyToDPxCF", AnalysisParameters.SpectrumCenterFrequency as NumericCell, m_freqCells.CenterCell, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum | LinkCell.TrackWhat.Auto);
                 AddChild(cfLink1);
                 AddChild(cfLink2);
 
                 // Make the DPx Span minimum to be the channel BW
-                LinkCell spanMinLink = new LinkCell(ISDB, "LinkMySpanMinimumToMeasBW", m_freqCells.RangeCell, AnalysisParameters.MeasurementBandwidth, LinkCell.TrackWhat.ITrackMin);
+                LinkCell spanMinLink = new LinkCell(ISDB, "LinkMySpanMinimumToMeasBW", m_freqCells.RangeCell, AnalysisParameters.MeasurementBandwidth, LinkCell.TrackWhat.Minimum);
                 AddChild(spanMinLink);
 
                 // With stitching, the DPx span tracks the spectrum span. Without it, the span
@@ -584,18 +584,18 @@ namespace Zalrotor.RF.Lancer.Measurements
                 NumericCell masterCell = m_supportsStitching.Value
                                        ? AnalysisParameters.SpectrumSpan as NumericCell
                                        : AnalysisParameters.MeasurementBandwidth as NumericCell;
-                LinkCell.TrackWhat dpxTrackWhat = LinkCell.TrackWhat.ITrackMinMax;
+                LinkCell.TrackWhat dpxTrackWhat = LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum;
                 if (!m_supportsStitching.Value)
                 {
-                    dpxTrackWhat |= LinkCell.TrackWhat.IUpdateWhenReferenceByPlugin;
+                    dpxTrackWhat |= LinkCell.TrackWhat.Value;
                 }
                 LinkCell spanLink1 = new LinkCell(ISDB, "LinkMySpanToRelevantSpan", m_freqCells.RangeCell, masterCell, dpxTrackWhat);
-                LinkCell spanLink2 = new LinkCell(ISDB, "LinkRelevantSpanToMySpan", masterCell, m_freqCells.RangeCell, LinkCell.TrackWhat.ITrackMinMax);
+                LinkCell spanLink2 = new LinkCell(ISDB, "LinkRelevantSpanToMySpan", masterCell, m_freqCells.RangeCell, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                 AddChild(spanLink1);
                 AddChild(spanLink2);
                            
                 // Link the span step size with the global step size
-                LinkCell stepLink = new LinkCell(ISDB, "LinkSpectrumStepToGlobalStep", m_freqCells.StepSize, AnalysisParameters.MeasurementFrequencyStepSize as NumericCell, LinkCell.TrackWhat.ITrackValue | LinkCell.TrackWhat.ITrackMinMax | LinkCell.TrackWhat.ITrackIncrPolicy | LinkCell.TrackWhat.ITrackAuto | LinkCell.TrackWhat.ITrackIncrSize);
+                LinkCell stepLink = new LinkCell(ISDB, "LinkSpectrumStepToGlobalStep", m_freqCells.StepSize, AnalysisParameters.MeasurementFrequencyStepSize as NumericCell, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum | LinkCell.TrackWhat.IncrementSize | LinkCell.TrackWhat.Auto | LinkCell.TrackWhat.IncrementSize);
                 AddChild(stepLink);
 
 
@@ -604,7 +604,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 if (!m_supportsStitching.Value)
                 {
                     m_signalPath.Range =
-                        new[] {SignalPathSelection.RfOptimized, SignalPathSelection.MidpointOptimized};    
+                        new[] {SignalPathSelection.Auto, SignalPathSelection.MinimizeSweep};    
                 }
 
             }
@@ -633,7 +633,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 ISDB.SuspendConstraintResolution = true;
 
-                m_freqScaleCells.AutoScaleCell.Value = true;
+                m_freqScaleCells.ResetScaleCell.Value = true;
 
                 ILancerSystem lancerSystem = Zalrotor.RF.RSA.Shared.RSASystem.System as ILancerSystem;
 
@@ -672,7 +672,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // not supporting +/-10MHz Spans when it actually does.
             if (RestoringSetup && !m_freqScaleCells.Restored)
             {
-                m_freqScaleCells.AutoScaleCell.Value = true;
+                m_freqScaleCells.ResetScaleCell.Value = true;
             }
             
             // We need to do this explicitly rather than just letting it happen because we want the 
@@ -702,10 +702,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (sourceSettings != null)
             {
                 ITriggerSettings triggerSettings = sourceSettings.TriggerSettings;
-                if (ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityAmplitudeSetting as Cell, ChangeReason.InternalChange)
-                    || ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityAmplitudeToleranceSetting as Cell, ChangeReason.InternalChange)
-                    || ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityFrequencySetting as Cell, ChangeReason.InternalChange)
-                    || ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityFrequencyToleranceSetting as Cell, ChangeReason.InternalChange))
+                if (ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityAmplitudeSetting as Cell, ChangeReason.ValueChanged)
+                    || ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityAmplitudeToleranceSetting as Cell, ChangeReason.ValueChanged)
+                    || ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityFrequencySetting as Cell, ChangeReason.ValueChanged)
+                    || ISDB.CellChangeReasonIncludes(triggerSettings.DPxDensityFrequencyToleranceSetting as Cell, ChangeReason.ValueChanged))
                 {
                     // The flag stays set until DensityBoxChanged is read.
                     m_densityBoxChanged = true;
@@ -838,7 +838,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateSetMaxSpan(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_setMaxSpan, ChangeReason.InternalChange))
+            if (ISDB.CellChangeReasonIncludes(m_setMaxSpan, ChangeReason.ValueChanged))
             {
                 IDPSAParameters dpx = this as IDPSAParameters;
 
@@ -887,26 +887,26 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // Picks the smallest listed trace point count at or above the bitmap width, compared
             // with the enum values as ints. Wider bitmaps fall back to Trace10401.
-            DPxTracePointsType desiredTracePoint = DPxTracePointsType.Trace501;
-            if (maxBitmapWidth <= (int)DPxTracePointsType.Trace501)
+            DPxTracePointsType desiredTracePoint = DPxTracePointsType.Points501;
+            if (maxBitmapWidth <= (int)DPxTracePointsType.Points501)
             {
-                desiredTracePoint = DPxTracePointsType.Trace501;
+                desiredTracePoint = DPxTracePointsType.Points501;
             }
-            else if (maxBitmapWidth <= (int)DPxTracePointsType.Trace801)
+            else if (maxBitmapWidth <= (int)DPxTracePointsType.Points801)
             {
-                desiredTracePoint = DPxTracePointsType.Trace801;
+                desiredTracePoint = DPxTracePointsType.Points801;
             }
-            else if (maxBitmapWidth <= (int)DPxTracePointsType.Trace2401)
+            else if (maxBitmapWidth <= (int)DPxTracePointsType.Points2401)
             {
-                desiredTracePoint = DPxTracePointsType.Trace2401;
+                desiredTracePoint = DPxTracePointsType.Points2401;
             }
-            else if (maxBitmapWidth <= (int)DPxTracePointsType.Trace4001)
+            else if (maxBitmapWidth <= (int)DPxTracePointsType.Points4001)
             {
-                desiredTracePoint = DPxTracePointsType.Trace4001;
+                desiredTracePoint = DPxTracePointsType.Points4001;
             }
             else
             {
-                desiredTracePoint = DPxTracePointsType.Trace10401;
+                desiredTracePoint = DPxTracePointsType.Points10401;
             }
 
             using (ITransaction transaction = ISDB.BeginImplicitTransaction())

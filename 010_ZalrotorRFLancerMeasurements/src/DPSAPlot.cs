@@ -365,9 +365,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // The trigger level is 80% of the density measured in the region, so a similar
                 // signal entering that region will still meet the level.
                 s.DPxDensityTriggerLevelSetting.Value = regionDensity * 0.8;
-                s.Source.Value = TriggerSource.DensityPower;
-                s.SelectionSetting.Value = TriggerType.DensityPower;
-                s.DPxDensityThresholdComparisonSetting.Value = TriggerThresholdComparison.EnterRange;
+                s.Source.Value = TriggerSource.RFInput;
+                s.SelectionSetting.Value = TriggerType.DPxDensity;
+                s.DPxDensityThresholdComparisonSetting.Value = TriggerThresholdComparison.Higher;
                 // Free-run is switched off so the new density trigger actually gates acquisition,
                 // and only frames that triggered are then shown.
                 s.FreeRunModeSetting.Value = false;
@@ -441,7 +441,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 base.UpdateTraceConnection();
                 // Only a marker attached to the bitmap gets an amplitude value domain; markers on
                 // line traces have none.
-                bool twodTrace = (Marker.TraceConnection == TraceSelection.Bitmap);
+                bool twodTrace = (Marker.TraceConnection == TraceSelection.Trace5);
                 VDomain = twodTrace ? MarkerX.Amplitude : null;
             }
         }
@@ -457,7 +457,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 // A marker on the bitmap is dragged in two dimensions, frequency and amplitude,
                 // instead of only along the trace.
-                if (marker.TraceConnection == TraceSelection.Bitmap)
+                if (marker.TraceConnection == TraceSelection.Trace5)
                 {
                     // The two value holders are created once per drag activity and reused on every
                     // mouse move.
@@ -475,7 +475,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                         markerXValues[0].XValue = f;
                         double g = transform.MapClientYToWorldY(point.Y);
                         markerXValues[1].XValue = g;
-                        marker.SetXValues(SearchMode.Peak, markerXValues);
+                        marker.SetXValues(SearchMode.Maximum, markerXValues);
                     }
                 }
                 else

@@ -36,8 +36,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             // any instance is built.
             s_resultInfos = new ResultLimitInformation[4];
             String mName = DPSAMeasurement.MeasId;
-            DisplayAttributes dattrs = new DisplayAttributes("Power", UnitsType.Power, 
-                MetricPrefix.None, RoundMode.FixedDigitsToRight, 0);
+            DisplayAttributes dattrs = new DisplayAttributes("Power", UnitsType.dBm, 
+                MetricPrefix.None, RoundMode.Decimal, 0);
             s_resultInfos[Trace1Index] = new ResultLimitInformation(mName, 
                 DPSAMeasurement.Information.DisplayName, Trace1Index, dattrs);
             s_resultInfos[Trace2Index] = new ResultLimitInformation(mName, 
@@ -138,7 +138,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // any change arrives.
             m_matrix.UpdateFunction = UpdateBitmap;
             m_matrix.SetFrequencyDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Hertz, MetricPrefix.Mega, RoundMode.FixedDecimalPlaces, 0 ));
+                UnitsType.Hz, MetricPrefix.M, RoundMode.Decimal, 0 ));
             m_matrix.SetDisplayAttributes("DPX");
             UpdateBitmapVerticalUnits(m_matrix);
 
@@ -153,14 +153,14 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The math trace is built here and not through CreateTraceCell. Its Y values are shown
             // as a percentage rather than a power, so it gets no dynamic amplitude units.
             ImplicitXSpectrumWaveform dwf = new ImplicitXSpectrumWaveform(0, false);
-            dwf.XUnitsInternal = UnitsType.Hertz;
+            dwf.XUnitsInternal = UnitsType.Hz;
             m_traceMath = new WaveformCell(ISDB, "traceMath", dwf, Zalrotor.RF.RSA.Shared.MarkerX.Frequency,
                 Parameters.Traces.MathTrace, s_resultInfos[MathTraceIndex]);
             m_traceMath.SetXDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Hertz, MetricPrefix.Mega, RoundMode.FixedDecimalPlaces, 0 ));
+                UnitsType.Hz, MetricPrefix.M, RoundMode.Decimal, 0 ));
             // The math trace's Y format is fixed here, and CreateDependencies does not tie this
             // cell to PowerUnits, so changing power units leaves it unchanged.
-            m_traceMath.SetYNumericDisplayAttributes(UnitsType.NumberPercentNR2, MetricPrefix.None, RoundMode.FixedSignificantDigits, -2);
+            m_traceMath.SetYNumericDisplayAttributes(UnitsType.None, MetricPrefix.None, RoundMode.Significant, -2);
 			m_traceMath.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
 
             AddChild(m_trace1);
@@ -191,13 +191,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             ImplicitXWaveform wf = new ImplicitXWaveform(0, false);
 			// The Y values are stored in dBm, and the AmplitudeConverter lets them be shown in
 			// whatever power units are chosen.
-			wf.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.Dbm);
-            wf.XUnitsInternal = UnitsType.Hertz;
+			wf.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
+            wf.XUnitsInternal = UnitsType.Hz;
             WaveformCell wc =  new WaveformCell( ISDB, name, wf,
 				MarkerX.Frequency, trace, info);
 
             wc.SetXDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Hertz, MetricPrefix.Mega, RoundMode.FixedDecimalPlaces, 0));
+                UnitsType.Hz, MetricPrefix.M, RoundMode.Decimal, 0));
             // The update function runs on every update but only changes the units when PowerUnits
             // reports a format change. The direct call below sets the units the first time.
             wc.UpdateFunction = UpdateTraceWaveform;
@@ -211,7 +211,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // Updates caused by anything other than a format change of PowerUnits leave the Y
             // display attributes as they are.
-            if (ISDB.CellChangeReasonIncludes(Parameters.PowerUnits as EnumCell<AnalysisPowerUnits>, ChangeReason.CRFormat))
+            if (ISDB.CellChangeReasonIncludes(Parameters.PowerUnits as EnumCell<AnalysisPowerUnits>, ChangeReason.ValueChanged))
             {
                 WaveformCell wc = _this as WaveformCell;
                 if (wc != null)
@@ -226,7 +226,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 	        // Defaults
 	        UnitsType	    units		        = UnitsType.None;
 	        MetricPrefix	metricPrefix	    = MetricPrefix.None;
-	        RoundMode	    roundMode		    = RoundMode.FixedDigitsToRight ;
+	        RoundMode	    roundMode		    = RoundMode.Decimal ;
             int		        fixDecsRight	    = 0;
 
             AnalysisPowerUnits powerUnits = Parameters.PowerUnits.Value;
@@ -239,7 +239,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateBitmap(Cell _this)
         {
-            if (ISDB.CellChangeReasonIncludes(Parameters.PowerUnits as EnumCell<AnalysisPowerUnits>, ChangeReason.CRFormat))
+            if (ISDB.CellChangeReasonIncludes(Parameters.PowerUnits as EnumCell<AnalysisPowerUnits>, ChangeReason.ValueChanged))
             {
                 DPxBitmapResultCell bitmap = _this as DPxBitmapResultCell;
                 if (bitmap != null)
@@ -254,7 +254,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// Defaults
 			UnitsType		units			    = UnitsType.None;
 			MetricPrefix	metricPrefix	    = MetricPrefix.None;
-			RoundMode		roundMode		    = RoundMode.FixedDigitsToRight ;
+			RoundMode		roundMode		    = RoundMode.Decimal ;
             int		        fixDecsRight	    = 0;
 
             AnalysisPowerUnits powerUnits = Parameters.PowerUnits.Value;

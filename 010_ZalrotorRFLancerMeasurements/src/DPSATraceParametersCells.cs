@@ -75,29 +75,29 @@ namespace Zalrotor.RF.Lancer.Measurements
             // When traces may differ, every trace may choose any of the three detections.
             // Otherwise each is pinned to one.
             TraceDetection[] range = new TraceDetection[] { 
-                TraceDetection.Positive,
-                TraceDetection.Negative,
-                TraceDetection.Normal};
+                TraceDetection.PositivePeak,
+                TraceDetection.NegativePeak,
+                TraceDetection.PositiveAndNegativePeak};
 
             switch (Trace)
             {
                 // With allow false, Spectrum1 is limited to Positive and Spectrum2 to Negative. In
                 // CreateChildren, Spectrum2 defaults to Positive, so its default falls outside
                 // that narrowed range.
-                case TraceSelection.Spectrum1:
+                case TraceSelection.Trace1:
                     m_detection.Range = allow ? range
                     : new TraceDetection[] { 
-                        TraceDetection.Positive };
+                        TraceDetection.PositivePeak };
                     break;
-                case TraceSelection.Spectrum2:
+                case TraceSelection.Trace2:
                     m_detection.Range = allow ? range
                     : new TraceDetection[] { 
-                        TraceDetection.Negative };
+                        TraceDetection.NegativePeak };
                     break;
-                case TraceSelection.Spectrogram:
+                case TraceSelection.Trace5:
                     m_detection.Range = allow ? range
                     : new TraceDetection[] { 
-                        TraceDetection.Normal };
+                        TraceDetection.PositiveAndNegativePeak };
                     break;
                 // Other trace kinds keep their range unchanged.
                 default:
@@ -119,28 +119,28 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             switch (Trace)
             {
-                case TraceSelection.Spectrum1:
-                    defaultTraceType = TraceDetection.Positive;
+                case TraceSelection.Trace1:
+                    defaultTraceType = TraceDetection.PositivePeak;
                     break;
-                case TraceSelection.Spectrum2:
-                    defaultTraceType = TraceDetection.Positive;
+                case TraceSelection.Trace2:
+                    defaultTraceType = TraceDetection.PositivePeak;
                     break;
-                case TraceSelection.Spectrogram:
+                case TraceSelection.Trace5:
                 default:
-                    defaultTraceType = TraceDetection.Normal;
+                    defaultTraceType = TraceDetection.PositiveAndNegativePeak;
                     break;
             }
             m_detection = new EnumCell<TraceDetection>(ISDB, "detection", defaultTraceType, defaultTraceType);
             // Detection is saved only with the simple limit trace settings subset, not the subset
             // of its parent.
             m_detection.InheritSaveSubsetMembership = false;
-            m_detection.SaveSubsetMembership = SaveSubset.SimpleLimitTraceSettings;
+            m_detection.SaveSubsetMembership = SaveSubset.SelectedTrace;
             // Not defaultable, so a reset to defaults does not change the detection.
             m_detection.Defaultable = false;
             m_detection.Range = new TraceDetection[] { 
-                TraceDetection.Positive,
-                TraceDetection.Negative,
-                TraceDetection.Normal };               
+                TraceDetection.PositivePeak,
+                TraceDetection.NegativePeak,
+                TraceDetection.PositiveAndNegativePeak };               
             AddChild(m_detection);
         }
 
@@ -169,13 +169,13 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // Only an assignment to detection narrows the processing range, not any other kind of
             // change.
-            if (ISDB.CellChangeReasonIncludes(m_detection, ChangeReason.Assign))
+            if (ISDB.CellChangeReasonIncludes(m_detection, ChangeReason.ValueChanged))
             {
                 SetProcessingRange();
             }
             // Counted processing stays on only while Average is selected. Choosing Clear_Write or
             // Hold turns it off.
-            if (ISDB.CellChangeReasonIncludes(m_processing, ChangeReason.Assign) &&
+            if (ISDB.CellChangeReasonIncludes(m_processing, ChangeReason.ValueChanged) &&
                 m_processing.Value != TraceProcessing.Average)
             {
                 EnableCountedTraceProcessing.Value = false;
@@ -208,7 +208,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // An inactive trace, or one whose processing is not completed, keeps the base
             // description.
-            if (TraceContent.Value != TraceDataSource.Inactive &&
+            if (TraceContent.Value != TraceDataSource.Off &&
                 TraceProcessingCompleted(m_processing.Value))
             {
                 // The count appears only when counted processing is on, for example "Avg 10".
@@ -221,11 +221,11 @@ namespace Zalrotor.RF.Lancer.Measurements
                 {
                     tr += "Avg " + n;
                 }
-                else if (m_processing.Value == TraceProcessing.Max)
+                else if (m_processing.Value == TraceProcessing.MaxHold)
                 {
                     tr += "Max " + n;
                 }
-                else if (m_processing.Value == TraceProcessing.Min)
+                else if (m_processing.Value == TraceProcessing.MinHold)
                 {
                     tr += "Min " + n;
                 }
@@ -247,16 +247,16 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // Normal detection allows averaging. Positive and Negative allow hold instead, so
                 // Average and Hold never appear in the same range. Unknown values get the Normal
                 // range.
-                case TraceDetection.Normal:
+                case TraceDetection.PositiveAndNegativePeak:
                 default:
                     m_processing.Range = new TraceProcessing[] { 
-                            TraceProcessing.Clear_Write,
+                            TraceProcessing.None,
                             TraceProcessing.Average };
                     break;
-                case TraceDetection.Negative:
-                case TraceDetection.Positive:
+                case TraceDetection.NegativePeak:
+                case TraceDetection.PositivePeak:
                     m_processing.Range = new TraceProcessing[] { 
-                            TraceProcessing.Clear_Write,
+                            TraceProcessing.None,
                             TraceProcessing.Hold };
                     break;
             }

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Measurements;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -100,28 +100,28 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// and Running_Average.
 			TraceProcessing[] processingChoices = new[]
 			                                        {
-				                                        TraceProcessing.Clear_Write, 
-				                                        TraceProcessing.Running_Max, 
-				                                        TraceProcessing.Accumulate, 
-				                                        TraceProcessing.Running_Average
+				                                        TraceProcessing.None, 
+				                                        TraceProcessing.MaxHold, 
+				                                        TraceProcessing.Hold, 
+				                                        TraceProcessing.Average
 			                                        };
 
             // Its value reaches processing1 and processing2 only when Update locks them together.
-            processingMinMax = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceMinMaxProcessorName, TraceProcessing.Clear_Write, TraceProcessing.Clear_Write);
+            processingMinMax = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceMinMaxProcessorName, TraceProcessing.None, TraceProcessing.None);
             processingMinMax.Range = processingChoices;
             AddChild(processingMinMax);
 
             // Create faux trace processing enum cells for each trace
-            processing1 = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceProcessorNames[0], TraceProcessing.Clear_Write, TraceProcessing.Clear_Write);
+            processing1 = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceProcessorNames[0], TraceProcessing.None, TraceProcessing.None);
             processing1.Range = processingChoices;
             this.AddChild(processing1);
 
-            processing2 = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceProcessorNames[1], TraceProcessing.Clear_Write, TraceProcessing.Clear_Write);
+            processing2 = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceProcessorNames[1], TraceProcessing.None, TraceProcessing.None);
             processing2.Range = processingChoices;
             this.AddChild(processing2);
 
-		    EnumCell<TraceProcessing> processing3 = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceProcessorNames[2], TraceProcessing.Clear_Write, TraceProcessing.Clear_Write);
-            processing3.Range = new TraceProcessing[] { TraceProcessing.Clear_Write, TraceProcessing.Running_Average };
+		    EnumCell<TraceProcessing> processing3 = new EnumCell<TraceProcessing>(ISDB, Descriptors.TraceProcessorNames[2], TraceProcessing.None, TraceProcessing.None);
+            processing3.Range = new TraceProcessing[] { TraceProcessing.None, TraceProcessing.Average };
 		    this.AddChild(processing3);
             
             // DPx has the bitmap, three traces and the math trace.
@@ -129,7 +129,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Create trace and math parameters
             m_bitmap = new DPSABitmapParametersCells(ISDB, Descriptors.TraceBitmapName,
-                TraceSelection.TraceBitmap,
+                TraceSelection.Trace5,
                 false,
                 true);
             // Slots are chosen by the DPxLancerMeasurement track indexes, not by creation order,
@@ -171,7 +171,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_traceMath = new MathTraceCells(ISDB,
                 Descriptors.TraceMathName,
                 Descriptors.MathTraceName,
-                TraceSelection.TraceMath,
+                TraceSelection.Trace4,
                 DPSAResultCells.MathTraceFileExtension,
                 false,
                 false,
@@ -204,7 +204,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.Update();
 
             // When the hardware changes, configure the traces in instrument setup Independences.
-            if (ISDB.CellChangeReasonIncludes(m_supportsIndependentTraces, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_supportsIndependentTraces, ChangeReason.ValueChanged))
             {
                 bool supportsIndependentTraces = m_supportsIndependentTraces.Value;
 
@@ -225,12 +225,12 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
 
             // Link min max processing if lockMinMaxProcessing is true.
-            if ((ISDB.CellChangeReasonIncludes(processing1, ChangeReason.Value)) && lockMinMaxProcessing)
+            if ((ISDB.CellChangeReasonIncludes(processing1, ChangeReason.ValueChanged)) && lockMinMaxProcessing)
             {
                 processing2.Value = processing1.Value;
             }
 
-            if (ISDB.CellChangeReasonIncludes(processing2, ChangeReason.Value) && lockMinMaxProcessing)
+            if (ISDB.CellChangeReasonIncludes(processing2, ChangeReason.ValueChanged) && lockMinMaxProcessing)
             {
                 processing1.Value = processing2.Value;
             }

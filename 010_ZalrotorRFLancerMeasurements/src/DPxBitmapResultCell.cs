@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private AnalysisPowerUnits powerUnits;
         private bool densityMode;
 
-        private UnitsType amplitudeUnits = UnitsType.Dbm;
+        private UnitsType amplitudeUnits = UnitsType.dBm;
 
         // allocation of ushort and float arrays from types for generic code optimization
         private readonly Type ushortType = typeof(ushort);
@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // Dimensions, span and data are updated under one lock so readers never see a grid
             // whose size does not match its span.
-            using (IResultCellLocking lck = GetLock())
+            using (IDisposable lck = GetLock())
             {
                 // Note: if we properly handled the ResultCellIsNoLongerValid event, this call shouldn't be necessary.
                 if (ReadOnly)
@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             double dbPerDiv,
             AnalysisPowerUnits units)
         {
-            using (IResultCellLocking lck = GetLock())
+            using (IDisposable lck = GetLock())
             {
                 // Note: if we properly handled the ResultCellIsNoLongerValid event, this call shouldn't be necessary.
                 if (ReadOnly)
@@ -140,8 +140,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // The higher amplitude gives the lower row number because rows count down from the
                 // top, so the high tolerance sets rowLow.
-                int rowLow = GetRowForAmplitude((double)AmplitudeConverter.convert(amplitudeHighTolerance, UnitsType.Dbm, currentUnits));
-                int rowHigh = GetRowForAmplitude((double)AmplitudeConverter.convert(amplitudeLowTolerance, UnitsType.Dbm, currentUnits));
+                int rowLow = GetRowForAmplitude((double)AmplitudeConverter.convert(amplitudeHighTolerance, UnitsType.dBm, currentUnits));
+                int rowHigh = GetRowForAmplitude((double)AmplitudeConverter.convert(amplitudeLowTolerance, UnitsType.dBm, currentUnits));
 
                 // At this point, we can convert to float since, the values are less likely to go beyond the system precision.
                 // We want decimal to ensure that even after conversion we have the same values as tolerance is generally 
@@ -259,7 +259,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 if (trace == null)
                 {
-                    return TraceSelection.DPx;
+                    return TraceSelection.Trace5;
                 }
                 return trace.Trace;
             }
@@ -350,7 +350,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         void IMarkerTrace.GetXValue(int markerNumber, long traceIndex, IMarkerXValue val)
         {
             val.Valid = false;
-            if (this.Status == ResultStatus.Clear)
+            if (this.Status == ResultStatus.Invalid)
             {
                 return;
             }
@@ -449,12 +449,12 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // the UI offers only these two directions for amplitude stepping.
                 if (mode == MarkerNextPeakMode.Right)
                 {
-                    newMode = MarkerNextPeakMode.Peak;
+                    newMode = MarkerNextPeakMode.Smaller;
                 }
                 else
                 {
                     // There is only a left and a right in the ui
-                    newMode = MarkerNextPeakMode.Higher;
+                    newMode = MarkerNextPeakMode.Larger;
                 }
                 bool found = feature.NextPeak(newMode, histogram, currentAmpValue, out newValue);
                 if (found)
@@ -562,8 +562,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             string[] retVal = null;
             switch (attribute)
             {
-                case MarkerAttribute.FormattedYReadout:
-                case MarkerAttribute.FormattedDeltaYReadout:
+                case MarkerAttribute.MarkerY:
+                case MarkerAttribute.MarkerDeltaY:
                     {
                         FormattedDoubleNumber formatter = (densityMode ? formatterForDensityMode : formatterForLegacyMode);
                         retVal = formatter.GetNumberString(val);
@@ -589,8 +589,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 string[] retVal = null;
                 switch (attribute)
                 {
-                    case MarkerAttribute.FormattedXReadout:
-                    case MarkerAttribute.FormattedXReadoutInSpan:
+                    case MarkerAttribute.MarkerX:
                         if (val.Info.DomainID == MarkerX.Amplitude.DomainID)
                         {
                             retVal = amplitudeFormattedNumber.GetNumberString(val.XValue);
@@ -599,7 +598,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                         else if (val.Info.DomainID == MarkerX.Frequency.DomainID)
                         {
                             retVal = frequencyFormattedNumber.GetNumberString(val.XValue);
-                            retVal[1] = retVal[1] + AttributedEnum.ToString(UnitsType.Hertz);
+                            retVal[1] = retVal[1] + AttributedEnum.ToString(UnitsType.Hz);
                         }
                         break;
                 }
@@ -722,7 +721,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         public override void Restore(CellArchive archive, SaveSubset restoreWhat)
         {
             base.Restore(archive, restoreWhat);
-            if ((restoreWhat & SaveSubset.InstrumentState) != 0)
+            if ((restoreWhat & SaveSubset.AllPersistent) != 0)
             {
                 UpdateRestoreParameters(archive, restoreWhat);
             }
@@ -737,9 +736,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.Update();
             if (trace != null)
             {
-                if (ISDB.ParameterChangeReasonIncludes(trace.ColorAutoscale, ChangeReason.Evaluation))
+                if (ISDB.ParameterChangeReasonIncludes(trace.ColorAutoscale, ChangeReason.ValueChanged))
                 {
-                    using (IResultCellLocking lck = GetLock())
+                    using (IDisposable lck = GetLock())
                     {
                         int rows;
                         int cols;
@@ -844,12 +843,12 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // 13=Auto, 1=Round
             formatterForDensityMode.UnitsPrefix = MetricPrefix.Auto;
-            formatterForDensityMode.RoundingMode = RoundMode.Round;
+            formatterForDensityMode.RoundingMode = RoundMode.Decimal;
             formatterForDensityMode.NumberDigits = 3;
             
             // 0=Unit, 1=Round
-            formatterForLegacyMode.UnitsPrefix = MetricPrefix.Unit;
-            formatterForLegacyMode.RoundingMode = RoundMode.Round;
+            formatterForLegacyMode.UnitsPrefix = MetricPrefix.None;
+            formatterForLegacyMode.RoundingMode = RoundMode.Decimal;
             formatterForLegacyMode.NumberDigits = 0;
         }
 
@@ -868,7 +867,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             double searchAmplitude;
             // Starting the search at topAmplitude makes the peak search cover the whole column
             // from the top down.
-            bool found = feature.NextPeak(MarkerNextPeakMode.Peak, histogram, topAmplitude, out searchAmplitude);
+            bool found = feature.NextPeak(MarkerNextPeakMode.Smaller, histogram, topAmplitude, out searchAmplitude);
             if (found)
             {
                 // Set amplitude in new search values

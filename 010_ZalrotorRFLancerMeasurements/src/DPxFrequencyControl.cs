@@ -163,7 +163,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Stitching allows a larger maximum span, so the span limit follows the same flag as
             // dwell-time visibility.
-            MaxSpanMode = doStitch ? MaxSpanType.Stitch : MaxSpanType.Standard;
+            MaxSpanMode = doStitch ? MaxSpanType.MaxSweptSpan : MaxSpanType.MaxRealtimeSpan;
         }
     }
 }

@@ -1,8 +1,6 @@
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Server.GraphDrawing;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.SA.HI;
 using Zalrotor.RF.Lancer.PluginsShared;
 using System;
 using System.ComponentModel;
@@ -10,7 +8,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA;
-using Zalrotor.RF.RSA.Shared.HR_Curve;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DSPLWrapper;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements

@@ -1,4 +1,5 @@
 using System;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;

@@ -5,7 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Plot;
+using static Zalrotor.RF.RSA.HI.Plot;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Sources;
 
@@ -435,7 +435,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         public override RenderingPlaneType RenderingPlane
         {
-            get { return RenderingPlaneType.Content;}
+            get { return RenderingPlaneType.Data;}
         }
 
         protected override void UpdateColors()
@@ -631,7 +631,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The area is shown for the trigger only when the trigger uses the RF input, is set to
             // density, and is not free-running.
             densityTriggerActive = rfSS.TriggerSettings.Source.Value == TriggerSource.RFInput && 
-                rfSS.TriggerSettings.SelectionSetting.Value == TriggerType.Density && 
+                rfSS.TriggerSettings.SelectionSetting.Value == TriggerType.DPxDensity && 
                 !rfSS.TriggerSettings.FreeRunModeSetting.Value;
                 
             RequestRedraw();

@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// Base children are created first. The cells below are added after them in this order.
 			base.CreateChildren();
             
-            m_overviewControl = new EnumCell<OverviewControl>(this.ISDB, "timeOverviewControlParam", OverviewControl.RecordLength, OverviewControl.RecordLength);
+            m_overviewControl = new EnumCell<OverviewControl>(this.ISDB, "timeOverviewControlParam", OverviewControl.AnalysisLength, OverviewControl.AnalysisLength);
             this.AddChild(m_overviewControl);
             
             // Traces

@@ -1,10 +1,7 @@
 using System;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.EE;
-using Zalrotor.RF.RSA.SignalData;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Logger;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
 

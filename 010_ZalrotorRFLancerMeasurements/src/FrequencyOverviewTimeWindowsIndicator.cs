@@ -53,7 +53,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 			public override HI.RenderingPlaneType RenderingPlane
 			{
-				get { return HI.RenderingPlaneType.PatchPanel; }
+				get { return HI.RenderingPlaneType.Readout; }
 			}
 
 			public IFrequencyOverviewResults Results

@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.CreateChildren();
 
             // Processing defaults to averaged log.
-            m_traceProcessing = new EnumCell<TraceProcessing>(ISDB, "process", TraceProcessing.AveragedLog, TraceProcessing.AveragedLog);
+            m_traceProcessing = new EnumCell<TraceProcessing>(ISDB, "process", TraceProcessing.Average, TraceProcessing.Average);
             AddChild(m_traceProcessing);
         }
 

@@ -18,8 +18,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 			// Construct Parameters object
 			AxisControlCellsParameters parameters = new AxisControlCellsParameters(int.MaxValue);
-			parameters.BaseUnits = UnitsType.DecibelMilliwatts;
-			parameters.Prefix = MetricPrefix.One;
+			parameters.BaseUnits = UnitsType.dBm;
+			parameters.Prefix = MetricPrefix.None;
 			parameters.Start = new AxisControlCellParameters(1, "Vertical Start");
 			parameters.Stop = new AxisControlCellParameters(-1, "Vertical Stop");
 			parameters.Center = new AxisControlCellParameters(0, "Vertical Center");

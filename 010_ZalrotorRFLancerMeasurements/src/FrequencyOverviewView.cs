@@ -60,7 +60,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.Results = m.Results;
             
             ILancerSystem system2 = this.RSASystem as ILancerSystem;
-            ILancerGlobalHIParameters hiParams = system2.GlobalHIParameters;
+            IGlobalHIParameters hiParams = system2.GlobalHIParameters;
 
             this.plot.ResultsToSynchronize = this.GetResultsConsumedParameter(measurement);
             this.Markers = analysis.Markers;

@@ -43,7 +43,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 MeasurementInfo.Trace1Name, TraceSelection.Trace1,
                 MeasurementInfo.SaveTraceFileExtension, MeasurementInfo.SaveTraceFileExtension, true, true);
             // Trace settings are saved with the measurement setup.
-            m_trace.SaveSubsetMembership |= SaveSubset.IPAMeasurementSetup;
+            m_trace.SaveSubsetMembership |= SaveSubset.SelectedSetup;
             AddChild(m_trace);
 
 

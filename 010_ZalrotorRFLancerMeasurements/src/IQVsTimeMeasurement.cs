@@ -1,7 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.Shared;
 using Zalrotor.RF.Lancer.Sources;
 
 
@@ -70,7 +69,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             SetMinMax( m_processedWaveform, detection, newDecimationFactor );
             // The X scaling uses the stop time returned by decimation, which can differ from the
             // requested stopTime.
-            m_processedWaveform.SetXScaling( timeSpan.Start, resultsActualStopTime, UnitsType.Seconds );
+            m_processedWaveform.SetXScaling( timeSpan.Start, resultsActualStopTime, UnitsType.s );
             m_processedWaveform.AddTrace( results, 0, timeSpan, false );
 
 
@@ -81,7 +80,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // The decimation factor, unless full results available on the initial time base.
             SetMinMax( m_processedWaveformQ, detection, newDecimationFactor );
-            m_processedWaveformQ.SetXScaling( timeSpan.Start, resultsActualStopTime, UnitsType.Seconds );
+            m_processedWaveformQ.SetXScaling( timeSpan.Start, resultsActualStopTime, UnitsType.s );
             m_processedWaveformQ.AddTrace( results, 0, timeSpan, false );
 
 

@@ -114,31 +114,31 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Only settings changed with IRQChange are copied, so values already copied from the
             // partner do not bounce back.
             if (ISDB.ParameterChangeReasonIncludes(
-                dependee.NumberOfProcessedTraces, ChangeReason.IRQChange))
+                dependee.NumberOfProcessedTraces, ChangeReason.ValueChanged))
             {
                 dependent.NumberOfProcessedTraces.ValueDecimal =
                     dependee.NumberOfProcessedTraces.ValueDecimal;
             }
             if (ISDB.ParameterChangeReasonIncludes(
-                dependee.MultiTraceProcessing, ChangeReason.IRQChange))
+                dependee.MultiTraceProcessing, ChangeReason.ValueChanged))
             {
                 dependent.MultiTraceProcessing.Value =
                     dependee.MultiTraceProcessing.Value;
             }
             if (ISDB.ParameterChangeReasonIncludes(
-                dependee.Detection, ChangeReason.IRQChange))
+                dependee.Detection, ChangeReason.ValueChanged))
             {
                 dependent.Detection.Value =
                     dependee.Detection.Value;
             }
             if (ISDB.ParameterChangeReasonIncludes(
-                dependee.FreezeInView, ChangeReason.IRQChange))
+                dependee.FreezeInView, ChangeReason.ValueChanged))
             {
                 dependent.FreezeInView.Value =
                     dependee.FreezeInView.Value;
             }
             if (ISDB.ParameterChangeReasonIncludes(
-                dependee.ResetProcessing, ChangeReason.IRQChange))
+                dependee.ResetProcessing, ChangeReason.ValueChanged))
             {
                 // Reset processing for one trace resets both traces.
                 // If this setting came from one, don't send it to the other
@@ -149,7 +149,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     m_count = 0;
             }
             if (ISDB.ParameterChangeReasonIncludes(
-                dependee.EnableCountedTraceProcessing, ChangeReason.IRQChange))
+                dependee.EnableCountedTraceProcessing, ChangeReason.ValueChanged))
             {
                 dependent.EnableCountedTraceProcessing.Value =
                     dependee.EnableCountedTraceProcessing.Value;

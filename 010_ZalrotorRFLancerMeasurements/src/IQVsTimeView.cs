@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
+using static Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -21,7 +21,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private ITraceCorrector m_traceCorrector;
 
-        private SpanSelectMode m_mode = SpanSelectMode.STA_SWZeroSpan;
+        private SpanSelectMode m_mode = SpanSelectMode.SPAN;
         private AmpVsTime m_dsplMeasAVT;
         private double m_spanForRequestedRBW;
         private double m_requestedRBW;
@@ -130,7 +130,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                         && m_rfSourceSettings.TriggerSettings.SelectionSetting != null)
                     {
                         m_bypassInterpolation = !m_rfSourceSettings.TriggerSettings.FreeRunModeSetting.Value
-                            && TriggerSource.Rear == m_rfSourceSettings.TriggerSettings.Source.Value;
+                            && TriggerSource.ExternalIn2 == m_rfSourceSettings.TriggerSettings.Source.Value;
                     }
                     else
                     {
@@ -166,7 +166,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Once the source has accommodated the span, the RBW is checked again against the
             // minimum for that span, and raised if it is too small.
-            if (m_bwMethod == BandwidthMethodType.RBW)
+            if (m_bwMethod == BandwidthMethodType.TimeDomainBW)
             {
             	SpanAccomodation accomodator = SpanAccomodation.GetAccomodator(Analysis.ID);
             	if(accomodator != null)
@@ -232,7 +232,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         protected override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, bool recordSet, out bool lastInRecordSet)
         {
-            var result = ProcessDataResult.SUCCESS_NO_NEW_TRACE;
+            var result = ProcessDataResult.PartialResultsComplete;
 
             // Each record is a complete record set for this measurement.
             lastInRecordSet = true;
@@ -247,7 +247,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             IIQData iqData = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, 0);
             if (iqData == null)
             {
-                return ProcessDataResult.SUCCESS_NO_NEW_TRACE;
+                return ProcessDataResult.PartialResultsComplete;
             }
 
             var dataSettings = iqData.GetDataSettingsObject() as IRFInputDataSettings;
@@ -311,7 +311,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // trace.
                 if (m_iq.Count != rawDataLength)
                 {
-                    return ProcessDataResult.SUCCESS_NO_NEW_TRACE;
+                    return ProcessDataResult.PartialResultsComplete;
                 }
 
                 var analysisParameters = Analysis.SystemParameters as ILancerAnalysisParameters;
@@ -319,13 +319,13 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // acquisition references put the trigger at 0.
                 switch (analysisParameters.AnalysisTiming.StartReference.Value)
                 {
-                    case TimingReference.Signal:
+                    case TimingReference.TriggerPoint:
                         {
                             m_triggerPosition = iqData.TriggerPosition;
                         }
                         break;
-                    case TimingReference.Record:
-                    case TimingReference.Acquisition:
+                    case TimingReference.AcquisitionStart:
+                    case TimingReference.EXT2RisingEdge:
                         {
                             m_triggerPosition = 0;
                         }
@@ -353,7 +353,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         protected override void ProcessResult(double sampleRate, FloatArray resultArray, IQArray data, int start, int length, AcquisitionTimeSpan timeSpan)
         {
-            m_dsplMeasAVT.Apply(m_mode, resultArray, data, PowerUnit.dBm);
+            m_dsplMeasAVT.Apply(m_mode, resultArray, data, PowerUnit.PowerUnitIndBm);
 
             // Perform trace correction
             CorrectTrace(resultArray);
@@ -425,7 +425,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // The actual bandwidth is only meaningful in RBW mode. Otherwise it is
                 // invalidated.
-                if (Parameters.BandwidthMethod.Value == BandwidthMethodType.RBW)
+                if (Parameters.BandwidthMethod.Value == BandwidthMethodType.TimeDomainBW)
                 {
                     Results.ActualTimeDomainBandwidth.SetValue(m_actualRBW, timeSpan);
                 }
@@ -477,11 +477,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             switch (bwMethod)
             {
                 case BandwidthMethodType.Span:
-                    return SpanSelectMode.STA_SWZeroSpan;
-                case BandwidthMethodType.RBW:
+                    return SpanSelectMode.SPAN;
+                case BandwidthMethodType.TimeDomainBW:
                 // Span Limited RBW uses the same mode as RBW
                 default:
-                    return SpanSelectMode.STAZSAR_SWZeroSpan;
+                    return SpanSelectMode.TDBW;
             }
         }
 
@@ -496,7 +496,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 spanOut = ((INumericParameter)SystemParameters.MeasurementBandwidth).Value;
             }
-            else if (bwMethod == BandwidthMethodType.RBW)
+            else if (bwMethod == BandwidthMethodType.TimeDomainBW)
             {
                 // We need to determine the Span to use given the input RBW.
                 // In order to do this, we need to determine:
@@ -600,7 +600,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     m_dsplMeasAVT.createSWZeroSpan();
                     minOffsetSamples = 1;
                 }
-                else if (bwMethod == BandwidthMethodType.RBW)
+                else if (bwMethod == BandwidthMethodType.TimeDomainBW)
                 {
                     double onSampleFreq;
                     // The DSPL object is created for the clamped RBW (m_actualRBW), not the
@@ -638,7 +638,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // requested span.
                 SetAnalysisLength(100, minOffsetSamples, m_spanForRequestedRBW, m_cf, m_rfSourceSettings);
             }
-            else if (bwMethod == BandwidthMethodType.RBW)
+            else if (bwMethod == BandwidthMethodType.TimeDomainBW)
             {
                 // In RBW mode the output rate is scaled by actual/limited RBW. When the RBW was
                 // raised for the span limit, the analysis then covers 100 output samples at the
@@ -661,7 +661,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Span mode does no software zero-span decimation, so it keeps the requested RBW with
             // interpolation and decimation factors of 1.
-            if (m_mode == SpanSelectMode.STA_SWZeroSpan)
+            if (m_mode == SpanSelectMode.SPAN)
             {
                 return false;
             }
@@ -702,7 +702,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private ProcessDataResult ProcessWindow(double sampleRate, IQArray iqArray, AcquisitionTimeSpan timeSpan, double stopTime, int analysisStart, int analysisLength,
             decimal triggerPositionSubsampleRemainder, out bool analysisFailure, out string analysisFailureMessage)
         {
-            var status = ProcessDataResult.SUCCESS_NO_NEW_TRACE;
+            var status = ProcessDataResult.PartialResultsComplete;
             analysisFailure = false;
             analysisFailureMessage = null;
 
@@ -746,7 +746,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                     stopTime = timeSpan.Start + (m_resultArray.Count - 1) * newSampleRate;
                 }
 
-                InterpolateResultArray(m_resultArray, ref timeSpan.Start, ref stopTime, triggerPositionSubsampleRemainder, out analysisFailure, out analysisFailureMessage);
+                double start = timeSpan.Start;
+                InterpolateResultArray(m_resultArray, ref start, ref stopTime, triggerPositionSubsampleRemainder, out analysisFailure, out analysisFailureMessage);
+                timeSpan.Start = start;
                 decimal triggerPosition = m_triggerPosition;
                 if(m_bypassInterpolation)
                 {
@@ -756,11 +758,11 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // SendResultToISDB returns false to ask the acquisition to stop.
                 if (SendResultToISDB(m_resultArray, timeSpan, stopTime, triggerPosition))
                 {
-                    status = ProcessDataResult.SUCCESS_NEW_TRACE;
+                    status = ProcessDataResult.FullResultsComplete;
                 }
                 else
                 {
-                    status = ProcessDataResult.STOP;
+                    status = ProcessDataResult.ErrorEncountered;
                 }
             }
 
@@ -1081,7 +1083,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // Handle the min/max locations.
                 SetMinMax(wfm, detection, decimationFactor);
 
-                wfm.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.Seconds);
+                wfm.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.s);
                 wfm.AddTrace(decimatedArray, 0, timeSpan, false);
 
                 if (!wfm.FullResultsComplete)

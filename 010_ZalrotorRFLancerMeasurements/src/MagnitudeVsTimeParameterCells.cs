@@ -54,9 +54,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_magnitudeVerticalCells);
 
             m_bandwidthMethod = new EnumCell<BandwidthMethodType>(ISDB, 
-                "bandwidthMethod", BandwidthMethodType.SpecAnCapableElseTDBW, BandwidthMethodType.SpecAnCapableElseTDBW);
+                "bandwidthMethod", BandwidthMethodType.Span, BandwidthMethodType.Span);
             m_bandwidthMethod.SetDisplayAttributes("Bandwidth Method");
-            m_bandwidthMethod.SaveSubsetMembership |= SaveSubset.IPAMeasurementSetup;
+            m_bandwidthMethod.SaveSubsetMembership |= SaveSubset.SelectedSetup;
             AddChild(m_bandwidthMethod);
 
             m_showTriggerLevel = new BooleanCell(ISDB, "showTriggerLevel", true, true);
@@ -72,24 +72,24 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_timeDomainBW = new NumericCell(ISDB, "timeDomainBW", 20e6m, 20e6m);
             m_timeDomainBW.InitRange(1, 60e6m);
             m_timeDomainBW.InitIncrementPolicy(
-                IncrementPolicySet.NonHiddenParameter, IncrPolicy.OneTwoFivePortable125Sequence);
+                IncrementPolicySet.Fine, IncrPolicy.Incr125);
             m_timeDomainBW.InitIncrementPolicy(
-                IncrementPolicySet.HiddenParameter, IncrPolicy.Portable12Sequence1HzTo60MHzResolution);
+                IncrementPolicySet.Coarse, IncrPolicy.Incr124);
             m_timeDomainBW.InitIncrementSize(
-                IncrementPolicySet.HiddenParameter, 1.0m);
+                IncrementPolicySet.Coarse, 1.0m);
 
             m_timeDomainBW.SetDisplayAttributes(new DisplayAttributes("Time Domain Bandwidth",
-                UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Round, 3));
-            m_timeDomainBW.SaveSubsetMembership |= SaveSubset.IPAMeasurementSetup;
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Decimal, 3));
+            m_timeDomainBW.SaveSubsetMembership |= SaveSubset.SelectedSetup;
             AddChild(m_timeDomainBW);
 
             // Read-only report of the bandwidth actually applied: not touchable, not defaultable,
             // and it starts at 0 Hz until a result sets it.
             m_actualTimeDomainBW = new NumericCell(ISDB,
-                "tdwActual", 0, 0, UnitsType.Hertz);
+                "tdwActual", 0, 0, UnitsType.Hz);
             m_actualTimeDomainBW.SetDisplayAttributes(new DisplayAttributes("Actual TDBW",
-                UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Round, 4));
-            m_actualTimeDomainBW.SaveSubsetMembership = SaveSubset.IPAMeasurementSetup;
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Decimal, 4));
+            m_actualTimeDomainBW.SaveSubsetMembership = SaveSubset.SelectedSetup;
             m_actualTimeDomainBW.Touchable = false;
             m_actualTimeDomainBW.Defaultable = false;
             AddChild(m_actualTimeDomainBW);
@@ -97,7 +97,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_magnitudeTraceCells = new MagnitudeVsTimeTracesCells(ISDB,
                                                             "magnitudeVsTimeTraceParams",
                                                             MeasurementInfo);
-            m_magnitudeTraceCells.SaveSubsetMembership |= SaveSubset.IPAMeasurementSetup;
+            m_magnitudeTraceCells.SaveSubsetMembership |= SaveSubset.SelectedSetup;
             AddChild(m_magnitudeTraceCells);
             // Must run after the trace cells exist, because it writes Trace4.Valid; calling it any
             // earlier would dereference a null trace collection.
@@ -212,9 +212,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         public override void Update()
         {
-            // Validity is only recomputed on a power-units change with ChangeReason.IRQChange, not
+            // Validity is only recomputed on a power-units change with ChangeReason.ValueChanged, not
             // on every update.
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.IRQChange))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.ValueChanged))
             {
                 SetMathTraceValidity();
             }
@@ -360,7 +360,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 LinkCell tdbwLinkIn = new LinkCell(ISDB, "tdbwLinkIn", m_timeDomainBW,
                     tdbw, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Range);
                 LinkCell tdbwLinkOut = new LinkCell(ISDB, "tdbwLinkOut", tdbw as INumericParameter,
-                    m_timeDomainBW, LinkCell.TrackWhat.Setting);
+                    m_timeDomainBW, LinkCell.TrackWhat.Value);
                 AddChild(tdbwLinkIn);
                 AddChild(tdbwLinkOut);
             }

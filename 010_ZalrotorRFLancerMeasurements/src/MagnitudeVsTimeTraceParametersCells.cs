@@ -24,7 +24,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             public MagnitudeVsTimeTraceParametersCells(InstrumentStateDatabase db, string name,
                 string description, TraceSelection trace,
                 string saveExtension, string recallExtension,
-                bool defaultActive, bool defaultEnabled)
+                bool defaultActive = false, bool defaultEnabled = false)
 
                 : base(db, name, description, trace,
                 saveExtension, recallExtension,
@@ -49,11 +49,11 @@ namespace Zalrotor.RF.Lancer.Measurements
                     // positive peak.
                     if (this.Trace == TraceSelection.Trace2)
                     {
-                        return TraceProcessing.Add;
+                        return TraceProcessing.Average;
                     }
                     else if (this.Trace == TraceSelection.Trace3)
                     {
-                        return TraceProcessing.Overwrite;
+                        return TraceProcessing.None;
                     }
                     else
                     {
@@ -74,7 +74,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     // matching pair of defaults.
                     if (this.Trace == TraceSelection.Trace2)
                     {
-                        return TraceDetection.PosPeak;
+                        return TraceDetection.PositivePeak;
                     }
                     else if (this.Trace == TraceSelection.Trace3)
                     {
@@ -82,7 +82,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     }
                     else
                     {
-                        return TraceDetection.PosPeak;
+                        return TraceDetection.PositivePeak;
                     }
                 }
             }

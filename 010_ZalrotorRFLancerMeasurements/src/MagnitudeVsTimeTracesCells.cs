@@ -3,7 +3,6 @@ using System;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.RSA.Logger;
 
 namespace Zalrotor.RF.Lancer.Measurements {
     /// <summary>

@@ -84,8 +84,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 			// The DPSA measurement and view are registered only when both the RTSA hardware option
 			// and the spectrum-view software option are enabled.
-			if(system.Options.EnabledOptions.HardwareOptionEnabled(HardwareOpt.RTSA) 
-				&& system.Options.EnabledOptions.SoftwareOptionEnabled(SwOptEnum.SPECTRUM_VIEW )) 
+			if(system.Options.EnabledOptions.HardwareOptionEnabled((int)LancerHardwareOptions.CTBoard) 
+				&& system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.DPX)) 
 			{
 				this.AddMeasInfo(typeof(DPSAMeasurement), DPSAMeasurement.Information);
 				foreach (IMeasurementViewInformation info in DPSAView.Information)

@@ -1,4 +1,5 @@
 using System;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements
@@ -47,7 +48,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // The wrap mode is cached by Setup, so a change to YAxisBehaviour takes effect only on
             // the next Setup.
-            if( m_phaseWrap == PhaseWrap.Wrapped )
+            if( m_phaseWrap == PhaseWrap.ModuloPi )
             {
                 m_dsplMeas.Phase( resultArray, data, start, length, timeSpan.Start, timeSpan.Length, m_phaseRef );
             }

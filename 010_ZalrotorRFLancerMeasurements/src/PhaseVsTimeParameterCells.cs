@@ -1,4 +1,5 @@
 using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
 
@@ -57,12 +58,12 @@ namespace Zalrotor.RF.Lancer.Measurements
 			
 			// Increment steps are proportions of the actual analysis length: large 1%, small 0.1%,
 			// e.g. 10 µs gives 100 ns and 10 ns.
-			m_phaseReference.InitIncrementPolicy(IncrementPolicySet.LargeIncrement, IncrPolicy.PropIncrement);
-			m_phaseReference.InitIncrementProportion(IncrementPolicySet.LargeIncrement, 0.01M);
-			m_phaseReference.InitIncrementPolicy(IncrementPolicySet.SmallIncrement, IncrPolicy.PropIncrement);
-			m_phaseReference.InitIncrementProportion(IncrementPolicySet.SmallIncrement, 0.001M);
+			m_phaseReference.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+			m_phaseReference.InitIncrementProportion(IncrementPolicySet.Coarse, 0.01M);
+			m_phaseReference.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+			m_phaseReference.InitIncrementProportion(IncrementPolicySet.Fine, 0.001M);
 			m_phaseReference.ProportionIncrementCell = base.AnalysisParameters.AnalysisTiming.LengthActual as NumericCell;
-			m_phaseReference.SetDisplayAttributes(new DisplayAttributes("PhaseRef", "Phase Reference", UnitsType.Seconds, MetricPrefix.Pico, RoundMode.Normal, 3));
+			m_phaseReference.SetDisplayAttributes(new DisplayAttributes("PhaseRef", "Phase Reference", UnitsType.s, MetricPrefix.p, RoundMode.Decimal, 3));
 			// Depends on the analysis length and offset, so changes to either run
 			// UpdatePhaseReference.
 			m_phaseReference.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
@@ -88,8 +89,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 		void UpdatePhaseReference(Cell _cell)
 		{
 			// The range is recomputed only for settings changes, not for other kinds of change.
-			if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.SettingsChange) ||
-				ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.Offset, ChangeReason.SettingsChange))
+			if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.LengthActual, ChangeReason.ValueChanged) ||
+				ISDB.ParameterChangeReasonIncludes(AnalysisParameters.AnalysisTiming.Offset, ChangeReason.ValueChanged))
 			{
 				SetPhaseReferenceRange();
 			}
@@ -123,8 +124,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 		/// </summary>
 		private void SetPhaseReferenceRange()
 		{
-			decimal lowPhaseReferenceAllow = AnalysisParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.Seconds);
-			decimal highPhaseReferenceAllow = AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.Seconds) + lowPhaseReferenceAllow;
+			decimal lowPhaseReferenceAllow = AnalysisParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.s);
+			decimal highPhaseReferenceAllow = AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.s) + lowPhaseReferenceAllow;
 			m_phaseReference.SetRangeDecimal(lowPhaseReferenceAllow, highPhaseReferenceAllow);
 		}
 	}

@@ -40,7 +40,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // A loaded trace reports the description that came with the file; a live trace reports
             // the description set while acquiring.
-            if (this.TraceContent.Value == TraceDataSource.Loaded)
+            if (this.TraceContent.Value == TraceDataSource.File)
             {
                 return base.GetDerivedSettingsDescription();
             }

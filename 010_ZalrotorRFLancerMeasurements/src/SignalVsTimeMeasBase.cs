@@ -1,4 +1,5 @@
 using System;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.PluginsShared;
@@ -86,7 +87,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 		protected override AvailableMarkerCapabilities MarkerSearchSupport
 		{
-			get { return AvailableMarkerCapabilities.Normal | AvailableMarkerCapabilities.Minimum | AvailableMarkerCapabilities.Span; }
+			get { return AvailableMarkerCapabilities.NextRightLeft | AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.MarkerToCenter; }
 		}
 
 		public virtual bool Enabled
@@ -113,7 +114,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 		protected void SetMinMax(WaveformProcessing p, TraceDetection detection, int decimationFactor)
 		{
-			bool useMinMax = detection == TraceDetection.Positive && decimationFactor > 1;
+			bool useMinMax = detection == TraceDetection.PositivePeak && decimationFactor > 1;
 
 			p.MinMax = useMinMax;
 		}
@@ -149,7 +150,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// Min/max pairs are kept only for positive detection when points were actually merged.
 			// With a factor of 1 there is nothing to span.
 			SetMinMax(this.m_processedWaveform, detection, decFactor);
-			this.m_processedWaveform.SetXScaling(timeSpan.Start, newStop, UnitsType.Seconds);
+			this.m_processedWaveform.SetXScaling(timeSpan.Start, newStop, UnitsType.s);
 			this.m_processedWaveform.AddTrace(decArray, 0, timeSpan, false);
 			// These updates are grouped in one transaction, so the trigger position, trace and
 			// decimation factor are published together for the same time span.
@@ -208,13 +209,13 @@ namespace Zalrotor.RF.Lancer.Measurements
 		protected override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo,
 															Boolean singleShot, bool recordSet, out bool lastInRecordSet)
 		{
-			ProcessDataResult result = ProcessDataResult.InvalidResults;
+			ProcessDataResult result = ProcessDataResult.ErrorEncountered;
 			lastInRecordSet = true;
 
 			IIQData record = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, 0.0);
 			if (record == null)
 			{
-				return ProcessDataResult.InvalidResults;
+				return ProcessDataResult.ErrorEncountered;
 			}
 
 			IRFInputDataSettings dataSettings = record.GetDataSettingsObject() as IRFInputDataSettings;
@@ -258,7 +259,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				if (this.m_iq.Count != dataLength)
 				{
 					// Should not get here, handle gracefully if we do.
-					return ProcessDataResult.InvalidResults;
+					return ProcessDataResult.ErrorEncountered;
 				}
 
 				ILancerAnalysisParameters analysisParameters = this.Analysis.SystemParameters as ILancerAnalysisParameters;
@@ -267,11 +268,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// execute references place it at zero.
 				switch (analysisParameters.AnalysisTiming.StartReference.Value)
 				{
-					case TimingReference.Trigger:
+					case TimingReference.TriggerPoint:
 						this.m_triggerPosition = record.TriggerPosition;
 						break;
-					case TimingReference.ServiceRequest:
-					case TimingReference.Execute:
+					case TimingReference.EXT2RisingEdge:
+					case TimingReference.AcquisitionStart:
 						this.m_triggerPosition = 0;
 						break;
 				}
@@ -298,7 +299,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 		protected ProcessDataResult ProcessAnalysisWindow(double sampleRate, IQArray iqArray, AcquisitionTimeSpan timeSpan, double stopTime, int analysisStart, int analysisLength)
 		{
-			ProcessDataResult result = ProcessDataResult.InvalidResults;
+			ProcessDataResult result = ProcessDataResult.ErrorEncountered;
 
 			Boolean exception = false;
 			string exceptionMessage = null;
@@ -353,11 +354,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 				if (this.SendResultToISDB(this.m_resultArray, timeSpan, stopTime, this.m_triggerPosition))
 				{
-					result = ProcessDataResult.ResultsComplete;
+					result = ProcessDataResult.FullResultsComplete;
 				}
 				else
 				{
-					result = ProcessDataResult.ResultsPartial;
+					result = ProcessDataResult.PartialResultsComplete;
 				}
 			}
 
@@ -376,7 +377,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 										  double stopTime,
 										  out double decimatedStopTime,
 										  UnitsType yUnits,
-											  ValueValidationDelegate validator)
+											  ValueValidationDelegate validator = null)
 		{
 			int outputCount;
 			int decimationFactor = DecimateResultArray(input,
@@ -425,23 +426,20 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// Detection maps to the decimation method. Positive keeps the absolute peak,
 				// Normal the maximum, Negative the minimum, and the two average kinds average. Any
 				// other value falls back to the absolute peak.
-				WaveformDecimate.DecimationMethod method = WaveformDecimate.DecimationMethod.AbsPeak;
+				WaveformDecimate.DecimationMethod method = WaveformDecimate.DecimationMethod.Max;
 				switch (detection)
 				{
 					case TraceDetection.Average:
 						method = WaveformDecimate.DecimationMethod.Average;
 						break;
-					case TraceDetection.Negative:
-						method = WaveformDecimate.DecimationMethod.Minimum;
+					case TraceDetection.NegativePeak:
+						method = WaveformDecimate.DecimationMethod.Min;
 						break;
-					case TraceDetection.Positive:
-						method = WaveformDecimate.DecimationMethod.AbsPeak;
+					case TraceDetection.PositivePeak:
+						method = WaveformDecimate.DecimationMethod.Max;
 						break;
-					case TraceDetection.Normal:
-						method = WaveformDecimate.DecimationMethod.Maximum;
-						break;
-					case TraceDetection.AverageWithDesense:
-						method = WaveformDecimate.DecimationMethod.AverageWithDesense;
+					case TraceDetection.PositiveAndNegativePeak:
+						method = WaveformDecimate.DecimationMethod.Max;
 						break;
 				}
 
@@ -516,7 +514,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				measBwFits = false;
 				
 				string[] bwStrings = ((INumericParameter)SystemParameters.MeasurementBandwidth).ToStrings(acqBW);
-				acqBwString = bwStrings[0] + bwStrings[1] + UnitsType.Hertz.ToString();
+				acqBwString = bwStrings[0] + bwStrings[1] + UnitsType.Hz.ToString();
 			}
 
 			this.MeasurementStatusCondition(1024, !measBwFits,

@@ -1,5 +1,4 @@
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -1,4 +1,5 @@
 using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
 
@@ -53,7 +54,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				MeasurementInfo.MinVerticalOffset, //MIN offset
 				MeasurementInfo.MaxVerticalOffset, //MAX offset
 				MeasurementInfo.VerticalUnits, //eg. dbm
-				OffsetMode.Scale,
+				OffsetMode.Mid,
 				int.MaxValue);
 			AddChild(m_verticalCells);
 

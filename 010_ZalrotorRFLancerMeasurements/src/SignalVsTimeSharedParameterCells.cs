@@ -1,4 +1,5 @@
 using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.Lancer.PluginsShared;
 
 namespace Zalrotor.RF.Lancer.Measurements
@@ -32,10 +33,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_maxTracePoints = new EnumCell<MaxTracePoints>(
                 this.ISDB,
                 "maxTracePoints",
-                MaxTracePoints.TwoK,
-                MaxTracePoints.TwoK);
+                MaxTracePoints.TenK,
+                MaxTracePoints.TenK);
             // Only these four values can be selected, Off included.
-            m_maxTracePoints.Range = new MaxTracePoints[] { MaxTracePoints.Off, MaxTracePoints.OneK, MaxTracePoints.TwoK, MaxTracePoints.TenK};
+            m_maxTracePoints.Range = new MaxTracePoints[] { MaxTracePoints.NoLimit, MaxTracePoints.OneK, MaxTracePoints.TenK, MaxTracePoints.OneHundredK};
             m_maxTracePoints.SetDisplayAttributes("Max trace points");
             AddChild(m_maxTracePoints);
         }

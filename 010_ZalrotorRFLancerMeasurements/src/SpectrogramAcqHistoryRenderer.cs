@@ -1,10 +1,9 @@
 using System;
 using System.Drawing;
 
-using Zalrotor.RF.Lancer.Controller;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Plot;
+using static Zalrotor.RF.RSA.HI.Plot;
 using Zalrotor.RF.Lancer.PluginsShared;
 
 using System.Windows.Forms;
@@ -192,7 +191,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             get
             {
-                return RenderingPlaneType.Front;
+                return RenderingPlaneType.Overlay;
             }
         }
 

@@ -501,7 +501,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     // actual sample count. A null or empty step list means no spectrum can be
                     // produced.
                     StepSegment[] steps = m_dsp.Initialize(m_dspForSettings,
-                             DetectorType.Normal,
+                             DetectorType.Rosenfell,
                              m_iqSamples.Count, numCisprPieces);
 
                     if ((steps == null) || (steps.Length == 0))
@@ -605,7 +605,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             if (m_traceCorrector != null)
             {
-                m_traceCorrector.Correct(trace, UnitsType.Hertz, start, stop);
+                m_traceCorrector.Correct(trace, UnitsType.Hz, start, stop);
             }
         }
 

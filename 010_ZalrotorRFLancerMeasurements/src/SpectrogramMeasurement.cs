@@ -243,9 +243,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 		public override ProcessDataResult ProcessRecordCallback(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, out bool lastInRecordSet)
         {
             lastInRecordSet = true;
-            if (Implementation.ProcessRecordResult == ProcessDataResult.AcquisitionAborted)
+            if (Implementation.ProcessRecordResult == ProcessDataResult.ErrorEncountered)
             {
-                return ProcessDataResult.AcquisitionAborted;
+                return ProcessDataResult.ErrorEncountered;
             }
             return InternalProcessRecord(m_measImpl.IQData, singleShot, recordSets);
         }
@@ -257,9 +257,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 		/// <returns>Post-DPX traces.</returns>
 		public override ProcessDataResult ProcessRecordSetCallback(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordSetInfo)
         {
-            if (Implementation.ProcessRecordSetResult == ProcessDataResult.AcquisitionAborted)
+            if (Implementation.ProcessRecordSetResult == ProcessDataResult.ErrorEncountered)
             {
-                return ProcessDataResult.AcquisitionAborted;
+                return ProcessDataResult.ErrorEncountered;
             }
             return InternalProcessRecord(m_measImpl.IQData, false, recordSets);
         }
@@ -402,7 +402,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             TraceProcessing processingBehavior = m_cells.ParameterCells.Traces.Trace.Processing.Value;
             // The backed collection is used only for Normal processing on a single acquisition
             // that is not zoomed out; every other combination needs the unbacked lines.
-            if ((processingBehavior != TraceProcessing.Normal) || multiAcq || m_zoomOut)
+            if ((processingBehavior != TraceProcessing.None) || multiAcq || m_zoomOut)
             {
                 selectedLines = m_unbackedLines;
             }
@@ -414,7 +414,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Zoom in is limited to factor 1 when traces are processed or there are multiple
             // acquisitions, so the backed lines get no zoom parameter in those cases.
-            if ((processingBehavior != TraceProcessing.Normal) || multiAcq)
+            if ((processingBehavior != TraceProcessing.None) || multiAcq)
             {
                 m_backedLines.ZoomInParameter = null;
                 m_cells.ParameterCells.ZoomIn.Maximum = 1; //not allow zoom in in multi acq.
@@ -464,6 +464,10 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             m_measImpl = Implementation as SpectrumMeasurementsImplementation;
             base.Initialize(analysis);
+            MakeDisposable(m_unbackedLines = new UnbackedSpectrogramLines());
+            MakeDisposable(m_backedLines = new BackedSpectrogramLines());
+            InitLineCollection(m_unbackedLines);
+            InitLineCollection(m_backedLines);
 
             InitializeMeasurementStatus();
             m_cisprSequencer = new SpectrumCISPRSequencer(m_measImpl.CISPRSequencer);
@@ -481,7 +485,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             collection.AddChild(m_cells.ResultCells);
             m_resultCell = m_cells.ResultCells.Trace as ISpectrogramResultInternal;
 
-            spectrogramTrace.MultiTraceProcessing = TraceProcessing.Normal;
+            spectrogramTrace.MultiTraceProcessing = TraceProcessing.None;
             spectrogramTrace.Result = m_cells.ResultCells.SelectedLineResult;
             spectrogramTraceArray.Count = SpectrogramLine.Length;
 
@@ -796,18 +800,18 @@ namespace Zalrotor.RF.Lancer.Measurements
             // display, and otherwise acquire without display.
             if (aborted)
             {
-                return ProcessDataResult.AcquisitionAborted;
+                return ProcessDataResult.ErrorEncountered;
             }
             if (resetForSettingsChange)
             {
-                return ProcessDataResult.AcquisitionAndResetTraces;
+                return ProcessDataResult.PartialResultsComplete;
             }
             if (newData)
             {
-                return ProcessDataResult.Acquisition;
+                return ProcessDataResult.PartialResultsComplete;
             }
 
-            return ProcessDataResult.AcquisitionAndDoNotDisplay;
+            return ProcessDataResult.NoResults;
         }
 
         private bool GetMyAnalysisWindow(IRecord record, IRFInputDataSettings dataSettings, out int acqStart, out int analysisLength, out double analysisStartTime, out int actualCisprPieces)
@@ -1055,7 +1059,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             get
             {
                 // The frame limit depends on whether the software option is enabled.
-                return Sys.Options.EnabledOptions.SoftwareOptionEnabled(SoftwareOptionEnum.Option506Registered) ? 125000 : 31250;
+                return Sys.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.FMT_ExtendedMemory) ? 125000 : 31250;
             }
         }
 
@@ -1353,7 +1357,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // Auto scale sets the vertical scale to minus the zoom-out the lines need and
                 // moves the view to the newest line.
                 int zoomOut = this.m_unbackedLines.GetAutoScaleZoomOut(m_verticalRange);
-                m_lastScaleChangeFromAutoScale = m_cells.ParameterCells.VerticalScale.SetValueDecimal((decimal)-zoomOut) == SetVal.Changed;
+                m_lastScaleChangeFromAutoScale = m_cells.ParameterCells.VerticalScale.SetValueDecimal((decimal)-zoomOut) == SetVal.OK;
                 m_cells.ParameterCells.VerticalOffset.ValueDecimal = 0;
             }
         }
@@ -1635,13 +1639,13 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             switch (reference)
             {
-                case TimingReference.Negative_Trigger:
+                case TimingReference.TriggerPoint:
                     {
                         referenceAdjustment = 0;
                     }
                     break;
-                case TimingReference.Trigger:
-                case TimingReference.Frame:
+                case TimingReference.AcquisitionStart:
+                case TimingReference.EXT2RisingEdge:
                     {
                         referenceAdjustment = m_currentAcqTriggerPoint;
                     }

@@ -61,7 +61,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         public INumericParameterEx FrequencyScale { get { return m_freqScaleCells.ScaleCell; } }
 
-        public IBooleanParameter FrequencyAutoScale { get { return m_freqScaleCells.AutoScaleCell; } }
+        public IBooleanParameter FrequencyAutoScale { get { return m_freqScaleCells.ResetScaleCell; } }
 
         public IBooleanParameter FrequencyResetScale { get { return m_freqScaleCells.ResetScaleCell; } }
 
@@ -239,15 +239,15 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_zoomOut);
 
             m_colorMapMax = new NumericCell(ISDB, "colorMapMax", 0, 0);
-            m_colorMapMax.SaveSubsetMembership |= SaveSubset.SpectrumSettings;
+            m_colorMapMax.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             // The max range sits one unit above the min range, and the min range one unit below
             // the max range. This leaves room for min <= max at either end.
             m_colorMapMax.InitRange(-169, 50);
-            m_colorMapMax.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.Amplitude);
-            m_colorMapMax.InitIncrementSize(IncrementPolicySet.AutoResolution, 1);
-            m_colorMapMax.InitIncrementSize(IncrementPolicySet.ManualResolution, 10);
+            m_colorMapMax.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.dBm);
+            m_colorMapMax.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_colorMapMax.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             m_colorMapMax.SetDisplayAttributes(new DisplayAttributes("ColorMax", "Color Maximum",
-                                                UnitsType.Amplitude, MetricPrefix.NoPrefix, RoundMode.TruncateAtUnits));
+                                                UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal));
             // Depending on itself makes the update function run when this cell's own value
             // changes, which the min/max clamp in UpdateColorRange relies on.
             m_colorMapMax.MakeDependentOn(m_colorMapMax);
@@ -256,13 +256,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_colorMapMax);
 
             m_colorMapMin = new NumericCell(ISDB, "colorMapMin", -100, -100);
-            m_colorMapMin.SaveSubsetMembership |= SaveSubset.SpectrumSettings;
-            m_colorMapMin.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.Amplitude);
+            m_colorMapMin.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
+            m_colorMapMin.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.dBm);
             m_colorMapMin.InitRange(-170, 49);
-            m_colorMapMin.InitIncrementSize(IncrementPolicySet.AutoResolution, 1);
-            m_colorMapMin.InitIncrementSize(IncrementPolicySet.ManualResolution, 10);
+            m_colorMapMin.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_colorMapMin.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             m_colorMapMin.SetDisplayAttributes(new DisplayAttributes("ColorMin", "Color Minimum",
-                                                UnitsType.Amplitude, MetricPrefix.NoPrefix, RoundMode.TruncateAtUnits));
+                                                UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal));
             m_colorMapMin.MakeDependentOn(m_colorMapMin);
             m_colorMapMin.MakeDependentOn(AnalysisParameters.PowerUnits);
             m_colorMapMin.UpdateFunction = UpdateColorRange;
@@ -270,26 +270,26 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_vertScale = new NumericCell(ISDB, "vscale", 0, 0);
             m_vertScale.SetDisplayAttributes("Vertical Scale");
-            m_vertScale.SaveSubsetMembership |= SaveSubset.SpectrumSettings;
+            m_vertScale.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             m_vertScale.IntegerMode = true;
-            m_vertScale.InitIncrementPolicy(IncrementPolicySet.AutoResolution, IncrPolicy.Fixed);
-            m_vertScale.InitIncrementPolicy(IncrementPolicySet.ManualResolution, IncrPolicy.Fixed);
-            m_vertScale.InitIncrementSize(IncrementPolicySet.AutoResolution, 1);
-            m_vertScale.InitIncrementSize(IncrementPolicySet.ManualResolution, 1);
+            m_vertScale.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_vertScale.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_vertScale.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_vertScale.InitIncrementSize(IncrementPolicySet.Coarse, 1);
             m_vertScale.MakeDependentOn(m_zoomIn);
             m_vertScale.MakeDependentOn(m_zoomOut);
             m_vertScale.UpdateFunction = UpdateVertScale;
             AddChild(m_vertScale);
 
             m_vertOffset = new NumericCell(ISDB, "voffset", 0, 0);
-            m_vertOffset.SaveSubsetMembership |= SaveSubset.SpectrumSettings;
+            m_vertOffset.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             m_vertOffset.IntegerMode = true;
             m_vertOffset.SetDisplayAttributes(new DisplayAttributes("Vertical Offset", UnitsType.Percent,
-                                                MetricPrefix.NoPrefix, RoundMode.TruncateSkipBackdate));
-            m_vertOffset.InitIncrementPolicy(IncrementPolicySet.AutoResolution, IncrPolicy.Fixed);
-            m_vertOffset.InitIncrementPolicy(IncrementPolicySet.ManualResolution, IncrPolicy.Fixed);
-            m_vertOffset.InitIncrementSize(IncrementPolicySet.AutoResolution, 1);
-            m_vertOffset.InitIncrementSize(IncrementPolicySet.ManualResolution, 10);
+                                                MetricPrefix.None, RoundMode.Fixed));
+            m_vertOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
+            m_vertOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
+            m_vertOffset.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_vertOffset.InitIncrementSize(IncrementPolicySet.Coarse, 10);
             m_vertOffset.UpdateFunction = UpdateTraceRecalled;
             AddChild(m_vertOffset);
 
@@ -323,11 +323,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_overlapEnable);
 
             m_overlapAmount = new NumericCell(ISDB, "overlap", 0, 0);
-            m_overlapAmount.SaveSubsetMembership = SaveSubset.SpectrumSettings;
-            m_overlapAmount.SetUnits(UnitsType.Ratio);
+            m_overlapAmount.SaveSubsetMembership = SaveSubset.ApplicationSetup;
+            m_overlapAmount.SetUnits(UnitsType.None);
             m_overlapAmount.SetDisplayAttributes(
-                new DisplayAttributes("Overlap", UnitsType.Ratio, MetricPrefix.NoPrefix, RoundMode.TruncateSkipBackdate));
-            m_overlapAmount.SaveSubsetMembership |= SaveSubset.SpectrumSettings;
+                new DisplayAttributes("Overlap", UnitsType.None, MetricPrefix.None, RoundMode.Fixed));
+            m_overlapAmount.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_overlapAmount);
 
             m_axisWindowOffset = new NumericCell(ISDB, "aOffset", 0, 0);
@@ -351,7 +351,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // they keep their owner while still being saved with the spectrum settings. The
             // composite is excluded from defaulting.
             CompositeCell sharedCell = new CompositeCell(ISDB, "SharedCells");
-            sharedCell.SaveSubsetMembership = SaveSubset.SpectrumSettings;
+            sharedCell.SaveSubsetMembership = SaveSubset.ApplicationSetup;
             sharedCell.Defaultable = false;
 
             AddChild(sharedCell);
@@ -433,18 +433,29 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.ResetToDefaults();
 
+            // The database's Default sets its Defaulting flag around this call; here only the
+            // constraint resolution is suspended (and given back) for the batch.
             using (ITransaction t = ISDB.BeginImplicitTransaction())
             {
+                bool wasSuspended = ISDB.SuspendConstraintResolution;
                 ISDB.SuspendConstraintResolution = true;
-                ISDB.Defaulting = true;
-               
-                m_freqScaleCells.AutoScaleCell.Value = true;
-                bool wasDefaultable = m_sharedCells.Defaultable;
-                m_sharedCells.ResetToDefaults();
-                m_sharedCells.Defaultable = wasDefaultable;
+                try
+                {
+                    m_freqScaleCells.ResetScaleCell.Value = true;
+                    bool wasDefaultable = m_sharedCells.Defaultable;
+                    m_sharedCells.ResetToDefaults();
+                    m_sharedCells.Defaultable = wasDefaultable;
 
-                ILancerSystem sys = RSASystem.System as ILancerSystem;
-                (sys.GlobalHIParameters.IntensityColorGradient as Cell).MakeDefaultCurrent();
+                    ILancerSystem sys = RSASystem.System as ILancerSystem;
+                    if (sys != null && sys.GlobalHIParameters != null)
+                    {
+                        (sys.GlobalHIParameters.IntensityColorGradient as Cell).MakeDefaultCurrent();
+                    }
+                }
+                finally
+                {
+                    ISDB.SuspendConstraintResolution = wasSuspended;
+                }
             }
         }
 
@@ -479,20 +490,20 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.Update();
 
             // A change to the vertical scale counts as a parameter change.
-            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.CurrentChanged))
+            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.ValueChanged))
             {
                 ParameterChanged.Value = true;
             }
 
             // Switching frequency auto-scale forces the acquisition settings to be recomputed.
-            if (ISDB.ParameterChangeReasonIncludes(FrequencyAutoScale, ChangeReason.CurrentChanged))
+            if (ISDB.ParameterChangeReasonIncludes(FrequencyAutoScale, ChangeReason.ValueChanged))
             {
                 m_sharedCells.SpecanParameterCells.ResetAcqSettings = true;
             }
 
             // Reports the trace cells' current CISPR detector use whenever their client data
             // changes.
-            if (ISDB.CellChangeReasonIncludes(m_traceCells, ChangeReason.ClientDataChanged))
+            if (ISDB.CellChangeReasonIncludes(m_traceCells, ChangeReason.ValueChanged))
             {
                 m_sharedCells.SpecanParameterCells.CISPRDetectorUsage(SpectrogramMeasurement.MeasId, true,
                                                                       m_traceCells.CISPRDetectorsInUse);
@@ -500,7 +511,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // A re-analysis that starts after the acquisition or frame range changed returns the
             // offset to zero, then clears the flag so later re-analyses keep the user's offset.
             if (m_reanalysis != null &&
-                ISDB.ParameterChangeReasonIncludes(m_reanalysis.Start, ChangeReason.CurrentChanged) &&
+                ISDB.ParameterChangeReasonIncludes(m_reanalysis.Start, ChangeReason.ValueChanged) &&
                 m_reanalysis.Start.Value && m_resetVerticalOffset.Value)
             {
                 m_vertOffset.Value = 0;
@@ -512,9 +523,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             UpdateTraceRecalled(_cell);
 
-            if (ISDB.CellChangeReasonIncludes(m_zoomIn, ChangeReason.NotifyChangeReasons))
+            if (ISDB.CellChangeReasonIncludes(m_zoomIn, ChangeReason.ValueChanged))
                 m_vertScale.InternalSetMaximum(m_zoomIn.MaximumDecimal - 1);
-            if (ISDB.CellChangeReasonIncludes(m_zoomOut, ChangeReason.NotifyChangeReasons))
+            if (ISDB.CellChangeReasonIncludes(m_zoomOut, ChangeReason.ValueChanged))
                 m_vertScale.InternalSetMinimum(-(m_zoomOut.MaximumDecimal - 1));
         }
 
@@ -522,15 +533,15 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             if (m_colorMapMin.ValueDecimal > m_colorMapMax.ValueDecimal)
             {
-                if (ISDB.CellChangeReasonIncludes(m_colorMapMin, ChangeReason.CurrentChanged))
+                if (ISDB.CellChangeReasonIncludes(m_colorMapMin, ChangeReason.ValueChanged))
                     m_colorMapMin.ValueDecimal = m_colorMapMax.ValueDecimal;
-                else if (ISDB.CellChangeReasonIncludes(m_colorMapMax, ChangeReason.CurrentChanged))
+                else if (ISDB.CellChangeReasonIncludes(m_colorMapMax, ChangeReason.ValueChanged))
                     m_colorMapMax.ValueDecimal = m_colorMapMin.ValueDecimal;
             }
 
             // A power-units change rebuilds the display units of the cell being updated. Each
             // color cell depends on PowerUnits, so each one reformats itself.
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.CurrentChanged))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.ValueChanged))
             {
                 UpdateColorRangeForNewUnits(_cell as NumericCell);
             }
@@ -560,7 +571,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         private void UpdateZoomModeOut(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.CurrentChanged))
+            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.ValueChanged))
                 m_zoomModeOut.Value = m_vertScale.Value <= 0;
         }
 
@@ -572,14 +583,14 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             UpdateTraceRecalled(_cell);
 
-            if (ISDB.CellChangeReasonIncludes(m_vertAutoScale, ChangeReason.CurrentChanged) && m_vertAutoScale.Value)
+            if (ISDB.CellChangeReasonIncludes(m_vertAutoScale, ChangeReason.ValueChanged) && m_vertAutoScale.Value)
                 m_resultCells.Trace.OutstandingRequestAutoScale = true;
         }
 
         private void UpdateTraceRecalled(Cell _cell)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_traceCells.Trace.TraceContent, ChangeReason.CurrentChanged))
-                _cell.ReadOnly = m_traceCells.Trace.TraceContent.Value == TraceDataSource.Recalled;
+            if (ISDB.ParameterChangeReasonIncludes(m_traceCells.Trace.TraceContent, ChangeReason.ValueChanged))
+                _cell.ReadOnly = m_traceCells.Trace.TraceContent.Value == TraceDataSource.RestoreFromFile;
         }
 
         /// <summary>
@@ -588,9 +599,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         private void UpdateAxisWindowOffset(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_vertOffset, ChangeReason.CurrentChanged))
+            if (ISDB.CellChangeReasonIncludes(m_vertOffset, ChangeReason.ValueChanged))
                 m_axisWindowOffset.ValueDecimal = m_vertOffset.ValueDecimal;
-            if (ISDB.CellChangeReasonIncludes(m_vertOffset, ChangeReason.NotifyChangeReasons))
+            if (ISDB.CellChangeReasonIncludes(m_vertOffset, ChangeReason.ValueChanged))
                 m_axisWindowOffset.SetRangeDecimal(m_vertOffset.MinimumDecimal, m_vertOffset.MaximumDecimal);
         }
 
@@ -601,9 +612,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         private void UpdateAxisWindowScale(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.NotifyChangeReasons))
+            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.ValueChanged))
                 m_axisWindowScale.SetRangeDecimal(m_vertScale.MinimumDecimal, m_vertScale.MaximumDecimal);
-            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.CurrentChanged))
+            if (ISDB.CellChangeReasonIncludes(m_vertScale, ChangeReason.ValueChanged))
             {
                 if (RestoringSetup)
                     m_axisWindowScale.InternalResetRange();
@@ -614,17 +625,17 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateResetVerticalOffset(Cell _cell)
         {
-            if (m_reanalysis == null || ClientContext.ClientID.TypeOfClient == ClientType.RSAPlugins
+            if (m_reanalysis == null || ClientContext.ClientID.TypeOfClient == ClientType.System
                 || RSASystem.System.RestoreInProgress != RestoreTypeInProgress.None)
                 return;
 
-            if (ISDB.ParameterChangeReasonIncludes(m_reanalysis.AcquisitionStart, ChangeReason.CurrentChanged) ||
-                ISDB.ParameterChangeReasonIncludes(m_reanalysis.AcquisitionStop, ChangeReason.CurrentChanged) ||
-                ISDB.ParameterChangeReasonIncludes(m_reanalysis.FrameStart, ChangeReason.CurrentChanged) ||
-                ISDB.ParameterChangeReasonIncludes(m_reanalysis.FrameStop, ChangeReason.CurrentChanged))
+            if (ISDB.ParameterChangeReasonIncludes(m_reanalysis.AcquisitionStart, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_reanalysis.AcquisitionStop, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_reanalysis.FrameStart, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_reanalysis.FrameStop, ChangeReason.ValueChanged))
                 m_resetVerticalOffset.Value = true;
 
-            if (ISDB.ParameterChangeReasonIncludes(Analysis.SystemParameters.Run, ChangeReason.CurrentChanged) &&
+            if (ISDB.ParameterChangeReasonIncludes(Analysis.SystemParameters.Run, ChangeReason.ValueChanged) &&
                 Analysis.SystemParameters.Run.Value)
                 m_resetVerticalOffset.Value = false;
         }
@@ -661,7 +672,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         OffsetMode IAxisWindow.OffsetMode
         {
-            get { return OffsetMode.OriginBased; }
+            get { return OffsetMode.Beginning; }
         }
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                     // Search mode is forced off so a search does not move the marker away from the
                     // dragged point.
-                    marker.SetXValues(SearchMode.Off, markerXValues); // ignore any search mode for this type of marker
+                    marker.SetXValues(SearchMode.None, markerXValues); // ignore any search mode for this type of marker
                 }
             }
         }
@@ -215,8 +215,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 switch (mode)
                 {
-                    case DragMode.ModeCenterRightY:
-                    case DragMode.ModeCenterY:
+                    case DragMode.CFPan:
+                    case DragMode.Pan:
                         if (dy != 0)
                         {
                             using (RSASystem.System.ISDB.BeginTransaction())
@@ -228,8 +228,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                             yPrevious = y;
                         }
                         break;
-                    case DragMode.ModeScaleCenterY:
-                    case DragMode.ModeScaleRightY:
+                    case DragMode.Zoom:
+                    case DragMode.SpanZoom:
                         // A full-height drag changes the scale by 20 steps. For example, with a
                         // height of 400 a drag of 30 pixels gives 20*30/400 = 1.5, which truncates
                         // to 1. A drag under 20 pixels gives 0 and builds up.
@@ -258,16 +258,16 @@ namespace Zalrotor.RF.Lancer.Measurements
                 {
                     switch (mode)
                     {
-                        case DragMode.ModeScaleCenterY:
-                        case DragMode.ModeScaleRightY:
+                        case DragMode.Zoom:
+                        case DragMode.SpanZoom:
                             // The pivot is stored as a spectrogram line, not as a pixel row, so it
                             // stays on the same data when the display scrolls or resizes.
                             parameters.VerticalPivotLine = mapping.MapDisplayLineToSpectrogramLine(RSAMath.RoundInt(yAxisWindow.PivotPosition));
                             parameters.VerticalPivotLineValid = true;
                             parameters.VerticalScale.ValueDecimal = parameters.VerticalZoomWindow.Scale.ValueDecimal;
                             break;
-                        case DragMode.ModeCenterRightY:
-                        case DragMode.ModeCenterY:
+                        case DragMode.CFPan:
+                        case DragMode.Pan:
                             parameters.VerticalOffset.ValueDecimal = parameters.VerticalZoomWindow.Offset.ValueDecimal;
                             break;
                     }

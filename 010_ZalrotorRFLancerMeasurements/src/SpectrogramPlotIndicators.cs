@@ -15,8 +15,8 @@ namespace Zalrotor.RF.Lancer.Measurements
     {
         private IReAnalyze m_reanalysis;
         private SpectrogramTriggerRenderer trenderer = new SpectrogramTriggerRenderer();
-        private SpectrogramAcqHistoryRenderer startRenderer = new SpectrogramAcqHistoryRenderer(isStart: true);
-        private SpectrogramAcqHistoryRenderer stopRenderer = new SpectrogramAcqHistoryRenderer(isStart: false);
+        private SpectrogramAcqHistoryRenderer startRenderer = new SpectrogramAcqHistoryRenderer(start: true);
+        private SpectrogramAcqHistoryRenderer stopRenderer = new SpectrogramAcqHistoryRenderer(start: false);
 
         /// <summary>
         /// Constructor

@@ -87,7 +87,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			public override RenderingPlaneType RenderingPlane
 			{
 				// Drawn beneath the 3D plane, so the spectrogram itself stays visible on top.
-				get { return RenderingPlaneType.Under3D; }
+				get { return RenderingPlaneType.Background; }
 			}
 
 			ISpectrogramResult result = null;

@@ -77,12 +77,12 @@ namespace Zalrotor.RF.Lancer.Measurements
                 1500);
             m_trace.FrequencySearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
 
-            m_trace.SetTimeDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Sec, MetricPrefix.None, RoundMode.ToExponential, 3));
-            m_trace.SetFrequencyDisplayAttributes(new DisplayAttributes("Spectrogram", UnitsType.Hertz, MetricPrefix.None, RoundMode.ToNearest, 0));
+            m_trace.SetTimeDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.s, MetricPrefix.None, RoundMode.Significant, 3));
+            m_trace.SetFrequencyDisplayAttributes(new DisplayAttributes("Spectrogram", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 0));
 
             m_trace.SetDisplayAttributes("Power", "Trace");
-            m_trace.SaveSubsetMembership = SaveSubset.Waveform | SaveSubset.DIQ;
-            m_trace.InitializeYUnits(UnitsType.Time);
+            m_trace.SaveSubsetMembership = SaveSubset.Result | SaveSubset.AcquisitionData;
+            m_trace.InitializeYUnits(UnitsType.s);
 
             // These parameter links are set before AddChild so the trace is fully wired when it
             // joins the database.
@@ -144,7 +144,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         void UpdateTrace(Cell _this)
         {
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.UserSet))
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.PowerUnits, ChangeReason.ValueChanged))
             {
                 UpdateTraceForNewUnits();
             }
@@ -152,39 +152,39 @@ namespace Zalrotor.RF.Lancer.Measurements
             
             // Scale or overlap changes reset the line range without forcing it. Range and offset
             // changes below force an explicit range.
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.VerticalScale, ChangeReason.UserSet) ||
-                ISDB.ParameterChangeReasonIncludes(m_paramCells.OverlapEnable, ChangeReason.UserSet))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.VerticalScale, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_paramCells.OverlapEnable, ChangeReason.ValueChanged))
             {
                 m_trace.ResetRangeOfLines(false);
             }
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.VerticalRange, ChangeReason.UserSet) ||
-                ISDB.ParameterChangeReasonIncludes(m_paramCells.VerticalOffset, ChangeReason.UserSet))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.VerticalRange, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_paramCells.VerticalOffset, ChangeReason.ValueChanged))
             {
                 SetRangeOfLinesFromRangeOffset(true);
             }
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.SelectedLineNumber, ChangeReason.UserSet))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.SelectedLineNumber, ChangeReason.ValueChanged))
             {
                 m_trace.SelectedLineNumber = (int)m_paramCells.SelectedLineNumber.Value;
             }
 
             // A marker-resource change only fires a settings event while a marker is active, that
             // is, when ActiveMarkerNumber is 0 or more.
-            if (ISDB.ParameterChangeReasonIncludes(m_trace, ChangeReason.MarkerResources))
+            if (ISDB.ParameterChangeReasonIncludes(m_trace, ChangeReason.Change7))
             {
                 if (m_trace.ActiveMarkerNumber >= 0)
                 {
                     m_paramCells.FireSettingsChangedEvent(false);
                 }
             }
-            if (ISDB.ParameterChangeReasonIncludes(m_trace, ChangeReason.TraceAveragedSampleCount) || ISDB.ParameterChangeReasonIncludes(m_trace, ChangeReason.TraceHitCount))
+            if (ISDB.ParameterChangeReasonIncludes(m_trace, ChangeReason.Change10) || ISDB.ParameterChangeReasonIncludes(m_trace, ChangeReason.Change11))
             {
                 m_paramCells.FireSettingsChangedEvent(false);
             }
 
             // Switching to ClearWrite discards the accumulated lines. The range is then re-forced
             // so the cleared trace starts from the user's offset and range.
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.Traces.Trace.TraceContent, ChangeReason.UserSet)
-                && m_paramCells.Traces.Trace.TraceContent.Value == TraceDataSource.ClearWrite)
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.Traces.Trace.TraceContent, ChangeReason.ValueChanged)
+                && m_paramCells.Traces.Trace.TraceContent.Value == TraceDataSource.CurrentAcquisition)
             {
                 m_trace.Clear(false);
                 SetRangeOfLinesFromRangeOffset(true);
@@ -192,7 +192,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
 
             // Only flags the clear request here. The trace cell acts on the flag later.
-            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.Traces.Trace.ResetProcessing, ChangeReason.UserSet))
+            if (ISDB.ParameterChangeReasonIncludes(m_paramCells.Traces.Trace.ResetProcessing, ChangeReason.ValueChanged))
             {
                 m_trace.OutstandingRequestClear = true;
             }

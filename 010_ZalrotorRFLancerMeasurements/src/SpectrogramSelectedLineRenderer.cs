@@ -55,7 +55,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         public override RenderingPlaneType RenderingPlane
         {
-            get { return RenderingPlaneType.Absolute; }
+            get { return RenderingPlaneType.Overlay; }
         }
 
         public ISpectrogramParameters Parameters

@@ -58,44 +58,44 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.CreateChildren();
 
-            m_processing = new EnumCell<TraceProcessing>(ISDB, "process", TraceProcessing.Clear, TraceProcessing.Clear);
+            m_processing = new EnumCell<TraceProcessing>(ISDB, "process", TraceProcessing.None, TraceProcessing.None);
             m_processing.SetDisplayAttributes("Function");
-            m_processing.Range = new TraceProcessing[] { TraceProcessing.Clear, TraceProcessing.Average, TraceProcessing.MaxHold, TraceProcessing.MinHold };
+            m_processing.Range = new TraceProcessing[] { TraceProcessing.None, TraceProcessing.Average, TraceProcessing.MaxHold, TraceProcessing.MinHold };
             AddChild(m_processing);
 
-            TraceDetection traceDetection = TraceDetection.Normal;
+            TraceDetection traceDetection = TraceDetection.PositiveAndNegativePeak;
             m_detectionExternal = new EnumCell<TraceDetection>(ISDB, "detectionExternal", traceDetection, traceDetection);
             // Not defaultable and not inheriting save membership, because its value is taken from
             // the internal cell for the active mode.
             m_detectionExternal.InheritSaveSubsetMembership = false;
-            m_detectionExternal.SaveSubsetMembership = SaveSubset.NotContent;
+            m_detectionExternal.SaveSubsetMembership = SaveSubset.NotExport;
             m_detectionExternal.Defaultable = false;
             m_detectionExternal.UpdateFunction = this.UpdateDetectionExternal;
             // Without fast-frame support CISPRAverage and CISPRPeak are not offered;
             // FastFrameSupported adds them.
-            m_detectionExternal.Range = new TraceDetection[] { TraceDetection.Normal, TraceDetection.Peak, TraceDetection.RmsAverage, TraceDetection.Quasi };
+            m_detectionExternal.Range = new TraceDetection[] { TraceDetection.PositiveAndNegativePeak, TraceDetection.PositivePeak, TraceDetection.Average, TraceDetection.CISPRQuasiPeak };
             m_detectionExternal.SetDisplayAttributes("Detection", "Detection");
             AddChild(m_detectionExternal);
 
-            traceDetection = TraceDetection.Normal;
+            traceDetection = TraceDetection.PositiveAndNegativePeak;
             m_detection_NonCISPR = new EnumCell<TraceDetection>(ISDB, "detection", traceDetection, traceDetection);
-            m_detection_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.NotContent;
+            m_detection_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.NotExport;
             m_detection_NonCISPR.UpdateFunction = this.UpdateDetectionInternal;
-            m_detection_NonCISPR.Range = new TraceDetection[] { TraceDetection.RmsAverage, TraceDetection.Peak, TraceDetection.Normal };
+            m_detection_NonCISPR.Range = new TraceDetection[] { TraceDetection.Average, TraceDetection.PositivePeak, TraceDetection.PositiveAndNegativePeak };
             AddChild(m_detection_NonCISPR);
 
-            traceDetection = TraceDetection.Quasi;
+            traceDetection = TraceDetection.CISPRQuasiPeak;
             m_detection_CISPR = new EnumCell<TraceDetection>(ISDB, "detection_cispr", traceDetection, traceDetection);
-            m_detection_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.NotContent;
+            m_detection_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.NotExport;
             m_detection_CISPR.UpdateFunction = this.UpdateDetectionInternal;
             // Quasi is the only CISPR choice until FastFrameSupported is set true.
-            m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.Quasi };
+            m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.CISPRQuasiPeak };
             AddChild(m_detection_CISPR);
 
             // Default 0.02 s; the allowed range runs from 1/60 s (about 0.0167 s) to 60 s.
             m_updateTime = new NumericCell(ISDB, "updateTime", 0.02m, 0.02m);
             m_updateTime.InitRange(1m / 60m, 60m);
-            m_updateTime.SetDisplayAttributes(new DisplayAttributes("Update Time", UnitsType.Time, MetricPrefix.None, RoundMode.Round, 2));
+            m_updateTime.SetDisplayAttributes(new DisplayAttributes("Update Time", UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 2));
             AddChild(m_updateTime);
         }
 
@@ -115,7 +115,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             string settingsDescription = base.GetDerivedSettingsDescription();
 
-            if (TraceContent.Value != TraceDataSource.Saved)
+            if (TraceContent.Value != TraceDataSource.RestoreFromFile)
             {
                 // For live traces the base description is replaced, not extended: the detection
                 // name followed by the function name.
@@ -129,7 +129,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.Update();
 
-            if (ISDB.ParameterChangeReasonIncludes(m_parameters.CISPRMode, ChangeReason.UserInitiated))
+            if (ISDB.ParameterChangeReasonIncludes(m_parameters.CISPRMode, ChangeReason.ValueChanged))
             {
                 this.ChangeCISPRMode(m_parameters.CISPRMode.Value);
             }
@@ -144,7 +144,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Copy only when the user changed the internal cell of the active mode, so the other
             // mode's cell never overwrites the external value.
-            if ((cisprMode && (ISDB.CellChangeReasonIncludes(m_detection_CISPR, ChangeReason.UserInitiated))) || (!cisprMode && (ISDB.CellChangeReasonIncludes(m_detection_NonCISPR, ChangeReason.UserInitiated))))
+            if ((cisprMode && (ISDB.CellChangeReasonIncludes(m_detection_CISPR, ChangeReason.ValueChanged))) || (!cisprMode && (ISDB.CellChangeReasonIncludes(m_detection_NonCISPR, ChangeReason.ValueChanged))))
             {
                 this.SetDetectionExternal(cisprMode);
             }
@@ -152,7 +152,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateDetectionInternal(Cell _cell)
         {            
-            if (ISDB.CellChangeReasonIncludes(m_detectionExternal, ChangeReason.UserInitiated))
+            if (ISDB.CellChangeReasonIncludes(m_detectionExternal, ChangeReason.ValueChanged))
             {
                 // CISPRMode is assigned before SetDetectionInternal because that method reads it
                 // to choose the target cell, so the detection lands in the cell for its own mode.
@@ -172,8 +172,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // Only widens the ranges; setting false leaves whatever ranges are current.
                 if (value == true)
                 {
-                    m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.CISPRAverage, TraceDetection.Quasi, TraceDetection.CISPRPeak };
-                    m_detectionExternal.Range = new TraceDetection[] { TraceDetection.Normal, TraceDetection.Peak, TraceDetection.RmsAverage, TraceDetection.CISPRAverage, TraceDetection.Quasi, TraceDetection.CISPRPeak };
+                    m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.CISPRAvg, TraceDetection.CISPRQuasiPeak, TraceDetection.CISPRPk };
+                    m_detectionExternal.Range = new TraceDetection[] { TraceDetection.PositiveAndNegativePeak, TraceDetection.PositivePeak, TraceDetection.Average, TraceDetection.CISPRAvg, TraceDetection.CISPRQuasiPeak, TraceDetection.CISPRPk };
                 }
             }
         }

@@ -151,7 +151,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             
             // The update time only matters while processing is on, so it is hidden together with
             // its label when processing is Off.
-            if (value == TraceProcessing.Off)
+            if (value == TraceProcessing.None)
             {
                 this.necFunctionParameter.Visible = false;
                 this.labelFunctionParameter.Visible = false;

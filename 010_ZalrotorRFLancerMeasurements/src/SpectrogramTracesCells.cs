@@ -75,12 +75,12 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.CreateChildren();
 
-            SaveSubsetMembership |= SaveSubset.Spectrogram;
+            SaveSubsetMembership |= SaveSubset.SelectedTrace;
 
             // Holds a single trace. The same object is kept as m_trace for typed access and in
             // m_traces for the generic Traces property.
             m_traces = new TraceCells[1];
-            m_trace = new SpectrogramTraceParametersCells(ISDB, "trace", "Spectrogram Lines", m_parameters, TraceSelection.Selected, true, true);
+            m_trace = new SpectrogramTraceParametersCells(ISDB, "trace", "Spectrogram Lines", m_parameters, TraceSelection.Trace1, true, true);
             m_traces[0] = m_trace;
 
             AddChild(m_trace);
@@ -106,8 +106,8 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.Update();
 
-            if (ISDB.ParameterChangeReasonIncludes(m_trace.Detection, ChangeReason.Changed) ||
-                ISDB.ParameterChangeReasonIncludes(m_trace.Enable, ChangeReason.Changed))
+            if (ISDB.ParameterChangeReasonIncludes(m_trace.Detection, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_trace.Enable, ChangeReason.ValueChanged))
             {
                 // Raises the custom reason DetectorsChanged, a flag value of 16384, so listeners
                 // can tell a detector change from an ordinary change.

@@ -170,7 +170,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 		public override RenderingPlaneType RenderingPlane
 		{
 			// Drawn over all other planes so the indicator is never hidden.
-			get { return RenderingPlaneType.OverAll; }
+			get { return RenderingPlaneType.Overlay; }
 		}
 
 		public IMapSpectrogramLine LineMapping

@@ -514,7 +514,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // A reference trace shows stored data, so vertical scale, position and autoscale are
             // greyed out for it.
-            if (this.parameters.Traces.Trace.TraceContent.Value == TraceDataSource.Reference)
+            if (this.parameters.Traces.Trace.TraceContent.Value == TraceDataSource.RestoreFromFile)
             {
                 gray = true;
             }

@@ -448,7 +448,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 line.CopyFrom(newLine, m_yUnits);
 
-                result = SetVal.Set;
+                result = SetVal.OK;
             }
 
             return result;
@@ -507,7 +507,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 double xValue = m_markerLines[markerNumber].Marker.Xs[MarkerX.Time].XValue;
                 SetMarkerLineInternal(markerNumber, lineNumber, line, xValue);
 
-                result = SetVal.Set;
+                result = SetVal.OK;
                 // The count lets SetMarkerLineComplete raise a notice only when something was set.
                 m_numMarkersLinesSet++;
             }
@@ -1058,7 +1058,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 valid = true;
                 // The ending record set id of the acquisition is matched against each line's
                 // record set id span.
-                recordId = m_acqHistory.GetRecordSetId(acquisitionId, fastFrameRecordId, WhichRecordSetId.EndingRecordSetId);
+                recordId = m_acqHistory.GetRecordSetId(acquisitionId, fastFrameRecordId, WhichRecordSetId.LatestValid);
                 if (recordId >= 0)
                 {
                     // The scan walks from the oldest line (Last) toward the newest (First).
@@ -1186,7 +1186,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             using (base.ISDB.BeginImplicitTransaction())
             {
                 decimal relTime = GetRelativeTime(line);
-                result = m_timeFormattedNumber.GetNumberString((double)relTime, UnitsType.Second);
+                result = m_timeFormattedNumber.GetNumberString((double)relTime, UnitsType.s);
             }
 
             return result;
@@ -1473,10 +1473,10 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // to newXValues.
                 switch (mode)
                 {
-                    case MarkerNextPeakMode.Centered:
+                    case MarkerNextPeakMode.Larger:
                     case MarkerNextPeakMode.Left:
                     case MarkerNextPeakMode.Right:
-                    case MarkerNextPeakMode.Peak:
+                    case MarkerNextPeakMode.Smaller:
 
                     if (m_freqSearchHelper != null)
                     {
@@ -1623,8 +1623,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             switch (attribute)
             {
-                case MarkerAttribute.AmplitudeLabeled:
-                case MarkerAttribute.Amplitude:
+                case MarkerAttribute.MarkerY:
              
                     result = m_yFormattedNumber.GetNumberString(val);
                     // The unit name is appended to the prefix part of the formatted pair.
@@ -1650,18 +1649,17 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 switch (attribute)
                 {
-                    case MarkerAttribute.XLabeled:
-                    case MarkerAttribute.X:
+                    case MarkerAttribute.MarkerX:
 
                         if (MarkerX.Time.DomainID == xValue.Info.DomainID)
                         {
                             result = m_timeFormattedNumber.GetNumberString(xValue.XValue);
-                            result[1] = result[1] + AttributedEnum.ToString(UnitsType.Second);
+                            result[1] = result[1] + AttributedEnum.ToString(UnitsType.s);
                         }
                         else if (MarkerX.Frequency.DomainID == xValue.Info.DomainID)
                         {
                             result = m_freqFormattedNumber.GetNumberString(xValue.XValue);
-                            result[1] = result[1] + AttributedEnum.ToString(UnitsType.Hertz);
+                            result[1] = result[1] + AttributedEnum.ToString(UnitsType.Hz);
                         }
 
                         break;
@@ -1917,7 +1915,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             m_timeFormatter = new FormattedDecimalNumber();
             m_timeFormatter.UnitsPrefix = MetricPrefix.Auto;
-            m_timeFormatter.RoundingMode = RoundMode.SignificantDigits;
+            m_timeFormatter.RoundingMode = RoundMode.Significant;
             m_timeFormatter.NumberDigits = 4;
         }
 
@@ -1944,7 +1942,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_markerSearchWaveform = new ImplicitXSpectrumWaveform(SpectrogramLine.Length, false);
 
-            this.InternalSetYUnits(UnitsType.DBm);
+            this.InternalSetYUnits(UnitsType.dBm);
 
             m_selectedLine = new MarkerLine(null, this);
         }
@@ -2093,7 +2091,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             Measurements.SpectrogramWaveformCell.changeReason reason =
                 Measurements.SpectrogramWaveformCell.changeReason.SelectedLineNumberTimeChanged |
                 Measurements.SpectrogramWaveformCell.changeReason.RangeOfLinesChanged;
-            this.Changed(reason);
+            this.Changed((ChangeReason)reason);
         }
 
         private void SetMarkerLineComplete()
@@ -2632,7 +2630,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 if (!this.ReadOnly && (range.Range > 0))
                 {
-                    result = SetVal.Set;
+                    result = SetVal.OK;
 
                     // Requests are raised only when the range changes or are forced. Non-forced
                     // repeats still return Set.
@@ -2978,7 +2976,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 // Physical mode takes the offset from Offset; every other mode uses
                 // SpectrumOffset.
-                if (m_timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Physical)
+                if (m_timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Independent)
                 {
                     so = m_timing.Offset.ValueDecimal;
                 }

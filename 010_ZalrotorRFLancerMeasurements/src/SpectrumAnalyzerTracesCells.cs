@@ -51,7 +51,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.CreateChildren();
             // Puts this container in the Setup save subset; children follow because
             // ChildrenInheritSaveSubsetMembership was set in the constructor.
-            SaveSubsetMembership |= SaveSubset.Setup;
+            SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
             // Create all the traces
             m_traces = new TraceCells[5];
@@ -71,10 +71,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_trace3);
             // The math trace may take Trace1, Trace2, Trace3 or itself as operands, and gets the
             // background display and data selections.
-            m_trace4 = new MathTraceCells(ISDB, "trace4", "Math", TraceSelection.TraceMath, MathTraceFileExtension, 
+            m_trace4 = new MathTraceCells(ISDB, "trace4", "Math", TraceSelection.Trace4, MathTraceFileExtension, 
                 false, false, 
-                new TraceSelection[]{TraceSelection.Trace1, TraceSelection.Trace2, TraceSelection.Trace3, TraceSelection.TraceMath},
-                TraceSelection.TraceBackgroundDisplay, TraceSelection.TraceBackgroundData);
+                new TraceSelection[]{TraceSelection.Trace1, TraceSelection.Trace2, TraceSelection.Trace3, TraceSelection.Trace4},
+                TraceSelection.Trace1, TraceSelection.Trace2);
             m_traces[3] = m_trace4;
             AddChild(m_trace4);
             // Last trace is special and needs to persist
@@ -103,12 +103,12 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.Update();
             // Raises DetectorsChanged only when one of the watched cells was actually written, not
             // for any other change reason.
-            if (ISDB.ParameterChangeReasonIncludes(m_trace1.Detection, ChangeReason.WasWritten) ||
-                ISDB.ParameterChangeReasonIncludes(m_trace2.Detection, ChangeReason.WasWritten) ||
-                ISDB.ParameterChangeReasonIncludes(m_trace3.Detection, ChangeReason.WasWritten) ||
-                ISDB.ParameterChangeReasonIncludes(m_trace1.Enable, ChangeReason.WasWritten) ||
-                ISDB.ParameterChangeReasonIncludes(m_trace2.Enable, ChangeReason.WasWritten) ||
-                ISDB.ParameterChangeReasonIncludes(m_trace3.Enable, ChangeReason.WasWritten))
+            if (ISDB.ParameterChangeReasonIncludes(m_trace1.Detection, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_trace2.Detection, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_trace3.Detection, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_trace1.Enable, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_trace2.Enable, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_trace3.Enable, ChangeReason.ValueChanged))
             {
                 // The custom reason is cast into ChangeReason, so its value must not collide with
                 // the built-in ChangeReason flags.

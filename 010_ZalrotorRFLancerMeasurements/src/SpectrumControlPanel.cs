@@ -64,7 +64,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 saParams.Span, saParams.StepSize, saParams.SetMaxSpan);
             // Set after SetParameters, so this max-span mode applies to the parameters already
             // bound.
-            frequencySpanControl1.MaxSpanMode = MaxSpanType.PhaseNoiseMode;
+            frequencySpanControl1.MaxSpanMode = MaxSpanType.MaxSweptSpan;
             // The BW tab gets RBW, its mode, span-to-RBW ratio, window, signal path, CISPR mode
             // and VBW as individual cells; adding a bandwidth setting means extending this call.
             spectrumBWControl1.SetParameters(saParams.ResolutionBandwidth,

@@ -13,7 +13,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             SpectrumMeasurementMarkerExtension m_parent;
 
             public dBmPerHzExtendedResult(SpectrumMeasurementMarkerExtension parent):
-                base(-1, RoundMode.Round, MetricPrefix.None, UnitsType.dB, true, true, name)
+                base(-1, RoundMode.Decimal, MetricPrefix.None, UnitsType.dB, true, true, name)
             {
                 m_parent = parent;
             }
@@ -61,14 +61,14 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             #region IExtendedMarkerResult Members
 
-            void IExtendedMarkerResult.GetValue(ref bool updated, ref double value)
+            void IExtendedMarkerResult.GetValue(out bool updated, out double value)
             {
                 // The interface's ref pair maps onto the base out pair, where updated receives the
                 // validity flag.
                 base.GetValue(out updated, out value);
             }
 
-            void IExtendedMarkerResult.GetDeltaValue(ref bool updated, ref double value)
+            void IExtendedMarkerResult.GetDeltaValue(out bool updated, out double value)
             {
                 base.GetDeltaValue(out updated, out value);
             }

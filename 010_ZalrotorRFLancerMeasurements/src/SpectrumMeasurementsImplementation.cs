@@ -99,7 +99,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 
                 // RSA6100A & RSA5000B has trouble with spurs with high noise floor at very low RBW.  Use dither for the high RBWs.
-                rfSS.DitherControl.Value = (m_rbw > m_cells.SpecanParameterCells.MaxAutoRBW) ? DitherControl.Enabled_High_After_Filter : DitherControl.Enabled;
+                rfSS.DitherControl.Value = (m_rbw > m_cells.SpecanParameterCells.MaxAutoRBW) ? DitherControl.DoNotCare : DitherControl.On;
 
                 if (this.Stopped)
                 {
@@ -137,7 +137,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     spo.NoiseFloorImprovement = 0;              // make it 'coherent' and not 'random', so max NF improvement is diversity signal
                     spo.IsSignalModulated = false;
                 }
-                m_spo.SignalPathAlgorithm = SignalPathAlgorithm.Diversity;
+                m_spo.SignalPathAlgorithm = SignalPathAlgorithm.SingleAcquisitionMultipleAcquisitionRef;
                 rfSS.SetSignalPathObject(m_spo);
                 IInteractiveSignalPath iisp = m_spo as IInteractiveSignalPath;
                 if (iisp != null)
@@ -156,8 +156,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                     DitherControl val = rfSS.DitherControl.Value;
                     rfSS.DitherControl.Value =
-                        ( val == DitherControl.Disabled ) ?
-                            DitherControl.Enabled : DitherControl.Disabled;
+                        ( val == DitherControl.Off ) ?
+                            DitherControl.On : DitherControl.Off;
                     rfSS.DitherControl.Value = val;
 
                     this.tweak = false;
@@ -188,19 +188,19 @@ namespace Zalrotor.RF.Lancer.Measurements
                 m_tracePoints = 0;
                 switch (tracePoints)
                 {
-                    case SpectrumTracePoints.p10401:
+                    case SpectrumTracePoints.Points10401:
                         m_tracePoints = 10401;
                         break;
-                    case SpectrumTracePoints.p8001:
+                    case SpectrumTracePoints.Points8001:
                         m_tracePoints = 8001;
                         break;
-                    case SpectrumTracePoints.p4001:
+                    case SpectrumTracePoints.Points4001:
                         m_tracePoints = 4001;
                         break;
-                    case SpectrumTracePoints.p2401:
+                    case SpectrumTracePoints.Points2401:
                         m_tracePoints = 2401;
                         break;
-                    case SpectrumTracePoints.p801:
+                    case SpectrumTracePoints.Points801:
                         m_tracePoints = 801;
                         break;
                     default:
@@ -381,7 +381,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 desiredRBWIncreased = true;
                 string[] s = m_cells.SpecanParameterCells.ResolutionBandwidth.ToStrings(rbw);
-                additionalMessage = s[0] + s[1] + UnitsType.Unity.ToString();
+                additionalMessage = s[0] + s[1] + UnitsType.None.ToString();
             }
 
             return desiredRBWIncreased;
@@ -475,7 +475,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 if (m_cisprSequencer.IsNewTuning && segments.Length > 1)
                 {
                     IncrementSegment();
-                    m_spo.SignalPathAlgorithm = (stepIndex == 0) ? SignalPathAlgorithm.Diversity : SignalPathAlgorithm.Tile;
+                    m_spo.SignalPathAlgorithm = (stepIndex == 0) ? SignalPathAlgorithm.SingleAcquisitionMultipleAcquisitionRef : SignalPathAlgorithm.MultipleAcquisitionNonReference;
 
                     SourceInterfaces source = GetSource(typeof(IRFInputSourceSettings));
                     if (source != null)
@@ -494,7 +494,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.FinishRestore(reader, restoreWhat);
 
-            if ((restoreWhat & SaveSubset.CommandParameter) == 0)
+            if ((restoreWhat & SaveSubset.Restoring) == 0)
                 m_cells.SpecanParameterCells.Touch();
         }
 
@@ -539,7 +539,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         protected override ProcessDataResult InternalProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShot, bool recordSet, out bool lastInRecordSet)
         {
-            ProcessDataResult returnValue = ProcessDataResult.Unrecognized;
+            ProcessDataResult returnValue = ProcessDataResult.NoResults;
             lastInRecordSet = true;
 
             // No plan or a Fast Frame conflict means the record is left unrecognized.
@@ -565,7 +565,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (m_rbwDecreased)
             {
                 string[] s = m_cells.SpecanParameterCells.ResolutionBandwidth.ToStrings(m_rbw);
-                desiredRBW = s[0] + s[1] + UnitsType.Unity.ToString();
+                desiredRBW = s[0] + s[1] + UnitsType.None.ToString();
             }
 
             bool processNewTuning, processDataChunk, processDataCycle;
@@ -635,16 +635,16 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 switch (sps)
                 {
-                    case SignalPathSelection.HighestDynamicRange:
-                        spo = rfSS.CreateSignalPathObject(SignalPathType.HighestDynamicRange);
+                    case SignalPathSelection.MinimizeNoise:
+                        spo = rfSS.CreateSignalPathObject(SignalPathType.LowestNoise);
                         break;
 
-                    case SignalPathSelection.HighestSFDR:
+                    case SignalPathSelection.MinimizeSweep:
                         spo = rfSS.CreateSignalPathObject(SignalPathType.HighestSFDR);
                         break;
 
-                    case SignalPathSelection.LowestDynamicRange:
-                        spo = rfSS.CreateSignalPathObject(SignalPathType.LowestDynamicRange);
+                    case SignalPathSelection.Auto:
+                        spo = rfSS.CreateSignalPathObject(SignalPathType.Default);
                         break;
 
                     default:
@@ -791,7 +791,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     break;
 
                 case RBW_WindowType.FlatTop:
-                    window = WindowType.FlatTop;
+                    window = WindowType.Flattop;
                     break;
 
                 case RBW_WindowType.BlackmanHarris:

@@ -68,39 +68,35 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         public static DetectorType ConvertTraceDetection(TraceDetection detector)
         {
-            var dslDetector = DetectorType.AVG;
+            var dslDetector = DetectorType.Average;
             switch (detector)
             {
                 case TraceDetection.Average:
-                    dslDetector = DetectorType.AVG;
+                    dslDetector = DetectorType.Average;
                     break;
 
-                case TraceDetection.MinMax:
-                    dslDetector = DetectorType.MAX_MIN;
+                case TraceDetection.PositiveAndNegativePeak:
+                    dslDetector = DetectorType.MaxMin;
                     break;
 
-                case TraceDetection.Maximum:
-                    dslDetector = DetectorType.MAX;
+                case TraceDetection.PositivePeak:
+                    dslDetector = DetectorType.Max;
                     break;
 
-                case TraceDetection.FastAvg:
-                    dslDetector = DetectorType.FAST_AVERAGE;
+                case TraceDetection.CISPRAvg:
+                    dslDetector = DetectorType.CISPRAvg;
                     break;
 
-                case TraceDetection.AverageRMS:
-                    dslDetector = DetectorType.CISPR_RMS_AVERAGE;
+                case TraceDetection.CISPRQuasiPeak:
+                    dslDetector = DetectorType.CISPRQPk;
                     break;
 
-                case TraceDetection.QuasiPeak:
-                    dslDetector = DetectorType.QUASI_PEAK;
-                    break;
-
-                case TraceDetection.Minimum:
-                    dslDetector = DetectorType.MIN;
+                case TraceDetection.NegativePeak:
+                    dslDetector = DetectorType.Min;
                     break;
 
                 case TraceDetection.Sample:
-                    dslDetector = DetectorType.SAMPLE;
+                    dslDetector = DetectorType.Sample;
                     break;
             }
 
@@ -130,8 +126,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // create my frequency control; this includes start, stop, center, range (span), and step size
             m_freqCells = new FrequencyControlCells(ISDB, 1000000000m, true, "specan");
-            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.Sa;
-            m_freqCells.SaveSubsetMembership |= SaveSubset.Sa;
+            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_freqCells.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             m_freqCells.CenterCell.SetDisplayAttributes("Center Frequency");
             m_freqCells.RangeCell.SetDisplayAttributes("Span");
 
@@ -154,9 +150,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The ratio is an integer from 20 to 1000. Example: a 1 MHz span at ratio 20 gives a
             // 50 kHz auto RBW.
             m_spanToRBWRatio.InitRange(20, 1000);
-            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Stepped, IncrPolicy.StandardBuzz);
-            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Standard);
-            m_spanToRBWRatio.InitIncrementSize(IncrementPolicySet.Proportional, 1.0);
+            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+            m_spanToRBWRatio.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
+            m_spanToRBWRatio.InitIncrementSize(IncrementPolicySet.Fine, 1.0m);
             m_spanToRBWRatio.IntegerMode = true;
 
             AddChild(m_spanToRBWRatio);
@@ -164,31 +160,31 @@ namespace Zalrotor.RF.Lancer.Measurements
             // RBW cells
             m_rbwExternal = new NumericCell(ISDB, "rbwExternal", 10000, 10000);
             m_rbwExternal.InheritSaveSubsetMembership = false;
-            m_rbwExternal.SaveSubsetMembership = SaveSubset.Sa;
+            m_rbwExternal.SaveSubsetMembership = SaveSubset.ApplicationSetup;
             m_rbwExternal.Defaultable = false;                                              // Default behavior
             m_rbwExternal.Touchable = false;
             m_rbwExternal.InitializeAuto(false, false);                                     // Initial value of the cell
-            m_rbwExternal.InitIncrementPolicy(IncrementPolicySet.Stepped, IncrPolicy.ProportionalBuzz);
-            m_rbwExternal.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Proportional);
-            m_rbwExternal.InitIncrementSize(IncrementPolicySet.Proportional, .01);
-            m_rbwExternal.SetDisplayAttributes(new DisplayAttributes("Res BW", "Resolution Bandwidth", UnitsType.Hertz, MetricPrefix.Control_32, RoundMode.Normal, 3));
+            m_rbwExternal.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_rbwExternal.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
+            m_rbwExternal.InitIncrementSize(IncrementPolicySet.Fine, .01m);
+            m_rbwExternal.SetDisplayAttributes(new DisplayAttributes("Res BW", "Resolution Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Decimal, 3));
             m_rbwExternal.UpdateFunction = UpdateResolutionBandwidthExternal;
 
             AddChild(m_rbwExternal);
 
             m_rbw_NonCISPR = new NumericCell(ISDB, "rbw", 10000, 10000);
-            m_rbw_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.Sa;
+            m_rbw_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_rbw_NonCISPR.InitializeAuto(false, true);
-            m_rbw_NonCISPR.InitIncrementPolicy(IncrementPolicySet.Stepped, IncrPolicy.ProportionalBuzz);
-            m_rbw_NonCISPR.InitRange(1, 10e6);
+            m_rbw_NonCISPR.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_rbw_NonCISPR.InitRange(1, 10e6m);
             m_rbw_NonCISPR.UpdateFunction = UpdateResolutionBandwidth_NonCISPR;
             
             AddChild(m_rbw_NonCISPR);
 
             m_rbw_CISPR = new NumericCell(ISDB, "rbw_cispr", 10000, 10000);
-            m_rbw_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.Sa;
+            m_rbw_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_rbw_CISPR.InitializeAuto(false, true);                                        // Initial value of the cell
-            m_rbw_CISPR.InitRange(1, 10e6);                                                 // Initial range of the cell
+            m_rbw_CISPR.InitRange(1, 10e6m);                                                 // Initial range of the cell
             m_rbw_CISPR.UpdateFunction = UpdateResolutionBandwidth_CISPR;
 
             AddChild(m_rbw_CISPR);
@@ -196,7 +192,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Window cells
             m_windowTypeExternal = new EnumCell<RBW_WindowType>(ISDB, "winExternal", RBW_WindowType.Kaiser, RBW_WindowType.Kaiser);
             m_windowTypeExternal.InheritSaveSubsetMembership = false;
-            m_windowTypeExternal.SaveSubsetMembership = SaveSubset.Sa;
+            m_windowTypeExternal.SaveSubsetMembership = SaveSubset.ApplicationSetup;
             m_windowTypeExternal.Defaultable = false;                                       // Default behavior
             m_windowTypeExternal.Touchable = false;
             m_windowTypeExternal.SetDisplayAttributes("Window", "RBW Window Type");
@@ -206,16 +202,16 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_windowType_NonCISPR = new EnumCell<RBW_WindowType>(ISDB, "win", RBW_WindowType.Kaiser, RBW_WindowType.Kaiser)
                                         {
-                                            SaveSubsetMembershipDontInherit = SaveSubset.Sa,
+                                            SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup,
                                             UpdateFunction = UpdateWindowTypeInternal,
                                             Range = new[]
                                                         {
-                                                            RBW_WindowType.Flattop,
+                                                            RBW_WindowType.FlatTop,
                                                             RBW_WindowType.Gaussian,
                                                             RBW_WindowType.BlackmanHarris,
                                                             RBW_WindowType.Kaiser,
-                                                            RBW_WindowType.MainLobe,
-                                                            RBW_WindowType.None
+                                                            RBW_WindowType.FourTermMinimumSidelobe,
+                                                            RBW_WindowType.Hamming
                                                         }
                                         };
 
@@ -223,7 +219,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             
             m_windowType_CISPR = new EnumCell<RBW_WindowType>(ISDB, "win_cispr", RBW_WindowType.CISPR, RBW_WindowType.CISPR)
                                      {
-                                         SaveSubsetMembershipDontInherit = SaveSubset.Sa,
+                                         SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup,
                                          UpdateFunction = UpdateWindowTypeInternal,
                                          Range = new[] { RBW_WindowType.CISPR }
                                      };
@@ -240,7 +236,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_rbwModeExternal);
 
             m_rbwMode_NonCISPR = new BooleanCell(ISDB, "rbwMode", true, true);
-            m_rbwMode_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.Sa;
+            m_rbwMode_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_rbwMode_NonCISPR.UpdateFunction = UpdateRBWModeInternal;
 
             AddChild(m_rbwMode_NonCISPR);
@@ -249,14 +245,14 @@ namespace Zalrotor.RF.Lancer.Measurements
             // ForcedAutoValue and the Auto flag instead.
             m_rbwMode_CISPR = new BooleanCell(ISDB, "rbwMode_cispr", false, false);             // true for auto-coupling of RBW.
             m_rbwMode_CISPR.ReadOnly = true;
-            m_rbwMode_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.Sa;
+            m_rbwMode_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_rbwMode_CISPR.UpdateFunction = UpdateRBWModeInternal;
 
             AddChild(m_rbwMode_CISPR);
 
-            m_signalPath = new EnumCell<SignalPathSelection>(ISDB, "signalPath", SignalPathSelection.RfOptimized, SignalPathSelection.RfOptimized);
+            m_signalPath = new EnumCell<SignalPathSelection>(ISDB, "signalPath", SignalPathSelection.Auto, SignalPathSelection.Auto);
             m_signalPath.SetDisplayAttributes("RF/IF Optimization");
-            m_signalPath.SaveSubsetMembership |= SaveSubset.Sa;
+            m_signalPath.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
             AddChild(m_signalPath);
             
@@ -270,11 +266,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_selectedSpectrogramLine.Touchable = false;
             m_selectedSpectrogramLine.IntegerMode = true;
             m_selectedSpectrogramLine.Minimum = 0;
-            m_selectedSpectrogramLine.SetDisplayAttributes(new DisplayAttributes("Selected Line", UnitsType.Number, MetricPrefix.None, RoundMode.SigDigits, 0));
-            m_selectedSpectrogramLine.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Standard);
-            m_selectedSpectrogramLine.InitIncrementPolicy(IncrementPolicySet.Stepped, IncrPolicy.Standard);
-            m_selectedSpectrogramLine.InitIncrementSize(IncrementPolicySet.Proportional, 1);
-            m_selectedSpectrogramLine.InitIncrementSize(IncrementPolicySet.Stepped, 10);
+            m_selectedSpectrogramLine.SetDisplayAttributes(new DisplayAttributes("Selected Line", UnitsType.None, MetricPrefix.None, RoundMode.Significant, 0));
+            m_selectedSpectrogramLine.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Incr125);
+            m_selectedSpectrogramLine.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Incr125);
+            m_selectedSpectrogramLine.InitIncrementSize(IncrementPolicySet.Fine, 1);
+            m_selectedSpectrogramLine.InitIncrementSize(IncrementPolicySet.Coarse, 10);
 
             AddChild(m_selectedSpectrogramLine);
 
@@ -295,14 +291,14 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_disableOgramTrace.Defaultable = false;
             AddChild(m_disableOgramTrace);
 
-            m_tracePoints = new EnumCell<SpectrumTracePoints>(ISDB, "tracePoints", SpectrumTracePoints.Points501, SpectrumTracePoints.Points501);
+            m_tracePoints = new EnumCell<SpectrumTracePoints>(ISDB, "tracePoints", SpectrumTracePoints.Points801, SpectrumTracePoints.Points801);
             AddChild(m_tracePoints);
             
             // Spectrogram trace
             m_selectedSpectrogramResultParameters = new SelectedSpectrogramTraceCells(ISDB,
                                                                                       "trace5",
                                                                                       "Spectrogram Trace",
-                                                                                      TraceSelection.Spectrogram,
+                                                                                      TraceSelection.Trace5,
                                                                                       SpectrumAnalyzerTracesCells.TraceFileExtension,
                                                                                       null,
                                                                                       false,
@@ -325,7 +321,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_onlyPeakInUse);
             
             m_vbwEnableExternal = new BooleanCell(ISDB, "vidBwExternal", false, false);
-            m_vbwEnableExternal.SaveSubsetMembership = SaveSubset.Sa;
+            m_vbwEnableExternal.SaveSubsetMembership = SaveSubset.ApplicationSetup;
             m_vbwEnableExternal.Defaultable = false;                                              // Default behavior
             m_vbwEnableExternal.Touchable = false;
             m_vbwEnableExternal.SetDisplayAttributes("Video Bandwidth Enable");
@@ -334,16 +330,16 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_vbwEnableExternal);
 
             m_vbwEnable_NonCISPR = new BooleanCell(ISDB, "vidBw_nonCispr", false, false);
-            m_vbwEnable_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.Sa;
+            m_vbwEnable_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_vbwEnable_NonCISPR.UpdateFunction = UpdateVideoBandwidthEnableInternal;
 
             AddChild(m_vbwEnable_NonCISPR);
 
             m_vbw = new NumericCell(ISDB, "vidBW", -1, -1);
-            m_vbw.SaveSubsetMembership |= SaveSubset.Sa;
-            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hertz, MetricPrefix.Control_32, RoundMode.SigDigits, 0));
-            m_vbw.InitIncrementPolicy(IncrementPolicySet.Stepped, IncrPolicy.ProportionalBuzz);
-            m_vbw.InitProportionalIncrementPolicy(IncrementPolicySet.Proportional, +0.01);
+            m_vbw.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
+            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 0));
+            m_vbw.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
+            m_vbw.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, +0.01m);
             m_vbw.UpdateFunction = UpdateVideoBandwidth;
 
             AddChild(m_vbw);
@@ -353,7 +349,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_maxRealtimeSpan);
 
             // axis window for my frequency controls
-            m_xAxisWindow = new AxisWindow(CenterFrequency, Span, OffsetMode.NegPos, null);
+            m_xAxisWindow = new AxisWindow(CenterFrequency, Span, OffsetMode.Mid, null);
             // Dragging the axis window is suspended, so the frequency cells are not changed by
             // drags on it.
             m_xAxisWindow.SetDragSuspension(true);
@@ -425,14 +421,14 @@ namespace Zalrotor.RF.Lancer.Measurements
                 "LinkSpectrumCFtoMeasurementFrequency", 
                 m_freqCells.CenterCell, 
                 AnalysisParameters.SpectrumCenterFrequency as NumericCell,
-                LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Defaulting | LinkCell.TrackWhat.DefaultingFromSaved);
+                LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Value);
             
             LinkCell linkMeasurementFrequencyToSpectrumCF = new LinkCell(
                 ISDB,
                 "LinkMeasurementFrequencyToSpectrumCF",
                 AnalysisParameters.SpectrumCenterFrequency as NumericCell,
                 m_freqCells.CenterCell,
-                LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Defaulting | LinkCell.TrackWhat.DefaultingFromSaved);
+                LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Value);
             
             AddChild(linkSpectrumCFtoMeasurementFrequency);
             AddChild(linkMeasurementFrequencyToSpectrumCF);
@@ -440,19 +436,19 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The span minimum follows the measurement bandwidth, so span cannot go below the
             // bandwidth being measured.
             LinkCell linkMySpanMinimumToMeasBW = new LinkCell(ISDB, "LinkMySpanMinimumToMeasBW",
-                m_freqCells.RangeCell, AnalysisParameters.MeasurementBandwidth, LinkCell.TrackWhat.Min);
+                m_freqCells.RangeCell, AnalysisParameters.MeasurementBandwidth, LinkCell.TrackWhat.Minimum);
             AddChild(linkMySpanMinimumToMeasBW);
             
             LinkCell linkMySpanToSpectrumSpan = new LinkCell(ISDB, "LinkMySpanToSpectrumSpan",
-                m_freqCells.RangeCell, AnalysisParameters.SpectrumSpan as NumericCell, LinkCell.TrackWhat.Min | LinkCell.TrackWhat.Defaulting);
+                m_freqCells.RangeCell, AnalysisParameters.SpectrumSpan as NumericCell, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Value);
             LinkCell linkSpectrumSpanToMySpan = new LinkCell(ISDB, "LinkSpectrumSpanToMySpan",
-                AnalysisParameters.SpectrumSpan as NumericCell, m_freqCells.RangeCell, LinkCell.TrackWhat.Defaulting);
+                AnalysisParameters.SpectrumSpan as NumericCell, m_freqCells.RangeCell, LinkCell.TrackWhat.Value);
             AddChild(linkMySpanToSpectrumSpan);
             AddChild(linkSpectrumSpanToMySpan);
 
             LinkCell linkSpectrumStepToGlobalStep = new LinkCell(ISDB, "LinkSpectrumStepToGlobalStep",
                 m_freqCells.StepSize, AnalysisParameters.MeasurementFrequencyStepSize as NumericCell,
-                (LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Defaulting | LinkCell.TrackWhat.DefaultingFromSaved | LinkCell.TrackWhat.Range | LinkCell.TrackWhat.RboConstruction));
+                (LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Range | LinkCell.TrackWhat.DisplayAttributes));
             AddChild(linkSpectrumStepToGlobalStep);
         }
 
@@ -493,14 +489,14 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // A CISPR mode change rewires the external cells to the other internal set before the
             // base update runs, so dependents read the right source.
-            if (ISDB.CellChangeReasonIncludes(m_cisprMode, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_cisprMode, ChangeReason.ValueChanged))
             {
                 ChangeCISPRMode(m_cisprMode.Value);
             }
 
             // A zero m_maxRealtimeBw means no realtime bandwidth has been supplied, and the span
             // is left unchanged.
-            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.SetMaximumRealtimeBandwidth, ChangeReason.Value) &&
+            if (ISDB.ParameterChangeReasonIncludes(AnalysisParameters.SetMaximumRealtimeBandwidth, ChangeReason.ValueChanged) &&
                 (m_maxRealtimeBw != 0.0))
             {
                 m_freqCells.RangeCell.Value = m_maxRealtimeBw;
@@ -523,21 +519,21 @@ namespace Zalrotor.RF.Lancer.Measurements
             bool cisprMode = m_cisprMode.Value;
             
             // update range if changed
-            if ( (cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_CISPR, ChangeReason.Range)) ||
-                (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.Range)))
+            if ( (cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_CISPR, ChangeReason.Change4)) ||
+                (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.Change4)))
             {
                 SetRBWExternalRange(cisprMode);
             }
 
             // update value if changed
-            if ( (cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_CISPR, ChangeReason.Value)) ||
-                (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.Value)))
+            if ( (cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_CISPR, ChangeReason.ValueChanged)) ||
+                (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.ValueChanged)))
             {
                 SetRBWExternal(cisprMode);
             }
 
             // update auto mode if changed
-            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.ForcedAutoValue))
+            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.Change6))
             {
                 // Assume non-cispr mode since auto coupling can't be forced with cispr.
                 m_rbwExternal.Auto = m_rbw_NonCISPR.Auto;
@@ -554,8 +550,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             bool cisprMode = m_cisprMode.Value;
 
             // Update window type if changed
-            if ((cisprMode && ISDB.CellChangeReasonIncludes(m_windowType_CISPR, ChangeReason.Value)) ||
-                (!cisprMode && ISDB.CellChangeReasonIncludes(m_windowType_NonCISPR, ChangeReason.Value)))
+            if ((cisprMode && ISDB.CellChangeReasonIncludes(m_windowType_CISPR, ChangeReason.ValueChanged)) ||
+                (!cisprMode && ISDB.CellChangeReasonIncludes(m_windowType_NonCISPR, ChangeReason.ValueChanged)))
             {
                 SetWindowTypeExternal(cisprMode);
             }
@@ -570,11 +566,29 @@ namespace Zalrotor.RF.Lancer.Measurements
             bool cisprMode = m_cisprMode.Value;
 
             // Update RBW mode if changed
-            if ((cisprMode && ISDB.CellChangeReasonIncludes(m_rbwMode_CISPR, ChangeReason.Value)) ||
-                (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbwMode_NonCISPR, ChangeReason.Value)))
+            if ((cisprMode && ISDB.CellChangeReasonIncludes(m_rbwMode_CISPR, ChangeReason.ValueChanged)) ||
+                (!cisprMode && ISDB.CellChangeReasonIncludes(m_rbwMode_NonCISPR, ChangeReason.ValueChanged)))
             {
                 SetRBWModeExternal(cisprMode);
             }
+        }
+
+        /// <summary>
+        /// Snaps a positive value down onto the cell's coarse proportional step: a tenth of the
+        /// value's 1, 2 or 5 times its decade (400 kHz stays 400 kHz, 433 kHz becomes 420 kHz).
+        /// Done here because the cell's own proportional quantizing divides by a step it has not
+        /// computed yet when the value is set programmatically.
+        /// </summary>
+        internal static double SnapToProportionalStep(double value)
+        {
+            if (value <= 0 || double.IsNaN(value) || double.IsInfinity(value))
+            {
+                return value;
+            }
+            double decade = Math.Pow(10, Math.Floor(Math.Log10(value)));
+            double mantissa = value / decade;
+            double step = 0.1 * decade * (mantissa >= 5 ? 5 : mantissa >= 2 ? 2 : 1);
+            return Math.Floor(value / step + 1e-9) * step;
         }
 
         /// <summary>
@@ -584,26 +598,26 @@ namespace Zalrotor.RF.Lancer.Measurements
         private void UpdateResolutionBandwidth_NonCISPR(Cell thisCell)
         {
             // Synchronize RBW value with external RBW value
-            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.ValueChanged))
             {
                 m_rbw_NonCISPR.InternalSetValue(m_rbwExternal.ValueDecimal);
             }
 
             // Synchronize RBW Auto mode with external RBW Auto mode
-            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.ForcedAutoValue))
+            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.Change6))
             {
                 m_rbw_NonCISPR.Auto = m_rbwExternal.Auto;
             }
 
             // Default the window type when the RBW mode is switched to auto
-            if (ISDB.CellChangeReasonIncludes(m_rbwMode_NonCISPR, ChangeReason.Value) && m_rbwMode_NonCISPR.Value)
+            if (ISDB.CellChangeReasonIncludes(m_rbwMode_NonCISPR, ChangeReason.ValueChanged) && m_rbwMode_NonCISPR.Value)
             {
                 // Switching RBW to auto resets the non-CISPR window to its default.
                 m_windowType_NonCISPR.MakeDefaultCurrent();
             }
 
             // The minimum RBW value is 1 Hz outside cal. Inside cal, this can be as low as 1e-3 Hz
-            if (!ISDB.System.Options.CalibrationEnabled && ISDB.CellChangeReasonIncludes(m_freqCells.RangeCell, ChangeReason.Value))
+            if (!ISDB.System.Options.CalibrationEnabled && ISDB.CellChangeReasonIncludes(m_freqCells.RangeCell, ChangeReason.ValueChanged))
             {
                 double span = m_freqCells.RangeCell.Value;
 
@@ -626,9 +640,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Recalc Res BW if chg to Range, SpanToRBWRatio, or Auto RBW mode changes
             // Values coupled to span (such as filter type) are computed by the spectrum
             // analysis DLL.
-            if (ISDB.CellChangeReasonIncludes(m_freqCells.RangeCell, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(m_spanToRBWRatio, ChangeReason.Value) ||
-                ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.ForcedAutoValue))
+            if (ISDB.CellChangeReasonIncludes(m_freqCells.RangeCell, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_spanToRBWRatio, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.Change6))
             {
                 if (m_rbw_NonCISPR.Auto)
                 {
@@ -652,10 +666,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                     // The value is snapped with the Stepped increment policy, so auto RBW lands on
                     // a step value rather than the raw quotient.
-                    m_rbw_NonCISPR.InternalSetValue(rbwRaw, true, IncrementPolicySet.Stepped);
+                    m_rbw_NonCISPR.InternalSetValue(SnapToProportionalStep(rbwRaw), false, IncrementPolicySet.Coarse);
                 }
             }
-            if (ISDB.CellChangeReasonIncludes(m_maxRealtimeSpan, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_maxRealtimeSpan, ChangeReason.ValueChanged))
             {
                 // Only a realtime span of at least 500 MHz raises the RBW maximum to 1 GHz.
                 // Smaller spans never lower it again here.
@@ -673,28 +687,28 @@ namespace Zalrotor.RF.Lancer.Measurements
         private void UpdateResolutionBandwidth_CISPR(Cell _cell)
         {
             // Synchronize RBW value with external RBW value
-            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.ValueChanged))
             {
                 m_rbw_CISPR.InternalSetValue(m_rbwExternal.ValueDecimal);
             }
 
             // Synchronize RBW Auto mode with external RBW Auto mode
-            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.ForcedAutoValue))
+            if (ISDB.CellChangeReasonIncludes(m_rbwExternal, ChangeReason.Change6))
             {
                 m_rbw_CISPR.Auto = m_rbwExternal.Auto;
             }
 
             // Recalc Res BW if center frequency, detector, or Auto RBW mode changes
-            if (ISDB.CellChangeReasonIncludes(m_freqCells.CenterCell, ChangeReason.Value) 
-                || ISDB.CellChangeReasonIncludes(m_quasiPeakInUse, ChangeReason.Value) 
-                || ISDB.CellChangeReasonIncludes(m_rbw_CISPR, ChangeReason.ForcedAutoValue))
+            if (ISDB.CellChangeReasonIncludes(m_freqCells.CenterCell, ChangeReason.ValueChanged) 
+                || ISDB.CellChangeReasonIncludes(m_quasiPeakInUse, ChangeReason.ValueChanged) 
+                || ISDB.CellChangeReasonIncludes(m_rbw_CISPR, ChangeReason.Change6))
             {
                 double minRBW;
                 double maxRBW;
                 double autoRBW;
 
                 // Given the detector being used and the given center frequency, calculate the min and max RBW bandwidth
-                var detectionType = m_quasiPeakInUse.Value ? DetectorType.QUASI_PEAK : DetectorType.CISPR_RMS_AVERAGE;
+                var detectionType = m_quasiPeakInUse.Value ? DetectorType.CISPRQPk : DetectorType.CISPRAvg;
                 CISPRWrapper.Get6dBBW(m_freqCells.CenterCell.Value, detectionType, out autoRBW, out minRBW, out maxRBW);
 
                 // When auto, min and max all match, the detector and frequency leave only one
@@ -721,7 +735,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 }
             }
             
-            if (ISDB.CellChangeReasonIncludes(m_maxRealtimeSpan, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_maxRealtimeSpan, ChangeReason.ValueChanged))
             {
                 if (m_maxRealtimeSpan.Value >= 500e6)
                 {
@@ -736,7 +750,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="_cell">Internal RBW window cell</param>
         private void UpdateWindowTypeInternal(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_windowTypeExternal, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_windowTypeExternal, ChangeReason.ValueChanged))
             {
                 var mineCell = _cell as EnumCell<RBW_WindowType>;
                 if (mineCell != null)
@@ -758,7 +772,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="_cell">Internal RBW mode cell</param>
         private void UpdateRBWModeInternal(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_rbwModeExternal, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_rbwModeExternal, ChangeReason.ValueChanged))
             {
                 var rbwMode = _cell as BooleanCell;
 
@@ -787,7 +801,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="_cell"></param>
         private void UpdateSetMaxSpan(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_setMaxSpan, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_setMaxSpan, ChangeReason.ValueChanged))
             {
                 // Max span runs from a 9 kHz lower edge to the highest allowed center frequency.
                 // Center is the midpoint and span the full width. Example: with a 6 GHz maximum,
@@ -812,13 +826,13 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="_cell"></param>
         private void UpdateSelectedSpectrogramResultParameters(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_disableOgramTrace, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_disableOgramTrace, ChangeReason.ValueChanged))
             {
                 // The spectrogram trace is valid only while the spectrogram trace export is not
                 // disabled.
                 SelectedSpectrogramTraceParameters.Valid.Value = !m_disableOgramTrace.Value;
             }
-            if (ISDB.ParameterChangeReasonIncludes(this.m_spectrogramTraceSettingsDescription, ChangeReason.Value))
+            if (ISDB.ParameterChangeReasonIncludes(this.m_spectrogramTraceSettingsDescription, ChangeReason.ValueChanged))
             {
                 m_selectedSpectrogramResultParameters.InternalSettingsDescription = m_spectrogramTraceSettingsDescription.Value;
             }
@@ -835,7 +849,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {            
             bool cisprMode = m_cisprMode.Value;
 
-            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.Value))
+            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.ValueChanged))
             {
                 SetVideoBandwidthEnableExternal(cisprMode);                
             }
@@ -847,7 +861,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="_cell"></param>
         private void UpdateVideoBandwidthEnableInternal(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.ValueChanged))
             {
                 SetVideoBandwidthEnableInternal(m_vbwEnableExternal.Value);
             }
@@ -859,7 +873,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="_cell"></param>
         private void UpdateVideoBandwidth(Cell _cell)
         {
-            if (ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.Value))
+            if (ISDB.CellChangeReasonIncludes(m_rbw_NonCISPR, ChangeReason.ValueChanged))
             {
                 decimal rbw = m_rbw_NonCISPR.ValueDecimal;
 
@@ -1332,12 +1346,12 @@ namespace Zalrotor.RF.Lancer.Measurements
                     {
                         switch (detector)
                         {
-                            case TraceDetection.FastAvg:
+                            case TraceDetection.Average:
                                 break;
-                            case TraceDetection.AverageRMS:
+                            case TraceDetection.CISPRAvg:
                                 cisprPkDetOnly = false;
                                 break;
-                            case TraceDetection.QuasiPeak:
+                            case TraceDetection.CISPRQuasiPeak:
                                 cisprPkDetOnly = false;
                                 qpInUse = true;
                                 break;

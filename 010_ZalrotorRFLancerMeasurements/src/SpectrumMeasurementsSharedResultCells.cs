@@ -1,7 +1,6 @@
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.MeasurementInterfacing;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {
@@ -45,28 +44,28 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.CreateChildren();
 
             DisplayAttributes yAttributes = new DisplayAttributes(m_paramCells.SelectedSpectrogramTraceParameters.ShortDescription,
-                                                UnitsType.Amplitude, MetricPrefix.None, RoundMode.Normal, 0);
+                                                UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal, 0);
             ArrayResultDomain[] waveformDomains =
                 {
-                new ArrayResultDomain(DomainAxis.X, "Frequency", UnitsType.Frequency, 0d, 1e+11,
-                    MetricPrefix.Giga, RoundMode.EngineeringMode, 0),
-                new ArrayResultDomain(DomainAxis.Y, "Power", UnitsType.Amplitude, -100d, 100d,
-                    MetricPrefix.None, RoundMode.Fixed, 2, ReferencePosition.Center)
+                new ArrayResultDomain(DomainAxis.x, "Frequency", UnitsType.Hz, 0d, 1e+11,
+                    MetricPrefix.G, RoundMode.Significant, 0),
+                new ArrayResultDomain(DomainAxis.y, "Power", UnitsType.dBm, -100d, 100d,
+                    MetricPrefix.None, RoundMode.Fixed, 2, ReferencePosition.Value)
                 };
             // The limit range is taken from the Power domain, so limits span -100 to 100 like the
             // Y axis.
             ResultLimitInformation spectrogramResultInfo = new ResultLimitInformation(SpectrumAnalyzerMeasurement.MeasId, SpectrumAnalyzerMeasurement.DisplayName, 
-                 10, yAttributes, ArrayLimitType.DomainPeak, waveformDomains[1].MinimumValue, waveformDomains[1].MaximumValue, 0d, waveformDomains);
+                 10, yAttributes, ArrayLimitType.Mask, waveformDomains[1].MinimumValue, waveformDomains[1].MaximumValue, 0d, waveformDomains);
 
             // Spectrogram result
             ImplicitXSpectrumWaveform spectrogramTrace = new ImplicitXSpectrumWaveform(0, false);
-            spectrogramTrace.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.Amplitude);
-            spectrogramTrace.XUnitsInternal = UnitsType.Frequency;
+            spectrogramTrace.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
+            spectrogramTrace.XUnitsInternal = UnitsType.Hz;
             // The cell reuses the selected trace parameters both for its unit and marker settings
             // and for the limit description.
             m_selectedSpectrogramResult = new PowerWaveformCell(AnalysisParameters.PowerUnits, ISDB, "spectrogramTrace", spectrogramTrace,
                                                                 MarkerX.Frequency, m_paramCells.SelectedSpectrogramTraceParameters, spectrogramResultInfo);
-            m_selectedSpectrogramResult.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Frequency, MetricPrefix.Giga, RoundMode.SignificantDigits, 0));
+            m_selectedSpectrogramResult.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hz, MetricPrefix.G, RoundMode.Significant, 0));
             // Marker feature searches on this trace go through the analysis marker settings.
             m_selectedSpectrogramResult.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(m_selectedSpectrogramResult);

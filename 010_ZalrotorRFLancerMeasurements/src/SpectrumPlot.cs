@@ -1,13 +1,9 @@
 using System;
 using System.Drawing;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.UI.Visualization.GDI.Gleam;
-using Zalrotor.RF.RSA.HI.Utilities;
-using Zalrotor.RF.RSA.HI.Plot;
-using Zalrotor.UI.Visualization.GDI.Gleam.Primitive;
+using static Zalrotor.RF.RSA.HI.Plot;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -80,13 +80,13 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 switch (value)
                 {
-                    case FrequencyControlsType.Frequency:
+                    case FrequencyControlsType.CenterFrequencySpan:
                         this.labelHorizScale.Text = "Scale:";
                         this.labelHorizOffset.Text = "Position:";
                         this.SetHorizParameters(parameters.FrequencyOffset, parameters.FrequencyScale, parameters.FrequencyAutoScale);
                         break;
 
-                    case FrequencyControlsType.FrequencySpan:
+                    case FrequencyControlsType.StartStop:
                         this.labelHorizScale.Text = "Zoom Start:";
                         this.labelHorizOffset.Text = "Zoom Stop:";
                         // As in the Frequency case, the first argument feeds the offset entry and

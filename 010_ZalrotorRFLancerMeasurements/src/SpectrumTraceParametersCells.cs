@@ -67,7 +67,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			get
 			{
 				// Trace 2 defaults to minimum detection; every other trace to normal.
-				return (Trace == TraceSelection.Trace2) ? TraceDetection.FunctionMin : TraceDetection.Normal;
+				return (Trace == TraceSelection.Trace2) ? TraceDetection.NegativePeak : TraceDetection.PositiveAndNegativePeak;
 			}
 		}
 
@@ -81,11 +81,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// Processing defaults: trace 1 Min, trace 2 Max, all others Average.
 				if (Trace == TraceSelection.Trace1)
 				{
-					return TraceProcessing.Min;
+					return TraceProcessing.MinHold;
 				}
 				else if (Trace == TraceSelection.Trace2)
 				{
-					return TraceProcessing.Max;
+					return TraceProcessing.MaxHold;
 				}
 				else
 				{
@@ -128,28 +128,28 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// The external detection cell is always saved in full and never reset to default,
 			// because its value is mirrored from whichever internal cell is active.
 			m_detection.InheritSaveSubsetMembership = false;
-			m_detection.SaveSubsetMembership = SaveSubset.FullSave;
+			m_detection.SaveSubsetMembership = SaveSubset.All;
 			m_detection.Defaultable = false;
 			m_detection.UpdateFunction = UpdateDetectionExternal;
 
 			// Create an internal and external detection Enum Cell for AutoCISPRDetector support
 			m_detection_NonCISPR = new EnumCell<TraceDetection>(ISDB, "detection", DefaultDetection, DefaultDetection);
-			m_detection_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.FullSave;
+			m_detection_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.All;
 			m_detection_NonCISPR.UpdateFunction = UpdateDetectionInternal;
 			m_detection_NonCISPR.Range = new TraceDetection[] {
-				TraceDetection.Normal,
+				TraceDetection.PositiveAndNegativePeak,
 				TraceDetection.Average,
-				TraceDetection.FunctionMin,
-				TraceDetection.FunctionMax };
+				TraceDetection.NegativePeak,
+				TraceDetection.PositivePeak };
 			AddChild(m_detection_NonCISPR);
 
-			TraceDetection cisprDefault = TraceDetection.CISPR_Broadband_Average;
+			TraceDetection cisprDefault = TraceDetection.CISPRAvg;
 			m_detection_CISPR = new EnumCell<TraceDetection>(ISDB, "detection_cispr", cisprDefault, cisprDefault);
-			m_detection_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.FullSave;
+			m_detection_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.All;
 			m_detection_CISPR.UpdateFunction = UpdateDetectionInternal;
 			// Without fast frame only broadband average is offered in CISPR mode;
 			// FastFrameSupported widens this range.
-			m_detection_CISPR.Range =new TraceDetection[] { TraceDetection.CISPR_Broadband_Average };
+			m_detection_CISPR.Range =new TraceDetection[] { TraceDetection.CISPRAvg };
 			AddChild(m_detection_CISPR);
 		}
 
@@ -178,7 +178,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			base.Update();
 
 			// Determine if we are using CISPR mode
-			if (ISDB.ParameterChangeReasonIncludes(m_parameters.CISPRMode, ChangeReason.Auto))
+			if (ISDB.ParameterChangeReasonIncludes(m_parameters.CISPRMode, ChangeReason.ValueChanged))
 			{
 				ChangeCISPRMode(m_parameters.CISPRMode.Value);
 			}
@@ -196,8 +196,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 			bool cisprMode = m_parameters.CISPRMode.Value;
 			// Copies inward to outward only when the cell for the current mode is the one that
 			// changed, so a change in the inactive mode's cell does not show.
-			if ((cisprMode && ISDB.CellChangeReasonIncludes(m_detection_CISPR, ChangeReason.Auto))
-				|| (!cisprMode && ISDB.CellChangeReasonIncludes(m_detection_NonCISPR, ChangeReason.Auto)))
+			if ((cisprMode && ISDB.CellChangeReasonIncludes(m_detection_CISPR, ChangeReason.ValueChanged))
+				|| (!cisprMode && ISDB.CellChangeReasonIncludes(m_detection_NonCISPR, ChangeReason.ValueChanged)))
 			{
 				SetDetectionExternal(cisprMode);
 			}
@@ -211,7 +211,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 		{
 			// Runs only when the external detection changed: picking a CISPR detector there
 			// switches CISPR mode on, and any other detector switches it off.
-			if (ISDB.CellChangeReasonIncludes(m_detection, ChangeReason.Auto))
+			if (ISDB.CellChangeReasonIncludes(m_detection, ChangeReason.ValueChanged))
 			{
 				EnumCell<TraceDetection> detectionCell = _cell as EnumCell<TraceDetection>;
 				if (detectionCell != null)
@@ -236,17 +236,17 @@ namespace Zalrotor.RF.Lancer.Measurements
 				if (value == true)
 				{
 					m_detection_CISPR.Range = new TraceDetection[] {
-						TraceDetection.CISPR_Peak,
-						TraceDetection.CISPR_Broadband_Average,
-						TraceDetection.CISPR_RMSAverage, };
+						TraceDetection.CISPRPk,
+						TraceDetection.CISPRAvg,
+						TraceDetection.CISPRAvg, };
 					m_detection.Range = new TraceDetection[] {
-						TraceDetection.Normal,
+						TraceDetection.PositiveAndNegativePeak,
 						TraceDetection.Average,
-						TraceDetection.FunctionMin,
-						TraceDetection.FunctionMax,
-						TraceDetection.CISPR_Peak,
-						TraceDetection.CISPR_Broadband_Average,
-						TraceDetection.CISPR_RMSAverage, };
+						TraceDetection.NegativePeak,
+						TraceDetection.PositivePeak,
+						TraceDetection.CISPRPk,
+						TraceDetection.CISPRAvg,
+						TraceDetection.CISPRAvg, };
 				}
 			}
 		}

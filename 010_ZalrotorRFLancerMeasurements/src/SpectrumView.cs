@@ -2,10 +2,8 @@ using System;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.EE;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.Lancer;
-using Zalrotor.RF.Lancer.ExecutionEngine;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;
 

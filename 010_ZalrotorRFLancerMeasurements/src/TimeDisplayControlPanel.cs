@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Measurements;
-using Zalrotor.RF.RSA.Shared.Visualization;
 using Zalrotor.RF.RSA.HI;
 
 namespace Zalrotor.RF.Lancer.Measurements

@@ -1,4 +1,5 @@
 using System;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using System.Drawing;
 using System.Xml.Serialization;
 using Zalrotor.RF.Lancer.PluginsShared;
@@ -112,7 +113,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
             // Marker search is limited to minimum, maximum and delta.
-            get { return AvailableMarkerCapabilities.Min | AvailableMarkerCapabilities.Max | AvailableMarkerCapabilities.Δ; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.NextSmallerLarger; }
         }
 
         public override void Setup()
@@ -158,7 +159,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             lastInRecordSet = true;
             IIQData data = GetIQDataFromRecordset(recordSets, recordInfo, recordSet, 0);
             if (data == null)
-                return ProcessDataResult.NoAction;
+                return ProcessDataResult.NoResults;
 
             IRFInputDataSettings dataSettings = data.GetDataSettingsObject() as IRFInputDataSettings;
             int N = (int)(dataSettings.AcquisitionSamples);
@@ -166,7 +167,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // A trace needs at least two samples to span a nonzero time; shorter records are
             // ignored.
             if (N < 2)
-                return ProcessDataResult.NoAction;
+                return ProcessDataResult.NoResults;
 
             // Sample period, e.g. 50 MHz sampling gives 20 ns.
             double ts = 1.0 / dataSettings.SamplingFrequency;
@@ -180,20 +181,20 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Unlisted references leave both at 0.
             switch (startReference)
             {
-                case TimingReference.Trigger:
+                case TimingReference.TriggerPoint:
                     acqStart = 0;
-                    trigTime = data.TriggerPosition;
+                    trigTime = (double)data.TriggerPosition;
                     break;
-                case TimingReference.RecordLength:
-                case TimingReference.TimeInAcquisition:
-                    acqStart = -data.TriggerPosition;
+                case TimingReference.AcquisitionStart:
+                case TimingReference.EXT2RisingEdge:
+                    acqStart = (double)-data.TriggerPosition;
                     trigTime = 0;
                     break;
             }
 
             // The sub-sample part of the trigger position shifts both axis ends by the same
             // amount.
-            double subDelay = GetTriggerPositionSubsampleRemainder(data);
+            double subDelay = (double)GetTriggerPositionSubsampleRemainder(data);
 
             // Determine if we need to decimate the incoming data
             TraceDetection detect = m_detection;
@@ -230,7 +231,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 data.GetData(srcIdx, N2, m_iq);
                 // A short read abandons the whole record before the axis or results are updated.
                 if (m_iq.Count != N2)
-                    return ProcessDataResult.NoAction;
+                    return ProcessDataResult.NoResults;
 
                 m_tempDecimateIn.Count = N2;
                 for (int i = 0; i < N2; i++)
@@ -277,16 +278,16 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 Results.TriggerPosition.SetValue(trigTime, m_timeSpan);
 
-                Parameters.AcquisitionStart.SetValue(acqStart, UnitsType.Second);
-                Parameters.AcquisitionLength.SetValue(data.Length, UnitsType.Second);
+                Parameters.AcquisitionStart.SetValue(acqStart, UnitsType.s);
+                Parameters.AcquisitionLength.SetValue(data.Length, UnitsType.s);
                 m_cells.ParameterCells.DecimationFactorParameter.Value = decimation;
             }
             // ProcessComplete is returned until the processed waveform reports its full results
             // complete.
             if (!m_processedWaveform.FullResultsComplete)
-                return ProcessDataResult.ProcessComplete;
+                return ProcessDataResult.PartialResultsComplete;
             else
-                return ProcessDataResult.FullAcquisitionComplete;
+                return ProcessDataResult.FullResultsComplete;
         }
 
         protected override void CreateCells(InstrumentStateDatabase db, CompositeCell collection)
@@ -316,7 +317,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 output = m_tempDecimateOut;
                 int actualOutCount; // not used
-                decimationFactor = WaveformDecimate.Decimate(totalInputCount, input, m_tempDecimateOut, m_maxOutputCount, method, UnitsType.Decibel, null, out actualOutCount, false);
+                decimationFactor = WaveformDecimate.Decimate(totalInputCount, input, m_tempDecimateOut, m_maxOutputCount, method, UnitsType.dB, null, out actualOutCount, false);
             }
             else
             {
@@ -350,20 +351,17 @@ namespace Zalrotor.RF.Lancer.Measurements
             DecimationMethod method = DecimationMethod.MinMax;
             switch (detection)
             {
-                case TraceDetection.PeakMinMax:
+                case TraceDetection.PositiveAndNegativePeak:
                     method = DecimationMethod.MinMax;
                     break;
                 case TraceDetection.Average:
-                    method = DecimationMethod.FlatAverage;
+                    method = DecimationMethod.Average;
                     break;
                 case TraceDetection.Sample:
                     method = DecimationMethod.Sample;
                     break;
-                case TraceDetection.Normal:
-                    method = DecimationMethod.Normalized;
-                    break;
-                case TraceDetection.EnvelopeMaximum:
-                    method = DecimationMethod.EnvelopeMax;
+                case TraceDetection.PositivePeak:
+                    method = DecimationMethod.Max;
                     break;
             }
             return method;
@@ -373,7 +371,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // Min/max pairs are kept only for peak detection when more than one sample falls in
             // each bin.
-            bool doMinMax = ((detection == TraceDetection.PeakMinMax) && (decimation > 1));
+            bool doMinMax = ((detection == TraceDetection.PositiveAndNegativePeak) && (decimation > 1));
             p.MinMax = doMinMax;
         }
 

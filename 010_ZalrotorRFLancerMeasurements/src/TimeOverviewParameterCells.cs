@@ -1,4 +1,5 @@
 using Zalrotor.RF.Lancer.PluginsShared;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Sources;
@@ -313,7 +314,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_vertCells = new PowerVerticalCells(ISDB, Analysis.ID);
             AddChild(m_vertCells);
 
-            m_overviewControl = new EnumCell<OverviewControl>(ISDB, "timeOverviewControlParam", OverviewControl.Default, OverviewControl.Default);
+            m_overviewControl = new EnumCell<OverviewControl>(ISDB, "timeOverviewControlParam", OverviewControl.AnalysisLength, OverviewControl.AnalysisLength);
             AddChild(m_overviewControl);
 
             // Start and length both default to zero; the horizontal scale is seeded from these
@@ -326,7 +327,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Only the horizontal scale is set up before AddChild; its start, length and display
             // attributes are bound first.
-            m_hScaleCells = new HorizontalScaleCells(ISDB, "horizScale", 9, UnitsType.Time);
+            m_hScaleCells = new HorizontalScaleCells(ISDB, "horizScale", 9, UnitsType.s);
 
             // Binds the horizontal range to the acquisition start and length cells, with their
             // zero defaults as initial values, so these cells must exist before this call.
@@ -338,8 +339,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                 false);
             // Offset and scale are shown in microseconds, rounded to even at 3 digits, for example
             // 12.3456 us shows as 12.346 us.
-            m_hScaleCells.OffsetCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Offset", UnitsType.Time, MetricPrefix.Micro, RoundMode.RoundToEven, 3));
-            m_hScaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.Time, MetricPrefix.Micro, RoundMode.RoundToEven, 3));
+            m_hScaleCells.OffsetCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Offset", UnitsType.s, MetricPrefix.u, RoundMode.Significant, 3));
+            m_hScaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.s, MetricPrefix.u, RoundMode.Significant, 3));
             AddChild(m_hScaleCells);
 
             // Makes the acquisition length track the original value of the requested acquisition
@@ -347,7 +348,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             LinkCell lc = new LinkCell(ISDB, "LinkAcqLengthToRequested",
                 m_acquisitionLength,
                 AnalysisParameters.AnalysisTiming.AcquisitionLengthRequested,
-                LinkCell.TrackWhat.OriginalValue);
+                LinkCell.TrackWhat.Value);
             AddChild(lc);
 
             m_showTriggerLevel = new BooleanCell(ISDB, "showTriggerLevel", true, true);
@@ -355,7 +356,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_showTriggerLevel);
 
             // Max trace points
-            m_maxTracePoints = new EnumCell<MaxTracePoints>(ISDB, "maxTracePts", MaxTracePoints.Max_10001, MaxTracePoints.Max_10001);
+            m_maxTracePoints = new EnumCell<MaxTracePoints>(ISDB, "maxTracePts", MaxTracePoints.TenK, MaxTracePoints.TenK);
             m_maxTracePoints.SetDisplayAttributes("Max trace points");
             AddChild(m_maxTracePoints);
 

@@ -54,9 +54,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // The spectrum timing pair is used only when neither power nor spectrum control is
                 // selected and the spectrum mode is not Normal; every other case uses the regular
                 // offset and stop.
-                if (parameters.ControlParameter.Value == OverviewControl.PowerControl ||
-                    parameters.ControlParameter.Value == OverviewControl.SpectrumControl ||
-                    timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Normal)
+                if (parameters.ControlParameter.Value == OverviewControl.AnalysisOffset ||
+                    parameters.ControlParameter.Value == OverviewControl.AnalysisLength ||
+                    timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Common)
                 {
                     // in power control mode or if in normal analysis mode in spectrum control use regular analysis time markers
                     start = timing.Offset.Value;
@@ -78,7 +78,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         public override RenderingPlaneType RenderingPlane
         {
-            get { return RenderingPlaneType.InternalPlot; }
+            get { return RenderingPlaneType.Overlay; }
         }
 
         protected override void UpdateColors()

@@ -50,7 +50,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 int halfHeight = r.Height / 2;
 
                 // draw top part of plot for spectrum window, during spectrum display
-                if (spectrumMode == SpectrumAnalysisTimeMode.AnalysisAndSpectrumTime)
+                if (spectrumMode == SpectrumAnalysisTimeMode.Common)
                 {
                     // Each band is one pixel shorter than half the height, which leaves a gap
                     // between the two bars.
@@ -83,7 +83,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 get
                 {
-                    return RenderingPlaneType.BackgroundDraw;
+                    return RenderingPlaneType.Background;
                 }
             }
 

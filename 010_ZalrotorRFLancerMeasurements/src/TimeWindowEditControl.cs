@@ -299,7 +299,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 case OverviewControl.SpectrumLength:
                     /* fall through */
                 case OverviewControl.SpectrumOffset:
-                    show = (timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Manual);
+                    show = (timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Independent);
                     break;
             }
             necTimingParameter.Visible = show;

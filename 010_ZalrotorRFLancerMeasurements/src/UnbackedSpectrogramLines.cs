@@ -423,12 +423,12 @@ namespace Zalrotor.RF.Lancer.Measurements
                         newAddLineMethod = LineCompressionMethod.None;
                         break;
                     }
-                case TraceProcessing.Max:
+                case TraceProcessing.MaxHold:
                     {
                         newAddLineMethod = LineCompressionMethod.MaxHold;
                         break;
                     }
-                case TraceProcessing.Min:
+                case TraceProcessing.MinHold:
                     {
                         newAddLineMethod = LineCompressionMethod.MinHold;
                         break;

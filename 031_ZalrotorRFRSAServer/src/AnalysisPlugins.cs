@@ -28,6 +28,7 @@ namespace Zalrotor.RF.RSA.Server
         private List<IAnalysisInternal> m_analyses = new List<IAnalysisInternal>();
         /// <summary>Saved settings of analyses not made yet, by analysis id; applied when they are.</summary>
         private Dictionary<Identifier, string> m_pending = new Dictionary<Identifier, string>();
+        private HashSet<Identifier> m_finished = new HashSet<Identifier>();
         private AnalysisPluginStateCreateDelegate m_stateCreate;
         private Identifier m_active;
 
@@ -210,13 +211,19 @@ namespace Zalrotor.RF.RSA.Server
                     target = instances[index];
                 }
                 index++;
+                // An analysis still being made (on the chain client's thread) takes them when it is
+                // finished, so its defaults do not overwrite them.
+                lock (m_pending)
+                {
+                    if (target == null || !m_finished.Contains(target.ID))
+                    {
+                        m_pending[target == null ? id : target.ID] = xml;
+                        target = null;
+                    }
+                }
                 if (target != null)
                 {
                     Apply(target, xml, restoreWhat);
-                }
-                else
-                {
-                    lock (m_pending) m_pending[id] = xml;
                 }
             }
             reader.ReadEndElement();
@@ -360,6 +367,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     m_pending.Remove(identifier);
                 }
+                m_finished.Add(identifier);
             }
             IAnalysisInternal clone = GetAnalysisInstance(restoreInstructions.CloneAnalysisId) as IAnalysisInternal;
             if (restoreInstructions.TypeOfRestore == RestoreType.CloneAnalysis && clone != null)
@@ -373,7 +381,7 @@ namespace Zalrotor.RF.RSA.Server
                     xml = sw.ToString();
                 }
             }
-            if (xml != null && restoreInstructions.TypeOfRestore != RestoreType.None)
+            if (xml != null)
             {
                 Apply(analysis, xml, SaveSubset.AllPersistent);
             }
@@ -395,6 +403,10 @@ namespace Zalrotor.RF.RSA.Server
             lock (m_analyses)
             {
                 m_analyses.Remove(analysis);
+            }
+            lock (m_pending)
+            {
+                m_finished.Remove(identifier);
             }
             analysis.Disposing = true;
             analysis.Dispose();

@@ -17,6 +17,7 @@ namespace Zalrotor.RF.Lancer
     internal abstract class MainApplication
     {
         private RSATypes.IRSASystem m_system;
+        private System.IO.FileStream m_instanceLock;
         /// <summary>
         /// Guards against reentrant error dialogs; shared by HandleError for all error sources.
         /// </summary>
@@ -39,6 +40,16 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         public void RunMain()
         {
+            // Mono probes the config's private path but does not report it, so the plug-in loader's
+            // discovery domains would lack RSA\Subsystems and RSA\Plugins: name them to the domain too.
+            if (string.IsNullOrEmpty(AppDomain.CurrentDomain.RelativeSearchPath))
+            {
+#pragma warning disable 618
+                AppDomain.CurrentDomain.AppendPrivatePath(RSATypes.RSASystem.RSADirectoryRelative + "Subsystems");
+                AppDomain.CurrentDomain.AppendPrivatePath(RSATypes.PluginManager.DefaultPluginPath);
+#pragma warning restore 618
+            }
+
             if (this.RegisterRequested)
             {
                 this.RegisterProduct();
@@ -61,10 +72,15 @@ namespace Zalrotor.RF.Lancer
                     // The mutex is named after this class, so any second copy of this program sees
                     // createdNew false and stops here.
                     mutex = new Mutex(true, typeof(MainApplication).FullName, out createdNew);
+                    // Mono's named mutexes are per process: there a lock on a file marks the instance.
+                    if (createdNew && Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        createdNew = this.LockInstanceFile();
+                    }
 
                     if (!createdNew)
                     {
-                        RSAHI.ErrorDialog.Show(null, RSATypes.Severity.Error,
+                        RSAHI.ErrorDialog.Show(null, RSATypes.Severity.High,
                             "Another instance of application is already running");
                     }
                     else
@@ -147,7 +163,7 @@ namespace Zalrotor.RF.Lancer
             catch (AppNotEnabledException)   // unenable application
             {
                 // present a  message to the user and then shut down
-                RSAHI.ErrorDialog.Show(null, RSATypes.Severity.Error,
+                RSAHI.ErrorDialog.Show(null, RSATypes.Severity.High,
                     "The Application is not enabled to run, and will now close.\nSee your local Zalrotor account manager for ordering information");
                 // The splash is stopped here because the system never finished starting.
                 RSAHI.SplashScreen.Stop();
@@ -285,6 +301,21 @@ namespace Zalrotor.RF.Lancer
             // Shutting down RSA due to system logoff
             this.m_system.Shutdown.ShutdownTheSystem();
             RSATypes.DebugFile.dfile.Close();
+        }
+
+        private bool LockInstanceFile()
+        {
+            try
+            {
+                this.m_instanceLock = new System.IO.FileStream(System.IO.Path.Combine(System.IO.Path.GetTempPath(), typeof(MainApplication).FullName + ".lock"),
+                    System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+                this.m_instanceLock.Lock(0, 1);
+                return true;
+            }
+            catch (System.IO.IOException)
+            {
+                return false;
+            }
         }
 
         private bool RegisterRequested

@@ -15,7 +15,7 @@ namespace Zalrotor.RF.RSA.Lancer
             "Zalrotor Vector Signal Analysis Software",
             "Zalrotor SignalVu",
             "SignalVu",
-            RSATypes.ProductClassification.Lancer2)
+            RSATypes.ProductClassification.SignalVu)
         { }
     }
 }

@@ -44,6 +44,7 @@ namespace Beltara.Scope.WaveformIO
             a = values;
             count = values.Length;
             size = values.Length;
+            position = 0;
         }
 
         public IReadWaveformData ReadVector

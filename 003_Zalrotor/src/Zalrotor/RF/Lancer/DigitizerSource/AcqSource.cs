@@ -448,7 +448,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                         // When no settings are restored, Touch still raises a change so that
                         // dependent state is re-evaluated.
-                        if( (restoreWhat & Zalrotor.RF.RSA.Shared.SaveSubset.Settings) == 0 )
+                        if( (restoreWhat & Zalrotor.RF.RSA.Shared.SaveSubset.AllPersistent) == 0 )
                         {
                             m_settings.Touch();
                         }
@@ -471,7 +471,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         public void Default(Identifier analysisId)
         {
             // A null reader means a restore from the system defaults.
-            Restore(Info.SourceType, analysisId, null, SaveSubset.AllUserPreferences);
+            Restore(Info.SourceType, analysisId, null, SaveSubset.All);
         }
 
         /// <summary>

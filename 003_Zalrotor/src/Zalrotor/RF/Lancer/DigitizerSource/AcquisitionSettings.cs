@@ -56,7 +56,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Adds this object to the User save subset on top of whatever the base constructor
             // set, since the operator-facing cells below also join User.
-            SaveSubsetMembership |= SaveSubset.User;
+            SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             // NOTE: Need this to intialize cells and set subset membership correctly.
             using (ISDB.BeginImplicitTransaction())
@@ -77,10 +77,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             base.CreateChildren();
 
             // acqControl ---------------------------------------------------
-            m_acqControl = new EnumCell<AcqControl>(ISDB, "acqCtrl", AcqControl.Length, AcqControl.Length);
+            m_acqControl = new EnumCell<AcqControl>(ISDB, "acqCtrl", AcqControl.BWLength, AcqControl.BWLength);
 
             m_acqControl.UpdateFunction = UpdateAcquisitionControl;
-            m_acqControl.SaveSubsetMembership |= SaveSubset.User;
+            m_acqControl.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_acqControl);
 
@@ -88,8 +88,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // acqLength ----------------------------------------------------
             m_acqLength = new NumericCell(ISDB, "acqLen", 0, 0);
 
-            m_acqLength.SetDisplayAttributes(DisplayAttributes.GetDefault("", UnitsType.Seconds));
-            m_acqLength.InitIncrementPolicy(IncrementPolicySet.Default, IncrPolicy.Multiplicative);
+            m_acqLength.SetDisplayAttributes(DisplayAttributes.GetDefault("", UnitsType.s));
+            m_acqLength.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
             m_acqLength.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, 0.1M);
             m_acqLength.SetMinimum(0);
 
@@ -97,7 +97,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // AcqControl and the shared settings.
             m_acqLength.Defaultable = false;
             m_acqLength.UpdateFunction = UpdateAcquisitionLength;
-            m_acqLength.SaveSubsetMembership |= SaveSubset.User;
+            m_acqLength.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_acqLength);
 
@@ -107,12 +107,12 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_acqSamples.SetDisplayAttributes(new DisplayAttributes("Acquisition Samples", UnitsType.Samples, MetricPrefix.Auto));
             m_acqSamples.IntegerMode = true;
-            m_acqSamples.InitIncrementPolicy(IncrementPolicySet.Default, IncrPolicy.Linear);
+            m_acqSamples.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
             m_acqSamples.InitFixedIncrementPolicy(IncrementPolicySet.Fine, 1.0M);
 
             m_acqSamples.Defaultable = false;
             m_acqSamples.UpdateFunction = UpdateAcquisitionSamples;
-            m_acqSamples.SaveSubsetMembership |= SaveSubset.User;
+            m_acqSamples.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_acqSamples);
 
@@ -120,16 +120,16 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // acqSpan ------------------------------------------------------
             m_acqSpan = new NumericCell(ISDB, "acqSpan", 0, 0);
 
-            m_acqSpan.SetNumericDisplayAttributes(UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Nearest, 2);
+            m_acqSpan.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 2);
             // The acquisition span is saved in both the Recall and User subsets. The other
             // acquisition cells are saved in User only.
-            m_acqSpan.SaveSubsetMembership |= SaveSubset.Recall;
-            m_acqSpan.InitIncrementPolicy(IncrementPolicySet.Default, IncrPolicy.Multiplicative);
+            m_acqSpan.SaveSubsetMembership |= SaveSubset.SavedSetup;
+            m_acqSpan.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
             m_acqSpan.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, 0.1M);
 
             m_acqSpan.Defaultable = false;
             m_acqSpan.UpdateFunction = UpdateAcquisitionSpan;
-            m_acqSpan.SaveSubsetMembership |= SaveSubset.User;
+            m_acqSpan.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_acqSpan);
 
@@ -141,7 +141,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // their inputs.
             m_samplingRate.Savable = false;
             m_samplingRate.Defaultable = false;
-            m_samplingRate.SetDisplayAttributes(new DisplayAttributes("", UnitsType.SamplesPerSecond, MetricPrefix.Auto));
+            m_samplingRate.SetDisplayAttributes(new DisplayAttributes("", UnitsType.SamplesPerSecord, MetricPrefix.Auto));
 
             m_samplingRate.UpdateFunction = UpdateSamplingRate;
             m_samplingRate.NotifyParent = false;
@@ -154,7 +154,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_samplingInterval.Savable = false;
             m_samplingInterval.Defaultable = false;
-            m_samplingInterval.SetDisplayAttributes(new DisplayAttributes("", UnitsType.SecondsPerSample, MetricPrefix.Auto));
+            m_samplingInterval.SetDisplayAttributes(new DisplayAttributes("", UnitsType.SecordsPerSample, MetricPrefix.Auto));
 
             m_samplingInterval.UpdateFunction = UpdateSamplingInterval;
             m_samplingInterval.NotifyParent = false;
@@ -167,7 +167,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_memoryCapacitySeconds.Savable = false;
             m_memoryCapacitySeconds.Defaultable = false;
-            m_memoryCapacitySeconds.SetDisplayAttributes(DisplayAttributes.GetDefault("", UnitsType.Seconds));
+            m_memoryCapacitySeconds.SetDisplayAttributes(DisplayAttributes.GetDefault("", UnitsType.s));
 
             m_memoryCapacitySeconds.UpdateFunction = UpdateMemoryCapacitySeconds;
             m_memoryCapacitySeconds.NotifyParent = false;
@@ -192,7 +192,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_memoryUsedPercent.Savable = false;
             m_memoryUsedPercent.Defaultable = false;
-            m_memoryUsedPercent.SetDisplayAttributes(new DisplayAttributes("", UnitsType.Percent, MetricPrefix.None, RoundMode.Nearest, 1));
+            m_memoryUsedPercent.SetDisplayAttributes(new DisplayAttributes("", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 1));
 
             m_memoryUsedPercent.UpdateFunction = UpdateMemoryUsedPercent;
             m_memoryUsedPercent.NotifyParent = false;
@@ -235,13 +235,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // Progress and acquisition state are status cells and are marked not touchable.
             m_transferProgress.Touchable = false;
             m_transferProgress.NotifyParent = false;
-            m_transferProgress.SetDisplayAttributes(new DisplayAttributes("", UnitsType.Percent, MetricPrefix.None, RoundMode.Nearest, 0));
+            m_transferProgress.SetDisplayAttributes(new DisplayAttributes("", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 0));
 
             AddChild(m_transferProgress);
 
 
             // acqState -----------------------------------------------------
-            m_acqState = new EnumCell<AcquisitionState>(ISDB, "as", AcquisitionState.NotConfigured, AcquisitionState.NotConfigured);
+            m_acqState = new EnumCell<AcquisitionState>(ISDB, "as", AcquisitionState.Stopped, AcquisitionState.Stopped);
             m_acqState.Savable = false;
             m_acqState.Defaultable = false;
             m_acqState.Touchable = false;
@@ -258,7 +258,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // UpdateInternalParameter. The same pattern is used for the other control flags and
             // the reset trigger.
             m_controlSF.MakeDependentOn(m_controlSF);
-            m_controlSF.SaveSubsetMembership |= SaveSubset.User;
+            m_controlSF.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_controlSF);
 
@@ -268,7 +268,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_controlVertParams.UpdateFunction = UpdateInternalParameter;
             m_controlVertParams.MakeDependentOn(m_controlVertParams);
-            m_controlVertParams.SaveSubsetMembership |= SaveSubset.User;
+            m_controlVertParams.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_controlVertParams);
 
@@ -278,7 +278,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_controlAcqParams.UpdateFunction = UpdateInternalParameter;
             m_controlAcqParams.MakeDependentOn(m_controlAcqParams);
-            m_controlAcqParams.SaveSubsetMembership |= SaveSubset.User;
+            m_controlAcqParams.SaveSubsetMembership |= SaveSubset.AllPersistent;
 
             AddChild(m_controlAcqParams);
 
@@ -301,7 +301,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_digitizerSF.Savable = false;
             m_digitizerSF.Defaultable = false;
-            m_digitizerSF.SetDisplayAttributes(new DisplayAttributes("", UnitsType.SamplesPerSecond, MetricPrefix.Auto, RoundMode.Nearest, 3));
+            m_digitizerSF.SetDisplayAttributes(new DisplayAttributes("", UnitsType.SamplesPerSecord, MetricPrefix.Auto, RoundMode.Significant, 3));
 
             m_digitizerSF.NotifyParent = false;
             AddChild(m_digitizerSF);
@@ -312,7 +312,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_digitizerRecordLength.Savable = false;
             m_digitizerRecordLength.Defaultable = false;
-            m_digitizerRecordLength.SetDisplayAttributes(new DisplayAttributes("", UnitsType.Samples, MetricPrefix.Auto, RoundMode.Down, 0));
+            m_digitizerRecordLength.SetDisplayAttributes(new DisplayAttributes("", UnitsType.Samples, MetricPrefix.Auto, RoundMode.Fixed, 0));
 
             m_digitizerRecordLength.NotifyParent = false;
             AddChild(m_digitizerRecordLength);
@@ -323,7 +323,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             m_digitizerMinLF.Savable = false;
             m_digitizerMinLF.Defaultable = false;
-            m_digitizerMinLF.SetDisplayAttributes(DisplayAttributes.GetDefault("", UnitsType.Hertz));
+            m_digitizerMinLF.SetDisplayAttributes(DisplayAttributes.GetDefault("", UnitsType.Hz));
 
             m_digitizerMinLF.NotifyParent = false;
             AddChild(m_digitizerMinLF);
@@ -558,27 +558,27 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private void UpdateAcquisitionLength(Cell _this)
         {
             // To set range for acqLen cell.
-            if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqSamples, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.AcqLength, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_memoryCapacitySeconds, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqSamples, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.AcqLength, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_memoryCapacitySeconds, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged))
             {
                 // The range is cleared first so that a limit left over from Memory mode does not
                 // clamp the value assigned in Span or Length mode.
                 m_acqLength.InternalResetRange();
                 switch (m_acqControl.Value)
                 {
-                    case AcqControl.Span:
+                    case AcqControl.BWSamples:
                         // AcqLength = 1/sampleFreq * nSamples for the given span and CF settings.
                         m_acqLength.Value = ComputeLength(m_acqSpan.Value, m_acqSamples.Value, m_settings.CenterFrequency.Value);
                         break;
-                    case AcqControl.Length:
+                    case AcqControl.BWLength:
                         // AcqLength follows the shared setting.
                         m_acqLength.Value = m_settings.AcqLength.Value;
                         break;
-                    case AcqControl.Memory:
+                    case AcqControl.Auto:
                         // AcqLength limited to memoryCapacity value
                         m_acqLength.Minimum = 0.0;
                         m_acqLength.Maximum = m_memoryCapacitySeconds.Value;
@@ -590,7 +590,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Propogate a user AcqLength change to the shared setting unless the length
             // follows the shared setting.
-            if (m_acqControl.Value != AcqControl.Length)
+            if (m_acqControl.Value != AcqControl.BWLength)
             {
                 UpdateInternalParameter(_this);
             }
@@ -599,25 +599,25 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private void UpdateAcquisitionSamples(Cell _this)
         {
             // Request to set range for acqSamp cell.
-            if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqLength, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_memoryCapacitySamples, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqLength, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_memoryCapacitySamples, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged))
             {
                 switch (m_acqControl.Value)
                 {
-                    case AcqControl.Span:
+                    case AcqControl.BWSamples:
                         // AcqSamples limited to memoryCapacity value
                         m_acqSamples.Minimum = 0.0;
                         m_acqSamples.Maximum = m_memoryCapacitySamples.Value;
                         break;
-                    case AcqControl.Length:
+                    case AcqControl.BWLength:
                         // AcqSamples = SamplingRate * AcqTime.
                         m_acqSamples.ValueDecimal = RSAMath.SafeConvert(RSAMath.Round(m_acqLength.Value * SamplingRate.Value));
                         break;
-                    case AcqControl.Memory:
+                    case AcqControl.Auto:
                         // ComputeSamples rounds up, so a length that does not fill a whole sample
                         // still gets one. For example, 1000.2 becomes 1001.
                         m_acqSamples.ValueDecimal = ComputeSamples(m_acqSpan.Value, m_acqLength.Value, m_settings.CenterFrequency.Value);
@@ -631,22 +631,22 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private void UpdateAcquisitionSpan(Cell _this)
         {
             // To set range for acqSpan cell.
-            if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.RangeChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.Change4) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged))
             {
                 switch (m_acqControl.Value)
                 {
-                    case AcqControl.Length:
+                    case AcqControl.BWLength:
                         // In Length mode the acquisition span becomes the maximum span allowed for
                         // the shared span at this center frequency, not the shared span value
                         // itself.
                         m_acqSpan.Value = ComputeSpan(m_settings.Span.Value, m_settings.CenterFrequency.Value);
                         break;
-                    case AcqControl.Span:
+                    case AcqControl.BWSamples:
                         // Fallthrough.
-                    case AcqControl.Memory:
+                    case AcqControl.Auto:
                         // Span and Memory modes let the user set acqSpan directly within the
                         // shared span's current range.
                         SetSpanRange(m_settings.Span);
@@ -658,7 +658,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Propogate a user AcqSpan change to the shared setting unless the span
             // follows the shared setting.
-            if (m_acqControl.Value != AcqControl.Length)
+            if (m_acqControl.Value != AcqControl.BWLength)
             {
                 UpdateInternalParameter(_this);
             }
@@ -666,10 +666,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateSamplingRate(Cell _this)
         {
-            if (ISDB.ParameterChangeReasonIncludes(m_settings.DigitizerSamplingFrequency, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.Bandwidth, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.UnitsChange))
+            if (ISDB.ParameterChangeReasonIncludes(m_settings.DigitizerSamplingFrequency, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.Bandwidth, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged))
             {
                 double sampleFreq, maxSpan, minSpan;
                 // Only the sample frequency is used. The span limits are returned but ignored
@@ -681,7 +681,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateSamplingInterval(Cell _this)
         {
-            if (ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.UnitsChange))
+            if (ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.ValueChanged))
             {
                 // For example, 50 MS/s gives 20 ns per sample.
                 m_samplingInterval.Value = 1 / SamplingRate.Value;
@@ -690,21 +690,21 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateMemoryCapacitySamples(Cell _this)
         {
-            if (ISDB.CellChangeReasonIncludes(m_digitizerMemoryCapacitySamples, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.DigitizerSamplingFrequency, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.PreAcqLength, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.PostAcqLength, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_digitizerMemoryCapacitySamples, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.DigitizerSamplingFrequency, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.PreAcqLength, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.PostAcqLength, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.ValueChanged))
             {
                 double preAndPostAcqDuration;
                 double span;
                 // Pre- and post-acquisition time is subtracted only in Length mode, where the
                 // shared span is used. Other modes use the acquisition span and no pre or post
                 // time.
-                if(m_acqControl.Value == AcqControl.Length)
+                if(m_acqControl.Value == AcqControl.BWLength)
                 {
                     preAndPostAcqDuration = m_settings.PreAcqLength.Value + m_settings.PostAcqLength.Value;
                     span = m_settings.Span.Value;
@@ -729,8 +729,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateMemoryCapacitySeconds(Cell _this)
         {
-            if (ISDB.CellChangeReasonIncludes(m_memoryCapacitySamples, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_memoryCapacitySamples, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.ValueChanged))
             {
                 // For example, 1,000,000 samples at 50 MS/s is 20 ms of capacity.
                 m_memoryCapacitySeconds.Value = m_memoryCapacitySamples.Value / SamplingRate.Value;
@@ -739,8 +739,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateMemoryUsedSamples(Cell _this)
         {
-            if (ISDB.CellChangeReasonIncludes(m_acqLength, ChangeReason.UnitsChange) ||
-                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_acqLength, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(SamplingRate, ChangeReason.ValueChanged))
             {
                 // This is not rounded, unlike the acqSamples cell. For example, 2 ms at 1.5 MS/s
                 // is 3000 samples.
@@ -751,8 +751,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateMemoryUsedPercent(Cell _this)
         {
-            if (ISDB.CellChangeReasonIncludes(m_memoryCapacitySeconds, ChangeReason.UnitsChange) ||
-                ISDB.CellChangeReasonIncludes(m_acqLength, ChangeReason.UnitsChange))
+            if (ISDB.CellChangeReasonIncludes(m_memoryCapacitySeconds, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqLength, ChangeReason.ValueChanged))
             {
                 // For example, a 5 ms acquisition in 20 ms of capacity gives 25 percent.
                 m_memoryUsedPercent.Value = (m_acqLength.Value / m_memoryCapacitySeconds.Value) * 100.0;

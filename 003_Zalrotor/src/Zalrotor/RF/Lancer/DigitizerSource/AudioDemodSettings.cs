@@ -42,21 +42,21 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Adding this flag marks the audio demod cells as part of the application-scope save
             // subset, and any other subset flags are kept.
-            this.SaveSubsetMembership |= SaveSubset.ApplicationScope;
+            this.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
 
             #region create audio demod cells
             // Each cell is given the same value for both default values, so demodulation starts
             // Off, Unlocked and disabled, with 0 for the bandwidth, the offset and the gain.
             this.mode = new EnumCell<AudioDemodulationMode>(ISDB, 
                                                             "mode",
-                                                            AudioDemodulationMode.Off, 
-                                                            AudioDemodulationMode.Off);
+                                                            Zalrotor.RF.Lancer.Sources.AudioDemodulationMode.AM, 
+                                                            Zalrotor.RF.Lancer.Sources.AudioDemodulationMode.AM);
             this.AddChild(this.mode);
 
             this.status = new EnumCell<AudioDemodulationStatus>(ISDB,
                                                                 "status",
-                                                                AudioDemodulationStatus.Unlocked, 
-                                                                AudioDemodulationStatus.Unlocked);
+                                                                Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.Disabled, 
+                                                                Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.Disabled);
             this.AddChild(this.status);
             
             

@@ -17,7 +17,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
     /// <summary>
     /// Data Source class, a thread state machine classs 
     /// </summary>
-    public class DataSource : ThreadStateMachine, IDataSource, IDisposable, IProvideAcquisitionHistory
+    public partial class DataSource : ThreadStateMachine, IDataSource, IDisposable, IProvideAcquisitionHistory
     {
         const double s_scalingFactor = 0.00000001;  
         
@@ -562,9 +562,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 m_stopped(this, EventArgs.Empty);
             }
 
-            MeasOnEnterState(AnState.Stopped, prevState);
+            MeasOnEnterState((AnState)State.Stopped, prevState);
 
-            retState = AnState.Stopped;
+            retState = (AnState)State.Stopped;
             return retState;
         }
 
@@ -582,7 +582,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         {
             m_stop = false;
             m_abort = false;
-            MeasOnExitState(AnState.Stopped, nextState);
+            MeasOnExitState((AnState)State.Stopped, nextState);
         }
 
         private AnState NextStoppedState()
@@ -595,11 +595,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             }
             else if (m_running)
             {
-                retState = AnState.WaitForAcquisition;
+                retState = (AnState)State.WaitForAcquisition;
             }
             else
             {
-                retState = AnState.Stopped;
+                retState = (AnState)State.Stopped;
             }
 
             return retState;
@@ -624,11 +624,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             AcknowledgeAndClearDataAvailable();
 
             m_digitizerRunning = true;
-            m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.WaitingForAcquisition;
+            m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.Acquiring;
             m_data.Run = true;
-            MeasOnEnterState(AnState.WaitForAcquisition, prevState);
+            MeasOnEnterState((AnState)State.WaitForAcquisition, prevState);
 
-            retState = AnState.WaitForAcquisition;
+            retState = (AnState)State.WaitForAcquisition;
             return retState;
         }
 
@@ -644,22 +644,22 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void OnExitWaitForAcquisitionState(AnState nextState)
         {
-            MeasOnExitState(AnState.WaitForAcquisition, nextState);
+            MeasOnExitState((AnState)State.WaitForAcquisition, nextState);
         }
 
         private AnState NextWaitForAcquisitionState()
         {
-            AnState nextState = AnState.WaitForAcquisition;
+            AnState nextState = (AnState)State.WaitForAcquisition;
 
             // A stop or exit always goes through WaitForDigitizerStop, so the board is confirmed
             // idle before Stopped is entered.
             if (this.ExitRcvFlag == true || m_stop)
             {
-                nextState = AnState.WaitForDigitizerStop;
+                nextState = (AnState)State.WaitForDigitizerStop;
             }
             else if (m_dataIsAvailable)
             {
-                nextState = AnState.GetData;
+                nextState = (AnState)State.GetData;
             }
 
             return nextState;
@@ -671,9 +671,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private AnState OnEnterGetDataState(AnState prevState)
         {
-            AnState retState = AnState.GetData;
-            m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.GettingData;
-            MeasOnEnterState(AnState.GetData, prevState);
+            AnState retState = (AnState)State.GetData;
+            m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.Transferring;
+            MeasOnEnterState((AnState)State.GetData, prevState);
             return retState;
         }
 
@@ -697,12 +697,12 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void OnExitGetDataState(AnState nextState)
         {
-            MeasOnExitState(AnState.GetData, nextState);
+            MeasOnExitState((AnState)State.GetData, nextState);
         }
 
         private AnState NextGetDataState()
         {
-            return AnState.WaitForAcknowledge;
+            return (AnState)State.WaitForAcknowledge;
         }
 
         #endregion
@@ -711,9 +711,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private AnState OnEnterWaitForAcknowledgeState(AnState prevState)
         {
-            AnState retState = AnState.WaitForAcknowledge;
-            m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.WaitingforAcknowledge;
-            MeasOnEnterState(AnState.WaitForAcknowledge, prevState);
+            AnState retState = (AnState)State.WaitForAcknowledge;
+            m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.WaitingForAnalysis;
+            MeasOnEnterState((AnState)State.WaitForAcknowledge, prevState);
             return retState;
         }
 
@@ -729,21 +729,21 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void OnExitWaitForAcknowledgeState(AnState nextState)
         {
-            MeasOnExitState(AnState.WaitForAcknowledge, nextState);
+            MeasOnExitState((AnState)State.WaitForAcknowledge, nextState);
         }
 
         private AnState NextWaitForAcknowledgeState()
         {
-            AnState nextState = AnState.WaitForAcknowledge;
+            AnState nextState = (AnState)State.WaitForAcknowledge;
             // A run-off also leaves the acknowledge wait. Otherwise the machine moves on only once
             // analysis has called FinishedWithData.
             if (this.ExitRcvFlag == true || m_stop || !m_running)
             {
-                nextState = AnState.WaitForDigitizerStop;
+                nextState = (AnState)State.WaitForDigitizerStop;
             }
             else if (m_finishedWithData)
             {
-                nextState = AnState.WaitForAcquisition;
+                nextState = (AnState)State.WaitForAcquisition;
             }
 
             return nextState;
@@ -759,13 +759,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// </summary>
         private AnState OnEnterWaitForDigitizerStopState(AnState prevState)
         {
-            MeasOnEnterState(AnState.WaitForDigitizerStop, prevState);
+            MeasOnEnterState((AnState)State.WaitForDigitizerStop, prevState);
             if (m_parent.AcqControl.Running)
             {
-                return AnState.WaitForDigitizerStop;
+                return (AnState)State.WaitForDigitizerStop;
             }
 
-            return AnState.Stopped;
+            return (AnState)State.Stopped;
         }
 
         private AnState OnWhileWaitForDigitizerStopState()
@@ -775,7 +775,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void OnExitWaitForDigitizerStopState(AnState nextState)
         {
-            MeasOnExitState(AnState.WaitForDigitizerStop, nextState);
+            MeasOnExitState((AnState)State.WaitForDigitizerStop, nextState);
         }
 
         private AnState NextWaitForDigitizerStopState()
@@ -784,10 +784,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // reports that it is not running.
             if (this.ExitRcvFlag == true || m_digitizerRunning == false)
             {
-                return AnState.Stopped;
+                return (AnState)State.Stopped;
             }
 
-            return AnState.WaitForDigitizerStop;
+            return (AnState)State.WaitForDigitizerStop;
         }
         #endregion
 
@@ -1262,14 +1262,14 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// </summary>
         protected override StateMachineBase.AnState NextInitState()
         {
-            return AnState.WaitForDigitizerStop;
+            return (AnState)State.WaitForDigitizerStop;
         }
 
         public override StateMachineBase.AnState CurState
         {
             get
             {
-                return m_curState;
+                return (AnState)m_curState;
             }
             set
             {
@@ -1281,7 +1281,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         {
             get
             {
-                return m_prevState;
+                return (AnState)m_prevState;
             }
             set
             {
@@ -1422,14 +1422,14 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // Stop the board
             m_parent.AcqControl.Run = false;
 
-            return AnState.WaitForDigitizerStop;
+            return (AnState)State.WaitForDigitizerStop;
         }
 
         protected override StateMachineBase.AnState StartedState
         {
             get
             {
-                return AnState.WaitForDigitizerStop;
+                return (AnState)State.WaitForDigitizerStop;
             }
         }
 
@@ -1861,7 +1861,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                 if (iqRecord.Completed)
                 {
-                    FireDataReady(recordSet, m_settingsVersion, iqRecord, SrcDataReadyEventArgs.DataReadyReason.RecordReady | SrcDataReadyEventArgs.DataReadyReason.RecordSetReady);
+                    FireDataReady(recordSet, m_settingsVersion, iqRecord, SrcDataReadyEventArgs.DataReadyReason.NewRecord | SrcDataReadyEventArgs.DataReadyReason.RecordSetComplete);
                 }
             }
             finally
@@ -1995,7 +1995,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 }
                 m_finishedWithData = false;
                 m_eventObject.FireDataReady(args);
-                if ((reason & SrcDataReadyEventArgs.DataReadyReason.RecordSetReady) != 0)
+                if ((reason & SrcDataReadyEventArgs.DataReadyReason.RecordSetComplete) != 0)
                 {
                     recordSet.RecordSetReadyFired = true;
                 }
@@ -2044,7 +2044,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             
             int passwhat;
             DSPLErrorCode result = m_dif.Apply(src, dest, destOffset, out passwhat);
-            if (result != DSPLErrorCode.ERR_OK)
+            if (result != DSPLErrorCode.DSPLSuccess)
             {
                 // A DSP error counts as zero output, which the caller treats as a failed pass.
                 passwhat = 0;
@@ -2229,7 +2229,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             if (restoring)
             {
                 m_restoring = true;
-                m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.GettingData;
+                m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.Transferring;
             }
         }
 
@@ -2312,7 +2312,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             get
             {
                 bool recalledData = false;
-                if (m_recalledData && m_parent.Settings.Reanalysis.Value != ReanalysisState.None)
+                if (m_recalledData && m_parent.Settings.Reanalysis.Value != ReanalysisState.Disabled)
                 {
                     recalledData = true;
                 }
@@ -2336,11 +2336,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         IRFInputDataSettings dataSettings = record.GetDataSettingsObject() as IRFInputDataSettings;
                         if (dataSettings != null)
                         {
-                            settingList.Add(new Setting("Center Frequency", m_formatter.ToString(dataSettings.CenterFrequency, UnitsType.Frequency)));
-                            settingList.Add(new Setting("Acq Bandwidth", m_formatter.ToString(dataSettings.AcquisitionBandwidth, UnitsType.Frequency)));
-                            settingList.Add(new Setting("Sampling Rate", m_formatter.ToString(dataSettings.SamplingFrequency, UnitsType.Frequency)));
-                            settingList.Add(new Setting("Ref Level", m_formatter.ToString(dataSettings.ReferenceLevel, UnitsType.ReferenceLevel)));
-                            settingList.Add(new Setting("Acq Length", m_formatter.ToString(dataSettings.AcquisitionSamples / dataSettings.SamplingFrequency, UnitsType.Time)));
+                            settingList.Add(new Setting("Center Frequency", m_formatter.ToString(dataSettings.CenterFrequency, UnitsType.Hz)));
+                            settingList.Add(new Setting("Acq Bandwidth", m_formatter.ToString(dataSettings.AcquisitionBandwidth, UnitsType.Hz)));
+                            settingList.Add(new Setting("Sampling Rate", m_formatter.ToString(dataSettings.SamplingFrequency, UnitsType.Hz)));
+                            settingList.Add(new Setting("Ref Level", m_formatter.ToString(dataSettings.ReferenceLevel, UnitsType.dBm)));
+                            settingList.Add(new Setting("Acq Length", m_formatter.ToString(dataSettings.AcquisitionSamples / dataSettings.SamplingFrequency, UnitsType.s)));
                         }
                     }
                 }
@@ -2350,7 +2350,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private bool DetermineRecordSetRange(SourceRecordsetRange src, DataFile.SaveFormat saveFormat, out int startRecordsetId, out int endRecordsetId)
         {
-            return DetermineRecordSetRange(src, (saveFormat == DataFile.SaveFormat.Mdx), out startRecordsetId, out endRecordsetId);
+            return DetermineRecordSetRange(src, (saveFormat == DataFile.SaveFormat.Internal), out startRecordsetId, out endRecordsetId);
         }
 
         /// <summary>
@@ -2452,8 +2452,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             dataSetsHeader.SamplingFrequency = dataObj.SamplingFrequency;
             dataSetsHeader.NumberSamples = lengthSamples;
             dataSetsHeader.SampleType = DataSamplesType.IQ;
-            dataSetsHeader.NumberFormat = DataNumberFormat.FP;
-            dataSetsHeader.Endian = DataNumberEndian.LSBFirst;
+            dataSetsHeader.NumberFormat = DataNumberFormat.Int32;
+            dataSetsHeader.Endian = DataNumberEndian.Little;
             dataSetsHeader.Scaling = record.ScalingFactor;
             dataSetsHeader.Timestamp = record.Timestamp.Time;
             dataSetsHeader.ProductSpecificIdentifer = RSASystem.System.ProductNomenclature;
@@ -2466,15 +2466,15 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             dataSetsHeader.AddProductSpecificElement("SerialNumber", RSASystem.System.SerialNumber, Units.None);
             dataSetsHeader.AddProductSpecificElement("FirmwareVersion", "2.1.0091", Units.None);
             dataSetsHeader.AddProductSpecificElement("OptionKey", system.OptionKey, Units.None);
-            dataSetsHeader.AddProductSpecificElement("Frequency", dataObj.CenterFrequency, Units.Hertz);
-            dataSetsHeader.AddProductSpecificElement("AcquisitionBandwidth", dataObj.Span, Units.Hertz);
-            dataSetsHeader.AddProductSpecificElement("MaxBoardSpan", dataObj.MaxBoardSpan, Units.Hertz);
-            dataSetsHeader.AddProductSpecificElement("MaxBoardSamplingFrequency", dataObj.MaxBoardSamplingFrequency, Units.Hertz);
-            dataSetsHeader.AddProductSpecificElement("MaxSpan", dataObj.Span, Units.Hertz);
+            dataSetsHeader.AddProductSpecificElement("Frequency", dataObj.CenterFrequency, Units.Hz);
+            dataSetsHeader.AddProductSpecificElement("AcquisitionBandwidth", dataObj.Span, Units.Hz);
+            dataSetsHeader.AddProductSpecificElement("MaxBoardSpan", dataObj.MaxBoardSpan, Units.Hz);
+            dataSetsHeader.AddProductSpecificElement("MaxBoardSamplingFrequency", dataObj.MaxBoardSamplingFrequency, Units.Hz);
+            dataSetsHeader.AddProductSpecificElement("MaxSpan", dataObj.Span, Units.Hz);
             dataSetsHeader.AddProductSpecificElement("HighResolutionMode", false, Units.None);
             dataSetsHeader.AddProductSpecificElement("PreAcquisitionLength", (double)preSamples / dataObj.SamplingFrequency, Units.Seconds);
             dataSetsHeader.AddProductSpecificElement("PostAcquisitionLength", (double)postSamples / dataObj.SamplingFrequency, Units.Seconds);
-            dataSetsHeader.AddProductSpecificElement("RFAttenuation", 0, Units.Decibels);
+            dataSetsHeader.AddProductSpecificElement("RFAttenuation", 0, Units.dB);
             dataSetsHeader.AddProductSpecificElement("DitherOn", false, Units.None);
             dataSetsHeader.AddProductSpecificElement("Preamp", false, Units.None);
             dataSetsHeader.AddProductSpecificElement("ReferenceLevel", dataObj.ReferenceLevel, Units.Volts);
@@ -2668,7 +2668,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             if (record.Completed)
             {
-                FireDataReady(recordSet, -1, record, SrcDataReadyEventArgs.DataReadyReason.RecordReady | SrcDataReadyEventArgs.DataReadyReason.RecordSetReady);
+                FireDataReady(recordSet, -1, record, SrcDataReadyEventArgs.DataReadyReason.NewRecord | SrcDataReadyEventArgs.DataReadyReason.RecordSetComplete);
                 m_parent.Settings.AcquisitionSettings.DigitizerDataSampleRate.Invalidate();
                 m_parent.Settings.AcquisitionSettings.DigitizerDataRecordLength.Invalidate();
             }
@@ -2805,7 +2805,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 if (m_difParametersValid)
                 {
                     // put settings into "do not modify during data transfer" state
-                    m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.GettingData;
+                    m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.Transferring;
                     
                     try
                     {

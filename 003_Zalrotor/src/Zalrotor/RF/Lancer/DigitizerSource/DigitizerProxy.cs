@@ -549,7 +549,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // first assembly is tried.
             if ((factoryAssemblies != null) && (factoryAssemblies.Length > 1))
             {
-                new Error("Found " + factoryAssemblies.Length + " IDigitizerFactory implementor assemblies", (int)HardwareInterface.StatusID.Status_InterfaceErrFailed).Fire();
+                new Error(null, (int)HardwareInterface.StatusID.Status_InterfaceErrFailed, "Found " + factoryAssemblies.Length + " IDigitizerFactory implementor assemblies").Fire();
             }
 
             Type[] factoryImplementors = null;
@@ -560,7 +560,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             if ((factoryImplementors != null) && (factoryImplementors.Length > 1))
             {
-                new Error("Found " + factoryImplementors.Length + " IDigitizerFactory implementors", (int)HardwareInterface.StatusID.Status_InterfaceErrFailed).Fire();
+                new Error(null, (int)HardwareInterface.StatusID.Status_InterfaceErrFailed, "Found " + factoryImplementors.Length + " IDigitizerFactory implementors").Fire();
             }
 
             if ((factoryImplementors != null) && (factoryImplementors.Length > 0))

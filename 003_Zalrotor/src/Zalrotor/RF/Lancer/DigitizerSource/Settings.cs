@@ -1,15 +1,8 @@
 namespace Zalrotor.RF.Lancer.DigitizerSource
 {
     using Zalrotor.RF.RSA.Shared;
-    using Zalrotor.RF.RSA.Shared.FrequencyReference;
     using Zalrotor.RF.RSA.Server;
-    using Zalrotor.RF.RSA.CompensationServer;
-    using Zalrotor.RF.RSA.Server.IQSinkSupport;
-    using Zalrotor.Lancer;
     using Zalrotor.RF.Lancer;
-    using Zalrotor.LancerShared;
-    using Zalrotor.OptionManager;
-    using Zalrotor.Signals;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
@@ -79,7 +72,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.AddChild(this.refLevel);
 
                 this.span = new NumericCell(this.ISDB, "span", maxCf, maxCf);
-                this.span.SetDisplayAttributes(DisplayAttributes.GetDefault("span", UnitsType.Frequency));
+                this.span.SetDisplayAttributes(DisplayAttributes.GetDefault("span", UnitsType.Hz));
                 // Span may not drop below minSpan (100 kHz) and may not exceed the usable maximum.
                 // SetMaxSpan moves only the upper bound later.
                 this.span.InitRange(minSpan, maxCf);
@@ -104,8 +97,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.AddChild(this.coupling);
 
                 //set termination property to InputTermination.Fifty
-                this.termination = new EnumCell<InputTermination>(this.ISDB, "term", InputTermination.Fifty,
-                    InputTermination.Fifty);
+                this.termination = new EnumCell<InputTermination>(this.ISDB, "term", InputTermination.FiftyOhms,
+                    InputTermination.FiftyOhms);
                 this.termination.SaveSubsetMembership |= SaveSubset.All;
                 this.termination.SetDisplayAttributes("External Input Termination");
                 this.termination.UpdateFunction = this.UpdateInternalParameter;
@@ -152,7 +145,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                 this.bandwidth = new NumericCell(this.ISDB, "bw", 0, 0);
                 this.bandwidth.SetDisplayAttributes(DisplayAttributes.GetDefault
-                    ("External Bandwidth", UnitsType.Frequency));
+                    ("External Bandwidth", UnitsType.Hz));
                 this.bandwidth.SaveSubsetMembership = SaveSubset.All;
                 this.bandwidth.Defaultable = false;
                 this.AddChild(this.bandwidth);
@@ -170,7 +163,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.samplingFrequency = new NumericCell(this.ISDB, "sf", 0, 0);
                 this.samplingFrequency.SaveSubsetMembership = SaveSubset.All;
                 this.samplingFrequency.SetDisplayAttributes(DisplayAttributes.GetDefault
-                    ("External Sampling Frequency", UnitsType.Frequency));
+                    ("External Sampling Frequency", UnitsType.Hz));
                 this.samplingFrequency.Defaultable = false;
                 this.AddChild(this.samplingFrequency);
 
@@ -197,7 +190,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.AddChild(this.acqSettings);
 
                 this.multipleAcqStatus = new EnumCell<MultipleAcquisitionStatus>(this.ISDB, "multAcqStatus",
-                    MultipleAcquisitionStatus.NoAcquisitionData, MultipleAcquisitionStatus.NoAcquisitionData);
+                    MultipleAcquisitionStatus.InActive, MultipleAcquisitionStatus.InActive);
                 this.multipleAcqStatus.Savable = false;
                 this.multipleAcqStatus.Defaultable = false;
                 this.multipleAcqStatus.Touchable = false;
@@ -313,7 +306,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                 if (this.ISDB.ParameterChangeReasonIncludes(
                     this.sysParams.AnalysisTiming.StartReference,
-                    ChangeReason.Value))
+                    ChangeReason.ValueChanged))
                 {
                     this.VerifyTriggerPosition();
                 }
@@ -355,7 +348,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             /// </summary>
             private void UpdateSelectedInputIsHardware(Cell _this)
             {
-                if ((this.ISDB.CellChangeReasonIncludes(this.selectedInput, ChangeReason.Value))
+                if ((this.ISDB.CellChangeReasonIncludes(this.selectedInput, ChangeReason.ValueChanged))
                     && (this.AcqSrcParent.AcqControl.InputsAvailable != null))
                 {
                     ISourceOfData inp = this.AcqSrcParent.AcqControl.InputsAvailable[RSAMath.RoundInt(this.selectedInput.Value)];
@@ -373,7 +366,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             /// </summary>
             private void UpdateSelectedInputID(Cell _this)
             {
-                if ((this.ISDB.CellChangeReasonIncludes(this.selectedInput, ChangeReason.Value))
+                if ((this.ISDB.CellChangeReasonIncludes(this.selectedInput, ChangeReason.ValueChanged))
                     && (this.AcqSrcParent.AcqControl.InputsAvailable != null))
                 {
                     ISourceOfData inp = this.AcqSrcParent.AcqControl.InputsAvailable[RSAMath.RoundInt(this.selectedInput.Value)];
@@ -391,7 +384,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             /// </summary>
             private void UpdateAcqHistoryProvider(Cell _cell)
             {
-                if (this.ISDB.CellChangeReasonIncludes(this.multiplAcqs, ChangeReason.Value))
+                if (this.ISDB.CellChangeReasonIncludes(this.multiplAcqs, ChangeReason.ValueChanged))
                 {
                     this.DoAcqHistoryUpdate();
                 }
@@ -527,13 +520,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 IRFInputSourceSignalPath returnSigPath = null;
                 switch (type)
                 {
-                    case SignalPathType.DPX:
-                    case SignalPathType.Iqproc:
-                    case SignalPathType.ModAccuracy:
-                    case SignalPathType.ModAccuracyBuffered:
-                    case SignalPathType.Power:
-                    case SignalPathType.RecordIQ:
-                    case SignalPathType.Spectrogram:
+                    case SignalPathType.Default:
+                    case SignalPathType.MinimizeSweep:
+                    case SignalPathType.PhaseNoise:
+                    case SignalPathType.LowestNoise:
+                    case SignalPathType.HighestSFDR:
+                    case SignalPathType.HighestSFDR2:
+                    case SignalPathType.CalNorm:
                         returnSigPath = new RFSignalPath(this.AcqSrcParent);
                         break;
                     case SignalPathType.ACPR:
@@ -561,7 +554,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 {
                     if (this.signalPath == null)
                     {
-                        this.signalPath = this.CreateSignalPathObject(SignalPathType.DPX);
+                        this.signalPath = this.CreateSignalPathObject(SignalPathType.Default);
                     }
                     return this.signalPath;
                 }
@@ -871,7 +864,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                     return;
                 }
 
-                if (this.sysParams.AnalysisTiming.StartReference.Value != TimingReference.Trigger)
+                if (this.sysParams.AnalysisTiming.StartReference.Value != TimingReference.TriggerPoint)
                 {
                     return;
                 }

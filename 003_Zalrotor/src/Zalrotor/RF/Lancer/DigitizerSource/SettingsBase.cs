@@ -21,9 +21,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             this.m_parent = parent;
             this.m_type = type;
             //// Make sure we are saved
-            this.SaveSubsetMembership = SaveSubset.Common |
-                                        SaveSubset.Setup |
-                                        SaveSubset.Factory;
+            this.SaveSubsetMembership = SaveSubset.ApplicationSetup |
+                                        SaveSubset.SavedSetup |
+                                        SaveSubset.SavedSetupActiveWindow;
             // Children do not inherit the Common/Setup/Factory membership, so each child's own
             // membership decides whether it is saved.
             this.ChildrenInheritSaveSubsetMembership = false;
@@ -122,7 +122,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         public override void Update()
         {
             // A Childed change reason counts as a settings change, the same as AppearChanged.
-            if (this.ISDB.CellChangeReasonIncludes(this, ChangeReason.Childed))
+            if (this.ISDB.CellChangeReasonIncludes(this, ChangeReason.ChildChanged))
             {
                 this.m_childChanged = true;
             }
@@ -148,7 +148,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// </summary>
         protected void UpdateInternalParameter(Cell _this)
         {
-            if (this.ISDB.CellChangeReasonIncludes(_this, ChangeReason.Value))
+            if (this.ISDB.CellChangeReasonIncludes(_this, ChangeReason.ValueChanged))
             {
                 this.FireInternalSettingsChanged();
             }

@@ -224,7 +224,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                 if (reanalysing)
                 {
-                    if (m_settings.Reanalysis.Value == ReanalysisState.Replay)
+                    if (m_settings.Reanalysis.Value == ReanalysisState.Active)
                     {
                         // The count is shown plus one, so a count of 0 reads "Replaying 1"; a
                         // result of 0 or less shows plain "Replaying".
@@ -238,7 +238,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                             panelRunStatus.Text = "Replaying";
                         }
                     }
-                    else if (acqState == AcquisitionState.TransferringDone)
+                    else if (acqState == AcquisitionState.Transferring)
                     {
                         if (dparam > 0)
                         {
@@ -258,7 +258,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         panelRunStatus.Text = "Stopped";
                     }
                 }
-                else if (acqState == AcquisitionState.TransferringDone)
+                else if (acqState == AcquisitionState.Transferring)
                 {
                     if (dparam > 0)
                     {
@@ -273,11 +273,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 {
                     panelRunStatus.Text = "Stopped";
                 }
-                else if (acqState == AcquisitionState.Analyzing)
+                else if (acqState == AcquisitionState.WaitingForAnalysis)
                 {
                     panelRunStatus.Text = "Analyzing";
                 }
-                else if (acqState == AcquisitionState.Idle)
+                else if (acqState == AcquisitionState.Acquiring)
                 {
                     panelRunStatus.Text = "Acquiring";
                 }

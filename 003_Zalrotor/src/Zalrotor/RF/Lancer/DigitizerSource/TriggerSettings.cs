@@ -42,7 +42,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // The source is fixed to external trigger, read-only and unsaved, so a loaded setup
             // can never change it.
-            this.triggerSource = new EnumCell<TriggerSource>(this.ISDB, "tSource", TriggerSource.ExternalTrigger, TriggerSource.ExternalTrigger);
+            this.triggerSource = new EnumCell<TriggerSource>(this.ISDB, "tSource", TriggerSource.ExternalIn1, TriggerSource.ExternalIn1);
             this.triggerSource.ReadOnly = true;
             this.triggerSource.Savable = false;
             this.AddChild(this.triggerSource);
@@ -53,11 +53,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             this.freeRun.Savable = false;
             this.AddChild(this.freeRun);
 
-            this.triggerType = new EnumCell<TriggerType>(this.ISDB, "tType", TriggerType.EdgeTrigger, TriggerType.EdgeTrigger);
+            this.triggerType = new EnumCell<TriggerType>(this.ISDB, "tType", TriggerType.Power, TriggerType.Power);
             this.triggerType.ReadOnly = true;
             this.triggerType.Savable = false;
             // The range holds only EdgeTrigger, so no other trigger type is valid.
-            this.triggerType.Range = new TriggerType[] { TriggerType.EdgeTrigger };
+            this.triggerType.Range = new TriggerType[] { TriggerType.Power };
             this.AddChild(this.triggerType);
 
             // A constant power level of -10, exposed only as read-only.

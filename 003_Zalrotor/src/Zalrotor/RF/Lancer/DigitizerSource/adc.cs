@@ -3,7 +3,6 @@ using System.Globalization;
 
 using System.IO;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.HIUtilities;
 using Beltara.Scope.WaveformIO;
 
 namespace Zalrotor.RF.Lancer.DigitizerSource

@@ -148,7 +148,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
                 if (m_termination != null)
                     return GetTermination(m_termination.Value);
 
-                return InputTermination.None;
+                return InputTermination.Undefined;
             }
             set {
                 // Values other than the three listed, such as None or Unknown, leave the request
@@ -158,10 +158,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
                         case InputTermination.FiftyOhms:
                             m_terminationReq.Value = EnumSignalPathMgrTerminationReq.FiftyOhms;
                             break;
-                        case InputTermination.OneMegaOhm:
+                        case InputTermination.OneMegOhms:
                             m_terminationReq.Value = EnumSignalPathMgrTerminationReq.OneMegaOhm;
                             break;
-                        case InputTermination.FiftyOhmsCoupled:
+                        case InputTermination.Other:
                             m_terminationReq.Value = EnumSignalPathMgrTerminationReq.FiftyOhmsCoupled;
                             break;
                     }
@@ -745,13 +745,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
         private InputTermination GetTermination(EnumSignalPathMgrTermination term) {
             switch (term) {
                 case EnumSignalPathMgrTermination.OneMegaOhm:
-                    return InputTermination.OneMegaOhm;
+                    return InputTermination.OneMegOhms;
                 case EnumSignalPathMgrTermination.FiftyOhms:
                     return InputTermination.FiftyOhms;
                 case EnumSignalPathMgrTermination.FiftyOhmsCoupled:
-                    return InputTermination.FiftyOhmsCoupled;
+                    return InputTermination.Other;
             }
-            return InputTermination.Unknown;
+            return InputTermination.Undefined;
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+namespace Beltara.Scope.WaveformIO
+{
+    public interface INormalizedVertical
+    {
+        string Units { get; set; }
+    }
+}
