@@ -4,6 +4,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
