@@ -1,12 +1,26 @@
 namespace Zalrotor.RF.Lancer.DigitizerSource
 {
+    using System.Collections.Generic;
+    using System.Threading;
+    using Zalrotor.RF.Lancer.DSPLWrapper;
+    using Zalrotor.RF.RSA.Shared;
+
     public partial class DataSource
     {
         /// <summary>
-        /// The state table holds a row for every State value, in enum order.
+        /// The state table holds a row for every State value, in enum order; the downconverter,
+        /// its buffers, the status condition lists and the locks are made here.
         /// </summary>
         public DataSource()
         {
+            m_dif = new DigitalIQDownconverterDSP();
+            m_realArray = new FloatArray();
+            m_iqBuffer = new IQArray();
+            m_statusConditionList = new List<IStatusCondition>();
+            m_dataConditions = new List<IStatusCondition>();
+            m_formatter = new FormattedDoubleNumber();
+            m_settingsChanged = new AutoResetEvent(false);
+            m_dataCacheLock = new object();
             m_stateTbl = new StateTbl[(int)State.WaitForDigitizerStop + 1];
             m_stateTbl[(int)State.None].Init(null, OnWhileNoneState, OnExitNoneState, NextNoneState);
             m_stateTbl[(int)State.Init].Init(OnEnterInitState, OnWhileInitState, OnExitInitState, NextInitState);
