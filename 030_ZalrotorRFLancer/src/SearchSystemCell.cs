@@ -86,10 +86,14 @@ namespace Zalrotor.RF.Lancer
             }
         }
 
-        /// <summary>No search operation types are installed, so no source offers operations.</summary>
+        /// <summary>A trace (waveform) result offers the mask search.</summary>
         public ISearchOperation[] GetOperations(ResultLimitInformation source)
         {
-            return new ISearchOperation[0];
+            if (source == null || source.TypeOfResult != ResultType.Waveform)
+            {
+                return new ISearchOperation[0];
+            }
+            return new ISearchOperation[] { new MaskSearchOperation(ISDB, "maskSearch", this) };
         }
 
         public ISearchOperationInternal CreateSearchOperation(string searchOpTypeName, string searchOutput)

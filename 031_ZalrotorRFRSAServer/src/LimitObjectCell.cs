@@ -32,7 +32,7 @@ namespace Zalrotor.RF.RSA.Server
             }
         }
 
-        public object LimitValue
+        public virtual object LimitValue
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Zalrotor.RF.RSA.Server
             }
         }
 
-        public ISearchResult[] Operation(IResult source)
+        public virtual ISearchResult[] Operation(IResult source)
         {
             IScalarResult scalar = source as IScalarResult;
             if (scalar != null && scalar.Value >= m_limit)
