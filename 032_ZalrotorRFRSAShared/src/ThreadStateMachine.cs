@@ -131,6 +131,14 @@ namespace Zalrotor.RF.RSA.Shared
 			// the message loop stops.
 			ExitRcvFlag = true;
 			RunStateMachine();
+			ExitThread();
+		}
+
+		/// <summary>
+		/// Ends this thread's message loop (the loop's context gets a form of its own first, see m_loop).
+		/// </summary>
+		protected void ExitThread()
+		{
 			m_loop.MainForm = new Form();
 			IntPtr handle = m_loop.MainForm.Handle;
 			Application.ExitThread();

@@ -1472,7 +1472,7 @@ namespace Zalrotor.RF.RSA.RTL
 
             // The state machine runs once more with the exit notice before this thread's message
             // loop ends.
-            Application.ExitThread();
+            ExitThread();
         }
 
         private void BoostThreadPriority()
