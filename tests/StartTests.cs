@@ -65,6 +65,7 @@ namespace Lancer.Tests
         private System.Windows.Forms.Timer m_timer;
         private double m_saved;
         private bool m_fresh;
+        private int m_waits;
 
         /// <summary>
         /// Fresh: starts without persist.xml, saves a setup, changes and recalls it, exports it as
@@ -141,9 +142,14 @@ namespace Lancer.Tests
             {
                 return;
             }
+            INumericParameter refLevel = ((ILancerAnalysisParameters)analysis.SystemParameters).RFReferenceLevel;
+            // The persisted settings may reach the analysis a little after its chain is up.
+            if (!m_fresh && refLevel.Value != -7 && ++m_waits < 50)
+            {
+                return;
+            }
             m_timer.Stop();
             m_log.Add("chain");
-            INumericParameter refLevel = ((ILancerAnalysisParameters)analysis.SystemParameters).RFReferenceLevel;
             if (!m_fresh)
             {
                 if (refLevel.Value == -7)

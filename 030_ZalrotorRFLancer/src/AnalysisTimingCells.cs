@@ -1043,7 +1043,7 @@ namespace Zalrotor.RF.Lancer
 		private void OnDataReady(object sender, EventArgs e)
 		{
 			SrcDataReadyEventArgs args = e as SrcDataReadyEventArgs;
-			if (args != null && ((args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.AcqLength) != 0))
+			if (args != null && ((args.ReasonForEvent & SrcDataReadyEventArgs.DataReadyReason.NewRecord) != 0))
 			{
 				// The record length and trigger position are taken from the event args rather than queried from the
 				// source data, so that both are applied together within one implicit transaction even when the

@@ -209,6 +209,7 @@ namespace Zalrotor.RF.RSA.Server
                 // quantize value, we do this so that SetValue honors
                 // requests to goto max, min. i.e. setting to a min of
                 // 0.05 when increments are at 0, 0.1, 0.2 etc.
+                this.getProportionIncrementAmount(this.GetIndex(quantizePolicy));
                 this.internalValue = this.QuantizeIncrement(internalValue,
                     this.GetIndex(quantizePolicy));
             }
@@ -220,6 +221,7 @@ namespace Zalrotor.RF.RSA.Server
             this.setValue(RoundInDouble(val));
             if (quantizeIncrement)
             {
+                this.getProportionIncrementAmount(this.GetIndex(quantizePolicy));
                 this.internalValue = this.QuantizeIncrement(internalValue,
                     this.GetIndex(quantizePolicy));
             }

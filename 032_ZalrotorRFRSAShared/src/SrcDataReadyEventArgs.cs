@@ -44,8 +44,7 @@ namespace Zalrotor.RF.RSA.Shared
             /// </summary>
             NewRecord = 0x01,
             RecordSetComplete = 0x02,
-            AllComplete = 0x03,
-            AcqLength = 0x04
+            AllComplete = 0x03
         }
 
         /// <param name="src">The source that raised the event.</param>

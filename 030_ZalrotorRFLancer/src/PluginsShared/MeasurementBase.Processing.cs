@@ -103,7 +103,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         }
 
         /// <summary>The analysis length (and minimum offset) this measurement needs, in seconds.</summary>
-        protected void SetAnalysisLength(double length, double minimumOffset)
+        protected internal void SetAnalysisLength(double length, double minimumOffset)
         {
             m_neededLength = length;
             m_neededOffset = minimumOffset;

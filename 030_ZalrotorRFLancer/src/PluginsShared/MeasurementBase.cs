@@ -26,7 +26,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private bool m_stopped;
         private bool m_disposed;
         private TimeStamp m_latestRecordProcessed;
-        private Dictionary<IAcquisitionSourceInternal, SourceProxy> m_proxies = new Dictionary<IAcquisitionSourceInternal, SourceProxy>();
+        protected Dictionary<IAcquisitionSourceInternal, SourceProxy> m_proxies = new Dictionary<IAcquisitionSourceInternal, SourceProxy>();
         private EventHandler m_setupChanged;
         private EventHandler m_dataSourcesUsedChanged;
         private CompositeCell m_cells;
@@ -141,6 +141,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 m_cells.Savable = false;
                 CreateCells(db, m_cells);
             }
+            // A measurement uses the analysis's main data stream (DPX replaces it with its own).
+            string dataSourceType;
+            ((IAnalysisPluginsInternal)m_system.Analyses).GetConfiguration(analysis.Info.AnalysisType).GetDataStreamForAnalysisTiming(out dataSourceType);
+            m_dataSourcesUsed.Add(new DataSourceInstance(dataSourceType, 0));
         }
 
         public virtual void CreationComplete() { }
@@ -160,6 +164,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             if (rfSettings != null && analysis != null)
             {
                 SourceProxy proxy = SourceProxyManager.Create(m_system, rfSettings, analysis).AllocateProxy(m_system, settings);
+                proxy.Measurement = this;
                 lock (m_proxies) m_proxies[source] = proxy;
             }
         }

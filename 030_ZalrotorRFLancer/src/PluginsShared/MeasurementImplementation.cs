@@ -21,6 +21,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         protected MeasurementImplementation(IRSASystem sys)
             : base(sys)
         {
+            // The analysis reads the length through the facades it knows, so they announce it too.
+            AnalysisLengthChanged += delegate { foreach (MeasurementFacade f in Facades) f.SetAnalysisLength(AnalysisLength, MinimumAnalysisOffset); };
         }
 
         public bool Initialized { get { return m_initialized; } }
@@ -104,7 +106,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_sourceUsers[source] = users + 1;
             if (users == 0)
             {
-                AddSource(source, settings);
+                // The implementation reaches the source through the proxy of the facade bringing it.
+                lock (m_proxies) m_proxies[source] = facade.SourceProxy;
             }
         }
 
@@ -121,7 +124,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 else
                 {
                     m_sourceUsers.Remove(source);
-                    RemoveSource(source);
+                    lock (m_proxies) m_proxies.Remove(source);
                 }
             }
         }

@@ -740,7 +740,7 @@ namespace Zalrotor.RF.RSA.RTL
                 // expected notify state.
                 this.OnEndNotify(0);  // Bad-state recovery
             }
-            this.RunStateMachine();
+            this.ScheduleRerunStateMachine();
         }
 
         private void OnRunStopValueChanged(object sender, EventArgs e)
@@ -1215,6 +1215,8 @@ namespace Zalrotor.RF.RSA.RTL
 
                     // Add it to internal array
                     AddDataMachine(dataMachine);
+                    // The analysis settings (timing) follow the data source of the new machine.
+                    ((IAnalysisParametersInternal)m_analysis.SystemParameters).SetDataSource(dataSource);
                 }
             }
 
@@ -1758,6 +1760,7 @@ namespace Zalrotor.RF.RSA.RTL
         private void ConnectMeasurementToDataStream(AnalysisDataStateMachine dataMachine, IMeasurementInternal measurement)
         {
             dataMachine.AddMeasurement(measurement);
+            ((IAnalysisParametersInternal)m_analysis.SystemParameters).AddMeasurement(measurement);
         }
 
         private bool DisconnectMeasurementFromDataStream(AnalysisDataStateMachine dataMachine, 
@@ -1768,6 +1771,7 @@ namespace Zalrotor.RF.RSA.RTL
             if (dataMachine != null)
             {
                 dataMachine.RemoveMeasurement(measurement);
+                ((IAnalysisParametersInternal)m_analysis.SystemParameters).RemoveMeasurement(measurement);
                 // True while other measurements still use this machine. False tells the caller it
                 // may remove it.
                 measurementsStillExist = (dataMachine.NumberMeasurements != 0);
