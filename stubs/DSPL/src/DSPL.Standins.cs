@@ -1,8 +1,7 @@
 // Stands in for the parts of the native DSP library DSPL whose engines are not rebuilt here: the
 // wrappers of hardware normalization, dither detection, CW amplitude estimation, DPX support,
-// digital zoom, audio demodulation and the IQT reader are reached by no job, and the engines of the
-// measurement plug-ins (AM/FM/PM, spurious, OBW, ACPR, phase noise, pulse)
-// are filled by the plug-in issues. Here they are only the types the wrappers compile against.
+// digital zoom, audio demodulation and the IQT reader are reached by no job, and OBW and phase noise
+// have no measurement that calls them. Here they are only the types the wrappers compile against.
 using System;
 using System.Runtime.InteropServices;
 

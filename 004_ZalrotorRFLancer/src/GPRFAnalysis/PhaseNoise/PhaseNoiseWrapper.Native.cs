@@ -1,7 +1,7 @@
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 {
     /// <summary>
-    /// The phase noise engine is filled by the plug-in issue (GP RF analysis); only the release is here.
+    /// No measurement calls the phase noise engine (its cells and controls only compile); only the release is here.
     /// </summary>
     public partial class PhaseNoiseWrapper
     {

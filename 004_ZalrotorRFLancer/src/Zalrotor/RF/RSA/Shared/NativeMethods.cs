@@ -5,7 +5,7 @@ namespace Zalrotor.RF.RSA.Shared
 {
     /// <summary>
     /// Module-level native calls of the wrapper assembly: memory and engine release go to the DSPL
-    /// replacement; the phase noise calls are filled by the plug-in issue (GP RF analysis); the
+    /// replacement; the phase noise calls have no engine (no measurement calls them); the
     /// message calls are user32 (Windows only; nothing calls the message loop).
     /// </summary>
     internal static unsafe class NativeMethods
@@ -16,7 +16,7 @@ namespace Zalrotor.RF.RSA.Shared
         internal static void DeleteOBWxdBBW(DSPL.OBWxdBBW* p, uint flags) { DSPL.Delete(p); }
         internal static bool IsCISPRDetector(DSPL.DetectorType detector) { return DSPL.IsCISPRDetector(detector); }
 
-        const string PhaseNoiseLater = "Phase noise engine: filled by the plug-in issue.";
+        const string PhaseNoiseLater = "Phase noise: no measurement uses this engine.";
         internal static void PhaseNoise_SetIntegrationBandwidth(DSPL.PhaseNoise* p, double start, double stop) { throw new NotImplementedException(PhaseNoiseLater); }
         internal static void PhaseNoise_SetTraceBandwidth(DSPL.PhaseNoise* p, double start, double stop) { throw new NotImplementedException(PhaseNoiseLater); }
         internal static void PhaseNoise_SetTracePointsPerDecade(DSPL.PhaseNoise* p, int points) { throw new NotImplementedException(PhaseNoiseLater); }
