@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
@@ -23,7 +24,8 @@ namespace Lancer.Tests
 
         protected LancerSystem m_system;
 
-        public static string Start<T>() where T : ProgramRunner
+        /// <summary>Starts the program and runs the job of T; the job reads its argument from <see cref="Argument"/>.</summary>
+        public static string Start<T>(string argument = null) where T : ProgramRunner
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF")))
@@ -35,6 +37,7 @@ namespace Lancer.Tests
             setup.PrivateBinPath = @"RSA\Subsystems;RSA\Plugins";
             setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             AppDomain domain = AppDomain.CreateDomain("Lancer" + typeof(T).Name, null, setup);
+            domain.SetData("job", argument);
             try
             {
                 // Loaded from its bytes, this assembly takes the program's assemblies from the
@@ -66,6 +69,85 @@ namespace Lancer.Tests
 
         /// <summary>Runs on a thread of its own while the window's thread runs; window work goes through Invoke.</summary>
         protected abstract void Job(IAnalysis analysis);
+
+        protected static string Argument
+        {
+            get { return (string)AppDomain.CurrentDomain.GetData("job"); }
+        }
+
+        /// <summary>
+        /// Writes a .tiq file of complex samples (volts, as the RF input saves them) taken at fs
+        /// around the centre frequency cf.
+        /// </summary>
+        public static void WriteTiq(string path, double cf, double fs, double[] i, double[] q)
+        {
+            const double scaling = 1e-7;
+            int[] iq = new int[2 * i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                iq[2 * k] = (int)Math.Round(i[k] / scaling);
+                iq[2 * k + 1] = (int)Math.Round(q[k] / scaling);
+            }
+            using (RSA6100DataFile file = new RSA6100DataFile())
+            {
+                file.OpenWrite(path, DataFile.SaveFormat.Internal);
+                DataSetsHeader header = file.GetDataSetsHeader(0);
+                header.Version = "0.2";
+                header.SamplingFrequency = fs;
+                header.NumberSamples = i.Length;
+                header.SampleType = DataSamplesType.IQ;
+                header.NumberFormat = DataNumberFormat.Int32;
+                header.Scaling = scaling;
+                header.ProductSpecificIdentifer = "Test";
+                header.AddDataSet(new DataSetHeader(0M, 0M, -1, -1, 0));
+                header.AddProductSpecificElement("Frequency", cf, Units.Hz);
+                header.AddProductSpecificElement("ReferenceLevel", 0.0, Units.dBm);
+                header.AddProductSpecificElement("Source", "Zalrotor.RF.Lancer.Sources.RFInputSource", Units.None);
+                header.AddProductSpecificElement("AcquisitionBandwidth", fs / 1.25, Units.Hz);
+                foreach (string name in new string[] { "SerialNumber", "FirmwareVersion", "OptionKey", "MaxBoardSpan", "MaxBoardSamplingFrequency", "MaxSpan", "HighResolutionMode", "PreAcquisitionLength", "PostAcquisitionLength", "RFAttenuation", "DitherOn", "Preamp", "TriggerOutputOffset", "Status" })
+                {
+                    header.AddProductSpecificElement(name, "0", Units.None);
+                }
+                file.WriteSamples(iq, 0, iq.Length);
+            }
+        }
+
+        /// <summary>
+        /// Adds the display as Setup > Displays does, recalls the file as File > Recall does (data
+        /// only, replayed) and tunes the analysis to the file's centre frequency and a span.
+        /// </summary>
+        protected T AddAndRecall<T>(IAnalysis analysis, string measurementId, string tiq, double cf, double span) where T : class
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier(measurementId, 0), false);
+            }
+            T measurement = null;
+            Wait(() => (measurement = ((IAnalysisInternal)analysis).GetMeasurement(measurementId) as T) != null);
+            m_system.RestoreData(tiq, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.SpectrumCenterFrequency.Value = cf;
+                parameters.SpectrumSpan.Value = span;
+                parameters.MeasurementBandwidth.Value = span;
+            }
+            return measurement;
+        }
+
+        /// <summary>Waits up to 10 s for the condition; logs "no results" when it stays false.</summary>
+        protected bool Wait(Func<bool> done)
+        {
+            for (int i = 0; i < 200; i++, Thread.Sleep(50))
+            {
+                if (done())
+                {
+                    return true;
+                }
+            }
+            Log("no results");
+            return false;
+        }
 
         protected void Log(string text)
         {

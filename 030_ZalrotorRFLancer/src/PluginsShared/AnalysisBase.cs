@@ -77,7 +77,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_stateMachine.Initialize(this, m_index, analyses == null ? null : analyses.GetConfiguration(m_info.AnalysisType));
         }
 
-        public virtual void CreationComplete() { }
+        public virtual void CreationComplete()
+        {
+            m_stateMachine.Enabled = true;
+        }
 
         public void ConnectAcquisitionSource(IAcquisitionSourceInternal src)
         {
