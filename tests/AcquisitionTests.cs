@@ -7,8 +7,10 @@ using Xunit;
 using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DigitizerSource;
+using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -22,14 +24,19 @@ namespace Lancer.Tests
     public class AcquisitionTests
     {
         // A real 21 MHz tone sampled at 100 MS/s, acquired at 20 MHz centre and 5 MHz span.
-        private const double ScopeRate = 100e6, Tone = 21e6, Center = 20e6, Span = 5e6;
+        internal const double ScopeRate = 100e6, Tone = 21e6, Center = 20e6, Span = 5e6;
 
-        private static string Run(string job, string file)
+        /// <summary>Points the stand-in scope at a recorded tone.</summary>
+        private static void ConnectScope()
         {
             string wav = Path.Combine(Path.GetTempPath(), "lancer-scope-tone.wav");
             WriteWav(wav, ScopeRate, 1000000, Tone);
             Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", wav);
+        }
 
+        private static string Run(string job, string file)
+        {
+            ConnectScope();
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF")))
             {
@@ -53,11 +60,12 @@ namespace Lancer.Tests
             }
         }
 
-        [Fact(Skip = "No record arrives from the stand-in scope: the data source waits in Stopped/WaitForAcquisition until an analysis runs it, and the analysis never leaves Idle")]
+        [Fact]
         public void ScopeToneArrivesAsIqAtItsOffsetAndStopEndsTheRun()
         {
-            string log = Run("acquire", null);
-            Assert.True(log.Contains("source;record;cf=20000000;span=5000000;offset=1000;stopped"), log);
+            ConnectScope();
+            string log = ProgramRunner.Start<AcquisitionJob>();
+            Assert.True(log.Contains("spectrum;peak=1000;stopped"), log);
         }
 
         [Fact]
@@ -160,8 +168,53 @@ namespace Lancer.Tests
     }
 
     /// <summary>
-    /// Runs the system on an STA thread of the program's domain; once the default chain has its RF
-    /// input source, runs the job on a worker thread and shuts the system down.
+    /// Adds the Spectrum display, tunes the analysis to 20 MHz and 5 MHz span, runs it on the
+    /// stand-in scope as the Run button does, reads the peak and stops.
+    /// </summary>
+    public class AcquisitionJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+            }
+            ISpectrumAnalyzerMeasurement measurement = null;
+            Wait(() => (measurement = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+                parameters.SpectrumSpan.Value = AcquisitionTests.Span;
+                parameters.MeasurementBandwidth.Value = AcquisitionTests.Span;
+                parameters.Run.Value = true;
+            }
+            IWaveformResult trace = measurement.Results.Trace1;
+            if (Wait(() => trace.Count > 0))
+            {
+                WaveformPoint peak = trace[0];
+                for (int i = 1; i < trace.Count; i++)
+                {
+                    if (trace[i].yMaximum > peak.yMaximum) peak = trace[i];
+                }
+                Log("spectrum;peak=" + Math.Round((peak.x - AcquisitionTests.Center) / 1e3));
+            }
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.Run.Value = false;
+            }
+            IAcqSource source = null;
+            foreach (IAcquisitionSourceInternal s in ((IAcquisitionSourcePluginsInternal)m_system.Sources).GetInstantiatedSources())
+            {
+                source = source ?? s as IAcqSource;
+            }
+            Log(Wait(() => !((IAcquisitionSourceInternal)source).Running && !source.AcqControl.Running) ? "stopped" : "running");
+        }
+    }
+
+    /// <summary>
+    /// For the recall jobs: runs the system on an STA thread of the program's domain; once the
+    /// default chain has its RF input source, runs the job on a worker thread and shuts the system down.
     /// </summary>
     public class AcquisitionRunner : MarshalByRefObject
     {
@@ -283,27 +336,10 @@ namespace Lancer.Tests
                 return;
             }
 
-            source.Settings.CenterFrequency.Value = 20e6;
-            source.Settings.Span.Value = 5e6;
-            if (job == "wfm")
-            {
-                m_system.RestoreData(m_file, false, false, DataFormat.Internal, analysisId);
-                LogTone(Record());
-                return;
-            }
-
-            // The analysis takes the changed settings as its data machine does before a run.
-            bool cached;
-            int version = 0;
-            ((SourceSettingsBase)source.Settings).CacheSettings(true, out cached, ref version);
-            ((IAcquisitionSourceInternal)source).Run(analysisId, false);
+            source.Settings.CenterFrequency.Value = AcquisitionTests.Center;
+            source.Settings.Span.Value = AcquisitionTests.Span;
+            m_system.RestoreData(m_file, false, false, DataFormat.Internal, analysisId);
             LogTone(Record());
-            ((IAcquisitionSourceInternal)source).Stop(analysisId, false, true);
-            for (int i = 0; i < 100 && (source.AcqControl.Running || ((IAcquisitionSourceInternal)source).Running); i++)
-            {
-                Thread.Sleep(50);
-            }
-            Log(source.AcqControl.Running || ((IAcquisitionSourceInternal)source).Running ? "running" : "stopped");
         }
 
         private void OnDataReady(object sender, EventArgs e)

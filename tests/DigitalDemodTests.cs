@@ -1,17 +1,137 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis;
+using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
 {
+    /// <summary>
+    /// GP digital demodulation (002 + 012, engine GPDemodulation in 004). The factory offers the
+    /// displays only with option GPDigitalDemodBasic, which no key enables; so the jobs begin
+    /// behind it: in the running program the display facades are made on one shared
+    /// GPDigitalDemodMeasurement as the factory makes them, added to the analysis, and a recalled
+    /// .tiq record of a known signal runs through them.
+    /// </summary>
     public class DigitalDemodTests
     {
-        const double Fs = 1e6, Rs = 100e3;                                     // 10 samples per symbol
-        static readonly int[] Gray = { 0, 1, 3, 2 };                          // QPSK point k at 45 + 90k degrees
+        internal const double Cf = 20e6, Fs = 1e6, Rs = 100e3, FskRate = 10e3, FskDev = 5e3;
+        internal static readonly int[] Gray = { 0, 1, 3, 2 };                 // QPSK point k at 45 + 90k degrees
+
+        const string Ungated = "Behind the gate the analysis configuration leaves these displays out of its data stream, so the analysis length they need never reaches the analysis timing (LengthActual stays -1) and the record's analysis window is empty: the engine returns ErrorInputDataTooShort";
+
+        static readonly Dictionary<string, string> s_logs = new Dictionary<string, string>();
+
+        /// <summary>Runs the job once per record; the tests of one record share its log.</summary>
+        static string Log(string record)
+        {
+            lock (s_logs)
+            {
+                string log;
+                if (!s_logs.TryGetValue(record, out log))
+                {
+                    double[] i, q;
+                    Record(record, out i, out q);
+                    ProgramRunner.WriteTiq(TiqFile, Cf, Fs, i, q);
+                    s_logs[record] = log = ProgramRunner.Start<DigitalDemodJob>(record);
+                }
+                return log;
+            }
+        }
+
+        static double Value(string log, string key)
+        {
+            foreach (string entry in log.Split(';'))
+            {
+                if (entry.StartsWith(key + "="))
+                {
+                    return double.Parse(entry.Substring(key.Length + 1), System.Globalization.CultureInfo.InvariantCulture);
+                }
+            }
+            throw new Xunit.Sdk.XunitException("no " + key + " in " + log);
+        }
+
+        [Fact(Skip = Ungated)]
+        public void QpskConstellationSitsOnTheIdealPointsAndTheFrequencyErrorIsTheOffset()
+        {
+            string log = Log("qpsk");
+            Assert.InRange(Value(log, "constellation.symbols"), 900, 1100);
+            Assert.InRange(Value(log, "constellation.worst"), 0, 0.02);
+            Assert.Equal(1500, Value(log, "constellation.fe"), 0);
+        }
+
+        [Fact(Skip = Ungated)]
+        public void QpskSignalQualityIsCleanAtTheOffset()
+        {
+            string log = Log("qpsk");
+            Assert.InRange(Value(log, "quality.evm"), 0, 0.5);
+            Assert.Equal(1500, Value(log, "quality.fe"), 0);
+            Assert.InRange(Value(log, "quality.rho"), 0.9999, 1.0001);
+        }
+
+        [Fact(Skip = Ungated)]
+        public void QpskSymbolTableHoldsTheTransmittedSymbols()
+        {
+            string log = Log("qpsk");
+            Assert.InRange(Value(log, "table.symbols"), 900, 1100);
+            Assert.Equal(0, Value(log, "table.wrong"));
+        }
+
+        [Fact(Skip = Ungated)]
+        public void QpskErrorsVsTimeAreNearZeroAtTheSymbols()
+        {
+            string log = Log("qpsk");
+            Assert.InRange(Value(log, "evm.worst"), 0, 2);
+            Assert.InRange(Value(log, "mag.worst"), 0, 2);
+            Assert.InRange(Value(log, "phase.worst"), 0, 1);
+        }
+
+        [Fact(Skip = Ungated)]
+        public void QpskEyeAndTrellisOpenAtTheSymbols()
+        {
+            string log = Log("qpsk");
+            Assert.InRange(Value(log, "eye.worst"), 0, 0.02);                    // I at +-0.707
+            Assert.InRange(Value(log, "trellis.worst"), 0, 1);                   // phase at 45 + 90k degrees
+        }
+
+        [Fact(Skip = Ungated)]
+        public void QpskDemodIQVsTimeHasEqualIAndQAtTheSymbols()
+        {
+            string log = Log("qpsk");
+            Assert.InRange(Value(log, "iq.spread"), 0, 0.02);
+        }
+
+        [Fact(Skip = Ungated)]
+        public void NoisyQam16LandsOnTheGridWithTheNoisesEvm()
+        {
+            string log = Log("qam16");
+            Assert.InRange(Value(log, "constellation.worst"), 0, 0.12);
+            Assert.InRange(Value(log, "quality.evm"), 2.7, 3.3);                // 3 % noise on the symbols
+            Assert.InRange(Value(log, "evm.rms"), 2.7, 3.3);
+        }
+
+        [Fact(Skip = Ungated)]
+        public void DistortedQpskShowsItsGainImbalanceAndQuadratureError()
+        {
+            string log = Log("qpskiq");
+            Assert.Equal(1, Value(log, "quality.gain"), 1);                     // Q: +1 dB
+            Assert.InRange(Math.Abs(Value(log, "quality.quad")), 2.2, 2.3);     // the I axis leans by atan(g sin 2 deg) = 2.24 deg
+        }
+
+        [Fact(Skip = Ungated)]
+        public void TwoFskDeviationAndFrequencyDeviationVsTime()
+        {
+            string log = Log("fsk2");
+            Assert.Equal(FskDev, Value(log, "quality.dev"), 0);
+            Assert.Equal(500, Value(log, "quality.fe"), 0);
+            Assert.InRange(Value(log, "freq.worst"), 0, 1);                    // +-deviation at the symbols
+        }
+
 
         static double Rrc(double t, double a)
         {
@@ -215,6 +335,251 @@ namespace Lancer.Tests
             {
                 RSASystem.System = null;
             }
+        }
+
+        internal static string TiqFile
+        {
+            get { return Path.Combine(Path.GetTempPath(), "lancer-gpdemod.tiq"); }
+        }
+
+        internal static int[] RandomPoints(int n, int order)
+        {
+            Random rnd = new Random(7);
+            int[] p = new int[n];
+            for (int k = 0; k < n; k++) p[k] = rnd.Next(order);
+            return p;
+        }
+
+        /// <summary>QPSK symbols (I, Q pairs, magnitude 1) with complex noise of the given rms added.</summary>
+        internal static double[] QpskSymbols(int[] points, double noise)
+        {
+            double[] s = new double[2 * points.Length];
+            for (int k = 0; k < points.Length; k++)
+            {
+                s[2 * k] = Math.Cos(Math.PI / 4 + Math.PI / 2 * points[k]);
+                s[2 * k + 1] = Math.Sin(Math.PI / 4 + Math.PI / 2 * points[k]);
+            }
+            return AddNoise(s, noise);
+        }
+
+        internal static double[] AddNoise(double[] s, double rms)
+        {
+            Random rnd = new Random(3);
+            for (int k = 0; k < s.Length; k++)
+            {
+                s[k] += rms / Math.Sqrt(2) * Math.Sqrt(-2 * Math.Log(1 - rnd.NextDouble())) * Math.Cos(2 * Math.PI * rnd.NextDouble());
+            }
+            return s;
+        }
+
+        /// <summary>Symbols (I, Q pairs) at Rs through a root raised cosine (0.22), 0.1 V, with a carrier offset and phase.</summary>
+        internal static void Modulate(double[] symbols, double offset, double phaseDeg, out double[] i, out double[] q)
+        {
+            int sps = (int)(Fs / Rs), count = symbols.Length / 2, n = count * sps;
+            i = new double[n];
+            q = new double[n];
+            for (int k = 0; k < n; k++)
+            {
+                double si = 0, sq = 0;
+                for (int s = Math.Max(0, k / sps - 10); s < Math.Min(count, k / sps + 11); s++)
+                {
+                    double h = Rrc((double)(k - s * sps) / sps, 0.22);
+                    si += h * symbols[2 * s];
+                    sq += h * symbols[2 * s + 1];
+                }
+                double rot = 2 * Math.PI * offset * k / Fs + phaseDeg * Math.PI / 180;
+                i[k] = 0.1 * (si * Math.Cos(rot) - sq * Math.Sin(rot));
+                q[k] = 0.1 * (si * Math.Sin(rot) + sq * Math.Cos(rot));
+            }
+        }
+
+        /// <summary>The records: QPSK 1500 Hz off at -20 degrees; 16QAM with 3 % noise; QPSK with Q +1 dB and 2 degrees skew; 2FSK 500 Hz off.</summary>
+        internal static void Record(string record, out double[] i, out double[] q)
+        {
+            switch (record)
+            {
+                case "qam16":
+                    int[] p = RandomPoints(1200, 16);
+                    double[] s = new double[2 * p.Length];
+                    for (int k = 0; k < p.Length; k++)
+                    {
+                        s[2 * k] = (2 * (p[k] / 4) - 3) / (3 * Math.Sqrt(2));
+                        s[2 * k + 1] = (2 * (p[k] % 4) - 3) / (3 * Math.Sqrt(2));
+                    }
+                    Modulate(AddNoise(s, 0.03 * Math.Sqrt(10.0 / 18)), 0, 0, out i, out q);
+                    break;
+                case "qpskiq":
+                    Modulate(QpskSymbols(RandomPoints(1200, 4), 0), 0, 0, out i, out q);
+                    double g = Math.Pow(10, 1.0 / 20), skew = 2 * Math.PI / 180;
+                    for (int k = 0; k < i.Length; k++) q[k] = g * (q[k] * Math.Cos(skew) + i[k] * Math.Sin(skew));
+                    break;
+                case "fsk2":
+                    int sps = (int)(Fs / FskRate);
+                    int[] bits = RandomPoints(1100, 2);
+                    i = new double[bits.Length * sps];
+                    q = new double[i.Length];
+                    double ph = 0;
+                    for (int k = 0; k < i.Length; k++)
+                    {
+                        ph += 2 * Math.PI * (500 + (bits[k / sps] == 1 ? FskDev : -FskDev)) / Fs;
+                        i[k] = 0.1 * Math.Cos(ph);
+                        q[k] = 0.1 * Math.Sin(ph);
+                    }
+                    break;
+                default:
+                    Modulate(QpskSymbols(RandomPoints(1200, 4), 0), 1500, -20, out i, out q);
+                    break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Makes the displays as the GPDD factory makes them (one shared GPDigitalDemodMeasurement
+    /// with the analysis's GPDemodCells, enabled), adds them to the analysis, recalls the record
+    /// and logs what the displays show.
+    /// </summary>
+    public class DigitalDemodJob : ProgramRunner
+    {
+        static readonly string[] s_displays = { "Constellation", "SignalQuality", "SymbolTable", "EVMVsTime", "MagnitudeErrorVsTime", "PhaseErrorVsTime", "IQDiagram", "TrellisDiagram", "IQVsTime", "FrequencyVsTime" };
+
+        protected override void Job(IAnalysis analysis)
+        {
+            string record = Argument;
+            bool fsk = record == "fsk2";
+            GPDemodCells cells = (GPDemodCells)MeasurementsFactory.GetGPDigitalDemodParameters(analysis);
+            GPDigitalDemodMeasurement shared = new GPDigitalDemodMeasurement(m_system);
+            shared.SharedCells = cells;
+            Dictionary<string, IMeasurement> displays = new Dictionary<string, IMeasurement>();
+            using (m_system.ISDB.BeginTransaction())
+            {
+                cells.Enable = true;
+                cells.ModulationType.Value = fsk ? GPModulationType.FSK2 : record == "qam16" ? GPModulationType.QAM16 : GPModulationType.QPSK;
+                cells.SymbolRate.Value = fsk ? DigitalDemodTests.FskRate : DigitalDemodTests.Rs;
+                cells.MeasurementFilter.Value = fsk ? GPFilterType.None : GPFilterType.RootRaisedCosine;
+                cells.ReferenceFilter.Value = fsk ? GPFilterType.None : GPFilterType.RaisedCosine;
+                cells.FilterParameter.Value = 0.22;
+                cells.EVMNormalization.Value = GPEVMNormalization.RMSSymbolMagnitude;
+            }
+            foreach (string name in s_displays)
+            {
+                MeasurementFacade display = (MeasurementFacade)Activator.CreateInstance(typeof(MeasurementsFactory).Assembly.GetType("Zalrotor.RF.Lancer.GPDigitalDemodAnalysis." + name + "Measurement"), m_system);
+                display.Implementation = shared;
+                display.Initialize(analysis);
+                ((IAnalysisInternal)analysis).AddMeasurement(display, null, false, false);
+                displays[name] = display;
+            }
+            m_system.RestoreData(DigitalDemodTests.TiqFile, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                parameters.SpectrumCenterFrequency.Value = DigitalDemodTests.Cf;
+            }
+            // The analysis's data stream feeds only the displays its configuration lists, which
+            // leaves these out; they process the recalled record set as the data stream would.
+            string type;
+            ((IAnalysisPluginsInternal)m_system.Analyses).GetConfiguration(analysis.Info.AnalysisType).GetDataStreamForAnalysisTiming(out type);
+            IRecordSetCollection records = null;
+            if (!Wait(() => Array.Exists(((IAcquisitionSourcePluginsInternal)m_system.Sources).GetInstantiatedSources(), s => s.GetDataSourceObject(type, 0) != null
+                && (records = s.GetDataSourceObject(type, 0).GetDataSetObject()) != null && records.NumRecordSets > 0)))
+            {
+                return;
+            }
+            // The analysis length follows only the displays the data stream feeds: set it (1100 symbols).
+            using (m_system.ISDB.BeginTransaction())
+            {
+                IAnalysisTimingParameters timing = ((ILancerAnalysisParameters)analysis.SystemParameters).AnalysisTiming;
+                timing.LengthRequested.Auto = false;
+                timing.LengthRequested.Value = 1100 / (fsk ? DigitalDemodTests.FskRate : DigitalDemodTests.Rs);
+            }
+            System.Threading.Thread.Sleep(1000);
+            LatestRecordSet latest = new LatestRecordSet { Id = records.LastRecordSet };
+            foreach (string name in s_displays)
+            {
+                ((IMeasurementInternal)displays[name]).ProcessRecordSet(type, 0, records, latest);
+            }
+            IConstellationResults constellation = ((IConstellationMeasurement)displays["Constellation"]).Results;
+            if (!Wait(() => constellation.Constellation.Count > 0))
+            {
+                return;
+            }
+            System.Threading.Thread.Sleep(500);
+            ISignalQualityResults quality = ((ISignalQualityMeasurement)displays["SignalQuality"]).Results;
+            int pps = (int)constellation.PointsPerSymbol.Value, symbols = (int)constellation.NumberSymbols.Value;
+            Put("constellation.symbols", symbols);
+            Put("constellation.fe", constellation.FrequencyError.Value);
+            Put("quality.evm", quality.RMSEVM.Value);
+            Put("quality.fe", quality.FrequencyError.Value);
+            Put("quality.rho", quality.RHO.Value);
+            Put("quality.gain", quality.GainImbalance.Value);
+            Put("quality.quad", quality.QuadratureError.Value);
+            Put("quality.dev", quality.FSKFrequencyDeviation.Value);
+            Put("evm.rms", ((IErrorVsTimeMeasurement)displays["EVMVsTime"]).Results.RMS.Value);
+            if (fsk)
+            {
+                LogWorst("freq.worst", ((ISignalVsTimeMeasurement)displays["FrequencyVsTime"]).Results.ResultTrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) - DigitalDemodTests.FskDev));
+                return;
+            }
+            // Symbol points on the ideal ones (the largest of magnitude 1): QPSK at +-0.707, 16QAM at +-0.236 and +-0.707.
+            double[] levels = record == "qam16" ? new[] { 1 / (3 * Math.Sqrt(2)), 1 / Math.Sqrt(2) } : new[] { 1 / Math.Sqrt(2) };
+            Func<double, double> off = x => Math.Min(Math.Abs(Math.Abs(x) - levels[0]), Math.Abs(Math.Abs(x) - levels[levels.Length - 1]));
+            LogWorst("constellation.worst", constellation.Constellation, pps, symbols, v => Math.Max(off(v.yMaximum), off(v.yMinimum)));
+            LogWorst("evm.worst", ((IErrorVsTimeMeasurement)displays["EVMVsTime"]).Results.Trace, pps, symbols, v => Math.Abs(v.yMaximum));
+            LogWorst("mag.worst", ((IErrorVsTimeMeasurement)displays["MagnitudeErrorVsTime"]).Results.Trace, pps, symbols, v => Math.Abs(v.yMaximum));
+            LogWorst("phase.worst", ((IErrorVsTimeMeasurement)displays["PhaseErrorVsTime"]).Results.Trace, pps, symbols, v => Math.Abs(v.yMaximum));
+            LogWorst("eye.worst", ((IIQDiagramMeasurement)displays["IQDiagram"]).Results.ITrace, pps, symbols, v => off(v.yMaximum));
+            LogWorst("trellis.worst", ((ITrellisDiagramMeasurement)displays["TrellisDiagram"]).Results.ResultTrace, pps, symbols, v => Math.Abs(Math.IEEERemainder(v.yMaximum - 45, 90)));
+            IIQVsTimeResults iq = ((IIQVsTimeMeasurement)displays["IQVsTime"]).Results;
+            double a = Math.Abs(iq.ITrace[0].yMaximum);
+            LogWorst("iq.spread", iq.ITrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) / a - 1));
+            LogWorst("q.spread", iq.QTrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) / a - 1));
+            // The symbol table from its first symbol on: the transmitted symbol at the symbol offset.
+            ISymbolTableResults table = ((ISymbolTableMeasurement)displays["SymbolTable"]).Results;
+            int[] points = DigitalDemodTests.RandomPoints(1200, 4);
+            int wrong = 0;
+            int first = (int)Math.Round(table.SymbolOffset.Value * DigitalDemodTests.Rs);
+            Put("table.symbols", table.Symbols.Count);
+            Put("table.first", first);
+            for (int k = 0; k < table.Symbols.Count; k++)
+            {
+                if (record == "qpsk" && table.Symbols[k].yMaximum != DigitalDemodTests.Gray[points[first + k]]) wrong++;
+            }
+            Put("table.wrong", wrong);
+        }
+
+        private class LatestRecordSet : IRecordInformation
+        {
+            public int Id;
+
+            public bool GetRecordInformation(out int recordSetId, out int recordId, out bool reanalysisMultiAcq, out bool cantGetRecordset, out bool firstOfAnalysisSet, out bool lastOfAnalysisSet)
+            {
+                recordSetId = recordId = 0;
+                reanalysisMultiAcq = cantGetRecordset = firstOfAnalysisSet = lastOfAnalysisSet = false;
+                return false;
+            }
+
+            public bool GetRecordSetInformation(out int recordSetId, out bool reanalysisMultiAcq, out bool cantGetRecordset)
+            {
+                recordSetId = Id;
+                reanalysisMultiAcq = cantGetRecordset = false;
+                return true;
+            }
+        }
+
+        private void Put(string key, double value)
+        {
+            Log(key + "=" + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>Logs the largest error over the symbol points (every pps-th point) of a trace.</summary>
+        private void LogWorst(string key, IWaveformResult trace, int pps, int symbols, Func<WaveformPoint, double> error)
+        {
+            double worst = 0;
+            for (int k = 0; k < symbols && k * pps < trace.Count; k++)
+            {
+                worst = Math.Max(worst, error(trace[k * pps]));
+            }
+            Put(key, worst);
+            Put(key + ".count", trace.Count);
         }
     }
 }

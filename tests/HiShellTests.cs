@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting;
@@ -111,6 +112,88 @@ namespace Lancer.Tests
                 new BlankControlPanel(), new MarkerBar(), new ReplayBar(), new ExternalCorrectionControl(), new FrequencyMaskPlot() })
             {
                 Open(panel);
+            }
+        }
+
+        /// <summary>
+        /// A timer that closes each error dialog (message box) once it is shown, keeping its caption,
+        /// and runs whileShown while the first one is up.
+        /// </summary>
+        static Timer CloseDialogs(List<string> shown, Action whileShown)
+        {
+            HashSet<Form> seen = new HashSet<Form>();
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox") && seen.Add(f)).ToArray())
+                {
+                    shown.Add(f.Text);
+                    if (whileShown != null) { Action a = whileShown; whileShown = null; a(); }
+                    f.DialogResult = DialogResult.OK;
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void ANormalErrorIsShownOnceAndAFatalOneDoesNotInterruptAFatalOne()
+        {
+            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF"))) dir = dir.Parent;
+            Type main = Assembly.Load(File.ReadAllBytes(Path.Combine(dir.FullName, "028_ZalrotorRF", "bin", "Debug", "Lancer.exe"))).GetType("Zalrotor.RF.Lancer.StingerMain");
+            object app = Activator.CreateInstance(main, true);
+            // The program registers its HandleError with the error system once the system is restored.
+            ErrorSystem errors = new ErrorSystem();
+            errors.Register((ErrorSystemDelegate)Delegate.CreateDelegate(typeof(ErrorSystemDelegate), app, main.BaseType.GetMethod("HandleError", BindingFlags.NonPublic | BindingFlags.Instance)), null);
+            List<string> shown = new List<string>();
+            using (CloseDialogs(shown, () => errors.ProcessError(new Error("second", Severity.High), true, null)))
+            {
+                errors.ProcessError(new Error("first", Severity.High), true, null);
+                errors.ProcessError(new Error("third", Severity.Warning), true, null);
+                // A fatal error ends the process after its dialog, so only its refusal while another
+                // fatal error is being handled can run here.
+                foreach (string flag in new[] { "s_handlingError", "s_handlingFatalError" })
+                    main.BaseType.GetField(flag, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, true);
+                errors.ProcessError(new Error("fatal", Severity.Fatal), true, null);
+            }
+            Assert.Equal(new[] { "Error", "Warning" }, shown);
+        }
+
+        [Fact]
+        public void AboutListsTheEnabledOptionsAndInstallUpgradesRefusesAnyKey()
+        {
+            LancerSystem system = new LancerSystem();
+            try
+            {
+                string[] enabled = system.Options.EnabledOptions.EnabledOptionsStrings;
+                using (AboutRSA about = new AboutRSA(system))
+                {
+                    Assert.All(enabled, o => Assert.Contains(o, about.Controls.OfType<TextBox>().Single().Text));
+                }
+                List<string> shown = new List<string>();
+                Timer install = new Timer { Interval = 50 };
+                install.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Install Upgrades").ToArray())
+                    {
+                        f.Controls.OfType<TextBox>().Single().Text = "1A2B-3C4D-5E6F-7A8B-9C0D";
+                        ((Button)f.AcceptButton).PerformClick();
+                    }
+                };
+                install.Start();
+                using (install)
+                using (CloseDialogs(shown, null))
+                {
+                    new InstallUpdgradeWizard(system, null).Start();
+                }
+                Assert.Equal(new[] { "Warning" }, shown);
+                Assert.Equal(enabled, system.Options.EnabledOptions.EnabledOptionsStrings);
+                Assert.False(system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemod));
+            }
+            finally
+            {
+                RSASystem.System = null;
             }
         }
 

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -49,49 +51,49 @@ namespace Lancer.Tests
             Assert.True(log.Contains("spectrum;peak=500;dBm=-10"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact(Skip = "The spectrogram computes its lines but sends only the lines its display requests (VerticalRange, set from the plot's rows), and the running program creates no Spectrogram view for the added display, so no line is requested")]
         public void SpectrogramSelectedLineEqualsTheSpectrum()
         {
             string log = Run("spectrogram");
             Assert.True(log.Contains("spectrogram;lines>0;peak=500;dBm=-10"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact]
         public void AmplitudeVsTimeIsFlatAtTheTonesPower()
         {
             string log = Run("magVsTime");
             Assert.True(log.Contains("magVsTime;mean=-10;flat"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact]
         public void FrequencyVsTimeIsAtTheTonesOffset()
         {
             string log = Run("frequencyVsTime");
             Assert.True(log.Contains("frequencyVsTime;mean=500"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact]
         public void PhaseVsTimeIsARampOfTheOffsetsSlope()
         {
             string log = Run("phaseVsTime");
             Assert.True(log.Contains("phaseVsTime;cycles/s=500"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact]
         public void IQVsTimeIsTwoSinusoidsInQuadrature()
         {
             string log = Run("iqVsTime");
             Assert.True(log.Contains("iqVsTime;quadrature"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact]
         public void TimeOverviewIsTheRecordsPowerOverTime()
         {
             string log = Run("timeoverview");
             Assert.True(log.Contains("timeoverview;mean=-10;flat"), log);
         }
 
-        [Fact(Skip = "The display gets no result from the recalled record yet")]
+        [Fact]
         public void FrequencyOverviewShowsTheToneInItsLines()
         {
             string log = Run("frequencyoverview");
@@ -122,7 +124,14 @@ namespace Lancer.Tests
         protected override void Job(IAnalysis analysis)
         {
             string job = Argument;
+            // The job acts for the window's client, as File > Recall does on the window's thread.
+            ClientContext.Replace((ClientContext)HISubsystem.MainWindow.Invoke((Func<ClientContext>)(() => ClientContext.ClientID)));
             IMeasurement measurement = AddAndRecall<IMeasurement>(analysis, job, MeasurementsTests.TiqFile, MeasurementsTests.Cf, 2e6);
+            // The time displays analyse at the measurement frequency (their Freq & BW setting).
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value = MeasurementsTests.Cf;
+            }
             switch (job)
             {
                 case "specan":
@@ -135,10 +144,10 @@ namespace Lancer.Tests
                     break;
                 case "spectrogram":
                     ISpectrogramResults spectrogram = ((ISpectrogramMeasurement)measurement).Results;
-                    if (Wait(() => spectrogram.SelectedLineResult.Count > 0))
+                    if (Wait(() => spectrogram.Trace.RangeOfLines.Range > 0 && spectrogram.SelectedLineResult.Count > 0))
                     {
                         WaveformPoint peak = Peak(spectrogram.SelectedLineResult);
-                        Log("spectrogram;lines" + (spectrogram.Trace.RangeOfLines.Range > 0 ? ">0" : "=0") + ";peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
+                        Log("spectrogram;lines>0;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
                     }
                     break;
                 case "magVsTime":
@@ -211,14 +220,13 @@ namespace Lancer.Tests
         /// <summary>Logs the trace's mean (dBm) and whether it stays within 0.5 dB of it.</summary>
         private void LogFlat(string job, IWaveformResult trace)
         {
-            if (!Wait(() => trace.Count > 0))
+            // A reset trace holds the no-value marker until a result fills it; it is read once whole.
+            double[] y = new double[0];
+            if (!Wait(() => (y = Array.ConvertAll(Enumerable.Range(0, trace.Count).ToArray(), i => (double)trace[i].yMaximum)).Length > 0 && y.Max() < Constants.InvalidValue))
             {
                 return;
             }
-            double sum = 0, worst = 0;
-            for (int i = 0; i < trace.Count; i++) sum += trace[i].yMaximum;
-            double mean = sum / trace.Count;
-            for (int i = 0; i < trace.Count; i++) worst = Math.Max(worst, Math.Abs(trace[i].yMaximum - mean));
+            double mean = y.Average(), worst = y.Max(v => Math.Abs(v - mean));
             Log(job + ";mean=" + Math.Round(mean) + (worst < 0.5 ? ";flat" : ";not flat " + worst));
         }
     }

@@ -1,10 +1,11 @@
 using System;
+using System.IO;
 using Xunit;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
+using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
 using Zalrotor.RF.Lancer.GPRFAnalysis.Spurious;
-using MeasurementsFactory = Zalrotor.RF.Lancer.GPRFAnalysis.MeasurementsFactory;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -13,6 +14,84 @@ namespace Lancer.Tests
     /// <summary>GP RF analysis: channel power/ACPR, CCDF and spurious search on IQ records made here (peak volts, 50 ohm).</summary>
     public class RFAnalysisTests
     {
+        internal const double Cf = 1e9;
+        const string NoProxyData = "The recalled record reaches the display, but its source-proxy IQ data has no valid settings (030 SourceProxyManager.GetProxyDataSingle returns 0 samples), as for the analog demod displays";
+
+        // ACPR: a 1 MHz channel of -10 dBm and its upper adjacent channel, 2 MHz above, 30 dB down.
+        [Fact(Skip = NoProxyData)]
+        public void AcprGivesTheAdjacentChannelRatioOfTheSignal()
+        {
+            string log = Run("acpr", 10e6, new[] { 0.0, 1e6, -10 }, new[] { 2e6, 1e6, -40 });
+            Assert.True(log.Contains("plugins;acpr;Main=-10.0;Lower1<-60;Upper1=-30.0"), log);
+        }
+
+        // MCPR: main channels of -10 and -13 dBm 1.5 MHz apart, adjacent channels 35 and 40 dB below the first.
+        [Fact(Skip = NoProxyData)]
+        public void McprGivesEveryChannelRelativeToTheReferenceChannel()
+        {
+            string log = Run("mcpr", 10e6, new[] { -0.75e6, 1e6, -10 }, new[] { 0.75e6, 1e6, -13 }, new[] { -2.25e6, 1e6, -45 }, new[] { 2.25e6, 1e6, -50 });
+            Assert.True(log.Contains("plugins;mcpr;Main1=-10.0;Main2=-3.0;Lower1=-35.0;Upper1=-40.0"), log);
+        }
+
+        [Fact(Skip = NoProxyData)]
+        public void CcdfOfAToneHasNoCrestAndOfGaussianNoiseFollowsTheGaussianReference()
+        {
+            string log = Run("ccdf", 10e6, new[] { 0.5e6, 1e3, -10 });
+            Assert.True(log.Contains("plugins;ccdf;average=-10.0;peak/average=0.0"), log);
+            log = Run("ccdf", 10e6, new[] { 0.0, 0, -10 });
+            Assert.True(log.Contains("plugins;ccdf;gaussian"), log);
+        }
+
+        // Spurious: a carrier of -10 dBm at the centre and a spur 40 dB down 2 MHz below it; the limit is -50 dBc.
+        [Fact(Skip = NoProxyData)]
+        public void SpuriousFindsCarrierAndSpurAndTheLimitCatchesTheSpur()
+        {
+            string log = Run("spurious", 12.5e6, new[] { 0.0, 1e3, -10 }, new[] { -2e6, 1e3, -50 });
+            Assert.True(log.Contains("plugins;spurious;reference=-10.0;0kHz,-10.0dBm,0.0dBc;-2000kHz,-50.0dBm,-40.0dBc,over;fail"), log);
+        }
+
+        internal static string TiqFile
+        {
+            get { return Path.Combine(Path.GetTempPath(), "lancer-rfanalysis.tiq"); }
+        }
+
+        /// <summary>
+        /// Writes a record (100000 samples at fs around Cf) of the channels {offset, bandwidth, dBm}
+        /// (bandwidth 0: Gaussian noise over the whole band) and runs the job on it in the program.
+        /// </summary>
+        static string Run(string job, double fs, params double[][] channels)
+        {
+            double[] i = new double[100000], q = new double[i.Length];
+            Random rnd = new Random(1);
+            foreach (double[] c in channels)
+            {
+                if (c[1] == 0)
+                {
+                    for (int k = 0; k < i.Length; k++)
+                    {
+                        double r = Math.Sqrt(-Math.Log(1 - rnd.NextDouble())) * PeakVolts(c[2]), ph = 2 * Math.PI * rnd.NextDouble();
+                        i[k] += r * Math.Cos(ph);
+                        q[k] += r * Math.Sin(ph);
+                    }
+                    continue;
+                }
+                // Random-phase tones 10 kHz apart over 90 % of the channel: band-limited, noise-like.
+                int tones = Math.Max(1, (int)(0.9 * c[1] / 10e3));
+                double a = PeakVolts(c[2]) / Math.Sqrt(tones);
+                for (int t = 0; t < tones; t++)
+                {
+                    double w = 2 * Math.PI * (c[0] + (t - (tones - 1) / 2.0) * 10e3) / fs, ph = 2 * Math.PI * rnd.NextDouble();
+                    for (int k = 0; k < i.Length; k++)
+                    {
+                        i[k] += a * Math.Cos(ph + w * k);
+                        q[k] += a * Math.Sin(ph + w * k);
+                    }
+                }
+            }
+            ProgramRunner.WriteTiq(TiqFile, Cf, fs, i, q);
+            return ProgramRunner.Start<RFAnalysisJob>(job);
+        }
+
         static double Dbm(double w) { return 10 * Math.Log10(w * 1000); }
         static double PeakVolts(double dBm) { return Math.Sqrt(2 * 50 * Math.Pow(10, dBm / 10) / 1000); }
 
@@ -177,6 +256,105 @@ namespace Lancer.Tests
             Assert.True(spur.ViolatesLimits);
             spur.LimitTypeSelection = LimitType.Relative;
             Assert.False(spur.ViolatesLimits);
+        }
+    }
+
+    /// <summary>Adds the job's display, recalls the record, sets the display up for it and reads the display's own results.</summary>
+    public class RFAnalysisJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string job = Argument;
+            IMeasurement m = AddAndRecall<IMeasurement>(analysis, job, RFAnalysisTests.TiqFile, RFAnalysisTests.Cf, 8e6);
+            // The plug-in's factory was found in RSA/Plugins at start and offers its four displays.
+            IMeasurementViewInformation[] views = ((AnalysisPlugins)m_system.Analyses).Measurements.AvailableMeasurementViews;
+            if (m.GetType().Assembly.Location.Replace('\\', '/').Contains("RSA/Plugins/")
+                && Array.TrueForAll(new[] { "acpr", "mcpr", "ccdf", "spurious" }, id => Array.Exists(views, v => v.MeasurementIdentifier == id)))
+            {
+                Log("plugins");
+            }
+            switch (job)
+            {
+                case "acpr":
+                case "mcpr":
+                    IACPRMeasurement acpr = (IACPRMeasurement)m;
+                    ACPRParameterCells p = (ACPRParameterCells)acpr.Parameters;
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        p.MainSpacing.Value = 1.5e6;
+                        p.MainBandwidth.Value = 1e6;
+                        p.NumberOfPairs.Value = 1;
+                        p.ChannelSpacing.Value = job == "acpr" ? 2e6 : 1.5e6;
+                        p.ChannelBandwidth.Value = 1e6;
+                    }
+                    string[] names = job == "acpr" ? new[] { "Main", "Lower1", "Upper1" } : new[] { "Main1", "Main2", "Lower1", "Upper1" };
+                    IScalarResult[] cells = new IScalarResult[names.Length];
+                    if (Wait(() =>
+                        {
+                            for (int i = 0; i < names.Length; i++)
+                            {
+                                if ((cells[i] = acpr.Results.GetChannelPower(names[i])) == null || cells[i].Status == ResultStatus.Invalid) return false;
+                            }
+                            return acpr.Parameters.ChannelParametersCollection.ChannelParameters.Length == names.Length;
+                        }))
+                    {
+                        string line = job + ";" + names[0] + "=" + cells[0].GetValue(UnitsType.dBm).ToString("0.0");
+                        for (int i = 1; i < names.Length; i++)
+                        {
+                            double db = 10 * Math.Log10(cells[i].Value);
+                            line += ";" + names[i] + (db < -60 ? "<-60" : "=" + db.ToString("0.0"));
+                        }
+                        Log(line);
+                    }
+                    break;
+                case "ccdf":
+                    Zalrotor.RF.Lancer.GPRFAnalysis.CCDF.ICCDFResults ccdf = ((ICCDFMeasurement)m).Results;
+                    if (Wait(() => ccdf.Trace1.Count > 0 && ccdf.Trace3.Count > 0 && ccdf.PeakToAverage.Status != ResultStatus.Invalid))
+                    {
+                        // The measured curve against the Gaussian reference, down to 1 % of its top.
+                        double worst = 0;
+                        for (int i = 0; i < Math.Min(ccdf.Trace1.Count, ccdf.Trace3.Count) && ccdf.Trace3[i].yMaximum > ccdf.Trace3[0].yMaximum / 100; i++)
+                        {
+                            worst = Math.Max(worst, Math.Abs(Math.Log10(ccdf.Trace1[i].yMaximum / ccdf.Trace3[i].yMaximum)));
+                        }
+                        Log("ccdf;average=" + ccdf.AveragePower.GetValue(UnitsType.dBm).ToString("0.0") + ";peak/average=" + ccdf.PeakToAverage.Value.ToString("0.0")
+                            + (worst < 0.05 ? ";gaussian" : ";off gaussian by " + worst));
+                    }
+                    break;
+                case "spurious":
+                    ISpuriousMeasurement spurious = (ISpuriousMeasurement)m;
+                    ISpuriousParameters sp = spurious.Parameters;
+                    ISpuriousMeasurementRange range = sp.Ranges[0];
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        sp.IncludeSpurs.Value = SpursSelection.All;
+                        sp.PowerReference.Value = PowerReferenceSelection.Carrier;
+                        sp.CarrierFrequency.Value = RFAnalysisTests.Cf;
+                        sp.CarrierChannelWidth.Value = 1e6;
+                        sp.CarrierIntegrationBandwidth.Value = 100e3;
+                        sp.CarrierThreshold.SetValue(-30, UnitsType.dBm);
+                        range.StartFrequency.Value = RFAnalysisTests.Cf - 4e6;
+                        range.StopFrequency.Value = RFAnalysisTests.Cf + 4e6;
+                        range.FilterBandwidth.Value = 10e3;
+                        range.LimitTypeSelection.Value = LimitType.Relative;
+                        range.RelativeLimitStart.Value = -50;
+                        range.RelativeLimitStop.Value = -50;
+                        ((SpuriousMeasurementRange)range).Threshold.Value = -70;
+                    }
+                    ISpuriousResults r = spurious.Results;
+                    if (Wait(() => r.LimitTestResult.Status != ResultStatus.Invalid && r.SpurCollection.Count >= 2 && Math.Abs(r.SpurCollection[1].Frequency.Value - RFAnalysisTests.Cf + 2e6) < 20e3))
+                    {
+                        string line = "spurious;reference=" + r.ReferencePower.GetValue(UnitsType.dBm).ToString("0.0");
+                        for (int i = 0; i < r.SpurCollection.Count; i++)
+                        {
+                            ISpurious s = r.SpurCollection[i];
+                            line += ";" + Math.Round((s.Frequency.Value - RFAnalysisTests.Cf) / 1e3) + "kHz," + s.PeakAbsoluteAmplitude.Value.ToString("0.0") + "dBm,"
+                                + s.PeakRelativeAmplitude.Value.ToString("0.0") + "dBc" + (s.Range == range.RangeName && s.Frequency.Value < RFAnalysisTests.Cf - 1e6 && s.ViolatesLimits ? ",over" : "");
+                        }
+                        Log(line + ";" + r.LimitTestResult.Value.ToString().ToLowerInvariant());
+                    }
+                    break;
+            }
         }
     }
 }

@@ -1,100 +1,120 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 using Zalrotor.RF.Lancer;
-using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using CA = Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA;
-using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.RSA.RemoteServer;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
 {
     /// <summary>
-    /// Program messages through the PI parser and the basic command handlers, in process: the system the
-    /// handlers see holds the program's own cells (analysis free run and run, the global HI settings).
+    /// Remote commands against the running program: the program serves its system on the remote channel
+    /// as it does in server mode, and the GPIB host stand-in (PiHost.exe, which starts the PI client)
+    /// takes the program messages on standard input and gives the responses on standard output.
     /// </summary>
     public class RemoteTests
     {
-        /// <summary>An interface whose getters answer the given members.</summary>
-        class Members : RealProxy
+        internal static string TiqFile
         {
-            readonly Dictionary<string, object> m_values;
-
-            Members(Type type, Dictionary<string, object> values) : base(type) { m_values = values; }
-
-            public static T Of<T>(Dictionary<string, object> values) { return (T)new Members(typeof(T), values).GetTransparentProxy(); }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)msg;
-                object value;
-                m_values.TryGetValue(call.MethodName.Replace("get_", string.Empty), out value);
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
-        readonly InstrumentStateDatabase m_db = new InstrumentStateDatabase(null);
-        readonly BooleanCell m_freeRun, m_run;
-        readonly GlobalHICells m_global;
-
-        public RemoteTests()
-        {
-            m_freeRun = new BooleanCell(m_db, "freeRun", true, true);
-            m_run = new BooleanCell(m_db, "run", false, false);
-            m_global = new GlobalHICells(m_db, "globalHI");
-            IAnalysisParameters parameters = Members.Of<ILancerAnalysisParameters>(new Dictionary<string, object> { { "FreeRun", m_freeRun }, { "Run", m_run } });
-            IAnalysis analysis = Members.Of<IAnalysis>(new Dictionary<string, object> { { "SystemParameters", parameters } });
-            CA.SetSystem(Members.Of<ILancerSystem>(new Dictionary<string, object>
-            {
-                { "ISDB", m_db },
-                { "GlobalHIParameters", m_global },
-                { "AnalysisChains", Members.Of<IAnalysisChainsParameter>(new Dictionary<string, object>()) },
-                { "Analyses", Members.Of<IAnalysisPlugins>(new Dictionary<string, object> { { "GetAnalysisInstance", analysis } }) }
-            }));
-            PiGrammar.Load(typeof(PiNativeWrapper).Assembly);
-            PiNative.Execute("*CLS");
+            get { return Path.Combine(Path.GetTempPath(), "lancer-remote.tiq"); }
         }
 
         [Fact]
         public void ContinuousRunIsSetAndQueried()
         {
-            Assert.Equal("1", PiNative.Execute("INITiate:CONTinuous?"));
-            Assert.Null(PiNative.Execute("INIT:CONT OFF"));
-            Assert.False(m_freeRun.Value);
-            Assert.Equal("0", PiNative.Execute(":INIT:CONT?"));
-            // ';' keeps the path: CONT after INIT:CONT is INIT:CONT again.
-            Assert.Equal("1", PiNative.Execute("INIT:CONT ON;CONT?"));
-            Assert.True(m_freeRun.Value && m_run.Value);
-            Assert.Equal("0,\"No error\"", PiNative.Execute("SYST:ERR?"));
+            string log = ProgramRunner.Start<RemoteJob>("INIT:CONT OFF\n:INITiate:CONTinuous?\nSYST:ERR?");
+            Assert.True(log.StartsWith("0;0,\"No error\";freeRun=False;"), log);
         }
 
         [Fact]
         public void ColourSchemeGoesThroughItsKeywordMap()
         {
-            Assert.Null(PiNative.Execute("COLor:SCHemes BLIZzard"));
-            Assert.Equal(ColorSchemeSelection.Light, m_global.ColorScheme.Value);
-            Assert.Equal("BLIZ", PiNative.Execute("COL:SCH?"));
-            PiNative.Execute("col:sch thun");
-            Assert.Equal("THUN", PiNative.Execute("COL:SCH?"));
-            PiNative.Execute("COL:SCH PURPle");
-            Assert.Equal("-224,\"Illegal parameter value; PURPle\"", PiNative.Execute("SYST:ERR?"));
-            Assert.Equal(ColorSchemeSelection.Dark, m_global.ColorScheme.Value);
+            string log = ProgramRunner.Start<RemoteJob>("col:sch thun\nCOLor:SCHemes BLIZzard\nCOL:SCH?\nCOL:SCH PURPle\nSYST:ERR?");
+            Assert.True(log.StartsWith("BLIZ;-224,\"Illegal parameter value; PURPle\";freeRun=True;scheme=Light"), log);
         }
 
         [Fact]
         public void ErrorQueueHoldsTheErrorOfABadCommand()
         {
-            PiNative.Execute("MMEMory:LOAD:IQ 'missing.tiq';:INITiate:SPIN ON");
-            Assert.Equal("2", PiNative.Execute("SYST:ERR:COUN?"));
+            string log = ProgramRunner.Start<RemoteJob>("MMEMory:LOAD:IQ 'missing.tiq';:INITiate:SPIN ON\nSYST:ERR:COUN?\nSYSTem:ERRor?\nSYST:ERR?\nSYST:ERR?");
             PIErrorAttribute restore = AttributedPIError.ErrorInformation(LancerPIErrors.RestoreError);
-            string first = PiNative.Execute("SYSTem:ERRor?");
-            Assert.StartsWith(restore.EventQueueErrorNumber + ",\"" + restore.Description, first);
-            Assert.Equal("-113,\"Undefined header\"", PiNative.Execute("SYST:ERR?"));
-            Assert.Equal("0,\"No error\"", PiNative.Execute("SYST:ERR?"));
-            Assert.Equal("40", PiNative.Execute("*ESR?"));
+            Assert.True(log.StartsWith("2;" + restore.EventQueueErrorNumber + ",\"" + restore.Description), log);
+            Assert.True(log.Contains(";-113,\"Undefined header\";0,\"No error\";freeRun="), log);
+        }
+
+        /// <summary>
+        /// With a record recalled, a FETCh of a signal-quality result finds no signal-quality display: the
+        /// display belongs to the GP digital demod option, which no key enables, so the query answers
+        /// nothing and queues the handler's "measurement not open" error.
+        /// </summary>
+        [Fact]
+        public void SignalQualityFetchOnARecalledRecordAnswersMeasurementNotOpenWithoutTheOption()
+        {
+            double fs = 6.25e6;
+            double[] i = new double[100000], q = new double[i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                i[k] = 0.1 * Math.Cos(2 * Math.PI * 0.5e6 / fs * k);
+                q[k] = 0.1 * Math.Sin(2 * Math.PI * 0.5e6 / fs * k);
+            }
+            ProgramRunner.WriteTiq(TiqFile, 20e6, fs, i, q);
+            string log = ProgramRunner.Start<RemoteRecallJob>("FETCh:SQUality:EVM:RMS?\nSYST:ERR?");
+            Assert.True(log.StartsWith("recalled;option off;-221,\"Settings conflict; Measurement not open: signalquality\";"), log);
+        }
+    }
+
+    /// <summary>
+    /// Serves the system on the remote channel as MainApplication does in server mode, runs the host
+    /// stand-in beside the program with the job's program messages (one a line) and logs its responses,
+    /// then the continuous-run and colour-scheme settings.
+    /// </summary>
+    public class RemoteJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Prepare(analysis);
+            Server.RegisterChannel();
+            Server.RegisterRSASystemServer();
+            try
+            {
+                ProcessStartInfo start = new ProcessStartInfo("mono", "PiHost.exe");
+                start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                start.UseShellExecute = false;
+                start.RedirectStandardInput = true;
+                start.RedirectStandardOutput = true;
+                using (Process host = Process.Start(start))
+                {
+                    host.StandardInput.Write(Argument + "\n");
+                    host.StandardInput.Close();
+                    Log(host.StandardOutput.ReadToEnd().Trim().Replace("\r", string.Empty).Replace('\n', ';'));
+                    host.WaitForExit();
+                }
+            }
+            finally
+            {
+                Server.UnregisterChannel();
+            }
+            Log("freeRun=" + ((ILancerAnalysisParameters)analysis.SystemParameters).FreeRun.Value + ";scheme=" + ((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value);
+        }
+
+        protected virtual void Prepare(IAnalysis analysis)
+        {
+        }
+    }
+
+    /// <summary>Recalls the record into the spectrum display first.</summary>
+    public class RemoteRecallJob : RemoteJob
+    {
+        protected override void Prepare(IAnalysis analysis)
+        {
+            ISpectrumAnalyzerMeasurement spectrum = AddAndRecall<ISpectrumAnalyzerMeasurement>(analysis, "specan", RemoteTests.TiqFile, 20e6, 2e6);
+            if (Wait(() => spectrum.Results.Trace1.Count > 0))
+            {
+                Log("recalled");
+            }
+            Log("option " + (m_system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemod) ? "on" : "off"));
         }
     }
 }

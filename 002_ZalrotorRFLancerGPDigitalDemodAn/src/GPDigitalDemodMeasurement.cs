@@ -918,12 +918,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			// sampling at 50 kHz symbols gives 200.
 			double symbolInterval = 1.0 / (samplingInterval * Parameters.SymbolRate.Value);
 
-			int triggerIndex;
+			int triggerIndex, windowSamples;
 			bool triggerIssue;
 			bool result = GetAnalysisWindow(record, samplingInterval, numSamplesAvailable,
 				minAnalysisStart, minAnalysisLength, symbolicMaxPostTriggerSamples,
 				out acqStartSamples, out acqLengthSamples, out analysisStartSamples, out analysisLengthSamples,
-				out triggerIndex, out analysisLengthSymbols, out triggerIssue, out analysisStartTime, symbolInterval);
+				out triggerIndex, out windowSamples, out triggerIssue, out analysisStartTime, 0.0);
+			analysisLengthSymbols = (int)(windowSamples / symbolInterval);
 
 			if (result)
 				m_startReference = triggerIndex * samplingInterval;

@@ -120,12 +120,15 @@ namespace Zalrotor.RF.Lancer.Measurements
             StepSegment[] segments = m_dsp.Initialize(settings.CenterFrequency, span, rbw, WindowType.Kaiser, SpectrogramLine.Length, span, fs);
             if (segments == null || segments.Length == 0)
             {
+
                 return ProcessDataResult.ErrorEncountered;
             }
 
             double lineTime = frame / fs;
             AcquisitionTimeSpan timeSpan = new AcquisitionTimeSpan(data.Timestamp, 0, NumberLines * lineTime, data.ID, data.RecordSetID);
-            ISpectrogramResultInternal result = m_resultCells.SpectrogramResult as ISpectrogramResultInternal;
+            SpectrogramWaveformCell result = (SpectrogramWaveformCell)m_resultCells.SpectrogramResult;
+            // The overview shows all the record's lines.
+            result.SetRangeOfLines(new LineRange(0, NumberLines - 1));
             result.ResetNumberLines(true);
             using (result.BeginInsertLine(data.Timestamp, data.Timestamp, new TimeStamp(data.Timestamp, (decimal)(NumberLines * lineTime)), timeSpan))
             {
@@ -133,6 +136,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 {
                     if (!data.GetData(i * frame, Math.Min(frame, m_dsp.GetNumberSamples(0)), m_iq))
                     {
+
                         return ProcessDataResult.ErrorEncountered;
                     }
                     m_dsp.ComputeSpectrumSegment(0, m_iq, m_spectrum);

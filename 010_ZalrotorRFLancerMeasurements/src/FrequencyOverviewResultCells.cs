@@ -46,6 +46,16 @@ namespace Zalrotor.RF.Lancer.Measurements
             : base(db, name, analysis)
         {
             m_paramCells = paramCells;
+            // Initialize runs here rather than in the base constructor because child creation
+            // needs m_paramCells, which is only set above.
+            Initialize();
+        }
+
+        protected override void Initialize()
+        {
+            // The base constructor reaches this override before m_paramCells is assigned.
+            if (m_paramCells != null)
+                base.Initialize();
         }
 
         /// <summary>

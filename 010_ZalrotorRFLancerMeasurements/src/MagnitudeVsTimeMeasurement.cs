@@ -83,7 +83,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.AddSource(source, sourceSettings);
             if (sourceSettings is IRFInputSourceSettings)
             {
-                m_rfSourceSettings = sourceSettings as IRFInputSourceSettings;
+                // The measurement is set up through its own proxy on the source, which the base made.
+                m_rfSourceSettings = GetRFSettings();
 
                 if (m_rfSourceSettings != null)
                 {

@@ -468,6 +468,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             MakeDisposable(m_backedLines = new BackedSpectrogramLines());
             InitLineCollection(m_unbackedLines);
             InitLineCollection(m_backedLines);
+            // Both collections combine records into a line as the trace's processing says, one
+            // line per update time.
+            foreach (UnbackedSpectrogramLines lines in new UnbackedSpectrogramLines[] { m_unbackedLines, m_backedLines })
+            {
+                lines.TraceProcessingParameter = m_cells.ParameterCells.Traces.Trace.Processing;
+                lines.AddLineCompressionTimeParameter = m_cells.ParameterCells.Traces.Trace.UpdateTime;
+            }
 
             InitializeMeasurementStatus();
             m_cisprSequencer = new SpectrumCISPRSequencer(m_measImpl.CISPRSequencer);

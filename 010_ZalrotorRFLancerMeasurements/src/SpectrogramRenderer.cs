@@ -23,6 +23,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             set
             {
                 m_parameters = value;
+                RequestLines();
                 NotifyHelper.Add(value.ColorMappingMinY, "ValueChanged", OnDisplayChanged, false);
                 NotifyHelper.Add(value.ColorMappingMaxY, "ValueChanged", OnDisplayChanged, false);
                 NotifyHelper.Add(value.VerticalOffset, "ValueChanged", OnDisplayChanged, false);
@@ -56,7 +57,19 @@ namespace Zalrotor.RF.Lancer.Measurements
         public override void ResizeBitmap(int width, int height)
         {
             base.ResizeBitmap(width, height);
+            RequestLines();
             Rebuild();
+        }
+
+        /// <summary>
+        /// The measurement sends as many lines as the display has pixel rows.
+        /// </summary>
+        private void RequestLines()
+        {
+            if (m_parameters != null && StripCount > 0)
+            {
+                m_parameters.VerticalRange.Value = StripCount;
+            }
         }
 
         private long LineOffset

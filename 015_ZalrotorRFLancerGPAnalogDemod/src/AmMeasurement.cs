@@ -90,7 +90,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             base.AddSource(source, sourceSettings);
 
             // First cast to specific source settings type and set settings object
-            IRFInputSourceSettings inputSource = sourceSettings as IRFInputSourceSettings;
+            IRFInputSourceSettings inputSource = SourceProxy as IRFInputSourceSettings;
 
             if (inputSource != null)
             {
@@ -292,7 +292,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             int TraceNumber = (int)m_cells.ParameterCells.TraceParams.CurrentProcessedTraceNumber.Value;
             // The assignment on the next line overrides this branch, so trace number 0 is always
             // passed to the demodulator.
-            if (m_lastFullResultComplete != ProcessDataResult.FullResultsComplete)
+            if (m_lastFullResultComplete != ProcessDataResult.PartialResultsComplete)
                 TraceNumber = 0;
             TraceNumber = 0;
             //undefined if TotalAM, 0 is default
@@ -343,7 +343,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             int count = ar.Count;
             //Reallocate when reset (e.g. file re-loaded) or "first trace" happens
-            if (ResetTracesPending || m_lastFullResultComplete != ProcessDataResult.FullResultsComplete)
+            if (ResetTracesPending || m_lastFullResultComplete != ProcessDataResult.PartialResultsComplete)
             {
                 if (count != m_processedWaveform.Count)
                     m_processedWaveform.Reset(count);
@@ -361,7 +361,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_processedWaveform.AddTrace(ar, 0, timeSpan, false);
 
             //Prevent the last result from sticking when now recieving zero result arrays
-            if (resultArray.Count < m_minSufficientResultlength && m_lastFullResultComplete == ProcessDataResult.FullResultsComplete)
+            if (resultArray.Count < m_minSufficientResultlength && m_lastFullResultComplete == ProcessDataResult.PartialResultsComplete)
             {
                 IWaveform waveform = m_cells.ResultCells.ResultTrace.GetValue();
                 waveform.SetCount(0);
@@ -535,7 +535,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 }
                 else
                 {
-                    result = ProcessDataResult.FullResultsComplete;
+                    result = ProcessDataResult.PartialResultsComplete;
                 }
             }
 

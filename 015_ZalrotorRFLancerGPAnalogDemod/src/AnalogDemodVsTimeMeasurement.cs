@@ -300,7 +300,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         public override void AddSource(IAcquisitionSourceInternal source, ISourceSettings sourceSettings)
         {
             base.AddSource(source, sourceSettings);
-            Zalrotor.RF.Lancer.Sources.IRFInputSourceSettings p = sourceSettings as Zalrotor.RF.Lancer.Sources.IRFInputSourceSettings;
+            Zalrotor.RF.Lancer.Sources.IRFInputSourceSettings p = SourceProxy as Zalrotor.RF.Lancer.Sources.IRFInputSourceSettings;
             if (p != null)
             {
                 m_paramCells.SourceSettings = p;

@@ -165,7 +165,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         public override void AddSource(IAcquisitionSourceInternal source, ISourceSettings sourceSettings)
         {
             base.AddSource(source, sourceSettings);
-            IRFInputSourceSettings p = sourceSettings as IRFInputSourceSettings;
+            IRFInputSourceSettings p = SourceProxy as IRFInputSourceSettings;
             if (p != null)
             {
                 // Only RF input sources are kept; for any other source type m_rfSourceSettings

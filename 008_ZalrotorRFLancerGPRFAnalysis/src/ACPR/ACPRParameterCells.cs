@@ -10,7 +10,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
     /// </summary>
     public class ACPRParameterCells : ParameterCellsBase, IACPRParameters, IBasicACPRParameters
     {
-        readonly bool m_multiCarrier;
+        bool m_multiCarrier, m_constructed;
         NumericCell m_mainCount, m_mainSpacing, m_mainBandwidth, m_pairs, m_spacing, m_bandwidth;
         ACPRChannelCollectionCells m_channels;
         NumericCell m_referenceChannel;
@@ -29,7 +29,18 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         public ACPRParameterCells(InstrumentStateDatabase db, string name, IAnalysis analysis, bool multiCarrier)
             : base(db, name, analysis)
         {
+            // The channel layout needs m_multiCarrier, so the base constructor's Initialize call waits for this one.
             m_multiCarrier = multiCarrier;
+            m_constructed = true;
+            Initialize();
+        }
+
+        protected override void Initialize()
+        {
+            if (m_constructed)
+            {
+                base.Initialize();
+            }
         }
 
         public override void CreateChildren()

@@ -74,6 +74,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             IAnalysisPluginsInternal analyses = m_system.Analyses as IAnalysisPluginsInternal;
             m_stateMachine = CreateStateMachine(m_system);
             m_stateMachine.ISDB = m_system.ISDB;
+            m_stateMachine.RunStopParameter = m_parameters.Run;
             m_stateMachine.Initialize(this, m_index, analyses == null ? null : analyses.GetConfiguration(m_info.AnalysisType));
         }
 

@@ -21,10 +21,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         }
 
-        /// <summary>True once the measurement is stopped: record processing gives up.</summary>
+        /// <summary>True once the measurement is stopped and not re-analysing stored records: record processing gives up.</summary>
         protected bool Aborting
         {
-            get { return Stopped; }
+            get { return Stopped && !Reanalyzing; }
         }
 
         /// <summary>The status conditions this measurement raises.</summary>

@@ -10,7 +10,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// </summary>
     public abstract partial class MeasurementBase
     {
-        /// <summary>Set by ResetTraces callers; the measurement restarts its trace processing when it sees it.</summary>
+        /// <summary>Set by Setup and ResetTraces; the measurement restarts its trace processing when it sees it.</summary>
         protected bool ResetTracesPending { get; set; }
 
         /// <summary>Adds (or removes) a LancerPIErrors condition of this measurement, with text after its message.</summary>
@@ -88,7 +88,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             double length = p == null ? recordLength * samplePeriod : p.AnalysisTiming.LengthActual.Value;
             resultStart = Math.Max(0, (int)Math.Round((reference + offset) / samplePeriod));
             int wanted = (int)Math.Round(length / samplePeriod);
-            resultLength = Math.Min(Math.Min(wanted, maxLength), recordLength - resultStart);
+            resultLength = Math.Min(maxLength < 0 ? wanted : Math.Min(wanted, maxLength), recordLength - resultStart);
             if (lengthMultiple > 1)
             {
                 resultLength -= resultLength % lengthMultiple;

@@ -141,6 +141,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 m_cells.Savable = false;
                 CreateCells(db, m_cells);
             }
+            if (ParameterCells != null) ParameterCells.SettingsChanged += delegate { OnSetupChanged(); OnSetupChangedSetupAndReanalysis(); };
             // A measurement uses the analysis's main data stream (DPX replaces it with its own).
             string dataSourceType;
             ((IAnalysisPluginsInternal)m_system.Analyses).GetConfiguration(analysis.Info.AnalysisType).GetDataStreamForAnalysisTiming(out dataSourceType);
@@ -149,12 +150,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         public virtual void CreationComplete() { }
         public virtual void ActivationComplete() { }
-        public virtual void Setup() { }
+        /// <summary>New settings restart the trace processing.</summary>
+        public virtual void Setup() { ResetTracesPending = true; }
         public virtual void SetupComplete() { }
         public virtual void SetupForNextMultiAcquisition() { }
         public virtual void ClearResults() { }
         public virtual void Abort() { }
-        public virtual void ResetTraces() { }
+        public virtual void ResetTraces() { ResetTracesPending = true; }
 
         /// <summary>An RF source is reached through a source proxy of the analysis.</summary>
         public virtual void AddSource(IAcquisitionSourceInternal source, ISourceSettings settings)
@@ -248,6 +250,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         protected void OnSetupChanged()
         {
             EventHandler h = m_setupChanged;
+            if (h != null) h(this, EventArgs.Empty);
+        }
+
+        /// <summary>Tells the analysis to set up and, while stopped, reanalyse the current record.</summary>
+        protected void OnSetupChangedSetupAndReanalysis()
+        {
+            EventHandler h = SetupChangedSetupAndReanalysis;
             if (h != null) h(this, EventArgs.Empty);
         }
 

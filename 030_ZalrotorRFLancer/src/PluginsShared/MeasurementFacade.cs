@@ -38,6 +38,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                 // Add a ref to us in the impl for later reactivations (and to provide access to result from the stopped state)
                 m_impl.PendingAddFacade(this);
+                m_impl.SetupChangedSetupAndReanalysis += delegate { OnSetupChangedSetupAndReanalysis(); };
             }
         }
 

@@ -17,6 +17,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private bool m_initialized;
         private IRecordInformation m_lastRecord;
         private IRecordInformation m_lastRecordSet;
+        private List<MeasurementFacade> m_servedRecord = new List<MeasurementFacade>();
+        private List<MeasurementFacade> m_servedRecordSet = new List<MeasurementFacade>();
 
         protected MeasurementImplementation(IRSASystem sys)
             : base(sys)
@@ -152,23 +154,28 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         public ProcessDataResult Request_ProcessRecord(MeasurementFacade facade, string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShotMode, out bool lastInRecordSet)
         {
-            if (recordInfo != m_lastRecord)
+            // The data machine passes itself as the record information: a facade asking again is a new record.
+            if (recordInfo != m_lastRecord || m_servedRecord.Contains(facade))
             {
                 m_lastRecord = recordInfo;
+                m_servedRecord.Clear();
                 bool last;
                 ProcessRecordResult = ProcessRecord(dataSourceType, dataSourceIndex, recordSets, recordInfo, singleShotMode, out last);
                 LastInRecordSet = last;
             }
+            m_servedRecord.Add(facade);
             return facade.ProcessRecordCallback(dataSourceType, dataSourceIndex, recordSets, recordInfo, singleShotMode, out lastInRecordSet);
         }
 
         public ProcessDataResult Request_ProcessRecordSet(MeasurementFacade facade, string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordSetInfo)
         {
-            if (recordSetInfo != m_lastRecordSet)
+            if (recordSetInfo != m_lastRecordSet || m_servedRecordSet.Contains(facade))
             {
                 m_lastRecordSet = recordSetInfo;
+                m_servedRecordSet.Clear();
                 ProcessRecordSetResult = ProcessRecordSet(dataSourceType, dataSourceIndex, recordSets, recordSetInfo);
             }
+            m_servedRecordSet.Add(facade);
             return facade.ProcessRecordSetCallback(dataSourceType, dataSourceIndex, recordSets, recordSetInfo);
         }
     }

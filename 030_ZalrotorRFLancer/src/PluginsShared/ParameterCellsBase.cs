@@ -58,10 +58,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public virtual string SaveTraceFileExtension { get { return null; } }
         public virtual string RecallTraceFileExtension { get { return null; } }
 
+        /// <summary>Raised at the end of a transaction in which a setting of these cells changed.</summary>
+        public event System.EventHandler SettingsChanged;
+
         public override void Update()
         {
             base.Update();
             m_changed = true;
+            if (SettingsChanged != null) SettingsChanged(this, System.EventArgs.Empty);
         }
     }
 }

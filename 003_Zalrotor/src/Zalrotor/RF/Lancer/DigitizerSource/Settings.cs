@@ -261,6 +261,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // this point. Neither one is refreshed later by an event.
                 this.SetupInputs();
                 this.SetupTerminationRange();
+                // Touching the selected index derives its input ID and hardware flag from the
+                // inputs just read.
+                this.selectedInput.Touch();
 
                 // Always turn off on power up
                 this.m_acqHistory.FastFrameEnabled = null;
