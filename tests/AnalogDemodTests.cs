@@ -91,9 +91,7 @@ namespace Lancer.Tests
             Assert.InRange(wrapped["-pk"], -Math.PI, -3.1);
         }
 
-        [Fact(Skip = "No display opens in the main window: every view is an RSAView (032), whose OptimizedIndicator loads "
-            + "Zalrotor.RF.RSA.Shared.OptimizedIndicator.resources, not embedded (MissingManifestResourceException in CreateMeasurementView); "
-            + "the readout (TraceReadoutControl, 030) loads its resources the same way")]
+        [Fact]
         public void TheThreeDisplaysOpenFromSetupDisplays()
         {
             Write("am", 0, 0.5, 0);

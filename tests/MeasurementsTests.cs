@@ -51,7 +51,7 @@ namespace Lancer.Tests
             Assert.True(log.Contains("spectrum;peak=500;dBm=-10"), log);
         }
 
-        [Fact(Skip = "The spectrogram computes its lines but sends only the lines its display requests (VerticalRange, set from the plot's rows), and the running program creates no Spectrogram view for the added display, so no line is requested")]
+        [Fact(Skip = "The spectrogram view now opens and asks for its lines, but drawing them fails under libgdiplus with \"Object is busy\" (GDI+ ObjectBusy: the bitmap is used from two threads at once)")]
         public void SpectrogramSelectedLineEqualsTheSpectrum()
         {
             string log = Run("spectrogram");
