@@ -141,7 +141,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 m_cells.Savable = false;
                 CreateCells(db, m_cells);
             }
-            if (ParameterCells != null) ParameterCells.SettingsChanged += delegate { OnSetupChanged(); OnSetupChangedSetupAndReanalysis(); };
+            // A changed setting sets the measurement up again and, while stopped, re-analyses the record.
+            if (ParameterCells != null)
+            {
+                ParameterCells.SettingsChanged += delegate
+                {
+                    OnSetupChanged();
+                    OnSetupChangedSetupAndReanalysis();
+                };
+            }
             // A measurement uses the analysis's main data stream (DPX replaces it with its own).
             string dataSourceType;
             ((IAnalysisPluginsInternal)m_system.Analyses).GetConfiguration(analysis.Info.AnalysisType).GetDataStreamForAnalysisTiming(out dataSourceType);

@@ -65,7 +65,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             base.Update();
             m_changed = true;
-            if (SettingsChanged != null) SettingsChanged(this, System.EventArgs.Empty);
+            if (SettingsChanged != null)
+            {
+                SettingsChanged(this, System.EventArgs.Empty);
+            }
         }
     }
 }
