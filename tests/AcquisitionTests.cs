@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Beltara.Scope.WaveformIO;
@@ -10,8 +9,6 @@ using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
@@ -37,27 +34,7 @@ namespace Lancer.Tests
         private static string Run(string job, string file)
         {
             ConnectScope();
-            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF")))
-            {
-                dir = dir.Parent;
-            }
-            AppDomainSetup setup = new AppDomainSetup();
-            setup.ApplicationBase = Path.Combine(dir.FullName, "028_ZalrotorRF", "bin", "Debug") + Path.DirectorySeparatorChar;
-            setup.PrivateBinPath = @"RSA\Subsystems";
-            setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            AppDomain domain = AppDomain.CreateDomain("LancerAcquisition", null, setup);
-            try
-            {
-                // Loaded from its bytes, this assembly takes the program's assemblies from the program's folder.
-                domain.Load(File.ReadAllBytes(new Uri(typeof(AcquisitionRunner).Assembly.CodeBase).LocalPath));
-                AcquisitionRunner runner = (AcquisitionRunner)domain.CreateInstanceAndUnwrap(typeof(AcquisitionRunner).Assembly.FullName, typeof(AcquisitionRunner).FullName);
-                return runner.Run(job, file);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            return ProgramRunner.Start<SourceRecallJob>(job + "|" + file);
         }
 
         [Fact]
@@ -72,15 +49,19 @@ namespace Lancer.Tests
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
             int[] iq = new int[2000];
-            for (int i = 0; i < iq.Length; i++)
+            double[] i = new double[iq.Length / 2], q = new double[i.Length];
+            for (int k = 0; k < iq.Length; k++)
             {
-                iq[i] = (i * 7919) % 20001 - 10000;
+                iq[k] = (k * 7919) % 20001 - 10000;
+                (k % 2 == 0 ? i : q)[k / 2] = iq[k] * 1e-7;
             }
-            string tiq = WriteTiq(Path.Combine(Path.GetTempPath(), "lancer-recall.tiq"), 2.4e9, 10e6, iq, true);
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-recall.tiq");
+            ProgramRunner.WriteTiq(tiq, 2.4e9, 10e6, i, q);
             string log = Run("tiq", tiq);
             Assert.True(log.Contains("source;record;cf=2400000000;fs=10000000;samples=" + Checksum(iq)), log);
 
-            string empty = WriteTiq(Path.Combine(Path.GetTempPath(), "lancer-empty.tiq"), 2.4e9, 10e6, new int[0], false);
+            string empty = Path.Combine(Path.GetTempPath(), "lancer-empty.tiq");
+            ProgramRunner.WriteTiq(empty, 2.4e9, 10e6, new double[0], new double[0]);
             log = Run("tiq", empty);
             Assert.True(log.Contains("error Restore error - 0 frames not supported"), log);
         }
@@ -136,35 +117,6 @@ namespace Lancer.Tests
                 }
             }
         }
-
-        private static string WriteTiq(string path, double centerFrequency, double samplingFrequency, int[] iq, bool withDataSet)
-        {
-            using (RSA6100DataFile file = new RSA6100DataFile())
-            {
-                Assert.True(file.OpenWrite(path, DataFile.SaveFormat.Internal));
-                DataSetsHeader header = file.GetDataSetsHeader(0);
-                header.Version = "0.2";
-                header.SamplingFrequency = samplingFrequency;
-                header.NumberSamples = iq.Length / 2;
-                header.SampleType = DataSamplesType.IQ;
-                header.NumberFormat = DataNumberFormat.Int32;
-                header.Scaling = 1e-6;
-                header.ProductSpecificIdentifer = "Test";
-                if (withDataSet)
-                {
-                    header.AddDataSet(new DataSetHeader(0M, 0M, -1, -1, 0));
-                }
-                header.AddProductSpecificElement("Frequency", centerFrequency, Units.Hz);
-                header.AddProductSpecificElement("ReferenceLevel", 0.0, Units.dBm);
-                foreach (string name in new string[] { "Source", "SerialNumber", "FirmwareVersion", "OptionKey", "AcquisitionBandwidth", "MaxBoardSpan", "MaxBoardSamplingFrequency", "MaxSpan", "HighResolutionMode", "PreAcquisitionLength", "PostAcquisitionLength", "RFAttenuation", "DitherOn", "Preamp", "TriggerOutputOffset", "Status" })
-                {
-                    string value = name == "Source" ? "Zalrotor.RF.Lancer.Sources.RFInputSource" : name == "AcquisitionBandwidth" ? (samplingFrequency / 1.25).ToString() : "0";
-                    header.AddProductSpecificElement(name, value, Units.None);
-                }
-                file.WriteSamples(iq, 0, iq.Length);
-            }
-            return path;
-        }
     }
 
     /// <summary>
@@ -203,122 +155,39 @@ namespace Lancer.Tests
             {
                 parameters.Run.Value = false;
             }
-            IAcqSource source = null;
-            foreach (IAcquisitionSourceInternal s in ((IAcquisitionSourcePluginsInternal)m_system.Sources).GetInstantiatedSources())
-            {
-                source = source ?? s as IAcqSource;
-            }
+            IAcqSource source = Source();
             Log(Wait(() => !((IAcquisitionSourceInternal)source).Running && !source.AcqControl.Running) ? "stopped" : "running");
         }
     }
 
     /// <summary>
-    /// For the recall jobs: runs the system on an STA thread of the program's domain; once the
-    /// default chain has its RF input source, runs the job on a worker thread and shuts the system down.
+    /// Recalls the file that the argument names ("tiq|file" or "wfm|file") into the RF input source
+    /// of the default chain and logs the record it delivers.
     /// </summary>
-    public class AcquisitionRunner : MarshalByRefObject
+    public class SourceRecallJob : ProgramRunner
     {
-        private List<string> m_log = new List<string>();
-        private LancerSystem m_system;
-        private System.Windows.Forms.Timer m_timer;
-        private string m_job, m_file;
-        private volatile bool m_done;
         private IDataSource m_dataSource;
         private SrcDataReadyEventArgs m_ready;
         private AutoResetEvent m_readyEvent = new AutoResetEvent(false);
 
-        public string Run(string job, string file)
+        protected override void Job(IAnalysis analysis)
         {
-            m_job = job;
-            m_file = file;
-            Thread thread = new Thread(RunSystem);
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            if (!thread.Join(TimeSpan.FromMinutes(3)))
-            {
-                m_log.Add("timeout");
-            }
-            return string.Join(";", m_log);
-        }
-
-        private void RunSystem()
-        {
-            try
-            {
-                ClientContext.Initialize();
-                m_system = new LancerSystem();
-                File.Delete(Path.Combine(RSASystem.AppInfoDirectory, "persist.xml"));
-                SystemManager.Run(m_system, SystemIsUp, SystemRestoreComplete);
-            }
-            catch (Exception e)
-            {
-                m_log.Add(e.ToString());
-            }
-        }
-
-        private void SystemIsUp(object sender, EventArgs e)
-        {
-            ((IAnalysisPluginsInternal)m_system.Analyses).PluginStateCreate = AnalysisPluginState.Create;
-        }
-
-        private void SystemRestoreComplete(object sender, EventArgs e)
-        {
-            m_system.Error.Register((error, context) => { lock (m_log) m_log.Add("error " + error.Message); }, null);
-            m_system.Error.CreationComplete();
-            m_timer = new System.Windows.Forms.Timer();
-            m_timer.Interval = 200;
-            m_timer.Tick += OnTick;
-            m_timer.Start();
-        }
-
-        private void OnTick(object sender, EventArgs e)
-        {
-            if (m_done)
-            {
-                m_timer.Stop();
-                m_system.Shutdown.ShutdownTheSystem();
-                return;
-            }
-            IAnalysis analysis = m_system.Analyses.GetAnalysisInstance(m_system.AnalysisChains.ActiveAnalysis);
-            if (m_job == null || analysis == null || m_system.AnalysisChains.PendingChanges)
-            {
-                return;
-            }
             IAcqSource source = null;
-            foreach (IAcquisitionSourceInternal s in ((IAcquisitionSourcePluginsInternal)m_system.Sources).GetInstantiatedSources())
-            {
-                source = source ?? s as IAcqSource;
-            }
-            if (source == null)
+            if (!Wait(() => (source = Source()) != null))
             {
                 return;
             }
-            m_log.Add("source");
-            string job = m_job;
-            m_job = null;
-            new Thread(delegate()
-            {
-                try
-                {
-                    Job(job, analysis.ID, source);
-                }
-                catch (Exception x)
-                {
-                    lock (m_log) m_log.Add(x.ToString());
-                }
-                m_done = true;
-            }).Start();
-        }
-
-        private void Job(string job, Identifier analysisId, IAcqSource source)
-        {
+            Log("source");
+            string[] argument = Argument.Split('|');
+            string job = argument[0], file = argument[1];
+            Identifier analysisId = analysis.ID;
             m_dataSource = source.DataSrc;
             // No measurement has registered the analysis with the data source yet; the test does.
             IDataSourceEvents events = m_dataSource.GetEventsObject(analysisId) ?? m_dataSource.Register((IAnalysisInternal)m_system.Analyses.GetAnalysisInstance(analysisId));
             events.DataReady += OnDataReady;
             if (job == "tiq")
             {
-                m_system.RestoreData(m_file, false, false, DataFormat.Internal, analysisId);
+                m_system.RestoreData(file, false, false, DataFormat.Internal, analysisId);
                 IQRecord record = Record();
                 if (record != null)
                 {
@@ -338,7 +207,7 @@ namespace Lancer.Tests
 
             source.Settings.CenterFrequency.Value = AcquisitionTests.Center;
             source.Settings.Span.Value = AcquisitionTests.Span;
-            m_system.RestoreData(m_file, false, false, DataFormat.Internal, analysisId);
+            m_system.RestoreData(file, false, false, DataFormat.Internal, analysisId);
             LogTone(Record());
         }
 
@@ -382,11 +251,6 @@ namespace Lancer.Tests
             }
             double offset = Math.Atan2(im, re) / (2 * Math.PI) * data.SamplingFrequency;
             Log("cf=" + data.CenterFrequency + ";span=" + data.Span + ";offset=" + Math.Round(offset / 1e3));
-        }
-
-        private void Log(string entry)
-        {
-            lock (m_log) m_log.Add(entry);
         }
     }
 }

@@ -79,21 +79,21 @@ namespace Lancer.Tests
             Assert.True(log == "width 2;width 4", log);
         }
 
-        [Fact(Skip = "File > Save As acquisition data fails: DataFile.WriteHeaderOffset (001) throws IndexOutOfRangeException when Factory.SaveData (003) closes the file, so the saved .tiq has no valid header")]
+        [Fact]
         public void SavedAcquisitionDataRecallsToTheSameSamplesAndRecallRunsTheDisplays()
         {
             string log = RecallJob.Run("saveas");
             Assert.True(log == "same True;peak -250;peak 500", log);
         }
 
-        [Fact(Skip = "The analysis parameters give no acquisition history (AcquisitionHistoryProvider is null after a recall of three data sets), and replaying FirstOfSelected/NextInSelected leaves the spectrum on the latest record")]
+        [Fact]
         public void HistoryKeepsTheRecordsAndReplaysSelectsStepsStopsAndDeletes()
         {
             string log = RecallJob.Run("history");
             Assert.True(log == "acquisitions 3;first -500;next 0;all 500;stopped True;deleted 0", log);
         }
 
-        [Fact(Skip = "The Spectrum display applies no external correction: SpectrumAnalyzerMeasurement (010, outside this task) never takes a trace corrector from ExternalCorrections")]
+        [Fact]
         public void TenDbGainTableRaisesTheRecalledTonesPeakByTenDb()
         {
             string log = RecallJob.Run("gain");
@@ -331,6 +331,11 @@ namespace Lancer.Tests
                     IReAnalyze replay = (IReAnalyze)analysis.SystemParameters;
                     IProvideAcquisitionHistory history = analysis.SystemParameters.AcquisitionHistoryProvider;
                     Log("acquisitions " + history.NumberAcquisitions.Value);
+                    // Trace 1 as Normal (its default is Min Hold), so a replay of all shows the last record.
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        specan.Parameters.Traces.Trace1.MultiTraceProcessing.Value = TraceProcessing.None;
+                    }
                     replay.AcquisitionStart.Value = 1;
                     Replay(replay, ReanalysisSelection.FirstOfSelected, trace, -500);
                     Replay(replay, ReanalysisSelection.NextInSelected, trace, 0);
@@ -345,7 +350,7 @@ namespace Lancer.Tests
                     Log("dBm " + Math.Round(Max(trace).yMaximum));
                     ICorrectionTable table = ((ILancerAnalysisParameters)analysis.SystemParameters).ExternalCorrections.CorrectionTables[0];
                     string csv = Path.Combine(Path.GetTempPath(), "lancer-gain10.csv");
-                    File.WriteAllText(csv, "abs,lin,2,1,Hz,dBm,\nupper,2\n1e6,10,\n1e9,10,\n");
+                    File.WriteAllText(csv, "abs,lin,2,1,Hz,dBm,\nupper,2\n1e6,10,\n30e6,10,\n");
                     using (m_system.ISDB.BeginTransaction())
                     {
                         table.LoadTable(csv);
@@ -364,7 +369,7 @@ namespace Lancer.Tests
                 replay.ReanalyseWhat.Value = what;
                 replay.Start.Value = true;
             }
-            Wait(() => Peak(trace) == peak);
+            Wait(() => Peak(trace) == peak && !((IAnalysisParameters)replay).Reanalysing.Value);
             Log(what.ToString().Replace("InSelected", "").Replace("OfSelected", "").ToLower() + " " + Peak(trace));
         }
 

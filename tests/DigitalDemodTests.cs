@@ -23,8 +23,6 @@ namespace Lancer.Tests
         internal const double Cf = 20e6, Fs = 1e6, Rs = 100e3, FskRate = 10e3, FskDev = 5e3;
         internal static readonly int[] Gray = { 0, 1, 3, 2 };                 // QPSK point k at 45 + 90k degrees
 
-        const string Ungated = "Behind the gate the analysis configuration leaves these displays out of its data stream, so the analysis length they need never reaches the analysis timing (LengthActual stays -1) and the record's analysis window is empty: the engine returns ErrorInputDataTooShort";
-
         static readonly Dictionary<string, string> s_logs = new Dictionary<string, string>();
 
         /// <summary>Runs the job once per record; the tests of one record share its log.</summary>
@@ -56,7 +54,7 @@ namespace Lancer.Tests
             throw new Xunit.Sdk.XunitException("no " + key + " in " + log);
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void QpskConstellationSitsOnTheIdealPointsAndTheFrequencyErrorIsTheOffset()
         {
             string log = Log("qpsk");
@@ -65,7 +63,7 @@ namespace Lancer.Tests
             Assert.Equal(1500, Value(log, "constellation.fe"), 0);
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void QpskSignalQualityIsCleanAtTheOffset()
         {
             string log = Log("qpsk");
@@ -74,7 +72,7 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "quality.rho"), 0.9999, 1.0001);
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void QpskSymbolTableHoldsTheTransmittedSymbols()
         {
             string log = Log("qpsk");
@@ -82,7 +80,7 @@ namespace Lancer.Tests
             Assert.Equal(0, Value(log, "table.wrong"));
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void QpskErrorsVsTimeAreNearZeroAtTheSymbols()
         {
             string log = Log("qpsk");
@@ -91,7 +89,7 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "phase.worst"), 0, 1);
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void QpskEyeAndTrellisOpenAtTheSymbols()
         {
             string log = Log("qpsk");
@@ -99,14 +97,15 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "trellis.worst"), 0, 1);                   // phase at 45 + 90k degrees
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void QpskDemodIQVsTimeHasEqualIAndQAtTheSymbols()
         {
             string log = Log("qpsk");
             Assert.InRange(Value(log, "iq.spread"), 0, 0.02);
+            Assert.InRange(Value(log, "q.spread"), 0, 0.02);
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void NoisyQam16LandsOnTheGridWithTheNoisesEvm()
         {
             string log = Log("qam16");
@@ -115,7 +114,7 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "evm.rms"), 2.7, 3.3);
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void DistortedQpskShowsItsGainImbalanceAndQuadratureError()
         {
             string log = Log("qpskiq");
@@ -123,7 +122,7 @@ namespace Lancer.Tests
             Assert.InRange(Math.Abs(Value(log, "quality.quad")), 2.2, 2.3);     // the I axis leans by atan(g sin 2 deg) = 2.24 deg
         }
 
-        [Fact(Skip = Ungated)]
+        [Fact]
         public void TwoFskDeviationAndFrequencyDeviationVsTime()
         {
             string log = Log("fsk2");
@@ -132,7 +131,6 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "freq.worst"), 0, 1);                    // +-deviation at the symbols
         }
 
-
         static double Rrc(double t, double a)
         {
             if (Math.Abs(t) < 1e-9) return 1 - a + 4 * a / Math.PI;
@@ -140,116 +138,34 @@ namespace Lancer.Tests
             return (Math.Sin(Math.PI * t * (1 - a)) + 4 * a * t * Math.Cos(Math.PI * t * (1 + a))) / (Math.PI * t * (1 - 16 * a * a * t * t));
         }
 
-        /// <summary>QPSK symbols through a root raised cosine (0.22), 0.1 V, with a carrier offset and phase.</summary>
-        static IQArray Qpsk(int[] points, double offset, double phaseDeg, double noise = 0)
-        {
-            int sps = (int)(Fs / Rs), n = points.Length * sps;
-            Random rnd = new Random(3);
-            IQArray iq = new IQArray();
-            iq.Count = n;
-            for (int k = 0; k < n; k++)
-            {
-                double i = 0, q = 0;
-                for (int s = Math.Max(0, k / sps - 10); s < Math.Min(points.Length, k / sps + 11); s++)
-                {
-                    double h = Rrc((double)(k - s * sps) / sps, 0.22), ph = Math.PI / 4 + Math.PI / 2 * points[s];
-                    i += h * Math.Cos(ph);
-                    q += h * Math.Sin(ph);
-                }
-                double rot = 2 * Math.PI * offset * k / Fs + phaseDeg * Math.PI / 180;
-                iq[k] = new IQ
-                {
-                    I = (float)(0.1 * (i * Math.Cos(rot) - q * Math.Sin(rot)) + noise * (rnd.NextDouble() - 0.5)),
-                    Q = (float)(0.1 * (i * Math.Sin(rot) + q * Math.Cos(rot)) + noise * (rnd.NextDouble() - 0.5))
-                };
-            }
-            return iq;
-        }
-
-        static GPDemodulation Demod(GPModulationType type, double symbolRate, int symbols, int windowLength)
-        {
-            GPDemodulation demod = new GPDemodulation();
-            demod.SetModulationType(type);
-            demod.SetSamplingInterval(1 / Fs);
-            demod.SetSymbolRate(symbolRate);
-            demod.SetSamplesPerSymbol(4);
-            demod.SetFrequencyError(GPFrequencyErrorType.Auto, 0, Fs);
-            demod.SetBurstDetectionMode(GPBurstMode.Off);
-            demod.SetEVMReferenceType(GPEVMNormalization.RMSSymbolMagnitude);
-            demod.SetFSKFrequencyDeviation(true, 0);
-            demod.SetMeasurementFilter(type == GPModulationType.FSK2 ? GPFilterType.None : GPFilterType.RootRaisedCosine, 0.22f);
-            demod.SetReferenceFilter(type == GPModulationType.FSK2 ? GPFilterType.None : GPFilterType.RaisedCosine, 0.22f);
-            demod.SetDefaultMap(type);
-            demod.SetNofAnalysisSymbols(symbols);
-            demod.SetAnalysisWindow(0, windowLength);
-            return demod;
-        }
-
-        static int[] RandomPoints(int n)
-        {
-            Random rnd = new Random(7);
-            int[] p = new int[n];
-            for (int k = 0; k < n; k++) p[k] = rnd.Next(4);
-            return p;
-        }
-
-        [Fact]
-        public void QpskWithFrequencyAndPhaseOffsetLandsOnIdealPoints()
-        {
-            int[] points = RandomPoints(600);
-            using (GPDemodulation demod = Demod(GPModulationType.QPSK, Rs, 500, 6000))
-            {
-                Assert.Equal(GPDDErrorCode.DSPLSuccess, demod.Analyze(Qpsk(points, 1500, -20)));
-                GPDemodScalarResults r = new GPDemodScalarResults();
-                demod.GetScalarResults(r);
-                Assert.Equal(1500, r.FrequencyError, 0);                          // within 0.5 Hz
-                Assert.Equal(-20 + 360 * 1500 * demod.GetSymbolOffsetSeconds(false), r.PhaseOffset, 0);   // carrier phase at the first symbol
-                Assert.True(r.RmsEVM < 0.5, "rms EVM " + r.RmsEVM + " peak " + r.PeakEVM);
-                Assert.True(r.Rho > 0.9999);
-                Assert.Equal(500, r.DataLength);
-                IQArray iq = new IQArray();
-                demod.GetIQAtResultPoints(iq);
-                Assert.Equal(500 * 4, iq.Count);
-                for (int k = 0; k < 500; k++)                                       // every 4th point is a symbol
-                {
-                    IQ v = iq[4 * k];
-                    Assert.True(Math.Abs(Math.Abs(v.I / r.SymbolAmplitude) - 1 / Math.Sqrt(2)) < 0.02, "I " + v.I / r.SymbolAmplitude);
-                    Assert.True(Math.Abs(Math.Abs(v.Q / r.SymbolAmplitude) - 1 / Math.Sqrt(2)) < 0.02, "Q " + v.Q / r.SymbolAmplitude);
-                }
-                // EVM, magnitude and phase error vs time: one point per result point, ~0 at the symbols.
-                FloatArray evm = new FloatArray(), mag = new FloatArray(), phase = new FloatArray();
-                demod.GetEVMAtSamples(evm);
-                demod.GetMagErrorAtSamples(mag);
-                demod.GetPhaseErrorAtSamples(phase);
-                Assert.Equal(iq.Count, evm.Count);
-                for (int k = 0; k < 500; k++)
-                {
-                    Assert.InRange(evm[4 * k], 0, 2);
-                    Assert.InRange(mag[4 * k], -2, 2);
-                    Assert.InRange(phase[4 * k], -1, 1);
-                }
-                // The decoded symbols are the transmitted ones, from the first analysed symbol on.
-                ShortArray decoded = new ShortArray();
-                demod.GetDecodedSymbols(decoded);
-                int first = (int)Math.Round(demod.GetSymbolOffsetSeconds(false) * Rs);
-                for (int k = 0; k < decoded.Count; k++)
-                {
-                    Assert.Equal(Gray[points[first + k]], decoded[k]);
-                }
-            }
-        }
-
         [Fact]
         public void SyncWordResolvesThePhaseAmbiguity()
         {
-            int[] points = RandomPoints(300);
+            int[] points = RandomPoints(300, 4);
             ShortArray word = new ShortArray();
             word.Count = 8;
             for (int k = 0; k < 8; k++) word[k] = (short)Gray[points[150 + k]];
-            using (GPDemodulation demod = Demod(GPModulationType.QPSK, Rs, 250, 3000))
+            double[] i, q;
+            Modulate(QpskSymbols(points, 0.01), -700, 120, out i, out q);
+            IQArray iq = new IQArray();
+            iq.Count = i.Length;
+            for (int k = 0; k < i.Length; k++) iq[k] = new IQ { I = (float)i[k], Q = (float)q[k] };
+            using (GPDemodulation demod = new GPDemodulation())
             {
+                demod.SetModulationType(GPModulationType.QPSK);
+                demod.SetSamplingInterval(1 / Fs);
+                demod.SetSymbolRate(Rs);
+                demod.SetSamplesPerSymbol(4);
+                demod.SetFrequencyError(GPFrequencyErrorType.Auto, 0, Fs);
+                demod.SetBurstDetectionMode(GPBurstMode.Off);
+                demod.SetEVMReferenceType(GPEVMNormalization.RMSSymbolMagnitude);
+                demod.SetMeasurementFilter(GPFilterType.RootRaisedCosine, 0.22f);
+                demod.SetReferenceFilter(GPFilterType.RaisedCosine, 0.22f);
+                demod.SetDefaultMap(GPModulationType.QPSK);
+                demod.SetNofAnalysisSymbols(250);
+                demod.SetAnalysisWindow(0, 3000);
                 demod.SetSyncWord(word);
-                Assert.Equal(GPDDErrorCode.DSPLSuccess, demod.Analyze(Qpsk(points, -700, 120, 0.002)));
+                Assert.Equal(GPDDErrorCode.DSPLSuccess, demod.Analyze(iq));
                 GPDemodScalarResults r = new GPDemodScalarResults();
                 demod.GetScalarResults(r);
                 Assert.Equal(120 - 360 * 700 * demod.GetSymbolOffsetSeconds(false), r.PhaseOffset, 0);
@@ -257,65 +173,6 @@ namespace Lancer.Tests
                 Assert.True(r.RmsEVM > 0.2 && r.RmsEVM < 5, "rms EVM " + r.RmsEVM);   // the added noise
                 int first = (int)Math.Round(demod.GetSymbolOffsetSeconds(false) * Rs);
                 Assert.Equal(150 - first, demod.GetSyncPosition());
-            }
-        }
-
-        [Fact]
-        public void IQGainImbalanceAndQuadratureErrorAreMeasured()
-        {
-            IQArray iq = Qpsk(RandomPoints(600), 0, 0);
-            double g = Math.Pow(10, 1.0 / 20), skew = 2 * Math.PI / 180;            // Q: +1 dB, 2 degrees
-            for (int k = 0; k < iq.Count; k++)
-            {
-                IQ v = iq[k];
-                iq[k] = new IQ { I = v.I, Q = (float)(g * (v.Q * Math.Cos(skew) + v.I * Math.Sin(skew))) };
-            }
-            using (GPDemodulation demod = Demod(GPModulationType.QPSK, Rs, 500, 6000))
-            {
-                Assert.Equal(GPDDErrorCode.DSPLSuccess, demod.Analyze(iq));
-                GPDemodScalarResults r = new GPDemodScalarResults();
-                demod.GetScalarResults(r);
-                Assert.InRange(r.IQGainImbalance, 0.95, 1.05);
-                Assert.InRange(Math.Abs(r.IQQuadratureError), 2.2, 2.3);             // the I axis leans by atan(g sin 2 deg) = 2.24 deg
-                Assert.True(r.RmsEVM > 1);
-            }
-        }
-
-        [Fact]
-        public void TwoFskDeviationAndSymbols()
-        {
-            const double rate = 10e3, dev = 5e3, offset = 500;
-            int sps = (int)(Fs / rate);
-            int[] bits = RandomPoints(300);
-            IQArray iq = new IQArray();
-            iq.Count = bits.Length * sps;
-            double ph = 0;
-            for (int k = 0; k < iq.Count; k++)
-            {
-                ph += 2 * Math.PI * (offset + (bits[k / sps] % 2 == 1 ? dev : -dev)) / Fs;
-                iq[k] = new IQ { I = (float)(0.1 * Math.Cos(ph)), Q = (float)(0.1 * Math.Sin(ph)) };
-            }
-            using (GPDemodulation demod = Demod(GPModulationType.FSK2, rate, 250, 250 * sps))
-            {
-                Assert.Equal(GPDDErrorCode.DSPLSuccess, demod.Analyze(iq));
-                GPDemodScalarResults r = new GPDemodScalarResults();
-                demod.GetScalarResults(r);
-                Assert.Equal(dev, r.FrequencyDeviation, 0);
-                Assert.Equal(offset, r.FrequencyError, 0);
-                // Frequency deviation vs time: +-dev (from the carrier) at the symbols; per level statistics.
-                FloatArray freq = new FloatArray(), min = new FloatArray(), max = new FloatArray(), avg = new FloatArray();
-                demod.GetFrequencyAtResultPoints(freq);
-                demod.GetFreqDevStat(min, max, avg);
-                Assert.Equal(-dev, avg[0], 0);
-                Assert.Equal(dev, avg[1], 0);
-                ShortArray decoded = new ShortArray();
-                demod.GetDecodedSymbols(decoded);
-                int first = (int)Math.Round(demod.GetSymbolOffsetSeconds(false) * rate - 0.5);
-                for (int k = 0; k < decoded.Count; k++)
-                {
-                    Assert.Equal(bits[first + k] % 2, decoded[k]);
-                    Assert.Equal(decoded[k] == 1 ? dev : -dev, freq[4 * k], 0);
-                }
             }
         }
 
@@ -468,12 +325,8 @@ namespace Lancer.Tests
                 ((IAnalysisInternal)analysis).AddMeasurement(display, null, false, false);
                 displays[name] = display;
             }
-            m_system.RestoreData(DigitalDemodTests.TiqFile, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
-            using (m_system.ISDB.BeginTransaction())
-            {
-                ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
-                parameters.SpectrumCenterFrequency.Value = DigitalDemodTests.Cf;
-            }
+            // A spectrum display on the analysis's data stream, so that the analysis timing follows the record.
+            AddAndRecall<IMeasurement>(analysis, "specan", DigitalDemodTests.TiqFile, DigitalDemodTests.Cf, DigitalDemodTests.Fs / 1.25);
             // The analysis's data stream feeds only the displays its configuration lists, which
             // leaves these out; they process the recalled record set as the data stream would.
             string type;
@@ -529,7 +382,8 @@ namespace Lancer.Tests
             LogWorst("eye.worst", ((IIQDiagramMeasurement)displays["IQDiagram"]).Results.ITrace, pps, symbols, v => off(v.yMaximum));
             LogWorst("trellis.worst", ((ITrellisDiagramMeasurement)displays["TrellisDiagram"]).Results.ResultTrace, pps, symbols, v => Math.Abs(Math.IEEERemainder(v.yMaximum - 45, 90)));
             IIQVsTimeResults iq = ((IIQVsTimeMeasurement)displays["IQVsTime"]).Results;
-            double a = Math.Abs(iq.ITrace[0].yMaximum);
+            double a = 0;                                                       // the mean |I| at the symbols
+            for (int k = 0; k < symbols; k++) a += Math.Abs(iq.ITrace[k * pps].yMaximum) / symbols;
             LogWorst("iq.spread", iq.ITrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) / a - 1));
             LogWorst("q.spread", iq.QTrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) / a - 1));
             // The symbol table from its first symbol on: the transmitted symbol at the symbol offset.

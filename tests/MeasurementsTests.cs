@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
@@ -51,7 +52,7 @@ namespace Lancer.Tests
             Assert.True(log.Contains("spectrum;peak=500;dBm=-10"), log);
         }
 
-        [Fact(Skip = "The spectrogram view now opens and asks for its lines, but drawing them fails under libgdiplus with \"Object is busy\" (GDI+ ObjectBusy: the bitmap is used from two threads at once)")]
+        [Fact(Skip = "The spectrogram now draws (its selected-line renderer called gdi32 under Mono, which left the paint Graphics busy: ObjectBusy), and line 0 arrives, but the selected line result holds the no-value marker at all 801 points")]
         public void SpectrogramSelectedLineEqualsTheSpectrum()
         {
             string log = Run("spectrogram");
@@ -100,6 +101,52 @@ namespace Lancer.Tests
             Assert.True(log.Contains("frequencyoverview;lines>0;peak=500"), log);
         }
 
+        // Two tones: -10 dBm at +500 kHz and -30 dBm at -1 MHz from the centre, over a little noise
+        // (about -95 dBm in 10 kHz); one program start serves the marker and settings checks.
+        private static readonly Lazy<string> s_twoTones = new Lazy<string>(() =>
+        {
+            Random noise = new Random(1);
+            double[] i = new double[100000], q = new double[i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                double a = 2 * Math.PI * Offset / Fs * k, b = -2 * Math.PI * 1e6 / Fs * k;
+                i[k] = Volts * Math.Cos(a) + Volts / 10 * Math.Cos(b) + 1e-4 * (noise.NextDouble() - 0.5) * 3.46;
+                q[k] = Volts * Math.Sin(a) + Volts / 10 * Math.Sin(b) + 1e-4 * (noise.NextDouble() - 0.5) * 3.46;
+            }
+            ProgramRunner.WriteTiq(TiqFile, Cf, Fs, i, q);
+            return ProgramRunner.Start<MarkersJob>();
+        });
+
+        [Fact]
+        public void PeakSearchFindsTheStrongerTone()
+        {
+            Assert.True(s_twoTones.Value.Contains("peak=500;dBm=-10"), s_twoTones.Value);
+        }
+
+        [Fact]
+        public void NextPeakLeftAndRightStepBetweenTheTones()
+        {
+            Assert.True(s_twoTones.Value.Contains("left=-1000;dBm=-30;right=500;dBm=-10"), s_twoTones.Value);
+        }
+
+        [Fact]
+        public void DeltaMarkerReadsTheToneDifference()
+        {
+            Assert.True(s_twoTones.Value.Contains("delta=-1500;dB=-20"), s_twoTones.Value);
+        }
+
+        [Fact(Skip = "Marker to Center sets the measurement frequency to the marker (19 MHz), but the frequency cell snaps every set down to its step grid (030 AnalysisCells: the global CenterCell's QuantizeValueToIncrementStep is Always, its step follows the spectrum CF step, span/10 = 400 kHz), so the CF lands on 18.8 MHz")]
+        public void MarkerToCenterMovesTheCenterFrequencyToTheMarker()
+        {
+            Assert.True(s_twoTones.Value.Contains("center=19000"), s_twoTones.Value);
+        }
+
+        [Fact]
+        public void SpanRbwAndDetectorChangeTheTraceAsSet()
+        {
+            Assert.True(s_twoTones.Value.Contains("span=1000;rbw=10 fits;rbw=100 fits;-peak below +peak"), s_twoTones.Value);
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-measurements.tiq"); }
@@ -144,7 +191,8 @@ namespace Lancer.Tests
                     break;
                 case "spectrogram":
                     ISpectrogramResults spectrogram = ((ISpectrogramMeasurement)measurement).Results;
-                    if (Wait(() => spectrogram.Trace.RangeOfLines.Range > 0 && spectrogram.SelectedLineResult.Count > 0))
+                    IWaveformResult selected = spectrogram.SelectedLineResult;
+                    if (Wait(() => spectrogram.Trace.RangeOfLines.Range > 0 && selected.Count > 0 && Enumerable.Range(0, selected.Count).All(i => selected[i].yMaximum < Constants.InvalidValue)))
                     {
                         WaveformPoint peak = Peak(spectrogram.SelectedLineResult);
                         Log("spectrogram;lines>0;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
@@ -158,11 +206,10 @@ namespace Lancer.Tests
                     break;
                 case "frequencyVsTime":
                     IWaveformResult frequency = ((ISignalVsTimeMeasurement)measurement).Results.ResultTrace;
-                    if (Wait(() => frequency.Count > 0))
+                    double[] f = new double[0];
+                    if (Wait(() => (f = Array.ConvertAll(Enumerable.Range(0, frequency.Count).ToArray(), i => (double)frequency[i].yMaximum)).Length > 0 && f.Max() < Constants.InvalidValue))
                     {
-                        double sum = 0;
-                        for (int i = 0; i < frequency.Count; i++) sum += frequency[i].yMaximum;
-                        Log("frequencyVsTime;mean=" + Math.Round(sum / frequency.Count / 1e3));
+                        Log("frequencyVsTime;mean=" + Math.Round(f.Average() / 1e3));
                     }
                     break;
                 case "phaseVsTime":
@@ -178,7 +225,7 @@ namespace Lancer.Tests
                     break;
                 case "iqVsTime":
                     IIQVsTimeResults iq = ((IIQVsTimeMeasurement)measurement).Results;
-                    if (Wait(() => iq.ITrace.Count > 10 && iq.QTrace.Count == iq.ITrace.Count))
+                    if (Wait(() => iq.ITrace.Count > 10 && iq.QTrace.Count == iq.ITrace.Count && Enumerable.Range(0, iq.ITrace.Count).All(i => iq.ITrace[i].yMaximum < Constants.InvalidValue && iq.QTrace[i].yMaximum < Constants.InvalidValue)))
                     {
                         // Quadrature: I^2 + Q^2 is constant, and Q follows I a quarter cycle later.
                         double r0 = iq.ITrace[0].yMaximum * iq.ITrace[0].yMaximum + iq.QTrace[0].yMaximum * iq.QTrace[0].yMaximum, worst = 0, cross = 0;
@@ -228,6 +275,137 @@ namespace Lancer.Tests
             }
             double mean = y.Average(), worst = y.Max(v => Math.Abs(v - mean));
             Log(job + ";mean=" + Math.Round(mean) + (worst < 0.5 ? ";flat" : ";not flat " + worst));
+        }
+    }
+
+    /// <summary>
+    /// Recalls the two tones into the Spectrum display and works the markers from the window's marker
+    /// toolbar; then changes span, RBW and detector.
+    /// </summary>
+    public class MarkersJob : ProgramRunner
+    {
+        private ILancerAnalysisParameters m_parameters;
+        private IWaveformResult m_trace;
+
+        protected override void Job(IAnalysis analysis)
+        {
+            ClientContext.Replace((ClientContext)HISubsystem.MainWindow.Invoke((Func<ClientContext>)(() => ClientContext.ClientID)));
+            ISpectrumAnalyzerMeasurement spectrum = AddAndRecall<ISpectrumAnalyzerMeasurement>(analysis, "specan", MeasurementsTests.TiqFile, MeasurementsTests.Cf, 4e6);
+            m_parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            m_trace = spectrum.Results.Trace1;
+            IMarkers markers = m_parameters.Markers;
+            // As Marker Setup sets them: peaks above -60 dBm, on a +peak trace.
+            Set(() =>
+            {
+                m_parameters.MeasurementFrequency.Value = MeasurementsTests.Cf;
+                markers.PeakThreshold.Value = -60;
+                spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak;
+            });
+            if (!Wait(() => Whole() && !m_trace.MinMax))
+            {
+                return;
+            }
+            MarkerBar bar = null;
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                bar = (MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar));
+                HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == "specan").Activate();
+            });
+            Bar(bar.PeakSearch);
+            LogMarker("peak", markers.ReferenceMarker);
+            Bar(bar.NextPeakLeft);
+            LogMarker("left", markers.ReferenceMarker);
+            Bar(bar.NextPeakRight);
+            LogMarker("right", markers.ReferenceMarker);
+            // Delta mode, a second marker on the weaker tone.
+            Set(() => markers.Mode.Value = MarkerMode.Delta);
+            Bar(markers.EnableNextMarker);
+            Bar(bar.PeakSearch);
+            Bar(bar.NextPeakLeft);
+            IMeasurementMarkerParameter m1 = markers.ActiveMarker.GetMeasurementMarker("specan");
+            Log("delta=" + Math.Round(m1.X[MarkerX.Frequency].DeltaXValue / 1e3) + ";dB=" + Math.Round(m1.DeltaYValue));
+            Bar(bar.MarkerToCenter);
+            if (Wait(() => m_parameters.SpectrumCenterFrequency.Value == 19e6))
+            {
+                Log("center=19000");
+            }
+            // The span and the RBW on the -10 dBm tone (a centre on the frequency step grid), then
+            // the detector on the noise: several FFT bins to a trace point (4 MHz span, 3 kHz RBW).
+            Set(() =>
+            {
+                m_parameters.MeasurementFrequency.Value = 20.4e6;
+                m_parameters.SpectrumSpan.Value = 1e6;
+            });
+            double min = 0, max = 0;
+            if (Wait(() => { m_trace.GetXRange(out min, out max); return Whole() && Math.Abs(max - min - 1e6) < 1e3; }))
+            {
+                Log("span=" + Math.Round((max - min) / 1e3));
+            }
+            foreach (double rbw in new[] { 10e3, 100e3 })
+            {
+                Set(() =>
+                {
+                    spectrum.Parameters.ResolutionBandwidthMode.Value = false;
+                    spectrum.Parameters.ResolutionBandwidth.Value = rbw;
+                });
+                double width = 0;
+                Wait(() => Whole() && (width = Width()) > rbw * 0.6 && width < rbw * 1.6);
+                Log("rbw=" + rbw / 1e3 + (width > rbw * 0.6 && width < rbw * 1.6 ? " fits" : " width " + width));
+            }
+            Set(() =>
+            {
+                m_parameters.MeasurementFrequency.Value = MeasurementsTests.Cf;
+                m_parameters.SpectrumSpan.Value = 4e6;
+                spectrum.Parameters.ResolutionBandwidth.Value = 3e3;
+                spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.NegativePeak;
+            });
+            Wait(() => { m_trace.GetXRange(out min, out max); return Whole() && max - min > 3.9e6; });
+            double negative = NoiseMean(), positive = 0;
+            Set(() => spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak);
+            for (int k = 0; k < 10 && (positive = NoiseMean()) <= negative + 2; k++) { }
+            Log(positive > negative + 2 ? "-peak below +peak" : "+peak " + positive + " -peak " + negative);
+        }
+
+        private void Set(Action change)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                change();
+            }
+        }
+
+        /// <summary>Runs a marker toolbar action on the window's thread, then lets the marker settle.</summary>
+        private void Bar(Action action)
+        {
+            HISubsystem.MainWindow.Invoke(action);
+            Thread.Sleep(300);
+        }
+
+        private void LogMarker(string name, IMarkerParameter marker)
+        {
+            IMeasurementMarkerParameter m = marker.GetMeasurementMarker("specan");
+            Log(name + "=" + Math.Round(m.X[MarkerX.Frequency].XValue / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(m.YValue));
+        }
+
+        private bool Whole()
+        {
+            return m_trace.Count > 0 && Enumerable.Range(0, m_trace.Count).All(i => m_trace[i].yMaximum < Constants.InvalidValue);
+        }
+
+        /// <summary>The tone's -3 dB width (Hz).</summary>
+        private double Width()
+        {
+            WaveformPoint[] p = Enumerable.Range(0, m_trace.Count).Select(i => m_trace[i]).ToArray();
+            float top = p.Max(x => x.yMaximum);
+            return p.Count(x => x.yMaximum >= top - 3) * (p[p.Length - 1].x - p[0].x) / (p.Length - 1);
+        }
+
+        /// <summary>The mean of the trace more than 250 kHz from either tone, once the trace is whole again.</summary>
+        private double NoiseMean()
+        {
+            Thread.Sleep(500);
+            if (!Wait(Whole)) return 0;
+            return Enumerable.Range(0, m_trace.Count).Select(i => m_trace[i]).Where(x => Math.Abs(x.x - 20.5e6) > 250e3 && Math.Abs(x.x - 19e6) > 250e3).Average(x => x.yMaximum);
         }
     }
 }

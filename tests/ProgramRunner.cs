@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -75,6 +76,28 @@ namespace Lancer.Tests
             get { return (string)AppDomain.CurrentDomain.GetData("job"); }
         }
 
+        /// <summary>False for a job that reads the settings the last run persisted (persist.xml).</summary>
+        protected virtual bool Fresh
+        {
+            get { return true; }
+        }
+
+        /// <summary>Runs once the system has shut down.</summary>
+        protected virtual void ShutDown()
+        {
+        }
+
+        /// <summary>The acquisition source that the default chain instantiated, or null.</summary>
+        protected IAcqSource Source()
+        {
+            IAcqSource source = null;
+            foreach (IAcquisitionSourceInternal s in ((IAcquisitionSourcePluginsInternal)m_system.Sources).GetInstantiatedSources())
+            {
+                source = source ?? s as IAcqSource;
+            }
+            return source;
+        }
+
         /// <summary>
         /// Writes a .tiq file of complex samples (volts, as the RF input saves them) taken at fs
         /// around the centre frequency cf.
@@ -99,7 +122,10 @@ namespace Lancer.Tests
                 header.NumberFormat = DataNumberFormat.Int32;
                 header.Scaling = scaling;
                 header.ProductSpecificIdentifer = "Test";
-                header.AddDataSet(new DataSetHeader(0M, 0M, -1, -1, 0));
+                if (i.Length > 0)
+                {
+                    header.AddDataSet(new DataSetHeader(0M, 0M, -1, -1, 0));
+                }
                 header.AddProductSpecificElement("Frequency", cf, Units.Hz);
                 header.AddProductSpecificElement("ReferenceLevel", 0.0, Units.dBm);
                 header.AddProductSpecificElement("Source", "Zalrotor.RF.Lancer.Sources.RFInputSource", Units.None);
@@ -163,8 +189,12 @@ namespace Lancer.Tests
             {
                 ClientContext.Initialize();
                 m_system = new LancerSystem();
-                File.Delete(Path.Combine(RSASystem.AppInfoDirectory, "persist.xml"));
+                if (Fresh)
+                {
+                    File.Delete(Path.Combine(RSASystem.AppInfoDirectory, "persist.xml"));
+                }
                 SystemManager.Run(m_system, SystemIsUp, SystemRestoreComplete);
+                ShutDown();
             }
             catch (Exception e)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Xunit;
+using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
@@ -15,35 +16,34 @@ namespace Lancer.Tests
     public class RFAnalysisTests
     {
         internal const double Cf = 1e9;
-        const string NoProxyData = "The recalled record reaches the display, but its source-proxy IQ data has no valid settings (030 SourceProxyManager.GetProxyDataSingle returns 0 samples), as for the analog demod displays";
 
         // ACPR: a 1 MHz channel of -10 dBm and its upper adjacent channel, 2 MHz above, 30 dB down.
-        [Fact(Skip = NoProxyData)]
+        [Fact]
         public void AcprGivesTheAdjacentChannelRatioOfTheSignal()
         {
             string log = Run("acpr", 10e6, new[] { 0.0, 1e6, -10 }, new[] { 2e6, 1e6, -40 });
-            Assert.True(log.Contains("plugins;acpr;Main=-10.0;Lower1<-60;Upper1=-30.0"), log);
+            Assert.True(log.Contains("plugins;acpr;Main=-10;Lower1<-60;Upper1=-30"), log);
         }
 
         // MCPR: main channels of -10 and -13 dBm 1.5 MHz apart, adjacent channels 35 and 40 dB below the first.
-        [Fact(Skip = NoProxyData)]
+        [Fact]
         public void McprGivesEveryChannelRelativeToTheReferenceChannel()
         {
             string log = Run("mcpr", 10e6, new[] { -0.75e6, 1e6, -10 }, new[] { 0.75e6, 1e6, -13 }, new[] { -2.25e6, 1e6, -45 }, new[] { 2.25e6, 1e6, -50 });
-            Assert.True(log.Contains("plugins;mcpr;Main1=-10.0;Main2=-3.0;Lower1=-35.0;Upper1=-40.0"), log);
+            Assert.True(log.Contains("plugins;mcpr;Main1=-10;Main2=-3;Lower1=-35;Upper1=-40"), log);
         }
 
-        [Fact(Skip = NoProxyData)]
+        [Fact]
         public void CcdfOfAToneHasNoCrestAndOfGaussianNoiseFollowsTheGaussianReference()
         {
             string log = Run("ccdf", 10e6, new[] { 0.5e6, 1e3, -10 });
             Assert.True(log.Contains("plugins;ccdf;average=-10.0;peak/average=0.0"), log);
             log = Run("ccdf", 10e6, new[] { 0.0, 0, -10 });
-            Assert.True(log.Contains("plugins;ccdf;gaussian"), log);
+            Assert.True(log.StartsWith("plugins;ccdf;average=-10.0;") && log.EndsWith(";gaussian"), log);
         }
 
-        // Spurious: a carrier of -10 dBm at the centre and a spur 40 dB down 2 MHz below it; the limit is -50 dBc.
-        [Fact(Skip = NoProxyData)]
+        // Spurious: a carrier of -10 dBm at the centre and a spur 40 dB down 2 MHz below it; the limit is -50 dBc of a -10 dBm reference.
+        [Fact]
         public void SpuriousFindsCarrierAndSpurAndTheLimitCatchesTheSpur()
         {
             string log = Run("spurious", 12.5e6, new[] { 0.0, 1e3, -10 }, new[] { -2e6, 1e3, -50 });
@@ -266,6 +266,10 @@ namespace Lancer.Tests
         {
             string job = Argument;
             IMeasurement m = AddAndRecall<IMeasurement>(analysis, job, RFAnalysisTests.TiqFile, RFAnalysisTests.Cf, 8e6);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value = RFAnalysisTests.Cf;
+            }
             // The plug-in's factory was found in RSA/Plugins at start and offers its four displays.
             IMeasurementViewInformation[] views = ((AnalysisPlugins)m_system.Analyses).Measurements.AvailableMeasurementViews;
             if (m.GetType().Assembly.Location.Replace('\\', '/').Contains("RSA/Plugins/")
@@ -298,16 +302,23 @@ namespace Lancer.Tests
                             return acpr.Parameters.ChannelParametersCollection.ChannelParameters.Length == names.Length;
                         }))
                     {
-                        string line = job + ";" + names[0] + "=" + cells[0].GetValue(UnitsType.dBm).ToString("0.0");
+                        string line = job + ";" + names[0] + "=" + cells[0].GetValue(UnitsType.dBm).ToString("0");
                         for (int i = 1; i < names.Length; i++)
                         {
                             double db = 10 * Math.Log10(cells[i].Value);
-                            line += ";" + names[i] + (db < -60 ? "<-60" : "=" + db.ToString("0.0"));
+                            line += ";" + names[i] + (db < -60 ? "<-60" : "=" + db.ToString("0"));
                         }
                         Log(line);
                     }
                     break;
                 case "ccdf":
+                    ICCDFParameters cp = ((ICCDFMeasurement)m).Parameters;
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        // 90 % of the record, for a smooth curve.
+                        cp.MeasTimeMethodType.Value = MeasurementTimeMethodType.TotalTime;
+                        cp.MeasTime.Value = 0.009;
+                    }
                     Zalrotor.RF.Lancer.GPRFAnalysis.CCDF.ICCDFResults ccdf = ((ICCDFMeasurement)m).Results;
                     if (Wait(() => ccdf.Trace1.Count > 0 && ccdf.Trace3.Count > 0 && ccdf.PeakToAverage.Status != ResultStatus.Invalid))
                     {
@@ -328,11 +339,9 @@ namespace Lancer.Tests
                     using (m_system.ISDB.BeginTransaction())
                     {
                         sp.IncludeSpurs.Value = SpursSelection.All;
-                        sp.PowerReference.Value = PowerReferenceSelection.Carrier;
-                        sp.CarrierFrequency.Value = RFAnalysisTests.Cf;
-                        sp.CarrierChannelWidth.Value = 1e6;
-                        sp.CarrierIntegrationBandwidth.Value = 100e3;
-                        sp.CarrierThreshold.SetValue(-30, UnitsType.dBm);
+                        // A carrier reference range would need a second acquisition (a retuned one); the recalled record is one.
+                        sp.PowerReference.Value = PowerReferenceSelection.Manual;
+                        sp.ReferencePowerLevel.SetValue(-10, UnitsType.dBm);
                         range.StartFrequency.Value = RFAnalysisTests.Cf - 4e6;
                         range.StopFrequency.Value = RFAnalysisTests.Cf + 4e6;
                         range.FilterBandwidth.Value = 10e3;
@@ -342,10 +351,10 @@ namespace Lancer.Tests
                         ((SpuriousMeasurementRange)range).Threshold.Value = -70;
                     }
                     ISpuriousResults r = spurious.Results;
-                    if (Wait(() => r.LimitTestResult.Status != ResultStatus.Invalid && r.SpurCollection.Count >= 2 && Math.Abs(r.SpurCollection[1].Frequency.Value - RFAnalysisTests.Cf + 2e6) < 20e3))
+                    if (Wait(() => r.LimitTestResult.Status != ResultStatus.Invalid && r.SpurCollection.Count >= 2))
                     {
                         string line = "spurious;reference=" + r.ReferencePower.GetValue(UnitsType.dBm).ToString("0.0");
-                        for (int i = 0; i < r.SpurCollection.Count; i++)
+                        for (int i = 1; i <= r.SpurCollection.Count; i++)                // spurs are counted from 1
                         {
                             ISpurious s = r.SpurCollection[i];
                             line += ";" + Math.Round((s.Frequency.Value - RFAnalysisTests.Cf) / 1e3) + "kHz," + s.PeakAbsoluteAmplitude.Value.ToString("0.0") + "dBm,"

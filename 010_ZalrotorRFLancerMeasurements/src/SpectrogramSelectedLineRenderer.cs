@@ -27,6 +27,14 @@ namespace Zalrotor.RF.Lancer.Measurements
                 return;
             }
 
+            // Without gdi32 (not Windows), the line is drawn with a plain pen.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                int row = mapping.MapSpectrogramLineToDisplayLine((int)parameters.SelectedLineNumber.ValueDecimal);
+                g.DrawLine(System.Drawing.Pens.White, r.Left, row, r.Right, row);
+                return;
+            }
+
             // Every path after GetHdc must reach ReleaseHdc; the Graphics object cannot be used
             // while the HDC is held.
             IntPtr hdc = g.GetHdc();

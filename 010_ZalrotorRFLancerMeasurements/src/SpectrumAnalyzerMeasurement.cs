@@ -28,6 +28,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private FloatArray[] m_spectrum = new FloatArray[TraceCount];
         private ISpectrumAnalyzerTraceParameters[] m_traceParams = new ISpectrumAnalyzerTraceParameters[TraceCount];
         private SpectrumMathTrace m_mathTrace = new SpectrumMathTrace();
+        private ITraceCorrector m_traceCorrector;
         private FloatArray m_segment = new FloatArray();
         private IQArray m_iq = new IQArray();
         private AcquisitionTimeSpan m_timeSpan = AcquisitionTimeSpan.InvalidTimeSpan;
@@ -82,11 +83,36 @@ namespace Zalrotor.RF.Lancer.Measurements
             get { return m_cells.ResultCells; }
         }
 
+        protected override ParameterCellsBase ParameterCells
+        {
+            get { return m_cells.ParameterCells; }
+        }
+
+        public override IMarkerTrace[] Traces
+        {
+            get { return new IMarkerTrace[] { (IMarkerTrace)Results.Trace1, (IMarkerTrace)Results.Trace2, (IMarkerTrace)Results.Trace3, (IMarkerTrace)Results.Trace4 }; }
+        }
+
+        /// <summary>The markers on the spectrum read it through the spectrum's marker extension.</summary>
+        public override void CreationComplete()
+        {
+            base.CreationComplete();
+            foreach (IMarkerParameter marker in SystemParameters.Markers.Markers)
+            {
+                IMeasurementMarkerParameter m = marker.GetMeasurementMarker(Type.MeasurementIdentifier);
+                if (m != null)
+                {
+                    m.Extension = new SpectrumMeasurementMarkerExtension(Results, Parameters, m);
+                }
+            }
+        }
+
         public override void Initialize(IAnalysis analysis)
         {
             m_measImpl = Implementation as SpectrumMeasurementsImplementation;
             base.Initialize(analysis);
             m_cisprSequencer = new SpectrumCISPRSequencer(m_measImpl.CISPRSequencer);
+            MakeDisposable(m_traceCorrector = ((IExternalCorrectionsInternal)SystemParameters.ExternalCorrections).GetTraceCorrector());
         }
 
         protected override void CreateCells(InstrumentStateDatabase db, CompositeCell collection)
@@ -253,6 +279,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     {
                         m_processed[i].Reset(m_spectrum[i].Count, start, stop);
                     }
+                    m_traceCorrector.Correct(m_spectrum[i], UnitsType.dBm, start, stop);
                     m_processed[i].AddTrace(m_spectrum[i], 0, m_timeSpan, start, stop, true, true);
                     full &= m_processed[i].FullResultsComplete;
                 }

@@ -82,6 +82,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.CreateDependencies();
             m_vertCells.ResultParameters = m_traceParameters.Traces;
             AddParameterForSettingsChange(m_traceCells);
+            // The trace cells pass no change of their own children on, so each detector is listed.
+            foreach (ISpectrumAnalyzerTraceParameters trace in new[] { m_traceCells.Trace1, m_traceCells.Trace2, m_traceCells.Trace3 })
+            {
+                AddParameterForSettingsChange(trace.Detection);
+            }
         }
 
         public override void SetPrimaryMeasurement(bool primary)

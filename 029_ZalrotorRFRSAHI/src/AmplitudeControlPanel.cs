@@ -8,8 +8,8 @@ using Zalrotor.RF.Lancer;
 namespace Zalrotor.RF.RSA.HI
 {
 	/// <summary>
-	/// Control panel with the reference level and the amplitude setup tabs the chain's sources
-	/// provide; it is valid only when a source provides tabs.
+	/// Control panel with the reference level, the amplitude setup tabs the chain's sources
+	/// provide and the analysis's external gain; it is valid once it has an analysis.
 	/// </summary>
 	public class AmplitudeControlPanel : ControlPanel
 	{
@@ -68,6 +68,12 @@ namespace Zalrotor.RF.RSA.HI
 							tabControl.TabPages.Add(tab);
 						}
 					}
+					ExternalCorrectionControl corrections = new ExternalCorrectionControl();
+					corrections.ExternalCorrections = parameters.ExternalCorrections;
+					corrections.Dock = DockStyle.Fill;
+					TabPage external = new TabPage("External Gain");
+					external.Controls.Add(corrections);
+					tabControl.TabPages.Add(external);
 				}
 				if (ValidChanged != null)
 				{

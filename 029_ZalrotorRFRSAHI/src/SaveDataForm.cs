@@ -18,7 +18,7 @@ namespace Zalrotor.RF.RSA.HI
 
 		public static void Restore(IWin32Window owner, string fileName, bool restoreSetup, DataFormat format, Identifier analysisId, SourceRecordsetRange[] sources)
 		{
-			Run(owner, delegate { RSASystem.System.RestoreData(fileName, restoreSetup, false, format, analysisId, sources); });
+			Run(owner, delegate { RSASystem.System.RestoreData(fileName, restoreSetup, true, format, analysisId, sources); });
 		}
 
 		private static void Run(IWin32Window owner, MethodInvoker action)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.Server
@@ -452,6 +453,11 @@ namespace Zalrotor.RF.RSA.Server
                 if (trace == null)
                 {
                     return SetVal.NoChangeDisabled;
+                }
+                if (xValues.Length == 0)
+                {
+                    // Without given positions the search moves the marker in each of its x domains.
+                    xValues = m_xs.Cast<MarkerXDomain>().Select(d => (IMarkerXValue)new MarkerXValue(d.Info)).ToArray();
                 }
                 IMarkerXValue[] current = TraceValues(trace, xValues);
                 bool found;

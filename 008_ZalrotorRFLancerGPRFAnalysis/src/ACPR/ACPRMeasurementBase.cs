@@ -133,7 +133,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             {
                 return ProcessDataResult.NoResults;
             }
-            iqData.GetData(acqStart + analysisStart, analysisLength, m_iq);
+            if (!iqData.GetData(acqStart + analysisStart, analysisLength, m_iq))
+            {
+                return ProcessDataResult.NoResults;
+            }
             AcquisitionTimeSpan timeSpan = new AcquisitionTimeSpan(iqData.Timestamp, analysisStartTime, analysisLength / fs, iqData.ID, iqData.RecordSetID);
             Compute(m_iq, fs, timeSpan);
             lastInRecordSet = true;

@@ -461,6 +461,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             lastInRecordSet = true;
 
+            // New settings restart the trace at the number of points the ranges now give.
+            if (ResetTracesPending)
+            {
+                ResetTraces();
+                ResetTracesPending = false;
+            }
+
             ProcessDataResult outcome = ProcessDataResult.ErrorEncountered;
 
             RemoveCisprWaitingMessage(); // Remove message if one was set.

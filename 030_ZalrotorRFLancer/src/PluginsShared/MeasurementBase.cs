@@ -156,7 +156,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_dataSourcesUsed.Add(new DataSourceInstance(dataSourceType, 0));
         }
 
-        public virtual void CreationComplete() { }
+        /// <summary>Markers are placed on the measurement's traces from now on, as far as it supports them.</summary>
+        public virtual void CreationComplete()
+        {
+            SystemParameters.Markers.AddMeasurement(Type.MeasurementIdentifier, Traces);
+            SystemParameters.Markers.SetAvailableMarkerCapabilities(Type.MeasurementIdentifier, MarkerSearchSupport);
+        }
         public virtual void ActivationComplete() { }
         /// <summary>New settings restart the trace processing.</summary>
         public virtual void Setup() { ResetTracesPending = true; }
@@ -300,6 +305,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 return;
             }
             m_disposed = true;
+            if (SystemParameters != null)
+            {
+                SystemParameters.Markers.RemoveMeasurement(Type.MeasurementIdentifier);
+            }
             foreach (IAcquisitionSourceInternal source in new List<IAcquisitionSourceInternal>(m_proxies.Keys))
             {
                 RemoveSource(source);

@@ -155,6 +155,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // Children are created inside the same transaction as the membership flags, so
                 // they are created with inheritance already on.
                 CreateChildren();
+                CreateDependencies();
             }
         }
 

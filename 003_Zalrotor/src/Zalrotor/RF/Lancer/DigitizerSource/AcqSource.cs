@@ -341,6 +341,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 analysisHelper.Initialize();
 
                 m_settings.SystemParameters = analysis.SystemParameters as ILancerAnalysisParameters;
+                ((IAnalysisParametersInternal)analysis.SystemParameters).SetAcquisitionHistoryProvider(m_dataSource);
             }
         }
 

@@ -2463,9 +2463,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             IRSASystemInternal system = RSASystem.System as IRSASystemInternal;
 
             dataSetsHeader.AddProductSpecificElement("Source", m_parent.Info.SourceType, Units.None);
-            dataSetsHeader.AddProductSpecificElement("SerialNumber", RSASystem.System.SerialNumber, Units.None);
+            // Without a hardware configuration read (no IProvideConfigurationPersistence), the system
+            // has no serial number or option key; the header requires both elements.
+            dataSetsHeader.AddProductSpecificElement("SerialNumber", RSASystem.System.SerialNumber ?? "", Units.None);
             dataSetsHeader.AddProductSpecificElement("FirmwareVersion", "2.1.0091", Units.None);
-            dataSetsHeader.AddProductSpecificElement("OptionKey", system.OptionKey, Units.None);
+            dataSetsHeader.AddProductSpecificElement("OptionKey", system.OptionKey ?? "", Units.None);
             dataSetsHeader.AddProductSpecificElement("Frequency", dataObj.CenterFrequency, Units.Hz);
             dataSetsHeader.AddProductSpecificElement("AcquisitionBandwidth", dataObj.Span, Units.Hz);
             dataSetsHeader.AddProductSpecificElement("MaxBoardSpan", dataObj.MaxBoardSpan, Units.Hz);
