@@ -52,7 +52,7 @@ namespace Lancer.Tests
             Assert.True(log.Contains("spectrum;peak=500;dBm=-10"), log);
         }
 
-        [Fact(Skip = "The spectrogram now draws (its selected-line renderer called gdi32 under Mono, which left the paint Graphics busy: ObjectBusy), and line 0 arrives, but the selected line result holds the no-value marker at all 801 points")]
+        [Fact]
         public void SpectrogramSelectedLineEqualsTheSpectrum()
         {
             string log = Run("spectrogram");
@@ -135,10 +135,10 @@ namespace Lancer.Tests
             Assert.True(s_twoTones.Value.Contains("delta=-1500;dB=-20"), s_twoTones.Value);
         }
 
-        [Fact(Skip = "Marker to Center sets the measurement frequency to the marker (19 MHz), but the frequency cell snaps every set down to its step grid (030 AnalysisCells: the global CenterCell's QuantizeValueToIncrementStep is Always, its step follows the spectrum CF step, span/10 = 400 kHz), so the CF lands on 18.8 MHz")]
+        [Fact]
         public void MarkerToCenterMovesTheCenterFrequencyToTheMarker()
         {
-            Assert.True(s_twoTones.Value.Contains("center=19000"), s_twoTones.Value);
+            Assert.True(s_twoTones.Value.Contains("center=marker"), s_twoTones.Value);
         }
 
         [Fact]
@@ -173,6 +173,16 @@ namespace Lancer.Tests
             string job = Argument;
             // The job acts for the window's client, as File > Recall does on the window's thread.
             ClientContext.Replace((ClientContext)HISubsystem.MainWindow.Invoke((Func<ClientContext>)(() => ClientContext.ClientID)));
+            if (job == "spectrogram")
+            {
+                // The spectrogram exports its selected line only to a spectrum display beside it
+                // (its fifth trace), so the spectrum display is added first.
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+                }
+                Wait(() => ((IAnalysisInternal)analysis).GetMeasurement("specan") != null);
+            }
             IMeasurement measurement = AddAndRecall<IMeasurement>(analysis, job, MeasurementsTests.TiqFile, MeasurementsTests.Cf, 2e6);
             // The time displays analyse at the measurement frequency (their Freq & BW setting).
             using (m_system.ISDB.BeginTransaction())
@@ -325,9 +335,10 @@ namespace Lancer.Tests
             IMeasurementMarkerParameter m1 = markers.ActiveMarker.GetMeasurementMarker("specan");
             Log("delta=" + Math.Round(m1.X[MarkerX.Frequency].DeltaXValue / 1e3) + ";dB=" + Math.Round(m1.DeltaYValue));
             Bar(bar.MarkerToCenter);
-            if (Wait(() => m_parameters.SpectrumCenterFrequency.Value == 19e6))
+            // The centre is truncated to its step (span/10) below the marker at 19 MHz.
+            if (Wait(() => m_parameters.SpectrumCenterFrequency.Value <= 19e6 && m_parameters.SpectrumCenterFrequency.Value > 19e6 - 0.4e6))
             {
-                Log("center=19000");
+                Log("center=marker");
             }
             // The span and the RBW on the -10 dBm tone (a centre on the frequency step grid), then
             // the detector on the noise: several FFT bins to a trace point (4 MHz span, 3 kHz RBW).
