@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Xunit;
 using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.Sources.SaveOnTrigger;
 using Zalrotor.RF.RSA.HI;
@@ -100,9 +101,44 @@ namespace Lancer.Tests
             Assert.True(log == "dBm -10;dBm 0", log);
         }
 
+        [Fact]
+        public void ResultsExportAsCsv()
+        {
+            AnalogDemodTests.Write("export", 25e3, 0, 10);
+            string log = ProgramRunner.Start<ResultsExportJob>();
+            Assert.True(log == "results True;kHz 25", log);
+        }
+
         internal static Control Find(Control parent, System.Type type)
         {
             return type.IsInstanceOfType(parent) ? parent : parent.Controls.Cast<Control>().Select(c => Find(c, type)).FirstOrDefault(c => c != null);
+        }
+    }
+
+    /// <summary>
+    /// File > Save As results, as the window's Save does it, with an FM display on a recalled
+    /// carrier 25 kHz above the measurement frequency (10 kHz deviation): its scalar results,
+    /// the carrier's offset among them, are in the CSV file.
+    /// </summary>
+    public class ResultsExportJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            IAnalogDemodVsTimeResults fm = AddAndRecall<IAnalogDemodVsTimeMeasurement>(analysis, "fmDemod", AnalogDemodTests.Tiq("export"), AnalogDemodTests.Cf, 1e6).Results;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                parameters.MeasurementFrequency.Value = AnalogDemodTests.Cf;
+                parameters.AnalysisTiming.LengthRequested.Auto = false;
+                parameters.AnalysisTiming.LengthRequested.Value = 20e-3;
+            }
+            Wait(() => fm.FrequencyOffsetOut.NewValueCount > 0 && fm.PkPls.TimeSpan.Length > 19e-3);
+            string results = Path.Combine(Path.GetTempPath(), "lancer-results.csv");
+            m_system.Export(results, SaveSubset.Result, ExportFormat.CSV, analysis.ID);
+            string[] lines = File.ReadAllLines(results);
+            Log("results " + lines.Contains("[Results]"));
+            string offset = lines.FirstOrDefault(l => l.StartsWith("frequencyOffsetOut,"));
+            Log("kHz " + (offset == null ? "none" : Math.Round(double.Parse(offset.Split(',')[1]) / 1e3).ToString()));
         }
     }
 

@@ -247,11 +247,29 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         }
 
+        /// <summary>
+        /// Archives the measurement's results (or setup) in memory and transforms that XML into
+        /// CSV (ExportResultsCSV) or tab-delimited text (ExportSetupTXT).
+        /// </summary>
         public virtual bool Export(ExportWhat what, ExportFormat format, out string title, out byte[] export)
         {
             title = null;
             export = null;
-            return false;
+            if (m_cells == null)
+            {
+                return false;
+            }
+            System.IO.StringWriter xml = new System.IO.StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(xml))
+            {
+                new CellArchive().SaveCells(writer, m_cells, what == ExportWhat.Results ? SaveSubset.Result : SaveSubset.SelectedSetup);
+            }
+            XmlTextReader reader = new XmlTextReader(new System.IO.StringReader(xml.ToString()));
+            reader.MoveToContent();
+            ExportResultsTransform transform = format == ExportFormat.CSV ? (ExportResultsTransform)new ExportResultsCSV(reader) : new ExportSetupTXT(reader);
+            bool done = transform.Transform();
+            export = transform.Exported;
+            return done;
         }
 
         protected virtual void SubscribeSetupChangedEvent(EventHandler handler) { m_setupChanged += handler; }
