@@ -202,7 +202,10 @@ namespace Lancer.Tests
                 case "spectrogram":
                     ISpectrogramResults spectrogram = ((ISpectrogramMeasurement)measurement).Results;
                     IWaveformResult selected = spectrogram.SelectedLineResult;
-                    if (Wait(() => spectrogram.Trace.RangeOfLines.Range > 0 && selected.Count > 0 && Enumerable.Range(0, selected.Count).All(i => selected[i].yMaximum < Constants.InvalidValue)))
+                    IWaveformResult spectrum = ((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Results.Trace1;
+                    // Lines of earlier settings may still be selected: the line is read once it equals the spectrum.
+                    if (Wait(() => spectrogram.Trace.RangeOfLines.Range > 0 && selected.Count > 0 && Enumerable.Range(0, selected.Count).All(i => selected[i].yMaximum < Constants.InvalidValue)
+                        && spectrum.Count > 0 && Peak(selected).x == Peak(spectrum).x && Math.Abs(Peak(selected).yMaximum - Peak(spectrum).yMaximum) < 0.5))
                     {
                         WaveformPoint peak = Peak(spectrogram.SelectedLineResult);
                         Log("spectrogram;lines>0;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
