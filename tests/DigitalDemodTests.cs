@@ -345,7 +345,7 @@ namespace Lancer.Tests
                 timing.LengthRequested.Value = 1100 / (fsk ? DigitalDemodTests.FskRate : DigitalDemodTests.Rs);
             }
             System.Threading.Thread.Sleep(1000);
-            LatestRecordSet latest = new LatestRecordSet { Id = records.LastRecordSet };
+            RecordSet latest = new RecordSet { Id = records.LastRecordSet };
             foreach (string name in s_displays)
             {
                 ((IMeasurementInternal)displays[name]).ProcessRecordSet(type, 0, records, latest);
@@ -398,25 +398,6 @@ namespace Lancer.Tests
                 if (record == "qpsk" && table.Symbols[k].yMaximum != DigitalDemodTests.Gray[points[first + k]]) wrong++;
             }
             Put("table.wrong", wrong);
-        }
-
-        private class LatestRecordSet : IRecordInformation
-        {
-            public int Id;
-
-            public bool GetRecordInformation(out int recordSetId, out int recordId, out bool reanalysisMultiAcq, out bool cantGetRecordset, out bool firstOfAnalysisSet, out bool lastOfAnalysisSet)
-            {
-                recordSetId = recordId = 0;
-                reanalysisMultiAcq = cantGetRecordset = firstOfAnalysisSet = lastOfAnalysisSet = false;
-                return false;
-            }
-
-            public bool GetRecordSetInformation(out int recordSetId, out bool reanalysisMultiAcq, out bool cantGetRecordset)
-            {
-                recordSetId = Id;
-                reanalysisMultiAcq = cantGetRecordset = false;
-                return true;
-            }
         }
 
         private void Put(string key, double value)

@@ -348,25 +348,5 @@ namespace Lancer.Tests
         {
             Log(key + "=" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
         }
-
-        /// <summary>The latest record set, as the data stream names it to its measurements.</summary>
-        private class RecordSet : IRecordInformation
-        {
-            public int Id;
-
-            public bool GetRecordInformation(out int recordSetId, out int recordId, out bool reanalysisMultiAcq, out bool cantGetRecordset, out bool firstOfAnalysisSet, out bool lastOfAnalysisSet)
-            {
-                recordSetId = recordId = 0;
-                reanalysisMultiAcq = cantGetRecordset = firstOfAnalysisSet = lastOfAnalysisSet = false;
-                return false;
-            }
-
-            public bool GetRecordSetInformation(out int recordSetId, out bool reanalysisMultiAcq, out bool cantGetRecordset)
-            {
-                recordSetId = Id;
-                reanalysisMultiAcq = cantGetRecordset = false;
-                return true;
-            }
-        }
     }
 }
