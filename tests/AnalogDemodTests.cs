@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -156,7 +157,7 @@ namespace Lancer.Tests
             {
                 case "amDemod":
                     IAmResults am = ((IAmMeasurement)measurement).Results;
-                    if (Wait(() => Analysed(am) && am.ResultTrace.Count > 1))
+                    if (Wait(() => Analysed(am) && am.ResultTrace.Count > 1 && Enumerable.Range(0, am.ResultTrace.Count).All(k => am.ResultTrace[k].yMaximum < Constants.InvalidValue)))
                     {
                         // Upward zero crossings per second of the trace.
                         int up = 0;
