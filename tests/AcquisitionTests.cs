@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using Beltara.Scope.WaveformIO;
 using Xunit;
 using Zalrotor.Data;
@@ -9,6 +10,7 @@ using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
@@ -23,25 +25,31 @@ namespace Lancer.Tests
         // A real 21 MHz tone sampled at 100 MS/s, acquired at 20 MHz centre and 5 MHz span.
         internal const double ScopeRate = 100e6, Tone = 21e6, Center = 20e6, Span = 5e6;
 
-        /// <summary>Points the stand-in scope at a recorded tone.</summary>
-        private static void ConnectScope()
+        /// <summary>Runs the program with the stand-in scope pointed at a recorded tone, for this run only.</summary>
+        private static string WithScope<T>(string argument = null) where T : ProgramRunner
         {
             string wav = Path.Combine(Path.GetTempPath(), "lancer-scope-tone.wav");
             WriteWav(wav, ScopeRate, 1000000, Tone);
             Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", wav);
+            try
+            {
+                return ProgramRunner.Start<T>(argument);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", null);
+            }
         }
 
         private static string Run(string job, string file)
         {
-            ConnectScope();
-            return ProgramRunner.Start<SourceRecallJob>(job + "|" + file);
+            return WithScope<SourceRecallJob>(job + "|" + file);
         }
 
         [Fact]
         public void ScopeToneArrivesAsIqAtItsOffsetAndStopEndsTheRun()
         {
-            ConnectScope();
-            string log = ProgramRunner.Start<AcquisitionJob>();
+            string log = WithScope<AcquisitionJob>();
             Assert.True(log.Contains("spectrum;peak=1000;stopped"), log);
         }
 
@@ -85,6 +93,47 @@ namespace Lancer.Tests
             Assert.True(log.Contains("source;record;cf=20000000;span=5000000;offset=1000"), log);
         }
 
+        [Fact]
+        public void SaveDataWritesAllSelectedOrCurrentRecordsWholeOrOverTheAnalysisLength()
+        {
+            // Three acquisitions (I = 1, 2, 3 mV; Q counts the samples in uV) recalled into the history.
+            using (RSA6100DataFile file = new RSA6100DataFile())
+            {
+                file.OpenWrite(SaveDataJob.Tiq, DataFile.SaveFormat.Internal);
+                DataSetsHeader header = file.GetDataSetsHeader(0);
+                header.Version = "0.2";
+                header.SamplingFrequency = 1e6;
+                header.NumberSamples = 10000;
+                header.SampleType = DataSamplesType.IQ;
+                header.NumberFormat = DataNumberFormat.Int32;
+                header.Scaling = 1e-6;
+                header.ProductSpecificIdentifer = "Test";
+                header.AddProductSpecificElement("Frequency", 1e9, Units.Hz);
+                header.AddProductSpecificElement("ReferenceLevel", 0.0, Units.dBm);
+                header.AddProductSpecificElement("AcquisitionBandwidth", 8e5, Units.Hz);
+                header.AddProductSpecificElement("Source", "Zalrotor.RF.Lancer.Sources.RFInputSource", Units.None);
+                foreach (string name in new string[] { "SerialNumber", "FirmwareVersion", "OptionKey", "MaxBoardSpan", "MaxBoardSamplingFrequency", "MaxSpan", "HighResolutionMode", "PreAcquisitionLength", "PostAcquisitionLength", "RFAttenuation", "DitherOn", "Preamp", "TriggerOutputOffset", "Status" })
+                {
+                    header.AddProductSpecificElement(name, "0", Units.None);
+                }
+                for (int r = 1; r <= 3; r++)
+                {
+                    header.AddDataSet(new DataSetHeader(0M, r * 0.01M, -1, -1, 0));
+                }
+                for (int r = 1; r <= 3; r++)
+                {
+                    int[] iq = new int[2 * header.NumberSamples];
+                    for (int k = 0; k < iq.Length; k++)
+                    {
+                        iq[k] = k % 2 == 0 ? 1000 * r : k / 2;
+                    }
+                    file.WriteSamples(iq, 0, iq.Length);
+                }
+            }
+            string log = ProgramRunner.Start<SaveDataJob>();
+            Assert.True(log == "AllFromHistory EntireRecord 1000,0 2000,0 3000,0 of 10000;SelectedFromHistory Selection 2000,2000 3000,2000 of 3000;CurrentInHistory EntireRecord 2000,0 of 10000;recalled 2", log);
+        }
+
         internal static string Checksum(int[] iq)
         {
             long sum = 0;
@@ -120,6 +169,83 @@ namespace Lancer.Tests
     }
 
     /// <summary>
+    /// File > Save As acquisition data, as the window's Save does it, with the records and time
+    /// chosen in the Options panel's save settings; logs each data set's first I,Q and the length
+    /// of the saved file.
+    /// </summary>
+    public class SaveDataJob : ProgramRunner
+    {
+        internal static readonly string Tiq = Path.Combine(Path.GetTempPath(), "lancer-history3.tiq");
+
+        protected override void Job(IAnalysis analysis)
+        {
+            AddAndRecall<ISpectrumAnalyzerMeasurement>(analysis, "specan", Tiq, 1e9, 5e5);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            IReAnalyze replay = (IReAnalyze)parameters;
+            Wait(() => parameters.AcquisitionHistoryProvider.NumberAcquisitions.Value == 3 && !parameters.Reanalysing.Value);
+            Save(analysis, SaveDataRecordSelection.AllFromHistory, SaveDataTimeSelection.EntireRecord);
+            // Acquisitions 2 to 3 selected in the history panel, the first of them replayed (current).
+            using (m_system.ISDB.BeginTransaction())
+            {
+                replay.AcquisitionStart.Value = 2;
+                parameters.AnalysisTiming.Offset.Value = 2e-3;
+                parameters.AnalysisTiming.LengthRequested.Auto = false;
+                parameters.AnalysisTiming.LengthRequested.Value = 3e-3;
+                replay.ReanalyseWhat.Value = ReanalysisSelection.FirstOfSelected;
+                replay.Start.Value = true;
+            }
+            Wait(() => Current(replay) == 2 && !parameters.Reanalysing.Value);
+            Save(analysis, SaveDataRecordSelection.SelectedFromHistory, SaveDataTimeSelection.Selection);
+            Save(analysis, SaveDataRecordSelection.CurrentInHistory, SaveDataTimeSelection.EntireRecord);
+            // The saved selection recalls as two acquisitions.
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Restore(HISubsystem.MainWindow, Saved(SaveDataRecordSelection.SelectedFromHistory), false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            Log("recalled " + parameters.AcquisitionHistoryProvider.NumberAcquisitions.Value);
+        }
+
+        private static string Saved(SaveDataRecordSelection records)
+        {
+            return Path.Combine(Path.GetTempPath(), "lancer-saved-" + records + ".tiq");
+        }
+
+        private static int Current(IReAnalyze replay)
+        {
+            string index, time;
+            int acquisition, frame;
+            replay.GetCurrentAnalysis(out index, out time, out acquisition, out frame);
+            return acquisition;
+        }
+
+        private void Save(IAnalysis analysis, SaveDataRecordSelection records, SaveDataTimeSelection time)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.GlobalHIParameters.SaveDataRecords.Value = records;
+                m_system.GlobalHIParameters.SaveDataTime.Value = time;
+            }
+            string saved = Saved(records);
+            File.Delete(saved);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Save(HISubsystem.MainWindow, saved, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            string text = records + " " + time;
+            if (File.Exists(saved))
+            {
+                using (RSA6100DataFile file = new RSA6100DataFile())
+                {
+                    file.OpenRead(saved);
+                    DataSetsHeader header = file.GetDataSetsHeader(0);
+                    int[] iq = new int[2 * header.NumberSamples];
+                    foreach (DataSetHeader unused in header.DataSets)
+                    {
+                        file.ReadSamples(iq, 0, iq.Length);
+                        text += " " + Math.Round(iq[0] * header.Scaling * 1e6) + "," + Math.Round(iq[1] * header.Scaling * 1e6);
+                    }
+                    text += " of " + header.NumberSamples;
+                }
+            }
+            Log(text);
+        }
+    }
+
+    /// <summary>
     /// Adds the Spectrum display, tunes the analysis to 20 MHz and 5 MHz span, runs it on the
     /// stand-in scope as the Run button does, reads the peak and stops.
     /// </summary>
@@ -142,7 +268,7 @@ namespace Lancer.Tests
                 parameters.Run.Value = true;
             }
             IWaveformResult trace = measurement.Results.Trace1;
-            if (Wait(() => trace.Count > 0))
+            if (Wait(() => Whole(trace)))
             {
                 WaveformPoint peak = trace[0];
                 for (int i = 1; i < trace.Count; i++)

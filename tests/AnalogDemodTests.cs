@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -157,7 +156,7 @@ namespace Lancer.Tests
             {
                 case "amDemod":
                     IAmResults am = ((IAmMeasurement)measurement).Results;
-                    if (Wait(() => Analysed(am) && am.ResultTrace.Count > 1 && Enumerable.Range(0, am.ResultTrace.Count).All(k => am.ResultTrace[k].yMaximum < Constants.InvalidValue)))
+                    if (Wait(() => Analysed(am) && am.ResultTrace.Count > 1 && Whole(am.ResultTrace)))
                     {
                         // Upward zero crossings per second of the trace.
                         int up = 0;

@@ -49,7 +49,7 @@ namespace Lancer.Tests
         public void LimitMaskLoadedFromCsvFindsTheTracePointsAboveIt()
         {
             string log = ProgramRunner.Start<LimitMaskJob>();
-            Assert.True(log == "above 2000000000,4000000000;picture True run False", log);
+            Assert.True(log == "above 2000000000,4000000000;data, trace, picture True,True,True run False", log);
         }
 
         [Fact]
@@ -85,6 +85,13 @@ namespace Lancer.Tests
         {
             string log = RecallJob.Run("saveas");
             Assert.True(log == "same True;peak -250;peak 500", log);
+        }
+
+        [Fact]
+        public void SavedTraceRecallsAsTheRecalledTraceWithTheTonesPeak()
+        {
+            string log = RecallJob.Run("trace");
+            Assert.True(log == "peak -250;RestoreFromFile peak 500 dBm -10", log);
         }
 
         [Fact]
@@ -175,14 +182,20 @@ namespace Lancer.Tests
             bool newResults;
             ISearchResult[] found = ((SearchDefinitionCell)search.CurrentSearch).Search(out newResults);
             Log("above " + string.Join(",", found.SelectMany(r => r.Matches).Select(m => m.Begin)));
-            // On a match, the search actions save a picture, then stop.
-            string picture = FileNames.GenerateSaveFilename(analysis.ID, null, null, search.SearchActions.SavePictureFormat.Value.ToString(), false);
-            File.Delete(picture);
+            // On a match, the search actions (as the panel's Actions tab sets them) save the data
+            // recalled in the first format offered, the trace and a picture, then stop.
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-search.tiq");
+            WriteTiq(tiq, 1e9, 1e6, new double[1000], new double[1000]);
+            m_system.RestoreData(tiq, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            ISearchActions actions = search.SearchActions;
+            string[] files = { FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.AvailableSaveDataFormats[0], false),
+                FileNames.GenerateSaveFilename(analysis.ID, found[0].Source.MeasurementId, null, null, false),
+                FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.SavePictureFormat.Value.ToString(), false) };
+            Array.ForEach(files, File.Delete);
             analysis.SystemParameters.Run.Value = true;
-            search.SearchActions.SavePicture.Value = true;
-            search.SearchActions.Stop.Value = true;
+            actions.SaveData.Value = actions.SaveTrace.Value = actions.SavePicture.Value = actions.Stop.Value = true;
             search.PerformMatchActions(found);
-            Log("picture " + File.Exists(picture) + " run " + analysis.SystemParameters.Run.Value);
+            Log("data, trace, picture " + string.Join(",", files.Select(File.Exists)) + " run " + analysis.SystemParameters.Run.Value);
         }
     }
 
@@ -347,20 +360,36 @@ namespace Lancer.Tests
                 case "saveas":
                     // File > Save As acquisition data, then File > Recall of another tone and of
                     // the saved file, as the window does them.
-                    string saved = Path.Combine(Path.GetTempPath(), "lancer-saved.tiq"), other = Path.Combine(Path.GetTempPath(), "lancer-other.tiq");
+                    string saved = Path.Combine(Path.GetTempPath(), "lancer-saved.tiq");
                     OnWindow(() => SaveDataForm.Save(HISubsystem.MainWindow, saved, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]));
                     double[] a = Volts(Tiq), b = Volts(saved);
                     Log("same " + (a.Length == b.Length && a.Zip(b, (x, y) => Math.Abs(x - y)).Max() < 1e-6));
-                    double[] i, q;
-                    Tone(-0.25e6, 0, 50000, out i, out q);
-                    WriteTiq(other, Cf, Fs, i, q);
-                    foreach (string file in new[] { other, saved })
+                    foreach (string file in new[] { Other(), saved })
                     {
                         double before = Peak(trace);
                         OnWindow(() => SaveDataForm.Restore(HISubsystem.MainWindow, file, false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]));
                         Wait(() => Peak(trace) != before);
                         Log("peak " + Peak(trace));
                     }
+                    break;
+                case "trace":
+                    // Trace 1's panel: Save Trace As, then (another tone recalled) the trace file
+                    // named as its recalled trace.
+                    ISavableTraceParameters trace1 = specan.Parameters.Traces.Trace1;
+                    Wait(() => Peak(trace) == 500);
+                    string traceFile = Path.Combine(Path.GetTempPath(), "lancer-trace." + trace1.SaveFileExtension);
+                    m_system.Save(traceFile, SaveSubset.SelectedTrace, null);
+                    m_system.RestoreData(Other(), false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+                    Wait(() => Peak(trace) == -250);
+                    Log("peak " + Peak(trace));
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        trace1.SourceFilename.Value = traceFile;
+                    }
+                    Wait(() => Peak(trace) == 500);
+                    // Later results leave the recalled trace as it is.
+                    Thread.Sleep(1000);
+                    Log(trace1.TraceContent.Value + " peak " + Peak(trace) + " dBm " + Math.Round(Max(trace).yMaximum));
                     break;
                 case "history":
                     // The selections and buttons of the acquisition history panel and replay bar.
@@ -407,6 +436,16 @@ namespace Lancer.Tests
             }
             Wait(() => Peak(trace) == peak && !((IAnalysisParameters)replay).Reanalysing.Value);
             Log(what.ToString().Replace("InSelected", "").Replace("OfSelected", "").ToLower() + " " + Peak(trace));
+        }
+
+        /// <summary>A .tiq of a tone 250 kHz below the centre.</summary>
+        private static string Other()
+        {
+            string other = Path.Combine(Path.GetTempPath(), "lancer-other.tiq");
+            double[] i, q;
+            Tone(-0.25e6, 0, 50000, out i, out q);
+            WriteTiq(other, Cf, Fs, i, q);
+            return other;
         }
 
         private static void OnWindow(MethodInvoker action)

@@ -52,7 +52,7 @@ namespace Lancer.Tests
             Assert.True(log.Contains("spectrum;peak=500;dBm=-10"), log);
         }
 
-        [Fact(Skip = "Passes alone; in the whole suite this run takes a minute and the spectrum and the selected line both peak 1 MHz instead of 500 kHz above the centre, as if an earlier run's settings came back")]
+        [Fact]
         public void SpectrogramSelectedLineEqualsTheSpectrum()
         {
             string log = Run("spectrogram");
@@ -189,11 +189,14 @@ namespace Lancer.Tests
             {
                 ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value = MeasurementsTests.Cf;
             }
+            // Until the recalled record's re-analysis is over, the displays may still show records
+            // acquired before the recall (the scope runs from start-up when one is connected).
+            Wait(() => !analysis.SystemParameters.Reanalysing.Value);
             switch (job)
             {
                 case "specan":
                     IWaveformResult trace = ((ISpectrumAnalyzerMeasurement)measurement).Results.Trace1;
-                    if (Wait(() => trace.Count > 0))
+                    if (Wait(() => Whole(trace)))
                     {
                         WaveformPoint peak = Peak(trace);
                         Log("spectrum;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
@@ -227,7 +230,7 @@ namespace Lancer.Tests
                     break;
                 case "phaseVsTime":
                     IWaveformResult phase = ((IPhaseVsTimeMeasurement)measurement).Results.ResultTrace;
-                    if (Wait(() => phase.Count > 1))
+                    if (Wait(() => phase.Count > 1 && Whole(phase)))
                     {
                         // Degrees or radians per cycle, whichever the trace is in; steps taken modulo a cycle.
                         double cycle = phase.YUnits.ToString().IndexOf("rad", StringComparison.OrdinalIgnoreCase) >= 0 ? 2 * Math.PI : 360;
@@ -314,7 +317,7 @@ namespace Lancer.Tests
                 markers.PeakThreshold.Value = -60;
                 spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak;
             });
-            if (!Wait(() => Whole() && !m_trace.MinMax))
+            if (!Wait(() => !m_parameters.Reanalysing.Value && Whole(m_trace) && !m_trace.MinMax))
             {
                 return;
             }
@@ -351,7 +354,7 @@ namespace Lancer.Tests
                 m_parameters.SpectrumSpan.Value = 1e6;
             });
             double min = 0, max = 0;
-            if (Wait(() => { m_trace.GetXRange(out min, out max); return Whole() && Math.Abs(max - min - 1e6) < 1e3; }))
+            if (Wait(() => { m_trace.GetXRange(out min, out max); return Whole(m_trace) && Math.Abs(max - min - 1e6) < 1e3; }))
             {
                 Log("span=" + Math.Round((max - min) / 1e3));
             }
@@ -363,7 +366,7 @@ namespace Lancer.Tests
                     spectrum.Parameters.ResolutionBandwidth.Value = rbw;
                 });
                 double width = 0;
-                Wait(() => Whole() && (width = Width()) > rbw * 0.6 && width < rbw * 1.6);
+                Wait(() => Whole(m_trace) && (width = Width()) > rbw * 0.6 && width < rbw * 1.6);
                 Log("rbw=" + rbw / 1e3 + (width > rbw * 0.6 && width < rbw * 1.6 ? " fits" : " width " + width));
             }
             Set(() =>
@@ -373,7 +376,7 @@ namespace Lancer.Tests
                 spectrum.Parameters.ResolutionBandwidth.Value = 3e3;
                 spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.NegativePeak;
             });
-            Wait(() => { m_trace.GetXRange(out min, out max); return Whole() && max - min > 3.9e6; });
+            Wait(() => { m_trace.GetXRange(out min, out max); return Whole(m_trace) && max - min > 3.9e6; });
             double negative = NoiseMean(), positive = 0;
             Set(() => spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak);
             for (int k = 0; k < 10 && (positive = NoiseMean()) <= negative + 2; k++) { }
@@ -401,11 +404,6 @@ namespace Lancer.Tests
             Log(name + "=" + Math.Round(m.X[MarkerX.Frequency].XValue / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(m.YValue));
         }
 
-        private bool Whole()
-        {
-            return m_trace.Count > 0 && Enumerable.Range(0, m_trace.Count).All(i => m_trace[i].yMaximum < Constants.InvalidValue);
-        }
-
         /// <summary>The tone's -3 dB width (Hz).</summary>
         private double Width()
         {
@@ -418,7 +416,7 @@ namespace Lancer.Tests
         private double NoiseMean()
         {
             Thread.Sleep(500);
-            if (!Wait(Whole)) return 0;
+            if (!Wait(() => Whole(m_trace))) return 0;
             return Enumerable.Range(0, m_trace.Count).Select(i => m_trace[i]).Where(x => Math.Abs(x.x - 20.5e6) > 250e3 && Math.Abs(x.x - 19e6) > 250e3).Average(x => x.yMaximum);
         }
     }

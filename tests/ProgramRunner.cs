@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
@@ -173,6 +174,12 @@ namespace Lancer.Tests
             }
             Log("no results");
             return false;
+        }
+
+        /// <summary>A trace with points, none of them the no-value marker that a reset leaves until a result fills it.</summary>
+        protected static bool Whole(IWaveformResult trace)
+        {
+            return trace.Count > 0 && Enumerable.Range(0, trace.Count).All(i => trace[i].yMaximum < Constants.InvalidValue);
         }
 
         protected void Log(string text)

@@ -17,39 +17,32 @@ namespace Lancer.Tests
     {
         internal const double Cf = 1e9;
 
-        const string FirstSetupGivesNoResults = "Flaky in the running program: after the recall, the re-analysis that the spectrum's centre/span/bandwidth change starts gives the 008 measurements no results (also when the measurement frequency is set in the same change); only a later, separate change of the measurement frequency re-analyses with results, and in about half of the whole-suite runs that one gives none either";
-
         // ACPR: a 1 MHz channel of -10 dBm and its upper adjacent channel, 2 MHz above, 30 dB down.
-        [Fact(Skip = FirstSetupGivesNoResults)]
+        [Fact]
         public void AcprGivesTheAdjacentChannelRatioOfTheSignal()
         {
-            string log = Run("acpr", 10e6, new[] { 0.0, 1e6, -10 }, new[] { 2e6, 1e6, -40 });
-            Assert.True(log.Contains("plugins;acpr;Main=-10;Lower1<-60;Upper1=-30"), log);
+            Run("acpr", "acpr;Main=-10;Lower1<-60;Upper1=-30", 10e6, new[] { 0.0, 1e6, -10 }, new[] { 2e6, 1e6, -40 });
         }
 
         // MCPR: main channels of -10 and -13 dBm 1.5 MHz apart, adjacent channels 35 and 40 dB below the first.
-        [Fact(Skip = FirstSetupGivesNoResults)]
+        [Fact]
         public void McprGivesEveryChannelRelativeToTheReferenceChannel()
         {
-            string log = Run("mcpr", 10e6, new[] { -0.75e6, 1e6, -10 }, new[] { 0.75e6, 1e6, -13 }, new[] { -2.25e6, 1e6, -45 }, new[] { 2.25e6, 1e6, -50 });
-            Assert.True(log.Contains("plugins;mcpr;Main1=-10;Main2=-3;Lower1=-35;Upper1=-40"), log);
+            Run("mcpr", "mcpr;Main1=-10;Main2=-3;Lower1=-35;Upper1=-40", 10e6, new[] { -0.75e6, 1e6, -10 }, new[] { 0.75e6, 1e6, -13 }, new[] { -2.25e6, 1e6, -45 }, new[] { 2.25e6, 1e6, -50 });
         }
 
-        [Fact(Skip = FirstSetupGivesNoResults)]
+        [Fact]
         public void CcdfOfAToneHasNoCrestAndOfGaussianNoiseFollowsTheGaussianReference()
         {
-            string log = Run("ccdf", 10e6, new[] { 0.5e6, 1e3, -10 });
-            Assert.True(log.Contains("plugins;ccdf;average=-10.0;peak/average=0.0"), log);
-            log = Run("ccdf", 10e6, new[] { 0.0, 0, -10 });
-            Assert.True(log.StartsWith("plugins;ccdf;average=-10.0;") && log.EndsWith(";gaussian"), log);
+            Run("ccdf", @"ccdf;average=-10\.0;peak/average=0\.0;.*", 10e6, new[] { 0.5e6, 1e3, -10 });
+            Run("ccdf", @"ccdf;average=-10\.0;.*;gaussian", 10e6, new[] { 0.0, 0, -10 });
         }
 
         // Spurious: a carrier of -10 dBm at the centre and a spur 40 dB down 2 MHz below it; the limit is -50 dBc of a -10 dBm reference.
-        [Fact(Skip = FirstSetupGivesNoResults)]
+        [Fact]
         public void SpuriousFindsCarrierAndSpurAndTheLimitCatchesTheSpur()
         {
-            string log = Run("spurious", 12.5e6, new[] { 0.0, 1e3, -10 }, new[] { -2e6, 1e3, -50 });
-            Assert.True(log.Contains("plugins;spurious;reference=-10.0;0kHz,-10.0dBm,0.0dBc;-2000kHz,-50.0dBm,-40.0dBc,over;fail"), log);
+            Run("spurious", @"spurious;reference=-10\.0;0kHz,-10\.0dBm,0\.0dBc;-2000kHz,-50\.0dBm,-40\.0dBc,over;fail", 12.5e6, new[] { 0.0, 1e3, -10 }, new[] { -2e6, 1e3, -50 });
         }
 
         internal static string TiqFile
@@ -59,9 +52,10 @@ namespace Lancer.Tests
 
         /// <summary>
         /// Writes a record (100000 samples at fs around Cf) of the channels {offset, bandwidth, dBm}
-        /// (bandwidth 0: Gaussian noise over the whole band) and runs the job on it in the program.
+        /// (bandwidth 0: Gaussian noise over the whole band), runs the job on it in the program and
+        /// checks that the display comes to show the line (a pattern) once its settings are in.
         /// </summary>
-        static string Run(string job, double fs, params double[][] channels)
+        static void Run(string job, string line, double fs, params double[][] channels)
         {
             double[] i = new double[100000], q = new double[i.Length];
             Random rnd = new Random(1);
@@ -91,7 +85,8 @@ namespace Lancer.Tests
                 }
             }
             ProgramRunner.WriteTiq(TiqFile, Cf, fs, i, q);
-            return ProgramRunner.Start<RFAnalysisJob>(job);
+            string log = ProgramRunner.Start<RFAnalysisJob>(job + "\n^" + line + "$");
+            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(log, "^plugins;" + line + "$"), log);
         }
 
         static double Dbm(double w) { return 10 * Math.Log10(w * 1000); }
@@ -261,12 +256,16 @@ namespace Lancer.Tests
         }
     }
 
-    /// <summary>Adds the job's display, recalls the record, sets the display up for it and reads the display's own results.</summary>
+    /// <summary>
+    /// Adds the job's display, recalls the record, sets the display up for it and reads the display's
+    /// own results until they show the expected line (the argument's second line, a pattern); logs the last line read.
+    /// </summary>
     public class RFAnalysisJob : ProgramRunner
     {
         protected override void Job(IAnalysis analysis)
         {
-            string job = Argument;
+            string[] args = Argument.Split('\n');
+            string job = args[0];
             IMeasurement m = AddAndRecall<IMeasurement>(analysis, job, RFAnalysisTests.TiqFile, RFAnalysisTests.Cf, 8e6);
             using (m_system.ISDB.BeginTransaction())
             {
@@ -279,6 +278,7 @@ namespace Lancer.Tests
             {
                 Log("plugins");
             }
+            Func<string> read = null;
             switch (job)
             {
                 case "acpr":
@@ -294,24 +294,18 @@ namespace Lancer.Tests
                         p.ChannelBandwidth.Value = 1e6;
                     }
                     string[] names = job == "acpr" ? new[] { "Main", "Lower1", "Upper1" } : new[] { "Main1", "Main2", "Lower1", "Upper1" };
-                    IScalarResult[] cells = new IScalarResult[names.Length];
-                    if (Wait(() =>
-                        {
-                            for (int i = 0; i < names.Length; i++)
-                            {
-                                if ((cells[i] = acpr.Results.GetChannelPower(names[i])) == null || cells[i].Status == ResultStatus.Invalid) return false;
-                            }
-                            return acpr.Parameters.ChannelParametersCollection.ChannelParameters.Length == names.Length;
-                        }))
+                    read = () =>
                     {
-                        string line = job + ";" + names[0] + "=" + cells[0].GetValue(UnitsType.dBm).ToString("0");
-                        for (int i = 1; i < names.Length; i++)
+                        string line = job;
+                        for (int i = 0; i < names.Length; i++)
                         {
-                            double db = 10 * Math.Log10(cells[i].Value);
+                            IScalarResult cell = acpr.Results.GetChannelPower(names[i]);
+                            if (cell == null || cell.Status == ResultStatus.Invalid) return null;
+                            double db = i == 0 ? cell.GetValue(UnitsType.dBm) : 10 * Math.Log10(cell.Value);
                             line += ";" + names[i] + (db < -60 ? "<-60" : "=" + db.ToString("0"));
                         }
-                        Log(line);
-                    }
+                        return line;
+                    };
                     break;
                 case "ccdf":
                     ICCDFParameters cp = ((ICCDFMeasurement)m).Parameters;
@@ -322,17 +316,18 @@ namespace Lancer.Tests
                         cp.MeasTime.Value = 0.009;
                     }
                     Zalrotor.RF.Lancer.GPRFAnalysis.CCDF.ICCDFResults ccdf = ((ICCDFMeasurement)m).Results;
-                    if (Wait(() => ccdf.Trace1.Count > 0 && ccdf.Trace3.Count > 0 && ccdf.PeakToAverage.Status != ResultStatus.Invalid))
+                    read = () =>
                     {
+                        if (ccdf.Trace1.Count == 0 || ccdf.Trace3.Count == 0 || ccdf.PeakToAverage.Status == ResultStatus.Invalid) return null;
                         // The measured curve against the Gaussian reference, down to 1 % of its top.
                         double worst = 0;
                         for (int i = 0; i < Math.Min(ccdf.Trace1.Count, ccdf.Trace3.Count) && ccdf.Trace3[i].yMaximum > ccdf.Trace3[0].yMaximum / 100; i++)
                         {
                             worst = Math.Max(worst, Math.Abs(Math.Log10(ccdf.Trace1[i].yMaximum / ccdf.Trace3[i].yMaximum)));
                         }
-                        Log("ccdf;average=" + ccdf.AveragePower.GetValue(UnitsType.dBm).ToString("0.0") + ";peak/average=" + ccdf.PeakToAverage.Value.ToString("0.0")
-                            + (worst < 0.05 ? ";gaussian" : ";off gaussian by " + worst));
-                    }
+                        return "ccdf;average=" + ccdf.AveragePower.GetValue(UnitsType.dBm).ToString("0.0") + ";peak/average=" + ccdf.PeakToAverage.Value.ToString("0.0")
+                            + (worst < 0.05 ? ";gaussian" : ";off gaussian by " + worst);
+                    };
                     break;
                 case "spurious":
                     ISpuriousMeasurement spurious = (ISpuriousMeasurement)m;
@@ -353,8 +348,9 @@ namespace Lancer.Tests
                         ((SpuriousMeasurementRange)range).Threshold.Value = -70;
                     }
                     ISpuriousResults r = spurious.Results;
-                    if (Wait(() => r.LimitTestResult.Status != ResultStatus.Invalid && r.SpurCollection.Count >= 2))
+                    read = () =>
                     {
+                        if (r.LimitTestResult.Status == ResultStatus.Invalid) return null;
                         string line = "spurious;reference=" + r.ReferencePower.GetValue(UnitsType.dBm).ToString("0.0");
                         for (int i = 1; i <= r.SpurCollection.Count; i++)                // spurs are counted from 1
                         {
@@ -362,10 +358,19 @@ namespace Lancer.Tests
                             line += ";" + Math.Round((s.Frequency.Value - RFAnalysisTests.Cf) / 1e3) + "kHz," + s.PeakAbsoluteAmplitude.Value.ToString("0.0") + "dBm,"
                                 + s.PeakRelativeAmplitude.Value.ToString("0.0") + "dBc" + (s.Range == range.RangeName && s.Frequency.Value < RFAnalysisTests.Cf - 1e6 && s.ViolatesLimits ? ",over" : "");
                         }
-                        Log(line + ";" + r.LimitTestResult.Value.ToString().ToLowerInvariant());
-                    }
+                        return line + ";" + r.LimitTestResult.Value.ToString().ToLowerInvariant();
+                    };
                     break;
             }
+            // Results of earlier settings show until the re-analysis with these ends, and a re-analysis
+            // restarts the results it fills (read while it runs, they may change under the reader).
+            string shown = null;
+            Wait(() =>
+            {
+                try { shown = read(); } catch (Exception) { shown = null; }
+                return shown != null && System.Text.RegularExpressions.Regex.IsMatch(shown, args[1]);
+            });
+            Log(shown ?? "no line");
         }
     }
 }

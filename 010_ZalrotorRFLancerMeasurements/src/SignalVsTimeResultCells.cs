@@ -22,7 +22,6 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             m_measInfo = measInfo;
             m_paramCells = paramCells;
-            SaveSubsetMembership = SaveSubset.None;
             CreateResults();
         }
 

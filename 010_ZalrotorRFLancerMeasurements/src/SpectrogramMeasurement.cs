@@ -811,11 +811,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
             if (resetForSettingsChange)
             {
-                return ProcessDataResult.PartialResultsComplete;
+                return ProcessDataResult.FullResultsComplete;
             }
             if (newData)
             {
-                return ProcessDataResult.PartialResultsComplete;
+                return ProcessDataResult.FullResultsComplete;
             }
 
             return ProcessDataResult.NoResults;

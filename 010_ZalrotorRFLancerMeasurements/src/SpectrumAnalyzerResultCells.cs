@@ -24,7 +24,6 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             m_paramCells = paramCells;
             m_sharedCells = sharedCells;
-            SaveSubsetMembership = SaveSubset.None;
 
             ISpectrumAnalyzerTraces traces = paramCells.Traces;
             ITraceParameters[] parameters = { traces.Trace1, traces.Trace2, traces.Trace3 };

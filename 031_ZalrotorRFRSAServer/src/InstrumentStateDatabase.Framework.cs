@@ -59,19 +59,21 @@ namespace Zalrotor.RF.RSA.Server
         public void BeginSubtransaction(bool resolveAtEnd)
         {
             BeginTransaction();
-            m_subtransactions.Push(resolveAtEnd);
+            m_subtransactions.Push(resolveAtEnd ? m_changed.Count : -1);
         }
 
         public void EndSubtransaction()
         {
-            if (m_subtransactions.Pop() && !SuspendConstraintResolution)
+            int first = m_subtransactions.Pop();
+            if (first >= 0 && !SuspendConstraintResolution)
             {
-                ResolveConstraints();
+                ResolveConstraints(first);
             }
             EndTransaction();
         }
 
-        private Stack<bool> m_subtransactions = new Stack<bool>();
+        /// <summary>Per open subtransaction: the first change it made (its own changes are resolved at its end), or -1.</summary>
+        private Stack<int> m_subtransactions = new Stack<int>();
 
         private class DefaultingScope : IDisposable
         {

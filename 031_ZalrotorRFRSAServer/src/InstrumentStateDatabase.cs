@@ -145,9 +145,8 @@ namespace Zalrotor.RF.RSA.Server
         /// Calls Update on the dependants of every changed cell, by constraint priority, until no
         /// further cell changes.
         /// </summary>
-        private void ResolveConstraints()
+        private void ResolveConstraints(int done = 0)
         {
-            int done = 0;
             while (done < m_changed.Count)
             {
                 List<Cell> toUpdate = new List<Cell>();

@@ -171,6 +171,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             get { return m_cells.ParameterCells; }
         }
 
+        protected override ParameterCellsBase ParameterCells
+        {
+            get { return m_cells.ParameterCells; }
+        }
+
         public ICCDFResults Results
         {
             get { return m_cells.ResultCells; }

@@ -137,6 +137,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
         public ISpuriousParameters Parameters { get { return m_parameters; } }
 
+        protected override ParameterCellsBase ParameterCells { get { return m_parameters; } }
+
         public ISpuriousResults Results { get { return m_results; } }
 
         public override void Initialize(IAnalysis analysis)

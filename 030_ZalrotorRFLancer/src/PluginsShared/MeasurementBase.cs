@@ -220,7 +220,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             if (m_cells != null)
             {
-                m_cells.Save(new CellArchive(writer), saveWhat);
+                new CellArchive().SaveCells(writer, m_cells, saveWhat);
             }
         }
 

@@ -7,7 +7,7 @@ namespace Zalrotor.RF.RSA.Server
     /// A result cell holding one waveform (a trace): the measurement sets it, views and markers
     /// read it. The x domain says what markers on the trace measure.
     /// </summary>
-    public partial class WaveformCell : ResultCellBase, IWaveformResult
+    public partial class WaveformCell : SavableTraceCell, IWaveformResult
     {
         private const ChangeReason s_countChanged = ChangeReason.Change1;
         private const ChangeReason s_valueChanged2 = ChangeReason.Change2;
@@ -26,13 +26,12 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         public WaveformCell(InstrumentStateDatabase db, string name, IWaveform waveform, IXDomainDescription xDomain, ITraceParameters parameters, ResultLimitInformation info)
-            : base(db, name, info)
+            : base(db, name, parameters as ISavableTraceParameters, info)
         {
-            m_cellType = "WaveformCell";
+            m_cellType = "Waveform";
             m_waveform = waveform;
             m_xDomain = xDomain;
             m_parameters = parameters;
-            Savable = false;
         }
 
         public IXDomainDescription XDomain { get { return m_xDomain; } }
@@ -46,6 +45,11 @@ namespace Zalrotor.RF.RSA.Server
         {
             using (ISDB.BeginImplicitTransaction())
             {
+                // A trace shown from a file (or frozen) keeps its points.
+                if (ReadOnly)
+                {
+                    return SetVal.NoChange;
+                }
                 int oldCount = m_waveform.Count;
                 UnitsType oldX = m_waveform.XUnits;
                 UnitsType oldY = m_waveform.YUnits;
@@ -64,6 +68,33 @@ namespace Zalrotor.RF.RSA.Server
                 Changed(reason);
             }
             return SetVal.OK;
+        }
+
+        /// <summary>
+        /// Saves the points with the waveform's units and x range (the trace file of Save Trace).
+        /// </summary>
+        public override void Save(CellArchive archive, SaveSubset saveWhat)
+        {
+            base.Save(archive, saveWhat);
+            using (ISDB.BeginImplicitTransaction())
+                ((IWaveformInternal)m_waveform).Save(archive.Writer);
+        }
+
+        /// <summary>
+        /// Restores the saved points; read from a trace file, the trace then shows that file.
+        /// </summary>
+        public override void Restore(CellArchive archive, SaveSubset restoreWhat)
+        {
+            base.Restore(archive, restoreWhat);
+            using (ISDB.BeginImplicitTransaction())
+            {
+                ((IWaveformInternal)m_waveform).Restore(archive.Reader);
+                m_prefiltered = null;
+                SetStatus(ResultStatus.ValidComplete);
+                NewValue();
+                Changed(ChangeReason.ValueChanged | s_valueChanged2 | s_countChanged);
+            }
+            UpdateRestoreParameters(archive, restoreWhat);
         }
 
         public IWaveform GetPrefilteredValue()

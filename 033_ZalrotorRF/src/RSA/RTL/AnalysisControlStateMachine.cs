@@ -716,6 +716,13 @@ namespace Zalrotor.RF.RSA.RTL
         /// <param name="arg">event args</param>
         private void OnBeginNotifies(object send, EventArgs arg)
         {
+            // The database raises Begin/EndNotifies on the thread that ends the transaction, while its
+            // cell notifications reach this machine through its delegator: take both in that order.
+            if (Thread.CurrentThread != StateMachineThread)
+            {
+                this.BlindInvoke(new EventHandler(OnBeginNotifies), new object[] { send, arg });
+                return;
+            }
             this.OnBeginNotify();
         }
 
@@ -726,6 +733,11 @@ namespace Zalrotor.RF.RSA.RTL
         /// <param name="arg">event args</param>
         private void OnEndNotifies(object send, EventArgs arg)
         {
+            if (Thread.CurrentThread != StateMachineThread)
+            {
+                this.BlindInvoke(new EventHandler(OnEndNotifies), new object[] { send, arg });
+                return;
+            }
             // It is possible for events to be delivered to us out of order,
             // thus we need to reset our expected notify message by assuming
             // our notify matches the one we are expecting via TransactionID.
@@ -1617,6 +1629,12 @@ namespace Zalrotor.RF.RSA.RTL
 
         private void OnSetupChangedSetupAndReanalysis(object sender, EventArgs e)
         {
+            // Measurements raise this on the thread that changed their settings: set the flags on this machine's thread.
+            if (Thread.CurrentThread != StateMachineThread)
+            {
+                this.BlindInvoke(new EventHandler(OnSetupChangedSetupAndReanalysis), new object[] { sender, e });
+                return;
+            }
             // Cleared first, so a notification without a client context counts as an automatic
             // client for AutoReanalysisClient.
             this.m_reanalysisClientType = null;
@@ -1641,6 +1659,11 @@ namespace Zalrotor.RF.RSA.RTL
 
         private void OnMeasurementSetupChanged(object sender, EventArgs e)
         {
+            if (Thread.CurrentThread != StateMachineThread)
+            {
+                this.BlindInvoke(new EventHandler(OnMeasurementSetupChanged), new object[] { sender, e });
+                return;
+            }
             bool abortMeas = false;
 
             // RS 8.7, SetupChanged was sent from Analysis, reanalysis new config is disabled

@@ -673,7 +673,7 @@ namespace Zalrotor.RF.Lancer
 				// Acquisition data goes through SaveData, which writes the data file via the
 				// source plug-ins.
 				if ((saveWhat & SaveSubset.AcquisitionData) != 0 ||
-					(saveWhat & SaveSubset.SelectedTrace) != 0)
+					(saveWhat & SaveSubset.AcquisitionDataAndSetup) != 0)
 				{
 					throw new ArgumentException("Use IRSASystem.SaveData to save acq data");
 				}
@@ -730,7 +730,7 @@ namespace Zalrotor.RF.Lancer
 			// Acquisition data has its own path through RestoreData, so data subsets are refused
 			// here.
 			if ((restoreWhat & SaveSubset.AcquisitionData) != 0 ||
-				(restoreWhat & SaveSubset.SelectedTrace) != 0)
+				(restoreWhat & SaveSubset.AcquisitionDataAndSetup) != 0)
 			{
 				throw new ArgumentException("Use IRSASystem.RestoreData to restore acq data");
 			}
@@ -834,7 +834,7 @@ namespace Zalrotor.RF.Lancer
 				}
 			}
 			// The filename is recorded even if the data save failed or the setup save was skipped.
-			FileNames.SaveFilename(analysisId, fileName, SaveSubset.SelectedTrace, format == DataFormat.Export, true);
+			FileNames.SaveFilename(analysisId, fileName, SaveSubset.AcquisitionDataAndSetup, format == DataFormat.Export, true);
 		}
 
 		/// <summary>
@@ -1371,7 +1371,8 @@ namespace Zalrotor.RF.Lancer
 				int currentRecordsetId = -1;
 				if (history != null && reanalysis != null)
 				{
-					history.Refresh();
+					// A refresh reselects the whole history, so the selection to save is read as it stands.
+					if (GlobalHIParameters.SaveDataRecords.Value != SaveDataRecordSelection.SelectedFromHistory) history.Refresh();
 					int startAcquisition = -1;
 					int stopAcquisition = -1;
 					int startFrame = -1;
