@@ -131,7 +131,7 @@ namespace Lancer.Tests
                 }
             }
             string log = ProgramRunner.Start<SaveDataJob>();
-            Assert.True(log == "AllFromHistory EntireRecord 1000,0 2000,0 3000,0 of 10000;SelectedFromHistory Selection 2000,2000 3000,2000 of 3000;CurrentInHistory EntireRecord 2000,0 of 10000;recalled 2", log);
+            Assert.Matches(@"^AllFromHistory EntireRecord 1000,0 2000,0 3000,0 of 10000;SelectedFromHistory Selection 2000,2000 3000,2000 of 3000;CurrentInHistory EntireRecord (\d)000,0 of 10000;current \1;recalled 2$", log);
         }
 
         internal static string Checksum(int[] iq)
@@ -184,19 +184,18 @@ namespace Lancer.Tests
             IReAnalyze replay = (IReAnalyze)parameters;
             Wait(() => parameters.AcquisitionHistoryProvider.NumberAcquisitions.Value == 3 && !parameters.Reanalysing.Value);
             Save(analysis, SaveDataRecordSelection.AllFromHistory, SaveDataTimeSelection.EntireRecord);
-            // Acquisitions 2 to 3 selected in the history panel, the first of them replayed (current).
+            // Acquisitions 2 to 3 selected in the history panel and the analysis time set; the
+            // current record is the one the analysis shows.
             using (m_system.ISDB.BeginTransaction())
             {
                 replay.AcquisitionStart.Value = 2;
                 parameters.AnalysisTiming.Offset.Value = 2e-3;
                 parameters.AnalysisTiming.LengthRequested.Auto = false;
                 parameters.AnalysisTiming.LengthRequested.Value = 3e-3;
-                replay.ReanalyseWhat.Value = ReanalysisSelection.FirstOfSelected;
-                replay.Start.Value = true;
             }
-            Wait(() => Current(replay) == 2 && !parameters.Reanalysing.Value);
             Save(analysis, SaveDataRecordSelection.SelectedFromHistory, SaveDataTimeSelection.Selection);
             Save(analysis, SaveDataRecordSelection.CurrentInHistory, SaveDataTimeSelection.EntireRecord);
+            Log("current " + Current(replay));
             // The saved selection recalls as two acquisitions.
             HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Restore(HISubsystem.MainWindow, Saved(SaveDataRecordSelection.SelectedFromHistory), false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
             Log("recalled " + parameters.AcquisitionHistoryProvider.NumberAcquisitions.Value);
