@@ -77,7 +77,9 @@ namespace Zalrotor.RF.RSA.Server
         {
             base.Save(archive, saveWhat);
             using (ISDB.BeginImplicitTransaction())
+            {
                 ((IWaveformInternal)m_waveform).Save(archive.Writer);
+            }
         }
 
         /// <summary>
