@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
@@ -56,6 +57,9 @@ namespace Lancer.Tests
         /// <summary>Runs the system on an STA thread, like MainApplication.RunApplication.</summary>
         public string Run()
         {
+            // The program's identity, which Program.Main's entry assembly gives ApplicationInformation.Info;
+            // a domain made by CreateDomain has no entry assembly.
+            typeof(ApplicationInformation).GetField("s_info", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, AppDomain.CurrentDomain.CreateInstanceAndUnwrap("Lancer", "Zalrotor.RF.RSA.Lancer.StingerAppInformation"));
             Thread thread = new Thread(RunSystem);
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
