@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Zalrotor.Data;
 using Zalrotor.RF.Lancer;
@@ -30,13 +29,8 @@ namespace Lancer.Tests
         /// <summary>Starts the program and runs the job of T; the job reads its argument from <see cref="Argument"/>.</summary>
         public static string Start<T>(string argument = null) where T : ProgramRunner
         {
-            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF")))
-            {
-                dir = dir.Parent;
-            }
             AppDomainSetup setup = new AppDomainSetup();
-            setup.ApplicationBase = Path.Combine(dir.FullName, "028_ZalrotorRF", "bin", "Debug") + Path.DirectorySeparatorChar;
+            setup.ApplicationBase = ProgramFolder + Path.DirectorySeparatorChar;
             setup.PrivateBinPath = @"RSA\Subsystems;RSA\Plugins";
             setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             AppDomain domain = AppDomain.CreateDomain("Lancer" + typeof(T).Name, null, setup);
@@ -54,12 +48,23 @@ namespace Lancer.Tests
             }
         }
 
+        /// <summary>The program's output folder (028's bin), as the README builds it.</summary>
+        public static string ProgramFolder
+        {
+            get
+            {
+                DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF")))
+                {
+                    dir = dir.Parent;
+                }
+                return Path.Combine(dir.FullName, "028_ZalrotorRF", "bin", "Debug");
+            }
+        }
+
         /// <summary>Runs the system on an STA thread, like MainApplication.RunApplication.</summary>
         public string Run()
         {
-            // The program's identity, which Program.Main's entry assembly gives ApplicationInformation.Info;
-            // a domain made by CreateDomain has no entry assembly.
-            typeof(ApplicationInformation).GetField("s_info", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, AppDomain.CurrentDomain.CreateInstanceAndUnwrap("Lancer", "Zalrotor.RF.RSA.Lancer.StingerAppInformation"));
             Thread thread = new Thread(RunSystem);
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
