@@ -69,14 +69,18 @@ namespace Zalrotor.RF.RSA.HI
             }
         }
 
-        /// <summary>Shows or hides the entry box (the label stays).</summary>
+        /// <summary>
+        /// Shows the entry as a box, or (false) as plain text: the field takes the panel colour and
+        /// loses its border, so it reads as the parameter's value beside the label.
+        /// </summary>
         public bool TextBoxVisible
         {
             get { return textBoxVisible; }
             set
             {
                 textBoxVisible = value;
-                nec.Visible = value;
+                nec.BackColor = value ? SystemColors.Window : SystemColors.Control;
+                nec.BorderStyle = value ? BorderStyle.Fixed3D : BorderStyle.None;
             }
         }
 
