@@ -30,6 +30,8 @@ namespace Zalrotor.RF.RSA.Shared
             get { return m_isDisplayed; }
             set
             {
+                // The window docks all its panels in one area; only the displayed one is visible.
+                Visible = value;
                 if (m_isDisplayed != value)
                 {
                     m_isDisplayed = value;
