@@ -205,6 +205,7 @@ namespace Zalrotor.RF.Lancer
             base.AddChild(m_maxNonSpectrumBW);
 
             m_spectrumCF = new NumericCell(ISDB, "spectrumCF", 1500000000, 1500000000);
+            m_spectrumCF.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.Auto, RoundMode.None, 0);
             base.AddChild(m_spectrumCF);
 
             m_lockCFToMF = new BooleanCell(this.ISDB, "lockCFToMF", true, true);

@@ -86,7 +86,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Start.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Significant));
+              RoundMode.None));
             // Start and stop are not saved, defaulted or touchable. They are restored through
             // centre and span.
             m_start.Defaultable = false;
@@ -99,7 +99,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Stop.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Significant));
+              RoundMode.None));
             m_stop.Defaultable = false;
             m_stop.Touchable = false;
             m_stop.Savable = false;
@@ -110,7 +110,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Center.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Significant));
+              RoundMode.None));
             // Whether centre is saved depends on the caller. Span keeps the base cell's defaults.
             m_center.Defaultable = m_parameters.CenterSavable;
             m_center.Touchable = m_parameters.CenterSavable;
@@ -125,7 +125,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
               m_parameters.Range.Name,
               m_parameters.BaseUnits,
               m_parameters.Prefix,
-              RoundMode.Significant));
+              RoundMode.None));
             AddChild(m_range);
 
             // Used when other cells need to track the span while quantized to the step size.

@@ -40,12 +40,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // int.MaxValue is passed as the decimal digit count for every frequency cell.
             AxisControlCellsParameters parameters = new AxisControlCellsParameters(int.MaxValue);
             parameters.BaseUnits = UnitsType.Hz;
-            parameters.Prefix = MetricPrefix.G;
+            parameters.Prefix = MetricPrefix.Auto;
             parameters.Start = new AxisControlCellParameters(defaultFreq, "Start Frequency");
             parameters.Stop = new AxisControlCellParameters(defaultFreq, "Stop Frequency");
             parameters.Center = new AxisControlCellParameters(defaultFreq, "Center Frequency");
             parameters.Range = new AxisControlCellParameters(defaultSpan, "Span");
-            // The step size defaults to 1 MHz, which is always shown in GHz.
+            // The step size defaults to 1 MHz.
             parameters.StepSize = new AxisControlCellParameters(1e6, "Step Size");
             parameters.RangeMaxTrackCenterRange = spanMaxTrackCFRange;
             parameters.CenterSavable = centerSavable;
