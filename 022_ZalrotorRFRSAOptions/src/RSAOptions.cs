@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.Options
@@ -27,9 +28,12 @@ namespace Zalrotor.RF.RSA.Options
             get { return m_allOptions; }
         }
 
+        /// <summary>
+        /// On when the executable's config sets appSettings "DebuggingEnabled" to true; off by default.
+        /// </summary>
         public bool DebuggingEnabled
         {
-            get { return false; }
+            get { return string.Equals(ConfigurationManager.AppSettings["DebuggingEnabled"], "true", StringComparison.OrdinalIgnoreCase); }
         }
 
         public bool StartupAlignmentDisable
