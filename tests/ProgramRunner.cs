@@ -26,13 +26,16 @@ namespace Lancer.Tests
 
         protected LancerSystem m_system;
 
-        /// <summary>Starts the program and runs the job of T; the job reads its argument from <see cref="Argument"/>.</summary>
-        public static string Start<T>(string argument = null) where T : ProgramRunner
+        /// <summary>
+        /// Starts the program with its own configuration file, or the one given, and runs the job of T;
+        /// the job reads its argument from <see cref="Argument"/>.
+        /// </summary>
+        public static string Start<T>(string argument = null, string configurationFile = null) where T : ProgramRunner
         {
             AppDomainSetup setup = new AppDomainSetup();
             setup.ApplicationBase = ProgramFolder + Path.DirectorySeparatorChar;
             setup.PrivateBinPath = @"RSA\Subsystems;RSA\Plugins";
-            setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            setup.ConfigurationFile = configurationFile ?? Path.Combine(ProgramFolder, "Lancer.exe.config");
             AppDomain domain = AppDomain.CreateDomain("Lancer" + typeof(T).Name, null, setup);
             domain.SetData("job", argument);
             try

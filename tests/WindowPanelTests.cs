@@ -36,14 +36,14 @@ namespace Lancer.Tests
         [Fact]
         public void DebugWindowOpensFromHelpWhenTheSettingIsOn()
         {
-            // The program's domain takes the test host's configuration file (absent here): with the
-            // setting on in it, as a user sets it in Lancer.exe.config.
-            string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"DebuggingEnabled\" value=\"true\" /></appSettings></configuration>");
+            // The program's configuration with the setting on, as a user sets it in Lancer.exe.config.
+            string config = Path.Combine(Path.GetTempPath(), "Lancer.debug.config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(ProgramRunner.ProgramFolder, "Lancer.exe.config"))
+                .Replace("key=\"DebuggingEnabled\" value=\"false\"", "key=\"DebuggingEnabled\" value=\"true\""));
             string log;
             try
             {
-                log = ProgramRunner.Start<DebugWindowJob>();
+                log = ProgramRunner.Start<DebugWindowJob>(null, config);
             }
             finally
             {
