@@ -275,5 +275,12 @@ namespace Lancer.Tests
                 m_done = true;
             }).Start();
         }
+
+        /// <summary>Calls the main window's handler of a menu item or button (e.g. "menuRunRun_Click") on its thread.</summary>
+        protected void Click(string handler)
+        {
+            AnalysisWindow window = HISubsystem.MainWindow;
+            window.Invoke((System.Windows.Forms.MethodInvoker)(() => typeof(AnalysisWindow).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { window, EventArgs.Empty })));
+        }
     }
 }

@@ -75,7 +75,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_stateMachine = CreateStateMachine(m_system);
             m_stateMachine.ISDB = m_system.ISDB;
             m_stateMachine.RunStopParameter = m_parameters.Run;
+            m_stateMachine.SuspendParameter = m_parameters.Suspend;
+            m_stateMachine.ResumeParameter = m_parameters.Resume;
+            m_stateMachine.AbortParameter = m_parameters.Abort;
+            m_stateMachine.SingleShotParameter = m_parameters.FreeRun;
+            m_stateMachine.RefreshHardwareSettingsParameter = m_parameters.RefreshHardwareSettings;
+            m_stateMachine.Stopped += OnStateMachineStopped;
             m_stateMachine.Initialize(this, m_index, analyses == null ? null : analyses.GetConfiguration(m_info.AnalysisType));
+        }
+
+        private void OnStateMachineStopped(object sender, EventArgs e)
+        {
+            m_parameters.Run.Value = false;
         }
 
         public virtual void CreationComplete()

@@ -871,6 +871,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         public bool Stop(Identifier id, bool abort)
         {
+            Stop(abort);
             return true;
         }
 

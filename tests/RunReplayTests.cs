@@ -1,0 +1,66 @@
+using System;
+using System.Threading;
+using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.DigitizerSource;
+using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Lancer.Tests
+{
+    /// <summary>
+    /// The Run and Replay menus on the stand-in scope, through the main window's menu handlers.
+    /// </summary>
+    public class RunReplayTests
+    {
+        [Fact]
+        public void SingleSequenceTakesOneAcquisitionAndStops()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("single");
+            Assert.True(log == "run False;acquisitions 1", log);
+        }
+    }
+
+    /// <summary>
+    /// Adds the Spectrum display tuned to the scope's tone, stops the run and does the job of the
+    /// argument through the window's menu handlers.
+    /// </summary>
+    public class RunReplayJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+            }
+            ISpectrumAnalyzerMeasurement spectrum = null;
+            Wait(() => (spectrum = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                // Trace 1 holds the minimum of 10 acquisitions by default: one acquisition is a whole result here.
+                spectrum.Parameters.Traces.Trace1.MultiTraceProcessing.Value = TraceProcessing.None;
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+                parameters.SpectrumSpan.Value = AcquisitionTests.Span;
+            }
+            // The program starts running: Run stops it.
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            Wait(() => source.Running);
+            Click("menuRunRun_Click");
+            Wait(() => !source.Running);
+            IProvideAcquisitionHistory history = parameters.AcquisitionHistoryProvider;
+            if (Argument == "single")
+            {
+                int records = 0;
+                ((IAcqSource)source).DataSrc.GetEventsObject(analysis.ID).DataReady += (sender, e) => records++;
+                Click("menuRunSingleSequence_Click");
+                Click("menuRunRun_Click");
+                Thread.Sleep(500);
+                Wait(() => !parameters.Run.Value);
+                Log("run " + parameters.Run.Value);
+                Thread.Sleep(1000);
+                Log("acquisitions " + records);
+            }
+        }
+    }
+}
