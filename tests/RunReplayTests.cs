@@ -1,9 +1,13 @@
 using System;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.RSA.HI;
+using Zalrotor.RF.RSA.RTL;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
@@ -13,6 +17,13 @@ namespace Lancer.Tests
     /// </summary>
     public class RunReplayTests
     {
+        [Fact]
+        public void ReplayPausesAndResumes()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("pause");
+            Assert.True(log == "acquisitions True;paused True True True;resumed False True", log);
+        }
+
         [Fact]
         public void SingleSequenceTakesOneAcquisitionAndStops()
         {
@@ -27,6 +38,11 @@ namespace Lancer.Tests
     /// </summary>
     public class RunReplayJob : ProgramRunner
     {
+        private ToolStripMenuItem Item(string name)
+        {
+            return (ToolStripMenuItem)typeof(AnalysisWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow);
+        }
+
         protected override void Job(IAnalysis analysis)
         {
             using (m_system.ISDB.BeginTransaction())
@@ -49,6 +65,7 @@ namespace Lancer.Tests
             Click("menuRunRun_Click");
             Wait(() => !source.Running);
             IProvideAcquisitionHistory history = parameters.AcquisitionHistoryProvider;
+            IReAnalyze replay = (IReAnalyze)parameters;
             if (Argument == "single")
             {
                 int records = 0;
@@ -60,6 +77,26 @@ namespace Lancer.Tests
                 Log("run " + parameters.Run.Value);
                 Thread.Sleep(1000);
                 Log("acquisitions " + records);
+            }
+            if (Argument == "pause")
+            {
+                // A second of acquisitions replayed one per 100 ms.
+                Click("menuRunRun_Click");
+                Thread.Sleep(1000);
+                Click("menuRunRun_Click");
+                Wait(() => !source.Running);
+                replay.ReplaySpeed.Value = (int)ReAnalysisReplaySpeed.Slow100ms;
+                Log("acquisitions " + (history.NumberAcquisitions.Value > 5));
+                Item("menuReplayAll").PerformClick();
+                Thread.Sleep(300);
+                Item("menuReplayPause").PerformClick();
+                Thread.Sleep(300);
+                decimal paused = replay.CurrentRecordSetId.ValueDecimal;
+                Thread.Sleep(1000);
+                Log("paused " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal == paused) + " " + Item("menuReplayPause").Checked);
+                Item("menuReplayPause").PerformClick();
+                Wait(() => !parameters.Reanalysing.Value);
+                Log("resumed " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal > paused));
             }
         }
     }

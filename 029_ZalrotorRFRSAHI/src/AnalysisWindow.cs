@@ -2784,9 +2784,7 @@ namespace Zalrotor.RF.RSA.HI
       // 
       // menuReplayPause
       // 
-      this.menuReplayPause.Checked = true;
       this.menuReplayPause.CheckOnClick = true;
-      this.menuReplayPause.CheckState = System.Windows.Forms.CheckState.Checked;
       this.menuReplayPause.Image = global::Zalrotor.RF.RSA.HI.Properties.Resources.Pause;
       this.menuReplayPause.Name = "menuReplayPause";
       this.menuReplayPause.Size = new System.Drawing.Size(226, 22);

@@ -512,6 +512,7 @@ namespace Zalrotor.RF.RSA.HI.Controls
             // call only the bar's own buttons are updated.
             if (m_menuReplayAll != null)
             {
+                m_menuPause.Checked = m_reanalysisPaused;
                 m_menuReplayAll.Checked = replayButtonAll.Checked;
                 m_menuReplayFirst.Checked = replayButtonFirst.Checked;
                 m_menuReplayLast.Checked = replayButtonLast.Checked;

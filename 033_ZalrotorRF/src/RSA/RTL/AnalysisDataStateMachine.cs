@@ -397,6 +397,14 @@ namespace Zalrotor.RF.RSA.RTL
 
         private void OnResultsConsumed(object sender, EventArgs e)
         {
+            // The results cell notifies this machine's own thread at once, inside the transaction
+            // that made the results; the notice is taken as a message, as from other threads, so
+            // Sync waits for it and the queue (stop, pause) is read between replayed records.
+            BlindInvoke(new VoidDelegate(ResultsConsumed), null);
+        }
+
+        private void ResultsConsumed()
+        {
             OnResultConsumedNotify();
             RunStateMachine();
         }
