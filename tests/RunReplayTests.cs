@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -6,6 +7,7 @@ using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.Lancer.Sources.SaveOnTrigger;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.RTL;
 using Zalrotor.RF.RSA.Shared;
@@ -17,6 +19,13 @@ namespace Lancer.Tests
     /// </summary>
     public class RunReplayTests
     {
+        [Fact]
+        public void SaveOnTriggerSavesEachAcquisitionUpToItsCount()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("saveontrigger");
+            Assert.True(log == "saved 3 of True", log);
+        }
+
         [Fact]
         public void ReplayPausesAndResumes()
         {
@@ -77,6 +86,25 @@ namespace Lancer.Tests
                 Log("run " + parameters.Run.Value);
                 Thread.Sleep(1000);
                 Log("acquisitions " + records);
+            }
+            if (Argument == "saveontrigger")
+            {
+                DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lancer-digitizer-save-on-trigger"));
+                Array.ForEach(dir.GetFiles(), f => f.Delete());
+                // Saving once there makes it the folder of the generated names.
+                m_system.Export(Path.Combine(dir.FullName, "first.png"), SaveSubset.Screen, ExportFormat.TXT, analysis.ID);
+                Click("menuFileSaveOnTrigger_Click");
+                ISaveOnTrigger save = (ISaveOnTrigger)typeof(AcqSource).GetField("m_saveOnTrigger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source);
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    save.SaveData.Value = true;
+                    save.MaxSaves.Value = 3;
+                }
+                Click("menuRunRun_Click");
+                Thread.Sleep(3000);
+                Click("menuRunRun_Click");
+                Wait(() => !source.Running);
+                Log("saved " + (dir.GetFiles().Length - 1) + " of " + (history.NumberAcquisitions.Value > 3));
             }
             if (Argument == "pause")
             {

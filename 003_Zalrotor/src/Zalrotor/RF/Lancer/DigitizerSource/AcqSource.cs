@@ -6,6 +6,7 @@ using System.Threading;
 using System.Drawing;
 using Zalrotor;
 using Zalrotor.Data;
+using Zalrotor.RF.Lancer.Sources.SaveOnTrigger;
 
 namespace Zalrotor.RF.Lancer.DigitizerSource
 {
@@ -15,7 +16,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
     /// The object itself must support remoting to operate on the RSA API Server and both
     /// shared and independent remoting for its data sources.
     /// </summary>
-    public class AcqSource : RemotableObject, IAcqSource, IAcquisitionSourceInternal, IProvideAcquisitionSetupUI
+    public class AcqSource : RemotableObject, IAcqSource, IAcquisitionSourceInternal, IProvideAcquisitionSetupUI,
+        IProvideConfigurationPersistence, IProvideConfigurationPersistence2, IProvideTriggerSetupUI
     {
         /// <summary>
         /// Creates a new RFInputSourceAcqSource.  The string parameter
@@ -88,6 +90,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         // Helps detect when there are changes that will matter (that warrant disrupting the data capture)
         private IsdbNotifyHelper analysisHelper = new IsdbNotifyHelper();
+        private SaveOnTriggerCell m_saveOnTrigger;
 
         private bool m_disposed;
         private int m_settingsVersion;
@@ -633,6 +636,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                 analysisHelper.Dispose();
 
+                if (m_saveOnTrigger != null)
+                {
+                    m_saveOnTrigger.Dispose();
+                }
+
                 if (m_dataSource != null)
                 {
                     m_dataSource.Dispose();
@@ -658,6 +666,68 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         return new AcquisitionSetupControl(m_settings.AcquisitionSettings, m_settings, a.RFReferenceLevel);
         }
         #endregion
+        #region IProvideTriggerSetupUI Members
+        public ControlPanel CreateTriggerSetupUI(Identifier analysisId, object analysisWindow)
+        {
+            // One save on trigger cell for the source, its client the data source.
+            if (m_saveOnTrigger == null)
+            {
+                m_saveOnTrigger = new SaveOnTriggerCell(RSASystem.System.ISDB as InstrumentStateDatabase, "digSaveOnTrigger");
+                m_saveOnTrigger.SetClient(m_dataSource);
+                m_saveOnTrigger.AnalysisId = analysisId;
+            }
+            return new TriggerControlPanel((TriggerSettings)m_settings.TriggerSettings, m_settings.TriggerPosition, m_saveOnTrigger);
+        }
+        #endregion
+
+        #region IProvideConfigurationPersistence Members
+        // The digitizer holds the serial number, nomenclature and option mask; it keeps no option
+        // key string and stores none of them.
+        public bool GetOptionKeyString(out string key)
+        {
+            key = null;
+            return false;
+        }
+
+        public bool GetSerialNumber(out string serial)
+        {
+            string nomenclature;
+            Zalrotor.RF.RSA.Options.OptionMaskWrapper options;
+            return m_acqControl.GetConfiguration(out nomenclature, out serial, out options);
+        }
+
+        public bool GetProductNomenclature(out string nomenclature)
+        {
+            string serial;
+            Zalrotor.RF.RSA.Options.OptionMaskWrapper options;
+            return m_acqControl.GetConfiguration(out nomenclature, out serial, out options);
+        }
+
+        public bool GetOptionMask(out object optionMaskObject)
+        {
+            string nomenclature, serial;
+            Zalrotor.RF.RSA.Options.OptionMaskWrapper options;
+            bool read = m_acqControl.GetConfiguration(out nomenclature, out serial, out options);
+            optionMaskObject = options;
+            return read;
+        }
+
+        public bool SetOptionKeyString(string key)
+        {
+            return false;
+        }
+
+        public bool SetSerialNumber(string serial)
+        {
+            return false;
+        }
+
+        public bool SetProductNomenclature(string nomenclature)
+        {
+            return false;
+        }
+        #endregion
+
         #region Private Methods
         private void InitializeDigitizer(IAcqControl acqControl)
         {

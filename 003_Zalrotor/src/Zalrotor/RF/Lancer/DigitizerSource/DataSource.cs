@@ -691,6 +691,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             {
                 GetAcqData(m_data, false);
             }
+            SaveOnTrigger();
 
             return NextGetDataState();
         }

@@ -12,7 +12,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
     /// recalls its data (.tiq through the data file, .wfm scope waveforms through the
     /// downconversion path of a live acquisition).
     /// </summary>
-    public class Factory : RemotableObject, IAcquisitionSourceFactory
+    public class Factory : RemotableObject, IAcquisitionSourceFactory, IProvideStatusBar
     {
         private AcqSource m_source;
 
@@ -135,6 +135,14 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             }
 
             return new string[] { m_source.AcqControl.DigitizerType + " " + nomenclature + " " + sn };
+        }
+
+        /// <summary>
+        /// The window's status bar: run state, hardware messages, digitizer bandwidth and rate.
+        /// </summary>
+        public System.Windows.Forms.StatusBar CreateStatusBar(Identifier id)
+        {
+            return new SourceStatusBar(this, id);
         }
 
         public bool CanSaveData(Identifier idSource)
