@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -27,6 +29,27 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void StatusBarShowsTheRunStateAndDigitizerRateAndHides()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("statusbar");
+            Assert.True(log == "True True Stopped, Scope sample rate 100.000 MHz;hidden True", log);
+        }
+
+        [Fact]
+        public void TriggerTabShowsTheDigitizersTriggerAndOffersSaveOnTrigger()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("trigger");
+            Assert.True(log == "True True True -10 ", log);
+        }
+
+        [Fact]
+        public void InstallUpgradesIsOfferedAndRefusesAKey()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("upgrades");
+            Assert.True(log == "offered True;Install Upgrades,Warning False", log);
+        }
+
+        [Fact]
         public void ReplayPausesAndResumes()
         {
             string log = AcquisitionTests.WithScope<RunReplayJob>("pause");
@@ -47,9 +70,14 @@ namespace Lancer.Tests
     /// </summary>
     public class RunReplayJob : ProgramRunner
     {
+        private object Field(string name)
+        {
+            return typeof(AnalysisWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow);
+        }
+
         private ToolStripMenuItem Item(string name)
         {
-            return (ToolStripMenuItem)typeof(AnalysisWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow);
+            return (ToolStripMenuItem)Field(name);
         }
 
         protected override void Job(IAnalysis analysis)
@@ -105,6 +133,58 @@ namespace Lancer.Tests
                 Click("menuRunRun_Click");
                 Wait(() => !source.Running);
                 Log("saved " + (dir.GetFiles().Length - 1) + " of " + (history.NumberAcquisitions.Value > 3));
+            }
+            if (Argument == "statusbar")
+            {
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    StatusBar bar = (StatusBar)Field("statusBar");
+                    Log(bar.Visible + " " + Item("menuViewStatusBar").Checked + " " + bar.Panels[0].Text + ", " + bar.Panels[3].Text);
+                });
+                Click("menuViewStatusBar_Click");
+                HISubsystem.MainWindow.Invoke((MethodInvoker)(() => Log("hidden " + !((StatusBar)Field("statusBar")).Visible)));
+            }
+            if (Argument == "trigger")
+            {
+                Click("menuSetupTrigger_Click");
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    ControlPanel panel = (ControlPanel)Field("triggerControlPanel");
+                    ParameterLabel level = (ParameterLabel)DataJobsTests.Find(panel, typeof(ParameterLabel));
+                    Log(panel.IsDisplayed + " " + Item("menuFileSaveOnTrigger").Available + " " + ((Control)Field("checkBoxTrigger")).Visible + " " + level.Text);
+                });
+            }
+            if (Argument == "upgrades")
+            {
+                List<string> shown = new List<string>();
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += delegate
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !shown.Contains(f.Text)).ToArray())
+                        {
+                            if (f.Text == "Install Upgrades")
+                            {
+                                f.Controls.OfType<TextBox>().Single().Text = "1A2B-3C4D-5E6F-7A8B-9C0D";
+                                ((Button)f.AcceptButton).PerformClick();
+                            }
+                            else if (f.GetType().Name.Contains("MessageBox"))
+                            {
+                                f.DialogResult = DialogResult.OK;
+                            }
+                            else
+                            {
+                                continue;
+                            }
+                            shown.Add(f.Text);
+                        }
+                    };
+                    timer.Start();
+                });
+                Log("offered " + Item("menuToolsInstallUpgrades").Available);
+                Click("menuToolsInstallUpgrades_Click");
+                Log(string.Join(",", shown) + " " + m_system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemod));
             }
             if (Argument == "pause")
             {
