@@ -50,6 +50,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void AllAutoAcquisitionLengthensForASmallerRbw()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("length");
+            Assert.True(log == "Auto 239;samples 95382", log);
+        }
+
+        [Fact]
         public void ReplayPausesAndResumes()
         {
             string log = AcquisitionTests.WithScope<RunReplayJob>("pause");
@@ -133,6 +140,18 @@ namespace Lancer.Tests
                 Click("menuRunRun_Click");
                 Wait(() => !source.Running);
                 Log("saved " + (dir.GetFiles().Length - 1) + " of " + (history.NumberAcquisitions.Value > 3));
+            }
+            if (Argument == "length")
+            {
+                IAcquisitionParametersInternal acquisition = ((IAcqSource)source).Settings.AcquisitionSettings;
+                Log(acquisition.AcquisitionControl.Value + " " + acquisition.AcquisitionSamples.Value);
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    spectrum.Parameters.ResolutionBandwidth.Auto = false;
+                    spectrum.Parameters.ResolutionBandwidth.Value = 1e3;
+                }
+                Wait(() => acquisition.AcquisitionSamples.Value > 239);
+                Log("samples " + acquisition.AcquisitionSamples.Value);
             }
             if (Argument == "statusbar")
             {

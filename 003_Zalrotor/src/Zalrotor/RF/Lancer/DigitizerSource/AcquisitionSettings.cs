@@ -77,7 +77,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             base.CreateChildren();
 
             // acqControl ---------------------------------------------------
-            m_acqControl = new EnumCell<AcqControl>(ISDB, "acqCtrl", AcqControl.BWLength, AcqControl.BWLength);
+            m_acqControl = new EnumCell<AcqControl>(ISDB, "acqCtrl", AcqControl.Auto, AcqControl.Auto);
 
             m_acqControl.UpdateFunction = UpdateAcquisitionControl;
             m_acqControl.SaveSubsetMembership |= SaveSubset.AllPersistent;
@@ -574,11 +574,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         // AcqLength = 1/sampleFreq * nSamples for the given span and CF settings.
                         m_acqLength.Value = ComputeLength(m_acqSpan.Value, m_acqSamples.Value, m_settings.CenterFrequency.Value);
                         break;
-                    case AcqControl.BWLength:
+                    case AcqControl.Auto:
                         // AcqLength follows the shared setting.
                         m_acqLength.Value = m_settings.AcqLength.Value;
                         break;
-                    case AcqControl.Auto:
+                    case AcqControl.BWLength:
                         // AcqLength limited to memoryCapacity value
                         m_acqLength.Minimum = 0.0;
                         m_acqLength.Maximum = m_memoryCapacitySeconds.Value;
@@ -590,7 +590,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Propogate a user AcqLength change to the shared setting unless the length
             // follows the shared setting.
-            if (m_acqControl.Value != AcqControl.BWLength)
+            if (m_acqControl.Value != AcqControl.Auto)
             {
                 UpdateInternalParameter(_this);
             }
@@ -613,11 +613,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         m_acqSamples.Minimum = 0.0;
                         m_acqSamples.Maximum = m_memoryCapacitySamples.Value;
                         break;
-                    case AcqControl.BWLength:
+                    case AcqControl.Auto:
                         // AcqSamples = SamplingRate * AcqTime.
                         m_acqSamples.ValueDecimal = RSAMath.SafeConvert(RSAMath.Round(m_acqLength.Value * SamplingRate.Value));
                         break;
-                    case AcqControl.Auto:
+                    case AcqControl.BWLength:
                         // ComputeSamples rounds up, so a length that does not fill a whole sample
                         // still gets one. For example, 1000.2 becomes 1001.
                         m_acqSamples.ValueDecimal = ComputeSamples(m_acqSpan.Value, m_acqLength.Value, m_settings.CenterFrequency.Value);
@@ -638,7 +638,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             {
                 switch (m_acqControl.Value)
                 {
-                    case AcqControl.BWLength:
+                    case AcqControl.Auto:
                         // In Length mode the acquisition span becomes the maximum span allowed for
                         // the shared span at this center frequency, not the shared span value
                         // itself.
@@ -646,7 +646,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         break;
                     case AcqControl.BWSamples:
                         // Fallthrough.
-                    case AcqControl.Auto:
+                    case AcqControl.BWLength:
                         // Span and Memory modes let the user set acqSpan directly within the
                         // shared span's current range.
                         SetSpanRange(m_settings.Span);
@@ -658,7 +658,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Propogate a user AcqSpan change to the shared setting unless the span
             // follows the shared setting.
-            if (m_acqControl.Value != AcqControl.BWLength)
+            if (m_acqControl.Value != AcqControl.Auto)
             {
                 UpdateInternalParameter(_this);
             }
@@ -704,7 +704,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // Pre- and post-acquisition time is subtracted only in Length mode, where the
                 // shared span is used. Other modes use the acquisition span and no pre or post
                 // time.
-                if(m_acqControl.Value == AcqControl.BWLength)
+                if(m_acqControl.Value == AcqControl.Auto)
                 {
                     preAndPostAcqDuration = m_settings.PreAcqLength.Value + m_settings.PostAcqLength.Value;
                     span = m_settings.Span.Value;
