@@ -691,6 +691,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             {
                 GetAcqData(m_data, false);
             }
+            SaveOnTrigger();
 
             return NextGetDataState();
         }
@@ -871,6 +872,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         public bool Stop(Identifier id, bool abort)
         {
+            Stop(abort);
             return true;
         }
 

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.DigitizerSource;
+using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.Lancer.Sources.SaveOnTrigger;
+using Zalrotor.RF.RSA.HI;
+using Zalrotor.RF.RSA.RTL;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Lancer.Tests
+{
+    /// <summary>
+    /// The Run and Replay menus on the stand-in scope, through the main window's menu handlers.
+    /// </summary>
+    public class RunReplayTests
+    {
+        [Fact]
+        public void SaveOnTriggerSavesEachAcquisitionUpToItsCount()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("saveontrigger");
+            Assert.True(log == "saved 3 of True", log);
+        }
+
+        [Fact]
+        public void StatusBarShowsTheRunStateAndDigitizerRateAndHides()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("statusbar");
+            Assert.True(log == "True True Stopped, Scope sample rate 100.000 MHz;hidden True", log);
+        }
+
+        [Fact]
+        public void TriggerTabShowsTheDigitizersTriggerAndOffersSaveOnTrigger()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("trigger");
+            Assert.True(log == "True True True -10 ", log);
+        }
+
+        [Fact]
+        public void InstallUpgradesIsOfferedAndRefusesAKey()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("upgrades");
+            Assert.True(log == "offered True;Install Upgrades,Warning False", log);
+        }
+
+        [Fact]
+        public void AllAutoAcquisitionLengthensForASmallerRbw()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("length");
+            Assert.True(log == "Auto 239;samples 95382", log);
+        }
+
+        [Fact]
+        public void ReplayPausesAndResumes()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("pause");
+            Assert.True(log == "acquisitions True;paused True True True;resumed False True", log);
+        }
+
+        [Fact]
+        public void SingleSequenceTakesOneAcquisitionAndStops()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("single");
+            Assert.True(log == "run False;acquisitions 1", log);
+        }
+    }
+
+    /// <summary>
+    /// Adds the Spectrum display tuned to the scope's tone, stops the run and does the job of the
+    /// argument through the window's menu handlers.
+    /// </summary>
+    public class RunReplayJob : ProgramRunner
+    {
+        private object Field(string name)
+        {
+            return typeof(AnalysisWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow);
+        }
+
+        private ToolStripMenuItem Item(string name)
+        {
+            return (ToolStripMenuItem)Field(name);
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+            }
+            ISpectrumAnalyzerMeasurement spectrum = null;
+            Wait(() => (spectrum = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                // Trace 1 holds the minimum of 10 acquisitions by default: one acquisition is a whole result here.
+                spectrum.Parameters.Traces.Trace1.MultiTraceProcessing.Value = TraceProcessing.None;
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+                parameters.SpectrumSpan.Value = AcquisitionTests.Span;
+            }
+            // The program starts running: Run stops it.
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            Wait(() => source.Running);
+            Click("menuRunRun_Click");
+            Wait(() => !source.Running);
+            IProvideAcquisitionHistory history = parameters.AcquisitionHistoryProvider;
+            IReAnalyze replay = (IReAnalyze)parameters;
+            if (Argument == "single")
+            {
+                int records = 0;
+                ((IAcqSource)source).DataSrc.GetEventsObject(analysis.ID).DataReady += (sender, e) => records++;
+                Click("menuRunSingleSequence_Click");
+                Click("menuRunRun_Click");
+                Thread.Sleep(500);
+                Wait(() => !parameters.Run.Value);
+                Log("run " + parameters.Run.Value);
+                Thread.Sleep(1000);
+                Log("acquisitions " + records);
+            }
+            if (Argument == "saveontrigger")
+            {
+                DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lancer-digitizer-save-on-trigger"));
+                Array.ForEach(dir.GetFiles(), f => f.Delete());
+                // Saving once there makes it the folder of the generated names.
+                m_system.Export(Path.Combine(dir.FullName, "first.png"), SaveSubset.Screen, ExportFormat.TXT, analysis.ID);
+                Click("menuFileSaveOnTrigger_Click");
+                ISaveOnTrigger save = (ISaveOnTrigger)typeof(AcqSource).GetField("m_saveOnTrigger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source);
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    save.SaveData.Value = true;
+                    save.MaxSaves.Value = 3;
+                }
+                Click("menuRunRun_Click");
+                Thread.Sleep(3000);
+                Click("menuRunRun_Click");
+                Wait(() => !source.Running);
+                Log("saved " + (dir.GetFiles().Length - 1) + " of " + (history.NumberAcquisitions.Value > 3));
+            }
+            if (Argument == "length")
+            {
+                IAcquisitionParametersInternal acquisition = ((IAcqSource)source).Settings.AcquisitionSettings;
+                Log(acquisition.AcquisitionControl.Value + " " + acquisition.AcquisitionSamples.Value);
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    spectrum.Parameters.ResolutionBandwidth.Auto = false;
+                    spectrum.Parameters.ResolutionBandwidth.Value = 1e3;
+                }
+                Wait(() => acquisition.AcquisitionSamples.Value > 239);
+                Log("samples " + acquisition.AcquisitionSamples.Value);
+            }
+            if (Argument == "statusbar")
+            {
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    StatusBar bar = (StatusBar)Field("statusBar");
+                    Log(bar.Visible + " " + Item("menuViewStatusBar").Checked + " " + bar.Panels[0].Text + ", " + bar.Panels[3].Text);
+                });
+                Click("menuViewStatusBar_Click");
+                HISubsystem.MainWindow.Invoke((MethodInvoker)(() => Log("hidden " + !((StatusBar)Field("statusBar")).Visible)));
+            }
+            if (Argument == "trigger")
+            {
+                Click("menuSetupTrigger_Click");
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    ControlPanel panel = (ControlPanel)Field("triggerControlPanel");
+                    ParameterLabel level = (ParameterLabel)DataJobsTests.Find(panel, typeof(ParameterLabel));
+                    Log(panel.IsDisplayed + " " + Item("menuFileSaveOnTrigger").Available + " " + ((Control)Field("checkBoxTrigger")).Visible + " " + level.Text);
+                });
+            }
+            if (Argument == "upgrades")
+            {
+                List<string> shown = new List<string>();
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += delegate
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !shown.Contains(f.Text)).ToArray())
+                        {
+                            if (f.Text == "Install Upgrades")
+                            {
+                                f.Controls.OfType<TextBox>().Single().Text = "1A2B-3C4D-5E6F-7A8B-9C0D";
+                                ((Button)f.AcceptButton).PerformClick();
+                            }
+                            else if (f.GetType().Name.Contains("MessageBox"))
+                            {
+                                f.DialogResult = DialogResult.OK;
+                            }
+                            else
+                            {
+                                continue;
+                            }
+                            shown.Add(f.Text);
+                        }
+                    };
+                    timer.Start();
+                });
+                Log("offered " + Item("menuToolsInstallUpgrades").Available);
+                Click("menuToolsInstallUpgrades_Click");
+                Log(string.Join(",", shown) + " " + m_system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemod));
+            }
+            if (Argument == "pause")
+            {
+                // A second of acquisitions replayed one per 100 ms.
+                Click("menuRunRun_Click");
+                Thread.Sleep(1000);
+                Click("menuRunRun_Click");
+                Wait(() => !source.Running);
+                replay.ReplaySpeed.Value = (int)ReAnalysisReplaySpeed.Slow100ms;
+                Log("acquisitions " + (history.NumberAcquisitions.Value > 5));
+                Item("menuReplayAll").PerformClick();
+                Thread.Sleep(300);
+                Item("menuReplayPause").PerformClick();
+                Thread.Sleep(300);
+                decimal paused = replay.CurrentRecordSetId.ValueDecimal;
+                Thread.Sleep(1000);
+                Log("paused " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal == paused) + " " + Item("menuReplayPause").Checked);
+                Item("menuReplayPause").PerformClick();
+                Wait(() => !parameters.Reanalysing.Value);
+                Log("resumed " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal > paused));
+            }
+        }
+    }
+}
