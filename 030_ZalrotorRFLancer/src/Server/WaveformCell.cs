@@ -19,6 +19,9 @@ namespace Zalrotor.RF.RSA.Server
         private IXDomainDescription m_xDomain;
         private ITraceParameters m_parameters;
         private DisplayAttributes m_xDisplayAttributes;
+        // The count last reported: the processing may fill the cell's own waveform (the
+        // prefiltered value) before SetValue, so the count is compared with this, not read anew.
+        private int m_count;
 
         public WaveformCell(InstrumentStateDatabase db, string name, IWaveform waveform, IXDomainDescription xDomain, ITraceParameters parameters)
             : this(db, name, waveform, xDomain, parameters, null)
@@ -50,7 +53,6 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     return SetVal.NoChange;
                 }
-                int oldCount = m_waveform.Count;
                 UnitsType oldX = m_waveform.XUnits;
                 UnitsType oldY = m_waveform.YUnits;
                 if (waveform != m_waveform)
@@ -62,7 +64,8 @@ namespace Zalrotor.RF.RSA.Server
                 SetStatus(fullResults ? ResultStatus.ValidComplete : ResultStatus.ValidPartial);
                 NewValue();
                 ChangeReason reason = ChangeReason.ValueChanged | s_valueChanged2;
-                if (oldCount != m_waveform.Count) reason |= s_countChanged;
+                if (m_count != m_waveform.Count) reason |= s_countChanged;
+                m_count = m_waveform.Count;
                 if (oldX != m_waveform.XUnits) reason |= s_xUnitsChanged;
                 if (oldY != m_waveform.YUnits) reason |= s_yUnitsChanged;
                 Changed(reason);
@@ -92,6 +95,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 ((IWaveformInternal)m_waveform).Restore(archive.Reader);
                 m_prefiltered = null;
+                m_count = m_waveform.Count;
                 SetStatus(ResultStatus.ValidComplete);
                 NewValue();
                 Changed(ChangeReason.ValueChanged | s_valueChanged2 | s_countChanged);
