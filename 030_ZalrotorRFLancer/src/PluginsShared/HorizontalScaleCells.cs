@@ -43,10 +43,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             base.CreateChildren();
             m_offset = new NumericCell(ISDB, "offset", 0, 0, m_numDigits, m_units);
-            m_offset.UpdateFunction = UpdateOffsetScale;
             AddChild(m_offset);
             m_scale = new NumericCell(ISDB, "scale", 1, 1, m_numDigits, m_units);
-            m_scale.UpdateFunction = UpdateOffsetScale;
             AddChild(m_scale);
             m_resetScale = new BooleanCell(ISDB, "resetScale", false, false);
             m_resetScale.Savable = false;
@@ -87,6 +85,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             MakeDependentOn(m_scale);
             MakeDependentOn(offsetCell);
             MakeDependentOn(rangeCell);
+            MakeDependentOn(m_resetScale);
             SetOffsetLimits();
         }
 
@@ -132,6 +131,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 SetOffsetLimits();
             }
+            // Offset and scale follow here, not in their update functions, which derived
+            // classes take for their own display cells (FrequencyScaleCells).
+            UpdateOffsetScale(m_scale);
+            UpdateOffsetScale(m_offset);
         }
 
         private void UpdateOffsetScale(Cell thisCell)

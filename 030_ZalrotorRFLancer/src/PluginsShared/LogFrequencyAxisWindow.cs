@@ -128,12 +128,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 		{
 			base.Update ();
 
-			// Log
-			if	(
+			// Log; not when the log values are the ones the block below wrote in this transaction
+			// (start and stop may have moved on since, or be at or below zero in linear mode)
+			if	((
 				ISDB.CellChangeReasonIncludes(m_dispOffsetLog, ChangeReason.ValueChanged)
 				|| 
 				ISDB.CellChangeReasonIncludes(m_dispScaleLog, ChangeReason.ValueChanged)
-				)
+				) && ISDB.TransactionID != transactionLogValues)
 			{
 				// Compute log version
 				double start = Math.Pow(10, (double)m_dispOffsetLog.Value);
