@@ -80,9 +80,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         }
 
+        /// <summary>
+        /// The position edited is the one that began the transaction: change reasons last the
+        /// whole transaction, so the positions set here (or all of them on a preset) read as
+        /// changed too.
+        /// </summary>
         private bool WasChanged(Cell c)
         {
-            return ISDB.CellChangeReasonIncludes(c, ChangeReason.ValueChanged);
+            return c == ISDB.TransactionInitiator;
         }
 
         /// <summary>
