@@ -17,6 +17,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             InstrumentStateDatabase db = sys.ISDB as InstrumentStateDatabase;
             m_paramCells = new FrequencyVsTimeParameterCells(db, name, analysis, measInfo);
             m_resultCells = new SignalVsTimeResultCells(db, name, analysis, measInfo, m_paramCells);
+            m_paramCells.ResultCells = m_resultCells;
         }
 
         public FrequencyVsTimeParameterCells ParameterCells

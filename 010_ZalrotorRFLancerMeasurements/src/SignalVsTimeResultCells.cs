@@ -45,6 +45,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_average = new ScalarResultCell(ISDB, "average", m_measInfo.AverageInfo));
             AddChild(m_maxLocation = new ScalarResultCell(ISDB, "maxLocation", UnitsType.s));
             AddChild(m_minLocation = new ScalarResultCell(ISDB, "minLocation", UnitsType.s));
+            // The locations read as the time axis does (the trace's x display attributes).
+            m_maxLocation.SetDisplayAttributes(new DisplayAttributes("Max Location", UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
+            m_minLocation.SetDisplayAttributes(new DisplayAttributes("Min Location", UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
             AddChild(m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", UnitsType.s));
             AddChild(m_actualTdbw = new ScalarResultCell(ISDB, "actualTDBW", UnitsType.Hz));
         }
