@@ -21,7 +21,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             set
             {
                 m_parameters = value;
-                NotifyHelper.Add(value.ChannelParametersCollection, OnChanged, false);
+                NotifyHelper.Add(value.ChannelParametersCollection, "ChildChanged", OnChanged, false);
                 NotifyHelper.Add(value.Graph.ShowPowerLevelsInGraph, OnChanged, false);
                 NotifyHelper.Initialize();
             }

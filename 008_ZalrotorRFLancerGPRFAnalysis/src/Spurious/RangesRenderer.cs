@@ -22,7 +22,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
                 m_parameters = value;
                 NotifyHelper.Add(value.ShowLimits, OnChanged, false);
-                NotifyHelper.Add(value.Ranges, OnChanged, false);
+                NotifyHelper.Add(value.Ranges, "FrequencyRangeChanged", OnChanged, false);
                 NotifyHelper.Initialize();
             }
         }
