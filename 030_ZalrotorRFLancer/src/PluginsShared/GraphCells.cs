@@ -19,6 +19,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             AddChild(m_showMarkerReadout);
             m_showTraceLegend = new BooleanCell(db, "showTraceLegend", true, true);
             AddChild(m_showTraceLegend);
+            // The graph cells of a measurement (ACPRGraphCells) add theirs here.
+            CreateChildren();
         }
 
         public IBooleanParameter ShowGraticule { get { return m_showGraticule; } }
