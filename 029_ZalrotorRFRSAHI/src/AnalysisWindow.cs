@@ -2207,11 +2207,17 @@ namespace Zalrotor.RF.RSA.HI
 
 		private void CaptureScreen()
 		{
-			// Without user32/gdi32 (not Windows), the window draws itself into the bitmap.
+			// Without user32/gdi32 (not Windows), the window's area is copied from the screen
+			// (DrawToBitmap paints no child controls there).
 			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
 			{
 				capturedScreenBitmap = new Bitmap(this.Width, this.Height);
-				this.DrawToBitmap(capturedScreenBitmap, new Rectangle(0, 0, this.Width, this.Height));
+				using (Graphics graphics = Graphics.FromImage(capturedScreenBitmap))
+				{
+					this.BringToFront();
+					Application.DoEvents();
+					graphics.CopyFromScreen(this.Location, Point.Empty, this.Size);
+				}
 				return;
 			}
 			Win32API.RECT rc = new Win32API.RECT();
