@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -101,6 +102,63 @@ namespace Lancer.Tests
             Assert.True(log.Contains("frequencyoverview;lines>0;peak=500"), log);
         }
 
+        // What each display's plot draws, read from the plot painted as the window paints it.
+        [Fact]
+        public void SpectrumDrawsTheToneAtItsFrequencyAndLevel()
+        {
+            string log = Run("specan");
+            Assert.True(log.Contains("drawn;peak=500;dBm=-10"), log);
+        }
+
+        [Fact]
+        public void SpectrogramDrawsItsLinesWithTheToneHottest()
+        {
+            string log = Run("spectrogram");
+            Assert.True(log.Contains("drawn;lines>0;peak=500"), log);
+        }
+
+        [Fact]
+        public void AmplitudeVsTimeDrawsTheTonesPower()
+        {
+            string log = Run("magVsTime");
+            Assert.True(log.Contains("drawn;dBm=-10"), log);
+        }
+
+        [Fact]
+        public void FrequencyVsTimeDrawsTheOffsetOnceAutoscaled()
+        {
+            string log = Run("frequencyVsTime");
+            Assert.True(log.Contains("drawn;kHz=500"), log);
+        }
+
+        [Fact]
+        public void PhaseVsTimeDrawsAcrossThePlotOnceAutoscaled()
+        {
+            string log = Run("phaseVsTime");
+            Assert.True(log.Contains("drawn;across"), log);
+        }
+
+        [Fact]
+        public void IQVsTimeDrawsBothTracesOnceAutoscaled()
+        {
+            string log = Run("iqVsTime");
+            Assert.True(log.Contains("drawn;I;Q"), log);
+        }
+
+        [Fact]
+        public void TimeOverviewDrawsTheRecordsPower()
+        {
+            string log = Run("timeoverview");
+            Assert.True(log.Contains("drawn;dBm=-10"), log);
+        }
+
+        [Fact]
+        public void FrequencyOverviewDrawsItsLinesWithTheToneHottest()
+        {
+            string log = Run("frequencyoverview");
+            Assert.True(log.Contains("drawn;lines>0;peak=500"), log);
+        }
+
         // Two tones: -10 dBm at +500 kHz and -30 dBm at -1 MHz from the centre, over a little noise
         // (about -95 dBm in 10 kHz); one program start serves the marker and settings checks.
         private static readonly Lazy<string> s_twoTones = new Lazy<string>(() =>
@@ -152,7 +210,22 @@ namespace Lancer.Tests
             get { return Path.Combine(Path.GetTempPath(), "lancer-measurements.tiq"); }
         }
 
+        private static readonly Dictionary<string, Lazy<string>> s_runs = new Dictionary<string, Lazy<string>>();
+
+        /// <summary>One program start per display, shared by its result and drawing checks.</summary>
         private static string Run(string job)
+        {
+            lock (s_runs)
+            {
+                if (!s_runs.ContainsKey(job))
+                {
+                    s_runs[job] = new Lazy<string>(() => Start(job));
+                }
+            }
+            return s_runs[job].Value;
+        }
+
+        private static string Start(string job)
         {
             double[] i = new double[100000], q = new double[i.Length];
             for (int k = 0; k < i.Length; k++)
@@ -200,6 +273,9 @@ namespace Lancer.Tests
                     {
                         WaveformPoint peak = Peak(trace);
                         Log("spectrum;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
+                        // The highest pixel of the trace the plot draws.
+                        PointF top = Drawn(job, TraceInk(p => p.Trace1)).OrderBy(p => p.Y).LastOrDefault();
+                        Log("drawn;peak=" + Math.Round((top.X - MeasurementsTests.Cf) / 1e5) * 100 + ";dBm=" + Math.Round(top.Y));
                     }
                     break;
                 case "spectrogram":
@@ -212,13 +288,16 @@ namespace Lancer.Tests
                     {
                         WaveformPoint peak = Peak(spectrogram.SelectedLineResult);
                         Log("spectrogram;lines>0;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
+                        LogDrawnLines(job, spectrogram.Trace);
                     }
                     break;
                 case "magVsTime":
                     LogFlat(job, ((IMagnitudeVsTimeMeasurement)measurement).Results.Trace1);
+                    LogDrawnLevel(job, 1);
                     break;
                 case "timeoverview":
                     LogFlat(job, ((ITimeOverviewMeasurement)measurement).Results.PowerTrace);
+                    LogDrawnLevel(job, 1);
                     break;
                 case "frequencyVsTime":
                     IWaveformResult frequency = ((ISignalVsTimeMeasurement)measurement).Results.ResultTrace;
@@ -226,6 +305,8 @@ namespace Lancer.Tests
                     if (Wait(() => (f = Array.ConvertAll(Enumerable.Range(0, frequency.Count).ToArray(), i => (double)frequency[i].yMaximum)).Length > 0 && f.Max() < Constants.InvalidValue))
                     {
                         Log("frequencyVsTime;mean=" + Math.Round(f.Average() / 1e3));
+                        Autoscale(((ISignalVsTimeMeasurement)measurement).Parameters);
+                        LogDrawnLevel(job, 1e3);
                     }
                     break;
                 case "phaseVsTime":
@@ -237,6 +318,11 @@ namespace Lancer.Tests
                         double step = phase[1].yMaximum - phase[0].yMaximum;
                         step -= cycle * Math.Floor(step / cycle + 0.5);
                         Log("phaseVsTime;cycles/s=" + Math.Round(step / cycle / (phase[1].x - phase[0].x) / 1e3));
+                        Autoscale(((IPhaseVsTimeMeasurement)measurement).Parameters);
+                        // The trace reaches over the plot's width (columns of the trace's ink).
+                        List<PointF> drawn = Drawn(job, TraceInk(p => p.Trace1));
+                        int columns = drawn.Select(p => p.X).Distinct().Count();
+                        Log(columns > 700 ? "drawn;across" : "drawn;columns=" + columns);
                     }
                     break;
                 case "iqVsTime":
@@ -252,6 +338,8 @@ namespace Lancer.Tests
                             cross += iq.ITrace[i].yMaximum * iq.QTrace[i].yMaximum;
                         }
                         Log("iqVsTime;" + (worst < 0.05 && Math.Abs(cross) < 0.05 * r0 * iq.ITrace.Count ? "quadrature" : "not quadrature " + worst + " " + cross / r0 / iq.ITrace.Count));
+                        Autoscale(((IIQVsTimeMeasurement)measurement).Parameters);
+                        Log("drawn" + (Drawn(job, TraceInk(p => p.Trace1)).Count > 0 ? ";I" : "") + (Drawn(job, TraceInk(p => p.Trace2)).Count > 0 ? ";Q" : ""));
                     }
                     break;
                 case "frequencyoverview":
@@ -265,9 +353,82 @@ namespace Lancer.Tests
                             if (line[i] > line[peak]) peak = i;
                         }
                         Log("frequencyoverview;lines>0;peak=" + Math.Round(line.XValue(peak) / 1e3 - MeasurementsTests.Cf / 1e3));
+                        LogDrawnLines(job, overview.SpectrogramResult);
                     }
                     break;
             }
+        }
+
+        /// <summary>Presses the display's Autoscale (its vertical autoscale), then lets the plot repaint.</summary>
+        private void Autoscale(ISignalVsTimeParameters parameters)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.VerticalAutoScale.Value = true;
+            }
+            Thread.Sleep(1000);
+        }
+
+        /// <summary>Logs the median level (world y, in units of unit) the plot draws its first trace at.</summary>
+        private void LogDrawnLevel(string job, double unit)
+        {
+            double[] y = Drawn(job, TraceInk(p => p.Trace1)).Select(p => (double)p.Y).OrderBy(v => v).ToArray();
+            Log(y.Length == 0 ? "drawn;nothing" : "drawn;" + (unit == 1 ? "dBm=" : "kHz=") + Math.Round(y[y.Length / 2] / unit / (unit == 1 ? 1 : 100)) * (unit == 1 ? 1 : 100));
+        }
+
+        /// <summary>
+        /// Logs the lines the plot's spectrogram renderer draws (its strips) and the offset of its
+        /// hottest column: the colour index of each pixel in the renderer's gradient, summed down the strips.
+        /// </summary>
+        private void LogDrawnLines(string job, ISpectrogramResult result)
+        {
+            Thread.Sleep(1000);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                object renderer = Field(PlotOf(job), "spectrogramRenderer");
+                Color[] colors = (Color[])Field(renderer, "m_colors");
+                Array strips = (Array)Field(renderer, "strips");
+                int lines = 0;
+                double[] heat = null;
+                foreach (object strip in strips)
+                {
+                    if (!(bool)strip.GetType().GetProperty("Valid").GetValue(strip))
+                    {
+                        continue;
+                    }
+                    lines++;
+                    Bitmap row = (Bitmap)strip.GetType().GetProperty("Bitmap").GetValue(strip);
+                    heat = heat ?? new double[row.Width];
+                    for (int c = 0; c < row.Width; c++)
+                    {
+                        // The gradient's colour nearest the pixel's.
+                        Color px = row.GetPixel(c, 0);
+                        int[] distance = Array.ConvertAll(colors, k => Math.Abs(k.R - px.R) + Math.Abs(k.G - px.G) + Math.Abs(k.B - px.B));
+                        heat[c] += Array.IndexOf(distance, distance.Min());
+                    }
+                }
+                if (lines == 0)
+                {
+                    Log("drawn;no lines");
+                    return;
+                }
+                int hottest = Array.IndexOf(heat, heat.Max());
+                SpectrogramLine line = result.GetLine(result.RangeOfLines.First);
+                Log("drawn;lines>0;peak=" + Math.Round(line.XValue(hottest * (SpectrogramLine.Length - 1) / (heat.Length - 1)) / 1e5 - MeasurementsTests.Cf / 1e5) * 100);
+            });
+        }
+
+        private static object Field(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                if (f != null)
+                {
+                    return f.GetValue(o);
+                }
+            }
+            return null;
         }
 
         private static WaveformPoint Peak(IWaveformResult trace)

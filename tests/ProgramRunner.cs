@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -274,6 +275,52 @@ namespace Lancer.Tests
                 }
                 m_done = true;
             }).Start();
+        }
+
+        /// <summary>
+        /// What the display's plot draws: the plot painted into a picture on the window's thread
+        /// (as its paint draws it), and the world point (x, y) of each pixel the ink picks.
+        /// </summary>
+        protected static List<PointF> Drawn(string measurementId, Func<Color, bool> ink)
+        {
+            List<PointF> points = new List<PointF>();
+            HISubsystem.MainWindow.Invoke((System.Windows.Forms.MethodInvoker)delegate
+            {
+                Plot plot = PlotOf(measurementId);
+                Rectangle r = plot.ClientRectangle;
+                CoordinateTransform t = (CoordinateTransform)typeof(Plot).GetField("transform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plot);
+                using (Bitmap picture = new Bitmap(r.Width, r.Height))
+                {
+                    plot.DrawToBitmap(picture, r);
+                    for (int x = 0; x < r.Width; x++)
+                    {
+                        for (int y = 0; y < r.Height; y++)
+                        {
+                            if (ink(picture.GetPixel(x, y)))
+                            {
+                                points.Add(new PointF((float)t.MapClientXToWorldX(x), (float)t.MapClientYToWorldY(y)));
+                            }
+                        }
+                    }
+                }
+            });
+            return points;
+        }
+
+        /// <summary>The display's plot (the largest in its view); on the window's thread.</summary>
+        protected static Plot PlotOf(string measurementId)
+        {
+            Func<System.Windows.Forms.Control, IEnumerable<System.Windows.Forms.Control>> all = null;
+            all = c => new[] { c }.Concat(c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(all));
+            RSAView view = HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == measurementId);
+            return all(view).OfType<Plot>().OrderBy(p => p.Width * p.Height).Last();
+        }
+
+        /// <summary>The ink of a trace of the display's colour scheme.</summary>
+        protected Func<Color, bool> TraceInk(Func<PlotPalette, Color> trace)
+        {
+            int argb = trace(PlotPaletteManager.GetPalette(((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value)).ToArgb();
+            return c => c.ToArgb() == argb;
         }
     }
 }
