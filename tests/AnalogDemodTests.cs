@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -61,6 +66,9 @@ namespace Lancer.Tests
             Assert.InRange(am["+pk"], 49.5, 50.5);
             Assert.InRange(am["-pk"], -50.5, -49.5);
             Assert.InRange(am["kHz"], 0.95, 1.05);
+            // What the display shows: its +peak readout and its trace over the plot.
+            Assert.InRange(am["readout"], 49.5, 50.5);
+            Assert.Equal(1, am["drawn"]);
         }
 
         [Fact]
@@ -71,6 +79,8 @@ namespace Lancer.Tests
             Assert.InRange(fm["+pk"], 9.9e3, 10.1e3);
             Assert.InRange(fm["-pk"], -10.1e3, -9.9e3);
             Assert.InRange(fm["offset"], 25e3 - 10, 25e3 + 10);
+            Assert.InRange(fm["readout"], 9.9e3, 10.1e3);
+            Assert.Equal(1, fm["drawn"]);
         }
 
         /// <summary>
@@ -85,6 +95,7 @@ namespace Lancer.Tests
             Dictionary<string, double> pm = Run("pmDemod", "pm"), unwrapped = Run("pmDemod", "pm4", PhaseWrap.PhaseUnwrapped), wrapped = Run("pmDemod", "pm4");
             Assert.InRange(pm["+pk"], 0.98, 1.03);
             Assert.InRange(pm["-pk"], -1.03, -0.98);
+            Assert.Equal(1, pm["drawn"]);
             Assert.InRange(unwrapped["+pk"], 3.95, 4.12);
             Assert.InRange(unwrapped["-pk"], -4.12, -3.95);
             Assert.InRange(wrapped["+pk"], 3.1, Math.PI);
@@ -162,21 +173,21 @@ namespace Lancer.Tests
                         int up = 0;
                         for (int k = 1; k < am.ResultTrace.Count; k++) if (Mid(am.ResultTrace[k - 1]) < 0 && Mid(am.ResultTrace[k]) >= 0) up++;
                         double seconds = am.ResultTrace[am.ResultTrace.Count - 1].x - am.ResultTrace[0].x;
-                        Log(text + Peaks(am, 1) + ";kHz=" + Text(up / seconds / 1e3) + Open(job));
+                        Log(text + Peaks(am, 1) + ";kHz=" + Text(up / seconds / 1e3) + Open(job) + Shown(job, ((IAmMeasurement)measurement).Parameters));
                     }
                     break;
                 case "fmDemod":
                     IAnalogDemodVsTimeResults fm = ((IAnalogDemodVsTimeMeasurement)measurement).Results;
                     if (Wait(() => Analysed(fm) && fm.FrequencyOffsetOut.NewValueCount > 0))
                     {
-                        Log(text + Peaks(fm, 1) + ";offset=" + Text(fm.FrequencyOffsetOut.Value) + Open(job));
+                        Log(text + Peaks(fm, 1) + ";offset=" + Text(fm.FrequencyOffsetOut.Value) + Open(job) + Shown(job, ((IAnalogDemodVsTimeMeasurement)measurement).Parameters));
                     }
                     break;
                 case "pmDemod":
                     IPmMeasurement pm = (IPmMeasurement)measurement;
                     if (Wait(() => Analysed(pm.Results)))
                     {
-                        Log(text + Peaks(pm.Results, Math.PI / 180) + Open(job));   // degrees to radians
+                        Log(text + Peaks(pm.Results, Math.PI / 180) + Open(job) + Shown(job, pm.Parameters));   // degrees to radians
                     }
                     break;
             }
@@ -194,6 +205,34 @@ namespace Lancer.Tests
             Func<bool> open = () => Array.Exists(HISubsystem.MainWindow.MdiChildren,
                 f => f is RSAView && f.Visible && MeasurementViewParser.MeasurementIdentifier(((RSAView)f).MeasurementView) == job);
             return (bool)HISubsystem.MainWindow.Invoke(open) ? ";open=1" : ";open=0";
+        }
+
+        /// <summary>
+        /// What the display shows: its +peak readout (the number, in base units) and whether its
+        /// plot draws the trace across most of its width (";drawn=1").
+        /// </summary>
+        private string Shown(string job, IAnalogDemodVsTimeParameters parameters)
+        {
+            // The display's Autoscale puts the trace on the plot.
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.VerticalAutoScale.Value = true;
+            }
+            Thread.Sleep(1000);
+            string text = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() =>
+            {
+                RSAView view = HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == job);
+                for (Type t = view.GetType(); t != null; t = t.BaseType)
+                {
+                    FieldInfo f = t.GetField("resultPkPls", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (f != null) return ((Control)f.GetValue(view)).Text;
+                }
+                return "";
+            }));
+            Match m = Regex.Match(text, @"^\s*([-+]?[0-9.]+)\s*([kMmu]?)");
+            double value = m.Success ? double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * new Dictionary<string, double> { { "", 1 }, { "k", 1e3 }, { "M", 1e6 }, { "m", 1e-3 }, { "u", 1e-6 } }[m.Groups[2].Value] : double.NaN;
+            int columns = Drawn(job, TraceInk(p => p.Trace1)).Select(p => p.X).Distinct().Count();
+            return ";readout " + text + ";readout=" + Text(value) + ";drawn=" + (columns > 500 ? 1 : 0);
         }
 
         private static double Mid(WaveformPoint p)
