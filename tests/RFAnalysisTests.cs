@@ -53,7 +53,7 @@ namespace Lancer.Tests
         /// <summary>
         /// Writes a record (100000 samples at fs around Cf) of the channels {offset, bandwidth, dBm}
         /// (bandwidth 0: Gaussian noise over the whole band), runs the job on it in the program and
-        /// checks that the display comes to show the line (a pattern) once its settings are in.
+        /// checks that the display comes to show the line (a pattern) once its settings are in, and that its plot draws its trace.
         /// </summary>
         static void Run(string job, string line, double fs, params double[][] channels)
         {
@@ -86,7 +86,7 @@ namespace Lancer.Tests
             }
             ProgramRunner.WriteTiq(TiqFile, Cf, fs, i, q);
             string log = ProgramRunner.Start<RFAnalysisJob>(job + "\n^" + line + "$");
-            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(log, "^plugins;" + line + "$"), log);
+            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(log, "^plugins;" + line + ";drawn$"), log);
         }
 
         static double Dbm(double w) { return 10 * Math.Log10(w * 1000); }
@@ -371,6 +371,8 @@ namespace Lancer.Tests
                 return shown != null && System.Text.RegularExpressions.Regex.IsMatch(shown, args[1]);
             });
             Log(shown ?? "no line");
+            // The display's plot draws its trace (the spectrum, or the CCDF curve).
+            Log(Wait(() => Drawn(job, TraceInk(p => p.Trace1)).Count > 0) ? "drawn" : "nothing drawn");
         }
     }
 }
