@@ -119,6 +119,9 @@ namespace Zalrotor.RF.RSA.Shared
 
             ClientContext context;
 
+            // A worker thread's loop takes the calls in place of this control's window.
+            DelegatorLoop loop = DelegatorLoop.Current;
+
             public MyControl(ClientContext context)
             {
                 this.context = context;
@@ -140,7 +143,14 @@ namespace Zalrotor.RF.RSA.Shared
                 oa[0] = t;
 
                 // Call the wrapper, not the real target
-                BeginInvoke(bid, oa);
+                if (loop != null)
+                {
+                    loop.BeginInvoke(bid, oa);
+                }
+                else
+                {
+                    BeginInvoke(bid, oa);
+                }
             }
 
             /// <summary>
@@ -154,7 +164,7 @@ namespace Zalrotor.RF.RSA.Shared
                 {
                     oldContext = ClientContext.Replace(context);
                 }
-                object ret = Invoke(d, args);
+                object ret = loop != null ? loop.Invoke(d, args) : Invoke(d, args);
                 if (!invokeInherit)
                 {
                     ClientContext.Replace(oldContext);
@@ -181,9 +191,13 @@ namespace Zalrotor.RF.RSA.Shared
         {
             m_invokeTarget = new MyControl(context);
             // Reading Handle forces the window handle to be created now. This binds the control to
-            // the constructing thread before any BeginInvoke or Invoke is attempted.
-            m_invokeTarget.CreateControl();
-            IntPtr s = m_invokeTarget.Handle;
+            // the constructing thread before any BeginInvoke or Invoke is attempted. A thread with a
+            // DelegatorLoop makes no window.
+            if (DelegatorLoop.Current == null)
+            {
+                m_invokeTarget.CreateControl();
+                IntPtr s = m_invokeTarget.Handle;
+            }
         }
 
         public void BlindInvoke(Delegate d, object[] args)

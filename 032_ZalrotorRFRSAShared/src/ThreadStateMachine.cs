@@ -20,9 +20,6 @@ namespace Zalrotor.RF.RSA.Shared
 		int m_dispose = AsInteger(false);
 		int m_init = AsInteger(false);
 		AutoResetEvent m_started = new AutoResetEvent(false);
-		// Mono's Application.ExitThread quits the loop of the context's main form, else the first UI
-		// thread's loop, so Exit gives this loop's context a form of its own first.
-		private ApplicationContext m_loop = new ApplicationContext();
 
 		protected delegate void VoidDelegate();
 		private VoidDelegate m_rerunStateMachineDelegate;
@@ -64,7 +61,7 @@ namespace Zalrotor.RF.RSA.Shared
 				Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
 				try
 				{
-					Application.Run(m_loop);
+					DelegatorLoop.Current.Run();
 				}
 				catch (Exception exc)
 				{
@@ -82,11 +79,12 @@ namespace Zalrotor.RF.RSA.Shared
 			try
 			{
 				Thread.CurrentThread.Name = this.Name;
+				DelegatorLoop.Initialize();
 				ClientContext.Initialize();
 				m_delegator = CreateDelegator();
 				RunCurState();
 				// Queues a rerun onto this thread's loop, which only starts pumping once
-				// Application.Run is reached.
+				// its Run is reached.
 				ScheduleRerunStateMachine();
 				ManagedThreads.Threads.Add(StateMachineThread);
 				status = true;
@@ -135,13 +133,11 @@ namespace Zalrotor.RF.RSA.Shared
 		}
 
 		/// <summary>
-		/// Ends this thread's message loop (the loop's context gets a form of its own first, see m_loop).
+		/// Ends this thread's message loop.
 		/// </summary>
 		protected void ExitThread()
 		{
-			m_loop.MainForm = new Form();
-			IntPtr handle = m_loop.MainForm.Handle;
-			Application.ExitThread();
+			DelegatorLoop.Current.ExitThread();
 		}
 
 		private void Application_ThreadException(object sender, ThreadExceptionEventArgs e)

@@ -17,9 +17,6 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
 
         // helper to spin our action thread
         private AutoResetEvent m_actionThreadStarted = new AutoResetEvent(false);
-        // Mono's Application.ExitThread quits the loop of the context's main form, else the first UI
-        // thread's loop, so OnExit gives this loop's context a form of its own first.
-        private ApplicationContext m_loop = new ApplicationContext();
 
         // actions are executed in the context of this thread
         private Thread m_actionThread;
@@ -275,7 +272,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
 
                     // Runs a message loop so that actions posted through the STADelegate run on
                     // this thread. It returns only after OnExit calls ExitThread.
-                    Application.Run(m_loop);
+                    DelegatorLoop.Current.Run();
                 }
                 catch (Exception ex)
                 {
@@ -297,6 +294,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
         /// </summary>
         private bool InitializeThread()
         {
+            DelegatorLoop.Initialize();
             ClientContext.Initialize();
 
             ISDB.RegisterForNotifies();
@@ -330,9 +328,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
         /// </summary>
         private void OnExit(object sender, EventArgs e)
         {
-            m_loop.MainForm = new Form();
-            IntPtr handle = m_loop.MainForm.Handle;
-            Application.ExitThread();
+            DelegatorLoop.Current.ExitThread();
         }
 
         /// <summary>

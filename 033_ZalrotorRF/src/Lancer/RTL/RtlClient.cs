@@ -41,11 +41,6 @@ namespace Zalrotor.RF.Lancer.RTL
         private IsdbNotifyHelper m_isdbNotifyHelper = new IsdbNotifyHelper();
 
         /// <summary>
-        /// The client thread's message loop.
-        /// </summary>
-        private ApplicationContext m_loop = new ApplicationContext();
-
-        /// <summary>
         /// Initializes a new instance of the RtlClient class. Constructor.
         /// </summary>
         public RtlClient()
@@ -182,6 +177,7 @@ namespace Zalrotor.RF.Lancer.RTL
             {
                 // The shutdown delegate is created on this thread after the context is
                 // initialized, so Shutdown can reach this thread through it.
+                DelegatorLoop.Initialize();
                 ClientContext.Initialize();
 
                 this.shutdownDelegate = new STADelegate();
@@ -208,14 +204,14 @@ namespace Zalrotor.RF.Lancer.RTL
 
                 bool exited = false;
 
-                // An exception escaping Application.Run is reported, and the message loop is
+                // An exception escaping Run is reported, and the message loop is
                 // started again. Only a normal return from Run, such as after ExitThread, ends the
                 // loop.
                 while (!exited)
                 {
                     try
                     {
-                        Application.Run(m_loop);
+                        DelegatorLoop.Current.Run();
                         exited = true;
                     }
                     catch (Exception e)
@@ -246,12 +242,8 @@ namespace Zalrotor.RF.Lancer.RTL
         /// </summary>
         private void TimeToShutdown()
         {
-            // Request the system UI thread shutdown. Mono posts the quit to the loop's main form,
-            // else to the process's first UI thread, so this thread's loop gets a hidden one.
-            Form quitTarget = new Form();
-            IntPtr handle = quitTarget.Handle;
-            m_loop.MainForm = quitTarget;
-            Application.ExitThread();
+            // Request the system UI thread shutdown.
+            DelegatorLoop.Current.ExitThread();
         }
 
         /// <summary>
@@ -279,7 +271,7 @@ namespace Zalrotor.RF.Lancer.RTL
         private void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
             // Exceptions that Windows Forms routes here are reported the same way as those caught
-            // around Application.Run.
+            // around Run.
             HandleException(e.Exception);
         }
     }
