@@ -91,7 +91,7 @@ namespace Zalrotor.RF.RSA.Shared
 			}
 			catch (Exception exc)
 			{
-				new Error(exc, (int)RSAError.GUIThread);
+				new Error(exc, (int)RSAError.GUIThread).Fire();
 				CloseAnalysisThread();
 			}
 			return status;
