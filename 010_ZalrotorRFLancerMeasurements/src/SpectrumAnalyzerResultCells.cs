@@ -52,7 +52,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private static ResultLimitInformation TraceInfo(string name, int id, UnitsType units)
         {
             return new ResultLimitInformation(SpectrumAnalyzerMeasurement.MeasId, name, id,
-                new DisplayAttributes(name, units, MetricPrefix.None, RoundMode.Decimal, 2));
+                new DisplayAttributes(name, units, MetricPrefix.None, RoundMode.Decimal, 2), ArrayLimitType.Mask, 0, 0, 0, null);
         }
 
         private void SetupTrace(WaveformCell cell)

@@ -183,7 +183,10 @@ internal partial class Module1
         }
     }
 
-    /// <summary>Loads the mask of the search's mask operation from a file (inside or outside the mask).</summary>
+    /// <summary>
+    /// Loads the mask of the search's mask operation from a file (inside or outside the mask) and
+    /// applies it, as the search panel's mask editor does.
+    /// </summary>
     internal static unsafe void loadLimitMask(CPSrun* cp, DTOListSrun* inputlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status, bool inside)
     {
         string file = CA.InputString(inputlist);
@@ -191,10 +194,42 @@ internal partial class Module1
         if (node != null)
         {
             node.SetSearchOperation(SearchGlobals.MapSearchScalarOperation.Map.GetItem(inside ? "IMASk" : "OMASk"));
-            IMaskSearchOperation mask = node.SearchOperation as IMaskSearchOperation;
+            ILimitMask mask = ((IMaskSearchOperation)node.SearchOperation).LimitValue;
             Table table;
-            FileOperation(() => LimitMaskLoader.Load(mask.LimitValue, file, null, TableLoader.Format.CSV, out table), LancerPIErrors.LoadError, status);
+            FileOperation(() =>
+            {
+                LimitMaskLoader.Load(mask, file, new MaskTableInformation(mask), TableLoader.Format.CSV, out table);
+                if (table != null)
+                {
+                    mask.SetSegments(table.Absolute, mask.AbsoluteY, mask.XUnits, mask.YUnits,
+                        Array.ConvertAll(table.Segments, s => new LimitMaskSegment(mask.XUnits, mask.YUnits, s)));
+                }
+            }, LancerPIErrors.LoadError, status);
         }
+    }
+
+    /// <summary>The table of a limit mask as the search panel's mask editor describes it.</summary>
+    private class MaskTableInformation : ITableInformation
+    {
+        private readonly IValueInformation m_x;
+        private readonly IValueInformation m_y;
+
+        public MaskTableInformation(ILimitMask mask)
+        {
+            m_x = new ValueInformation(mask.XDomainInformation, false, true);
+            m_y = new ValueInformation(mask.YDomainInformation, true, false);
+        }
+
+        public bool LimitSegments { get { return false; } }
+        public bool SupportRelative { get { return true; } }
+        public bool SupportInterpolation { get { return false; } }
+        public int NumberColumns { get { return 2; } }
+        public int MaxNumberPoints { get { return 100; } }
+        public int MinNumberPoints { get { return 2; } }
+        public int MaxNumberSegments { get { return 1; } }
+        public IValueInformation Val1Information { get { return m_x; } }
+        public IValueInformation Val2Information { get { return m_y; } }
+        public IValueInformation Val3Information { get { return null; } }
     }
 
     internal static unsafe void setScalarLimit(CPSrun* cp, DTOListSrun* inputlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)

@@ -115,8 +115,9 @@ namespace Zalrotor.RF.Lancer
             m_freqCells.RangeCell.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
             m_freqCells.SaveSubsetMembership |= SaveSubset.SavedSetup | SaveSubset.ApplicationSetup;
             m_freqCells.CenterCell.SetDisplayAttributes("Frequency");
-            // The center frequency is truncated to the increment step instead of being rounded.
-            m_freqCells.CenterCell.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.Always;
+            // The center frequency is truncated to the increment step when it is stepped; a value
+            // set is taken as it is.
+            m_freqCells.CenterCell.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.OnIncrementOnly;
             base.AddChild(m_freqCells);
 
             m_run = new BooleanCell(this.ISDB, "run", false, true);
@@ -1199,11 +1200,13 @@ namespace Zalrotor.RF.Lancer
         public void AddMeasurement(IMeasurementInternal measurement)
         {
             m_timingCells.AddMeasurement(measurement);
+            m_searchDependencies.UpdateSources();
         }
 
         public void RemoveMeasurement(IMeasurementInternal measurement)
         {
             m_timingCells.RemoveMeasurement(measurement);
+            m_searchDependencies.UpdateSources();
         }
 
         public void SetDataSource(IDataSource source)

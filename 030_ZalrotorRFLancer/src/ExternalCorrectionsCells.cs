@@ -397,7 +397,9 @@ namespace Zalrotor.RF.Lancer
 
             public SetVal LoadTable(string fileName)
             {
-                return SetTable(Load(fileName));
+                // A file that gives no table has been reported by the load; the table stays.
+                Table table = Load(fileName);
+                return table == null ? SetVal.NotSet : SetTable(table);
             }
 
             public Table GetDefaultTable()

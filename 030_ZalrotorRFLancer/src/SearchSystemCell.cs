@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -19,6 +20,9 @@ namespace Zalrotor.RF.Lancer
         private List<ResultLimitInformation> m_sources = new List<ResultLimitInformation>();
         private Dictionary<ResultLimitInformation, IResult> m_results = new Dictionary<ResultLimitInformation, IResult>();
         private INumericParameter m_referenceFrequency;
+        private List<object> m_sourceSubscriptions = new List<object>();
+        /// <summary>The client that builds the analysis (the window's thread): subscribed handlers run on its thread.</summary>
+        private ClientContext m_client = ClientContext.ClientID;
 
         private class Subscription
         {
@@ -79,6 +83,8 @@ namespace Zalrotor.RF.Lancer
                     return;
                 }
                 m_sources = sources;
+                m_sourceSubscriptions.ForEach(Unsubscribe);
+                m_sourceSubscriptions = Array.ConvertAll(results, r => Subscribe(r, "ValueChanged", OnSourceValueChanged, false)).ToList();
             }
             if (SourcesChanged != null)
             {
@@ -114,7 +120,7 @@ namespace Zalrotor.RF.Lancer
             {
                 foreach (KeyValuePair<ResultLimitInformation, IResult> r in m_results)
                 {
-                    if (r.Key.MeasurementName == measurementId && r.Key.Id == resultId)
+                    if (r.Key.MeasurementId == measurementId && r.Key.Id == resultId)
                     {
                         return r.Value;
                     }
@@ -132,7 +138,9 @@ namespace Zalrotor.RF.Lancer
             s.Item = item;
             s.Event = item.GetType().GetEvent(eventName);
             s.Handler = handler;
+            ClientContext caller = ClientContext.Replace(m_client);
             s.Event.AddEventHandler(item, handler);
+            ClientContext.Replace(caller);
             if (initialize)
             {
                 handler(item, EventArgs.Empty);
@@ -152,6 +160,22 @@ namespace Zalrotor.RF.Lancer
         public void PerformMatchActions(ISearchResult[] matches)
         {
             m_actions.PerformActions(matches);
+        }
+
+        /// <summary>
+        /// A new value of a source: when the search is on and the value is a whole result of a
+        /// searched source, searches and takes the actions on the matches.
+        /// </summary>
+        private void OnSourceValueChanged(object sender, EventArgs e)
+        {
+            IResult result = (IResult)sender;
+            if (m_enabled.Value && result.Status == ResultStatus.ValidComplete &&
+                Array.Exists(m_definition.Nodes, n => n.Source != null && GetResult(n.Source.MeasurementId, n.Source.Id) == result))
+            {
+                bool newResults;
+                m_definition.ValidateSources();
+                PerformMatchActions(m_definition.Search(out newResults));
+            }
         }
     }
 }

@@ -90,7 +90,9 @@ namespace Zalrotor.RF.RSA.Server
             foreach (Client c in targets)
             {
                 object context = errorContext ?? c.Context;
-                if (c.Delegator == null || ClientContext.ClientID == null || c.Delegator == ClientContext.ClientID.Delegator)
+                // A client with a thread of its own (the window) takes the error there, also when a
+                // thread of no client (a remote command) fires it.
+                if (c.Delegator == null || (ClientContext.ClientID != null && c.Delegator == ClientContext.ClientID.Delegator))
                 {
                     c.Handler(error, context);
                 }

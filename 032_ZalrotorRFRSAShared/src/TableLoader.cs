@@ -440,8 +440,10 @@ namespace Zalrotor.RF.RSA.Shared
 
         /// <summary>
         /// Loaded segments carry a fixed array. Segments built with AddPoint return a new array
-        /// copy each time Points is read.
+        /// copy each time Points is read. Serializable: a remote command hands the loaded segments
+        /// to the program's limit mask.
         /// </summary>
+        [Serializable]
         private class Segment : ISegment
         {
             int n;
