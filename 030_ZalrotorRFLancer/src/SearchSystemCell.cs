@@ -104,12 +104,14 @@ namespace Zalrotor.RF.Lancer
 
         public ISearchOperationInternal CreateSearchOperation(string searchOpTypeName, string searchOutput)
         {
-            Type t = string.IsNullOrEmpty(searchOpTypeName) ? null : Type.GetType(searchOpTypeName);
+            // No type name asks for the default operation (the search definition's default node);
+            // a saved operation names its type, which the server's assembly holds.
+            Type t = string.IsNullOrEmpty(searchOpTypeName) ? typeof(MaskSearchOperation) : typeof(MaskSearchOperation).Assembly.GetType(searchOpTypeName);
             if (t == null)
             {
                 return null;
             }
-            ISearchOperationInternal op = (ISearchOperationInternal)Activator.CreateInstance(t, ISDB, searchOpTypeName, this);
+            ISearchOperationInternal op = (ISearchOperationInternal)Activator.CreateInstance(t, ISDB, "maskSearch", this);
             op.ChangeOutput(searchOutput);
             return op;
         }
