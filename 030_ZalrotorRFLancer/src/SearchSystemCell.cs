@@ -86,6 +86,9 @@ namespace Zalrotor.RF.Lancer
                 m_sourceSubscriptions.ForEach(Unsubscribe);
                 m_sourceSubscriptions = Array.ConvertAll(results, r => Subscribe(r, "ValueChanged", OnSourceValueChanged, false)).ToList();
             }
+            // The nodes find their results among the new sources (the default node is made once
+            // there are sources).
+            m_definition.ValidateSources();
             if (SourcesChanged != null)
             {
                 SourcesChanged(this, EventArgs.Empty);
@@ -104,14 +107,19 @@ namespace Zalrotor.RF.Lancer
 
         public ISearchOperationInternal CreateSearchOperation(string searchOpTypeName, string searchOutput)
         {
-            // No type name asks for the default operation (the search definition's default node);
-            // a saved operation names its type, which the server's assembly holds.
-            Type t = string.IsNullOrEmpty(searchOpTypeName) ? typeof(MaskSearchOperation) : typeof(MaskSearchOperation).Assembly.GetType(searchOpTypeName);
+            // No type name asks for the default operation (of the search definition's default node):
+            // the first one the sources offer, none before there are sources. A saved operation
+            // names its type, which the server's assembly holds.
+            if (string.IsNullOrEmpty(searchOpTypeName))
+            {
+                return (ISearchOperationInternal)Sources.SelectMany(GetOperations).FirstOrDefault();
+            }
+            Type t = typeof(MaskSearchOperation).Assembly.GetType(searchOpTypeName);
             if (t == null)
             {
                 return null;
             }
-            ISearchOperationInternal op = (ISearchOperationInternal)Activator.CreateInstance(t, ISDB, "maskSearch", this);
+            ISearchOperationInternal op = (ISearchOperationInternal)Activator.CreateInstance(t, ISDB, searchOpTypeName, this);
             op.ChangeOutput(searchOutput);
             return op;
         }
