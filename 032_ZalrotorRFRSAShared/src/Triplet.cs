@@ -3,18 +3,15 @@ using System;
 namespace Zalrotor.RF.RSA.Shared
 {
     /// <summary>
-    /// One point of a limit mask or correction table: three column values.
+    /// One point of a limit mask or correction table: three column values, a value type (the table
+    /// editors fill arrays of points in place).
     /// </summary>
     [Serializable]
-    public partial class Triplet
+    public partial struct Triplet
     {
         public double Val1;
         public double Val2;
         public double Val3;
-
-        public Triplet()
-        {
-        }
 
         public Triplet(double val1, double val2, double val3)
         {
