@@ -966,7 +966,9 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 		//init / Load: caller : one inialition function, another event handler to load the initial file.
 		private void CreateExtGainInstance(ITableInformation metaData, Table table)
 		{
-			ISegment[] initTbl = table.Segments;
+			// A table with no segments (an empty limit mask) starts as no table does: one segment
+			// of default points.
+			ISegment[] initTbl = table.Segments.Length > 0 ? table.Segments : null;
 
 			// extGain is created only once. Later calls keep the existing instance and its table.
 			if (	(extGain != null)			)
