@@ -59,7 +59,12 @@ namespace Zalrotor.RF.Lancer
             set { m_referenceFrequency = value; }
         }
 
-        public event EventHandler SourcesChanged;
+        /// <summary>Raised on each subscriber's own thread (the panel's is the window's), as cell events are.</summary>
+        public event EventHandler SourcesChanged
+        {
+            add { addEvent(value, ChangeReason.Change2); }
+            remove { removeEvent(value, ChangeReason.Change2); }
+        }
 
         /// <summary>
         /// Replaces the results that can be searched; SourcesChanged is raised when the set differs.
@@ -89,10 +94,7 @@ namespace Zalrotor.RF.Lancer
             // The nodes find their results among the new sources (the default node is made once
             // there are sources).
             m_definition.ValidateSources();
-            if (SourcesChanged != null)
-            {
-                SourcesChanged(this, EventArgs.Empty);
-            }
+            Changed(ChangeReason.Change2);
         }
 
         /// <summary>A trace (waveform) result offers the mask search.</summary>
