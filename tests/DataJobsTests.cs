@@ -46,10 +46,10 @@ namespace Lancer.Tests
         }
 
         [Fact]
-        public void LimitMaskLoadedFromCsvFindsTheTracePointsAboveIt()
+        public void SearchPanelMaskMatchesTheToneAboveItTakesTheActionsAndAMaskAboveTheToneMatchesNothing()
         {
-            string log = ProgramRunner.Start<LimitMaskJob>();
-            Assert.True(log == "above 2000000000,4000000000;data, trace, picture True,True,True run False", log);
+            string log = AcquisitionTests.WithScope<SearchPanelJob>();
+            Assert.True(log == "matches at 21 MHz;data, trace, picture True,True,True;run False;mask above the tone: matches 0, run True", log);
         }
 
         [Fact]
@@ -150,52 +150,78 @@ namespace Lancer.Tests
     }
 
     /// <summary>
-    /// A known trace as the search source of the analysis; its node's mask loaded from CSV and
-    /// applied as the search panel's table editor does (SearchControlPanel's TableHelper).
+    /// Tools > Search... as its controls set it, on the Spectrum display of the stand-in scope's
+    /// 21 MHz tone (-10 dBm): Trace 1 chosen in Search in, a flat upper mask loaded from CSV and
+    /// applied by the mask editor's Load and Apply (the panel's TableHelper), the actions and
+    /// Enable Search ticked, then Run as the Run button sets it; first a mask at -30 dBm, then
+    /// one at 0 dBm.
     /// </summary>
-    public class LimitMaskJob : ProgramRunner
+    public class SearchPanelJob : ProgramRunner
     {
+        private Control m_panel;
+
         protected override void Job(IAnalysis analysis)
         {
-            ExplicitXWaveform waveform = new ExplicitXWaveform(5, false);
-            waveform.XUnitsInternal = UnitsType.Hz;
-            waveform.YUnitsInternal = UnitsType.dBm;
-            waveform.SetCount(5);
-            float[] y = { -50, -20, -50, -10, -50 };
-            for (int i = 0; i < 5; i++)
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
             {
-                waveform.SetPoint(i, new WaveformPoint((i + 1) * 1e9, y[i], y[i]));
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
             }
-            ResultLimitInformation info = new ResultLimitInformation("Spectrum", "Spectrum", 1, new DisplayAttributes("Trace 1"), ArrayLimitType.Mask, 0, 0, 0, null);
-            WaveformCell trace = new WaveformCell((InstrumentStateDatabase)m_system.ISDB, "trace", new ExplicitXWaveform(5, false), MarkerX.Frequency, null, info);
-            trace.SetValue(waveform, AcquisitionTimeSpan.InvalidTimeSpan);
-            SearchSystemCell search = (SearchSystemCell)((ILancerAnalysisParameters)analysis.SystemParameters).SearchSystem;
-            search.SetSources(new IResult[] { trace });
-            ISearchNode node = search.CurrentSearch.AddNode(info, search.GetOperations(info)[0]);
-            ILimitMask mask = (ILimitMask)node.SearchOperation.LimitObject.LimitValue;
-            System.Type panel = typeof(AnalysisWindow).Assembly.GetType("Zalrotor.RF.RSA.HI.SearchControlPanel");
-            object helper = Activator.CreateInstance(panel.GetNestedType("TableHelper", BindingFlags.NonPublic), mask);
-            object[] load = { Path.Combine(Path.GetTempPath(), "mask.csv"), Activator.CreateInstance(panel.GetNestedType("MaskTableInformation", BindingFlags.NonPublic), mask), null };
-            File.WriteAllText((string)load[0], "abs,2,1,Hz,dBm,\nupper,2\n0,-30,\n6e9,-30,\n");
-            helper.GetType().GetMethod("Load").Invoke(helper, load);
-            helper.GetType().GetMethod("Apply").Invoke(helper, new[] { load[2] });
-            bool newResults;
-            ISearchResult[] found = ((SearchDefinitionCell)search.CurrentSearch).Search(out newResults);
-            Log("above " + string.Join(",", found.SelectMany(r => r.Matches).Select(m => m.Begin)));
-            // On a match, the search actions (as the panel's Actions tab sets them) save the data
-            // recalled in the first format offered, the trace and a picture, then stop.
-            string tiq = Path.Combine(Path.GetTempPath(), "lancer-search.tiq");
-            WriteTiq(tiq, 1e9, 1e6, new double[1000], new double[1000]);
-            m_system.RestoreData(tiq, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            ISearchSystem search = parameters.SearchSystem;
             ISearchActions actions = search.SearchActions;
+            Wait(() => OnWindow(() =>
+            {
+                m_panel = DataJobsTests.Find(HISubsystem.MainWindow, typeof(AnalysisWindow).Assembly.GetType("Zalrotor.RF.RSA.HI.SearchControlPanel"));
+                ComboBox source = Field<ComboBox>("comboBoxSource");
+                source.SelectedItem = source.Items.Cast<object>().FirstOrDefault(i => i.ToString() == "Trace 1: Trace 1");
+                return source.SelectedItem != null;
+            }));
             string[] files = { FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.AvailableSaveDataFormats[0], false),
-                FileNames.GenerateSaveFilename(analysis.ID, found[0].Source.MeasurementId, null, null, false),
+                FileNames.GenerateSaveFilename(analysis.ID, "specan", null, null, false),
                 FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.SavePictureFormat.Value.ToString(), false) };
             Array.ForEach(files, File.Delete);
-            analysis.SystemParameters.Run.Value = true;
-            actions.SaveData.Value = actions.SaveTrace.Value = actions.SavePicture.Value = actions.Stop.Value = true;
-            search.PerformMatchActions(found);
-            Log("data, trace, picture " + string.Join(",", files.Select(File.Exists)) + " run " + analysis.SystemParameters.Run.Value);
+            OnWindow(() =>
+            {
+                Mask(search, -30);
+                foreach (string box in new[] { "pcbSaveData", "pcbSaveTrace", "pcbSavePicture", "pcbStop", "pcbSearchEnabled" })
+                {
+                    Field<CheckBox>(box).Checked = true;
+                }
+                return true;
+            });
+            parameters.Run.Value = true;
+            Wait(() => !parameters.Run.Value);
+            Log("matches at " + string.Join(",", search.CurrentSearch.LatestSearchResults.SelectMany(r => r.Matches).Select(m => Math.Round(m.Begin / 1e6)).Distinct()) + " MHz");
+            Log("data, trace, picture " + string.Join(",", files.Select(File.Exists)));
+            Log("run " + parameters.Run.Value);
+            OnWindow(() => Mask(search, 0));
+            parameters.Run.Value = true;
+            Wait(() => search.CurrentSearch.LatestSearchResults.All(r => r.Matches.Length == 0));
+            Log("mask above the tone: matches " + search.CurrentSearch.LatestSearchResults.Sum(r => r.Matches.Length) + ", run " + parameters.Run.Value);
+            parameters.Run.Value = false;
+        }
+
+        private T Field<T>(string name)
+        {
+            return (T)m_panel.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_panel);
+        }
+
+        private static bool OnWindow(Func<bool> action)
+        {
+            return (bool)HISubsystem.MainWindow.Invoke(action);
+        }
+
+        /// <summary>The mask editor's Load of a flat upper mask at the level, then its Apply.</summary>
+        private bool Mask(ISearchSystem search, int dBm)
+        {
+            ILimitMask mask = (ILimitMask)search.CurrentSearch.Nodes[0].SearchOperation.LimitObject.LimitValue;
+            object helper = Activator.CreateInstance(m_panel.GetType().GetNestedType("TableHelper", BindingFlags.NonPublic), mask);
+            object[] load = { Path.Combine(Path.GetTempPath(), "lancer-mask.csv"), Activator.CreateInstance(m_panel.GetType().GetNestedType("MaskTableInformation", BindingFlags.NonPublic), mask), null };
+            File.WriteAllText((string)load[0], "abs,2,1,Hz,dBm,\nupper,2\n0," + dBm + ",\n6e9," + dBm + ",\n");
+            helper.GetType().GetMethod("Load").Invoke(helper, load);
+            helper.GetType().GetMethod("Apply").Invoke(helper, new[] { load[2] });
+            return true;
         }
     }
 

@@ -45,6 +45,37 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// A flat mask at -30 dBm loaded remotely over the spectrum's Trace 1 of the stand-in
+        /// scope's 21 MHz tone (-10 dBm): the search fails at the tone.
+        /// </summary>
+        [Fact]
+        public void RemoteMaskOverTheSpectrumTraceFailsAtTheTone()
+        {
+            string mask = Path.Combine(Path.GetTempPath(), "lancer-remote-mask.csv");
+            File.WriteAllText(mask, "abs,2,1,Hz,dBm,\nupper,2\n0,-30,\n6e9,-30,\n");
+            string log = AcquisitionTests.WithScope<RemoteSpectrumJob>("SEARch:MATCh:FEED:RF \"Trace 1:Trace 1\"\nSEARch:SELect:FEED RF\nSEARch:LIMit:MASK:LOAD:OUTSide \"" + mask + "\"\nSEARch:ENABle 1\nINIT:IMM\n*WAI\nSEARch:FAIL?\nSEARch:REPort?\nSYST:ERR?");
+            Assert.True(log.StartsWith("1;") && log.Contains("2.100000000E+07") && log.Contains(";0,\"No error\";"), log);
+        }
+
+        /// <summary>A correction table file with a bad line: the error queue holds the load error and the next command runs.</summary>
+        [Fact]
+        public void BadCorrectionTableFileQueuesTheLoadErrorAndTheSessionGoesOn()
+        {
+            string csv = Path.Combine(Path.GetTempPath(), "lancer-bad-gain.csv");
+            File.WriteAllText(csv, "abs,lin,2,1,Hz,dBm,\nupper,2\n1e9,10,\nnot a point\n");
+            string log = ProgramRunner.Start<RemoteJob>("MMEM:LOAD:SENS:CORR:EXT:EDIT1 \"" + csv + "\"\nSYST:ERR?\nCOL:SCH BLIZ\nCOL:SCH?");
+            PIErrorAttribute load = AttributedPIError.ErrorInformation(LancerPIErrors.LoadError);
+            Assert.True(log.Contains(load.EventQueueErrorNumber + ",\"" + load.Description + "\";BLIZ;"), log);
+        }
+
+        [Fact]
+        public void MeasurementFrequencyTakesTheValueSet()
+        {
+            string log = ProgramRunner.Start<RemoteJob>("MEASurement:FREQuency 21e6\nMEASurement:FREQuency?");
+            Assert.True(log.StartsWith("2.100000000E+07;"), log);
+        }
+
+        /// <summary>
         /// With a record recalled, a FETCh of a signal-quality result finds no signal-quality display: the
         /// display belongs to the GP digital demod option, which no key enables, so the query answers
         /// nothing and queues the handler's "measurement not open" error.
@@ -101,6 +132,19 @@ namespace Lancer.Tests
 
         protected virtual void Prepare(IAnalysis analysis)
         {
+        }
+    }
+
+    /// <summary>Adds the spectrum display first (Setup > Displays).</summary>
+    public class RemoteSpectrumJob : RemoteJob
+    {
+        protected override void Prepare(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+            }
+            Wait(() => ((ILancerAnalysisParameters)analysis.SystemParameters).SearchSystem.Sources.Length > 0);
         }
     }
 
