@@ -186,6 +186,8 @@ namespace Zalrotor.RF.Lancer
             {
                 bool newResults;
                 m_definition.ValidateSources();
+                // The actions run outside a transaction (the definition's PerformMatchActions holds
+                // one): the saves and the stop wait for threads that take one.
                 PerformMatchActions(m_definition.Search(out newResults));
             }
         }
