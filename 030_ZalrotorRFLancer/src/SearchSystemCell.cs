@@ -21,7 +21,11 @@ namespace Zalrotor.RF.Lancer
         private Dictionary<ResultLimitInformation, IResult> m_results = new Dictionary<ResultLimitInformation, IResult>();
         private INumericParameter m_referenceFrequency;
         private List<object> m_sourceSubscriptions = new List<object>();
-        /// <summary>The client that builds the analysis (the window's thread): subscribed handlers run on its thread.</summary>
+        /// <summary>
+        /// The client that builds the analysis (the analysis subsystem's thread): the handlers
+        /// subscribed here run on its thread, whichever client subscribes (the window, a remote
+        /// command).
+        /// </summary>
         private ClientContext m_client = ClientContext.ClientID;
 
         private class Subscription
