@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -19,6 +20,13 @@ namespace Zalrotor.RF.Lancer
         private List<ResultLimitInformation> m_sources = new List<ResultLimitInformation>();
         private Dictionary<ResultLimitInformation, IResult> m_results = new Dictionary<ResultLimitInformation, IResult>();
         private INumericParameter m_referenceFrequency;
+        private List<object> m_sourceSubscriptions = new List<object>();
+        /// <summary>
+        /// The client that builds the analysis (the analysis subsystem's thread): the handlers
+        /// subscribed here run on its thread, whichever client subscribes (the window, a remote
+        /// command).
+        /// </summary>
+        private ClientContext m_client = ClientContext.ClientID;
 
         private class Subscription
         {
@@ -55,7 +63,12 @@ namespace Zalrotor.RF.Lancer
             set { m_referenceFrequency = value; }
         }
 
-        public event EventHandler SourcesChanged;
+        /// <summary>Raised on each subscriber's own thread (the panel's is the window's), as cell events are.</summary>
+        public event EventHandler SourcesChanged
+        {
+            add { addEvent(value, ChangeReason.Change2); }
+            remove { removeEvent(value, ChangeReason.Change2); }
+        }
 
         /// <summary>
         /// Replaces the results that can be searched; SourcesChanged is raised when the set differs.
@@ -79,11 +92,13 @@ namespace Zalrotor.RF.Lancer
                     return;
                 }
                 m_sources = sources;
+                m_sourceSubscriptions.ForEach(Unsubscribe);
+                m_sourceSubscriptions = Array.ConvertAll(results, r => Subscribe(r, "ValueChanged", OnSourceValueChanged, false)).ToList();
             }
-            if (SourcesChanged != null)
-            {
-                SourcesChanged(this, EventArgs.Empty);
-            }
+            // The nodes find their results among the new sources (the default node is made once
+            // there are sources).
+            m_definition.ValidateSources();
+            Changed(ChangeReason.Change2);
         }
 
         /// <summary>A trace (waveform) result offers the mask search.</summary>
@@ -98,7 +113,14 @@ namespace Zalrotor.RF.Lancer
 
         public ISearchOperationInternal CreateSearchOperation(string searchOpTypeName, string searchOutput)
         {
-            Type t = string.IsNullOrEmpty(searchOpTypeName) ? null : Type.GetType(searchOpTypeName);
+            // No type name asks for the default operation (of the search definition's default node):
+            // the first one the sources offer, none before there are sources. A saved operation
+            // names its type, which the server's assembly holds.
+            if (string.IsNullOrEmpty(searchOpTypeName))
+            {
+                return (ISearchOperationInternal)Sources.SelectMany(GetOperations).FirstOrDefault();
+            }
+            Type t = typeof(MaskSearchOperation).Assembly.GetType(searchOpTypeName);
             if (t == null)
             {
                 return null;
@@ -114,7 +136,7 @@ namespace Zalrotor.RF.Lancer
             {
                 foreach (KeyValuePair<ResultLimitInformation, IResult> r in m_results)
                 {
-                    if (r.Key.MeasurementName == measurementId && r.Key.Id == resultId)
+                    if (r.Key.MeasurementId == measurementId && r.Key.Id == resultId)
                     {
                         return r.Value;
                     }
@@ -132,7 +154,9 @@ namespace Zalrotor.RF.Lancer
             s.Item = item;
             s.Event = item.GetType().GetEvent(eventName);
             s.Handler = handler;
+            ClientContext caller = ClientContext.Replace(m_client);
             s.Event.AddEventHandler(item, handler);
+            ClientContext.Replace(caller);
             if (initialize)
             {
                 handler(item, EventArgs.Empty);
@@ -152,6 +176,24 @@ namespace Zalrotor.RF.Lancer
         public void PerformMatchActions(ISearchResult[] matches)
         {
             m_actions.PerformActions(matches);
+        }
+
+        /// <summary>
+        /// A new value of a source: when the search is on and the value is a whole result of a
+        /// searched source, searches and takes the actions on the matches.
+        /// </summary>
+        private void OnSourceValueChanged(object sender, EventArgs e)
+        {
+            IResult result = (IResult)sender;
+            if (m_enabled.Value && result.Status == ResultStatus.ValidComplete &&
+                Array.Exists(m_definition.Nodes, n => n.Source != null && GetResult(n.Source.MeasurementId, n.Source.Id) == result))
+            {
+                bool newResults;
+                m_definition.ValidateSources();
+                // The actions run outside a transaction (the definition's PerformMatchActions holds
+                // one): the saves and the stop wait for threads that take one.
+                PerformMatchActions(m_definition.Search(out newResults));
+            }
         }
     }
 }
