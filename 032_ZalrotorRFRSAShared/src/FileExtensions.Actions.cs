@@ -144,9 +144,12 @@ namespace Zalrotor.RF.RSA.Shared
             return system.Sources.GetSourceInformation(chain.Sources[0].AcquisitionSourceType);
         }
 
+        /// <summary>
+        /// True when a is b or, for a source's "ext|ext" or "desc|desc", one of its parts.
+        /// </summary>
         private static bool Same(string a, string b)
         {
-            return !String.IsNullOrEmpty(b) && String.Compare(a, b.TrimStart('.'), true) == 0;
+            return !String.IsNullOrEmpty(b) && Array.Exists(b.Split('|'), x => String.Compare(a, x.TrimStart('.'), true) == 0);
         }
     }
 }

@@ -35,11 +35,20 @@ namespace Zalrotor.RF.RSA.Shared
             return filter.ToString();
         }
 
+        /// <summary>
+        /// A source names several formats as "ext|ext" with their descriptions as "desc|desc":
+        /// one entry for each.
+        /// </summary>
         private static void Append(StringBuilder filter, string description, string extension)
         {
             if (!String.IsNullOrEmpty(extension))
             {
-                filter.Append("|" + description + "|*." + extension.TrimStart('.'));
+                string[] descriptions = (description ?? String.Empty).Split('|');
+                string[] extensions = extension.Split('|');
+                for (int i = 0; i < extensions.Length; i++)
+                {
+                    filter.Append("|" + descriptions[Math.Min(i, descriptions.Length - 1)] + "|*." + extensions[i].TrimStart('.'));
+                }
             }
         }
     }
