@@ -625,7 +625,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateResetVerticalOffset(Cell _cell)
         {
-            if (m_reanalysis == null || ClientContext.ClientID.TypeOfClient == ClientType.System
+            // A remote command's thread has no client context.
+            if (m_reanalysis == null || ClientContext.ClientID?.TypeOfClient == ClientType.System
                 || RSASystem.System.RestoreInProgress != RestoreTypeInProgress.None)
                 return;
 
