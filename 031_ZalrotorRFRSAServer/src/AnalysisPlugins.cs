@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Xml;
 using Zalrotor.RF.RSA.Shared;
 
@@ -223,7 +224,7 @@ namespace Zalrotor.RF.RSA.Server
                 }
                 if (target != null)
                 {
-                    Apply(target, xml, restoreWhat);
+                    Apply(target, xml, restoreWhat, reader as RSAXmlTextReader);
                 }
             }
             reader.ReadEndElement();
@@ -594,7 +595,7 @@ namespace Zalrotor.RF.RSA.Server
         /// <summary>
         /// Restores one saved Analysis element into the analysis.
         /// </summary>
-        private void Apply(IAnalysisInternal analysis, string xml, SaveSubset restoreWhat)
+        private void Apply(IAnalysisInternal analysis, string xml, SaveSubset restoreWhat, RSAXmlTextReader file = null)
         {
             using (ITransaction t = m_system.ISDB.BeginTransaction())
             using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
@@ -628,7 +629,7 @@ namespace Zalrotor.RF.RSA.Server
                 }
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.Name == s_measurementsElement)
                 {
-                    using (XmlReader measurements = reader.ReadSubtree())
+                    using (XmlReader measurements = FromFile(reader.ReadSubtree(), file))
                     {
                         measurements.Read();
                         if (!measurements.IsEmptyElement)
@@ -656,6 +657,23 @@ namespace Zalrotor.RF.RSA.Server
                     }
                     reader.Skip();
                 }
+            }
+        }
+
+        /// <summary>
+        /// A file's element, read again by a reader that knows the file as the trace cells ask (a
+        /// recalled trace then shows its file); else the element as it is.
+        /// </summary>
+        private static XmlReader FromFile(XmlReader element, RSAXmlTextReader file)
+        {
+            if (file == null)
+            {
+                return element;
+            }
+            using (element)
+            {
+                element.MoveToContent();
+                return new RSAXmlTextReader(new MemoryStream(Encoding.UTF8.GetBytes(element.ReadOuterXml())), file.FileName);
             }
         }
     }
