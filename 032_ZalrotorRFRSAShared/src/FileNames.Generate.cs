@@ -37,9 +37,16 @@ namespace Zalrotor.RF.RSA.Shared
             return file;
         }
 
+        /// <summary>
+        /// The first free name with the extension of the default save action; a measurement named
+        /// gives its own trace extension.
+        /// </summary>
         public static string GenerateSaveFilename(Identifier analysisId, string measurementId)
         {
-            return GenerateSaveFilename(analysisId, measurementId, null, null, true);
+            string extension = String.IsNullOrEmpty(measurementId)
+                ? FileExtensions.ConvertActionToExtension(RSASystem.System, analysisId, DefaultSaveAction, DefaultImageFormat)
+                : RSASystem.System.Analyses.GetSaveTraceFileExtension(analysisId, measurementId);
+            return GenerateSaveFilename(analysisId, measurementId, null, extension, true);
         }
     }
 }
