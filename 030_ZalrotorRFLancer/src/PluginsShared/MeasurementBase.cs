@@ -72,8 +72,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public virtual IMarkerTrace[] Traces { get { return new IMarkerTrace[0]; } }
         public virtual double AnalysisLength { get { return m_neededLength; } }
         public virtual double MinimumAnalysisOffset { get { return m_neededOffset; } }
-        public virtual string SaveTraceFileExtension { get { return null; } }
-        public virtual string RecallTraceFileExtension { get { return null; } }
+        public virtual string SaveTraceFileExtension { get { return ParameterCells == null ? null : ParameterCells.SaveTraceFileExtension; } }
+        public virtual string RecallTraceFileExtension { get { return ParameterCells == null ? null : ParameterCells.RecallTraceFileExtension; } }
         public virtual bool IsOverview { get { return false; } }
         public virtual bool IsSpectrumOverview { get { return false; } }
         public virtual IAcquisitionDataProperties AcquisitionDataProperties { get { return null; } }
