@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Beltara.Scope.WaveformIO;
@@ -77,6 +80,47 @@ namespace Lancer.Tests
         [Fact]
         public void WfmRecallGoesThroughTheDownconverterLikeAnAcquisition()
         {
+            string log = Run("wfm", WriteWfm());
+            Assert.True(log.Contains("source;record;cf=20000000;span=5000000;offset=1000"), log);
+        }
+
+        /// <summary>
+        /// File > Recall, answered as a user would: two .tiq files (asked about their setup, recalled
+        /// without it), a .wfm (not asked) and a text file (refused); the spectrum shows each tone.
+        /// </summary>
+        [Fact]
+        public void FileRecallOpensTiqAndWfmFilesAndRefusesATextFile()
+        {
+            string text = Path.Combine(Path.GetTempPath(), "lancer-notes.txt");
+            File.WriteAllText(text, "not data");
+            string log = WithScope<FileRecallJob>(string.Join("|", FileRecallJob.Tiq(500e3) + ">500", FileRecallJob.Tiq(-250e3) + ">-250", WriteWfm() + ">1000", text + ">"));
+            Assert.True(log == "types Setup files,Trace,Acquisition data (with Setup),Scope waveform (wfm);setup?;peak 500;setup?;peak -250;peak 1000;Invalid Filename", log);
+        }
+
+        /// <summary>
+        /// The trace panel's Save Trace As, under a generated name, then File > Recall of that file:
+        /// the trace shows it as its recalled trace.
+        /// </summary>
+        [Fact]
+        public void SavedTraceTakesItsExtensionAndFileRecallShowsItAsTheRecalledTrace()
+        {
+            string log = WithScope<FileRecallJob>(FileRecallJob.Tiq(500e3) + ">500|" + FileRecallJob.Tiq(-250e3) + ">-250");
+            Assert.True(log == "setup?;peak 500;setup?;peak -250;.Specan;peak 500;RestoreFromFile True", log);
+        }
+
+        /// <summary>
+        /// MMEM:LOAD:IQ through the PI client with the spectrogram open, as a remote user would.
+        /// </summary>
+        [Fact]
+        public void RemoteIqLoadWorksWithTheSpectrogramOpen()
+        {
+            string log = ProgramRunner.Start<RemoteSpectrogramJob>("MMEM:LOAD:IQ '" + FileRecallJob.Tiq(500e3) + "'\nSYST:ERR?");
+            Assert.True(log.StartsWith("spectrogram;0,\"No error\";"), log);
+        }
+
+        /// <summary>A real 21 MHz tone of the scope's rate, as the scope saves a .wfm.</summary>
+        private static string WriteWfm()
+        {
             double[] samples = new double[1000000];
             for (int i = 0; i < samples.Length; i++)
             {
@@ -89,8 +133,7 @@ namespace Lancer.Tests
             {
                 WfmWriter.Write(vector, f);
             }
-            string log = Run("wfm", wfm);
-            Assert.True(log.Contains("source;record;cf=20000000;span=5000000;offset=1000"), log);
+            return wfm;
         }
 
         [Fact]
@@ -376,6 +419,178 @@ namespace Lancer.Tests
             }
             double offset = Math.Atan2(im, re) / (2 * Math.PI) * data.SamplingFrequency;
             Log("cf=" + data.CenterFrequency + ";span=" + data.Span + ";offset=" + Math.Round(offset / 1e3));
+        }
+    }
+
+    /// <summary>
+    /// Runs the window's File > Recall handler on each file the argument names ("|" between them),
+    /// answering its dialogs as a user would (a timer on the window's thread): the file dialog
+    /// takes the name, the setup question is answered without the setup, a message is read and
+    /// closed. With two files it first saves a trace with the trace panel's Save Trace As under
+    /// its generated name and recalls that file after them.
+    /// </summary>
+    public class FileRecallJob : ProgramRunner
+    {
+        private string m_file;
+        private bool m_types;
+
+        /// <summary>A .tiq of a tone at the offset from 20 MHz, 6.25 MS/s.</summary>
+        internal static string Tiq(double offset)
+        {
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-recall" + offset + ".tiq");
+            double[] i = new double[50000], q = new double[i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                i[k] = 0.1 * Math.Cos(2 * Math.PI * offset / 6.25e6 * k);
+                q[k] = 0.1 * Math.Sin(2 * Math.PI * offset / 6.25e6 * k);
+            }
+            WriteTiq(tiq, AcquisitionTests.Center, 6.25e6, i, q);
+            return tiq;
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+            }
+            ISpectrumAnalyzerMeasurement specan = null;
+            Wait(() => (specan = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                // The display is the chain's primary one, whose trace files File > Recall lists.
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).PrimaryMeasurementView = MeasurementViewParser.MeasurementViewIdentifier("specan", 0);
+                Source().Settings.CenterFrequency.Value = AcquisitionTests.Center;
+                Source().Settings.Span.Value = AcquisitionTests.Span;
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+                parameters.SpectrumSpan.Value = 4e6;
+                parameters.MeasurementBandwidth.Value = 4e6;
+            }
+            string[] files = Argument.Split('|');
+            m_types = files.Length > 2;
+            string saved = null;
+            foreach (string[] file in files.Select(f => f.Split('>')))
+            {
+                // In the folder the dialog opens in.
+                File.Copy(file[0], Path.Combine(FileNames.GeneratedSaveFilenameFolder, Path.GetFileName(file[0])), true);
+                Recall(Path.GetFileName(file[0]), specan.Results.Trace1, file[1]);
+                if (saved == null && files.Length == 2)
+                {
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        m_system.GlobalHIParameters.GeneratedSaveFilenameEnable.Value = true;
+                    }
+                    // The dialog shows the generated name; Save takes it.
+                    OnWindow(new TraceParametersControl(), "buttonSaveTrace_Click");
+                    saved = m_file;
+                }
+            }
+            if (saved != null)
+            {
+                Log(Path.GetExtension(saved));
+                ISavableTraceParameters trace1 = specan.Parameters.Traces.Trace1;
+                Recall(saved, specan.Results.Trace1, "500");
+                Log(trace1.TraceContent.Value + " " + (trace1.SourceFilename.Value == Path.Combine(FileNames.GeneratedSaveFilenameFolder, saved)));
+            }
+        }
+
+        /// <summary>File > Recall of the file, then the spectrum's peak once it is the one expected (kHz), if any.</summary>
+        private void Recall(string file, IWaveformResult trace, string peak)
+        {
+            m_file = file;
+            // The name the dialog shows, as after an earlier recall of that file.
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => ((FileDialog)typeof(AnalysisWindow).GetField("openFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow)).FileName = file));
+            OnWindow(HISubsystem.MainWindow, "menuFileRecall_Click");
+            if (peak != string.Empty)
+            {
+                Wait(() => Peak(trace).ToString() == peak);
+                Log("peak " + Peak(trace));
+            }
+        }
+
+        /// <summary>Runs the handler on the window's thread while a timer answers its dialogs.</summary>
+        private void OnWindow(Control control, string handler)
+        {
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                HashSet<Form> seen = new HashSet<Form>();
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+                {
+                    timer.Tick += delegate
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f != HISubsystem.MainWindow && seen.Add(f)).ToArray())
+                        {
+                            Answer(f);
+                        }
+                    };
+                    timer.Start();
+                    control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
+                }
+            });
+        }
+
+        private void Answer(Form f)
+        {
+            List<Control> controls = new List<Control>(f.Controls.Cast<Control>());
+            for (int i = 0; i < controls.Count; i++)
+            {
+                controls.AddRange(controls[i].Controls.Cast<Control>());
+            }
+            Button button = controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save");
+            if (f is RecallAcquisitionDataForm)
+            {
+                Log("setup?");
+                controls.OfType<CheckBox>().Single().Checked = false;
+                f.DialogResult = DialogResult.OK;
+            }
+            else if (f.GetType().Name.Contains("MessageBox"))
+            {
+                Log((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+                f.DialogResult = DialogResult.OK;
+            }
+            else if (button != null)
+            {
+                ComboBox[] boxes = controls.OfType<ComboBox>().Where(b => b.GetType() == typeof(ComboBox)).ToArray();
+                if (m_types)
+                {
+                    m_types = false;
+                    Log("types " + string.Join(",", boxes.Single(b => b.DropDownStyle == ComboBoxStyle.DropDownList).Items.Cast<object>()));
+                }
+                m_file = boxes.Single(b => b.DropDownStyle != ComboBoxStyle.DropDownList).Text;
+                button.PerformClick();
+            }
+        }
+
+        /// <summary>The peak's offset from 20 MHz, kHz.</summary>
+        private static double Peak(IWaveformResult trace)
+        {
+            if (trace.Count == 0)
+            {
+                return double.NaN;
+            }
+            WaveformPoint peak = trace[0];
+            for (int k = 1; k < trace.Count; k++)
+            {
+                if (trace[k].yMaximum > peak.yMaximum) peak = trace[k];
+            }
+            return Math.Round((peak.x - AcquisitionTests.Center) / 1e3);
+        }
+    }
+
+    /// <summary>Opens the spectrogram before the remote commands.</summary>
+    public class RemoteSpectrogramJob : RemoteJob
+    {
+        protected override void Prepare(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("spectrogram", 0), false);
+            }
+            if (Wait(() => ((IAnalysisInternal)analysis).GetMeasurement("spectrogram") != null))
+            {
+                Log("spectrogram");
+            }
         }
     }
 }
