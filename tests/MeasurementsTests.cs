@@ -502,8 +502,8 @@ namespace Lancer.Tests
             IMeasurementMarkerParameter m1 = markers.ActiveMarker.GetMeasurementMarker("specan");
             Log("delta=" + Math.Round(m1.X[MarkerX.Frequency].DeltaXValue / 1e3) + ";dB=" + Math.Round(m1.DeltaYValue));
             Bar(bar.MarkerToCenter);
-            // The centre is truncated to its step (span/10) below the marker at 19 MHz.
-            if (Wait(() => m_parameters.SpectrumCenterFrequency.Value <= 19e6 && m_parameters.SpectrumCenterFrequency.Value > 19e6 - 0.4e6))
+            // The centre moves to the marker at 19 MHz (to within a trace point).
+            if (Wait(() => Math.Abs(m_parameters.SpectrumCenterFrequency.Value - 19e6) < 0.1e6))
             {
                 Log("center=marker");
             }
