@@ -160,5 +160,19 @@ namespace Zalrotor.RF.RSA.Shared
 
 			base.WndProc (ref m);
 		}
+
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			// Under Mono the caption's close button closes the form without WM_SYSCOMMAND/SC_CLOSE:
+			// while the chain still lists the view, that close is routed through RequestClose too,
+			// and the window closes the view once the chain has removed it.
+			if (e.CloseReason == CloseReason.UserClosing &&
+				Array.IndexOf(system.AnalysisChains.GetAnalysisChain(measurement.Analysis.ID).MeasurementViews, mvid) >= 0)
+			{
+				e.Cancel = true;
+				RequestClose();
+			}
+			base.OnFormClosing(e);
+		}
 	}
 }
