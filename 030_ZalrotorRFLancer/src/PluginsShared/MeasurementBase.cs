@@ -76,7 +76,23 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public virtual string RecallTraceFileExtension { get { return null; } }
         public virtual bool IsOverview { get { return false; } }
         public virtual bool IsSpectrumOverview { get { return false; } }
-        public virtual IAcquisitionDataProperties AcquisitionDataProperties { get { return null; } }
+        /// <summary>The data settings of the latest record of the measurement's data stream, null without one.</summary>
+        public virtual IAcquisitionDataProperties AcquisitionDataProperties
+        {
+            get
+            {
+                DataSourceInstance[] used = DataSourcesUsed;
+                lock (m_proxies)
+                    foreach (IAcquisitionSourceInternal source in m_proxies.Keys)
+                    {
+                        IDataSource data = used == null ? null : source.GetDataSourceObject(used[0].DataSourceType, used[0].Instance);
+                        IRecordSet set = data == null ? null : data.GetDataSetObject().GetLatestRecordSet();
+                        IRecord record = set == null ? null : set.GetLatestRecord();
+                        return record == null ? null : record.GetDataSettingsObject() as IAcquisitionDataProperties;
+                    }
+                return null;
+            }
+        }
         public virtual DataSourceInstance[] DataSourcesUsed { get { return m_dataSourcesUsed.Count == 0 ? null : m_dataSourcesUsed.ToArray(); } }
         public virtual Type[] SupportedSourcesSettings { get { return null; } }
         public virtual bool ParametersForSettingsChanged { get { return false; } }

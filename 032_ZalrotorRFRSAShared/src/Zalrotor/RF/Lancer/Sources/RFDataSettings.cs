@@ -1,5 +1,7 @@
 using System;
 
+using Zalrotor.RF.RSA.Shared;
+
 namespace Zalrotor.RF.Lancer.Sources
 {
     /// <summary>
@@ -7,7 +9,7 @@ namespace Zalrotor.RF.Lancer.Sources
     /// with no range checks.
     /// </summary>
     [Serializable()]
-    public class RFDataSettings : IRFInputDataSettings
+    public class RFDataSettings : IRFInputDataSettings, IAcquisitionDataProperties
     {
         private uint acqSamples;
         private uint preAcqSamples;
@@ -276,6 +278,24 @@ namespace Zalrotor.RF.Lancer.Sources
             {
                 hiResMode = value;
             }
+        }
+        #endregion
+
+        #region IAcquisitionDataProperties Members
+
+        /// <summary>
+        /// The settings the record was acquired with, one "name: value" line each.
+        /// </summary>
+        public override string ToString()
+        {
+            FormattedDoubleNumber f = new FormattedDoubleNumber();
+            return "Center frequency: " + f.ToString(cf, UnitsType.Hz) + "\r\n" +
+                "Span: " + f.ToString(span, UnitsType.Hz) + "\r\n" +
+                "Acquisition bandwidth: " + f.ToString(acqBW, UnitsType.Hz) + "\r\n" +
+                "Sampling frequency: " + f.ToString(samplingFreq, UnitsType.Hz) + "\r\n" +
+                "Acquisition samples: " + acqSamples + "\r\n" +
+                "Reference level: " + f.ToString(refLevel, UnitsType.dBm) + "\r\n" +
+                "Attenuation: " + f.ToString(atten, UnitsType.dB);
         }
         #endregion
     }
