@@ -324,15 +324,18 @@ namespace Zalrotor.RF.RSA.HI
       PrintPreviewDialog ppd = new PrintPreviewDialog();
       ppd.Document = printDocument;
       ppd.WindowState = FormWindowState.Maximized;
+      // Mono's preview leaves its own controller on the document, so later prints would only preview.
+      PrintController controller = printDocument.PrintController;
 
       try
       {
         ppd.ShowDialog();
       }
-      catch
+      catch (Exception ex)
       {
-        ErrorDialog.Show(null, Severity.High, "Print Failure");
+        ErrorDialog.Show(null, Severity.High, "Print Failure: " + ex.Message);
       }
+      printDocument.PrintController = controller;
     }
     private void menuFilePrint_Click(object sender, EventArgs e)
     {
@@ -2140,9 +2143,9 @@ namespace Zalrotor.RF.RSA.HI
         { 
           printDocument.Print();
         }
-        catch
+        catch (Exception ex)
         {
-          ErrorDialog.Show(null, Severity.High, "Print Failure");
+          ErrorDialog.Show(null, Severity.High, "Print Failure: " + ex.Message);
         }
       }
     }
@@ -2207,11 +2210,19 @@ namespace Zalrotor.RF.RSA.HI
 
 		private void CaptureScreen()
 		{
-			// Without user32/gdi32 (not Windows), the window draws itself into the bitmap.
+			// Without user32/gdi32 (not Windows), the window's rectangle is copied from the screen
+			// (drawing the window into the bitmap would give only its background, not its controls).
 			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
 			{
 				capturedScreenBitmap = new Bitmap(this.Width, this.Height);
-				this.DrawToBitmap(capturedScreenBitmap, new Rectangle(0, 0, this.Width, this.Height));
+				// As below: the window repaints what a closed menu or dialog covered before the copy.
+				Application.DoEvents();
+				using (Graphics graphics = Graphics.FromImage(capturedScreenBitmap))
+				{
+					graphics.CopyFromScreen(this.Location, Point.Empty, this.Size);
+					// Mono gives a new bitmap no resolution; PrintPage scales the picture by it.
+					capturedScreenBitmap.SetResolution(graphics.DpiX, graphics.DpiY);
+				}
 				return;
 			}
 			Win32API.RECT rc = new Win32API.RECT();
