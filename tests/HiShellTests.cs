@@ -262,5 +262,156 @@ namespace Lancer.Tests
             }
             answer.Dispose();
         }
+
+        [Fact]
+        public void ADisplayClosedByItsCloseButtonLeavesTheChainAndReopensFromSetupDisplays()
+        {
+            string log = ProgramRunner.Start<DisplayCloseJob>();
+            Assert.True(log == "closed 0 0;reopened specan|0 1", log);
+        }
+
+        [Fact]
+        public void MeasurementDataInfoListsTheRecordsSettings()
+        {
+            string log = ProgramRunner.Start<DataInfoJob>();
+            Assert.True(log.Contains("Center frequency: 21.0 MHz") && log.Contains("Sampling frequency: 6.25 MHz"), log);
+        }
+
+        [Fact]
+        public void AnApplicationPresetRecallsItsDisplays()
+        {
+            string log = ProgramRunner.Start<AppPresetJob>();
+            Assert.True(log == "Spectrogram,Spectrum,Time Overview;specan|0", log);
+        }
+
+        [Fact]
+        public void PrintWritesAPdfOfTheWindowOnTheDefaultPrinter()
+        {
+            string log = ProgramRunner.Start<PrintJob>();
+            Assert.True(log == "pdf with picture", log);
+        }
+    }
+
+    /// <summary>Drives the window as its menu items and dialogs do.</summary>
+    public abstract class WindowJob : ProgramRunner
+    {
+        /// <summary>Runs the window's handler as its menu item does; a dialog it opens stays up.</summary>
+        protected static IAsyncResult Click(string handler)
+        {
+            AnalysisWindow window = HISubsystem.MainWindow;
+            MethodInfo method = typeof(AnalysisWindow).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
+            return window.BeginInvoke((MethodInvoker)(() => method.Invoke(window, new object[] { window, EventArgs.Empty })));
+        }
+
+        protected static T OnWindow<T>(Func<T> read)
+        {
+            return (T)HISubsystem.MainWindow.Invoke(read);
+        }
+
+        /// <summary>Waits for the dialog the handler opened and answers it on the window's thread.</summary>
+        protected void Answer(Func<Form, bool> which, Action<Form> answer)
+        {
+            Form dialog = null;
+            if (Wait(() => (dialog = OnWindow(() => Application.OpenForms.Cast<Form>().FirstOrDefault(which))) != null))
+            {
+                HISubsystem.MainWindow.Invoke(answer, dialog);
+            }
+        }
+
+        protected static void Press(Form dialog, string button)
+        {
+            dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
+        }
+
+        protected string[] Views(IAnalysis analysis)
+        {
+            return m_system.AnalysisChains.GetAnalysisChain(analysis.ID).MeasurementViews;
+        }
+    }
+
+    /// <summary>
+    /// A Spectrum display closed as Mono's caption close button closes it (Form.Close), then ticked
+    /// again in Setup > Displays.
+    /// </summary>
+    public class DisplayCloseJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
+            }
+            Func<int> shown = () => OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length);
+            Wait(() => shown() == 1);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => HISubsystem.MainWindow.MdiChildren[0].Close()));
+            Wait(() => Views(analysis).Length == 0 && shown() == 0);
+            Log("closed " + Views(analysis).Length + " " + shown());
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf("Spectrum"), true);
+                Press(f, "OK");
+            });
+            Wait(() => shown() == 1);
+            Log("reopened " + string.Join(",", Views(analysis)) + " " + shown());
+        }
+    }
+
+    /// <summary>A recalled record at 21 MHz, 6.25 MS/s: File > Measurement data info of its Spectrum display.</summary>
+    public class DataInfoJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-datainfo.tiq");
+            WriteTiq(tiq, 21e6, 6.25e6, new double[10000], new double[10000]);
+            IMeasurement spectrum = AddAndRecall<IMeasurement>(analysis, "specan", tiq, 21e6, 5e6);
+            Wait(() => spectrum.AcquisitionDataProperties != null);
+            Click("menuFileMeasurementDataInfo_Click");
+            Answer(f => f is AcquisitionDataPropertiesForm, f =>
+            {
+                Log(f.Controls.OfType<TextBox>().Single().Text);
+                Press(f, "OK");
+            });
+        }
+    }
+
+    /// <summary>File > Application Presets... lists the presets shipped in RSA/Presets; Spectrum recalls its display.</summary>
+    public class AppPresetJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            IAsyncResult recalled = Click("menuFileAppPresets_Click");
+            Answer(f => f is AppPresets, f =>
+            {
+                ListBox list = f.Controls.OfType<ListBox>().Single();
+                Log(string.Join(",", list.Items.Cast<string>().OrderBy(n => n)));
+                list.SelectedItem = "Spectrum";
+                Press(f, "OK");
+            });
+            HISubsystem.MainWindow.EndInvoke(recalled);
+            Log(string.Join(",", Views(analysis).OrderBy(v => v)));
+        }
+    }
+
+    /// <summary>
+    /// File > Print... on the default printer, the PDF printer (CUPS with cups-pdf, which writes to
+    /// ~/PDF of the printing user): the new PDF holds the window's picture.
+    /// </summary>
+    public class PrintJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string home = File.ReadAllLines("/etc/passwd").Select(l => l.Split(':')).First(f => f[0] == Environment.UserName)[5];
+            DirectoryInfo pdfs = new DirectoryInfo(Path.Combine(home, "PDF"));
+            Func<string[]> printed = () => pdfs.Exists ? pdfs.GetFiles("*.pdf").Select(f => f.FullName).ToArray() : new string[0];
+            string[] before = printed();
+            Click("menuFilePrint_Click");
+            Answer(f => f.Text == "Print", f => Press(f, "OK"));
+            string pdf = null;
+            Wait(() => { pdfs.Refresh(); return (pdf = printed().Except(before).FirstOrDefault()) != null; });
+            System.Threading.Thread.Sleep(1000);
+            Log(pdf == null ? "no pdf" : File.ReadAllText(pdf).Contains("/Subtype/Image") ? "pdf with picture" : "pdf without picture");
+        }
     }
 }
