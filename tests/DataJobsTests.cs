@@ -178,7 +178,7 @@ namespace Lancer.Tests
                 return source.SelectedItem != null;
             }));
             string[] files = { FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.AvailableSaveDataFormats[0], false),
-                FileNames.GenerateSaveFilename(analysis.ID, "specan", null, null, false),
+                FileNames.GenerateSaveFilename(analysis.ID, "specan", null, m_system.Analyses.GetSaveTraceFileExtension(analysis.ID, "specan"), false),
                 FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.SavePictureFormat.Value.ToString(), false) };
             Array.ForEach(files, File.Delete);
             OnWindow(() =>
