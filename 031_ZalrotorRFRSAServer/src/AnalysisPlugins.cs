@@ -258,8 +258,14 @@ namespace Zalrotor.RF.RSA.Server
                 if (what == ExportWhat.Setup)
                 {
                     StreamWriter w = new StreamWriter(f);
+                    string separator = format == ExportFormat.CSV ? "," : "\t";
                     w.WriteLine(analysis.Info.DisplayName);
-                    WriteSettings(w, analysis.SystemParameters as Cell, format == ExportFormat.CSV ? "," : "\t");
+                    WriteSettings(w, analysis.SystemParameters as Cell, separator);
+                    // Then the acquisition settings of its sources.
+                    foreach (IAcquisitionSourceInternal src in ConnectedSources(analysis.ID))
+                    {
+                        WriteSettings(w, src.GetSourceSettingsObject(analysis.ID) as Cell, separator);
+                    }
                     w.Flush();
                 }
                 foreach (IMeasurementInternal m in analysis.Measurements)
@@ -646,11 +652,10 @@ namespace Zalrotor.RF.RSA.Server
                     IAcquisitionSourceInternal src = sources.Find(x => x.Info.SourceType == type);
                     if (src != null && !reader.IsEmptyElement)
                     {
+                        // The source finds its settings cell by name below the Source element.
                         using (XmlReader settings = reader.ReadSubtree())
                         {
                             settings.Read();
-                            settings.ReadStartElement(s_sourceElement);
-                            settings.MoveToContent();
                             src.Restore(type, analysis.ID, settings, restoreWhat);
                         }
                     }

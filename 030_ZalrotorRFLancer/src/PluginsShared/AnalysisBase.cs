@@ -12,6 +12,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// </summary>
     public abstract class AnalysisBase : RemotableObject, IAnalysisInternal
     {
+        private const string s_measurementElement = "Measurement";
+
         private IRSASystem m_system;
         private AnalysisInformation m_info;
         private Identifier m_id;
@@ -139,19 +141,36 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 return m_measurements.Find(m => m.Type.MeasurementIdentifier == measurementIdentifier);
         }
 
+        /// <summary>
+        /// Each measurement's settings go under its measurement identifier, so that a restore gives
+        /// them to the measurement of that identifier whichever others are open.
+        /// </summary>
         public virtual void Save(XmlWriter writer, SaveSubset saveWhat)
         {
             foreach (IMeasurementInternal m in Measurements)
             {
+                writer.WriteStartElement(s_measurementElement);
+                writer.WriteAttributeString("id", m.Type.MeasurementIdentifier);
                 m.Save(writer, saveWhat);
+                writer.WriteEndElement();
             }
         }
 
         public virtual void Restore(XmlReader reader, SaveSubset restoreWhat)
         {
-            foreach (IMeasurementInternal m in Measurements)
+            while (reader.MoveToContent() == XmlNodeType.Element)
             {
-                m.Restore(reader, restoreWhat);
+                IMeasurementInternal m = GetMeasurement(reader.GetAttribute("id"));
+                if (m != null && !reader.IsEmptyElement)
+                {
+                    using (XmlReader settings = reader.ReadSubtree())
+                    {
+                        settings.Read();
+                        settings.ReadStartElement(s_measurementElement);
+                        m.Restore(settings, restoreWhat);
+                    }
+                }
+                reader.Skip();
             }
         }
 

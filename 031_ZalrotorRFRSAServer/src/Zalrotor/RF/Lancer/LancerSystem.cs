@@ -1211,12 +1211,18 @@ namespace Zalrotor.RF.Lancer
 			// Pumps Windows messages while waiting so UI-thread work that clears PendingChanges
 			// can proceed; returns false if changes remain when the timeout passes.
 			DateTime start = DateTime.Now;
-			while (AnalysisChains.PendingChanges)
+			while (AnalysisChains.PendingChanges && !m_shut.ShuttingDown)
 			{
 				if (DoEventsTimeout(start, timeout))
 				{
 					break;
 				}
+			}
+			// An Exit run by the pumping here ends the wait; its quit message was taken by the
+			// pumping, so it is posted again for the application's own message loop.
+			if (m_shut.ShuttingDown)
+			{
+				Application.ExitThread();
 			}
 			return !AnalysisChains.PendingChanges;
 		}
@@ -1579,6 +1585,13 @@ namespace Zalrotor.RF.Lancer
 					SuspendAnalyses(true);
 					ISDB.Restore(pd.Reader, restoreWhat);
 					Sources.RestoreGlobal(pd.Reader, restoreWhat);
+					// Restored chains change the displays of the analyses already made, so their
+					// settings are given once the chains are done; an analysis made by the restore
+					// takes its settings as it is made.
+					if (m_initialRestoreCompleted)
+					{
+						WaitForPendingChanges(60000);
+					}
 					Analyses.Restore(pd.Reader, restoreWhat);
 					success = true;
 
