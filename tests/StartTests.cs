@@ -1,81 +1,117 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.DigitizerSource;
+using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
 {
     /// <summary>
-    /// Starts the system in-process from the program's output folder (028's bin: the executable, the
-    /// core assemblies and RSA/Subsystems, RSA/Plugins), in an application domain rooted there, the
-    /// way Program.Main does; then saves and recalls a setup and shuts the system down.
+    /// Setups through the window's File menu: settings and displays kept over File > Exit and a new
+    /// start of the program, setups recalled with other displays, the settings exported as text, and
+    /// an Exit while a Preset waits for its displays.
     /// </summary>
     public class StartTests
     {
         [Fact]
-        public void SystemStartsRecallsASetupAndShutsDownAndItsSettingsPersist()
+        public void SettingsAndDisplaysComeBackAfterExitAndARestart()
         {
-            string log = ProgramRunner.Start<StartJob>("fresh");
-            Assert.True(log == "saved;changed;recalled;exported;preset;shutdown;persist.xml", log);
-            log = ProgramRunner.Start<StartJob>();
-            Assert.True(log == "persisted;shutdown;persist.xml", log);
+            string log = ProgramRunner.Start<PersistJob>("fresh");
+            Assert.True(Jobs(log) == "set;shutdown;persist.xml", log);
+            Stopwatch start = Stopwatch.StartNew();
+            log = ProgramRunner.Start<PersistJob>();
+            // A start that waits out a failed restore takes a minute more.
+            Assert.True(Jobs(log) == "specan,spectrogram;BWSamples,20000000,-7;shutdown;persist.xml" && start.Elapsed.TotalSeconds < 50, log + " " + start.Elapsed);
+        }
+
+        [Fact]
+        public void RecalledSetupsGiveEachDisplayItsSettings()
+        {
+            string log = ProgramRunner.Start<RecallSetupJob>();
+            Assert.True(Jobs(log) == "saved;A specan;B ccdf 0.0042;shutdown;persist.xml", log);
+        }
+
+        [Fact]
+        public void TextExportListsTheDisplaysAndAcquisitionSettings()
+        {
+            string log = ProgramRunner.Start<ExportSetupJob>();
+            Assert.True(Jobs(log) == "Spectrum;Spectrogram;[Measurement Settings];DigSource.acqSet.acqSpan;shutdown;persist.xml", log);
+        }
+
+        [Fact]
+        public void ExitWhilePresetWaitsEndsTheProgram()
+        {
+            string log = ProgramRunner.Start<ExitInPresetJob>();
+            Assert.True(Jobs(log) == "exited in preset;shutdown", log);
+        }
+
+        /// <summary>
+        /// The log without the errors of the window system's own (Mono's) message queue, which
+        /// several message loops of the program's threads share.
+        /// </summary>
+        internal static string Jobs(string log)
+        {
+            return string.Join(";", Array.FindAll(log.Split(';'), l => !l.StartsWith("error Collection was modified")));
         }
     }
 
-    /// <summary>
-    /// Fresh: starts without persist.xml, saves a setup, changes the reference level and recalls
-    /// the setup, exports it as text, presets and sets the reference level (the system persists it
-    /// at shutdown). Else: checks the setting the last run left (persist.xml) came back.
-    /// </summary>
-    public class StartJob : ProgramRunner
+    /// <summary>A job on setups: the window's menu handlers, the displays and the File > Save folder.</summary>
+    public abstract class SetupJob : ProgramRunner
     {
-        protected override bool Fresh
+        /// <summary>Calls the window's handler of a menu item (menuFileSave_Click, ...) on its thread.</summary>
+        protected static void Click(string handler)
         {
-            get { return Argument == "fresh"; }
+            AnalysisWindow window = HISubsystem.MainWindow;
+            window.Invoke((MethodInvoker)(() => Handler(window, handler)()));
         }
 
-        protected override void Job(IAnalysis analysis)
+        protected static MethodInvoker Handler(AnalysisWindow window, string handler)
         {
-            INumericParameter refLevel = ((ILancerAnalysisParameters)analysis.SystemParameters).RFReferenceLevel;
-            if (!Fresh)
+            MethodInfo method = typeof(AnalysisWindow).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
+            return () => method.Invoke(window, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>Opens the displays of the analysis's chain as Setup > Displays does, waiting for them.</summary>
+        protected void Displays(IAnalysis analysis, params string[] measurementIds)
+        {
+            IAnalysisChainParameter chain = m_system.AnalysisChains.GetAnalysisChain(analysis.ID);
+            using (m_system.ISDB.BeginTransaction())
             {
-                // The persisted settings may reach the analysis a little after its chain is up.
-                if (Wait(() => refLevel.Value == -7))
+                foreach (string view in chain.MeasurementViews)
                 {
-                    Log("persisted");
+                    if (Array.IndexOf(measurementIds, MeasurementViewParser.MeasurementIdentifier(view)) < 0)
+                    {
+                        chain.RequestRemoveMeasurementView(view, false);
+                    }
                 }
-                return;
+                foreach (string id in measurementIds)
+                {
+                    chain.RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier(id, 0), false);
+                }
             }
-            string setupFile = Path.Combine(Path.GetTempPath(), "lancer-start-test.Setup");
-            refLevel.Value = -12;
-            double saved = refLevel.Value;
-            m_system.Save(setupFile, SaveSubset.SavedSetup, analysis.ID);
-            if (File.Exists(setupFile))
+            Wait(() => Array.TrueForAll(measurementIds, id => ((IAnalysisInternal)analysis).GetMeasurement(id) != null) && !m_system.AnalysisChains.PendingChanges);
+        }
+
+        /// <summary>Has File > Save write the default action's file (a generated name) in an empty folder.</summary>
+        protected string SaveFolder(SaveAction action)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "lancer-setups");
+            if (Directory.Exists(folder))
             {
-                Log("saved");
+                Directory.Delete(folder, true);
             }
-            refLevel.Value = -30;
-            if (refLevel.Value != saved)
-            {
-                Log("changed");
-            }
-            m_system.Restore(setupFile, SaveSubset.SavedSetup, analysis.ID);
-            if (refLevel.Value == saved)
-            {
-                Log("recalled");
-            }
-            string export = Path.ChangeExtension(setupFile, ".txt");
-            m_system.Export(export, SaveSubset.SelectedSetup, ExportFormat.TXT, analysis.ID);
-            if (File.ReadAllText(export).Contains("refLvl"))
-            {
-                Log("exported");
-            }
-            m_system.Preset();
-            if (refLevel.Value == refLevel.DefaultValue)
-            {
-                Log("preset");
-            }
-            refLevel.Value = -7;
+            Directory.CreateDirectory(folder);
+            IGlobalHIParameters hi = ((ILancerSystem)m_system).GlobalHIParameters;
+            hi.GeneratedSaveFilenameEnable.Value = true;
+            hi.GeneratedSaveFilenameFolder.Value = folder;
+            FileNames.DefaultSaveAction = action;
+            return folder;
         }
 
         protected override void ShutDown()
@@ -86,5 +122,132 @@ namespace Lancer.Tests
                 Log("persist.xml");
             }
         }
+    }
+
+    /// <summary>
+    /// Fresh: opens Spectrum and Spectrogram, sets the acquisition mode and bandwidth (the
+    /// simulated digitizer has 50 ohm only) and the reference level, and leaves by File > Exit. Else: opens the Acquire panel and reads
+    /// the displays and settings the new start restored.
+    /// </summary>
+    public class PersistJob : SetupJob
+    {
+        protected override bool Fresh
+        {
+            get { return Argument == "fresh"; }
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            IRFInputSourceSettingsInternal settings = Source().Settings;
+            INumericParameter refLevel = ((ILancerAnalysisParameters)analysis.SystemParameters).RFReferenceLevel;
+            if (Fresh)
+            {
+                Displays(analysis, "specan", "spectrogram");
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    settings.AcquisitionSettings.AcquisitionControl.Value = AcqControl.BWSamples;
+                    settings.AcquisitionSettings.AcquisitionSpan.Value = 20e6;
+                    refLevel.Value = -7;
+                }
+                Log("set");
+                HISubsystem.MainWindow.BeginInvoke(Handler(HISubsystem.MainWindow, "menuFileExit_Click"));
+                return;
+            }
+            // The Acquire panel shows the restored settings without changing them.
+            Click("menuSetupAcquire_Click");
+            Log(string.Join(",", m_system.AnalysisChains.GetAnalysisChain(analysis.ID).MeasurementViews).Replace("|0", ""));
+            Log(settings.AcquisitionSettings.AcquisitionControl.Value + "," + settings.AcquisitionSettings.AcquisitionSpan.Value + "," + refLevel.Value);
+        }
+
+    }
+
+    /// <summary>
+    /// Saves setup A (Spectrum) and setup B (CCDF with its own measurement time) with File > Save,
+    /// then recalls A and B as File > Recall does.
+    /// </summary>
+    public class RecallSetupJob : SetupJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            IAnalysisInternal a = (IAnalysisInternal)analysis;
+            // Stopped, a recall does not wait for the acquisition to stop.
+            using (m_system.ISDB.BeginTransaction())
+            {
+                analysis.SystemParameters.Run.Value = false;
+            }
+            string folder = SaveFolder(SaveAction.SaveSetup);
+            Displays(analysis, "specan");
+            Click("menuFileSave_Click");
+            Displays(analysis, "ccdf");
+            ICCDFParameters ccdf = ((ICCDFMeasurement)a.GetMeasurement("ccdf")).Parameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ccdf.MeasTimeMethodType.Value = MeasurementTimeMethodType.TotalTime;
+                ccdf.MeasTime.Value = 0.0042;
+            }
+            Click("menuFileSave_Click");
+            string[] setups = Directory.GetFiles(folder, "*.Setup");
+            Array.Sort(setups);
+            Log(setups.Length == 2 ? "saved" : "saved " + setups.Length);
+            Recall(setups[0]);
+            Wait(() => a.GetMeasurement("specan") != null && a.GetMeasurement("ccdf") == null && m_system.RestoreInProgress == RestoreTypeInProgress.None);
+            Log("A " + string.Join(",", Array.ConvertAll(a.Measurements, m => m.Type.MeasurementIdentifier)));
+            Recall(setups[1]);
+            Wait(() => a.GetMeasurement("specan") == null && a.GetMeasurement("ccdf") != null && m_system.RestoreInProgress == RestoreTypeInProgress.None);
+            Log("B " + string.Join(",", Array.ConvertAll(a.Measurements, m => m.Type.MeasurementIdentifier)) + " " + ((ICCDFMeasurement)a.GetMeasurement("ccdf")).Parameters.MeasTime.Value);
+        }
+
+        /// <summary>
+        /// File > Recall of a setup file: what the menu's handler does with the file its dialog names
+        /// (the dialog itself is left out).
+        /// </summary>
+        private void Recall(string file)
+        {
+            AnalysisWindow window = HISubsystem.MainWindow;
+            window.Invoke((MethodInvoker)(() => m_system.Restore(file, SaveSubset.SavedSetup, window.AnalysisChainID)));
+        }
+    }
+
+    /// <summary>File > Save with the text export of the settings as its action, Spectrum and Spectrogram open.</summary>
+    public class ExportSetupJob : SetupJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string folder = SaveFolder(SaveAction.ExportSetup);
+            Displays(analysis, "specan", "spectrogram");
+            Click("menuFileSave_Click");
+            string[] lines = File.ReadAllLines(Directory.GetFiles(folder, "*.txt")[0]);
+            foreach (string line in new[] { "Spectrum", "Spectrogram", "[Measurement Settings]" })
+            {
+                // Each display's section holds its settings (the spectrum's trace points among them).
+                int at = Array.IndexOf(lines, line);
+                if (at >= 0 && (line != "Spectrum" || Array.FindIndex(lines, at, l => l.StartsWith("tracePoints\t")) > at))
+                {
+                    Log(line);
+                }
+            }
+            string acquisition = Array.Find(lines, l => l.StartsWith("DigSource.acqSet.acqSpan\t"));
+            Log(acquisition == null ? "no acquisition settings" : "DigSource.acqSet.acqSpan");
+        }
+    }
+
+    /// <summary>
+    /// File > Exit chosen while File > Preset waits for its displays to close: the Exit runs in the
+    /// wait's message pumping, and the program still ends.
+    /// </summary>
+    public class ExitInPresetJob : SetupJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Displays(analysis, "specan");
+            AnalysisWindow window = HISubsystem.MainWindow;
+            window.Invoke((MethodInvoker)delegate
+            {
+                window.BeginInvoke(Handler(window, "menuFileExit_Click"));
+                Handler(window, "menuFilePreset_Click")();
+                Log(m_system.Shutdown.ShuttingDown ? "exited in preset" : "preset done");
+            });
+        }
+
     }
 }

@@ -29,6 +29,8 @@ namespace Zalrotor.RF.RSA.Server
         /// <summary>Saved settings of analyses not made yet, by analysis id; applied when they are.</summary>
         private Dictionary<Identifier, string> m_pending = new Dictionary<Identifier, string>();
         private HashSet<Identifier> m_finished = new HashSet<Identifier>();
+        /// <summary>The measurements' settings restored into each analysis, and their subset, until the restore is done.</summary>
+        private Dictionary<Identifier, KeyValuePair<string, SaveSubset>> m_restored = new Dictionary<Identifier, KeyValuePair<string, SaveSubset>>();
         private AnalysisPluginStateCreateDelegate m_stateCreate;
         private Identifier m_active;
 
@@ -413,6 +415,7 @@ namespace Zalrotor.RF.RSA.Server
             lock (m_pending)
             {
                 m_finished.Remove(identifier);
+                m_restored.Remove(identifier);
             }
             analysis.Disposing = true;
             analysis.Dispose();
@@ -598,6 +601,47 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
+        /// Gives the measurements' settings restored last to the measurements the restored chains
+        /// opened after them (once the chains are done), and forgets them.
+        /// </summary>
+        public void RestoreOpenedMeasurements()
+        {
+            List<KeyValuePair<Identifier, KeyValuePair<string, SaveSubset>>> restored;
+            lock (m_pending)
+            {
+                restored = new List<KeyValuePair<Identifier, KeyValuePair<string, SaveSubset>>>(m_restored);
+                m_restored.Clear();
+            }
+            using (m_system.ISDB.BeginTransaction())
+            {
+                foreach (KeyValuePair<Identifier, KeyValuePair<string, SaveSubset>> r in restored)
+                {
+                    IAnalysisInternal analysis = GetAnalysisInstance(r.Key) as IAnalysisInternal;
+                    if (analysis != null)
+                    {
+                        RestoreMeasurements(analysis, r.Value.Key, r.Value.Value);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Restores a saved Measurements element into the measurements the analysis has.
+        /// </summary>
+        private static void RestoreMeasurements(IAnalysisInternal analysis, string xml, SaveSubset restoreWhat)
+        {
+            using (XmlReader measurements = XmlReader.Create(new StringReader(xml)))
+            {
+                measurements.MoveToContent();
+                if (!measurements.IsEmptyElement)
+                {
+                    measurements.ReadStartElement(s_measurementsElement);
+                    analysis.Restore(measurements, restoreWhat);
+                }
+            }
+        }
+
+        /// <summary>
         /// Restores one saved Analysis element into the analysis.
         /// </summary>
         private void Apply(IAnalysisInternal analysis, string xml, SaveSubset restoreWhat)
@@ -634,16 +678,13 @@ namespace Zalrotor.RF.RSA.Server
                 }
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.Name == s_measurementsElement)
                 {
-                    using (XmlReader measurements = reader.ReadSubtree())
+                    // Kept for the displays the restored chain opens after this (RestoreOpenedMeasurements).
+                    string measurements = reader.ReadOuterXml();
+                    lock (m_pending)
                     {
-                        measurements.Read();
-                        if (!measurements.IsEmptyElement)
-                        {
-                            measurements.ReadStartElement(s_measurementsElement);
-                            analysis.Restore(measurements, restoreWhat);
-                        }
+                        m_restored[analysis.ID] = new KeyValuePair<string, SaveSubset>(measurements, restoreWhat);
                     }
-                    reader.Skip();
+                    RestoreMeasurements(analysis, measurements, restoreWhat);
                 }
                 List<IAcquisitionSourceInternal> sources = ConnectedSources(analysis.ID);
                 while (reader.MoveToContent() == XmlNodeType.Element && reader.Name == s_sourceElement)

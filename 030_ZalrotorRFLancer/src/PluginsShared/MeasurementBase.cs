@@ -262,8 +262,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             System.IO.StringWriter xml = new System.IO.StringWriter();
             using (XmlWriter writer = XmlWriter.Create(xml))
             {
-                // A setup export holds the saved settings and the cells only exports add.
-                new CellArchive().SaveCells(writer, m_cells, what == ExportWhat.Results ? SaveSubset.Result : SaveSubset.SavedSetup | SaveSubset.SelectedSetup);
+                // A setup export holds the settings kept and the cells only exports add.
+                new CellArchive().SaveCells(writer, m_cells, what == ExportWhat.Results ? SaveSubset.Result : SaveSubset.All | SaveSubset.SelectedSetup);
             }
             XmlTextReader reader = new XmlTextReader(new System.IO.StringReader(xml.ToString()));
             reader.MoveToContent();

@@ -1585,18 +1585,13 @@ namespace Zalrotor.RF.Lancer
 					SuspendAnalyses(true);
 					ISDB.Restore(pd.Reader, restoreWhat);
 					Sources.RestoreGlobal(pd.Reader, restoreWhat);
-					// Restored chains change the displays of the analyses already made, so their
-					// settings are given once the chains are done; an analysis made by the restore
-					// takes its settings as it is made.
-					if (m_initialRestoreCompleted)
-					{
-						WaitForPendingChanges(60000);
-					}
 					Analyses.Restore(pd.Reader, restoreWhat);
 					success = true;
 
 					// Now wait for idle
 					WaitForPendingChanges(60000);
+					// The displays the restored chains opened meanwhile take their restored settings.
+					((AnalysisPlugins)Analyses).RestoreOpenedMeasurements();
 				}
 			}
 			catch (Exception e)
