@@ -126,8 +126,8 @@ namespace Lancer.Tests
 
     /// <summary>
     /// Fresh: opens Spectrum and Spectrogram, sets the acquisition mode and bandwidth (the
-    /// simulated digitizer has 50 ohm only) and the reference level, and leaves by File > Exit. Else: opens the Acquire panel and reads
-    /// the displays and settings the new start restored.
+    /// simulated digitizer has 50 ohm only) and the reference level, and leaves by File > Exit.
+    /// Else: opens the Acquire panel and reads the displays and settings the new start restored.
     /// </summary>
     public class PersistJob : SetupJob
     {
@@ -158,7 +158,6 @@ namespace Lancer.Tests
             Log(string.Join(",", m_system.AnalysisChains.GetAnalysisChain(analysis.ID).MeasurementViews).Replace("|0", ""));
             Log(settings.AcquisitionSettings.AcquisitionControl.Value + "," + settings.AcquisitionSettings.AcquisitionSpan.Value + "," + refLevel.Value);
         }
-
     }
 
     /// <summary>
@@ -248,6 +247,5 @@ namespace Lancer.Tests
                 Log(m_system.Shutdown.ShuttingDown ? "exited in preset" : "preset done");
             });
         }
-
     }
 }
