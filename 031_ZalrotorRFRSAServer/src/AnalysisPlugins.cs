@@ -30,6 +30,8 @@ namespace Zalrotor.RF.RSA.Server
         /// <summary>Saved settings of analyses not made yet, by analysis id; applied when they are.</summary>
         private Dictionary<Identifier, string> m_pending = new Dictionary<Identifier, string>();
         private HashSet<Identifier> m_finished = new HashSet<Identifier>();
+        /// <summary>The measurements' settings restored into each analysis, and their subset, until the restore is done.</summary>
+        private Dictionary<Identifier, KeyValuePair<string, SaveSubset>> m_restored = new Dictionary<Identifier, KeyValuePair<string, SaveSubset>>();
         private AnalysisPluginStateCreateDelegate m_stateCreate;
         private Identifier m_active;
 
@@ -259,8 +261,14 @@ namespace Zalrotor.RF.RSA.Server
                 if (what == ExportWhat.Setup)
                 {
                     StreamWriter w = new StreamWriter(f);
+                    string separator = format == ExportFormat.CSV ? "," : "\t";
                     w.WriteLine(analysis.Info.DisplayName);
-                    WriteSettings(w, analysis.SystemParameters as Cell, format == ExportFormat.CSV ? "," : "\t");
+                    WriteSettings(w, analysis.SystemParameters as Cell, separator);
+                    // Then the acquisition settings of its sources.
+                    foreach (IAcquisitionSourceInternal src in ConnectedSources(analysis.ID))
+                    {
+                        WriteSettings(w, src.GetSourceSettingsObject(analysis.ID) as Cell, separator);
+                    }
                     w.Flush();
                 }
                 foreach (IMeasurementInternal m in analysis.Measurements)
@@ -408,6 +416,7 @@ namespace Zalrotor.RF.RSA.Server
             lock (m_pending)
             {
                 m_finished.Remove(identifier);
+                m_restored.Remove(identifier);
             }
             analysis.Disposing = true;
             analysis.Dispose();
@@ -593,6 +602,49 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
+        /// Gives the measurements' settings restored last to the measurements the restored chains
+        /// opened after them (once the chains are done), and forgets them.
+        /// </summary>
+        public void RestoreOpenedMeasurements()
+        {
+            List<KeyValuePair<Identifier, KeyValuePair<string, SaveSubset>>> restored;
+            lock (m_pending)
+            {
+                restored = new List<KeyValuePair<Identifier, KeyValuePair<string, SaveSubset>>>(m_restored);
+                m_restored.Clear();
+            }
+            using (m_system.ISDB.BeginTransaction())
+            {
+                foreach (KeyValuePair<Identifier, KeyValuePair<string, SaveSubset>> r in restored)
+                {
+                    IAnalysisInternal analysis = GetAnalysisInstance(r.Key) as IAnalysisInternal;
+                    if (analysis != null)
+                    {
+                        RestoreMeasurements(analysis, r.Value.Key, r.Value.Value);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Restores a saved Measurements element into the measurements the analysis has; read from a
+        /// file, by a reader that knows the file as the trace cells ask (a recalled trace then shows its file).
+        /// </summary>
+        private static void RestoreMeasurements(IAnalysisInternal analysis, string xml, SaveSubset restoreWhat, RSAXmlTextReader file = null)
+        {
+            using (XmlReader measurements = file == null ? XmlReader.Create(new StringReader(xml))
+                : new RSAXmlTextReader(new MemoryStream(Encoding.UTF8.GetBytes(xml)), file.FileName))
+            {
+                measurements.MoveToContent();
+                if (!measurements.IsEmptyElement)
+                {
+                    measurements.ReadStartElement(s_measurementsElement);
+                    analysis.Restore(measurements, restoreWhat);
+                }
+            }
+        }
+
+        /// <summary>
         /// Restores one saved Analysis element into the analysis.
         /// </summary>
         private void Apply(IAnalysisInternal analysis, string xml, SaveSubset restoreWhat, RSAXmlTextReader file = null)
@@ -629,16 +681,13 @@ namespace Zalrotor.RF.RSA.Server
                 }
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.Name == s_measurementsElement)
                 {
-                    using (XmlReader measurements = FromFile(reader.ReadSubtree(), file))
+                    // Kept for the displays the restored chain opens after this (RestoreOpenedMeasurements).
+                    string measurements = reader.ReadOuterXml();
+                    lock (m_pending)
                     {
-                        measurements.Read();
-                        if (!measurements.IsEmptyElement)
-                        {
-                            measurements.ReadStartElement(s_measurementsElement);
-                            analysis.Restore(measurements, restoreWhat);
-                        }
+                        m_restored[analysis.ID] = new KeyValuePair<string, SaveSubset>(measurements, restoreWhat);
                     }
-                    reader.Skip();
+                    RestoreMeasurements(analysis, measurements, restoreWhat, file);
                 }
                 List<IAcquisitionSourceInternal> sources = ConnectedSources(analysis.ID);
                 while (reader.MoveToContent() == XmlNodeType.Element && reader.Name == s_sourceElement)
@@ -647,33 +696,15 @@ namespace Zalrotor.RF.RSA.Server
                     IAcquisitionSourceInternal src = sources.Find(x => x.Info.SourceType == type);
                     if (src != null && !reader.IsEmptyElement)
                     {
+                        // The source finds its settings cell by name below the Source element.
                         using (XmlReader settings = reader.ReadSubtree())
                         {
                             settings.Read();
-                            settings.ReadStartElement(s_sourceElement);
-                            settings.MoveToContent();
                             src.Restore(type, analysis.ID, settings, restoreWhat);
                         }
                     }
                     reader.Skip();
                 }
-            }
-        }
-
-        /// <summary>
-        /// A file's element, read again by a reader that knows the file as the trace cells ask (a
-        /// recalled trace then shows its file); else the element as it is.
-        /// </summary>
-        private static XmlReader FromFile(XmlReader element, RSAXmlTextReader file)
-        {
-            if (file == null)
-            {
-                return element;
-            }
-            using (element)
-            {
-                element.MoveToContent();
-                return new RSAXmlTextReader(new MemoryStream(Encoding.UTF8.GetBytes(element.ReadOuterXml())), file.FileName);
             }
         }
     }

@@ -1211,12 +1211,18 @@ namespace Zalrotor.RF.Lancer
 			// Pumps Windows messages while waiting so UI-thread work that clears PendingChanges
 			// can proceed; returns false if changes remain when the timeout passes.
 			DateTime start = DateTime.Now;
-			while (AnalysisChains.PendingChanges)
+			while (AnalysisChains.PendingChanges && !m_shut.ShuttingDown)
 			{
 				if (DoEventsTimeout(start, timeout))
 				{
 					break;
 				}
+			}
+			// An Exit run by the pumping here ends the wait; its quit message was taken by the
+			// pumping, so it is posted again for the application's own message loop.
+			if (m_shut.ShuttingDown)
+			{
+				Application.ExitThread();
 			}
 			return !AnalysisChains.PendingChanges;
 		}
@@ -1584,6 +1590,8 @@ namespace Zalrotor.RF.Lancer
 
 					// Now wait for idle
 					WaitForPendingChanges(60000);
+					// The displays the restored chains opened meanwhile take their restored settings.
+					((AnalysisPlugins)Analyses).RestoreOpenedMeasurements();
 				}
 			}
 			catch (Exception e)
