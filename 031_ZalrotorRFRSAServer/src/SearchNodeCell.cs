@@ -113,7 +113,8 @@ namespace Zalrotor.RF.RSA.Server
                 }
             }
 
-            archive.Writer.WriteEndElement();
+            // Written whole even with no operation: Restore reads into it.
+            archive.Writer.WriteFullEndElement();
         }
 
         public override void Restore(CellArchive archive, SaveSubset restoreWhat)
