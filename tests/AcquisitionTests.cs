@@ -295,12 +295,7 @@ namespace Lancer.Tests
     {
         protected override void Job(IAnalysis analysis)
         {
-            using (m_system.ISDB.BeginTransaction())
-            {
-                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
-            }
-            ISpectrumAnalyzerMeasurement measurement = null;
-            Wait(() => (measurement = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ISpectrumAnalyzerMeasurement measurement = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan");
             ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
             using (m_system.ISDB.BeginTransaction())
             {
@@ -450,12 +445,7 @@ namespace Lancer.Tests
 
         protected override void Job(IAnalysis analysis)
         {
-            using (m_system.ISDB.BeginTransaction())
-            {
-                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
-            }
-            ISpectrumAnalyzerMeasurement specan = null;
-            Wait(() => (specan = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ISpectrumAnalyzerMeasurement specan = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan");
             ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
             using (m_system.ISDB.BeginTransaction())
             {

@@ -274,7 +274,7 @@ namespace Lancer.Tests
         public void MeasurementDataInfoListsTheRecordsSettings()
         {
             string log = ProgramRunner.Start<DataInfoJob>();
-            Assert.True(log.Contains("Center frequency: 21.0 MHz") && log.Contains("Sampling frequency: 6.25 MHz"), log);
+            Assert.True(!log.Contains("timeout") && log.Contains("Center frequency: 21.0 MHz") && log.Contains("Sampling frequency: 6.25 MHz"), log);
         }
 
         [Fact]
@@ -367,12 +367,13 @@ namespace Lancer.Tests
             WriteTiq(tiq, 21e6, 6.25e6, new double[10000], new double[10000]);
             IMeasurement spectrum = AddAndRecall<IMeasurement>(analysis, "specan", tiq, 21e6, 5e6);
             Wait(() => spectrum.AcquisitionDataProperties != null);
-            Click("menuFileMeasurementDataInfo_Click");
+            IAsyncResult shown = Click("menuFileMeasurementDataInfo_Click");
             Answer(f => f is AcquisitionDataPropertiesForm, f =>
             {
                 Log(f.Controls.OfType<TextBox>().Single().Text);
                 Press(f, "OK");
             });
+            HISubsystem.MainWindow.EndInvoke(shown);
         }
     }
 

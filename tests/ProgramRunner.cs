@@ -159,12 +159,7 @@ namespace Lancer.Tests
         /// </summary>
         protected T AddAndRecall<T>(IAnalysis analysis, string measurementId, string tiq, double cf, double span) where T : class
         {
-            using (m_system.ISDB.BeginTransaction())
-            {
-                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier(measurementId, 0), false);
-            }
-            T measurement = null;
-            Wait(() => (measurement = ((IAnalysisInternal)analysis).GetMeasurement(measurementId) as T) != null);
+            T measurement = Add<T>(analysis, measurementId);
             m_system.RestoreData(tiq, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
             ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
             using (m_system.ISDB.BeginTransaction())
@@ -173,6 +168,18 @@ namespace Lancer.Tests
                 parameters.SpectrumSpan.Value = span;
                 parameters.MeasurementBandwidth.Value = span;
             }
+            return measurement;
+        }
+
+        /// <summary>Adds the display as Setup > Displays does and waits for its measurement.</summary>
+        protected T Add<T>(IAnalysis analysis, string measurementId) where T : class
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier(measurementId, 0), false);
+            }
+            T measurement = null;
+            Wait(() => (measurement = ((IAnalysisInternal)analysis).GetMeasurement(measurementId) as T) != null);
             return measurement;
         }
 

@@ -89,12 +89,7 @@ namespace Lancer.Tests
 
         protected override void Job(IAnalysis analysis)
         {
-            using (m_system.ISDB.BeginTransaction())
-            {
-                m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
-            }
-            ISpectrumAnalyzerMeasurement spectrum = null;
-            Wait(() => (spectrum = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            ISpectrumAnalyzerMeasurement spectrum = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan");
             ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
             using (m_system.ISDB.BeginTransaction())
             {
@@ -222,7 +217,7 @@ namespace Lancer.Tests
                 Thread.Sleep(1000);
                 Log("paused " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal == paused) + " " + Item("menuReplayPause").Checked);
                 Item("menuReplayPause").PerformClick();
-                Wait(() => !parameters.Reanalysing.Value);
+                Wait(() => replay.CurrentRecordSetId.ValueDecimal > paused);
                 Log("resumed " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal > paused));
             }
         }
