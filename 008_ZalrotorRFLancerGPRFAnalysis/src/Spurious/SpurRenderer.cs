@@ -48,8 +48,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 return;
             }
             int selected = m_parameters == null ? 0 : (int)m_parameters.SpurNumber.Value;
-            Point[] drawn = new Point[m_spurs.Count + 1];
-            for (int n = 1; n <= m_spurs.Count; n++)
+            // The analysis may add spurs while this draws: the count read once sizes the array and the loop.
+            int count = m_spurs.Count;
+            Point[] drawn = new Point[count + 1];
+            for (int n = 1; n <= count; n++)
             {
                 ISpurious spur = m_spurs[n];
                 if (spur == null)
