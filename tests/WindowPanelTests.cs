@@ -27,6 +27,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void SettingsOfTheSpuriousDisplayShowItsRanges()
+        {
+            string log = ProgramRunner.Start<SpuriousSettingsJob>();
+            Assert.True(log == "Settings SpuriousControlPanel;A 15.000 MHz", log);
+        }
+
+        [Fact]
         public void FrequencyTypedWithAUnitPrefixTakesThatValueAndReadsBackWithIt()
         {
             string log = ProgramRunner.Start<EntryJob>();
@@ -116,6 +123,33 @@ namespace Lancer.Tests
                 WindowPanelTests.Click(WindowPanelTests.Field<Button>(acquire, "buttonClose"));
                 Log("closed " + area.Visible);
             });
+        }
+    }
+
+    /// <summary>The Spurious display added, its first range started at 15 MHz, then Settings.</summary>
+    public class SpuriousSettingsJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.ISpuriousMeasurement spurious = Add<Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.ISpuriousMeasurement>(analysis, "spurious");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                spurious.Parameters.Ranges[0].StartFrequency.Value = 15e6;
+            }
+            Control ranges = null;
+            // Settings shows the panel of the active display, once its window is up.
+            Wait(() => (bool)HISubsystem.MainWindow.Invoke((Func<bool>)(() => HISubsystem.MainWindow.ActiveMdiChild is RSAView)));
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings"));
+                ControlPanel shown = WindowPanelTests.Field<Panel>(HISubsystem.MainWindow, "panelControlPanelArea").Controls.OfType<ControlPanel>().First(p => p.Visible);
+                Log("Settings " + shown.GetType().Name);
+                ranges = DataJobsTests.Find(shown, typeof(Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.RangesControlBase));
+            });
+            string range = null;
+            Wait(() => (range = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<ComboBox>(ranges, "comboBoxRangeRange").Text
+                + " " + WindowPanelTests.Field<Control>(ranges, "parameterLabelStart").Text))) == "A 15.000 MHz");
+            Log(range);
         }
     }
 

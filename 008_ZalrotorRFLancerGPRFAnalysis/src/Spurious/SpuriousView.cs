@@ -11,6 +11,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         static MeasurementViewInformation[] s_infos = new MeasurementViewInformation[] { SpuriousMeasurement.Info };
 
         SpuriousPlot m_plot = new SpuriousPlot();
+        SpuriousControlPanel m_controlPanel;
 
         public SpuriousView(IRSASystem system, IMeasurement measurement, int viewIdentifier)
             : base(system, measurement, viewIdentifier)
@@ -24,6 +25,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
                 m_plot.Parameters = spurious.Parameters;
                 m_plot.Results = spurious.Results;
+                m_controlPanel = new SpuriousControlPanel(systemParameters, spurious.Parameters);
             }
             if (systemParameters != null)
             {
@@ -32,6 +34,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 conditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
                 m_plot.StatusConditions = conditions;
             }
+        }
+
+        public override ControlPanel MeasurementControlPanel
+        {
+            get { return m_controlPanel; }
         }
 
         public static IMeasurementViewInformation[] Information

@@ -1,0 +1,40 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
+{
+    /// <summary>
+    /// Settings of the spurious display: its frequency ranges (RangesControlBase) and its trace.
+    /// </summary>
+    public class SpuriousControlPanel : ControlPanel
+    {
+        private ISpuriousParameters m_parameters;
+
+        public SpuriousControlPanel(ILancerAnalysisParameters systemParameters, ISpuriousParameters parameters)
+        {
+            m_parameters = parameters;
+            this.labelControlPanelName.Text = "Spurious Settings";
+            this.Name = "SpuriousControlPanel";
+            this.Size = new Size(800, 216);
+            TabControl tabControl = new TabControl();
+            tabControl.Dock = DockStyle.Fill;
+            RangesControlBase ranges = new RangesControlBase();
+            ranges.SetParameters(systemParameters, parameters);
+            SpuriousTraceParametersControl traces = new SpuriousTraceParametersControl();
+            traces.Parameters = parameters;
+            foreach (Control control in new Control[] { ranges, traces })
+            {
+                TabPage page = new TabPage(control == ranges ? "Ranges" : "Traces");
+                page.Controls.Add(control);
+                tabControl.TabPages.Add(page);
+            }
+            this.panelControlArea.Controls.Add(tabControl);
+        }
+
+        protected override IDefaultable Defaultable
+        {
+            get { return m_parameters as IDefaultable; }
+        }
+    }
+}
