@@ -150,6 +150,8 @@ namespace Lancer.Tests
             }
             if (Argument == "statusbar")
             {
+                // The stop reaches the status bar through the window's own updates.
+                Wait(() => (bool)HISubsystem.MainWindow.Invoke((Func<bool>)(() => ((StatusBar)Field("statusBar")).Panels[0].Text == "Stopped")));
                 HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
                 {
                     StatusBar bar = (StatusBar)Field("statusBar");
