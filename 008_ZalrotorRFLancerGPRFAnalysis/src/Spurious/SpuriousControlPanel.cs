@@ -17,24 +17,24 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             this.labelControlPanelName.Text = "Spurious Settings";
             this.Name = "SpuriousControlPanel";
             this.Size = new Size(800, 216);
-            TabControl tabControl = new TabControl();
-            tabControl.Dock = DockStyle.Fill;
             RangesControlBase ranges = new RangesControlBase();
             ranges.SetParameters(systemParameters, parameters);
+            TabPage tabPageRanges = new TabPage("Ranges");
+            tabPageRanges.Controls.Add(ranges);
             SpuriousTraceParametersControl traces = new SpuriousTraceParametersControl();
             traces.Parameters = parameters;
-            foreach (Control control in new Control[] { ranges, traces })
-            {
-                TabPage page = new TabPage(control == ranges ? "Ranges" : "Traces");
-                page.Controls.Add(control);
-                tabControl.TabPages.Add(page);
-            }
+            TabPage tabPageTraces = new TabPage("Traces");
+            tabPageTraces.Controls.Add(traces);
+            TabControl tabControl = new TabControl();
+            tabControl.Dock = DockStyle.Fill;
+            tabControl.TabPages.Add(tabPageRanges);
+            tabControl.TabPages.Add(tabPageTraces);
             this.panelControlArea.Controls.Add(tabControl);
         }
 
         protected override IDefaultable Defaultable
         {
-            get { return m_parameters as IDefaultable; }
+            get { return m_parameters; }
         }
     }
 }
