@@ -257,7 +257,7 @@ namespace Lancer.Tests
 
         private void SystemRestoreComplete(object sender, EventArgs e)
         {
-            m_system.Error.Register((error, context) => Log("error " + error.Message), null);
+            m_system.Error.Register((error, context) => Log("error " + error), null);
             m_system.Error.CreationComplete();
             m_timer = new System.Windows.Forms.Timer();
             m_timer.Interval = 200;
