@@ -95,6 +95,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void AcquisitionDataExportsAsCsvAndMatHoldTheRecordsSamples()
+        {
+            string log = RecallJob.Run("export");
+            Assert.True(log == "csv True;mat True", log);
+        }
+
+        [Fact]
         public void HistoryKeepsTheRecordsAndReplaysSelectsStepsStopsAndDeletes()
         {
             string log = RecallJob.Run("history");
@@ -417,6 +424,18 @@ namespace Lancer.Tests
                     Thread.Sleep(1000);
                     Log(trace1.TraceContent.Value + " peak " + Peak(trace) + " dBm " + Math.Round(Max(trace).yMaximum));
                     break;
+                case "export":
+                    // File > Save As "Acquisition data export (CSV)", then "(MAT)".
+                    double[] input = Volts(Tiq);
+                    foreach (string format in new[] { "csv", "mat" })
+                    {
+                        string export = Path.Combine(Path.GetTempPath(), "lancer-export." + format);
+                        File.Delete(export);
+                        SaveAs(export, SaveAction.SaveAcquisitionDataExport);
+                        double[] samples = format == "csv" ? Csv(export) : Mat(export);
+                        Log(format + " " + (samples.Length == input.Length && samples.Zip(input, (x, y) => Math.Abs(x - y)).Max() < 1e-6));
+                    }
+                    break;
                 case "history":
                     // The selections and buttons of the acquisition history panel and replay bar.
                     IReAnalyze replay = (IReAnalyze)analysis.SystemParameters;
@@ -477,6 +496,52 @@ namespace Lancer.Tests
         private static void OnWindow(MethodInvoker action)
         {
             HISubsystem.MainWindow.Invoke(action);
+        }
+
+        /// <summary>File > Save As: what the menu's handler does with the file and type its dialog names.</summary>
+        private static void SaveAs(string file, SaveAction action)
+        {
+            MethodInfo save = typeof(AnalysisWindow).GetMethod("Save", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(SaveAction) }, null);
+            OnWindow(() => save.Invoke(HISubsystem.MainWindow, new object[] { file, action }));
+        }
+
+        /// <summary>The I and Q values of a CSV export, as a spreadsheet reads them (after its name,value header lines).</summary>
+        private static double[] Csv(string path)
+        {
+            return File.ReadAllLines(path).Select(l => l.Split(',')).Where(f => !char.IsLetter(f[0][0]))
+                .SelectMany(f => f.Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture))).ToArray();
+        }
+
+        /// <summary>The I and Q values of the complex column Y of a MATLAB level-5 file (each matrix element read as its tags say).</summary>
+        private static double[] Mat(string path)
+        {
+            using (BinaryReader r = new BinaryReader(File.OpenRead(path)))
+            {
+                r.BaseStream.Position = 128;
+                while (r.BaseStream.Position < r.BaseStream.Length)
+                {
+                    r.ReadInt32();
+                    long end = r.ReadInt32() + r.BaseStream.Position;
+                    r.ReadBytes(16 + 8);
+                    int rows = r.ReadInt32();
+                    r.ReadInt32();
+                    r.ReadInt32();
+                    int nameLength = r.ReadInt32();
+                    string name = new string(r.ReadChars((nameLength + 7) / 8 * 8)).TrimEnd('\0');
+                    if (name == "Y")
+                    {
+                        double[][] parts = new double[2][];
+                        for (int part = 0; part < 2; part++)
+                        {
+                            r.ReadBytes(8);
+                            parts[part] = Enumerable.Range(0, rows).Select(k => r.ReadDouble()).ToArray();
+                        }
+                        return Enumerable.Range(0, 2 * rows).Select(k => parts[k % 2][k / 2]).ToArray();
+                    }
+                    r.BaseStream.Position = end;
+                }
+            }
+            return new double[0];
         }
 
         private static WaveformPoint Max(IWaveformResult trace)

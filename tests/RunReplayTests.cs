@@ -22,7 +22,7 @@ namespace Lancer.Tests
     public class RunReplayTests
     {
         [Fact]
-        public void SaveOnTriggerSavesEachAcquisitionUpToItsCount()
+        public void SaveOnTriggerSavesEachAcquisitionAsCsvUpToItsCount()
         {
             string log = AcquisitionTests.WithScope<RunReplayJob>("saveontrigger");
             Assert.True(log == "saved 3 of True", log);
@@ -128,13 +128,15 @@ namespace Lancer.Tests
                 using (m_system.ISDB.BeginTransaction())
                 {
                     save.SaveData.Value = true;
+                    save.SelectedSaveDataFormat.Value = Enumerable.Range(0, save.AvailableSaveDataFormats.Count).First(i => save.AvailableSaveDataFormats[i] == "CSV");
                     save.MaxSaves.Value = 3;
                 }
                 Click("menuRunRun_Click");
                 Thread.Sleep(3000);
                 Click("menuRunRun_Click");
                 Wait(() => !source.Running);
-                Log("saved " + (dir.GetFiles().Length - 1) + " of " + (history.NumberAcquisitions.Value > 3));
+                // Each file is a CSV export: its header lines, then I,Q lines.
+                Log("saved " + dir.GetFiles().Count(f => File.ReadLines(f.FullName).First().StartsWith("SamplingFrequency,")) + " of " + (history.NumberAcquisitions.Value > 3));
             }
             if (Argument == "length")
             {

@@ -183,13 +183,17 @@ public static unsafe partial class DSPL
         public static VSAFileWriter* New(string fileName) { return Create<VSAFileWriter>(fileName); }
 
         /// <summary>
-        /// Writes a MATLAB level-4 file holding Y (complex samples, volts), XStart, XDelta (1/fs) and
+        /// Writes a MATLAB level-5 file holding Y (complex samples, volts), XStart, XDelta (1/fs) and
         /// InputCenter (cf), the layout vector signal analysis programs recall.
         /// </summary>
         public static void WriteFile(VSAFileWriter* p, double cf, double fs, VecCplx32* iq)
         {
             using (BinaryWriter w = new BinaryWriter(File.Create(Engine<string>(p))))
             {
+                w.Write(Encoding.ASCII.GetBytes("MATLAB 5.0 MAT-file".PadRight(116)));
+                w.Write(new byte[8]);             // no subsystem data
+                w.Write((short)0x0100);           // version
+                w.Write(Encoding.ASCII.GetBytes("IM"));
                 WriteMatrix(w, "XStart", new double[] { 0 }, null);
                 WriteMatrix(w, "XDelta", new double[] { 1.0 / fs }, null);
                 WriteMatrix(w, "InputCenter", new double[] { cf }, null);
@@ -203,16 +207,24 @@ public static unsafe partial class DSPL
             }
         }
 
+        /// <summary>A double column vector (complex when im is given) as one miMATRIX element.</summary>
         static void WriteMatrix(BinaryWriter w, string name, double[] re, double[] im)
         {
-            w.Write(0);                       // little-endian, double, full matrix
-            w.Write(re.Length);               // rows
-            w.Write(1);                       // columns
-            w.Write(im == null ? 0 : 1);      // imaginary part follows
-            w.Write(name.Length + 1);
-            w.Write(Encoding.ASCII.GetBytes(name + "\0"));
-            foreach (double v in re) w.Write(v);
-            if (im != null) foreach (double v in im) w.Write(v);
+            int nameBytes = (name.Length + 7) / 8 * 8;
+            int parts = im == null ? 1 : 2;
+            w.Write(14);                                      // miMATRIX
+            w.Write(16 + 16 + 8 + nameBytes + parts * (8 + 8 * re.Length));
+            w.Write(6); w.Write(8);                           // array flags (miUINT32)
+            w.Write(im == null ? 6 : 6 | 0x800); w.Write(0);  // mxDOUBLE_CLASS, complex
+            w.Write(5); w.Write(8);                           // dimensions (miINT32)
+            w.Write(re.Length); w.Write(1);
+            w.Write(1); w.Write(name.Length);                 // name (miINT8)
+            w.Write(Encoding.ASCII.GetBytes(name.PadRight(nameBytes, '\0')));
+            foreach (double[] part in im == null ? new[] { re } : new[] { re, im })
+            {
+                w.Write(9); w.Write(8 * part.Length);         // miDOUBLE
+                foreach (double v in part) w.Write(v);
+            }
         }
     }
 }

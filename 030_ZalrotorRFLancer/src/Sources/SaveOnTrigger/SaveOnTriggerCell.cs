@@ -431,8 +431,8 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
             // use the same file name, append the file extension (Spectrum ACPR -> Spectrum ACPR.tiq)
             string sTargetFileName = FileNames.GenerateSaveFilename(m_analysisId, null, null, fileExtension, true);
             RSASystem.System.SaveData(sTargetFileName, true,
-                // don't save display settings data formats
-                DataFormat.Internal,
+                // the format the file extension names
+                DataFormat.DetermineFromFileExtension,
                 // the analysis should format its own data for display
                 m_analysisId);
 

@@ -5,6 +5,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
     using System.Xml;
     using Beltara.Scope.WaveformIO;
     using Zalrotor.Data;
+    using Zalrotor.RF.Lancer.DSPLWrapper;
     using Zalrotor.RF.RSA.Shared;
 
     /// <summary>
@@ -69,18 +70,34 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         {
         }
 
+        /// <summary>
+        /// Saves the .tiq layout; an export (or a format left to the extension) is written as its
+        /// extension says: .csv through the data file's CSV writer, .mat through the VSA file writer.
+        /// </summary>
         public void SaveData(string fileName, string setupFileName, DataFormat format, params SourceRecordsetRange[] sources)
         {
+            string extension = format == DataFormat.Internal ? null : Path.GetExtension(fileName);
+            if (string.Equals(extension, ".mat", StringComparison.OrdinalIgnoreCase))
+            {
+                using (VSAFileWriterWrapper vsa = new VSAFileWriterWrapper(fileName))
+                {
+                    ((DataSource)m_source.DataSrc).Save(vsa, DataFile.SaveFormat.CSV, sources);
+                }
+
+                return;
+            }
+
+            DataFile.SaveFormat saveFormat = string.Equals(extension, ".csv", StringComparison.OrdinalIgnoreCase) ? DataFile.SaveFormat.CSV : DataFile.SaveFormat.Internal;
             RSA6100DataFile df = new RSA6100DataFile();
             df.SetupFile = setupFileName;
-            if (!df.OpenWrite(fileName, DataFile.SaveFormat.Internal))
+            if (!df.OpenWrite(fileName, saveFormat))
             {
                 throw new ApplicationException("Could not create " + fileName);
             }
 
             try
             {
-                ((DataSource)m_source.DataSrc).Save(df, DataFile.SaveFormat.Internal, sources);
+                ((DataSource)m_source.DataSrc).Save(df, saveFormat, sources);
             }
             finally
             {
