@@ -95,6 +95,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void SavedTraceNamedAsTrace2sRecalledTraceIsDrawnAsTrace2()
+        {
+            string log = RecallJob.Run("savetrace") + RecallJob.Run("trace2");
+            Assert.True(log == "trace 2 drawn at 500 kHz -10 dBm;trace 1 -250", log);
+        }
+
+        [Fact]
         public void AcquisitionDataExportsAsCsvAndMatHoldTheRecordsSamples()
         {
             string log = RecallJob.Run("export");
@@ -303,6 +310,7 @@ namespace Lancer.Tests
     {
         internal const double Cf = 20e6, Fs = 6.25e6;
         internal static readonly string Tiq = Path.Combine(Path.GetTempPath(), "lancer-datajobs.tiq");
+        private static readonly string SavedTrace = Path.Combine(Path.GetTempPath(), "lancer-trace2.Specan");
 
         internal static string Run(string job)
         {
@@ -423,6 +431,32 @@ namespace Lancer.Tests
                     // Later results leave the recalled trace as it is.
                     Thread.Sleep(1000);
                     Log(trace1.TraceContent.Value + " peak " + Peak(trace) + " dBm " + Math.Round(Max(trace).yMaximum));
+                    break;
+                case "savetrace":
+                    // File > Save As trace.
+                    Wait(() => Peak(trace) == 500);
+                    File.Delete(SavedTrace);
+                    SaveAs(SavedTrace, SaveAction.SaveTrace);
+                    break;
+                case "trace2":
+                    // A later session: another tone recalled, then Trace 2's panel names the trace
+                    // file as its recalled trace and Show is ticked.
+                    m_system.RestoreData(Other(), false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+                    Wait(() => Peak(trace) == -250);
+                    ISavableTraceParameters trace2 = specan.Parameters.Traces.Trace2;
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        trace2.SourceFilename.Value = SavedTrace;
+                    }
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        trace2.Enable.Value = true;
+                    }
+                    // Its highest ink right of the centre (its legend is at the left).
+                    PointF top = PointF.Empty;
+                    Wait(() => (top = Drawn("specan", TraceInk(p => p.Trace2)).Where(p => p.X > Cf).OrderBy(p => p.Y).LastOrDefault()) != PointF.Empty);
+                    Log("trace 2 drawn at " + Math.Round((top.X - Cf) / 1e4) * 10 + " kHz " + Math.Round(top.Y) + " dBm");
+                    Log("trace 1 " + Peak(trace));
                     break;
                 case "export":
                     // File > Save As "Acquisition data export (CSV)", then "(MAT)".

@@ -38,7 +38,9 @@ namespace Zalrotor.RF.RSA.Shared
         public Error(Exception e, int code, string msg)
         {
             errorCode = code;
-            message = msg ?? (e != null ? e.Message : "Error " + code);
+            // With neither a message nor an exception, the code's own text says what failed.
+            PIErrorInformation info = msg == null && e == null ? ErrorInformation : null;
+            message = msg ?? (e != null ? e.Message : info != null ? info.Description : "Error " + code);
             if (e != null)
             {
                 additionalMessage = e.ToString();

@@ -153,7 +153,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             InstrumentStateDatabase db = (InstrumentStateDatabase)m_system.ISDB;
             using (db.BeginImplicitTransaction())
             {
-                m_cells = new CompositeCell(db, "meas" + m_id);
+                // Named after the display, so a trace file of another session finds it (a recalled trace).
+                m_cells = new CompositeCell(db, "meas" + (Type == null ? null : Type.MeasurementIdentifier));
                 m_cells.Savable = false;
                 CreateCells(db, m_cells);
             }

@@ -149,8 +149,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private void UpdateDoRestore(Cell _cell)
         {
 
-            // If filename changed by file dialog, move to normal mode
-            if (ISDB.CellChangeReasonIncludes(m_sourceFilename, ChangeReason.ValueChanged))
+            // If filename changed by file dialog, move to normal mode (in the filename's own update:
+            // the trace content's updates later in the transaction see the change again)
+            if (_cell == m_sourceFilename && ISDB.CellChangeReasonIncludes(m_sourceFilename, ChangeReason.ValueChanged))
             {
                 // Clearing the filename always returns to live data. A new name switches to
                 // loading only when the filename cell itself started the transaction.

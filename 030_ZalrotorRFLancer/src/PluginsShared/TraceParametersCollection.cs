@@ -16,6 +16,30 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             foreach (TraceCells t in traces)
             {
                 AddChild(t);
+                MakeDependentOn(t.Active);
+            }
+        }
+
+        /// <summary>
+        /// One trace is active (selected) at a time: the trace made active deselects the others, so
+        /// markers, readouts and a recalled trace go to it.
+        /// </summary>
+        public override void Update()
+        {
+            base.Update();
+            foreach (TraceCells t in m_traces)
+            {
+                if (t.Active.Value && ISDB.ParameterChangeReasonIncludes(t.Active, ChangeReason.ValueChanged))
+                {
+                    foreach (TraceCells other in m_traces)
+                    {
+                        if (other != t)
+                        {
+                            other.SetInactive();
+                        }
+                    }
+                    break;
+                }
             }
         }
 

@@ -86,15 +86,18 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
-        /// Restores the saved points; read from a trace file, the trace then shows that file.
+        /// Restores the saved points; read from a trace file, the trace then shows that file. The
+        /// processing goes on filling the waveform it holds (the prefiltered value): the restored
+        /// points are a waveform of their own, which SetValue replaces once the trace is live again.
         /// </summary>
         public override void Restore(CellArchive archive, SaveSubset restoreWhat)
         {
             base.Restore(archive, restoreWhat);
             using (ISDB.BeginImplicitTransaction())
             {
+                m_prefiltered = GetPrefilteredValue();
+                m_waveform = m_waveform.Clone();
                 ((IWaveformInternal)m_waveform).Restore(archive.Reader);
-                m_prefiltered = null;
                 m_count = m_waveform.Count;
                 SetStatus(ResultStatus.ValidComplete);
                 NewValue();
@@ -238,8 +241,12 @@ namespace Zalrotor.RF.RSA.Server
         {
             using (ISDB.BeginImplicitTransaction())
             {
-                m_waveform.Invalidate();
-                base.Invalidate();
+                // A trace shown from a file (or frozen) keeps its points and status.
+                if (!ReadOnly)
+                {
+                    m_waveform.Invalidate();
+                    base.Invalidate();
+                }
             }
         }
 
