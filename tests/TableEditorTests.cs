@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Lancer.Tests
@@ -86,6 +91,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void LossTableLoadedFromCsvShowsItsPointsAsEnteredInTheEditor()
+        {
+            string log = ProgramRunner.Start<LossTableJob>();
+            Assert.True(log == "1000000 Hz 0 dBm;21000000 Hz 6 dBm;30000000 Hz 3 dBm;40000000 Hz 3 dBm", log);
+        }
+
+        [Fact]
         public void DeletedPointComesBackWithUndo()
         {
             InternalTableEditorCell editor = NewEditor();
@@ -111,6 +123,36 @@ namespace Lancer.Tests
             Assert.Equal(50, editor.DetectedDataOutOfRange.Maximum);
             Assert.Equal(0, editor.SortPoint(true, true, true, 1e9, false, 1, editor.SelectedIndex));
             Assert.Equal(50, editor.SelectedPoint.Y.Value);
+        }
+    }
+
+    /// <summary>
+    /// Ampl > External Gain: loss table 1 loaded from CSV (1, 21, 30, 40 MHz; 0, 6, 3, 3 dB), then
+    /// its Edit... button: the table editor lists the points.
+    /// </summary>
+    public class LossTableJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            ICorrectionTable table = ((ILancerAnalysisParameters)analysis.SystemParameters).ExternalCorrections.CorrectionTables[0];
+            string csv = Path.Combine(Path.GetTempPath(), "lancer-loss.csv");
+            File.WriteAllText(csv, "abs,lin,2,1,Hz,dBm,\nupper,4\n1e6,0,\n21e6,6,\n30e6,3,\n40e6,3,\n");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                table.LoadTable(csv);
+            }
+            Click("menuSetupAmplitude_Click");
+            Control panel = null;
+            Wait(() => (panel = OnWindow(() => DataJobsTests.Find(HISubsystem.MainWindow, typeof(ExternalCorrectionControl)))) != null);
+            Button edit = OnWindow(() => (Button)panel.Controls.Find("btnEditTable1", true).Single());
+            IAsyncResult edited = HISubsystem.MainWindow.BeginInvoke((MethodInvoker)edit.PerformClick);
+            Answer(f => f is TableEditor, f =>
+            {
+                ListView list = (ListView)DataJobsTests.Find(f, typeof(ExtGainTable));
+                Log(string.Join(";", list.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + " " + i.SubItems[1].Text)));
+                ((Button)f.Controls.Find("buttonCancel", true).Single()).PerformClick();
+            });
+            HISubsystem.MainWindow.EndInvoke(edited);
         }
     }
 }

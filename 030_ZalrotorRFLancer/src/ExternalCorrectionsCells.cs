@@ -473,7 +473,7 @@ namespace Zalrotor.RF.Lancer
                     return new ValueInformation("X: Frequency", true, UnitsType.Hz,
                                    m_parent.MinTableFrequency,
                                    m_parent.MaxTableFrequency,
-                                   MetricPrefix.None, RoundMode.Fixed, 7, false);
+                                   MetricPrefix.None, RoundMode.None, 7, false);
                 }
             }
 
@@ -483,7 +483,7 @@ namespace Zalrotor.RF.Lancer
                 {
                     // Table losses are limited to the range -50 to 80.
                     return new ValueInformation("Y: Loss (Atten)", false, UnitsType.dBm,
-                         -50, 80, MetricPrefix.None, RoundMode.Fixed, 7, true);
+                         -50, 80, MetricPrefix.None, RoundMode.None, 7, true);
                 }
             }
 
