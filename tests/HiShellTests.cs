@@ -271,6 +271,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void AReopenedDisplayDrawsItsTraceAtOnce()
+        {
+            string log = AcquisitionTests.WithScope<ReopenDrawJob>();
+            Assert.True(log == "drawn True;reopened drawn True", log);
+        }
+
+        [Fact]
         public void MeasurementDataInfoListsTheRecordsSettings()
         {
             string log = ProgramRunner.Start<DataInfoJob>();
@@ -355,6 +362,44 @@ namespace Lancer.Tests
             });
             Wait(() => shown() == 1);
             Log("reopened " + string.Join(",", Views(analysis)) + " " + shown());
+        }
+    }
+
+    /// <summary>
+    /// A running Spectrum display at the scope's tone closed by its close button and ticked again in
+    /// Setup > Displays: the new display draws the tone without an Autoscale.
+    /// </summary>
+    public class ReopenDrawJob : WindowJob
+    {
+        private void Open()
+        {
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf("Spectrum"), true);
+                Press(f, "OK");
+            });
+            Wait(() => OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length) == 1);
+        }
+
+        private bool DrawsTheTone()
+        {
+            return Wait(() => Drawn("specan", TraceInk(p => p.Trace1)).Any(p => Math.Abs(p.X - AcquisitionTests.Tone) < 200e3 && p.Y > -20));
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            Open();
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+            }
+            Log("drawn " + DrawsTheTone());
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => HISubsystem.MainWindow.MdiChildren[0].Close()));
+            Wait(() => Views(analysis).Length == 0 && ((IAnalysisInternal)analysis).GetMeasurement("specan") == null);
+            Open();
+            Log("reopened drawn " + DrawsTheTone());
         }
     }
 

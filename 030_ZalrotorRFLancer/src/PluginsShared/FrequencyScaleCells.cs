@@ -33,13 +33,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             this.ChildrenInheritSaveSubsetMembership = true;
 
-            // Offset and scale are seeded from the caller's center and span defaults, so the
+            // Offset and scale are seeded from the caller's center and span values, so the
             // display starts out matching the span cells.
             this.InitializeCenter(
                 centerCell,
                 spanCell,
-                centerCell.DefaultValueDecimal,
-                spanCell.DefaultValueDecimal,
+                centerCell.ValueDecimal,
+                spanCell.ValueDecimal,
                 true);
 
             // setting the attributes
