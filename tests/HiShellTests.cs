@@ -297,6 +297,13 @@ namespace Lancer.Tests
             string log = ProgramRunner.Start<PrintJob>();
             Assert.True(log == "pdf with picture", log);
         }
+
+        [Fact]
+        public void PrintPreviewAfterAPrintShowsTheWindowAndPrintsNothing()
+        {
+            string log = ProgramRunner.Start<PrintPreviewJob>();
+            Assert.True(log == "pdf;preview with picture;no second pdf", log);
+        }
     }
 
     /// <summary>Drives the window as its menu items and dialogs do.</summary>
@@ -458,6 +465,49 @@ namespace Lancer.Tests
             Wait(() => { pdfs.Refresh(); return (pdf = printed().Except(before).FirstOrDefault()) != null; });
             System.Threading.Thread.Sleep(1000);
             Log(pdf == null ? "no pdf" : File.ReadAllText(pdf).Contains("/Subtype/Image") ? "pdf with picture" : "pdf without picture");
+        }
+    }
+
+    /// <summary>
+    /// File > Print... to the PDF printer, then File > Print Preview: the preview's page holds the
+    /// window's picture, and the printer gets no second PDF.
+    /// </summary>
+    public class PrintPreviewJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string home = File.ReadAllLines("/etc/passwd").Select(l => l.Split(':')).First(f => f[0] == Environment.UserName)[5];
+            DirectoryInfo pdfs = new DirectoryInfo(Path.Combine(home, "PDF"));
+            Func<int> printed = () => { pdfs.Refresh(); return pdfs.Exists ? pdfs.GetFiles("*.pdf").Length : 0; };
+            int before = printed();
+            Click("menuFilePrint_Click");
+            Answer(f => f.Text == "Print", f => Press(f, "OK"));
+            Log(Wait(() => printed() > before) ? "pdf" : "no pdf");
+            System.Threading.Thread.Sleep(1000);
+            before = printed();
+            IAsyncResult previewed = Click("menuFilePrintPreview_Click");
+            Answer(f => f is PrintPreviewDialog, f =>
+            {
+                // The preview as it paints: a page with the window's picture holds many colours, an empty one a few.
+                PrintPreviewControl preview = ((PrintPreviewDialog)f).PrintPreviewControl;
+                using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(preview.Width, preview.Height))
+                {
+                    preview.DrawToBitmap(picture, preview.ClientRectangle);
+                    HashSet<int> colors = new HashSet<int>();
+                    for (int x = 0; x < picture.Width; x += 2)
+                    {
+                        for (int y = 0; y < picture.Height; y += 2)
+                        {
+                            colors.Add(picture.GetPixel(x, y).ToArgb());
+                        }
+                    }
+                    Log(colors.Count > 20 ? "preview with picture" : "preview of " + colors.Count + " colours");
+                }
+                f.Close();
+            });
+            HISubsystem.MainWindow.EndInvoke(previewed);
+            System.Threading.Thread.Sleep(3000);
+            Log(printed() == before ? "no second pdf" : "second pdf");
         }
     }
 }

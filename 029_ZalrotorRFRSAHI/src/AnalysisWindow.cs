@@ -2136,6 +2136,9 @@ namespace Zalrotor.RF.RSA.HI
       PrintDialog pd = new PrintDialog();
       pd.Document = printDocument;
       pd.AllowSelection = true;
+      // Mono's dialog wraps the document's controller in its status controller on OK, which a later
+      // preview would take for its own and print through.
+      PrintController controller = printDocument.PrintController;
 
       if (pd.ShowDialog() == DialogResult.OK)
       {
@@ -2148,6 +2151,7 @@ namespace Zalrotor.RF.RSA.HI
           ErrorDialog.Show(null, Severity.High, "Print Failure: " + ex.Message);
         }
       }
+      printDocument.PrintController = controller;
     }
 
     private void PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e)
