@@ -205,6 +205,22 @@ namespace Lancer.Tests
             Assert.True(s_twoTones.Value.Contains("span=1000;rbw=10 fits;rbw=100 fits;-peak below +peak"), s_twoTones.Value);
         }
 
+        [Fact]
+        public void SpectrogramSaysWhatTheRbwIncreasedToWithItsUnit()
+        {
+            // 100 samples at 6.25 MS/s: too short a record for the 50 kHz RBW a 5 MHz span asks.
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-short.tiq");
+            double[] i = new double[100], q = new double[i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                i[k] = Volts * Math.Cos(2 * Math.PI * Offset / Fs * k);
+                q[k] = Volts * Math.Sin(2 * Math.PI * Offset / Fs * k);
+            }
+            ProgramRunner.WriteTiq(tiq, Cf, Fs, i, q);
+            string log = ProgramRunner.Start<RbwStatusJob>(tiq);
+            Assert.Matches(@"^RBW increased to \d+(\.\d+)? ?kHz$", log);
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-measurements.tiq"); }
@@ -452,6 +468,26 @@ namespace Lancer.Tests
             }
             double mean = y.Average(), worst = y.Max(v => Math.Abs(v - mean));
             Log(job + ";mean=" + Math.Round(mean) + (worst < 0.5 ? ";flat" : ";not flat " + worst));
+        }
+    }
+
+    /// <summary>The Spectrogram on a recalled record too short for its RBW: the message its plot writes.</summary>
+    public class RbwStatusJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            ClientContext.Replace((ClientContext)HISubsystem.MainWindow.Invoke((Func<ClientContext>)(() => ClientContext.ClientID)));
+            AddAndRecall<ISpectrogramMeasurement>(analysis, "spectrogram", Argument, MeasurementsTests.Cf, 5e6);
+            // The messages the plot writes at its top left.
+            Func<string> shown = () => (string)HISubsystem.MainWindow.Invoke((Func<string>)(() =>
+            {
+                object renderer = typeof(SpectrogramPlot).GetField("statusRenderer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PlotOf("spectrogram"));
+                IFilteredStatusConditions conditions = (IFilteredStatusConditions)typeof(StatusRenderer).GetField("m_conditions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(renderer);
+                return string.Join("|", conditions.CurrentConditions.Select(c => c.Message));
+            }));
+            string message = null;
+            Wait(() => (message = shown().Split('|').FirstOrDefault(m => m.StartsWith("RBW increased"))) != null);
+            Log(message);
         }
     }
 

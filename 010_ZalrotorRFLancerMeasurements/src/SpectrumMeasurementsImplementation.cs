@@ -381,7 +381,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 desiredRBWIncreased = true;
                 string[] s = m_cells.SpecanParameterCells.ResolutionBandwidth.ToStrings(rbw);
-                additionalMessage = s[0] + s[1] + UnitsType.None.ToString();
+                additionalMessage = s[0] + s[1] + UnitsType.Hz.ToString();
             }
 
             return desiredRBWIncreased;
@@ -565,7 +565,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (m_rbwDecreased)
             {
                 string[] s = m_cells.SpecanParameterCells.ResolutionBandwidth.ToStrings(m_rbw);
-                desiredRBW = s[0] + s[1] + UnitsType.None.ToString();
+                desiredRBW = s[0] + s[1] + UnitsType.Hz.ToString();
             }
 
             bool processNewTuning, processDataChunk, processDataCycle;
