@@ -221,6 +221,13 @@ namespace Lancer.Tests
             Assert.Matches(@"^RBW increased to \d+(\.\d+)? ?kHz$", log);
         }
 
+        [Fact]
+        public void TimeOverviewShowsItsPerDivisionAndSpectrumItsRbw()
+        {
+            string log = ProgramRunner.Start<ReadoutJob>();
+            Assert.True(log == "timeoverview tecTOG 0.000 dBm;timeoverview tecDBPerDiv 10.0 dB;specan tecRBW 1.000 MHz", log);
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-measurements.tiq"); }
@@ -468,6 +475,28 @@ namespace Lancer.Tests
             }
             double mean = y.Average(), worst = y.Max(v => Math.Abs(v - mean));
             Log(job + ";mean=" + Math.Round(mean) + (worst < 0.5 ? ";flat" : ";not flat " + worst));
+        }
+    }
+
+    /// <summary>The Time Overview and Spectrum displays as Setup > Displays adds them: the values their readouts show.</summary>
+    public class ReadoutJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<IMeasurement>(analysis, "timeoverview");
+            Add<IMeasurement>(analysis, "specan");
+            foreach (string readout in new[] { "timeoverview tecTOG", "timeoverview tecDBPerDiv", "specan tecRBW" })
+            {
+                string[] view = readout.Split(' ');
+                string shown = null;
+                Wait(() => (shown = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() =>
+                {
+                    Control tec = HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == view[0]).Controls.Find(view[1], true).Single();
+                    NumericEntryControl entry = tec.Controls.OfType<NumericEntryControl>().Single();
+                    return entry.Visible ? entry.Text : string.Empty;
+                }))) != string.Empty);
+                Log(readout + " " + shown);
+            }
         }
     }
 
