@@ -271,6 +271,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void AReopenedDisplayDrawsItsTraceAtOnce()
+        {
+            string log = AcquisitionTests.WithScope<ReopenDrawJob>();
+            Assert.True(log == "drawn True;reopened drawn True", log);
+        }
+
+        [Fact]
         public void MeasurementDataInfoListsTheRecordsSettings()
         {
             string log = ProgramRunner.Start<DataInfoJob>();
@@ -289,6 +296,13 @@ namespace Lancer.Tests
         {
             string log = ProgramRunner.Start<PrintJob>();
             Assert.True(log == "pdf with picture", log);
+        }
+
+        [Fact]
+        public void PrintPreviewAfterAPrintShowsTheWindowAndPrintsNothing()
+        {
+            string log = ProgramRunner.Start<PrintPreviewJob>();
+            Assert.True(log == "pdf;preview with picture;no second pdf", log);
         }
     }
 
@@ -358,6 +372,44 @@ namespace Lancer.Tests
         }
     }
 
+    /// <summary>
+    /// A running Spectrum display at the scope's tone closed by its close button and ticked again in
+    /// Setup > Displays: the new display draws the tone without an Autoscale.
+    /// </summary>
+    public class ReopenDrawJob : WindowJob
+    {
+        private void Open()
+        {
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf("Spectrum"), true);
+                Press(f, "OK");
+            });
+            Wait(() => OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length) == 1);
+        }
+
+        private bool DrawsTheTone()
+        {
+            return Wait(() => Drawn("specan", TraceInk(p => p.Trace1)).Any(p => Math.Abs(p.X - AcquisitionTests.Tone) < 200e3 && p.Y > -20));
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            Open();
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+            }
+            Log("drawn " + DrawsTheTone());
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => HISubsystem.MainWindow.MdiChildren[0].Close()));
+            Wait(() => Views(analysis).Length == 0 && ((IAnalysisInternal)analysis).GetMeasurement("specan") == null);
+            Open();
+            Log("reopened drawn " + DrawsTheTone());
+        }
+    }
+
     /// <summary>A recalled record at 21 MHz, 6.25 MS/s: File > Measurement data info of its Spectrum display.</summary>
     public class DataInfoJob : WindowJob
     {
@@ -413,6 +465,49 @@ namespace Lancer.Tests
             Wait(() => { pdfs.Refresh(); return (pdf = printed().Except(before).FirstOrDefault()) != null; });
             System.Threading.Thread.Sleep(1000);
             Log(pdf == null ? "no pdf" : File.ReadAllText(pdf).Contains("/Subtype/Image") ? "pdf with picture" : "pdf without picture");
+        }
+    }
+
+    /// <summary>
+    /// File > Print... to the PDF printer, then File > Print Preview: the preview's page holds the
+    /// window's picture, and the printer gets no second PDF.
+    /// </summary>
+    public class PrintPreviewJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string home = File.ReadAllLines("/etc/passwd").Select(l => l.Split(':')).First(f => f[0] == Environment.UserName)[5];
+            DirectoryInfo pdfs = new DirectoryInfo(Path.Combine(home, "PDF"));
+            Func<int> printed = () => { pdfs.Refresh(); return pdfs.Exists ? pdfs.GetFiles("*.pdf").Length : 0; };
+            int before = printed();
+            Click("menuFilePrint_Click");
+            Answer(f => f.Text == "Print", f => Press(f, "OK"));
+            Log(Wait(() => printed() > before) ? "pdf" : "no pdf");
+            System.Threading.Thread.Sleep(1000);
+            before = printed();
+            IAsyncResult previewed = Click("menuFilePrintPreview_Click");
+            Answer(f => f is PrintPreviewDialog, f =>
+            {
+                // The preview as it paints: a page with the window's picture holds many colours, an empty one a few.
+                PrintPreviewControl preview = ((PrintPreviewDialog)f).PrintPreviewControl;
+                using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(preview.Width, preview.Height))
+                {
+                    preview.DrawToBitmap(picture, preview.ClientRectangle);
+                    HashSet<int> colors = new HashSet<int>();
+                    for (int x = 0; x < picture.Width; x += 2)
+                    {
+                        for (int y = 0; y < picture.Height; y += 2)
+                        {
+                            colors.Add(picture.GetPixel(x, y).ToArgb());
+                        }
+                    }
+                    Log(colors.Count > 20 ? "preview with picture" : "preview of " + colors.Count + " colours");
+                }
+                f.Close();
+            });
+            HISubsystem.MainWindow.EndInvoke(previewed);
+            System.Threading.Thread.Sleep(3000);
+            Log(printed() == before ? "no second pdf" : "second pdf");
         }
     }
 }
