@@ -254,6 +254,9 @@ namespace Zalrotor.RF.RSA.Server
             private int m_minGroup = int.MinValue;
             private int m_maxGroup = int.MaxValue;
             private IStatusCondition[] m_current = new IStatusCondition[0];
+            // The client that asked for this view; as the cells do, its handlers are called on that
+            // client's thread (the window's, for the displays), not on the thread that changed a condition.
+            private ClientContext m_client = ClientContext.ClientID;
 
             public Filtered(StatusConditionsManager manager)
             {
@@ -305,7 +308,14 @@ namespace Zalrotor.RF.RSA.Server
 
             private void OnChanged(IStatusConditionsManager mgr, IStatusCondition condition, bool added)
             {
-                Refresh();
+                if (m_client == null || m_client.Delegator == null || m_client.Equals(ClientContext.ClientID))
+                {
+                    Refresh();
+                }
+                else
+                {
+                    m_client.Delegator.BlindInvoke(new Action(Refresh), new object[0]);
+                }
             }
 
             private void Refresh()
