@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -7,6 +9,7 @@ using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
 using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
 using Zalrotor.RF.Lancer.GPRFAnalysis.Spurious;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -43,6 +46,16 @@ namespace Lancer.Tests
         public void SpuriousFindsCarrierAndSpurAndTheLimitCatchesTheSpur()
         {
             Run("spurious", @"spurious;reference=-10\.0;0kHz,-10\.0dBm,0\.0dBc;-2000kHz,-50\.0dBm,-40\.0dBc,over;fail", 12.5e6, new[] { 0.0, 1e3, -10 }, new[] { -2e6, 1e3, -50 });
+        }
+
+        // The spurious display on a record with no carrier: the status its measurement's thread reports reaches the plot
+        // on the window's thread (heard on the measurement's thread, the plot was redrawn from under the window's paint and
+        // libgdiplus's heap broke).
+        [Fact]
+        public void SpuriousDisplayHearsItsStatusOnTheWindowsThread()
+        {
+            ProgramRunner.WriteTiq(TiqFile, Cf, 12.5e6, new double[100000], new double[100000]);
+            Assert.Equal("on the window's thread", ProgramRunner.Start<CarrierNotFoundJob>());
         }
 
         internal static string TiqFile
@@ -373,6 +386,46 @@ namespace Lancer.Tests
             Log(shown ?? "no line");
             // The display's plot draws its trace (the spectrum, or the CCDF curve).
             Log(Wait(() => Drawn(job, TraceInk(p => p.Trace1)).Count > 0) ? "drawn" : "nothing drawn");
+        }
+    }
+
+    /// <summary>
+    /// Adds the spurious display, hooks the status conditions its plot shows, recalls the record and logs on which
+    /// thread the plot heard of its first status change.
+    /// </summary>
+    public class CarrierNotFoundJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<ISpuriousMeasurement>(analysis, "spurious");
+            bool changed = false, offThread = false;
+            IFilteredStatusConditions shown = null;
+            Wait(() =>
+            {
+                HISubsystem.MainWindow.Invoke((System.Windows.Forms.MethodInvoker)delegate
+                {
+                    if (HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().Any(v => v.MeasurementInformation.MeasurementIdentifier == "spurious"))
+                    {
+                        Plot plot = PlotOf("spurious");
+                        object renderer = typeof(SpuriousPlot).GetField("statusRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plot);
+                        shown = (IFilteredStatusConditions)typeof(StatusRenderer).GetField("m_conditions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(renderer);
+                        if (shown != null)
+                        {
+                            shown.CurrentConditionChanged += (sender, e) => { offThread |= plot.InvokeRequired; changed = true; };
+                        }
+                    }
+                });
+                return shown != null;
+            });
+            m_system.RestoreData(RFAnalysisTests.TiqFile, false, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = RFAnalysisTests.Cf;
+            }
+            if (Wait(() => changed))
+            {
+                Log(offThread ? "off the window's thread" : "on the window's thread");
+            }
         }
     }
 }
