@@ -21,6 +21,7 @@ namespace Zalrotor.RF.RSA.HI
 		private CloseWindowDelegate closer;
 		private IAnalysisChainParameter chain;
 		private Hashtable views = new Hashtable();
+		private bool updatingViews;
 
 		public RSAWindow()
 		{
@@ -47,6 +48,7 @@ namespace Zalrotor.RF.RSA.HI
 				{
 					this.chain.MeasurementViewAdded -= new EventHandler(this.OnMeasurementViewsChanged);
 					this.chain.MeasurementViewRemoved -= new EventHandler(this.OnMeasurementViewsChanged);
+					this.chain.PrimaryMeasurementViewChanged -= new EventHandler(this.OnMeasurementViewsChanged);
 				}
 				this.idChain = value;
 				this.chain = (value == null) ? null : this.system.AnalysisChains.GetAnalysisChain(value);
@@ -54,6 +56,7 @@ namespace Zalrotor.RF.RSA.HI
 				{
 					this.chain.MeasurementViewAdded += new EventHandler(this.OnMeasurementViewsChanged);
 					this.chain.MeasurementViewRemoved += new EventHandler(this.OnMeasurementViewsChanged);
+					this.chain.PrimaryMeasurementViewChanged += new EventHandler(this.OnMeasurementViewsChanged);
 				}
 				this.InitializeAnalysis();
 			}
@@ -109,6 +112,8 @@ namespace Zalrotor.RF.RSA.HI
 
 		protected virtual void ViewAdded(RSAView view)
 		{
+			// A click in a view activates it without MdiChildActivate under Mono.
+			view.Activated += delegate { this.SelectView(view); };
 			view.MdiParent = this;
 			view.Show();
 		}
@@ -196,11 +201,23 @@ namespace Zalrotor.RF.RSA.HI
 		protected override void OnMdiChildActivate(EventArgs e)
 		{
 			base.OnMdiChildActivate(e);
-			RSAView view = this.ActiveMdiChild as RSAView;
+			this.SelectView(this.ActiveMdiChild as RSAView);
+		}
+
+		private void SelectView(RSAView view)
+		{
 			if (view != null && view != this.activeView)
 			{
 				this.activeView = view;
 				this.ShowActiveMeasurementSettings();
+				// The display the user selects becomes the chain's selected (primary) display.
+				if (!this.updatingViews && this.chain != null)
+				{
+					using (this.system.ISDB.BeginTransaction())
+					{
+						this.chain.RequestSetPrimaryMeasurementView(view.MeasurementView);
+					}
+				}
 			}
 		}
 
@@ -249,6 +266,7 @@ namespace Zalrotor.RF.RSA.HI
 		/// </summary>
 		private void UpdateViews()
 		{
+			this.updatingViews = true;
 			string[] wanted = (this.chain == null) ? new string[0] : this.chain.MeasurementViews;
 			foreach (string mv in new ArrayList(this.views.Keys))
 			{
@@ -276,7 +294,14 @@ namespace Zalrotor.RF.RSA.HI
 					}
 				}
 			}
-			this.activeView = this.ActiveMdiChild as RSAView;
+			// The chain's primary view is the selected display: it is the active view.
+			RSAView primary = (this.chain == null) ? null : this.views[this.chain.PrimaryMeasurementView ?? string.Empty] as RSAView;
+			if (primary != null)
+			{
+				primary.Activate();
+			}
+			this.activeView = primary ?? this.ActiveMdiChild as RSAView;
+			this.updatingViews = false;
 			this.ShowActiveMeasurementSettings();
 			this.ResizeViews();
 		}
