@@ -245,15 +245,14 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                                     UnitsType.Percent,
                                     MetricPrefix.None, RoundMode.Significant, 2));
 
-            // The amplitude result uses a micro prefix, three significant digits and a precision
-            // of 3, while the traces use precision 2.
+            // The amplitude result shows three significant digits, while the traces use precision 2.
             s_resultInfos[AmIndex] = new ResultLimitInformation(
                 MeasurementId,
                 "AM Amplitude",
                 AmIndex,
                 new DisplayAttributes("AM Amplitude",
                                       UnitsType.Percent,
-                                      MetricPrefix.u, RoundMode.Significant, 3));
+                                      MetricPrefix.None, RoundMode.Significant, 3));
 
             // PmIndex and AverageIndex are left null, so AverageInfo always returns null for this
             // measurement.

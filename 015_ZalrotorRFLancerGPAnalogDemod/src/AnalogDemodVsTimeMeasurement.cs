@@ -105,7 +105,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // The FM slot is left null, so FmIndex must not be used to look up a PM result.
             s_resultInfos[FmIndex] = null; // FM result
             s_resultInfos[PmIndex] = new ResultLimitInformation(MeasurementId, "PM Phase", PmIndex,
-                new DisplayAttributes("PM Phase", UnitsType.deg, MetricPrefix.m, RoundMode.Fixed, 3));
+                new DisplayAttributes("PM Phase", UnitsType.deg, MetricPrefix.None, RoundMode.Decimal, 3));
             s_resultInfos[FreqOffsetIndex] =
                 new ResultLimitInformation(MeasurementId, "Frequency Offset", FreqOffsetIndex,
                     new DisplayAttributes("Frequency Offset", UnitsType.Hz, MetricPrefix.m, RoundMode.Fixed, 4));

@@ -116,10 +116,18 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             int numBursts;
             m_dsplMeas.PmPiWrapped(resultArray, out m_bursts, out numBursts, out m_frequencyErrAvgHz, out m_phaserrAvgDeg, data, sampleRate, start, length, timeSpan.Start, timeSpan.Length, m_phaseRef, burstDetectThreshold, freqPhaseErrDetect);
-            // The DSP trace is wrapped to +-180 degrees; the unwrapped Y axis setting joins the turns.
+            // The DSP trace is wrapped to +-180 degrees; the unwrapped Y axis setting joins the turns,
+            // then takes off the whole turns its mean is away from 0 (the first sample's turn is lost
+            // in the wrapping; the carrier phase taken out leaves the mean near 0).
+            double turns = 0;
             for (int k = 1; m_phaseWrap == PhaseWrap.PhaseUnwrapped && k < resultArray.Count; k++)
             {
                 resultArray[k] = resultArray[k - 1] + (float)Math.IEEERemainder(resultArray[k] - resultArray[k - 1], 360);
+                turns += resultArray[k] / 360.0 / resultArray.Count;
+            }
+            for (int k = 0; turns != 0 && k < resultArray.Count; k++)
+            {
+                resultArray[k] -= (float)(360 * Math.Round(turns));
             }
             
             if (resultArray.Count > 0)

@@ -19,24 +19,26 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         }
 
         /// <summary>
-        /// The maximum (or, with maximum false, the minimum) of the parameter follows the value of
-        /// limit from now on; applyNow sets it at once.
+        /// The maximum (or, with maximum false, the minimum) of the parameter follows the maximum
+        /// (minimum) of limit's range from now on; applyNow sets it at once.
         /// </summary>
         protected void SetupRangeDependency(INumericParameter parameter, INumericSetting limit, bool maximum, bool applyNow)
         {
             NumericCell cell = (NumericCell)parameter;
             EventHandler follow = delegate
             {
+                double minimum, maximumOfLimit;
+                limit.GetRange(out minimum, out maximumOfLimit);
                 if (maximum)
                 {
-                    cell.SetRange(cell.Minimum, limit.Value);
+                    cell.SetRange(cell.Minimum, maximumOfLimit);
                 }
                 else
                 {
-                    cell.SetRange(limit.Value, cell.Maximum);
+                    cell.SetRange(minimum, cell.Maximum);
                 }
             };
-            limit.ValueChanged += follow;
+            limit.RangeChanged += follow;
             if (applyNow)
             {
                 follow(this, EventArgs.Empty);
