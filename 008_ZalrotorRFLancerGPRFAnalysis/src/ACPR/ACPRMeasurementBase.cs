@@ -175,7 +175,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                         }
                         else
                         {
-                            cell.SetValue(powers[i] / reference, timeSpan);
+                            cell.SetValue(powers[i] / reference, timeSpan, UnitsType.None);
                         }
                     }
                 }

@@ -160,7 +160,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                     // For example, a channel named "Upper" is shown as "Upper: Power".
                     string displayName = ch.Name + ": Power";
                     // The reference channel shows absolute power in the chosen power units. The
-                    // others show a unitless ratio to 2 decimals.
+                    // others hold their power ratio to it and show it in dBc to 2 decimals.
                     if ( paramCells.IsReferenceChannel( ch ) )
                     {
                         cell2 = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, ch.Name, UnitsType.W );
@@ -170,7 +170,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                     {
                         cell2 = new ScalarResultCell( ISDB, ch.Name );
                         cell2.InitializeDynamicUnits( c );
-                        cell2.SetDisplayAttributes( new DisplayAttributes( displayName, UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 2 ) );
+                        cell2.SetDisplayAttributes( new DisplayAttributes( displayName, UnitsType.dBc, MetricPrefix.None, RoundMode.Decimal, 2 ) );
                     }
                     // New cells stay invalid until a measurement fills them.
                     cell2.Invalidate();

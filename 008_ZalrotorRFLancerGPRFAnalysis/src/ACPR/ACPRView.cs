@@ -12,6 +12,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         static MeasurementViewInformation[] s_infos = new MeasurementViewInformation[] { ACPRMeasurement.Information, MCPRMeasurement.Information };
 
         ACPRPlot m_plot;
+        ACPRControlPanel m_controlPanel;
 
         public ACPRView(IRSASystem system, IMeasurement measurement, int viewIdentifier)
             : base(system, measurement, viewIdentifier)
@@ -26,6 +27,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             {
                 m_plot.Parameters = acpr.Parameters;
                 m_plot.Results = acpr.Results;
+                m_controlPanel = new ACPRControlPanel(Text, acpr.Parameters);
             }
             ILancerAnalysisParameters systemParameters = measurement.Analysis.SystemParameters as ILancerAnalysisParameters;
             if (systemParameters != null)
@@ -34,6 +36,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 conditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
                 m_plot.StatusConditions = conditions;
             }
+        }
+
+        public override ControlPanel MeasurementControlPanel
+        {
+            get { return m_controlPanel; }
         }
 
         /// <summary>

@@ -22,6 +22,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             Text = measurement.Type.DisplayName;
             m_table.Dock = DockStyle.Bottom;
             m_table.Height = 48;
+            // The table's row of dB above the average power at each probability, as it fills it.
+            m_table.View = System.Windows.Forms.View.Details;
+            foreach (string column in new[] { "", "10 %", "1 %", "0.1 %", "0.01 %", "0.001 %", "0.0001 %" })
+            {
+                m_table.Columns.Add(column, 64);
+            }
+            m_table.Items.Add(new ListViewItem(new[] { "dB", "", "", "", "", "", "" }));
             m_plot.Dock = DockStyle.Fill;
             m_plot.MeasID = measurement.Type.MeasurementIdentifier;
             Controls.Add(m_plot);
