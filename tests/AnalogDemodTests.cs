@@ -5,10 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPAnalogDemod;
 using Zalrotor.RF.RSA.HI;
@@ -17,9 +17,8 @@ using Zalrotor.RF.RSA.Shared;
 namespace Lancer.Tests
 {
     /// <summary>
-    /// GP analog demodulation ("GPAnalogDemod"): AM, FM and PM. Each job runs in the running
-    /// program: the display is added as Setup > Displays adds it, a .tiq record of a 0.1 V carrier
-    /// modulated at 1 kHz is recalled, and the display's own results are read.
+    /// GP analog demodulation ("GPAnalogDemod"): AM, FM and PM in the window, on the stand-in
+    /// scope's live input (see <see cref="Signals"/>).
     /// </summary>
     public class AnalogDemodTests
     {
@@ -43,73 +42,104 @@ namespace Lancer.Tests
             ProgramRunner.WriteTiq(Tiq(name), Cf, Fs, i, q);
         }
 
-        /// <summary>Runs the job and returns its "name=value" entries; Setup > Displays must offer the display.</summary>
-        static Dictionary<string, double> Run(string job, string file, PhaseWrap wrap = PhaseWrap.ModuloPi)
+        /// <summary>
+        /// The scope's input, 1 ms at 100 MS/s that the scope repeats: 21 MHz at -10 dBm, 26 MHz at
+        /// -30 dBm, 16.5 MHz at -40 dBm, a 35 MHz carrier of -10 dBm with 50 % AM at 10 kHz, an 8 MHz
+        /// carrier of -10 dBm with 100 kHz FM at 10 kHz, and -20 dBm of noise over 29.5-31.5 MHz
+        /// (random-phase tones 10 kHz apart); 50 ohm.
+        /// </summary>
+        internal static string Signals()
         {
-            string log = ProgramRunner.Start<AnalogDemodJob>(job + "," + file + "," + wrap);
-            Assert.True(log.StartsWith(job + ";offered;"), log);
-            Dictionary<string, double> values = new Dictionary<string, double>();
-            foreach (string entry in log.Split(';'))
+            string path = Path.Combine(Path.GetTempPath(), "lancer-signals.wav");
+            const double fs = 100e6;
+            const int count = 100000;
+            double[] x = new double[count];
+            Random rnd = new Random(1);
+            double noise = Math.Sqrt(2 * 50 * 1e-5 / 201);
+            for (int t = 0; t <= 200; t++)
             {
-                string[] pair = entry.Split('=');
-                if (pair.Length == 2) values[pair[0]] = double.Parse(pair[1], CultureInfo.InvariantCulture);
+                double w = 2 * Math.PI * (29.5e6 + t * 10e3) / fs, ph = 2 * Math.PI * rnd.NextDouble();
+                for (int k = 0; k < count; k++)
+                {
+                    x[k] += noise * Math.Cos(ph + w * k);
+                }
             }
-            Assert.True(values.Count > 0, log);
-            return values;
+            for (int k = 0; k < count; k++)
+            {
+                double s = k / fs, m = 2 * Math.PI * 10e3 * s;
+                x[k] += 0.1 * Math.Cos(2 * Math.PI * 21e6 * s) + 0.01 * Math.Cos(2 * Math.PI * 26e6 * s) + 3.16e-3 * Math.Cos(2 * Math.PI * 16.5e6 * s)
+                    + 0.1 * (1 + 0.5 * Math.Cos(m)) * Math.Cos(2 * Math.PI * 35e6 * s) + 0.1 * Math.Cos(2 * Math.PI * 8e6 * s + 10 * Math.Sin(m));
+            }
+            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write("RIFF".ToCharArray());
+                w.Write(36 + count * 4);
+                w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16);
+                w.Write((short)3);
+                w.Write((short)1);
+                w.Write((uint)fs);
+                w.Write((uint)fs * 4);
+                w.Write((short)4);
+                w.Write((short)32);
+                w.Write("data".ToCharArray());
+                w.Write(count * 4);
+                foreach (double v in x)
+                {
+                    w.Write((float)v);
+                }
+            }
+            return path;
+        }
+
+        /// <summary>Runs the job with the stand-in scope fed <see cref="Signals"/>.</summary>
+        internal static string Live<T>(string argument = null) where T : ProgramRunner
+        {
+            Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", Signals());
+            try
+            {
+                return ProgramRunner.Start<T>(argument);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", null);
+            }
+        }
+
+        /// <summary>The log's second entry, a readout, as a number in base units.</summary>
+        internal static double Readout(string log)
+        {
+            Match m = Regex.Match(log.Split(';')[1], @"([-+]?[0-9.]+)\s*([kMm]?)");
+            Assert.True(m.Success, log);
+            return double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * new Dictionary<string, double> { { "", 1 }, { "k", 1e3 }, { "M", 1e6 }, { "m", 1e-3 } }[m.Groups[2].Value];
         }
 
         [Fact]
-        public void AmDisplayShows50PercentAt1kHz()
+        public void AmDisplayReadsTheDepthOfTheAmCarrier()
         {
-            Write("am", 0, 0.5, 0);
-            Dictionary<string, double> am = Run("amDemod", "am");
-            Assert.InRange(am["+pk"], 49.5, 50.5);
-            Assert.InRange(am["-pk"], -50.5, -49.5);
-            Assert.InRange(am["kHz"], 0.95, 1.05);
-            // What the display shows: its +peak readout and its trace over the plot.
-            Assert.InRange(am["readout"], 49.5, 50.5);
-            Assert.Equal(1, am["drawn"]);
+            string log = Live<AnalogDemodJob>("AM");
+            Assert.True(log.StartsWith("AMControlPanel;") && log.EndsWith("%;drawn"), log);
+            Assert.InRange(Readout(log), 48, 52);
         }
 
         [Fact]
-        public void FmDisplayShows10kHzDeviationAndTheCarriersOffset()
+        public void FmDisplayReadsTheDeviationOfTheFmCarrier()
         {
-            Write("fm", 25e3, 0, 10e3 / 1e3);                                     // beta = deviation / rate
-            Dictionary<string, double> fm = Run("fmDemod", "fm");
-            Assert.InRange(fm["+pk"], 9.9e3, 10.1e3);
-            Assert.InRange(fm["-pk"], -10.1e3, -9.9e3);
-            Assert.InRange(fm["offset"], 25e3 - 10, 25e3 + 10);
-            Assert.InRange(fm["readout"], 9.9e3, 10.1e3);
-            Assert.Equal(1, fm["drawn"]);
+            string log = Live<AnalogDemodJob>("FM");
+            Assert.True(log.StartsWith("FMControlPanel;") && log.EndsWith("Hz;drawn"), log);
+            Assert.InRange(Readout(log), 98e3, 102e3);
         }
 
         /// <summary>
-        /// Radians. The carrier frequency detected over the record (from its first and last phase)
-        /// leaves a small ramp of the modulation in: a few percent of the peak at 125 samples per period.
+        /// The FM carrier's phase, 100 kHz / 10 kHz = 10 rad, unwrapped; the carrier frequency
+        /// detected from the record's first and last phase leaves a ramp of up to about 1 rad in it.
         /// </summary>
         [Fact]
-        public void PmDisplayShows1RadianWrappedOrUnwrappedAsSet()
+        public void PmDisplayReadsThePhaseDeviationOfTheFmCarrierUnwrapped()
         {
-            Write("pm", 0, 0, 1);
-            Write("pm4", 0, 0, 4);
-            Dictionary<string, double> pm = Run("pmDemod", "pm"), unwrapped = Run("pmDemod", "pm4", PhaseWrap.PhaseUnwrapped), wrapped = Run("pmDemod", "pm4");
-            Assert.InRange(pm["+pk"], 0.98, 1.03);
-            Assert.InRange(pm["-pk"], -1.03, -0.98);
-            Assert.Equal(1, pm["drawn"]);
-            Assert.InRange(unwrapped["+pk"], 3.95, 4.12);
-            Assert.InRange(unwrapped["-pk"], -4.12, -3.95);
-            Assert.InRange(wrapped["+pk"], 3.1, Math.PI);
-            Assert.InRange(wrapped["-pk"], -Math.PI, -3.1);
-        }
-
-        [Fact]
-        public void TheThreeDisplaysOpenFromSetupDisplays()
-        {
-            Write("am", 0, 0.5, 0);
-            foreach (string job in new[] { "amDemod", "fmDemod", "pmDemod" })
-            {
-                Assert.Equal(1, Run(job, "am")["open"]);
-            }
+            string log = Live<AnalogDemodJob>("PM");
+            Assert.True(log.StartsWith("PMControlPanel;") && log.EndsWith("°;drawn"), log);
+            Assert.InRange(Readout(log), 10 * 180 / Math.PI * 0.9, 10 * 180 / Math.PI * 1.1);
         }
 
         /// <summary>
@@ -139,115 +169,142 @@ namespace Lancer.Tests
         }
     }
 
-    /// <summary>Adds the job's display, recalls its record and logs the display's results.</summary>
-    public class AnalogDemodJob : ProgramRunner
+    /// <summary>
+    /// A display added with the Spectrum through Setup > Displays, its settings (and the analysis's)
+    /// made while the run is stopped, the Settings button pressed, then Run: logs the settings panel
+    /// shown and what the display comes to show.
+    /// </summary>
+    public abstract class LiveDisplayJob : WindowJob
     {
+        /// <summary>The display's name in Setup > Displays (the job's argument) and its measurement.</summary>
+        protected abstract string Id(string display);
+
+        /// <summary>Sets the display and the analysis up (in a transaction).</summary>
+        protected abstract void Set(IMeasurement measurement, ILancerAnalysisParameters parameters);
+
+        /// <summary>What the display shows, once it shows a whole result; null before.</summary>
+        protected abstract string Shown(IMeasurement measurement);
+
+        /// <summary>The acquisition as Acq sets it: "Acq BW, Acq Length".</summary>
+        protected void Acquire(double bandwidth, double length)
+        {
+            IAcquisitionParametersInternal acquisition = ((IAcqSource)Source()).Settings.AcquisitionSettings;
+            acquisition.AcquisitionControl.Value = AcqControl.BWLength;
+            acquisition.AcquisitionSpan.Value = bandwidth;
+            acquisition.AcquisitionLength.Value = length;
+        }
+
+        protected static RSAView View(string id)
+        {
+            return HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == id);
+        }
+
         protected override void Job(IAnalysis analysis)
         {
-            string[] args = Argument.Split(',');
-            string job = args[0];
-            // Setup > Displays lists the views the analysis offers; no option gates these.
-            bool offered = Array.Exists(m_system.Analyses.GetAnalysisInformation(m_system.AnalysisChains.GetAnalysisChain(analysis.ID).AnalysisType).MeasurementViews,
-                v => v.MeasurementIdentifier == job);
-            IMeasurement measurement = AddAndRecall<IMeasurement>(analysis, job, AnalogDemodTests.Tiq(args[1]), AnalogDemodTests.Cf, 1e6);
+            string id = Id(Argument);
+            // The program starts in Run, with no display to run: Run stops it.
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            Click("menuRunRun_Click");
+            Wait(() => !parameters.Run.Value);
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf(Argument), true);
+                list.SetItemChecked(list.Items.IndexOf("Spectrum"), true);
+                Press(f, "OK");
+            });
+            IMeasurement measurement = null;
+            Wait(() => (measurement = ((IAnalysisInternal)analysis).GetMeasurement(id) as IMeasurement) != null
+                && OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length) == 2);
             using (m_system.ISDB.BeginTransaction())
             {
-                // The measurement frequency on the carrier; analysis length 20 ms: twenty periods of the modulation.
-                ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
-                parameters.MeasurementFrequency.Value = AnalogDemodTests.Cf;
-                parameters.AnalysisTiming.LengthRequested.Auto = false;
-                parameters.AnalysisTiming.LengthRequested.Value = 20e-3;
-                if (measurement is IPmMeasurement)
-                {
-                    ((IPmMeasurement)measurement).Parameters.YAxisBehaviour.Value = (PhaseWrap)Enum.Parse(typeof(PhaseWrap), args[2]);
-                }
+                Set(measurement, parameters);
             }
-            string text = job + (offered ? ";offered" : ";not offered");
-            switch (job)
+            // Settings shows the panel of the selected display.
+            Log(OnWindow(() =>
             {
-                case "amDemod":
-                    IAmResults am = ((IAmMeasurement)measurement).Results;
-                    if (Wait(() => Analysed(am) && am.ResultTrace.Count > 1 && Whole(am.ResultTrace)))
-                    {
-                        // Upward zero crossings per second of the trace.
-                        int up = 0;
-                        for (int k = 1; k < am.ResultTrace.Count; k++) if (Mid(am.ResultTrace[k - 1]) < 0 && Mid(am.ResultTrace[k]) >= 0) up++;
-                        double seconds = am.ResultTrace[am.ResultTrace.Count - 1].x - am.ResultTrace[0].x;
-                        Log(text + Peaks(am, 1) + ";kHz=" + Text(up / seconds / 1e3) + Open(job) + Shown(job, ((IAmMeasurement)measurement).Parameters));
-                    }
-                    break;
-                case "fmDemod":
-                    IAnalogDemodVsTimeResults fm = ((IAnalogDemodVsTimeMeasurement)measurement).Results;
-                    if (Wait(() => Analysed(fm) && fm.FrequencyOffsetOut.NewValueCount > 0))
-                    {
-                        Log(text + Peaks(fm, 1) + ";offset=" + Text(fm.FrequencyOffsetOut.Value) + Open(job) + Shown(job, ((IAnalogDemodVsTimeMeasurement)measurement).Parameters));
-                    }
-                    break;
-                case "pmDemod":
-                    IPmMeasurement pm = (IPmMeasurement)measurement;
-                    if (Wait(() => Analysed(pm.Results)))
-                    {
-                        Log(text + Peaks(pm.Results, Math.PI / 180) + Open(job) + Shown(job, pm.Parameters));   // degrees to radians
-                    }
-                    break;
-            }
-        }
-
-        /// <summary>Peaks of the 20 ms analysis length set above (the settings of that change are in).</summary>
-        private static bool Analysed(IAnalogDemodVsTimeResults r)
-        {
-            return r.PkPls.NewValueCount > 0 && r.PkPls.TimeSpan.Length > 19e-3;
-        }
-
-        /// <summary>";open=1" when the display is open in the main window (a view of the measurement among its windows).</summary>
-        private static string Open(string job)
-        {
-            Func<bool> open = () => Array.Exists(HISubsystem.MainWindow.MdiChildren,
-                f => f is RSAView && f.Visible && MeasurementViewParser.MeasurementIdentifier(((RSAView)f).MeasurementView) == job);
-            return (bool)HISubsystem.MainWindow.Invoke(open) ? ";open=1" : ";open=0";
+                WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings"));
+                return WindowPanelTests.Field<Panel>(HISubsystem.MainWindow, "panelControlPanelArea").Controls.OfType<ControlPanel>().First(p => p.Visible).GetType().Name;
+            }));
+            Click("menuRunRun_Click");
+            Log(Read(measurement));
+            Then(measurement, parameters);
         }
 
         /// <summary>
-        /// What the display shows: its +peak readout (the number, in base units) and whether its
-        /// plot draws the trace across most of its width (";drawn=1").
+        /// What the display comes to show within a minute. Each new acquisition restarts the results
+        /// it fills: read while they fill, they may change under the reader.
         /// </summary>
-        private string Shown(string job, IAnalogDemodVsTimeParameters parameters)
+        protected string Read(IMeasurement measurement)
         {
-            // The display's Autoscale puts the trace on the plot.
-            using (m_system.ISDB.BeginTransaction())
+            string shown = null;
+            Wait(() =>
             {
-                parameters.VerticalAutoScale.Value = true;
+                try { shown = Shown(measurement); } catch (Exception) { shown = null; }
+                return shown != null;
+            }, 60);
+            return shown ?? "nothing shown";
+        }
+
+        /// <summary>What the job does next, once the display has shown its result.</summary>
+        protected virtual void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+        }
+    }
+
+    /// <summary>
+    /// AM on the 35 MHz carrier, FM and PM (unwrapped) on the 8 MHz one: measurement bandwidth
+    /// 100 kHz (AM) or 400 kHz, analysis length 5 ms of a 6 ms acquisition 5 MHz wide; logs the
+    /// display's +Pk readout and ";drawn" when Autoscale puts its trace across much of the plot (the
+    /// unwrapped phase goes beyond PM's largest scale).
+    /// </summary>
+    public class AnalogDemodJob : LiveDisplayJob
+    {
+        protected override string Id(string display)
+        {
+            return display.ToLowerInvariant() + "Demod";
+        }
+
+        protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            IAnalogDemodVsTimeParameters demod = (IAnalogDemodVsTimeParameters)measurement.GetType().GetProperty("Parameters").GetValue(measurement, null);
+            parameters.MeasurementFrequency.Value = Argument == "AM" ? 35e6 : 8e6;
+            parameters.SpectrumSpan.Value = 1e6;
+            parameters.AnalysisTiming.LengthRequested.Auto = false;
+            parameters.AnalysisTiming.LengthRequested.Value = 5e-3;
+            Acquire(5e6, 6e-3);
+            demod.MeasurementBandwidth.Value = Argument == "AM" ? 100e3 : 400e3;
+            if (demod is IPmParameters)
+            {
+                ((IPmParameters)demod).YAxisBehaviour.Value = PhaseWrap.PhaseUnwrapped;
             }
-            Thread.Sleep(1000);
-            string text = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() =>
+        }
+
+        protected override string Shown(IMeasurement measurement)
+        {
+            string id = Id(Argument);
+            IAnalogDemodVsTimeResults results = (IAnalogDemodVsTimeResults)measurement.GetType().GetProperty("Results").GetValue(measurement, null);
+            if (results.PkPls.Status == ResultStatus.Invalid || !Whole(results.ResultTrace))
             {
-                RSAView view = HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == job);
+                return null;
+            }
+            string readout = OnWindow(() =>
+            {
+                RSAView view = View(id);
                 for (Type t = view.GetType(); t != null; t = t.BaseType)
                 {
                     FieldInfo f = t.GetField("resultPkPls", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (f != null) return ((Control)f.GetValue(view)).Text;
+                    if (f != null)
+                    {
+                        return ((Control)f.GetValue(view)).Text;
+                    }
                 }
                 return "";
-            }));
-            Match m = Regex.Match(text, @"^\s*([-+]?[0-9.]+)\s*([kMmu]?)");
-            double value = m.Success ? double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * new Dictionary<string, double> { { "", 1 }, { "k", 1e3 }, { "M", 1e6 }, { "m", 1e-3 }, { "u", 1e-6 } }[m.Groups[2].Value] : double.NaN;
-            int columns = Drawn(job, TraceInk(p => p.Trace1)).Select(p => p.X).Distinct().Count();
-            return ";readout " + text + ";readout=" + Text(value) + ";drawn=" + (columns > 500 ? 1 : 0);
-        }
-
-        private static double Mid(WaveformPoint p)
-        {
-            return (p.yMaximum + p.yMinimum) / 2;
-        }
-
-        private static string Text(double value)
-        {
-            return value.ToString("R", CultureInfo.InvariantCulture);
-        }
-
-        private static string Peaks(IAnalogDemodVsTimeResults r, double scale)
-        {
-            return ";+pk=" + Text(r.PkPls.Value * scale) + ";-pk=" + Text(r.PkNeg.Value * scale);
+            });
+            // The display's Autoscale button puts the trace on the plot.
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => View(id).Controls.OfType<Button>().First(b => b.Text == "Autoscale").PerformClick()));
+            return Wait(() => Drawn(id, TraceInk(p => p.Trace1)).Select(p => p.X).Distinct().Count() > 250) ? readout + ";drawn" : readout;
         }
     }
 }

@@ -183,10 +183,10 @@ namespace Lancer.Tests
             return measurement;
         }
 
-        /// <summary>Waits up to 10 s for the condition; logs "no results" when it stays false.</summary>
-        protected bool Wait(Func<bool> done)
+        /// <summary>Waits up to 10 s (or the seconds given) for the condition; logs "no results" when it stays false.</summary>
+        protected bool Wait(Func<bool> done, int seconds = 10)
         {
-            for (int i = 0; i < 200; i++, Thread.Sleep(50))
+            for (int i = 0; i < seconds * 20; i++, Thread.Sleep(50))
             {
                 if (done())
                 {

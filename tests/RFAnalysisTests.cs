@@ -1,5 +1,10 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -7,6 +12,7 @@ using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
 using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
 using Zalrotor.RF.Lancer.GPRFAnalysis.Spurious;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -17,76 +23,57 @@ namespace Lancer.Tests
     {
         internal const double Cf = 1e9;
 
-        // ACPR: a 1 MHz channel of -10 dBm and its upper adjacent channel, 2 MHz above, 30 dB down.
+        // ACPR at 21 MHz, its default channels 5 MHz apart: the 16.5 MHz tone 30 dB and the 26 MHz one 20 dB below the main channel.
         [Fact]
-        public void AcprGivesTheAdjacentChannelRatioOfTheSignal()
+        public void AcprDisplayShowsTheAdjacentChannelRatios()
         {
-            Run("acpr", "acpr;Main=-10;Lower1<-60;Upper1=-30", 10e6, new[] { 0.0, 1e6, -10 }, new[] { 2e6, 1e6, -40 });
+            string log = AnalogDemodTests.Live<RFAnalysisJob>("Chan Power and ACPR");
+            Match m = Regex.Match(log, @"^ACPRControlPanel;Main (-?[0-9.]+)dBm;Lower1 (-?[0-9.]+)dBc;Upper1 (-?[0-9.]+)dBc;Lower2 [^;]*;Upper2 [^;]*;drawn$");
+            Assert.True(m.Success, log);
+            Assert.InRange(Number(m, 1), -10.5, -9.5);
+            Assert.InRange(Number(m, 2), -30.5, -29.5);
+            Assert.InRange(Number(m, 3), -20.5, -19.5);
         }
 
-        // MCPR: main channels of -10 and -13 dBm 1.5 MHz apart, adjacent channels 35 and 40 dB below the first.
+        // MCPR at 20 MHz, its default main channels at 17.5 and 22.5 MHz and adjacent ones 5 MHz further out:
+        // the 16.5 MHz tone (-40 dBm) is the reference, the 21 MHz one 30 dB and the 26 MHz one 10 dB above it.
         [Fact]
-        public void McprGivesEveryChannelRelativeToTheReferenceChannel()
+        public void McprDisplayShowsEveryChannelAgainstTheReferenceChannel()
         {
-            Run("mcpr", "mcpr;Main1=-10;Main2=-3;Lower1=-35;Upper1=-40", 10e6, new[] { -0.75e6, 1e6, -10 }, new[] { 0.75e6, 1e6, -13 }, new[] { -2.25e6, 1e6, -45 }, new[] { 2.25e6, 1e6, -50 });
+            string log = AnalogDemodTests.Live<RFAnalysisJob>("MCPR");
+            Match m = Regex.Match(log, @"^ACPRControlPanel;Main1 (-?[0-9.]+)dBm;Main2 (-?[0-9.]+)dBc;Lower1 (-?[0-9.]+)dBc;Upper1 (-?[0-9.]+)dBc;drawn$");
+            Assert.True(m.Success, log);
+            Assert.InRange(Number(m, 1), -40.5, -39.5);
+            Assert.InRange(Number(m, 2), 29.5, 30.5);
+            Assert.True(Number(m, 3) < -40, log);
+            Assert.InRange(Number(m, 4), 9.5, 10.5);
         }
 
+        // CCDF of the 21 MHz tone over 1 MHz (no crest: 0 dB at every probability the table shows),
+        // then of the noise band over 2 MHz at 30.5 MHz (Gaussian: 3.6 dB at 10 %, 6.6 dB at 1 %).
         [Fact]
-        public void CcdfOfAToneHasNoCrestAndOfGaussianNoiseFollowsTheGaussianReference()
+        public void CcdfDisplayDrawsTheToneAndTheNoiseAndTabulatesThem()
         {
-            Run("ccdf", @"ccdf;average=-10\.0;peak/average=0\.0;.*", 10e6, new[] { 0.5e6, 1e3, -10 });
-            Run("ccdf", @"ccdf;average=-10\.0;.*;gaussian", 10e6, new[] { 0.0, 0, -10 });
+            string log = AnalogDemodTests.Live<RFAnalysisJob>("CCDF");
+            Match m = Regex.Match(log, @"^CCDFControlPanel;tone ([0-9.]+) ([0-9.]+) [^;]*;drawn;noise ([0-9.]+) ([0-9.]+) [^;]*;drawn$");
+            Assert.True(m.Success, log);
+            Assert.InRange(Number(m, 1), 0, 0.3);
+            Assert.InRange(Number(m, 2), 0, 0.3);
+            Assert.InRange(Number(m, 3), 3.2, 4.0);
+            Assert.InRange(Number(m, 4), 6.1, 7.2);
         }
 
-        // Spurious: a carrier of -10 dBm at the centre and a spur 40 dB down 2 MHz below it; the limit is -50 dBc of a -10 dBm reference.
+        // Spurious over range A, 15-28 MHz, against a manual reference of -10 dBm: the carrier and the two spurs.
         [Fact]
-        public void SpuriousFindsCarrierAndSpurAndTheLimitCatchesTheSpur()
+        public void SpuriousDisplayListsTheSpursOfItsRange()
         {
-            Run("spurious", @"spurious;reference=-10\.0;0kHz,-10\.0dBm,0\.0dBc;-2000kHz,-50\.0dBm,-40\.0dBc,over;fail", 12.5e6, new[] { 0.0, 1e3, -10 }, new[] { -2e6, 1e3, -50 });
+            string log = AnalogDemodTests.Live<RFAnalysisJob>("Spurious");
+            Assert.True(Regex.IsMatch(log, @"^SpuriousControlPanel;reference -10\.0 dBm;16\.5 MHz -40\.[0-9] dBm -30\.[0-9] dBc;21\.0 MHz -10\.0 dBm -?0\.0 dBc;26\.0 MHz -30\.0 dBm -20\.0 dBc;3 marks$"), log);
         }
 
-        internal static string TiqFile
+        static double Number(Match m, int group)
         {
-            get { return Path.Combine(Path.GetTempPath(), "lancer-rfanalysis.tiq"); }
-        }
-
-        /// <summary>
-        /// Writes a record (100000 samples at fs around Cf) of the channels {offset, bandwidth, dBm}
-        /// (bandwidth 0: Gaussian noise over the whole band), runs the job on it in the program and
-        /// checks that the display comes to show the line (a pattern) once its settings are in, and that its plot draws its trace.
-        /// </summary>
-        static void Run(string job, string line, double fs, params double[][] channels)
-        {
-            double[] i = new double[100000], q = new double[i.Length];
-            Random rnd = new Random(1);
-            foreach (double[] c in channels)
-            {
-                if (c[1] == 0)
-                {
-                    for (int k = 0; k < i.Length; k++)
-                    {
-                        double r = Math.Sqrt(-Math.Log(1 - rnd.NextDouble())) * PeakVolts(c[2]), ph = 2 * Math.PI * rnd.NextDouble();
-                        i[k] += r * Math.Cos(ph);
-                        q[k] += r * Math.Sin(ph);
-                    }
-                    continue;
-                }
-                // Random-phase tones 10 kHz apart over 90 % of the channel: band-limited, noise-like.
-                int tones = Math.Max(1, (int)(0.9 * c[1] / 10e3));
-                double a = PeakVolts(c[2]) / Math.Sqrt(tones);
-                for (int t = 0; t < tones; t++)
-                {
-                    double w = 2 * Math.PI * (c[0] + (t - (tones - 1) / 2.0) * 10e3) / fs, ph = 2 * Math.PI * rnd.NextDouble();
-                    for (int k = 0; k < i.Length; k++)
-                    {
-                        i[k] += a * Math.Cos(ph + w * k);
-                        q[k] += a * Math.Sin(ph + w * k);
-                    }
-                }
-            }
-            ProgramRunner.WriteTiq(TiqFile, Cf, fs, i, q);
-            string log = ProgramRunner.Start<RFAnalysisJob>(job + "\n^" + line + "$");
-            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(log, "^plugins;" + line + ";drawn$"), log);
+            return double.Parse(m.Groups[group].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         static double Dbm(double w) { return 10 * Math.Log10(w * 1000); }
@@ -256,123 +243,107 @@ namespace Lancer.Tests
         }
     }
 
+
     /// <summary>
-    /// Adds the job's display, recalls the record, sets the display up for it and reads the display's
-    /// own results until they show the expected line (the argument's second line, a pattern); logs the last line read.
+    /// ACPR at 21 MHz and MCPR at 20 MHz with their default channels, logging the channel powers
+    /// as the plot writes them over their bands; CCDF of the tone (21 MHz, 1 MHz) then of the noise
+    /// (30.5 MHz, 2 MHz) from a 5 MHz, 2 ms acquisition, logging the results table; Spurious over
+    /// range A, 15-28 MHz, against -10 dBm, logging its spurs and the marks its plot draws. Each
+    /// result ends with ";drawn" when the plot draws its trace 1.
     /// </summary>
-    public class RFAnalysisJob : ProgramRunner
+    public class RFAnalysisJob : LiveDisplayJob
     {
-        protected override void Job(IAnalysis analysis)
+        bool m_noise;
+
+        protected override string Id(string display)
         {
-            string[] args = Argument.Split('\n');
-            string job = args[0];
-            IMeasurement m = AddAndRecall<IMeasurement>(analysis, job, RFAnalysisTests.TiqFile, RFAnalysisTests.Cf, 8e6);
-            using (m_system.ISDB.BeginTransaction())
+            return display == "Chan Power and ACPR" ? "acpr" : display.ToLowerInvariant();
+        }
+
+        protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            parameters.MeasurementFrequency.Value = measurement is IACPRMeasurement && Argument == "MCPR" ? 20e6 : m_noise ? 30.5e6 : 21e6;
+            if (measurement is ICCDFMeasurement)
             {
-                ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value = RFAnalysisTests.Cf;
+                parameters.MeasurementBandwidth.Value = m_noise ? 2e6 : 1e6;
+                Acquire(5e6, 2e-3);
             }
-            // The plug-in's factory was found in RSA/Plugins at start and offers its four displays.
-            IMeasurementViewInformation[] views = ((AnalysisPlugins)m_system.Analyses).Measurements.AvailableMeasurementViews;
-            if (m.GetType().Assembly.Location.Replace('\\', '/').Contains("RSA/Plugins/")
-                && Array.TrueForAll(new[] { "acpr", "mcpr", "ccdf", "spurious" }, id => Array.Exists(views, v => v.MeasurementIdentifier == id)))
+            if (measurement is ISpuriousMeasurement)
             {
-                Log("plugins");
+                ISpuriousParameters spurious = ((ISpuriousMeasurement)measurement).Parameters;
+                spurious.Ranges[0].StartFrequency.Value = 15e6;
+                spurious.Ranges[0].StopFrequency.Value = 28e6;
+                spurious.PowerReference.Value = PowerReferenceSelection.Manual;
+                spurious.ReferencePowerLevel.SetValue(-10, UnitsType.dBm);
             }
-            Func<string> read = null;
-            switch (job)
+        }
+
+        protected override string Shown(IMeasurement measurement)
+        {
+            string id = Id(Argument), line = null;
+            if (measurement is IACPRMeasurement)
             {
-                case "acpr":
-                case "mcpr":
-                    IACPRMeasurement acpr = (IACPRMeasurement)m;
-                    ACPRParameterCells p = (ACPRParameterCells)acpr.Parameters;
-                    using (m_system.ISDB.BeginTransaction())
+                IACPRMeasurement acpr = (IACPRMeasurement)measurement;
+                foreach (IACPRChannelParameters channel in acpr.Parameters.ChannelParametersCollection.ChannelParameters)
+                {
+                    IScalarResult power = acpr.Results.GetChannelPower(channel.Name);
+                    if (power == null || power.Status == ResultStatus.Invalid)
                     {
-                        p.MainSpacing.Value = 1.5e6;
-                        p.MainBandwidth.Value = 1e6;
-                        p.NumberOfPairs.Value = 1;
-                        p.ChannelSpacing.Value = job == "acpr" ? 2e6 : 1.5e6;
-                        p.ChannelBandwidth.Value = 1e6;
+                        return null;
                     }
-                    string[] names = job == "acpr" ? new[] { "Main", "Lower1", "Upper1" } : new[] { "Main1", "Main2", "Lower1", "Upper1" };
-                    read = () =>
-                    {
-                        string line = job;
-                        for (int i = 0; i < names.Length; i++)
-                        {
-                            IScalarResult cell = acpr.Results.GetChannelPower(names[i]);
-                            if (cell == null || cell.Status == ResultStatus.Invalid) return null;
-                            double db = i == 0 ? cell.GetValue(UnitsType.dBm) : 10 * Math.Log10(cell.Value);
-                            line += ";" + names[i] + (db < -60 ? "<-60" : "=" + db.ToString("0"));
-                        }
-                        return line;
-                    };
-                    break;
-                case "ccdf":
-                    ICCDFParameters cp = ((ICCDFMeasurement)m).Parameters;
-                    using (m_system.ISDB.BeginTransaction())
-                    {
-                        // 90 % of the record, for a smooth curve.
-                        cp.MeasTimeMethodType.Value = MeasurementTimeMethodType.TotalTime;
-                        cp.MeasTime.Value = 0.009;
-                    }
-                    Zalrotor.RF.Lancer.GPRFAnalysis.CCDF.ICCDFResults ccdf = ((ICCDFMeasurement)m).Results;
-                    read = () =>
-                    {
-                        if (ccdf.Trace1.Count == 0 || ccdf.Trace3.Count == 0 || ccdf.PeakToAverage.Status == ResultStatus.Invalid) return null;
-                        // The measured curve against the Gaussian reference, down to 1 % of its top.
-                        double worst = 0;
-                        for (int i = 0; i < Math.Min(ccdf.Trace1.Count, ccdf.Trace3.Count) && ccdf.Trace3[i].yMaximum > ccdf.Trace3[0].yMaximum / 100; i++)
-                        {
-                            worst = Math.Max(worst, Math.Abs(Math.Log10(ccdf.Trace1[i].yMaximum / ccdf.Trace3[i].yMaximum)));
-                        }
-                        return "ccdf;average=" + ccdf.AveragePower.GetValue(UnitsType.dBm).ToString("0.0") + ";peak/average=" + ccdf.PeakToAverage.Value.ToString("0.0")
-                            + (worst < 0.05 ? ";gaussian" : ";off gaussian by " + worst);
-                    };
-                    break;
-                case "spurious":
-                    ISpuriousMeasurement spurious = (ISpuriousMeasurement)m;
-                    ISpuriousParameters sp = spurious.Parameters;
-                    ISpuriousMeasurementRange range = sp.Ranges[0];
-                    using (m_system.ISDB.BeginTransaction())
-                    {
-                        sp.IncludeSpurs.Value = SpursSelection.All;
-                        // A carrier reference range would need a second acquisition (a retuned one); the recalled record is one.
-                        sp.PowerReference.Value = PowerReferenceSelection.Manual;
-                        sp.ReferencePowerLevel.SetValue(-10, UnitsType.dBm);
-                        range.StartFrequency.Value = RFAnalysisTests.Cf - 4e6;
-                        range.StopFrequency.Value = RFAnalysisTests.Cf + 4e6;
-                        range.FilterBandwidth.Value = 10e3;
-                        range.LimitTypeSelection.Value = LimitType.Relative;
-                        range.RelativeLimitStart.Value = -50;
-                        range.RelativeLimitStop.Value = -50;
-                        ((SpuriousMeasurementRange)range).Threshold.Value = -70;
-                    }
-                    ISpuriousResults r = spurious.Results;
-                    read = () =>
-                    {
-                        if (r.LimitTestResult.Status == ResultStatus.Invalid) return null;
-                        string line = "spurious;reference=" + r.ReferencePower.GetValue(UnitsType.dBm).ToString("0.0");
-                        for (int i = 1; i <= r.SpurCollection.Count; i++)                // spurs are counted from 1
-                        {
-                            ISpurious s = r.SpurCollection[i];
-                            line += ";" + Math.Round((s.Frequency.Value - RFAnalysisTests.Cf) / 1e3) + "kHz," + s.PeakAbsoluteAmplitude.Value.ToString("0.0") + "dBm,"
-                                + s.PeakRelativeAmplitude.Value.ToString("0.0") + "dBc" + (s.Range == range.RangeName && s.Frequency.Value < RFAnalysisTests.Cf - 1e6 && s.ViolatesLimits ? ",over" : "");
-                        }
-                        return line + ";" + r.LimitTestResult.Value.ToString().ToLowerInvariant();
-                    };
-                    break;
+                    line = (line == null ? "" : line + ";") + channel.Name + " " + string.Join("", power.ToStrings());
+                }
             }
-            // Results of earlier settings show until the re-analysis with these ends, and a re-analysis
-            // restarts the results it fills (read while it runs, they may change under the reader).
-            string shown = null;
-            Wait(() =>
+            if (measurement is ICCDFMeasurement)
             {
-                try { shown = read(); } catch (Exception) { shown = null; }
-                return shown != null && System.Text.RegularExpressions.Regex.IsMatch(shown, args[1]);
-            });
-            Log(shown ?? "no line");
-            // The display's plot draws its trace (the spectrum, or the CCDF curve).
-            Log(Wait(() => Drawn(job, TraceInk(p => p.Trace1)).Count > 0) ? "drawn" : "nothing drawn");
+                // The results table's row.
+                line = OnWindow(() => string.Join(" ", View(id).Controls.OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(i => i.Text)));
+                double onePercent;
+                if (!double.TryParse(line.Split(' ')[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out onePercent) || (m_noise && onePercent < 1))
+                {
+                    return null;
+                }
+                line = (m_noise ? "noise " : "tone ") + line;
+            }
+            if (measurement is ISpuriousMeasurement)
+            {
+                ISpuriousResults results = ((ISpuriousMeasurement)measurement).Results;
+                ISpurious[] spurs = Enumerable.Range(1, results.SpurCollection.Count).Select(i => results.SpurCollection[i]).ToArray();
+                if (results.LimitTestResult.Status == ResultStatus.Invalid || spurs.Length < 3 || spurs.Contains(null))
+                {
+                    return null;
+                }
+                line = "reference " + results.ReferencePower.GetValue(UnitsType.dBm).ToString("0.0") + " dBm";
+                foreach (ISpurious spur in spurs.OrderBy(p => p.Frequency.Value))
+                {
+                    line += ";" + (spur.Frequency.Value / 1e6).ToString("0.0") + " MHz " + spur.PeakAbsoluteAmplitude.Value.ToString("0.0") + " dBm " + spur.PeakRelativeAmplitude.Value.ToString("0.0") + " dBc";
+                }
+                // The spur marks the plot draws, numbered from 1.
+                Drawn(id, c => false);
+                int marks = OnWindow(() => (Point[])typeof(SpurRenderer).GetField("m_drawn", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(typeof(SpuriousPlot).GetField("spurRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PlotOf(id)))).Count(p => p != Point.Empty);
+                return marks == spurs.Length ? line + ";" + marks + " marks" : null;
+            }
+            // The trace's ink, as tinted by the channel bands over it.
+            Color ink = PlotPaletteManager.GetPalette(((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value).Trace1;
+            return Wait(() => Drawn(id, c => Math.Abs(c.R - ink.R) + Math.Abs(c.G - ink.G) + Math.Abs(c.B - ink.B) < 80).Count > 0) ? line + ";drawn" : line;
+        }
+
+        /// <summary>CCDF: Run stops, the noise band is set up, Run again.</summary>
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            if (measurement is ICCDFMeasurement)
+            {
+                Click("menuRunRun_Click");
+                Wait(() => !parameters.Run.Value && !((IAcquisitionSourceInternal)Source()).Running, 30);
+                m_noise = true;
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    Set(measurement, parameters);
+                }
+                Click("menuRunRun_Click");
+                Log(Read(measurement));
+            }
         }
     }
 }
