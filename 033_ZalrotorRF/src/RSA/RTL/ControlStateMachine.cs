@@ -547,6 +547,9 @@ namespace Zalrotor.RF.RSA.RTL
 			{
 				ReanalyseWhat = which;
 				ReAnalysisActiveFlag = true;
+				// A stop asked of the replay this request replaces is done by the abort below;
+				// kept, Dispatch would carry it into this replay and abort it.
+				ReanalyseStopFlag = false;
 				m_reanalysisNotifyReceived = true;
 
 				if(restart)
