@@ -13,7 +13,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 	/// Subclasses supply the cells and the per-sample computation in ProcessResult; this class
 	/// handles source setup, windowing, thinning and publishing.
 	/// </summary>
-	internal abstract class SignalVsTimeMeasBase : MeasurementBase, IAcceptLowerSpan
+	internal abstract partial class SignalVsTimeMeasBase : MeasurementBase, IAcceptLowerSpan
 	{
 		/// <summary>
 		/// Only RF input sources are accepted.

@@ -79,6 +79,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			m_verticalCells.ResultParameters = GenericTraces.Traces;
 
 			AddParameterForSettingsChange(base.AnalysisParameters.AnalysisTiming.StartReference);
+			AddParameterForSettingsChange(base.AnalysisParameters.MeasurementFrequency);
 			AddParameterForSettingsChange(base.AnalysisParameters.MeasurementBandwidth);
             AddParameterForSettingsChange(MeasurementsFactory.SignalVTimeParamCells.MaxTracePointsCell);
         }
