@@ -6,7 +6,8 @@ namespace Zalrotor.RF.RSA.HI
     {
         /// <summary>
         /// Shows the parameter's new value; changes raised on another thread are passed to the
-        /// control's thread.
+        /// control's thread. The value shown is not written back: by then another client may have
+        /// set the parameter again.
         /// </summary>
         private void OnValueChanged(object sender, EventArgs e)
         {
@@ -17,7 +18,9 @@ namespace Zalrotor.RF.RSA.HI
             }
             if (bound)
             {
+                bound = false;
                 SelectedValue = ParameterValue;
+                bound = true;
             }
         }
     }
