@@ -8,12 +8,14 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
     public partial class DataSource
     {
         /// <summary>
-        /// The state table holds a row for every State value, in enum order; the downconverter,
-        /// its buffers, the status condition lists and the locks are made here.
+        /// The state table holds a row for every State value, in enum order; the downconverters
+        /// (the transfer's and the settings' queries'), the buffers, the status condition lists
+        /// and the locks are made here.
         /// </summary>
         public DataSource()
         {
             m_dif = new DigitalIQDownconverterDSP();
+            m_queryDif = new DigitalIQDownconverterDSP();
             m_realArray = new FloatArray();
             m_iqBuffer = new IQArray();
             m_statusConditionList = new List<IStatusCondition>();

@@ -48,6 +48,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private IQRecordSetCollection m_recordSets;
         private DataCache m_dataCache;
         private DigitalIQDownconverterDSP m_dif;
+        // Answers the settings' queries, so that they leave m_dif as the transfer set it up
+        private DigitalIQDownconverterDSP m_queryDif;
         private IStatusConditions m_statusConditions;
         private IFilteredStatusConditions m_sourceConditions;
 
@@ -317,9 +319,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         /// <summary>
         /// Configures the DIF for a centre frequency, span and IQ sample count, then validates the
-        /// band. For non-internal calls it may shift the centre frequency and span, reconfigure,
-        /// and publish the minimum LF. If SetParameters throws, the parameters are marked invalid
-        /// rather than passing the exception on. The rates and precharge are cached only when
+        /// band. A band starting below 0 Hz is shifted up; for non-internal calls it may also shift
+        /// the centre frequency and span. It then reconfigures and publishes the minimum LF. If
+        /// SetParameters throws, the parameters are marked invalid rather than passing the
+        /// exception on. The rates and precharge are cached only when
         /// destSamples is above zero.
         /// </summary>
         private void SetDigitalIFParametersInternal(double cf, double srcSampleRate, double span, int destSamples, bool internalCall, out double destSampleRate, out int srcSamples, out double srcPreChargeSamples)
@@ -345,10 +348,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             bool invalidStartFreq = false;
             bool invalidStopFreq = false;
                                     
-            if (m_difParametersValid && ValidateParameters(m_cf, srcSampleRate, destSampleRate, m_span, out invalidStartFreq, out invalidStopFreq))
+            if (m_difParametersValid && ValidateParameters(ref m_cf, srcSampleRate, destSampleRate, m_span, out invalidStartFreq, out invalidStopFreq))
             {
-                // Only do this for non-internal calls (GetMaxSamplingInfo)
-                if (!internalCall && AdjustAcquisition(destSampleRate, ref m_cf, ref m_span, internalCall))
+                // Only do this for non-internal calls (GetMaxSamplingInfo); a centre moved by the
+                // validation is applied too
+                if ((!internalCall && AdjustAcquisition(destSampleRate, ref m_cf, ref m_span, internalCall)) || invalidStartFreq)
                 {
                     // Params changed, recompute
                     m_difParametersValid = false;
@@ -372,7 +376,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Code 2048 is raised when the stop edge is above Nyquist, or when the band was in
             // range but the DIF still refused it. Code 2051 is raised when only the start edge
-            // fell below 0 Hz.
+            // fell below 0 Hz (the centre was moved up so that the band starts at 0 Hz).
             bool cannotDoValidConfiguration = (invalidStopFreq || (!invalidStartFreq && !invalidStopFreq && !m_difParametersValid));
             bool CF_Adjusted = invalidStartFreq && !invalidStopFreq;
             StatusCondition(2048, cannotDoValidConfiguration);
@@ -391,7 +395,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         {
             int sampleCount;
 
-            QueryIQParameters(cf, srcSampleRate, span, 0, out iqSampleRate, out sampleCount);
+            lock (m_queryDif)
+            {
+                QueryIQParameters(m_queryDif, cf, srcSampleRate, span, 0, out iqSampleRate, out sampleCount);
+            }
   
         }
 
@@ -439,7 +446,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             try
             {
                 int destSamples;
-                m_dif.GetIQSamples(cf, sf, span, digitizerSamples, out destSamples);
+                lock (m_queryDif)
+                {
+                    m_queryDif.GetIQSamples(cf, sf, span, digitizerSamples, out destSamples);
+                }
                 return destSamples;
             }
             catch
@@ -1392,6 +1402,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             if (m_dif != null)
             {
                 m_dif.Dispose();
+                m_queryDif.Dispose();
             }
         }
 
@@ -1438,18 +1449,18 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         #endregion
 
         // Do parameter validation tests
-        private bool ValidateParameters(double cf, double srcSampleRate, double destSampleRate, double span, out bool invalidStartFreq, out bool invalidStopFreq)
+        private bool ValidateParameters(ref double cf, double srcSampleRate, double destSampleRate, double span, out bool invalidStartFreq, out bool invalidStopFreq)
         {
             // The band cf ± span/2 must lie within 0 to srcSampleRate/2. For example, with cf =
             // 100 MHz, span = 40 MHz and fs = 250 MHz, the band is 80–120 MHz against a limit of
-            // 125 MHz, so it is valid.
+            // 125 MHz, so it is valid. A band starting below 0 Hz is moved up to start at 0 Hz.
             double bandwidth = span / 2;
-            invalidStopFreq = cf + bandwidth > srcSampleRate / 2;
             invalidStartFreq = cf - bandwidth < 0;
             if (invalidStartFreq)
             {
-                return false;
+                cf = bandwidth;
             }
+            invalidStopFreq = cf + bandwidth > srcSampleRate / 2;
 
             return !invalidStopFreq;
         }
@@ -1734,7 +1745,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         {
                             samples = transferCount;
                             double unusedSamplingFrequency;
-                            QueryIQParameters(m_cf, iqSampleRate, m_span, samples, out unusedSamplingFrequency, out passDigitizerSamples);
+                            QueryIQParameters(m_dif, m_cf, iqSampleRate, m_span, samples, out unusedSamplingFrequency, out passDigitizerSamples);
                         }
                         else
                         {
@@ -2247,9 +2258,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// <summary>
         /// Probes the DIF and returns the input sample count needed for outputSamples. On failure
         /// it falls back to span × NyquistPlus and 0 input samples. This call also reconfigures
-        /// m_dif.
+        /// the DIF given.
         /// </summary>
-        private void QueryIQParameters(double cf, double srcSampleRate, double span, int outputSamples, out double iqSampleRate, out int inputSamples)
+        private void QueryIQParameters(DigitalIQDownconverterDSP dif, double cf, double srcSampleRate, double span, int outputSamples, out double iqSampleRate, out int inputSamples)
         {
             iqSampleRate = span * AcqSource.NyquistPlus;
             inputSamples = 0;
@@ -2257,7 +2268,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             try
             {
                 double prechargeSamples;
-                m_dif.SetParameters(cf, srcSampleRate, span, outputSamples, true, out iqSampleRate, out inputSamples, out prechargeSamples);
+                dif.SetParameters(cf, srcSampleRate, span, outputSamples, true, out iqSampleRate, out inputSamples, out prechargeSamples);
             }
             catch
             {
