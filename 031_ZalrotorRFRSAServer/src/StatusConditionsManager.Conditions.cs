@@ -323,10 +323,12 @@ namespace Zalrotor.RF.RSA.Server
                 List<IStatusCondition> list = new List<IStatusCondition>();
                 foreach (StatusCondition c in m_manager.Snapshot())
                 {
+                    // An empty source identifier takes every source's conditions, and a minimum of
+                    // int.MinValue (the status bar's GroupID_ALL) every group, as the status bar asks
                     bool wanted = m_sourceId != null
-                        ? c.SourceOfCondition == SourceOfStatusCondition.SourcePlugin && c.SourceIdentifier == m_sourceId
+                        ? c.SourceOfCondition == SourceOfStatusCondition.SourcePlugin && (m_sourceId == Identifier.Empty || c.SourceIdentifier == m_sourceId)
                         : m_measurementId == null || m_manager.BelongsToMeasurement(c, m_measurementId);
-                    if (wanted && c.Group >= m_minGroup && c.Group <= m_maxGroup)
+                    if (wanted && (m_minGroup == int.MinValue || c.Group >= m_minGroup && c.Group <= m_maxGroup))
                     {
                         list.Add(c);
                     }

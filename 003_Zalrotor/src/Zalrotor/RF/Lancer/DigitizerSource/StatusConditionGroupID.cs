@@ -1,8 +1,8 @@
 namespace Zalrotor.RF.Lancer.DigitizerSource
 {
     /// <summary>
-    /// Status condition groups: GroupID_ALL is the lowest group number, so a filter from it takes
-    /// in every group up to the maximum given.
+    /// Status condition groups: a filter from GroupID_ALL (the lowest group number) takes in every
+    /// group, whatever maximum is given.
     /// </summary>
     public enum StatusConditionGroupID
     {
