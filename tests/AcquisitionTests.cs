@@ -29,10 +29,10 @@ namespace Lancer.Tests
         internal const double ScopeRate = 100e6, Tone = 21e6, Center = 20e6, Span = 5e6;
 
         /// <summary>Runs the program with the stand-in scope pointed at a recorded tone, for this run only.</summary>
-        internal static string WithScope<T>(string argument = null) where T : ProgramRunner
+        internal static string WithScope<T>(string argument = null, params double[] tones) where T : ProgramRunner
         {
             string wav = Path.Combine(Path.GetTempPath(), "lancer-scope-tone.wav");
-            WriteWav(wav, ScopeRate, 1000000, Tone);
+            WriteWav(wav, ScopeRate, 1000000, tones.Length > 0 ? tones : new[] { Tone });
             Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", wav);
             try
             {
@@ -54,6 +54,28 @@ namespace Lancer.Tests
         {
             string log = WithScope<AcquisitionJob>();
             Assert.True(log.Contains("spectrum;peak=1000;stopped"), log);
+        }
+
+        /// <summary>
+        /// Spectrum CF 13.5 MHz, Span 10 MHz (the acquisition's 40 MHz would start below 0 Hz):
+        /// Run shows the 12 and 15 MHz tones at their level, and Save As writes them.
+        /// </summary>
+        [Fact]
+        public void CentreBelowHalfTheAcquisitionBandwidthShowsAndSavesBothTones()
+        {
+            string log = WithScope<LowCentreJob>(null, 12e6, 15e6);
+            Assert.True(log == "peaks 12000,15000 dBm -10,-10;saved dBm -10,-10", log);
+        }
+
+        /// <summary>
+        /// Spectrum CF 40 MHz, Span 40 MHz (past the scope's 50 MHz Nyquist): the status bar says so
+        /// and Single Sequence ends; back at CF 20 MHz, Run and the marker bar's Peak find the tone.
+        /// </summary>
+        [Fact]
+        public void BandPastNyquistSaysSoAndSingleSequenceEndsThenPeakFindsTheTone()
+        {
+            string log = WithScope<PastNyquistJob>();
+            Assert.True(log == "Freq/AcqBW exceed digitizer nyquist rate;stopped;peak 21000 dBm -10", log);
         }
 
         [Fact]
@@ -187,7 +209,7 @@ namespace Lancer.Tests
             return sum.ToString();
         }
 
-        private static void WriteWav(string path, double rate, int count, double tone)
+        private static void WriteWav(string path, double rate, int count, double[] tones)
         {
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
@@ -205,7 +227,7 @@ namespace Lancer.Tests
                 w.Write(count * 4);
                 for (int i = 0; i < count; i++)
                 {
-                    w.Write((float)(0.1 * Math.Cos(2 * Math.PI * tone / rate * i)));
+                    w.Write((float)tones.Sum(tone => 0.1 * Math.Cos(2 * Math.PI * tone / rate * i)));
                 }
             }
         }
@@ -320,6 +342,108 @@ namespace Lancer.Tests
             }
             IAcqSource source = Source();
             Log(Wait(() => !((IAcquisitionSourceInternal)source).Running && !source.AcqControl.Running) ? "stopped" : "running");
+        }
+    }
+
+    /// <summary>The Spectrum display added, its CF and Span entered as the user types them, Run.</summary>
+    public abstract class SpectrumEntryJob : ProgramRunner
+    {
+        protected IWaveformResult m_trace;
+        protected ILancerAnalysisParameters m_parameters;
+
+        protected void Start(IAnalysis analysis, string cf, string span)
+        {
+            m_trace = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan").Results.Trace1;
+            m_parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            Enter("tecCenter", cf);
+            Enter("tecSpan", span);
+            if (!m_parameters.Run.Value)
+            {
+                Click("menuRunRun_Click");
+            }
+        }
+
+        protected void Enter(string name, string text)
+        {
+            NumericEntryControl entry = null;
+            Wait(() => (entry = (NumericEntryControl)HISubsystem.MainWindow.Invoke((Func<Control>)(() => HISubsystem.MainWindow.MdiChildren.OfType<RSAView>()
+                .Where(v => v.MeasurementInformation.MeasurementIdentifier == "specan").Select(v => DataJobsTests.Find(v, typeof(FrequencyHorizontalControl)))
+                .Where(axis => axis != null).Select(axis => DataJobsTests.Find(WindowPanelTests.Field<Control>(axis, name), typeof(NumericEntryControl))).FirstOrDefault()))) != null);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                entry.Text = text;
+                typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
+            });
+        }
+
+        /// <summary>The trace's highest point and, if asked, the highest one more than 1 MHz from it (kHz and dBm).</summary>
+        protected string Peaks(int count)
+        {
+            List<WaveformPoint> points = Enumerable.Range(0, m_trace.Count).Select(i => m_trace[i]).OrderByDescending(p => p.yMaximum).ToList();
+            WaveformPoint[] peaks = new[] { points[0], points.First(p => Math.Abs(p.x - points[0].x) > 1e6) }.Take(count).OrderBy(p => p.x).ToArray();
+            return string.Join(",", peaks.Select(p => Math.Round(p.x / 1e5) * 100)) + " dBm " + string.Join(",", peaks.Select(p => Math.Round(p.yMaximum)));
+        }
+    }
+
+    public class LowCentreJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "13.5 MHz", "10 MHz");
+            string peaks = null;
+            Wait(() => m_trace.Count > 0 && Whole(m_trace) && (peaks = Peaks(2)).StartsWith("12000,15000 "), 30);
+            Log("peaks " + peaks);
+            string saved = Path.Combine(Path.GetTempPath(), "lancer-low-centre.tiq");
+            File.Delete(saved);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Save(HISubsystem.MainWindow, saved, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            using (RSA6100DataFile file = new RSA6100DataFile())
+            {
+                file.OpenRead(saved);
+                DataSetsHeader header = file.GetDataSetsHeader(0);
+                int[] iq = new int[2 * header.NumberSamples];
+                file.ReadSamples(iq, 0, iq.Length);
+                string cf;
+                Units units;
+                header.GetProductSpecificElement("Frequency", out cf, out units);
+                // Each tone's level from the samples' DFT at its frequency (volts: dBm = 20 log A + 10).
+                Log("saved dBm " + string.Join(",", new[] { 12e6, 15e6 }.Select(f =>
+                {
+                    double re = 0, im = 0, w = 2 * Math.PI * (f - double.Parse(cf)) / header.SamplingFrequency;
+                    for (int n = 0; n < iq.Length / 2; n++)
+                    {
+                        re += iq[2 * n] * Math.Cos(w * n) + iq[2 * n + 1] * Math.Sin(w * n);
+                        im += iq[2 * n + 1] * Math.Cos(w * n) - iq[2 * n] * Math.Sin(w * n);
+                    }
+                    return Math.Round(20 * Math.Log10(Math.Sqrt(re * re + im * im) * header.Scaling / (iq.Length / 2)) + 10);
+                })));
+            }
+        }
+    }
+
+    public class PastNyquistJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            ClientContext.Replace((ClientContext)HISubsystem.MainWindow.Invoke((Func<ClientContext>)(() => ClientContext.ClientID)));
+            Click("menuRunSingleSequence_Click");
+            Start(analysis, "40 MHz", "40 MHz");
+            string shown = null;
+            Wait(() => (shown = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text))).StartsWith("Freq"));
+            Log(shown);
+            Log(Wait(() => !m_parameters.Run.Value, 30) ? "stopped" : "running");
+            Enter("tecCenter", "20 MHz");
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value && Whole(m_trace) && Peaks(1).StartsWith("21000 "), 30);
+            MarkerBar bar = null;
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                bar = (MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar));
+                HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First().Activate();
+                bar.PeakSearch();
+            });
+            Thread.Sleep(300);
+            IMeasurementMarkerParameter marker = m_parameters.Markers.ReferenceMarker.GetMeasurementMarker("specan");
+            Log("peak " + Math.Round(marker.X[MarkerX.Frequency].XValue / 1e3) + " dBm " + Math.Round(marker.YValue));
         }
     }
 
