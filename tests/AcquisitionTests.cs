@@ -29,10 +29,10 @@ namespace Lancer.Tests
         internal const double ScopeRate = 100e6, Tone = 21e6, Center = 20e6, Span = 5e6;
 
         /// <summary>Runs the program with the stand-in scope pointed at a recorded tone, for this run only.</summary>
-        internal static string WithScope<T>(string argument = null) where T : ProgramRunner
+        internal static string WithScope<T>(string argument = null, double rate = ScopeRate) where T : ProgramRunner
         {
             string wav = Path.Combine(Path.GetTempPath(), "lancer-scope-tone.wav");
-            WriteWav(wav, ScopeRate, 1000000, Tone);
+            WriteWav(wav, rate, 1000000, Tone);
             Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", wav);
             try
             {

@@ -16,7 +16,7 @@ namespace Lancer.Tests
 {
     /// <summary>
     /// Starts the program in-process, from its output folder (028's bin) in an application domain
-    /// rooted there, the way Program.Main does, without persist.xml; once the main window and the
+    /// rooted there, the way Program.Main does, without persisted settings; once the main window and the
     /// analysis of the default chain are up, runs the job of the subclass and shuts down.
     /// </summary>
     public abstract class ProgramRunner : MarshalByRefObject
@@ -91,7 +91,10 @@ namespace Lancer.Tests
             get { return (string)AppDomain.CurrentDomain.GetData("job"); }
         }
 
-        /// <summary>False for a job that reads the settings the last run persisted (persist.xml).</summary>
+        /// <summary>Where the tests' runs keep their settings over File > Exit, in place of the program's persist.xml.</summary>
+        protected static readonly string PersistFile = Path.Combine(Path.GetTempPath(), "lancer-persist.xml");
+
+        /// <summary>False for a job that reads the settings the last run persisted (PersistFile).</summary>
         protected virtual bool Fresh
         {
             get { return true; }
@@ -237,9 +240,11 @@ namespace Lancer.Tests
             {
                 ClientContext.Initialize();
                 m_system = new LancerSystem();
+                // The tests keep their settings in a file of their own: a user's persist.xml stays as it was.
+                typeof(LancerSystem).GetField("m_persistFile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m_system, PersistFile);
                 if (Fresh)
                 {
-                    File.Delete(Path.Combine(RSASystem.AppInfoDirectory, "persist.xml"));
+                    File.Delete(PersistFile);
                 }
                 SystemManager.Run(m_system, SystemIsUp, SystemRestoreComplete);
                 ShutDown();

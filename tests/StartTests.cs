@@ -22,12 +22,13 @@ namespace Lancer.Tests
         [Fact]
         public void SettingsAndDisplaysComeBackAfterExitAndARestart()
         {
-            string log = ProgramRunner.Start<PersistJob>("fresh");
+            string log = AcquisitionTests.WithScope<PersistJob>("fresh");
             Assert.True(log == "set;shutdown;persist.xml", log);
             Stopwatch start = Stopwatch.StartNew();
-            log = ProgramRunner.Start<PersistJob>();
+            // The scope now serves 80 MS/s: the status bar shows its rate, not the one saved.
+            log = AcquisitionTests.WithScope<PersistJob>(null, 80e6);
             // A start that waits out a failed restore takes a minute more.
-            Assert.True(log == "specan,spectrogram;BWSamples,20000000,-7;shutdown;persist.xml" && start.Elapsed.TotalSeconds < 50, log + " " + start.Elapsed);
+            Assert.True(log == "specan,spectrogram;BWSamples,20000000,-7;Scope BW 40.000 MHz, Scope sample rate 80.000 MHz;shutdown;persist.xml" && start.Elapsed.TotalSeconds < 50, log + " " + start.Elapsed);
         }
 
         [Fact]
@@ -108,7 +109,7 @@ namespace Lancer.Tests
         protected override void ShutDown()
         {
             Log("shutdown");
-            if (File.Exists(Path.Combine(RSASystem.AppInfoDirectory, "persist.xml")))
+            if (File.Exists(PersistFile))
             {
                 Log("persist.xml");
             }
@@ -118,7 +119,8 @@ namespace Lancer.Tests
     /// <summary>
     /// Fresh: opens Spectrum and Spectrogram, sets the acquisition mode and bandwidth (the
     /// simulated digitizer has 50 ohm only) and the reference level, and leaves by File > Exit.
-    /// Else: opens the Acquire panel and reads the displays and settings the new start restored.
+    /// Else: opens the Acquire panel and reads the displays and settings the new start restored,
+    /// and the scope's bandwidth and rate on the status bar.
     /// </summary>
     public class PersistJob : SetupJob
     {
@@ -148,6 +150,11 @@ namespace Lancer.Tests
             Click("menuSetupAcquire_Click");
             Log(string.Join(",", m_system.AnalysisChains.GetAnalysisChain(analysis.ID).MeasurementViews).Replace("|0", ""));
             Log(settings.AcquisitionSettings.AcquisitionControl.Value + "," + settings.AcquisitionSettings.AcquisitionSpan.Value + "," + refLevel.Value);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                StatusBar bar = (StatusBar)typeof(AnalysisWindow).GetField("statusBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow);
+                Log(bar.Panels[2].Text + ", " + bar.Panels[3].Text);
+            });
         }
     }
 

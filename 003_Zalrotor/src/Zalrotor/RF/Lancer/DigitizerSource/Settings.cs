@@ -338,6 +338,18 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.SetMaxSpan();
             }
 
+            /// <summary>
+            /// Coupling, bandwidth and sampling frequency are saved with a setup but are the
+            /// digitizer's: its events fire only on a change, so they are read again after a restore.
+            /// </summary>
+            public override void Restore(CellArchive archive, SaveSubset restoreWhat)
+            {
+                base.Restore(archive, restoreWhat);
+                this.coupling.Value = this.AcqSrcParent.AcqControl.Coupling;
+                this.bandwidth.Value = this.AcqSrcParent.AcqControl.Bandwidth;
+                this.samplingFrequency.Value = this.AcqSrcParent.AcqControl.SamplingFrequency;
+            }
+
             #endregion
 
 
