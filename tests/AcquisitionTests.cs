@@ -29,10 +29,10 @@ namespace Lancer.Tests
         internal const double ScopeRate = 100e6, Tone = 21e6, Center = 20e6, Span = 5e6;
 
         /// <summary>Runs the program with the stand-in scope pointed at a recorded tone, for this run only.</summary>
-        internal static string WithScope<T>(string argument = null, params double[] tones) where T : ProgramRunner
+        internal static string WithScope<T>(string argument = null, double rate = ScopeRate, params double[] tones) where T : ProgramRunner
         {
             string wav = Path.Combine(Path.GetTempPath(), "lancer-scope-tone.wav");
-            WriteWav(wav, ScopeRate, 1000000, tones.Length > 0 ? tones : new[] { Tone });
+            WriteWav(wav, rate, 1000000, tones.Length > 0 ? tones : new[] { Tone });
             Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", wav);
             try
             {
@@ -63,7 +63,7 @@ namespace Lancer.Tests
         [Fact]
         public void CentreBelowHalfTheAcquisitionBandwidthShowsAndSavesBothTones()
         {
-            string log = WithScope<LowCentreJob>(null, 12e6, 15e6);
+            string log = WithScope<LowCentreJob>(null, ScopeRate, 12e6, 15e6);
             Assert.True(log == "peaks 12000,15000 dBm -10,-10;saved dBm -10,-10", log);
         }
 
