@@ -69,13 +69,14 @@ namespace Lancer.Tests
 
         /// <summary>
         /// Spectrum CF 40 MHz, Span 40 MHz (past the scope's 50 MHz Nyquist): the status bar says so
-        /// and Single Sequence ends; back at CF 20 MHz, Run and the marker bar's Peak find the tone.
+        /// and Single Sequence ends; Run > Continuous runs it again, and CF 20 MHz entered while it runs reaches the source: the marker bar's
+        /// Peak finds the tone.
         /// </summary>
         [Fact]
         public void BandPastNyquistSaysSoAndSingleSequenceEndsThenPeakFindsTheTone()
         {
             string log = WithScope<PastNyquistJob>();
-            Assert.True(log == "Freq/AcqBW exceed digitizer nyquist rate;stopped;peak 21000 dBm -10", log);
+            Assert.True(log == "Freq/AcqBW exceed digitizer nyquist rate;stopped;running;peak 21000 dBm -10", log);
         }
 
         [Fact]
@@ -431,9 +432,10 @@ namespace Lancer.Tests
             Wait(() => (shown = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text))).StartsWith("Freq"));
             Log(shown);
             Log(Wait(() => !m_parameters.Run.Value, 30) ? "stopped" : "running");
+            Click("menuRunContinuous_Click");
+            Log(Wait(() => m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running) ? "running" : "stopped");
             Enter("tecCenter", "20 MHz");
-            Click("menuRunRun_Click");
-            Wait(() => !m_parameters.Run.Value && Whole(m_trace) && Peaks(1).StartsWith("21000 "), 30);
+            Wait(() => Whole(m_trace) && m_trace[0].x < 1e6 && Peaks(1).StartsWith("21000 "), 30);
             MarkerBar bar = null;
             HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
             {

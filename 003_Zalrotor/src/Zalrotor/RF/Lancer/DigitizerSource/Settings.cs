@@ -47,6 +47,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.cf.Savable = false;
                 this.cf.Defaultable = false;
                 this.cf.Touchable = false;
+                this.cf.NotifyParent = true;
                 this.AddChild(this.cf);
 
                 // Occupies a position in the array for labeling purporses. At this time the Jedi Firmware
