@@ -92,6 +92,9 @@ namespace Zalrotor.RF.RSA.HI
 				// The waveform is taken once per draw and kept in a field. The drawing helpers and
 				// GetTraceDrawingLimits read this same snapshot.
 				waveform = traceResult.GetValue();
+				// The cached count can lag a result that has just been emptied on a worker thread.
+				if (waveform.Count == 0)
+					return;
 				int start, stop;
 				GetTraceDrawingLimits(ct, out start, out stop);
 
