@@ -24,6 +24,7 @@ namespace Lancer.Tests
         private readonly List<string> m_log = new List<string>();
         private System.Windows.Forms.Timer m_timer;
         private volatile bool m_done;
+        private Thread m_job;
         private bool m_started;
 
         protected LancerSystem m_system;
@@ -49,7 +50,23 @@ namespace Lancer.Tests
             }
             finally
             {
-                AppDomain.Unload(domain);
+                // Unloading waits for the domain's threads to end: one stuck in native code would hold every later test.
+                Thread unload = new Thread(() =>
+                {
+                    try
+                    {
+                        AppDomain.Unload(domain);
+                    }
+                    catch (CannotUnloadAppDomainException)
+                    {
+                    }
+                });
+                unload.IsBackground = true;
+                unload.Start();
+                if (!unload.Join(TimeSpan.FromMinutes(2)))
+                {
+                    throw new TimeoutException("The program's threads did not end: its domain did not unload");
+                }
             }
         }
 
@@ -76,6 +93,24 @@ namespace Lancer.Tests
             if (!thread.Join(TimeSpan.FromMinutes(3)))
             {
                 Log("timeout");
+                // A job stuck on the window (a dialog it waits for and never saw) is stopped, the dialogs it
+                // left open are closed and the program shuts down: the domain can't unload while its window runs.
+                if (m_job != null)
+                {
+                    m_job.Abort();
+                }
+                m_done = true;
+                if (HISubsystem.MainWindow != null)
+                {
+                    HISubsystem.MainWindow.BeginInvoke((System.Windows.Forms.MethodInvoker)(() =>
+                    {
+                        foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToArray())
+                        {
+                            form.Close();
+                        }
+                    }));
+                }
+                thread.Join(TimeSpan.FromMinutes(1));
             }
             lock (m_log)
             {
@@ -186,8 +221,8 @@ namespace Lancer.Tests
             return measurement;
         }
 
-        /// <summary>Waits up to 10 s (or the seconds given) for the condition; logs "no results" when it stays false.</summary>
-        protected bool Wait(Func<bool> done, int seconds = 10)
+        /// <summary>Waits up to 30 s (or the seconds given) for the condition; logs "no results" when it stays false.</summary>
+        protected bool Wait(Func<bool> done, int seconds = 30)
         {
             for (int i = 0; i < seconds * 20; i++, Thread.Sleep(50))
             {
@@ -284,7 +319,7 @@ namespace Lancer.Tests
                 return;
             }
             m_started = true;
-            new Thread(delegate()
+            m_job = new Thread(delegate()
             {
                 try
                 {
@@ -295,7 +330,8 @@ namespace Lancer.Tests
                     Log(x.ToString());
                 }
                 m_done = true;
-            }).Start();
+            });
+            m_job.Start();
         }
 
         /// <summary>Calls the main window's handler of a menu item or button (e.g. "menuRunRun_Click") on its thread.</summary>

@@ -324,7 +324,7 @@ namespace Lancer.Tests
             {
                 ISpuriousResults results = ((ISpuriousMeasurement)measurement).Results;
                 ISpurious[] spurs = Enumerable.Range(1, results.SpurCollection.Count).Select(i => results.SpurCollection[i]).ToArray();
-                if (results.LimitTestResult.Status == ResultStatus.Invalid || spurs.Length < 3 || spurs.Contains(null))
+                if (results.LimitTestResult.Status == ResultStatus.Invalid || results.ReferencePower.Status == ResultStatus.Invalid || spurs.Length < 3 || spurs.Contains(null))
                 {
                     return null;
                 }

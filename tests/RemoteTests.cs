@@ -119,7 +119,14 @@ namespace Lancer.Tests
                 {
                     host.StandardInput.Write(Argument + "\n");
                     host.StandardInput.Close();
-                    Log(host.StandardOutput.ReadToEnd().Trim().Replace("\r", string.Empty).Replace('\n', ';'));
+                    // A host that hangs on the program is ended, so the test fails with what it answered so far.
+                    System.Threading.Tasks.Task<string> answered = host.StandardOutput.ReadToEndAsync();
+                    if (!answered.Wait(TimeSpan.FromMinutes(2)))
+                    {
+                        host.Kill();
+                        Log("host killed");
+                    }
+                    Log(answered.Result.Trim().Replace("\r", string.Empty).Replace('\n', ';'));
                     host.WaitForExit();
                 }
             }
