@@ -56,6 +56,17 @@ namespace Lancer.Tests
             Assert.True(log.Contains("spectrum;peak=1000;stopped"), log);
         }
 
+        /// <summary>
+        /// The Spectrum's CF and Span entered below its graph as 21 MHz and 100 kHz, then Run: the
+        /// acquisition narrows to the span and the tone shows at 21 MHz and -10 dBm.
+        /// </summary>
+        [Fact]
+        public void NarrowSpanShowsTheToneAtItsLevel()
+        {
+            string log = WithScope<NarrowSpanJob>();
+            Assert.True(log == "Acq BW: 100 kHz;peak 21000 kHz -10 dBm", log);
+        }
+
         [Fact]
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
@@ -320,6 +331,39 @@ namespace Lancer.Tests
             }
             IAcqSource source = Source();
             Log(Wait(() => !((IAcquisitionSourceInternal)source).Running && !source.AcqControl.Running) ? "stopped" : "running");
+        }
+    }
+
+    /// <summary>
+    /// Stops the run the program starts in, adds the Spectrum, enters "21 MHz" and "100 kHz" in
+    /// its CF and Span entries, presses Run; logs the status bar's acquisition bandwidth and the
+    /// peak of the whole trace.
+    /// </summary>
+    public class NarrowSpanJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            Click("menuRunRun_Click");
+            Wait(() => !parameters.Run.Value);
+            IWaveformResult trace = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan").Results.Trace1;
+            Control axis = null;
+            Wait(() => (axis = OnWindow(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).FirstOrDefault(c => c != null))) != null);
+            OnWindow(() => Enter(axis, "tecCenter", "21 MHz") + Enter(axis, "tecSpan", "100 kHz"));
+            Click("menuRunRun_Click");
+            WaveformPoint peak = new WaveformPoint();
+            Wait(() => Whole(trace) && (peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).yMaximum > -20, 30);
+            Log(OnWindow(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text).Split(',')[0]);
+            Log("peak " + Math.Round(peak.x / 1e3) + " kHz " + Math.Round(peak.yMaximum) + " dBm");
+        }
+
+        /// <summary>Types the text in the entry and enters it, as its Enter key does.</summary>
+        private static int Enter(Control axis, string entry, string text)
+        {
+            NumericEntryControl nec = WindowPanelTests.Field<NumericEntryControl>(WindowPanelTests.Field<UnstackedTEC>(axis, entry), "nec");
+            nec.Text = text;
+            typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(nec, null);
+            return 0;
         }
     }
 

@@ -46,6 +46,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         }
 
+        protected override void MeasurementsSetup()
+        {
+            base.MeasurementsSetup();
+            // While running, the span that serves every measurement goes to the source, and with
+            // it the pre and post lengths their downconverters need (CommitSpanChanges); stopped,
+            // the records at hand are analysed as they are.
+            if (RunRcvFlag)
+            {
+                SpanAccomodation.Commit(Analysis.ID);
+            }
+        }
+
         protected override AnalysisDataStateMachine CreateDataMachine(IDataSource dataSource, ISourceSettings settings, int dataSourceIndex, IResultsCollectionParameter resultsParameter)
         {
             AnalysisDataStateMachineWithProxies dataMachine = new AnalysisDataStateMachineWithProxies(ISDB, this);

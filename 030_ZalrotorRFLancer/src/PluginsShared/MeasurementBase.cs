@@ -198,6 +198,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 SourceProxy proxy = SourceProxyManager.Create(m_system, rfSettings, analysis).AllocateProxy(m_system, settings);
                 proxy.Measurement = this;
                 lock (m_proxies) m_proxies[source] = proxy;
+                // Its span counts in the span the analysis' measurements share.
+                SpanAccomodation.GetAccomodator(analysis.ID).AddProxy(proxy);
             }
         }
 
@@ -211,6 +213,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     return;
                 }
                 m_proxies.Remove(source);
+            }
+            SpanAccomodation accomodator = SpanAccomodation.GetAccomodator(m_analysis.ID);
+            if (accomodator != null)
+            {
+                accomodator.RemoveProxy(this);
             }
             proxy.Dispose();
         }
