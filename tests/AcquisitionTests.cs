@@ -461,8 +461,8 @@ namespace Lancer.Tests
     }
 
     /// <summary>
-    /// Stops the run the program starts in, adds the Spectrum, enters "21 MHz" and "100 kHz" in
-    /// its CF and Span entries, presses Run; logs the status bar's acquisition bandwidth and the
+    /// Stops the run the program starts in, adds the Spectrum, presses Run, enters "21 MHz" and
+    /// "100 kHz" in its CF and Span entries while it runs; logs the status bar's acquisition bandwidth and the
     /// peak of the whole trace.
     /// </summary>
     public class NarrowSpanJob : WindowJob
@@ -475,10 +475,10 @@ namespace Lancer.Tests
             IWaveformResult trace = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan").Results.Trace1;
             Control axis = null;
             Wait(() => (axis = OnWindow(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).FirstOrDefault(c => c != null))) != null);
-            OnWindow(() => Enter(axis, "tecCenter", "21 MHz") + Enter(axis, "tecSpan", "100 kHz"));
             Click("menuRunRun_Click");
+            OnWindow(() => Enter(axis, "tecCenter", "21 MHz") + Enter(axis, "tecSpan", "100 kHz"));
             WaveformPoint peak = new WaveformPoint();
-            Wait(() => Whole(trace) && (peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).yMaximum > -20, 30);
+            Wait(() => Whole(trace) && trace[0].x > 20.9e6 && (peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).yMaximum > -20, 30);
             Log(OnWindow(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text).Split(',')[0]);
             Log("peak " + Math.Round(peak.x / 1e3) + " kHz " + Math.Round(peak.yMaximum) + " dBm");
         }

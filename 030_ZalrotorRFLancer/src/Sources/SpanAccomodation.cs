@@ -133,6 +133,10 @@ namespace Zalrotor.RF.Lancer.Sources
         {
 			double span;
 			
+			// Spans the proxies took in this setup reach the accomodator through their cells'
+			// updates only when the setup's transaction ends, after this commit.
+			Reevaluate();
+
 			// The span is read inside a transaction, but the source is written outside it.
 			using (m_system.ISDB.BeginTransaction())
 			{

@@ -80,6 +80,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.span.Savable = false;
                 this.span.Defaultable = false;
                 this.span.Touchable = false;
+                this.span.NotifyParent = true;
                 this.AddChild(this.span);
 
                 this.audioDemod = new AudioDemod(this.ISDB, this.AcqSrcParent);
