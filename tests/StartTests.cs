@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -43,6 +44,17 @@ namespace Lancer.Tests
         {
             string log = ProgramRunner.Start<ExportSetupJob>();
             Assert.True(log == "Spectrum;Spectrogram;[Measurement Settings];DigSource.acqSet.acqSpan;shutdown;persist.xml", log);
+        }
+
+        /// <summary>
+        /// A first start (no persist.xml) shows the toolbar Freq and the status bar's Acq BW that File >
+        /// Preset gives: the analysis follows the scope's range from the start (it showed 1.5 GHz, 0 Hz).
+        /// </summary>
+        [Fact]
+        public void FirstStartShowsThePresetFreqAndAcqBw()
+        {
+            string log = AcquisitionTests.WithScope<FirstStartJob>();
+            Assert.True(log == "40 MHz, Acq BW: 40 MHz;preset 40 MHz, Acq BW: 40 MHz", log);
         }
 
         [Fact]
@@ -244,6 +256,30 @@ namespace Lancer.Tests
                 Handler(window, "menuFilePreset_Click")();
                 Log(m_system.Shutdown.ShuttingDown ? "exited in preset" : "preset done");
             });
+        }
+    }
+
+    /// <summary>Reads the toolbar Freq and the status bar's Acq BW on a first start, then after File > Preset.</summary>
+    public class FirstStartJob : ProgramRunner
+    {
+        private string Shown()
+        {
+            return (string)HISubsystem.MainWindow.Invoke((Func<string>)delegate
+            {
+                Control freq = WindowPanelTests.Field<Control>(HISubsystem.MainWindow, "tecFrequency");
+                StatusBar bar = WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar");
+                return freq.Controls.OfType<NumericEntryControl>().Single().Text + ", " + bar.Panels[1].Text.Split(',')[0];
+            });
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            string shown = null;
+            Wait(() => (shown = Shown()) == "40 MHz, Acq BW: 40 MHz");
+            Log(shown);
+            Click("menuFilePreset_Click");
+            Wait(() => (shown = Shown()) == "40 MHz, Acq BW: 40 MHz");
+            Log("preset " + shown);
         }
     }
 }

@@ -1251,7 +1251,7 @@ namespace Zalrotor.RF.Lancer
         /// and span links are rebuilt only when that source has RF settings. If it has none,
         /// m_acqSource is still set, so RF links are never made for this object.
         /// </summary>
-        private void SetupSourceDependencies(IAcquisitionSourceInternal source)
+        internal void SetupSourceDependencies(IAcquisitionSourceInternal source)
         {
             if (m_acqSource == null && source != null)
             {

@@ -27,6 +27,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         protected override void ConnectingToSource(SourceInfo srcInfo)
         {
             base.ConnectingToSource(srcInfo);
+            // The analysis' frequency, span and reference level follow the source's from its
+            // connection on, not from the first display that asks for data.
+            ((AnalysisCells)Analysis.SystemParameters).SetupSourceDependencies(srcInfo.AcqSource);
             IRFInputSourceSettings rfSettings = srcInfo.Settings as IRFInputSourceSettings;
             if (rfSettings != null)
             {
