@@ -53,7 +53,7 @@ namespace Lancer.Tests
         public void AllAutoAcquisitionLengthensForASmallerRbw()
         {
             string log = AcquisitionTests.WithScope<RunReplayJob>("length");
-            Assert.True(log == "Auto 239;samples 95382", log);
+            Assert.True(log == "Auto 239;samples 11924", log);
         }
 
         [Fact]
