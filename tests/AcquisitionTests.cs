@@ -223,10 +223,16 @@ namespace Lancer.Tests
 
         private static void WriteWav(string path, double rate, int count, double[] tones)
         {
+            WriteWav(path, rate, Enumerable.Range(0, count).Select(i => tones.Sum(tone => 0.1 * Math.Cos(2 * Math.PI * tone / rate * i))).ToArray());
+        }
+
+        /// <summary>Writes a .wav of 32-bit float samples (volts) taken at rate, as the stand-in scope reads it.</summary>
+        internal static void WriteWav(string path, double rate, double[] samples)
+        {
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
                 w.Write("RIFF".ToCharArray());
-                w.Write(36 + count * 4);
+                w.Write(36 + samples.Length * 4);
                 w.Write("WAVEfmt ".ToCharArray());
                 w.Write(16);
                 w.Write((short)3);
@@ -236,10 +242,10 @@ namespace Lancer.Tests
                 w.Write((short)4);
                 w.Write((short)32);
                 w.Write("data".ToCharArray());
-                w.Write(count * 4);
-                for (int i = 0; i < count; i++)
+                w.Write(samples.Length * 4);
+                foreach (double v in samples)
                 {
-                    w.Write((float)tones.Sum(tone => 0.1 * Math.Cos(2 * Math.PI * tone / rate * i)));
+                    w.Write((float)v);
                 }
             }
         }

@@ -70,25 +70,7 @@ namespace Lancer.Tests
                 x[k] += 0.1 * Math.Cos(2 * Math.PI * 21e6 * s) + 0.01 * Math.Cos(2 * Math.PI * 26e6 * s) + 3.16e-3 * Math.Cos(2 * Math.PI * 16.5e6 * s)
                     + 0.1 * (1 + 0.5 * Math.Cos(m)) * Math.Cos(2 * Math.PI * 35e6 * s) + 0.1 * Math.Cos(2 * Math.PI * 8e6 * s + 10 * Math.Sin(m));
             }
-            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write("RIFF".ToCharArray());
-                w.Write(36 + count * 4);
-                w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16);
-                w.Write((short)3);
-                w.Write((short)1);
-                w.Write((uint)fs);
-                w.Write((uint)fs * 4);
-                w.Write((short)4);
-                w.Write((short)32);
-                w.Write("data".ToCharArray());
-                w.Write(count * 4);
-                foreach (double v in x)
-                {
-                    w.Write((float)v);
-                }
-            }
+            AcquisitionTests.WriteWav(path, fs, x);
             return path;
         }
 
