@@ -221,11 +221,12 @@ namespace Lancer.Tests
             Assert.Matches(@"^RBW increased to \d+(\.\d+)? ?kHz$", log);
         }
 
+        // On a first start the Spectrum spans the 40 MHz that Preset gives: auto RBW is span / 100.
         [Fact]
         public void TimeOverviewShowsItsPerDivisionAndSpectrumItsRbw()
         {
             string log = ProgramRunner.Start<ReadoutJob>();
-            Assert.True(log == "timeoverview tecTOG 0.000 dBm;timeoverview tecDBPerDiv 10.0 dB;specan tecRBW 1.000 MHz", log);
+            Assert.True(log == "timeoverview tecTOG 0.000 dBm;timeoverview tecDBPerDiv 10.0 dB;specan tecRBW 400.000 kHz", log);
         }
 
         internal static string TiqFile
