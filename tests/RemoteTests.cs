@@ -152,6 +152,12 @@ namespace Lancer.Tests
                 m_system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView(MeasurementViewParser.MeasurementViewIdentifier("specan", 0), false);
             }
             Wait(() => ((ILancerAnalysisParameters)analysis.SystemParameters).SearchSystem.Sources.Length > 0);
+            // The first start's 40 MHz band at 40 MHz lies past the scope's Nyquist frequency: the band is moved onto the tone.
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = 20e6;
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumSpan.Value = 20e6;
+            }
         }
     }
 
