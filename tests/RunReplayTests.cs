@@ -29,6 +29,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void SaveTiqFileNowAfterSaveOnTriggerWritesTheTiqWithTheData()
+        {
+            string log = AcquisitionTests.WithScope<SaveTiqNowJob>();
+            Assert.True(log == "tiq samples True;setup False", log);
+        }
+
+        [Fact]
         public void StatusBarShowsTheRunStateAndDigitizerRateAndHides()
         {
             string log = AcquisitionTests.WithScope<RunReplayJob>("statusbar");
@@ -224,6 +231,54 @@ namespace Lancer.Tests
                 Wait(() => replay.CurrentRecordSetId.ValueDecimal > paused);
                 Log("resumed " + replay.Paused.Value + " " + (replay.CurrentRecordSetId.ValueDecimal > paused));
             }
+        }
+    }
+
+    /// <summary>
+    /// File > Save on trigger of TIQ data while it runs, then Tools > Options, "Save TIQ file now",
+    /// a name ending .tiq typed in the dialog and Save: the file written.
+    /// </summary>
+    public class SaveTiqNowJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<ISpectrumAnalyzerMeasurement>(analysis, "specan");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+            }
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            Wait(() => source.Running);
+            Click("menuFileSaveOnTrigger_Click");
+            ISaveOnTrigger save = (ISaveOnTrigger)typeof(AcqSource).GetField("m_saveOnTrigger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source);
+            DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lancer-save-tiq-now"));
+            Array.ForEach(dir.GetFiles(), f => f.Delete());
+            // Saving once there makes it the folder of the generated names.
+            m_system.Export(Path.Combine(dir.FullName, "first.png"), SaveSubset.Screen, ExportFormat.TXT, analysis.ID);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                save.SaveData.Value = true;
+                save.SelectedSaveDataFormat.Value = Enumerable.Range(0, save.AvailableSaveDataFormats.Count).First(i => save.AvailableSaveDataFormats[i] == "TIQ");
+            }
+            Wait(() => dir.GetFiles().Any(f => f.Extension.ToLower() == ".tiq"));
+            Click("menuRunRun_Click");
+            Wait(() => !source.Running);
+            string tiq = Path.Combine(FileNames.GeneratedSaveFilenameFolder, "lancer-now.tiq");
+            Array.ForEach(new[] { tiq, tiq + ".Setup" }, File.Delete);
+            Click("menuToolsOptions_Click");
+            Wait(() => OnWindow(() => DataJobsTests.Find(HISubsystem.MainWindow, typeof(OptionsControlPanel)) != null));
+            OnWindow(() => HISubsystem.MainWindow.BeginInvoke((MethodInvoker)WindowPanelTests.Field<Button>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(OptionsControlPanel)), "buttonSaveTIQ").PerformClick));
+            Answer(f => f.Controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Save"), f =>
+            {
+                f.Controls.OfType<ComboBox>().First(b => b.DropDownStyle != ComboBoxStyle.DropDownList).Text = Path.GetFileName(tiq);
+                f.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+            });
+            Wait(() => File.Exists(tiq) || File.Exists(tiq + ".Setup"));
+            using (Zalrotor.Data.RSA6100DataFile file = new Zalrotor.Data.RSA6100DataFile())
+            {
+                Log("tiq samples " + (File.Exists(tiq) && file.OpenRead(tiq) && file.GetDataSetsHeader(0).NumberSamples > 0));
+            }
+            Log("setup " + File.Exists(tiq + ".Setup"));
         }
     }
 }

@@ -8,9 +8,9 @@ namespace Zalrotor.RF.RSA.Shared
         private const string s_generatedBase = "SAVED";
 
         /// <summary>
-        /// What a save does when no other action is asked for.
+        /// What a save does when no other action is asked for: the global HI parameter.
         /// </summary>
-        public static SaveAction DefaultSaveAction { get; set; }
+        public static SaveAction DefaultSaveAction { get { return HI.DefaultSaveAction.Value; } set { HI.DefaultSaveAction.Value = value; } }
 
         /// <summary>
         /// Makes a file name in the folder last saved to (else the application files folder) from the

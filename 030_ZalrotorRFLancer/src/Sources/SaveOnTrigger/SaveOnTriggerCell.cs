@@ -426,7 +426,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
         {
             // Set the default save action before every save, because data and picture saves use
             // different defaults.
-            FileNames.DefaultSaveAction = SaveAction.SaveSetup;
+            FileNames.DefaultSaveAction = SaveAction.SaveAcquisitionData;
 
             // use the same file name, append the file extension (Spectrum ACPR -> Spectrum ACPR.tiq)
             string sTargetFileName = FileNames.GenerateSaveFilename(m_analysisId, null, null, fileExtension, true);
