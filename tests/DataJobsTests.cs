@@ -130,6 +130,13 @@ namespace Lancer.Tests
             Assert.True(log == "results True;kHz 25", log);
         }
 
+        [Fact]
+        public void FrequencyVsTimeOpenedAgainAfterARecallAnalysesTheRecordAtOnceAndFollowsTheFrequency()
+        {
+            string log = AcquisitionTests.WithScope<VsTimeRecallJob>();
+            Assert.True(log == "kHz -100;kHz 200;kHz -200", log);
+        }
+
         internal static Control Find(Control parent, System.Type type)
         {
             return type.IsInstanceOfType(parent) ? parent : parent.Controls.Cast<Control>().Select(c => Find(c, type)).FirstOrDefault(c => c != null);
@@ -609,6 +616,85 @@ namespace Lancer.Tests
         private static double Width(IWaveformResult trace)
         {
             return Math.Round((trace[trace.Count - 1].x - trace[0].x) / 1e6);
+        }
+    }
+
+    /// <summary>
+    /// Frequency vs Time run on the scope's 21 MHz tone at 21.1 MHz, 1 MHz wide, and closed; File >
+    /// Recall (data only) of the tone recorded at 20.9 MHz; Setup > Displays opens it again: its
+    /// trace, the tone's offset from the measurement frequency (kHz), at once and after each Freq
+    /// entered in its settings' Freq & BW.
+    /// </summary>
+    public class VsTimeRecallJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Display(analysis, true);
+            Enter("necMF", "21.1 MHz");
+            Enter("necMBW", "1 MHz");
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            Wait(() => source.Running);
+            Click("menuRunRun_Click");
+            Wait(() => !source.Running);
+            Display(analysis, false);
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-vstime.tiq");
+            double[] i = new double[100000], q = new double[i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                i[k] = 0.1 * Math.Cos(2 * Math.PI * 0.1e6 / 50e6 * k);
+                q[k] = 0.1 * Math.Sin(2 * Math.PI * 0.1e6 / 50e6 * k);
+            }
+            WriteTiq(tiq, 20.9e6, 50e6, i, q);
+            OnWindow(() => { SaveDataForm.Restore(HISubsystem.MainWindow, tiq, false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]); return true; });
+            IWaveformResult trace = Display(analysis, true).Results.ResultTrace;
+            Func<double> kHz = () => Math.Round(Enumerable.Range(0, trace.Count).Average(k => (double)trace[k].yMaximum) / 1e3);
+            foreach (string freq in new[] { null, "20.8 MHz", "21.2 MHz" })
+            {
+                if (freq != null)
+                {
+                    Enter("necMF", freq);
+                }
+                double expected = Math.Round((21e6 - ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value) / 1e3);
+                Wait(() => Whole(trace) && kHz() == expected, 10);
+                Log("kHz " + (Whole(trace) ? kHz().ToString() : "none"));
+            }
+        }
+
+        /// <summary>Setup > Displays with Frequency vs Time ticked or not; its measurement while open.</summary>
+        private ISignalVsTimeMeasurement Display(IAnalysis analysis, bool open)
+        {
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf("Frequency vs Time"), open);
+                Press(f, "OK");
+            });
+            ISignalVsTimeMeasurement measurement = null;
+            Wait(() => ((measurement = ((IAnalysisInternal)analysis).GetMeasurement("frequencyVsTime") as ISignalVsTimeMeasurement) != null) == open);
+            return measurement;
+        }
+
+        /// <summary>The text entered in the display's Settings, Freq & BW.</summary>
+        private void Enter(string name, string text)
+        {
+            Control panel = null;
+            Wait(() => (panel = OnWindow(() =>
+            {
+                CheckBox settings = WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings");
+                if (!settings.Checked)
+                {
+                    WindowPanelTests.Click(settings);
+                }
+                return DataJobsTests.Find(HISubsystem.MainWindow, typeof(FrequencyAndBWControl));
+            })) != null);
+            OnWindow(() =>
+            {
+                NumericEntryControl entry = WindowPanelTests.Field<NumericEntryControl>(panel, name);
+                entry.Text = text;
+                typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
+                return true;
+            });
         }
     }
 }

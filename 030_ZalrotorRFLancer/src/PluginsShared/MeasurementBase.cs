@@ -27,6 +27,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private bool m_disposed;
         private TimeStamp m_latestRecordProcessed;
         protected Dictionary<IAcquisitionSourceInternal, SourceProxy> m_proxies = new Dictionary<IAcquisitionSourceInternal, SourceProxy>();
+        private SourceProxyManager m_proxyManager;
         private EventHandler m_setupChanged;
         private EventHandler m_dataSourcesUsedChanged;
         private CompositeCell m_cells;
@@ -179,7 +180,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             SystemParameters.Markers.AddMeasurement(Type.MeasurementIdentifier, Traces);
             SystemParameters.Markers.SetAvailableMarkerCapabilities(Type.MeasurementIdentifier, MarkerSearchSupport);
         }
-        public virtual void ActivationComplete() { }
+        /// <summary>A display opened while stopped sets up and analyses the record at hand at once.</summary>
+        public virtual void ActivationComplete() { if (m_stopped) OnSetupChangedSetupAndReanalysis(); }
         /// <summary>New settings restart the trace processing.</summary>
         public virtual void Setup() { ResetTracesPending = true; }
         public virtual void SetupComplete() { }
@@ -195,7 +197,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             IAnalysisInternal analysis = m_analysis as IAnalysisInternal;
             if (rfSettings != null && analysis != null)
             {
-                SourceProxy proxy = SourceProxyManager.Create(m_system, rfSettings, analysis).AllocateProxy(m_system, settings);
+                m_proxyManager = SourceProxyManager.Create(m_system, rfSettings, analysis);
+                SourceProxy proxy = m_proxyManager.AllocateProxy(m_system, settings);
                 proxy.Measurement = this;
                 lock (m_proxies) m_proxies[source] = proxy;
                 // Its span counts in the span the analysis' measurements share.
@@ -219,7 +222,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 accomodator.RemoveProxy(this);
             }
-            proxy.Dispose();
+            // The manager forgets it as it disposes it: the display opened again finds its new proxy.
+            m_proxyManager.RemoveProxy(proxy);
         }
 
         public virtual ProcessDataResult ProcessRecord(string dataSourceType, int dataSourceIndex, IRecordSetCollection recordSets, IRecordInformation recordInfo, bool singleShotMode, out bool lastInRecordSet)
