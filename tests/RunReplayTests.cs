@@ -266,8 +266,9 @@ namespace Lancer.Tests
             string tiq = Path.Combine(FileNames.GeneratedSaveFilenameFolder, "lancer-now.tiq");
             Array.ForEach(new[] { tiq, tiq + ".Setup" }, File.Delete);
             Click("menuToolsOptions_Click");
-            Wait(() => OnWindow(() => DataJobsTests.Find(HISubsystem.MainWindow, typeof(OptionsControlPanel)) != null));
-            OnWindow(() => HISubsystem.MainWindow.BeginInvoke((MethodInvoker)WindowPanelTests.Field<Button>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(OptionsControlPanel)), "buttonSaveTIQ").PerformClick));
+            Control options = null;
+            Wait(() => (options = OnWindow(() => DataJobsTests.Find(HISubsystem.MainWindow, typeof(OptionsControlPanel)))) != null);
+            HISubsystem.MainWindow.BeginInvoke((MethodInvoker)WindowPanelTests.Field<Button>(options, "buttonSaveTIQ").PerformClick);
             Answer(f => f.Controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Save"), f =>
             {
                 f.Controls.OfType<ComboBox>().First(b => b.DropDownStyle != ComboBoxStyle.DropDownList).Text = Path.GetFileName(tiq);
