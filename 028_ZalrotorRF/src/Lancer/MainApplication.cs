@@ -119,6 +119,10 @@ namespace Zalrotor.RF.Lancer
                         }
 
                         this.RunApplication();
+
+                        // The channel registered above closes with the system: its listener thread
+                        // ends here, not left to the runtime to stop after Main returns.
+                        RSARemoteServer.Server.UnregisterChannel();
                     }
                 }
                 finally
