@@ -108,8 +108,9 @@ namespace Zalrotor.RF.RSA.Shared
 			bool aborted = false;
 
 			Mutex mutex = null;
-			// Mono shares no named mutex between processes: only the abort ends the wait there.
-			if (System.Type.GetType("Mono.Runtime") != null) { abort.WaitOne(); return false; }
+			// Mono shares no named mutex between processes: only the abort ends the wait there, so a
+			// waiter sets it again for the next (an auto-reset abort ended one client's wait of several).
+			if (System.Type.GetType("Mono.Runtime") != null) { abort.WaitOne(); ((EventWaitHandle)abort).Set(); return false; }
 			// now try and open existing
 			for (int i = 0; i < (60 * 2) && mutex == null; i++) // try for 60 seconds
 			{
