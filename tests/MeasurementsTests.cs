@@ -187,6 +187,14 @@ namespace Lancer.Tests
             Assert.True(s_twoTones.Value.Contains("left=-1000;dBm=-30;right=500;dBm=-10"), s_twoTones.Value);
         }
 
+        // Scope tones at 16.5, 21 (twice: 6 dB above the others) and 23.5 MHz, no noise between them.
+        [Fact]
+        public void NextPeakStepsBetweenTheTonesOnTheDefaultDetector()
+        {
+            string log = AcquisitionTests.WithScope<MarkersJob>("scope", AcquisitionTests.ScopeRate, 21e6, 21e6, 23.5e6, 16.5e6);
+            Assert.True(log.StartsWith("peak=1000;") && log.Contains("left=-3500;") && log.Contains("right=1000;"), log);
+        }
+
         [Fact]
         public void DeltaMarkerReadsTheToneDifference()
         {
@@ -523,7 +531,7 @@ namespace Lancer.Tests
 
     /// <summary>
     /// Recalls the two tones into the Spectrum display and works the markers from the window's marker
-    /// toolbar; then changes span, RBW and detector.
+    /// toolbar; then changes span, RBW and detector. With "scope", only the markers, on the scope's tones.
     /// </summary>
     public class MarkersJob : ProgramRunner
     {
@@ -533,18 +541,28 @@ namespace Lancer.Tests
         protected override void Job(IAnalysis analysis)
         {
             ClientContext.Replace((ClientContext)HISubsystem.MainWindow.Invoke((Func<ClientContext>)(() => ClientContext.ClientID)));
-            ISpectrumAnalyzerMeasurement spectrum = AddAndRecall<ISpectrumAnalyzerMeasurement>(analysis, "specan", MeasurementsTests.TiqFile, MeasurementsTests.Cf, 4e6);
+            bool scope = Argument == "scope";
+            ISpectrumAnalyzerMeasurement spectrum = scope ? Add<ISpectrumAnalyzerMeasurement>(analysis, "specan")
+                : AddAndRecall<ISpectrumAnalyzerMeasurement>(analysis, "specan", MeasurementsTests.TiqFile, MeasurementsTests.Cf, 4e6);
             m_parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
             m_trace = spectrum.Results.Trace1;
             IMarkers markers = m_parameters.Markers;
-            // As Marker Setup sets them: peaks above -60 dBm, on a +peak trace.
+            // As Marker Setup sets them: peaks above -60 dBm, on a +peak trace. The scope's tones have
+            // no noise: the default peak settings and +/-peak detector, several FFT bins to a trace point.
             Set(() =>
             {
                 m_parameters.MeasurementFrequency.Value = MeasurementsTests.Cf;
+                if (scope)
+                {
+                    m_parameters.SpectrumSpan.Value = 10e6;
+                    spectrum.Parameters.ResolutionBandwidthMode.Value = false;
+                    spectrum.Parameters.ResolutionBandwidth.Value = 10e3;
+                    return;
+                }
                 markers.PeakThreshold.Value = -60;
                 spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak;
             });
-            if (!Wait(() => !m_parameters.Reanalysing.Value && Whole(m_trace) && !m_trace.MinMax))
+            if (!Wait(() => !m_parameters.Reanalysing.Value && Whole(m_trace) && !m_trace.MinMax && (!scope || m_trace[0].x < 15.1e6)))
             {
                 return;
             }
@@ -560,6 +578,10 @@ namespace Lancer.Tests
             LogMarker("left", markers.ReferenceMarker);
             Bar(bar.NextPeakRight);
             LogMarker("right", markers.ReferenceMarker);
+            if (scope)
+            {
+                return;
+            }
             // Delta mode, a second marker on the weaker tone.
             Set(() => markers.Mode.Value = MarkerMode.Delta);
             Bar(markers.EnableNextMarker);

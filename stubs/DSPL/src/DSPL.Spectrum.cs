@@ -285,8 +285,8 @@ public static unsafe partial class DSPL
                 int nearest = (int)Math.Round(f / bin + m_fftLength / 2);
                 lo = Math.Max(lo, 0);
                 hi = Math.Min(hi, m_fftLength - 1);
-                bool max = detector == DetectorType.Max || detector == DetectorType.CISPRPk || ((detector == DetectorType.MaxMin || detector == DetectorType.Rosenfell) && j % 2 == 0);
-                bool min = detector == DetectorType.Min || ((detector == DetectorType.MaxMin || detector == DetectorType.Rosenfell) && j % 2 == 1);
+                bool max = detector == DetectorType.Max || detector == DetectorType.MaxMin || detector == DetectorType.CISPRPk || (detector == DetectorType.Rosenfell && j % 2 == 0);
+                bool min = detector == DetectorType.Min || (detector == DetectorType.Rosenfell && j % 2 == 1);
                 bool avg = detector == DetectorType.Average || detector == DetectorType.RMS;
                 if (lo > hi || !(max || min || avg))
                 {
@@ -322,8 +322,8 @@ public static unsafe partial class DSPL
             CISPRBand(m_center, out bw, out charge, out discharge);
             for (int j = 0; j < r.Length; j++)
             {
-                bool useMax = detector == DetectorType.Max || detector == DetectorType.CISPRPk || ((detector == DetectorType.MaxMin || detector == DetectorType.Rosenfell) && j % 2 == 0);
-                bool useMin = detector == DetectorType.Min || ((detector == DetectorType.MaxMin || detector == DetectorType.Rosenfell) && j % 2 == 1);
+                bool useMax = detector == DetectorType.Max || detector == DetectorType.MaxMin || detector == DetectorType.CISPRPk || (detector == DetectorType.Rosenfell && j % 2 == 0);
+                bool useMin = detector == DetectorType.Min || (detector == DetectorType.Rosenfell && j % 2 == 1);
                 switch (detector)
                 {
                     case DetectorType.Average:
