@@ -90,6 +90,18 @@ namespace Lancer.Tests
             Assert.True(log == "Acq BW: 100 kHz;peak 21000 kHz -10 dBm", log);
         }
 
+        /// <summary>
+        /// Run > Continuous, then the Spectrum's CF entered while a record holds the data source
+        /// longer than the source waits for its stop (as on a slow machine): the run goes on, at
+        /// the new centre.
+        /// </summary>
+        [Fact]
+        public void CentreEnteredWhileARecordIsSlowKeepsTheRunGoing()
+        {
+            string log = WithScope<SlowStopJob>();
+            Assert.True(log == "running;peak 21000 dBm -10", log);
+        }
+
         [Fact]
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
@@ -463,6 +475,34 @@ namespace Lancer.Tests
             Thread.Sleep(300);
             IMeasurementMarkerParameter marker = m_parameters.Markers.ReferenceMarker.GetMeasurementMarker("specan");
             Log("peak " + Math.Round(marker.X[MarkerX.Frequency].XValue / 1e3) + " dBm " + Math.Round(marker.YValue));
+        }
+    }
+
+    /// <summary>
+    /// Run > Continuous at 20 MHz, 10 MHz; one record is held 3 s by its data-ready handler, and
+    /// CF 22 MHz is entered meanwhile; logs whether the run goes on and the peak at the new centre.
+    /// </summary>
+    public class SlowStopJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Click("menuRunContinuous_Click");
+            Start(analysis, "20 MHz", "10 MHz");
+            ManualResetEvent held = new ManualResetEvent(false);
+            int once = 0;
+            Source().DataSrc.GetEventsObject(analysis.ID).DataReady += delegate
+            {
+                if (Interlocked.Exchange(ref once, 1) == 0)
+                {
+                    held.Set();
+                    Thread.Sleep(3000);
+                }
+            };
+            held.WaitOne(30000);
+            Enter("tecCenter", "22 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
         }
     }
 

@@ -819,13 +819,21 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                     m_externalStopRequested = false;
                 }
             }
-            // if m_pendingSettingsChange is true, this source was stopped due to PropertyChangedEvent.
+            // if m_pendingSettingsChange is true, this source was stopped due to PropertyChangedEvent:
+            // it is set up at the new settings and runs again, however long its stop took.
             if (m_pendingSettingsChange)
             {
                 // Source stops but the stopped event does not propagate.
-                // Tell other threads that this source has stopped.
-                // Note: The order of these two statements is critical!
+                // Tell other threads that this source has stopped, once it runs again.
+                // Note: The version is counted first, the waiting thread released last!
                 m_settingsVersion++;
+                SetupAcquisition(true);
+
+                // Cleared before RunInternal, so any stop after the restart is handled as a real
+                // stop.
+                m_pendingSettingsChange = false;
+
+                RunInternal();
                 m_pendingSettingsChangeEvent.Set();
             }
             else
@@ -850,17 +858,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 m_settingsChanged = true;
 
                 StopInternal(true, false);
-                // The wait times out after 2 seconds, so setup goes ahead even if no stop event
-                // comes.
+                // The source's stop sets it up and runs it again (OnDataSourceStopped); the wait
+                // times out after 2 seconds, and a later stop still restarts it.
                 m_pendingSettingsChangeEvent.WaitOne( 2000, false );
-
-                SetupAcquisition(true);
-
-                // Cleared before RunInternal, so any stop after the restart is handled as a real
-                // stop.
-                m_pendingSettingsChange = false;
-
-                RunInternal();
             }
             else
             {
