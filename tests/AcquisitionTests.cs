@@ -530,7 +530,7 @@ namespace Lancer.Tests
         }
 
         /// <summary>Types the text in the entry and enters it, as its Enter key does.</summary>
-        private static int Enter(Control axis, string entry, string text)
+        internal static int Enter(Control axis, string entry, string text)
         {
             NumericEntryControl nec = WindowPanelTests.Field<NumericEntryControl>(WindowPanelTests.Field<UnstackedTEC>(axis, entry), "nec");
             nec.Text = text;

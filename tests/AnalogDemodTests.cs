@@ -45,8 +45,8 @@ namespace Lancer.Tests
         /// <summary>
         /// The scope's input, 1 ms at 100 MS/s that the scope repeats: 21 MHz at -10 dBm, 26 MHz at
         /// -30 dBm, 16.5 MHz at -40 dBm, a 35 MHz carrier of -10 dBm with 50 % AM at 10 kHz, an 8 MHz
-        /// carrier of -10 dBm with 100 kHz FM at 10 kHz, and -20 dBm of noise over 29.5-31.5 MHz
-        /// (random-phase tones 10 kHz apart); 50 ohm.
+        /// carrier of -10 dBm with 100 kHz FM at 10 kHz, a 38 MHz carrier of -10 dBm with 1 rad PM
+        /// at 10 kHz, and -20 dBm of noise over 29.5-31.5 MHz (random-phase tones 10 kHz apart); 50 ohm.
         /// </summary>
         internal static string Signals()
         {
@@ -68,7 +68,8 @@ namespace Lancer.Tests
             {
                 double s = k / fs, m = 2 * Math.PI * 10e3 * s;
                 x[k] += 0.1 * Math.Cos(2 * Math.PI * 21e6 * s) + 0.01 * Math.Cos(2 * Math.PI * 26e6 * s) + 3.16e-3 * Math.Cos(2 * Math.PI * 16.5e6 * s)
-                    + 0.1 * (1 + 0.5 * Math.Cos(m)) * Math.Cos(2 * Math.PI * 35e6 * s) + 0.1 * Math.Cos(2 * Math.PI * 8e6 * s + 10 * Math.Sin(m));
+                    + 0.1 * (1 + 0.5 * Math.Cos(m)) * Math.Cos(2 * Math.PI * 35e6 * s) + 0.1 * Math.Cos(2 * Math.PI * 8e6 * s + 10 * Math.Sin(m))
+                    + 0.1 * Math.Cos(2 * Math.PI * 38e6 * s + Math.Sin(m));
             }
             AcquisitionTests.WriteWav(path, fs, x);
             return path;
@@ -122,6 +123,18 @@ namespace Lancer.Tests
             string log = Live<AnalogDemodJob>("PM");
             Assert.True(log.StartsWith("PMControlPanel;") && log.EndsWith("°;drawn"), log);
             Assert.InRange(Readout(log), 10 * 180 / Math.PI * 0.9, 10 * 180 / Math.PI * 1.1);
+        }
+
+        /// <summary>
+        /// PM on the 8 MHz carrier, then the Spectrum's CF entered as 38 MHz: PM reads the 1 rad of
+        /// the carrier at the new centre (it stayed at the old one: "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void PmFollowsTheCentreEnteredInTheSpectrum()
+        {
+            string log = Live<PmCentreJob>("PM");
+            Assert.True(log.StartsWith("PMControlPanel;") && log.EndsWith("°;drawn"), log);
+            Assert.InRange(Readout("38 MHz;" + log.Split(';')[3]), 180 / Math.PI * 0.9, 180 / Math.PI * 1.1);
         }
 
         /// <summary>
@@ -232,6 +245,21 @@ namespace Lancer.Tests
         /// <summary>What the job does next, once the display has shown its result.</summary>
         protected virtual void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
+        }
+    }
+
+    /// <summary>
+    /// PM as <see cref="AnalogDemodJob"/>, then "38 MHz" entered in the Spectrum's CF: logs what
+    /// the PM display shows once its +Pk reads under 180°.
+    /// </summary>
+    public class PmCentreJob : AnalogDemodJob
+    {
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            OnWindow(() => NarrowSpanJob.Enter(DataJobsTests.Find(View("specan"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecCenter", "38 MHz"));
+            string shown = null;
+            Wait(() => (shown = Read(measurement)).Contains("°") && double.Parse(Regex.Match(shown, "[0-9.]+").Value, CultureInfo.InvariantCulture) < 180, 90);
+            Log(shown);
         }
     }
 

@@ -423,10 +423,11 @@ namespace Zalrotor.RF.Lancer
             MakeDependentOn(MeasurementBandwidth);
 
             // The spectrum CF follows the measurement frequency for center, limits and step size.
-            // The reverse link starts with no tracking. The lock handler below adds or removes
-            // center and limit tracking on both links together.
+            // The reverse link tracks center and limits while the lock is on (as it starts), so a
+            // spectrum CF entered is the measurement frequency every display is set up at. The
+            // lock handler below adds or removes center and limit tracking on both links together.
             m_linkCFtoMF = new LinkCell(this.ISDB, "LinkSpectrumCFtoMeasurementFrequency", m_spectrumCF, MeasurementFrequency as NumericCell, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum | LinkCell.TrackWhat.IncrementSize);
-            m_linkMFtoCF = new LinkCell(this.ISDB, "LinkMeasurementFrequencyToSpectrumCF", MeasurementFrequency as NumericCell, m_spectrumCF, (LinkCell.TrackWhat)0);
+            m_linkMFtoCF = new LinkCell(this.ISDB, "LinkMeasurementFrequencyToSpectrumCF", MeasurementFrequency as NumericCell, m_spectrumCF, m_lockCFToMF.Value ? LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum : (LinkCell.TrackWhat)0);
 
             base.AddChild(m_linkCFtoMF);
             base.AddChild(m_linkMFtoCF);
