@@ -8,6 +8,7 @@ using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
+using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
@@ -30,6 +31,20 @@ namespace Lancer.Tests
             log = AcquisitionTests.WithScope<PersistJob>(null, 80e6);
             // A start that waits out a failed restore takes a minute more.
             Assert.True(log == "specan,spectrogram;BWSamples,20000000,-7;Scope BW 40.000 MHz, Scope sample rate 80.000 MHz;shutdown;persist.xml" && start.Elapsed.TotalSeconds < 50, log + " " + start.Elapsed);
+        }
+
+        /// <summary>
+        /// A start after File > Exit at CF 20 MHz, on an 80 MS/s scope now (the Spectrum's 40 MHz span
+        /// is wider than it acquires at once): the toolbar Freq shows 20 MHz and the Spectrum the 12 MHz
+        /// tone (Freq came up at 10 kHz, the Spectrum with "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void CentreKeptOverExitHoldsOnAScopeOfAnotherRate()
+        {
+            string log = AcquisitionTests.WithScope<PersistedCentreJob>("fresh");
+            Assert.True(log == "shutdown;persist.xml", log);
+            log = AcquisitionTests.WithScope<PersistedCentreJob>(null, 80e6, 12e6);
+            Assert.True(log == "20 MHz;peak 12000 kHz;shutdown;persist.xml", log);
         }
 
         [Fact]
@@ -167,6 +182,39 @@ namespace Lancer.Tests
                 StatusBar bar = (StatusBar)typeof(AnalysisWindow).GetField("statusBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HISubsystem.MainWindow);
                 Log(bar.Panels[2].Text + ", " + bar.Panels[3].Text);
             });
+        }
+    }
+
+    /// <summary>
+    /// Fresh: the Spectrum at CF 20 MHz, left by File > Exit. Else: the toolbar Freq the new start
+    /// shows and the Spectrum's peak, once near the 12 MHz tone.
+    /// </summary>
+    public class PersistedCentreJob : SetupJob
+    {
+        protected override bool Fresh
+        {
+            get { return Argument == "fresh"; }
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            if (Fresh)
+            {
+                Displays(analysis, "specan");
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = 20e6;
+                }
+                HISubsystem.MainWindow.BeginInvoke(Handler(HISubsystem.MainWindow, "menuFileExit_Click"));
+                return;
+            }
+            ISpectrumAnalyzerMeasurement specan = null;
+            Wait(() => (specan = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement) != null);
+            IWaveformResult trace = specan.Results.Trace1;
+            WaveformPoint peak = new WaveformPoint();
+            Wait(() => Whole(trace) && Math.Abs((peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).x - 12e6) < 200e3);
+            Log((string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<Control>(HISubsystem.MainWindow, "tecFrequency").Controls.OfType<NumericEntryControl>().Single().Text)));
+            Log("peak " + Math.Round(peak.x / 1e5) * 100 + " kHz");
         }
     }
 

@@ -1268,9 +1268,13 @@ namespace Zalrotor.RF.Lancer
                     m_refLevelLink = new LinkCell(this.ISDB, "TrackRefLevelRange", m_refLevel, this.m_rfSrcSettings.ReferenceLevel, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_refLevelLink);
 
+                    // The measurement frequency keeps to the source's range, but its value is the
+                    // one the displays are set up at and their proxies bring to the source, not one
+                    // taken back from it (a Spectrum wider than one acquisition tunes the source to
+                    // each of its steps).
                     this.RemoveChild(m_cfLink);
                     m_cfLink = null;
-                    m_cfLink = new LinkCell(this.ISDB, "TrackCFRange", m_freqCells.CenterCell, this.m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
+                    m_cfLink = new LinkCell(this.ISDB, "TrackCFRange", m_freqCells.CenterCell, this.m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_cfLink);
 
                     this.RemoveChild(m_spanLink);
