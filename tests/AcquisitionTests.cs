@@ -102,6 +102,18 @@ namespace Lancer.Tests
             Assert.True(log == "running;peak 21000 dBm -10", log);
         }
 
+        /// <summary>
+        /// Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, Markers > Peak on the 21 MHz tone, Run
+        /// off while a record is held, Markers > Marker to Center Frequency, Run: the Spectrum draws
+        /// the tone at its new centre (it stayed at "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void MarkerToCenterWithTheRunStoppedShowsTheToneAtTheNewCentre()
+        {
+            string log = WithScope<MarkerToCenterJob>();
+            Assert.True(log == "centre 21000 kHz;peak 21000 dBm -10", log);
+        }
+
         [Fact]
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
@@ -406,6 +418,25 @@ namespace Lancer.Tests
             });
         }
 
+        /// <summary>
+        /// Holds the next record the source delivers 3 s in a data-ready handler, as a slow machine
+        /// takes over it; returns once it is held.
+        /// </summary>
+        protected void HoldNextRecord(IAnalysis analysis)
+        {
+            ManualResetEvent held = new ManualResetEvent(false);
+            int once = 0;
+            Source().DataSrc.GetEventsObject(analysis.ID).DataReady += delegate
+            {
+                if (Interlocked.Exchange(ref once, 1) == 0)
+                {
+                    held.Set();
+                    Thread.Sleep(3000);
+                }
+            };
+            held.WaitOne(30000);
+        }
+
         /// <summary>The trace's highest point and, if asked, the highest one more than 1 MHz from it (kHz and dBm).</summary>
         protected string Peaks(int count)
         {
@@ -488,20 +519,37 @@ namespace Lancer.Tests
         {
             Click("menuRunContinuous_Click");
             Start(analysis, "20 MHz", "10 MHz");
-            ManualResetEvent held = new ManualResetEvent(false);
-            int once = 0;
-            Source().DataSrc.GetEventsObject(analysis.ID).DataReady += delegate
-            {
-                if (Interlocked.Exchange(ref once, 1) == 0)
-                {
-                    held.Set();
-                    Thread.Sleep(3000);
-                }
-            };
-            held.WaitOne(30000);
+            HoldNextRecord(analysis);
             Enter("tecCenter", "22 MHz");
             Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, running; the marker bar's Peak, Run off
+    /// while a record is held, its Marker to Center, Run; logs the Spectrum's centre and peak.
+    /// </summary>
+    public class MarkerToCenterJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<IMeasurement>(analysis, "magVsTime");
+            Start(analysis, "22 MHz", "10 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Action<Action<MarkerBar>> bar = a => HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == "specan").Activate();
+                a((MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar)));
+            });
+            bar(b => b.PeakSearch());
+            HoldNextRecord(analysis);
+            Click("menuRunRun_Click");
+            bar(b => b.MarkerToCenter());
+            Click("menuRunRun_Click");
+            Wait(() => Whole(m_trace) && m_trace[0].x < 16.1e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log("centre " + Math.Round(m_parameters.SpectrumCenterFrequency.Value / 1e3) + " kHz");
             Log("peak " + Peaks(1));
         }
     }
