@@ -114,6 +114,18 @@ namespace Lancer.Tests
             Assert.True(log == "centre 21000 kHz;peak 21000 dBm -10", log);
         }
 
+        /// <summary>
+        /// A .tiq recalled as File > Recall does, Run, CF 22 MHz entered while a record is held, Run
+        /// off and on: the Spectrum shows the scope's tone at the new centre (every display stayed at
+        /// "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void RunOnRecalledDataFollowsACentreEnteredWhileRunning()
+        {
+            string log = WithScope<RecallRunJob>();
+            Assert.True(log == "peak 21000 dBm -10", log);
+        }
+
         [Fact]
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
@@ -550,6 +562,29 @@ namespace Lancer.Tests
             Click("menuRunRun_Click");
             Wait(() => Whole(m_trace) && m_trace[0].x < 16.1e6 && Peaks(1).StartsWith("21000 "), 30);
             Log("centre " + Math.Round(m_parameters.SpectrumCenterFrequency.Value / 1e3) + " kHz");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum at 20 MHz, 10 MHz, stopped; a .tiq of a 20.5 MHz tone recalled as File > Recall
+    /// recalls it (data only); Run, CF 22 MHz entered while a record is held, Run off and on; logs the
+    /// peak once the trace is at the new centre.
+    /// </summary>
+    public class RecallRunJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "20 MHz", "10 MHz");
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Restore(HISubsystem.MainWindow, FileRecallJob.Tiq(500e3), false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            Click("menuRunRun_Click");
+            HoldNextRecord(analysis);
+            Enter("tecCenter", "22 MHz");
+            Click("menuRunRun_Click");
+            Click("menuRunRun_Click");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log("peak " + Peaks(1));
         }
     }
