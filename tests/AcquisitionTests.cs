@@ -44,6 +44,25 @@ namespace Lancer.Tests
             }
         }
 
+        /// <summary>
+        /// Holds the next record the source delivers 3 s in a data-ready handler, as a slow machine
+        /// takes over it; returns once it is held.
+        /// </summary>
+        internal static void HoldNextRecord(IAcqSource source, Identifier analysisId)
+        {
+            ManualResetEvent held = new ManualResetEvent(false);
+            int once = 0;
+            source.DataSrc.GetEventsObject(analysisId).DataReady += delegate
+            {
+                if (Interlocked.Exchange(ref once, 1) == 0)
+                {
+                    held.Set();
+                    Thread.Sleep(3000);
+                }
+            };
+            held.WaitOne(30000);
+        }
+
         private static string Run(string job, string file)
         {
             return WithScope<SourceRecallJob>(job + "|" + file);
@@ -430,25 +449,6 @@ namespace Lancer.Tests
             });
         }
 
-        /// <summary>
-        /// Holds the next record the source delivers 3 s in a data-ready handler, as a slow machine
-        /// takes over it; returns once it is held.
-        /// </summary>
-        protected void HoldNextRecord(IAnalysis analysis)
-        {
-            ManualResetEvent held = new ManualResetEvent(false);
-            int once = 0;
-            Source().DataSrc.GetEventsObject(analysis.ID).DataReady += delegate
-            {
-                if (Interlocked.Exchange(ref once, 1) == 0)
-                {
-                    held.Set();
-                    Thread.Sleep(3000);
-                }
-            };
-            held.WaitOne(30000);
-        }
-
         /// <summary>The trace's highest point and, if asked, the highest one more than 1 MHz from it (kHz and dBm).</summary>
         protected string Peaks(int count)
         {
@@ -531,7 +531,7 @@ namespace Lancer.Tests
         {
             Click("menuRunContinuous_Click");
             Start(analysis, "20 MHz", "10 MHz");
-            HoldNextRecord(analysis);
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
             Enter("tecCenter", "22 MHz");
             Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
@@ -556,7 +556,7 @@ namespace Lancer.Tests
                 a((MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar)));
             });
             bar(b => b.PeakSearch());
-            HoldNextRecord(analysis);
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
             Click("menuRunRun_Click");
             bar(b => b.MarkerToCenter());
             Click("menuRunRun_Click");
@@ -580,7 +580,7 @@ namespace Lancer.Tests
             Wait(() => !m_parameters.Run.Value);
             HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Restore(HISubsystem.MainWindow, FileRecallJob.Tiq(500e3), false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
             Click("menuRunRun_Click");
-            HoldNextRecord(analysis);
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
             Enter("tecCenter", "22 MHz");
             Click("menuRunRun_Click");
             Click("menuRunRun_Click");

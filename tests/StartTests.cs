@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
@@ -45,6 +46,18 @@ namespace Lancer.Tests
             Assert.True(log == "shutdown;persist.xml", log);
             log = AcquisitionTests.WithScope<PersistedCentreJob>(null, 80e6, 12e6);
             Assert.True(log == "20 MHz;peak 12000 kHz;shutdown;persist.xml", log);
+        }
+
+        /// <summary>
+        /// Spectrum and Amplitude vs Time at 20 MHz, All Auto, saved as a setup; then Acq BW 5 MHz set
+        /// while a record is held, and the setup recalled: the acquisition is back at 40 MHz and the
+        /// Spectrum shows the tone (it stayed at "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void SetupRecalledWhileRunningBringsItsAcquisitionBack()
+        {
+            string log = AcquisitionTests.WithScope<RecallRunningSetupJob>();
+            Assert.True(log == "Acq BW: 40 MHz;running;peak 21000 kHz;shutdown;persist.xml", log);
         }
 
         [Fact]
@@ -214,6 +227,45 @@ namespace Lancer.Tests
             WaveformPoint peak = new WaveformPoint();
             Wait(() => Whole(trace) && Math.Abs((peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).x - 12e6) < 200e3);
             Log((string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<Control>(HISubsystem.MainWindow, "tecFrequency").Controls.OfType<NumericEntryControl>().Single().Text)));
+            Log("peak " + Math.Round(peak.x / 1e5) * 100 + " kHz");
+        }
+    }
+
+    /// <summary>
+    /// Saves the Spectrum and Amplitude vs Time at 20 MHz, running, with File > Save; sets Acq BW 5 MHz
+    /// while a record is held, then recalls the setup as File > Recall does; logs the status bar's Acq
+    /// BW, whether the run goes on and the Spectrum's peak once it shows the tone.
+    /// </summary>
+    public class RecallRunningSetupJob : SetupJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string folder = SaveFolder(SaveAction.SaveSetup);
+            Displays(analysis, "specan", "magVsTime");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = 20e6;
+                analysis.SystemParameters.Run.Value = true;
+            }
+            Click("menuFileSave_Click");
+            IAcquisitionParametersInternal acquisition = Source().Settings.AcquisitionSettings;
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                acquisition.AcquisitionControl.Value = AcqControl.BWLength;
+                acquisition.AcquisitionSpan.Value = 5e6;
+            }
+            Thread.Sleep(4000);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => m_system.Restore(Directory.GetFiles(folder, "*.Setup")[0], SaveSubset.SavedSetup, HISubsystem.MainWindow.AnalysisChainID)));
+            WaveformPoint peak = new WaveformPoint();
+            Wait(() =>
+            {
+                ISpectrumAnalyzerMeasurement specan = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement;
+                IWaveformResult trace = specan == null ? null : specan.Results.Trace1;
+                return trace != null && Whole(trace) && trace[0].x < 1e6 && Math.Abs((peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).x - 21e6) < 200e3;
+            });
+            Log((string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text.Split(',')[0])));
+            Log(analysis.SystemParameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
             Log("peak " + Math.Round(peak.x / 1e5) * 100 + " kHz");
         }
     }
