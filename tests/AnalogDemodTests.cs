@@ -138,6 +138,18 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// AM alone at 8 MHz, then the toolbar Freq entered as 35 MHz: AM reads the depth of the 35 MHz
+        /// carrier (it stayed at the old centre: nothing set it up again).
+        /// </summary>
+        [Fact]
+        public void AmAloneFollowsTheFreqEnteredInTheToolbar()
+        {
+            string log = Live<AmFreqJob>("AM");
+            Assert.True(log.EndsWith("%;drawn"), log);
+            Assert.InRange(Readout("35 MHz;" + log), 48, 52);
+        }
+
+        /// <summary>
         /// Without carrier detection the FM trace is taken about the user's frequency offset, which
         /// the measurement passes in through the out argument (the jobs run with detection on).
         /// </summary>
@@ -259,6 +271,34 @@ namespace Lancer.Tests
             OnWindow(() => NarrowSpanJob.Enter(DataJobsTests.Find(View("specan"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecCenter", "38 MHz"));
             string shown = null;
             Wait(() => (shown = Read(measurement)).Contains("°") && double.Parse(Regex.Match(shown, "[0-9.]+").Value, CultureInfo.InvariantCulture) < 180, 90);
+            Log(shown);
+        }
+    }
+
+    /// <summary>
+    /// The AM display alone, set as <see cref="AnalogDemodJob"/> but at 8 MHz, running; "35 MHz"
+    /// entered in the toolbar Freq: logs what AM shows once its +Pk reads over 40 %.
+    /// </summary>
+    public class AmFreqJob : AnalogDemodJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            IMeasurement measurement = Add<IMeasurement>(analysis, "amDemod");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                Set(measurement, parameters);
+                parameters.MeasurementFrequency.Value = 8e6;
+            }
+            OnWindow(() =>
+            {
+                NumericEntryControl freq = WindowPanelTests.Field<Control>(HISubsystem.MainWindow, "tecFrequency").Controls.OfType<NumericEntryControl>().Single();
+                freq.Text = "35 MHz";
+                typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(freq, null);
+                return 0;
+            });
+            string shown = null;
+            Wait(() => (shown = Read(measurement)).Contains("%") && double.Parse(Regex.Match(shown, "[0-9.]+").Value, CultureInfo.InvariantCulture) > 40, 90);
             Log(shown);
         }
     }

@@ -401,6 +401,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             base.CreateDependencies();
             m_verticalCells.ResultParameters = GenericTraces.Traces;
             AddParameterForSettingsChange(AnalysisParameters.AnalysisTiming.StartReference);
+            // The measurement is set up at the measurement frequency (SetupSource).
+            AddParameterForSettingsChange(AnalysisParameters.MeasurementFrequency);
             AddParameterForSettingsChange(MeasurementsFactory.AnalogDemodVTimeParamCells.MaxTracePointsCell);
             // Changes to these parameters count as settings changes, which makes the measurement
             // use them.
