@@ -44,6 +44,25 @@ namespace Lancer.Tests
             }
         }
 
+        /// <summary>
+        /// Holds the next record the source delivers 3 s in a data-ready handler, as a slow machine
+        /// takes over it; returns once it is held.
+        /// </summary>
+        internal static void HoldNextRecord(IAcqSource source, Identifier analysisId)
+        {
+            ManualResetEvent held = new ManualResetEvent(false);
+            int once = 0;
+            source.DataSrc.GetEventsObject(analysisId).DataReady += delegate
+            {
+                if (Interlocked.Exchange(ref once, 1) == 0)
+                {
+                    held.Set();
+                    Thread.Sleep(3000);
+                }
+            };
+            held.WaitOne(30000);
+        }
+
         private static string Run(string job, string file)
         {
             return WithScope<SourceRecallJob>(job + "|" + file);
@@ -88,6 +107,42 @@ namespace Lancer.Tests
         {
             string log = WithScope<NarrowSpanJob>();
             Assert.True(log == "Acq BW: 100 kHz;peak 21000 kHz -10 dBm", log);
+        }
+
+        /// <summary>
+        /// Run > Continuous, then the Spectrum's CF entered while a record holds the data source
+        /// longer than the source waits for its stop (as on a slow machine): the run goes on, at
+        /// the new centre.
+        /// </summary>
+        [Fact]
+        public void CentreEnteredWhileARecordIsSlowKeepsTheRunGoing()
+        {
+            string log = WithScope<SlowStopJob>();
+            Assert.True(log == "running;peak 21000 dBm -10", log);
+        }
+
+        /// <summary>
+        /// Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, Markers > Peak on the 21 MHz tone, Run
+        /// off while a record is held, Markers > Marker to Center Frequency, Run: the Spectrum draws
+        /// the tone at its new centre (it stayed at "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void MarkerToCenterWithTheRunStoppedShowsTheToneAtTheNewCentre()
+        {
+            string log = WithScope<MarkerToCenterJob>();
+            Assert.True(log == "centre 21000 kHz;peak 21000 dBm -10", log);
+        }
+
+        /// <summary>
+        /// A .tiq recalled as File > Recall does, Run, CF 22 MHz entered while a record is held, Run
+        /// off and on: the Spectrum shows the scope's tone at the new centre (every display stayed at
+        /// "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void RunOnRecalledDataFollowsACentreEnteredWhileRunning()
+        {
+            string log = WithScope<RecallRunJob>();
+            Assert.True(log == "peak 21000 dBm -10", log);
         }
 
         [Fact]
@@ -467,6 +522,74 @@ namespace Lancer.Tests
     }
 
     /// <summary>
+    /// Run > Continuous at 20 MHz, 10 MHz; one record is held 3 s by its data-ready handler, and
+    /// CF 22 MHz is entered meanwhile; logs whether the run goes on and the peak at the new centre.
+    /// </summary>
+    public class SlowStopJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Click("menuRunContinuous_Click");
+            Start(analysis, "20 MHz", "10 MHz");
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
+            Enter("tecCenter", "22 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, running; the marker bar's Peak, Run off
+    /// while a record is held, its Marker to Center, Run; logs the Spectrum's centre and peak.
+    /// </summary>
+    public class MarkerToCenterJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<IMeasurement>(analysis, "magVsTime");
+            Start(analysis, "22 MHz", "10 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Action<Action<MarkerBar>> bar = a => HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == "specan").Activate();
+                a((MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar)));
+            });
+            bar(b => b.PeakSearch());
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
+            Click("menuRunRun_Click");
+            bar(b => b.MarkerToCenter());
+            Click("menuRunRun_Click");
+            Wait(() => Whole(m_trace) && m_trace[0].x < 16.1e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log("centre " + Math.Round(m_parameters.SpectrumCenterFrequency.Value / 1e3) + " kHz");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum at 20 MHz, 10 MHz, stopped; a .tiq of a 20.5 MHz tone recalled as File > Recall
+    /// recalls it (data only); Run, CF 22 MHz entered while a record is held, Run off and on; logs the
+    /// peak once the trace is at the new centre.
+    /// </summary>
+    public class RecallRunJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "20 MHz", "10 MHz");
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Restore(HISubsystem.MainWindow, FileRecallJob.Tiq(500e3), false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            Click("menuRunRun_Click");
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
+            Enter("tecCenter", "22 MHz");
+            Click("menuRunRun_Click");
+            Click("menuRunRun_Click");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
     /// Stops the run the program starts in, adds the Spectrum, presses Run, enters "21 MHz" and
     /// "100 kHz" in its CF and Span entries while it runs; logs the status bar's acquisition bandwidth and the
     /// peak of the whole trace.
@@ -490,7 +613,7 @@ namespace Lancer.Tests
         }
 
         /// <summary>Types the text in the entry and enters it, as its Enter key does.</summary>
-        private static int Enter(Control axis, string entry, string text)
+        internal static int Enter(Control axis, string entry, string text)
         {
             NumericEntryControl nec = WindowPanelTests.Field<NumericEntryControl>(WindowPanelTests.Field<UnstackedTEC>(axis, entry), "nec");
             nec.Text = text;
