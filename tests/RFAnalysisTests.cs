@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
@@ -50,17 +51,19 @@ namespace Lancer.Tests
         }
 
         // CCDF of the 21 MHz tone over 1 MHz (no crest: 0 dB at every probability the table shows),
-        // then of the noise band over 2 MHz at 30.5 MHz (Gaussian: 3.6 dB at 10 %, 6.6 dB at 1 %).
+        // then, ACPR beside it and the run going on, Freq 30.5 MHz and the CCDF's Span 2 MHz entered:
+        // the -20 dBm noise band (about the Gaussian 3.6 dB at 10 %; the multitone noise of a 1 ms
+        // record has fewer peaks further out).
         [Fact]
         public void CcdfDisplayDrawsTheToneAndTheNoiseAndTabulatesThem()
         {
             string log = AnalogDemodTests.Live<RFAnalysisJob>("CCDF");
-            Match m = Regex.Match(log, @"^CCDFControlPanel;tone ([0-9.]+) ([0-9.]+) [^;]*;drawn;noise ([0-9.]+) ([0-9.]+) [^;]*;drawn$");
+            Match m = Regex.Match(log, @"^CCDFControlPanel;tone ([0-9.]+) ([0-9.]+) [^;]*, -10\.0 dBm;drawn;noise ([0-9.]+) ([0-9.]+) [^;]*, -20\.0 dBm;drawn$");
             Assert.True(m.Success, log);
             Assert.InRange(Number(m, 1), 0, 0.3);
             Assert.InRange(Number(m, 2), 0, 0.3);
             Assert.InRange(Number(m, 3), 3.2, 4.0);
-            Assert.InRange(Number(m, 4), 6.1, 7.2);
+            Assert.InRange(Number(m, 4), 4.5, 7.2);
         }
 
         // Spurious over range A, 15-28 MHz, against a manual reference of -10 dBm: the carrier and the two spurs.
@@ -262,13 +265,20 @@ namespace Lancer.Tests
     /// <summary>
     /// ACPR at 21 MHz and MCPR at 20 MHz with their default channels, logging the channel powers
     /// as the plot writes them over their bands; CCDF of the tone (21 MHz, 1 MHz) then of the noise
-    /// (30.5 MHz, 2 MHz) from a 5 MHz, 2 ms acquisition, logging the results table; Spurious over
-    /// range A, 15-28 MHz, against -10 dBm, logging its spurs and the marks its plot draws. Each
-    /// result ends with ";drawn" when the plot draws its trace 1.
+    /// (30.5 MHz, 2 MHz) entered while it runs, logging the results table; Spurious over range A,
+    /// 15-28 MHz, against -10 dBm, logging its spurs and the marks its plot draws. Each result ends
+    /// with ";drawn" when the plot draws its trace 1.
     /// </summary>
     public class RFAnalysisJob : LiveDisplayJob
     {
         bool m_noise;
+        IAnalysis m_analysis;
+
+        protected override void Job(IAnalysis analysis)
+        {
+            m_analysis = analysis;
+            base.Job(analysis);
+        }
 
         protected override string Id(string display)
         {
@@ -277,11 +287,10 @@ namespace Lancer.Tests
 
         protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
-            parameters.MeasurementFrequency.Value = measurement is IACPRMeasurement && Argument == "MCPR" ? 20e6 : m_noise ? 30.5e6 : 21e6;
+            parameters.MeasurementFrequency.Value = measurement is IACPRMeasurement && Argument == "MCPR" ? 20e6 : 21e6;
             if (measurement is ICCDFMeasurement)
             {
-                parameters.MeasurementBandwidth.Value = m_noise ? 2e6 : 1e6;
-                Acquire(5e6, 2e-3);
+                parameters.MeasurementBandwidth.Value = 1e6;
             }
             if (measurement is ISpuriousMeasurement)
             {
@@ -295,7 +304,7 @@ namespace Lancer.Tests
 
         protected override string Shown(IMeasurement measurement)
         {
-            string id = Id(Argument), line = null;
+            string id = measurement.Type.MeasurementIdentifier, line = null;
             if (measurement is IACPRMeasurement)
             {
                 IACPRMeasurement acpr = (IACPRMeasurement)measurement;
@@ -311,14 +320,14 @@ namespace Lancer.Tests
             }
             if (measurement is ICCDFMeasurement)
             {
-                // The results table's row.
+                // The results table's row; the noise band's (-20 dBm) once the band around 30.5 MHz has gone.
                 line = OnWindow(() => string.Join(" ", View(id).Controls.OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(i => i.Text)));
                 double onePercent;
-                if (!double.TryParse(line.Split(' ')[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out onePercent) || (m_noise && onePercent < 1))
+                if (!double.TryParse(line.Split(' ')[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out onePercent) || (m_noise && ((ICCDFMeasurement)measurement).Results.AveragePower.GetValue(UnitsType.dBm) > -15))
                 {
                     return null;
                 }
-                line = (m_noise ? "noise " : "tone ") + line;
+                line = (m_noise ? "noise " : "tone ") + line + ", " + ((ICCDFMeasurement)measurement).Results.AveragePower.GetValue(UnitsType.dBm).ToString("0.0") + " dBm";
             }
             if (measurement is ISpuriousMeasurement)
             {
@@ -344,21 +353,71 @@ namespace Lancer.Tests
             return Wait(() => Drawn(id, c => Math.Abs(c.R - ink.R) + Math.Abs(c.G - ink.G) + Math.Abs(c.B - ink.B) < 80).Count > 0) ? line + ";drawn" : line;
         }
 
-        /// <summary>CCDF: Run stops, the noise band is set up, Run again.</summary>
+        /// <summary>
+        /// CCDF: ACPR ticked beside it (its channels keep the acquisition 24 MHz wide), then, the
+        /// CCDF display selected again, Freq and the CCDF's Span entered while it runs, the toolbar's
+        /// first, as the user does.
+        /// </summary>
         protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
             if (measurement is ICCDFMeasurement)
             {
-                Click("menuRunRun_Click");
-                Wait(() => !parameters.Run.Value && !((IAcquisitionSourceInternal)Source()).Running, 30);
+                Beside(measurement, "Chan Power and ACPR");
                 m_noise = true;
-                using (m_system.ISDB.BeginTransaction())
+                Enter(OnWindow(() => WindowPanelTests.Field<Control>(HISubsystem.MainWindow, "tecFrequency").Controls.OfType<NumericEntryControl>().Single()), "30.5 MHz");
+                // The band at 30.5 MHz (the noise and the tones in ACPR's span) reaches the table.
+                Wait(() => Regex.IsMatch(OnWindow(() => View("ccdf").Controls.OfType<ListView>().Single().Items[0].SubItems[1].Text), "^[1-9]"));
+                // Settings pressed till it shows the CCDF's panel again (the display list closed it).
+                Panel area = WindowPanelTests.Field<Panel>(HISubsystem.MainWindow, "panelControlPanelArea");
+                Wait(() => OnWindow(() =>
                 {
-                    Set(measurement, parameters);
-                }
-                Click("menuRunRun_Click");
+                    if (!area.Visible)
+                    {
+                        WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings"));
+                    }
+                    return area.Visible;
+                }));
+                Enter(OnWindow(() => WindowPanelTests.Field<NumericEntryControl>(area.Controls.OfType<CCDFControlPanel>().Single(p => p.Visible), "necSpan")), "2 MHz");
+                // Settings pressed again, so the panel leaves the plot its room.
+                OnWindow(() => { WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings")); return area.Visible; });
                 Log(Read(measurement));
             }
+        }
+
+        /// <summary>
+        /// Ticks the displays in Setup > Displays and selects the job's display again, as a click on it
+        /// does; returns their measurements.
+        /// </summary>
+        IMeasurement[] Beside(IMeasurement measurement, params string[] displays)
+        {
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                foreach (string display in displays)
+                {
+                    list.SetItemChecked(list.Items.IndexOf(display), true);
+                }
+                Press(f, "OK");
+            });
+            IMeasurement[] added = null;
+            Wait(() => (added = displays.Select(d => ((IAnalysisInternal)m_analysis).GetMeasurement(Id(d)) as IMeasurement).ToArray()).All(m => m != null)
+                && OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length) == 2 + displays.Length);
+            string id = measurement.Type.MeasurementIdentifier;
+            OnWindow(() => { View(id).Activate(); return 0; });
+            Wait(() => m_system.AnalysisChains.GetAnalysisChain(m_analysis.ID).PrimaryMeasurementView.StartsWith(id));
+            Thread.Sleep(3000);
+            return added;
+        }
+
+        /// <summary>Types the text in the entry and enters it, as its Enter key does.</summary>
+        static void Enter(NumericEntryControl entry, string text)
+        {
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                entry.Text = text;
+                typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
+            });
         }
     }
 

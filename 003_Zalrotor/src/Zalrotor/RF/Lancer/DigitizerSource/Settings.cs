@@ -178,11 +178,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.preAcq = new NumericCell(this.ISDB, "preacq", 0, 0);
                 this.preAcq.Savable = false;
                 this.preAcq.Defaultable = false;
+                this.preAcq.NotifyParent = true;
                 this.AddChild(this.preAcq);
 
                 this.postAcq = new NumericCell(this.ISDB, "postAcq", 0, 0);
                 this.postAcq.Savable = false;
                 this.postAcq.Defaultable = false;
+                this.postAcq.NotifyParent = true;
                 this.AddChild(this.postAcq);
 
                 this.acqSettings = new AcquisitionSettings(this.ISDB, "acqSet", this.AcqSrcParent, this);
