@@ -741,8 +741,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
       private void SetupCarrierChannelWidthRange(double span)
       {
          // The range is only reset when the span really changes. The -1 starting value ensures the
-         // first call always applies it.
-         if (span != m_maxRealtimeSpan)
+         // first call always applies it. A source with no real-time span at its frequency (a
+         // digitizer tuned to its top frequency) leaves the range alone: it would coerce the
+         // channel width to 0 for good.
+         if (span > 0 && span != m_maxRealtimeSpan)
          {
             m_maxRealtimeSpan = span;
             m_carrierWidth.SetRange(AnalysisParameters.MeasurementBandwidth.Minimum, m_maxRealtimeSpan);
