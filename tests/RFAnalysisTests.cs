@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
@@ -66,12 +67,14 @@ namespace Lancer.Tests
             Assert.InRange(Number(m, 4), 4.5, 7.2);
         }
 
-        // Spurious over range A, 15-28 MHz, against a manual reference of -10 dBm: the carrier and the two spurs.
+        // Spurious against the carrier at 21 MHz, range A over 24-28 MHz and range B over 15-18 MHz: the
+        // two spurs; then with ACPR and MCPR beside it and the Spurious display selected again, the
+        // acquisition stays 40 MHz wide and all three show their results.
         [Fact]
         public void SpuriousDisplayListsTheSpursOfItsRange()
         {
             string log = AnalogDemodTests.Live<RFAnalysisJob>("Spurious");
-            Assert.True(Regex.IsMatch(log, @"^SpuriousControlPanel;reference -10\.0 dBm;16\.5 MHz -40\.[0-9] dBm -30\.[0-9] dBc;21\.0 MHz -10\.0 dBm -?0\.0 dBc;26\.0 MHz -30\.0 dBm -20\.0 dBc;3 marks$"), log);
+            Assert.True(Regex.IsMatch(log, @"^SpuriousControlPanel;16\.5 MHz -40\.[0-9] dBm;26\.0 MHz -30\.0 dBm;2 marks;Acq BW: 40 MHz;Main -10\.[0-9]+dBm;Lower1 -30\.[0-9]+dBc;Upper1 -(19\.[5-9]|20\.[0-4])[0-9]*dBc;[^;]*;[^;]*;drawn;Main1 [^;]*;Main2 [^;]*;Lower1 [^;]*;Upper1 [^;]*;drawn;16\.5 MHz -40\.[0-9] dBm;26\.0 MHz -30\.0 dBm;2 marks$"), log);
         }
 
         // The spurious display on a record with no carrier: the status its measurement's thread reports reaches the plot
@@ -265,9 +268,10 @@ namespace Lancer.Tests
     /// <summary>
     /// ACPR at 21 MHz and MCPR at 20 MHz with their default channels, logging the channel powers
     /// as the plot writes them over their bands; CCDF of the tone (21 MHz, 1 MHz) then of the noise
-    /// (30.5 MHz, 2 MHz) entered while it runs, logging the results table; Spurious over range A,
-    /// 15-28 MHz, against -10 dBm, logging its spurs and the marks its plot draws. Each result ends
-    /// with ";drawn" when the plot draws its trace 1.
+    /// (30.5 MHz, 2 MHz) entered while it runs, logging the results table; Spurious against its
+    /// carrier with ranges A 24-28 MHz and B 15-18 MHz, logging its spurs and the marks its plot
+    /// draws, then ACPR and MCPR beside it. Each ACPR/MCPR/CCDF result ends with ";drawn" when the
+    /// plot draws its trace 1.
     /// </summary>
     public class RFAnalysisJob : LiveDisplayJob
     {
@@ -295,10 +299,11 @@ namespace Lancer.Tests
             if (measurement is ISpuriousMeasurement)
             {
                 ISpuriousParameters spurious = ((ISpuriousMeasurement)measurement).Parameters;
-                spurious.Ranges[0].StartFrequency.Value = 15e6;
+                spurious.Ranges[0].StartFrequency.Value = 24e6;
                 spurious.Ranges[0].StopFrequency.Value = 28e6;
-                spurious.PowerReference.Value = PowerReferenceSelection.Manual;
-                spurious.ReferencePowerLevel.SetValue(-10, UnitsType.dBm);
+                spurious.Ranges[1].Enabled.Value = true;
+                spurious.Ranges[1].StartFrequency.Value = 15e6;
+                spurious.Ranges[1].StopFrequency.Value = 18e6;
             }
         }
 
@@ -333,15 +338,11 @@ namespace Lancer.Tests
             {
                 ISpuriousResults results = ((ISpuriousMeasurement)measurement).Results;
                 ISpurious[] spurs = Enumerable.Range(1, results.SpurCollection.Count).Select(i => results.SpurCollection[i]).ToArray();
-                if (results.LimitTestResult.Status == ResultStatus.Invalid || results.ReferencePower.Status == ResultStatus.Invalid || spurs.Length < 3 || spurs.Contains(null))
+                if (results.LimitTestResult.Status == ResultStatus.Invalid || spurs.Length < 2 || spurs.Contains(null))
                 {
                     return null;
                 }
-                line = "reference " + results.ReferencePower.GetValue(UnitsType.dBm).ToString("0.0") + " dBm";
-                foreach (ISpurious spur in spurs.OrderBy(p => p.Frequency.Value))
-                {
-                    line += ";" + (spur.Frequency.Value / 1e6).ToString("0.0") + " MHz " + spur.PeakAbsoluteAmplitude.Value.ToString("0.0") + " dBm " + spur.PeakRelativeAmplitude.Value.ToString("0.0") + " dBc";
-                }
+                line = string.Join(";", spurs.OrderBy(p => p.Frequency.Value).Select(spur => (spur.Frequency.Value / 1e6).ToString("0.0") + " MHz " + spur.PeakAbsoluteAmplitude.Value.ToString("0.0") + " dBm"));
                 // The spur marks the plot draws, numbered from 1.
                 Drawn(id, c => false);
                 int marks = OnWindow(() => (Point[])typeof(SpurRenderer).GetField("m_drawn", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -356,7 +357,8 @@ namespace Lancer.Tests
         /// <summary>
         /// CCDF: ACPR ticked beside it (its channels keep the acquisition 24 MHz wide), then, the
         /// CCDF display selected again, Freq and the CCDF's Span entered while it runs, the toolbar's
-        /// first, as the user does.
+        /// first, as the user does. Spurious: ACPR and MCPR ticked beside it, the Spurious display
+        /// selected again.
         /// </summary>
         protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
@@ -380,6 +382,14 @@ namespace Lancer.Tests
                 Enter(OnWindow(() => WindowPanelTests.Field<NumericEntryControl>(area.Controls.OfType<CCDFControlPanel>().Single(p => p.Visible), "necSpan")), "2 MHz");
                 // Settings pressed again, so the panel leaves the plot its room.
                 OnWindow(() => { WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings")); return area.Visible; });
+                Log(Read(measurement));
+            }
+            if (measurement is ISpuriousMeasurement)
+            {
+                IMeasurement[] beside = Beside(measurement, "Chan Power and ACPR", "MCPR");
+                Log(OnWindow(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text).Split(',')[0]);
+                Log(Read(beside[0]));
+                Log(Read(beside[1]));
                 Log(Read(measurement));
             }
         }

@@ -46,10 +46,27 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             }
         }
 
-        /// <summary>More than one acquisition is needed for more than one tuning or piece.</summary>
+        /// <summary>
+        /// More than one acquisition is needed for more than one tuning or piece; ranges planned on
+        /// one same tuning are all served by its acquisition.
+        /// </summary>
         public bool MultiAcquisition
         {
-            get { return m_planCount() > 1 || NumberCISPRDatasets > 1 || (m_currentPlan() != null && m_currentPlan().TuningFrequency.Count > 1); }
+            get
+            {
+                RangePlan first = m_currentPlan();
+                bool multi = NumberCISPRDatasets > 1 || (first != null && first.TuningFrequency.Count > 1);
+                // The plans are read through the current range index, which is put back after.
+                int range = m_range;
+                for (m_range = range + 1; m_range < m_planCount() && !multi; m_range++)
+                {
+                    RangePlan plan = m_currentPlan();
+                    multi = first == null || plan == null || NumberCISPRDatasets > 1 || plan.TuningFrequency.Count > 1
+                        || plan.TuningFrequency[0] != first.TuningFrequency[0] || plan.TuningSpan[0] != first.TuningSpan[0];
+                }
+                m_range = range;
+                return multi;
+            }
         }
 
         public void Reset()

@@ -256,6 +256,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_rbwDecreasedMessage = null;
             m_acqBwTooLarge_CISPRModeMessage = null;
 
+            // The carrier and every range are searched in one acquisition around the carrier when
+            // it holds them all (the DSPL then tunes each range at the carrier).
+            double reach = 0, sharedFs, sharedSpan, unusedSpan;
+            foreach (CompleteRangeSettings rangeSetting in m_rangeSettings)
+                reach = Math.Max(reach, 2 * Math.Max(Math.Abs(rangeSetting.StartFrequency - m_carrierFreq), Math.Abs(rangeSetting.StopFrequency - m_carrierFreq)));
+            rfSrcSettings.GetSampleFreqAndSpanLimit(reach, m_carrierFreq, out sharedFs, out sharedSpan, out unusedSpan);
+
             foreach (CompleteRangeSettings rangeSetting in m_rangeSettings)
             {
                 double span = rangeSetting.StopFrequency - rangeSetting.StartFrequency;
@@ -271,7 +278,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 }
 
                 double unused;
-                rfSrcSettings.GetSampleFreqAndSpanLimit(span, mid, out rangeSetting.AcqSamplingFrequency, out rangeSetting.AcqSpan, out unused);
+                if (sharedSpan >= reach)
+                {
+                    rangeSetting.AcqSamplingFrequency = sharedFs;
+                    rangeSetting.AcqSpan = reach;
+                }
+                else
+                    rfSrcSettings.GetSampleFreqAndSpanLimit(span, mid, out rangeSetting.AcqSamplingFrequency, out rangeSetting.AcqSpan, out unused);
 
                 bool rbwDecreasedNow = IsRBWDecreased(rangeSetting);
                 if (rbwDecreasedNow)

@@ -1,6 +1,7 @@
 // Stands in for the spurious search engine of the native DSP library DSPL: the tuning plan of each
-// frequency range (tunings no wider than the acquisition span), the RBW/detector spectrum trace of
-// every tuning, the detection of the carrier above its threshold and its power in the integration band.
+// frequency range (tunings no wider than the acquisition span; at the carrier where that acquisition
+// holds the range), the RBW/detector spectrum trace of every tuning, the detection of the carrier
+// above its threshold and its power in the integration band.
 // The spurs above the limits are then searched in the stitched trace by the measurement's result cells.
 using System;
 using System.Runtime.InteropServices;
@@ -69,8 +70,9 @@ public static unsafe partial class DSPL
         }
 
         /// <summary>
-        /// Plans every range: tunings of at most the range's acquisition span, each with its trace points
-        /// (the range's points spread over the range), FFT samples and the actual RBW.
+        /// Plans every range: tunings of at most the range's acquisition span (one at the carrier when
+        /// that span around it holds the range), each with its trace points (the range's points spread
+        /// over the range), FFT samples and the actual RBW.
         /// </summary>
         public RangeTuningInfoTag* Plan(RangeSettingTag* settings, int n, bool manualReference, double referenceW, double thresholdDbm,
             double carrierF, double integrationBw)
@@ -95,6 +97,13 @@ public static unsafe partial class DSPL
                 m_spectra[r] = new SpectrumEngine();
                 Segment[] segs = m_spectra[r].Plan((s.StartFrequency + s.StopFrequency) / 2, span, s.ResolutionBandwidth, s.FilterShape,
                     s.TracePoints, s.AcqSpan, s.AcqSamplingFrequency, s.Detector, 0, out actualRbw);
+                // A range that the acquisition at the carrier holds is tuned at the carrier, so one
+                // acquisition serves the carrier and every such range (compared in the float the
+                // acquisition span is given in).
+                if (segs.Length == 1 && (float)(2 * Math.Max(Math.Abs(s.StartFrequency - carrierF), Math.Abs(s.StopFrequency - carrierF))) <= s.AcqSpan)
+                {
+                    segs[0].Center = carrierF;
+                }
                 double step = s.TracePoints > 1 ? span / (s.TracePoints - 1) : 0;
                 VecReal64.Resize(&p->TuningFrequency, segs.Length);
                 VecReal64.Resize(&p->TuningSpan, segs.Length);
