@@ -186,6 +186,8 @@ namespace Lancer.Tests
             CCDFResultsBlk results = new CCDFResultsBlk();
             ccdf.GetCCDFResults(results);
             Assert.InRange(results.peak2AveRatio, 0, 0.1);
+            // A tone's samples all lie at its average: its curve starts at 100 %, so the display draws it.
+            Assert.InRange(results.yData[0], 99.9, 100);
 
             Random rnd = new Random(3);
             IQArray noise = Zeros(400000);

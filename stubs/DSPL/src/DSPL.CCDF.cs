@@ -70,8 +70,9 @@ public static unsafe partial class DSPL
         }
 
         /// <summary>
-        /// Average power (dBm), percent of samples above it, peak-to-average (dB), the CCDF curve (dB
-        /// above average vs percent) and the dB at 10, 1, 0.1, 0.01, 0.001 and 0.0001 percent.
+        /// Average power (dBm), percent of samples at or above it (from the 0.01 dB bin that holds it, so a
+        /// tone's curve starts at 100 %), peak-to-average (dB), the CCDF curve (dB above
+        /// average vs percent) and the dB at 10, 1, 0.1, 0.01, 0.001 and 0.0001 percent.
         /// </summary>
         public void Results(out float average, out float averageProbability, out float peakToAverage, out float[] x, out float[] y, out float[] table)
         {
@@ -85,7 +86,7 @@ public static unsafe partial class DSPL
             double avgDbm = Watt2dBm(m_sum / m_count);
             average = (float)avgDbm;
             peakToAverage = (float)(Watt2dBm(m_max) - avgDbm);
-            int start = (int)Math.Ceiling((avgDbm - MinDbm) / BinDb);
+            int start = (int)Math.Floor((avgDbm - MinDbm) / BinDb);
             int n = Math.Max(1, (int)Math.Ceiling(peakToAverage / BinDb) + 1);
             x = new float[n];
             y = new float[n];
