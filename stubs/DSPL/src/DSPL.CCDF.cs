@@ -87,7 +87,8 @@ public static unsafe partial class DSPL
             average = (float)avgDbm;
             peakToAverage = (float)(Watt2dBm(m_max) - avgDbm);
             int start = (int)Math.Floor((avgDbm - MinDbm) / BinDb);
-            int n = Math.Max(1, (int)Math.Ceiling(peakToAverage / BinDb) + 1);
+            // Up to the first bin above the peak's, where the curve reaches 0.
+            int n = Math.Max(2, (int)Math.Floor(peakToAverage / BinDb) + 3);
             x = new float[n];
             y = new float[n];
             long above = 0;
