@@ -70,8 +70,8 @@ public static unsafe partial class DSPL
         }
 
         /// <summary>
-        /// Average power (dBm), percent of samples at or above it (from the 0.01 dB bin that holds it, so a
-        /// tone's curve starts at 100 %), peak-to-average (dB), the CCDF curve (dB above
+        /// Average power (dBm), percent of samples at or above it (from the 0.01 dB bin that holds
+        /// it, so a tone's curve starts at 100 %), peak-to-average (dB), the CCDF curve (dB above
         /// average vs percent) and the dB at 10, 1, 0.1, 0.01, 0.001 and 0.0001 percent.
         /// </summary>
         public void Results(out float average, out float averageProbability, out float peakToAverage, out float[] x, out float[] y, out float[] table)
