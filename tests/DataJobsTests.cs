@@ -45,6 +45,35 @@ namespace Lancer.Tests
             Assert.Equal(new[] { 10.0, 10.0 }, Array.ConvertAll(table.Load(stored).Segments[0].Points, p => p.Val2));
         }
 
+        /// <summary>
+        /// A loss table of 2 dB at 25 MHz and 4.5 dB at 35 MHz, its interpolation switched as the table editor or
+        /// SENS:CORR:EXT:EDIT1:INT does: the trace corrector adds 3.25 dB at 30 MHz when Linear, 3.35 dB when Log.
+        /// </summary>
+        [Fact]
+        public void LossTableInterpolatesLinearlyInFrequencyOrInLogFrequency()
+        {
+            ExternalCorrectionsCells corrections = new ExternalCorrectionsCells(new InstrumentStateDatabase(null), "extCorr", null);
+            corrections.CreateDependencies();
+            ICorrectionTable table = corrections.CorrectionTables[0];
+            string file = Path.Combine(Path.GetTempPath(), "lancer-loss-interpolation.csv");
+            File.WriteAllText(file, "abs,lin,2,1,Hz,dBm,\nupper,2\n25e6,2,\n35e6,4.5,\n");
+            Assert.Equal(SetVal.OK, table.LoadTable(file));
+            table.Enabled.Value = true;
+            string log = "";
+            using (ITraceCorrector corrector = corrections.GetTraceCorrector())
+            {
+                foreach (TraceCorrectionInterpolationType interpolation in new[] { TraceCorrectionInterpolationType.Linear, TraceCorrectionInterpolationType.Logarithmic })
+                {
+                    table.Interpolation.Value = interpolation;
+                    FloatArray trace = new FloatArray(3);
+                    trace.AddRange(new float[] { 0, 0, 0 });
+                    corrector.Correct(trace, UnitsType.dBm, 25e6, 35e6);
+                    log += interpolation + " " + trace[1].ToString("0.00") + ";";
+                }
+            }
+            Assert.True(log == "Linear 3.25;Logarithmic 3.35;", log);
+        }
+
         [Fact]
         public void SearchPanelMaskMatchesTheToneAboveItTakesTheActionsAndAMaskAboveTheToneMatchesNothing()
         {

@@ -68,11 +68,12 @@ namespace Lancer.Tests
             Assert.True(log.Contains(load.EventQueueErrorNumber + ",\"" + load.Description + "\";BLIZ;"), log);
         }
 
+        /// <summary>A value below the centre frequency's range ends at its minimum (the source's 10 kHz), as one above it ends at its maximum.</summary>
         [Fact]
         public void MeasurementFrequencyTakesTheValueSet()
         {
-            string log = ProgramRunner.Start<RemoteJob>("MEASurement:FREQuency 21e6\nMEASurement:FREQuency?");
-            Assert.True(log.StartsWith("2.100000000E+07;"), log);
+            string log = ProgramRunner.Start<RemoteJob>("MEASurement:FREQuency 21e6\nMEASurement:FREQuency?\nMEASurement:FREQuency -5e9\nMEASurement:FREQuency?");
+            Assert.True(log.StartsWith("2.100000000E+07;1.000000000E+04;"), log);
         }
 
         /// <summary>

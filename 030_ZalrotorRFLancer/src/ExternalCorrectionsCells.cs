@@ -810,7 +810,7 @@ namespace Zalrotor.RF.Lancer
             {
                 RSAArray<CorrectionTableElement> table = correctionTable.Value.GetValue();
                 bool logInterpolation =
-                    (correctionTable.Interpolation.Value == TraceCorrectionInterpolationType.Linear);
+                    (correctionTable.Interpolation.Value == TraceCorrectionInterpolationType.Logarithmic);
 
                 // An empty table adds nothing. Its trace entries stay at the values left by the
                 // other tables.

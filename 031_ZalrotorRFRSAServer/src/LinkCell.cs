@@ -259,7 +259,8 @@ namespace Zalrotor.RF.RSA.Server
       private void
       AdjustTargetRange(double min, double max, UnitsType units)
       {
-         if ((m_trackWhat & TrackWhat.Range) != 0)
+         if ((m_trackWhat & TrackWhat.Range) != 0 ||
+             (m_trackWhat & (TrackWhat.Minimum | TrackWhat.Maximum)) == (TrackWhat.Minimum | TrackWhat.Maximum))
          {
             m_target.SetRange(min, max, units);
          }
