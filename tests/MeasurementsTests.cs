@@ -195,6 +195,15 @@ namespace Lancer.Tests
             Assert.True(log.StartsWith("peak=1000;") && log.Contains("left=-3500;") && log.Contains("right=1000;"), log);
         }
 
+        // Scope tones at 21 (twice: 6 dB above the other) and 16.5 MHz; the Spectrogram preset's 40 MHz
+        // acquisition, the displays at 15 MHz around 15 MHz.
+        [Fact]
+        public void ASpanNarrowerThanTheAcquisitionDrawsTheToneAtItsFrequency()
+        {
+            string log = AcquisitionTests.WithScope<SpanBelowAcquisitionJob>(null, AcquisitionTests.ScopeRate, 21e6, 21e6, 16.5e6);
+            Assert.True(log == "spectrum drawn=21;spectrogram drawn;lines>0;peak=1000;marker=21", log);
+        }
+
         [Fact]
         public void DeltaMarkerReadsTheToneDifference()
         {
@@ -320,7 +329,7 @@ namespace Lancer.Tests
                     {
                         WaveformPoint peak = Peak(spectrogram.SelectedLineResult);
                         Log("spectrogram;lines>0;peak=" + Math.Round(peak.x / 1e3 - MeasurementsTests.Cf / 1e3) + ";dBm=" + Math.Round(peak.yMaximum));
-                        LogDrawnLines(job, spectrogram.Trace);
+                        Log(DrawnLines(job, spectrogram.Trace));
                     }
                     break;
                 case "magVsTime":
@@ -385,7 +394,7 @@ namespace Lancer.Tests
                             if (line[i] > line[peak]) peak = i;
                         }
                         Log("frequencyoverview;lines>0;peak=" + Math.Round(line.XValue(peak) / 1e3 - MeasurementsTests.Cf / 1e3));
-                        LogDrawnLines(job, overview.SpectrogramResult);
+                        Log(DrawnLines(job, overview.SpectrogramResult));
                     }
                     break;
             }
@@ -409,13 +418,13 @@ namespace Lancer.Tests
         }
 
         /// <summary>
-        /// Logs the lines the plot's spectrogram renderer draws (its strips) and the offset of its
+        /// The lines the plot's spectrogram renderer draws (its strips) and the offset of its
         /// hottest column: the colour index of each pixel in the renderer's gradient, summed down the strips.
         /// </summary>
-        private void LogDrawnLines(string job, ISpectrogramResult result)
+        internal static string DrawnLines(string job, ISpectrogramResult result)
         {
             Thread.Sleep(1000);
-            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            return (string)HISubsystem.MainWindow.Invoke((Func<string>)delegate
             {
                 object renderer = Field(PlotOf(job), "spectrogramRenderer");
                 Color[] colors = (Color[])Field(renderer, "m_colors");
@@ -441,12 +450,11 @@ namespace Lancer.Tests
                 }
                 if (lines == 0)
                 {
-                    Log("drawn;no lines");
-                    return;
+                    return "drawn;no lines";
                 }
                 int hottest = Array.IndexOf(heat, heat.Max());
                 SpectrogramLine line = result.GetLine(result.RangeOfLines.First);
-                Log("drawn;lines>0;peak=" + Math.Round(line.XValue(hottest * (SpectrogramLine.Length - 1) / (heat.Length - 1)) / 1e5 - MeasurementsTests.Cf / 1e5) * 100);
+                return "drawn;lines>0;peak=" + Math.Round(line.XValue(hottest * (SpectrogramLine.Length - 1) / (heat.Length - 1)) / 1e5 - MeasurementsTests.Cf / 1e5) * 100;
             });
         }
 
@@ -667,6 +675,55 @@ namespace Lancer.Tests
             Thread.Sleep(500);
             if (!Wait(() => Whole(m_trace))) return 0;
             return Enumerable.Range(0, m_trace.Count).Select(i => m_trace[i]).Where(x => Math.Abs(x.x - 20.5e6) > 250e3 && Math.Abs(x.x - 19e6) > 250e3).Average(x => x.yMaximum);
+        }
+    }
+
+    /// <summary>
+    /// File > Application Presets > Spectrogram (a 40 MHz acquisition), the Spectrum's CF and Span
+    /// entries at 15 MHz, the Spectrogram closed and ticked again in Setup > Displays: both displays
+    /// take their band from the wider acquisition. Logs where each plot draws the strongest tone and
+    /// where the marker bar's Peak puts the marker.
+    /// </summary>
+    public class SpanBelowAcquisitionJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            IAsyncResult recalled = Click("menuFileAppPresets_Click");
+            Answer(f => f is AppPresets, f =>
+            {
+                f.Controls.OfType<ListBox>().Single().SelectedItem = "Spectrogram";
+                Press(f, "OK");
+            });
+            HISubsystem.MainWindow.EndInvoke(recalled);
+            Control axis = null;
+            Wait(() => (axis = OnWindow(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).FirstOrDefault(c => c != null))) != null);
+            OnWindow(() => NarrowSpanJob.Enter(axis, "tecCenter", "15 MHz") + NarrowSpanJob.Enter(axis, "tecSpan", "15 MHz"));
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().Single(v => v.MeasurementInformation.MeasurementIdentifier == "spectrogram").Close()));
+            Wait(() => Views(analysis).Length == 1);
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf("Spectrogram"), true);
+                Press(f, "OK");
+            });
+            Wait(() => Views(analysis).Length == 2);
+            IWaveformResult trace = ((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Results.Trace1;
+            ISpectrogramResult lines = ((ISpectrogramMeasurement)((IAnalysisInternal)analysis).GetMeasurement("spectrogram")).Results.Trace;
+            double min = 0, max = 0;
+            Wait(() => { trace.GetXRange(out min, out max); return Whole(trace) && Math.Abs(max - min - 15e6) < 1e3 && lines.RangeOfLines.Range > 0; });
+            PointF top = Drawn("specan", TraceInk(p => p.Trace1)).OrderBy(p => p.Y).LastOrDefault();
+            Log("spectrum drawn=" + Math.Round(top.X / 1e5) / 10);
+            Log("spectrogram " + MeasurementsJob.DrawnLines("spectrogram", lines));
+            MarkerBar bar = null;
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                bar = (MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar));
+                HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == "specan").Activate();
+                bar.PeakSearch();
+            });
+            IMeasurementMarkerParameter marker = ((ILancerAnalysisParameters)analysis.SystemParameters).Markers.ReferenceMarker.GetMeasurementMarker("specan");
+            Log("marker=" + Math.Round(marker.X[MarkerX.Frequency].XValue / 1e5) / 10);
         }
     }
 }

@@ -20,13 +20,21 @@ public static unsafe partial class DSPL
         float[] m_re = new float[0], m_im = new float[0];
         int m_held;
 
-        /// <summary>Band of width span at shift Hz from the input centre, output at InFs / Decimation (at least 1.25 span).</summary>
+        /// <summary>
+        /// Band of width span at shift Hz from the input centre, output at InFs / Decimation (at least 1.25 span).
+        /// The decimation is a power of two, so a band cut from a wider acquisition comes out at the rate it has
+        /// when acquired alone, the rate the displays are planned on (SourceProxyManager.GetSampleFreqAndSpanLimit).
+        /// </summary>
         public void Setup(double inFs, double shift, double span)
         {
             InFs = inFs;
             Shift = shift;
             Span = span;
-            Decimation = (int)Math.Max(1, Math.Min(MaxDecimation, Math.Floor(inFs / (span * OutputRatePerSpan))));
+            Decimation = 1;
+            while (Decimation * 2 <= Math.Min(MaxDecimation, inFs / (span * OutputRatePerSpan)))
+            {
+                Decimation *= 2;
+            }
             double outFs = inFs / Decimation;
             // windowed sinc: cut-off at outFs/2, Blackman transition about 5.5/L of inFs over (outFs - span)
             double transition = Math.Max(outFs - span, 0.05 * outFs);
