@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.RemoteServer;
 using Zalrotor.RF.RSA.Shared;
 
@@ -76,6 +78,18 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// After a host ended by kill -9, File > Recall of a file that is no setup reports its own error
+        /// only: the error system no longer calls the ended host's client (a RemotingException, "Connection
+        /// refused", came out of the recall).
+        /// </summary>
+        [Fact]
+        public void RecallAfterAKilledHostReportsItsOwnErrorOnly()
+        {
+            string log = ProgramRunner.Start<KilledHostJob>("SYST:ERR?");
+            Assert.True(log.StartsWith("error ") && log.Contains(";0,\"No error\";freeRun=") && !log.Contains("Remoting"), log);
+        }
+
+        /// <summary>
         /// With a record recalled, a FETCh of a signal-quality result finds no signal-quality display: the
         /// display belongs to the GP digital demod option, which no key enables, so the query answers
         /// nothing and queues the handler's "measurement not open" error.
@@ -117,16 +131,7 @@ namespace Lancer.Tests
                 start.RedirectStandardOutput = true;
                 using (Process host = Process.Start(start))
                 {
-                    host.StandardInput.Write(Argument + "\n");
-                    host.StandardInput.Close();
-                    // A host that hangs on the program is ended, so the test fails with what it answered so far.
-                    System.Threading.Tasks.Task<string> answered = host.StandardOutput.ReadToEndAsync();
-                    if (!answered.Wait(TimeSpan.FromMinutes(2)))
-                    {
-                        host.Kill();
-                        Log("host killed");
-                    }
-                    Log(answered.Result.Trim().Replace("\r", string.Empty).Replace('\n', ';'));
+                    Log(Answer(host));
                     host.WaitForExit();
                 }
             }
@@ -137,8 +142,42 @@ namespace Lancer.Tests
             Log("freeRun=" + ((ILancerAnalysisParameters)analysis.SystemParameters).FreeRun.Value + ";scheme=" + ((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value);
         }
 
+        /// <summary>Gives the host the job's messages and ends its input; its responses, one a line.</summary>
+        protected virtual string Answer(Process host)
+        {
+            host.StandardInput.Write(Argument + "\n");
+            host.StandardInput.Close();
+            // A host that hangs on the program is ended, so the test fails with what it answered so far.
+            System.Threading.Tasks.Task<string> answered = host.StandardOutput.ReadToEndAsync();
+            if (!answered.Wait(TimeSpan.FromMinutes(2)))
+            {
+                host.Kill();
+                Log("host killed");
+            }
+            return answered.Result.Trim().Replace("\r", string.Empty).Replace('\n', ';');
+        }
+
         protected virtual void Prepare(IAnalysis analysis)
         {
+        }
+    }
+
+    /// <summary>
+    /// Kills the host (kill -9) once it answered the job's message, then recalls a text file named as a
+    /// setup, as File > Recall does.
+    /// </summary>
+    public class KilledHostJob : RemoteJob
+    {
+        protected override string Answer(Process host)
+        {
+            host.StandardInput.WriteLine(Argument);
+            string answer = host.StandardOutput.ReadLine();
+            host.Kill();
+            host.WaitForExit();
+            string setup = Path.Combine(Path.GetTempPath(), "lancer-not-a-setup.Setup");
+            File.WriteAllText(setup, "not a setup\n");
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => m_system.Restore(setup, SaveSubset.SavedSetup, HISubsystem.MainWindow.AnalysisChainID)));
+            return answer;
         }
     }
 

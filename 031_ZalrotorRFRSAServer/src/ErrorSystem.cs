@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Remoting;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.Server
@@ -15,6 +16,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             public ErrorSystemDelegate Handler;
             public object Context;
+            public object Key;
             public STADelegator Delegator;
         }
 
@@ -28,9 +30,10 @@ namespace Zalrotor.RF.RSA.Server
             c.Handler = d;
             c.Context = errorContext;
             c.Delegator = client == null ? null : client.Delegator;
+            c.Key = Key(client);
             lock (m_clients)
             {
-                m_clients[Key(client)] = c;
+                m_clients[c.Key] = c;
             }
         }
 
@@ -94,7 +97,19 @@ namespace Zalrotor.RF.RSA.Server
                 // thread of no client (a remote command) fires it.
                 if (c.Delegator == null || (ClientContext.ClientID != null && c.Delegator == ClientContext.ClientID.Delegator))
                 {
-                    c.Handler(error, context);
+                    try
+                    {
+                        c.Handler(error, context);
+                    }
+                    catch (RemotingException)
+                    {
+                        // A remote client whose process ended without unregistering (a PI host ended
+                        // by a signal) can't be reached: it is dropped, and the error goes on to the others.
+                        lock (m_clients)
+                        {
+                            ((ICollection<KeyValuePair<object, Client>>)m_clients).Remove(new KeyValuePair<object, Client>(c.Key, c));
+                        }
+                    }
                 }
                 else
                 {
