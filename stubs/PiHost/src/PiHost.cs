@@ -31,6 +31,16 @@ public static class PiHost
             return 1;
         }
         PiNativeWrapper.GpibRun();
+        // Ctrl-C ends the host as the end of its input does: the client closes (it leaves the
+        // program's error system) before the process goes.
+        Console.CancelKeyPress += delegate
+        {
+            client.CloseClient();
+            for (int i = 0; i < 100 && client.State == RemotePIClient.ClientState.Connected; i++)
+            {
+                Thread.Sleep(100);
+            }
+        };
         if (args.Length == 2 && args[0] == "--port")
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[1]));
