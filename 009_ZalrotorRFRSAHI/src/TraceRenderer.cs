@@ -77,6 +77,7 @@ namespace Zalrotor.RF.RSA.HI
 		private Bin[] bins;
 		private Point legendLocation = new Point (0,0);
         private List<Point> points = new List<Point>();
+        private List<Point> minimumPoints = new List<Point>();
 		private Pen pen;
 		private Brush brush, brushMinMax, brushLegendBackground;
 		protected IWaveform waveform;
@@ -297,6 +298,7 @@ namespace Zalrotor.RF.RSA.HI
 					continue;
 
 				points.Clear();
+				minimumPoints.Clear();
 
 				while (true)
 				{
@@ -307,10 +309,7 @@ namespace Zalrotor.RF.RSA.HI
 					if (minmax)
 					{
 						int miny = ct.MapWorldYToClientY(p.yMinimum);
-						// Minimum points are prepended and maximum points appended, so the list
-						// forms a closed band. For example, with samples 1 and 2 the order is
-						// (x2,min2), (x1,min1), (x1,max1), (x2,max2).
-						points.Insert(0, new Point(pt.X, miny));
+						minimumPoints.Add(new Point(pt.X, miny));
 					}
 					if (i > stop)
 						break;
@@ -326,6 +325,11 @@ namespace Zalrotor.RF.RSA.HI
 					if (!ValidPoint(p, ct) || p.LastOfContiguous)
 						break;
 				}
+				// Minimum points go in front in reverse order and maximum points follow, so the
+				// list forms a closed band. For example, with samples 1 and 2 the order is
+				// (x2,min2), (x1,min1), (x1,max1), (x2,max2).
+				minimumPoints.Reverse();
+				points.InsertRange(0, minimumPoints);
 				try
 				{
 					// A segment with a single point draws nothing.
