@@ -52,16 +52,17 @@ namespace Zalrotor.RF.Lancer.Measurements
             // process the result
             FloatArray results;
             double resultsActualStopTime;
+            int pointCount;
             TraceDetection detection = m_cells.ParameterCells.ITrace.Detection.Value;
 
             int newDecimationFactor = DecimateResultArray( resultArray, out results, detection,
-                m_allowDecimation, m_maxOutputCount, timeSpan.Start, stopTime, out resultsActualStopTime, m_measurement.VerticalUnits );
+                m_allowDecimation, m_maxOutputCount, timeSpan.Start, stopTime, out resultsActualStopTime, m_measurement.VerticalUnits, null, out pointCount, false );
 
             // Initialize the waveform if the previous result was cleared or if results are changing length.
-            if( ( ResetTracesPending == true ) || ( results.Count != m_processedWaveform.Count ) )
+            if( ( ResetTracesPending == true ) || ( pointCount != m_processedWaveform.Count ) )
             {
-                m_processedWaveform.Reset( results.Count );
-                m_processedWaveformQ.Reset( results.Count );
+                m_processedWaveform.Reset( pointCount );
+                m_processedWaveformQ.Reset( pointCount );
                 ResetTracesPending = false;
             }
 

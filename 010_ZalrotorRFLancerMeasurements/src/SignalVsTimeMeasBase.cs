@@ -123,6 +123,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 		{
 			FloatArray decArray;
 			double newStop;
+			int outputCount;
 
 			TraceDetection detection = this.m_paramCells.TraceParams.Detection.Value;
 			// Decimate waveform info
@@ -135,15 +136,17 @@ namespace Zalrotor.RF.Lancer.Measurements
 				stopTime,
 				out newStop,
 				m_measurement.VerticalUnits,
-				null);
+				null,
+				out outputCount,
+				false);
 
 
 			// The processed waveform keeps state across traces. It is rebuilt when a reset is
 			// requested or when the point count changes, so traces of different lengths are never
 			// combined.
-			if (ResetTracesPending || decArray.Count != m_processedWaveform.Count)
+			if (ResetTracesPending || outputCount != m_processedWaveform.Count)
 			{
-				m_processedWaveform.Reset(decArray.Count);
+				m_processedWaveform.Reset(outputCount);
 				ResetTracesPending = false;
 			}
 
@@ -423,9 +426,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 				double dt = (stopTime - startTime)
 					/ (input.Count - 1);
 
-				// Detection maps to the decimation method. Positive keeps the absolute peak,
-				// Normal the maximum, Negative the minimum, and the two average kinds average. Any
-				// other value falls back to the absolute peak.
+				// Detection maps to the decimation method. Positive keeps each group's maximum and
+				// minimum (the min/max pairs SetMinMax draws), Normal the maximum, Negative the
+				// minimum, and the two average kinds average. Any other value falls back to the
+				// maximum.
 				WaveformDecimate.DecimationMethod method = WaveformDecimate.DecimationMethod.Max;
 				switch (detection)
 				{
@@ -436,7 +440,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 						method = WaveformDecimate.DecimationMethod.Min;
 						break;
 					case TraceDetection.PositivePeak:
-						method = WaveformDecimate.DecimationMethod.Max;
+						method = WaveformDecimate.DecimationMethod.MinMax;
 						break;
 					case TraceDetection.PositiveAndNegativePeak:
 						method = WaveformDecimate.DecimationMethod.Max;
@@ -452,11 +456,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 					out outputCount,
 					inquiryOnly);
 
-				// Decimate works in whole groups, so input samples left over after output.Count
+				// Decimate works in whole groups, so input samples left over after outputCount
 				// full groups of decimationFactor are not in the result. The stop time moves back
 				// by that many sample periods. For example, 1005 inputs at factor 10 give 100
 				// outputs, so 5 samples are dropped and the stop time moves back 5*dt.
-				int decimatedSamples = input.Count - (output.Count
+				int decimatedSamples = input.Count - (outputCount
 					* decimationFactor);
 
 				decimatedStopTime = stopTime
