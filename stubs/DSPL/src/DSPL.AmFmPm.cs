@@ -116,7 +116,16 @@ public static unsafe partial class DSPL
             }
             if (autoFreq)
             {
-                freqHz = n > 1 ? (ph[n - 1] - ph[0]) / (n - 1) * fs / (2 * Math.PI) : 0;
+                // The mean instantaneous frequency under a Hann window: a record that holds no whole
+                // number of modulation periods leaves next to none of the modulation in it.
+                double sum = 0, weights = 0;
+                for (int k = 1; k < n; k++)
+                {
+                    double w = Math.Pow(Math.Sin(Math.PI * (k - 0.5) / (n - 1)), 2);
+                    sum += w * (ph[k] - ph[k - 1]);
+                    weights += w;
+                }
+                freqHz = n > 1 ? sum / weights * fs / (2 * Math.PI) : 0;
             }
             double step = 2 * Math.PI * freqHz / fs, phase = 0;
             for (int k = 0; k < n; k++)
