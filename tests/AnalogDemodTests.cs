@@ -114,8 +114,7 @@ namespace Lancer.Tests
         }
 
         /// <summary>
-        /// The FM carrier's phase, 100 kHz / 10 kHz = 10 rad, unwrapped; the carrier frequency
-        /// detected from the record's first and last phase leaves a ramp of up to about 1 rad in it.
+        /// The FM carrier's phase, 100 kHz / 10 kHz = 10 rad, unwrapped.
         /// </summary>
         [Fact]
         public void PmDisplayReadsThePhaseDeviationOfTheFmCarrierUnwrapped()
@@ -135,6 +134,32 @@ namespace Lancer.Tests
             string log = Live<PmCentreJob>("PM");
             Assert.True(log.StartsWith("PMControlPanel;") && log.EndsWith("°;drawn"), log);
             Assert.InRange(Readout("38 MHz;" + log.Split(';')[3]), 180 / Math.PI * 0.9, 180 / Math.PI * 1.1);
+        }
+
+        /// <summary>
+        /// The scope fed a 12 MHz carrier of -10 dBm with 1 rad PM at 10 kHz; PM at the Spectrum's
+        /// default span, then at Span 1 MHz: +Pk and -Pk read 57.3° within 2 % in each of five results
+        /// (the carrier frequency was detected from the record's first and last phase, which left a
+        /// phase ramp: up to 12 % high).
+        /// </summary>
+        [Fact]
+        public void PmReadsItsPeaksAtTheDefaultSpanAndAt1MHz()
+        {
+            string wav = Path.Combine(Path.GetTempPath(), "lancer-pm.wav");
+            AcquisitionTests.WriteWav(wav, 100e6, Enumerable.Range(0, 100000).Select(k => 0.1 * Math.Cos(2 * Math.PI * 12e6 * k / 100e6 + Math.Sin(2 * Math.PI * 10e3 * k / 100e6))).ToArray());
+            Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", wav);
+            string[] log;
+            try
+            {
+                log = ProgramRunner.Start<PmPeaksJob>("PM").Split(';');
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BELTARA_SCOPE_WAVEFORM", null);
+            }
+            Assert.True(log.Length == 5 && log[0] == "PMControlPanel", string.Join(";", log));
+            Assert.InRange(double.Parse(log[3], CultureInfo.InvariantCulture), 0, 2);
+            Assert.InRange(double.Parse(log[4], CultureInfo.InvariantCulture), 0, 2);
         }
 
         /// <summary>
@@ -272,6 +297,69 @@ namespace Lancer.Tests
             string shown = null;
             Wait(() => (shown = Read(measurement)).Contains("°") && double.Parse(Regex.Match(shown, "[0-9.]+").Value, CultureInfo.InvariantCulture) < 180, 90);
             Log(shown);
+        }
+    }
+
+    /// <summary>
+    /// PM on the 12 MHz carrier, its other settings and the Spectrum's as they start: logs the +Pk and
+    /// -Pk shown, then the largest deviation (%) of either from 1 rad over five results, at the
+    /// Spectrum's default span and after its Span is entered as 1 MHz.
+    /// </summary>
+    public class PmPeaksJob : AnalogDemodJob
+    {
+        protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            parameters.MeasurementFrequency.Value = 12e6;
+        }
+
+        protected override string Shown(IMeasurement measurement)
+        {
+            IAnalogDemodVsTimeResults results = (IAnalogDemodVsTimeResults)measurement.GetType().GetProperty("Results").GetValue(measurement, null);
+            if (results.PkPls.Status == ResultStatus.Invalid || results.PkNeg.Status == ResultStatus.Invalid)
+            {
+                return null;
+            }
+            return OnWindow(() =>
+            {
+                RSAView view = View(Id(Argument));
+                Func<string, string> text = name =>
+                {
+                    FieldInfo f = null;
+                    for (Type t = view.GetType(); f == null; t = t.BaseType)
+                    {
+                        f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                    }
+                    return ((Control)f.GetValue(view)).Text;
+                };
+                return text("resultPkPls") + ";" + text("resultPkNeg");
+            });
+        }
+
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            Log(Worst(measurement));
+            OnWindow(() => NarrowSpanJob.Enter(DataJobsTests.Find(View("specan"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecSpan", "1 MHz"));
+            Wait(() => OnWindow(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text).StartsWith("Acq BW: 1.0 MHz"), 60);
+            Log(Worst(measurement));
+        }
+
+        private string Worst(IMeasurement measurement)
+        {
+            HashSet<string> shown = new HashSet<string>();
+            double worst = 0;
+            Wait(() =>
+            {
+                string peaks = Read(measurement);
+                if (shown.Add(peaks))
+                {
+                    foreach (Match m in Regex.Matches(peaks, "[0-9.]+"))
+                    {
+                        worst = Math.Max(worst, Math.Abs(double.Parse(m.Value, CultureInfo.InvariantCulture) * Math.PI / 180 - 1));
+                    }
+                }
+                return shown.Count == 5;
+            }, 120);
+            return shown.Count == 5 ? Math.Round(100 * worst, 1).ToString(CultureInfo.InvariantCulture) : shown.Count + " results";
         }
     }
 

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -83,6 +87,22 @@ namespace Lancer.Tests
             Assert.Equal(1e8, ct.MapClientXToWorldX(200), 3);
         }
 
+        /// <summary>
+        /// Amplitude vs Time beside the Spectrum on the Spectrogram preset's acquisition (40 MHz,
+        /// 10 ms) at the 21 MHz tone, Span 1 MHz: its +Peak trace, 6248 min/max points, is drawn over
+        /// the whole 10 ms (it held maxima alone and drew the first 5 ms) at the tone's -10 dBm, and a
+        /// paint of its plot takes a few ms of the window's thread (each minimum was put in front of
+        /// the point list: about 100 ms a paint; repainted for every record, the window stopped
+        /// answering).
+        /// </summary>
+        [Fact]
+        public void AmplitudeVsTimeDrawsALongAcquisitionWholeAndQuickly()
+        {
+            string log = AnalogDemodTests.Live<LongAcquisitionJob>("Amplitude vs Time");
+            Assert.True(log.Split(';')[1] == "0-10 ms at -10 dBm", log);
+            Assert.InRange(int.Parse(log.Split(' ').Last()), 0, 40);
+        }
+
         static NumericCell Number(UnitsType units, decimal value)
         {
             NumericCell cell = new NumericCell(new InstrumentStateDatabase(null), "n", value, value, units);
@@ -123,5 +143,52 @@ namespace Lancer.Tests
             }
         }
 
+    }
+
+    /// <summary>
+    /// Amplitude vs Time at the 21 MHz tone, Span 1 MHz, on a 40 MHz, 10 ms acquisition: logs the
+    /// time its +Peak trace is drawn over and at which level, and the fastest of five paints of its
+    /// plot (ms).
+    /// </summary>
+    public class LongAcquisitionJob : LiveDisplayJob
+    {
+        protected override string Id(string display)
+        {
+            return "magVsTime";
+        }
+
+        protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            parameters.MeasurementFrequency.Value = 21e6;
+            parameters.SpectrumSpan.Value = 1e6;
+            parameters.AnalysisTiming.LengthRequested.Auto = false;
+            parameters.AnalysisTiming.LengthRequested.Value = 10e-3;
+            Acquire(40e6, 10e-3);
+        }
+
+        protected override string Shown(IMeasurement measurement)
+        {
+            IWaveformResult trace = ((Zalrotor.RF.Lancer.Measurements.IMagnitudeVsTimeMeasurement)measurement).Results.Trace1;
+            if (trace.Count < 6000 || !Whole(trace))
+            {
+                return null;
+            }
+            List<PointF> ink = Drawn(Id(Argument), TraceInk(p => p.Trace1));
+            if (ink.Count == 0 || ink.Min(p => p.X) > 0.5e-3 || ink.Max(p => p.X) < 9.5e-3 || Math.Abs(ink.Average(p => p.Y) + 10) > 1)
+            {
+                return null;
+            }
+            long paint = Enumerable.Range(0, 5).Min(i => OnWindow(() =>
+            {
+                Plot plot = PlotOf(Id(Argument));
+                using (Bitmap picture = new Bitmap(plot.Width, plot.Height))
+                {
+                    Stopwatch watch = Stopwatch.StartNew();
+                    plot.DrawToBitmap(picture, plot.ClientRectangle);
+                    return watch.ElapsedMilliseconds;
+                }
+            }));
+            return "0-10 ms at -10 dBm;paint " + paint;
+        }
     }
 }
