@@ -542,7 +542,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
       public override void Update()
       {
-         base.Update();
+         // The spur number is no setting (it is not among the parameters for settings change): the
+         // spur search sets its range as it lists the spurs, a click on a mark its value. Neither
+         // sets the measurement up again, which would clear its trace and spurs.
+         if (!ISDB.CellChangeReasonIncludes(m_spurNumber, ~ChangeReason.NoChange))
+            base.Update();
 
          // When a different spur is selected, the display is recentered on it only if it lies
          // outside the current start/stop window. The span is kept and the scale is not moved for
