@@ -82,11 +82,23 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_piecesDone = 0;
         }
 
-        /// <summary>Samples analysed per acquisition: the FFT length of the current tuning.</summary>
+        /// <summary>
+        /// Samples analysed per acquisition: the FFT length of the current tuning; the longest of all
+        /// ranges' when one acquisition serves them all.
+        /// </summary>
         public int GetAcquisitionLength(double samplingRate)
         {
             RangePlan plan = m_currentPlan();
-            return plan == null || m_tuning >= plan.Samples.Count ? 0 : plan.Samples[m_tuning];
+            int length = plan == null || m_tuning >= plan.Samples.Count ? 0 : plan.Samples[m_tuning];
+            if (!MultiAcquisition)
+            {
+                // The plans are read through the current range index, which is put back after.
+                int range = m_range;
+                for (m_range = 0; m_range < m_planCount(); m_range++)
+                    length = m_currentPlan() == null ? length : Math.Max(length, m_currentPlan().Samples[0]);
+                m_range = range;
+            }
+            return length;
         }
 
         public void SetupFastFrame(IFastFrame fastFrame, out bool fastFrameInUseError, out bool insufficientFastFramesError)
