@@ -133,7 +133,8 @@ public static unsafe partial class DSPL
 
         /// <summary>
         /// Spectrum of one acquisition (frame) of a tuning. On the reference range it also finds the carrier:
-        /// not found when its peak (at the RBW) is below the threshold; else its power in the integration band.
+        /// not found when its peak (at the RBW, in the 0.01 dB levels are set and shown in) is below the
+        /// threshold; else its power in the integration band.
         /// </summary>
         public int SetData(VecCplx32* iq, int dataSet, int tuning, int range)
         {
@@ -173,7 +174,7 @@ public static unsafe partial class DSPL
                 }
             }
             m_carrierW[range] = band / (m * sw2 / (sw * sw));
-            return Watt2dBm(Math.Max(peak, 1e-30)) < m_thresholdDbm ? ErrorSpuriousCarrierNotFound : 0;
+            return Math.Round(Watt2dBm(Math.Max(peak, 1e-30)), 2) < Math.Round(m_thresholdDbm, 2) ? ErrorSpuriousCarrierNotFound : 0;
         }
 
         int m_piece;
