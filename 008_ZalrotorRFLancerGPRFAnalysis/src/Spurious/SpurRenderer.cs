@@ -6,14 +6,23 @@ using Zalrotor.RF.RSA.Shared;
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 {
     /// <summary>
-    /// Marks every listed spur with its number above its peak; the selected spur (SpurNumber) is drawn
-    /// in the highlight color. Remembers where it drew them, for picking a spur with the mouse.
+    /// Marks every listed spur with its number above its peak, in the plot's foreground color; the
+    /// selected spur (SpurNumber) is drawn in the palette's spurious highlight. Remembers where it drew
+    /// them, for picking a spur with the mouse.
     /// </summary>
     public class SpurRenderer : Renderer
     {
         ISpuriousParameters m_parameters;
         ISpurii m_spurs;
         Point[] m_drawn = new Point[0];
+        Font m_font = new Font("Arial", 8.0f);
+        Brush m_brush;
+        Brush m_selectedBrush;
+
+        public SpurRenderer()
+        {
+            AddDisposable(m_font);
+        }
 
         public ISpuriousParameters Parameters
         {
@@ -40,6 +49,20 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             get { return RenderingPlaneType.Overlay; }
         }
 
+        protected override void UpdateColors()
+        {
+            base.UpdateColors();
+            m_brush = new SolidBrush(CurrentPalette.Foreground);
+            m_selectedBrush = new SolidBrush(CurrentPalette.SpuriousHighlight);
+        }
+
+        protected override void CleanupGraphicsResources()
+        {
+            base.CleanupGraphicsResources();
+            DisposeObject(ref m_brush);
+            DisposeObject(ref m_selectedBrush);
+        }
+
         public override void Draw(Graphics g, CoordinateTransform ct, Rectangle r)
         {
             if (m_spurs == null)
@@ -60,9 +83,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 }
                 Point p = ct.MapWorldToClientCoordinates(spur.Frequency.Value, spur.PeakAbsoluteAmplitude.GetValue(UnitsType.dBm));
                 drawn[n] = p;
-                Brush brush = n == selected ? Brushes.Red : Brushes.White;
+                Brush brush = n == selected ? m_selectedBrush : m_brush;
                 g.FillPolygon(brush, new Point[] { new Point(p.X - 4, p.Y - 12), new Point(p.X + 4, p.Y - 12), new Point(p.X, p.Y - 4) });
-                g.DrawString(n.ToString(), SystemFonts.DefaultFont, brush, p.X + 5, p.Y - 22);
+                g.DrawString(n.ToString(), m_font, brush, p.X + 5, p.Y - 22);
             }
             m_drawn = drawn;
         }
