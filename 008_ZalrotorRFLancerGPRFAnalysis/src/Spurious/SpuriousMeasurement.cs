@@ -141,6 +141,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
         public ISpuriousResults Results { get { return m_results; } }
 
+        public override IMarkerTrace[] Traces { get { return new IMarkerTrace[] { (IMarkerTrace)m_results.Waveform }; } }
+
         public override void Initialize(IAnalysis analysis)
         {
             base.Initialize(analysis);

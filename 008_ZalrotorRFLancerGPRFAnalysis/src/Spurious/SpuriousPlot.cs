@@ -310,7 +310,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     ISpurious spur = results.SpurCollection[(int)parameters.SpurNumber.ValueDecimal];
                     if (spur != null)
                     {
-                        marker.SetXValues(SearchMode.None, new MarkerXValue(MarkerX.Frequency, spur.Frequency.Value));
+                        // Put at the spur's frequency directly, as a marker dragged off any peak is.
+                        marker.X[MarkerX.Frequency].SetValue(spur.Frequency.Value);
                     }
                 }
             }

@@ -30,6 +30,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             if (systemParameters != null)
             {
                 m_plot.AnalysisParameters = systemParameters;
+                m_plot.Markers = systemParameters.Markers;
                 IFilteredStatusConditions conditions = systemParameters.StatusManager.GetFilteredConditionsInterface();
                 conditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
                 m_plot.StatusConditions = conditions;
