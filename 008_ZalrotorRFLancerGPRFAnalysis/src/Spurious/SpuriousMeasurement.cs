@@ -397,6 +397,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 ISpuriousMeasurementRange rangeParams = m_parameters.Ranges[i];
                 if (rangeParams == null || !rangeParams.Enabled.Value)
                     continue;
+                // A range the source cannot tune to (the default range A beyond a scope's band) adds
+                // no trace (IsTuningValid); it is left out of the plan, so it asks for no acquisition.
+                if (!IsTuningValid((rangeParams.StartFrequency.Value + rangeParams.StopFrequency.Value) / 2))
+                    continue;
 
                 if (m_whichRanges == FrequencyRangeSelection.AllRanges ||
                     (m_whichRanges == FrequencyRangeSelection.SingleRange && m_singleRangeId == rangeParams.RangeName))
