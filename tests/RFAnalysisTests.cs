@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -75,6 +76,39 @@ namespace Lancer.Tests
         {
             string log = AnalogDemodTests.Live<RFAnalysisJob>("Spurious");
             Assert.True(Regex.IsMatch(log, @"^SpuriousControlPanel;16\.5 MHz -40\.[0-9] dBm;26\.0 MHz -30\.0 dBm;2 marks;Acq BW: 40 MHz;Main -10\.[0-9]+dBm;Lower1 -30\.[0-9]+dBc;Upper1 -(19\.[5-9]|20\.[0-4])[0-9]*dBc;[^;]*;[^;]*;drawn;Main1 [^;]*;Main2 [^;]*;Lower1 [^;]*;Upper1 [^;]*;drawn;16\.5 MHz -40\.[0-9] dBm;26\.0 MHz -30\.0 dBm;2 marks$"), log);
+        }
+
+        // Spurious against the carrier at 21 MHz (-10 dBm, the default carrier threshold), ranges A 24-28 MHz and B
+        // 15-18 MHz: every look at the plot shows the traces of both ranges and of the carrier, and no "Carrier not
+        // found" (the spur search's new spur count set the measurement up again mid sweep, which cleared the trace;
+        // the carrier's peak, a hair about -10 dBm, fell below the threshold now and then).
+        [Fact]
+        public void SpuriousDrawsEveryRangeAndFindsTheCarrierOnEveryRecord()
+        {
+            string log = AnalogDemodTests.Live<SpuriousRecordsJob>("Spurious");
+            Assert.True(log.EndsWith(";20 of 20 draw 16.5, 21 and 26 MHz, carrier found"), log);
+        }
+
+        // Spurious as above: both spur marks stand out of the plot's background (they were white on white); a click on
+        // the unselected mark, then the plot's "Marker -> Sel Spur", puts the marker on that spur: its readout.
+        [Fact]
+        public void SpuriousMarksAreSeenAndMarkerGoesToTheClickedSpur()
+        {
+            string log = AnalogDemodTests.Live<SpuriousMarksJob>("Spurious");
+            Match m = Regex.Match(log, @";2 of 2 marks seen;clicked (16\.5|26\.0) MHz;marker ([0-9.]+) MHz (-[0-9.]+) dBm$");
+            Assert.True(m.Success, log);
+            Assert.Equal(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), Number(m, 2), 3);
+            Assert.InRange(Number(m, 3), m.Groups[1].Value == "26.0" ? -30.5 : -40.5, m.Groups[1].Value == "26.0" ? -29.5 : -39.5);
+        }
+
+        // Spurious with its default ranges (range A, 1.49-1.52 GHz, beyond the scope) at the 21 MHz carrier, then ACPR
+        // and MCPR beside it with the Spurious display selected: the acquisition keeps ACPR's band and both show their
+        // results (range A asked for an acquisition of its own: 2.9 MHz at the carrier, "Can't get acquisition data record").
+        [Fact]
+        public void SpuriousWithItsDefaultRangesLeavesAcprAndMcprTheirResults()
+        {
+            string log = AnalogDemodTests.Live<SpuriousDefaultRangesJob>("Spurious");
+            Assert.True(Regex.IsMatch(log, @"^SpuriousControlPanel;carrier drawn;Acq BW: (24|40) MHz;Main -10\.[0-9]+dBm;Lower1 -30\.[0-9]+dBc;Upper1 -(19\.[5-9]|20\.[0-4])[0-9]*dBc;[^;]*;[^;]*;drawn;Main1 [^;]*;Main2 [^;]*;Lower1 [^;]*;Upper1 [^;]*;drawn;carrier drawn$"), log);
         }
 
         // The spurious display on a record with no carrier: the status its measurement's thread reports reaches the plot
@@ -430,6 +464,97 @@ namespace Lancer.Tests
                 entry.Text = text;
                 typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
             });
+        }
+    }
+
+    /// <summary>
+    /// <see cref="RFAnalysisJob"/>'s Spurious, then 20 looks at its plot 0.3 s apart: how many draw the 16.5 MHz,
+    /// 21 MHz and 26 MHz peaks at their levels with no "Carrier not found" shown.
+    /// </summary>
+    public class SpuriousRecordsJob : RFAnalysisJob
+    {
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            int whole = 0;
+            for (int look = 0; look < 20; look++)
+            {
+                List<PointF> trace = Drawn("spurious", TraceInk(p => p.Trace1));
+                string status = OnWindow(() => string.Join("|", ((IFilteredStatusConditions)typeof(StatusRenderer).GetField("m_conditions", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(typeof(SpuriousPlot).GetField("statusRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PlotOf("spurious")))).CurrentConditions.Select(c => c.Message)));
+                if (!status.Contains("Carrier") && new[] { Tuple.Create(16.5e6, -40.0), Tuple.Create(21e6, -10.0), Tuple.Create(26e6, -30.0) }
+                    .All(t => trace.Any(p => Math.Abs(p.X - t.Item1) < 0.2e6 && p.Y > t.Item2 - 5)))
+                {
+                    whole++;
+                }
+                Thread.Sleep(300);
+            }
+            Log(whole + " of 20 draw 16.5, 21 and 26 MHz, carrier found");
+        }
+    }
+
+    /// <summary>
+    /// <see cref="RFAnalysisJob"/>'s Spurious, then: how many spur marks differ from the plot's background where they
+    /// are drawn; a click (mouse down and up) on the mark of the spur not selected, the plot's "Marker -> Sel Spur",
+    /// and the marker readout once it is on that spur.
+    /// </summary>
+    public class SpuriousMarksJob : RFAnalysisJob
+    {
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            ISpuriousMeasurement spurious = (ISpuriousMeasurement)measurement;
+            Color background = PlotPaletteManager.GetPalette(((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value).Background;
+            Point[] marks = null;
+            int seen = OnWindow(() =>
+            {
+                Plot plot = PlotOf("spurious");
+                using (Bitmap picture = new Bitmap(plot.Width, plot.Height))
+                {
+                    plot.DrawToBitmap(picture, plot.ClientRectangle);
+                    marks = (Point[])typeof(SpurRenderer).GetField("m_drawn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(SpuriousPlot).GetField("spurRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plot));
+                    // The middle of each mark's triangle (drawn 4 to 12 pixels above the spur).
+                    return marks.Skip(1).Count(p => { Color c = picture.GetPixel(p.X, p.Y - 9); return Math.Abs(c.R - background.R) + Math.Abs(c.G - background.G) + Math.Abs(c.B - background.B) > 200; });
+                }
+            });
+            Log(seen + " of " + (marks.Length - 1) + " marks seen");
+            int clicked = (int)spurious.Parameters.SpurNumber.Value == 1 ? 2 : 1;
+            double f = spurious.Results.SpurCollection[clicked].Frequency.Value;
+            Log("clicked " + (f / 1e6).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " MHz");
+            OnWindow(() =>
+            {
+                Plot plot = PlotOf("spurious");
+                MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, marks[clicked].X, marks[clicked].Y - 8, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plot, new object[] { click });
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plot, new object[] { click });
+                ((ToolStripMenuItem)typeof(SpuriousPlot).GetField("tsmiMarker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plot)).PerformClick();
+                return 0;
+            });
+            IMeasurementMarkerParameter marker = parameters.Markers.ActiveMarker.GetMeasurementMarker("spurious");
+            Wait(() => Math.Abs(marker.X[MarkerX.Frequency].XValue - f) < 1e3);
+            // The readout the marker renderer draws: level, then frequency.
+            string[] level = marker.ToStrings(MarkerAttribute.MarkerY), frequency = marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.MarkerX);
+            Log("marker " + frequency[0] + " " + frequency[1] + " " + level[0] + " " + level[1]);
+        }
+    }
+
+    /// <summary>
+    /// <see cref="RFAnalysisJob"/>'s Spurious with its default ranges at the 21 MHz carrier: ";carrier drawn" once
+    /// its plot draws the carrier's peak; then ACPR and MCPR beside it as there.
+    /// </summary>
+    public class SpuriousDefaultRangesJob : RFAnalysisJob
+    {
+        protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            parameters.MeasurementFrequency.Value = 21e6;
+        }
+
+        protected override string Shown(IMeasurement measurement)
+        {
+            if (measurement is ISpuriousMeasurement)
+            {
+                // The axis spans the default ranges, about 1.7 MHz a pixel.
+                return Drawn("spurious", TraceInk(p => p.Trace1)).Any(p => Math.Abs(p.X - 21e6) < 3e6 && p.Y > -15) ? "carrier drawn" : null;
+            }
+            return base.Shown(measurement);
         }
     }
 
