@@ -68,7 +68,7 @@ public static unsafe partial class DSPL
 
         /// <summary>
         /// PM: unwrapped phase in degrees of the first burst, less the carrier frequency (detected
-        /// when autoFreq, else freqHz) and the carrier phase: its mean when autoPhase, else the
+        /// when autoFreq, else freqHz) and the carrier phase: its mean under a Hann window when autoPhase, else the
         /// phase at sample refIndex of the input plus phaseDeg.
         /// </summary>
         public static void Pm(AMFMPMDemod* p, VecCplx32* iq, VecReal32* output, double fs, double thresholdDbm, bool autoFreq, bool autoPhase, int refIndex,
@@ -127,12 +127,17 @@ public static unsafe partial class DSPL
                 }
                 freqHz = n > 1 ? sum / weights * fs / (2 * Math.PI) : 0;
             }
-            double step = 2 * Math.PI * freqHz / fs, phase = 0;
+            // The carrier phase is the mean phase under a Hann window too: a plain mean of no whole
+            // number of modulation periods moves the +peak and -peak apart.
+            double step = 2 * Math.PI * freqHz / fs, phase = 0, phaseWeights = 0;
             for (int k = 0; k < n; k++)
             {
+                double w = Math.Pow(Math.Sin(Math.PI * (k + 0.5) / n), 2);
                 ph[k] -= step * k;
-                phase += ph[k] / n;
+                phase += w * ph[k];
+                phaseWeights += w;
             }
+            phase = n > 0 ? phase / phaseWeights : 0;
             if (!autoPhase)
             {
                 phase = phaseDeg * Math.PI / 180.0 + (refIndex >= 0 && n > 0 ? ph[Math.Max(0, Math.Min(n - 1, refIndex - offset))] : 0);
