@@ -11,6 +11,12 @@ namespace Zalrotor.RF.RSA.HI
     public class StatusRenderer : Renderer
     {
         private IFilteredStatusConditions m_conditions;
+        private Font m_font = SystemFonts.DefaultFont;
+
+        public StatusRenderer()
+        {
+            AddDisposable(m_font);
+        }
 
         public IFilteredStatusConditions StatusConditions
         {
@@ -41,7 +47,7 @@ namespace Zalrotor.RF.RSA.HI
             {
                 using (Brush b = new SolidBrush(CurrentPalette.StatusText))
                 {
-                    g.DrawString(condition.Message, SystemFonts.DefaultFont, b, r.Left + 2, r.Top + 2);
+                    g.DrawString(condition.Message, m_font, b, r.Left + 2, r.Top + 2);
                 }
             }
         }

@@ -15,6 +15,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         IACPRResults m_results;
         Brush m_mainBrush = new SolidBrush(Color.FromArgb(0x40, 0x00, 0xA0, 0xFF));
         Brush m_adjacentBrush = new SolidBrush(Color.FromArgb(0x30, 0x80, 0x80, 0x80));
+        Font m_font = SystemFonts.DefaultFont;
+
+        public ChannelDefinitionRenderer()
+        {
+            AddDisposable(m_font);
+        }
 
         public IACPRParameters Parameters
         {
@@ -62,7 +68,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 IScalarResult power = m_results == null ? null : m_results.GetChannelPower(ch.Name);
                 if (showPower && power != null && power.Status != ResultStatus.Invalid)
                 {
-                    g.DrawString(string.Join("", power.ToStrings()), SystemFonts.DefaultFont, Brushes.White, left, r.Top + 2);
+                    g.DrawString(string.Join("", power.ToStrings()), m_font, Brushes.White, left, r.Top + 2);
                 }
             }
         }

@@ -132,6 +132,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private class StatusTextRenderer : Renderer
         {
             public IFilteredStatusConditions StatusConditions;
+            private Font m_font = SystemFonts.DefaultFont;
+
+            public StatusTextRenderer()
+            {
+                AddDisposable(m_font);
+            }
 
             public override void Draw(Graphics g, CoordinateTransform ct, Rectangle r)
             {
@@ -140,7 +146,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     using (Brush b = new SolidBrush(CurrentPalette.StatusText))
                     {
-                        g.DrawString(condition.Message, SystemFonts.DefaultFont, b, r.Left + 2, r.Top + 2);
+                        g.DrawString(condition.Message, m_font, b, r.Left + 2, r.Top + 2);
                     }
                 }
             }
