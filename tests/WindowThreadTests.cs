@@ -22,6 +22,20 @@ namespace Lancer.Tests
             string log = ProgramRunner.Start<ScrollJob>();
             Assert.True(log.Split(';').Contains("scrolled"), log);
         }
+
+        /// <summary>
+        /// The splash, on a thread of its own, is closed once Stop returns: the main window made next
+        /// makes and measures fonts, while the splash's thread could still paint its text (libgdiplus
+        /// breaks when two threads draw text at once).
+        /// </summary>
+        [Fact]
+        public void TheSplashIsClosedBeforeTheMainWindowIsMade()
+        {
+            SplashScreen.Start();
+            SplashScreen.SetDemoMessage("Demo Unit");
+            SplashScreen.Stop();
+            Assert.Empty(Application.OpenForms.OfType<SplashForm>());
+        }
     }
 
     /// <summary>

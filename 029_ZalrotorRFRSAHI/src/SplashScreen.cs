@@ -11,6 +11,7 @@ namespace Zalrotor.RF.RSA.HI
 		private static SplashControl control;
 		private static SplashForm form;
 		private static ManualResetEvent shown = new ManualResetEvent(false);
+		private static Thread thread;
 
 		public static void Start()
 		{
@@ -20,7 +21,7 @@ namespace Zalrotor.RF.RSA.HI
 			}
 			control = new SplashControl();
 			shown.Reset();
-			Thread thread = new Thread(Run);
+			thread = new Thread(Run);
 			thread.Name = "Splash";
 			thread.IsBackground = true;
 			thread.SetApartmentState(ApartmentState.STA);
@@ -30,12 +31,15 @@ namespace Zalrotor.RF.RSA.HI
 
 		public static void Stop()
 		{
-			// The form's timer sees Dismissed and closes the form on its own thread.
+			// The form's timer sees Dismissed and closes the form on its own thread. The caller, which
+			// makes the main window next, waits till that thread has ended: libgdiplus breaks when two
+			// threads make or draw fonts at once.
 			if (control != null)
 			{
 				control.Dismissed = true;
 				control = null;
 				form = null;
+				thread.Join();
 			}
 		}
 
