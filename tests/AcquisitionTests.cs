@@ -770,8 +770,8 @@ namespace Lancer.Tests
                     {
                         m_system.GlobalHIParameters.GeneratedSaveFilenameEnable.Value = true;
                     }
-                    // The dialog shows the generated name; Save takes it.
-                    OnWindow(new TraceParametersControl(), "buttonSaveTrace_Click");
+                    // The dialog shows the generated name; Save takes it. The control is made on the window's thread.
+                    OnWindow((Control)HISubsystem.MainWindow.Invoke((Func<Control>)(() => new TraceParametersControl())), "buttonSaveTrace_Click");
                     saved = m_file;
                 }
             }
