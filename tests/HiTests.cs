@@ -103,6 +103,21 @@ namespace Lancer.Tests
             Assert.InRange(int.Parse(log.Split(' ').Last()), 0, 40);
         }
 
+        /// <summary>
+        /// Amplitude vs Time as above, then Spectrum CF 35 MHz: past the scope's Nyquist the source
+        /// delivers records without samples, 100 a second; with the window's thread held 2 s (as slow
+        /// paints hold it) the displays are given one result at a time, and the window answers at once
+        /// (the analysis ran on without waiting for the displays to draw partial results: their
+        /// redraws queued up and no input got through).
+        /// </summary>
+        [Fact]
+        public void AmplitudeVsTimePastNyquistLeavesTheWindowAnswering()
+        {
+            string log = AnalogDemodTests.Live<NyquistAnswerJob>("Amplitude vs Time");
+            Assert.True(log.Split(';')[3] == "Freq/AcqBW exceed digitizer nyquist rate", log);
+            Assert.InRange(int.Parse(log.Split(' ').Last()), 0, 500);
+        }
+
         static NumericCell Number(UnitsType units, decimal value)
         {
             NumericCell cell = new NumericCell(new InstrumentStateDatabase(null), "n", value, value, units);
@@ -189,6 +204,24 @@ namespace Lancer.Tests
                 }
             }));
             return "0-10 ms at -10 dBm;paint " + paint;
+        }
+    }
+
+    /// <summary>
+    /// <see cref="LongAcquisitionJob"/>, then "35 MHz" entered in the Spectrum's CF: logs the status
+    /// bar and, once the window's thread has been held 2 s, the time (ms) it takes to answer.
+    /// </summary>
+    public class NyquistAnswerJob : LongAcquisitionJob
+    {
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            OnWindow(() => NarrowSpanJob.Enter(DataJobsTests.Find(View("specan"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecCenter", "35 MHz"));
+            string shown = null;
+            Wait(() => (shown = OnWindow(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(Zalrotor.RF.Lancer.DigitizerSource.SourceStatusBar)), "panelHWStatusMessage").Text)).StartsWith("Freq"));
+            Log(shown);
+            OnWindow(() => { Thread.Sleep(2000); return 0; });
+            Stopwatch watch = Stopwatch.StartNew();
+            Log("answers in " + OnWindow(() => watch.ElapsedMilliseconds));
         }
     }
 }

@@ -4,8 +4,9 @@ using Zalrotor.RF.RSA.Shared;
 namespace Zalrotor.RF.RSA.HI
 {
     /// <summary>
-    /// Registers a display as a consumer of a results collection and tells the producer when the
-    /// display has consumed the current results (flow control between analysis and display).
+    /// Registers a display as a consumer of a results collection, partial results included (a display
+    /// takes every change), and tells the producer when the display has consumed the current results
+    /// (flow control between analysis and display).
     /// </summary>
     public class ResultsConsumerSynchronization : IDisposable
     {
@@ -24,7 +25,7 @@ namespace Zalrotor.RF.RSA.HI
                     results.UnregisterConsumer(consumerId);
                 }
                 results = value;
-                consumerId = (results != null) ? results.RegisterConsumer() : null;
+                consumerId = (results != null) ? results.RegisterConsumer(false) : null;
             }
         }
 
