@@ -122,6 +122,19 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// Run > Continuous, CF entered, and another CF while the data source, restarted by its stop
+        /// for the first, is slow to leave that stop (as on a loaded machine): the run goes on at the
+        /// second centre (its stop was dropped, the source stayed at the first centre with the
+        /// Spectrum at "Can't get acquisition data record", and later stops restarted it).
+        /// </summary>
+        [Fact]
+        public void CentreEnteredWhileTheSourceRestartsReachesIt()
+        {
+            string log = WithScope<HeldStopJob>();
+            Assert.True(log == "running;peak 21000 dBm -10", log);
+        }
+
+        /// <summary>
         /// Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, Markers > Peak on the 21 MHz tone, Run
         /// off while a record is held, Markers > Marker to Center Frequency, Run: the Spectrum draws
         /// the tone at its new centre (it stayed at "Can't get acquisition data record").
@@ -534,6 +547,36 @@ namespace Lancer.Tests
             AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
             Enter("tecCenter", "22 MHz");
             Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// Run > Continuous at 20 MHz, 10 MHz; CF 22 MHz entered and, while a Stopped handler holds the
+    /// data source 1.5 s in the stop for it, CF 23 MHz; logs whether the run goes on and the peak.
+    /// </summary>
+    public class HeldStopJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Click("menuRunContinuous_Click");
+            Start(analysis, "20 MHz", "10 MHz");
+            Wait(() => Whole(m_trace) && Peaks(1).StartsWith("21000 "), 30);
+            ManualResetEvent held = new ManualResetEvent(false);
+            int once = 0;
+            ((DataSource)Source().DataSrc).Stopped += delegate
+            {
+                if (Interlocked.Exchange(ref once, 1) == 0)
+                {
+                    held.Set();
+                    Thread.Sleep(1500);
+                }
+            };
+            Enter("tecCenter", "22 MHz");
+            held.WaitOne(30000);
+            Enter("tecCenter", "23 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 17.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
             Log("peak " + Peaks(1));
         }

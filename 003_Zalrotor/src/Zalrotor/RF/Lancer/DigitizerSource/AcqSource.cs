@@ -851,8 +851,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private void OnSettingsChanged(object sender, EventArgs e)
         {
             // A running source must be stopped, reconfigured and restarted for new settings to
-            // take effect.
-            if (m_dataSource.Run)
+            // take effect. One still in Stopped, restarted by its stop (OnDataSourceStopped), would
+            // drop the stop as it leaves Stopped: it is set up at once, as a stopped source.
+            if (m_dataSource.Run && m_dataSource.CurState != (StateMachineBase.AnState)DataSource.State.Stopped)
             {
                 m_pendingSettingsChange = true;
                 m_settingsChanged = true;
