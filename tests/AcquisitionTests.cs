@@ -158,6 +158,18 @@ namespace Lancer.Tests
             Assert.True(log == "peak 21000 dBm -10", log);
         }
 
+        /// <summary>
+        /// Run at CF 35 MHz, Span 20 MHz, stop, recall a .wfm of a 26 MHz tone, enter CF 20 MHz and
+        /// Span 40 MHz, recall it again: the Spectrum shows its tone from 0 to 40 MHz (the record was
+        /// made at the old 20 MHz span: "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void WfmRecalledAfterEntriesIsMadeAtTheNewSpan()
+        {
+            string log = WithScope<WfmRecallEntryJob>(WriteWfm(26e6));
+            Assert.True(log == "peak 26000 dBm 10", log);
+        }
+
         [Fact]
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
@@ -220,13 +232,13 @@ namespace Lancer.Tests
             Assert.True(log.StartsWith("spectrogram;0,\"No error\";"), log);
         }
 
-        /// <summary>A real 21 MHz tone of the scope's rate, as the scope saves a .wfm.</summary>
-        private static string WriteWfm()
+        /// <summary>A real tone (21 MHz unless given) of the scope's rate, as the scope saves a .wfm.</summary>
+        private static string WriteWfm(double tone = Tone)
         {
             double[] samples = new double[1000000];
             for (int i = 0; i < samples.Length; i++)
             {
-                samples[i] = Math.Cos(2 * Math.PI * Tone / ScopeRate * i);
+                samples[i] = Math.Cos(2 * Math.PI * tone / ScopeRate * i);
             }
             NormalizedVector vector = new NormalizedVector(samples);
             vector.XIncr = 1 / ScopeRate;
@@ -578,6 +590,32 @@ namespace Lancer.Tests
             Enter("tecCenter", "23 MHz");
             Wait(() => Whole(m_trace) && m_trace[0].x > 17.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum at 35 MHz, 20 MHz, run and stopped; the .wfm the argument names recalled as
+    /// File > Recall recalls it, CF 20 MHz and Span 40 MHz entered, the .wfm recalled again; logs the
+    /// peak once the trace starts at 0 Hz.
+    /// </summary>
+    public class WfmRecallEntryJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "35 MHz", "20 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 24.9e6, 30);
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value);
+            MethodInvoker recall = () => SaveDataForm.Restore(HISubsystem.MainWindow, Argument, false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            HISubsystem.MainWindow.Invoke(recall);
+            Wait(() => Whole(m_trace) && m_trace[0].x > 24.9e6 && Peaks(1).StartsWith("26000 "), 30);
+            Enter("tecCenter", "20 MHz");
+            Enter("tecSpan", "40 MHz");
+            // The displays take the entries in a setup of their own, as a user reaches File > Recall.
+            Thread.Sleep(2000);
+            HISubsystem.MainWindow.Invoke(recall);
+            Wait(() => Whole(m_trace) && m_trace[0].x < 1e6 && Peaks(1).StartsWith("26000 "), 30);
             Log("peak " + Peaks(1));
         }
     }

@@ -2794,6 +2794,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 
                 // make sure our settings FORCE a new acqAnalysis to prepare to process the data
                 ForceAndWaitForNewSettings();
+                // A setup brings the span the displays share to the source only while running;
+                // stopped, it is committed here, so the record is made at it.
+                SpanAccomodation.Commit(m_parent.RegisteredAnalysis.ID);
                 
                 // update the recorded data characteristics based on the scope data.
                 RecordSourceDataProperties(currentSamplingFreq, data.Count);
