@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.RemoteServer;
 using Zalrotor.RF.RSA.Shared;
 
@@ -68,11 +70,24 @@ namespace Lancer.Tests
             Assert.True(log.Contains(load.EventQueueErrorNumber + ",\"" + load.Description + "\";BLIZ;"), log);
         }
 
+        /// <summary>A value below the centre frequency's range ends at its minimum (the source's 10 kHz), as one above it ends at its maximum.</summary>
         [Fact]
         public void MeasurementFrequencyTakesTheValueSet()
         {
-            string log = ProgramRunner.Start<RemoteJob>("MEASurement:FREQuency 21e6\nMEASurement:FREQuency?");
-            Assert.True(log.StartsWith("2.100000000E+07;"), log);
+            string log = ProgramRunner.Start<RemoteJob>("MEASurement:FREQuency 21e6\nMEASurement:FREQuency?\nMEASurement:FREQuency -5e9\nMEASurement:FREQuency?");
+            Assert.True(log.StartsWith("2.100000000E+07;1.000000000E+04;"), log);
+        }
+
+        /// <summary>
+        /// After a host ended by kill -9, File > Recall of a file that is no setup reports its own error
+        /// only: the error system no longer calls the ended host's client (a RemotingException, "Connection
+        /// refused", came out of the recall).
+        /// </summary>
+        [Fact]
+        public void RecallAfterAKilledHostReportsItsOwnErrorOnly()
+        {
+            string log = ProgramRunner.Start<KilledHostJob>("SYST:ERR?");
+            Assert.True(log.StartsWith("error ") && log.Contains(";0,\"No error\";freeRun=") && !log.Contains("Remoting"), log);
         }
 
         /// <summary>
@@ -117,16 +132,7 @@ namespace Lancer.Tests
                 start.RedirectStandardOutput = true;
                 using (Process host = Process.Start(start))
                 {
-                    host.StandardInput.Write(Argument + "\n");
-                    host.StandardInput.Close();
-                    // A host that hangs on the program is ended, so the test fails with what it answered so far.
-                    System.Threading.Tasks.Task<string> answered = host.StandardOutput.ReadToEndAsync();
-                    if (!answered.Wait(TimeSpan.FromMinutes(2)))
-                    {
-                        host.Kill();
-                        Log("host killed");
-                    }
-                    Log(answered.Result.Trim().Replace("\r", string.Empty).Replace('\n', ';'));
+                    Log(Answer(host));
                     host.WaitForExit();
                 }
             }
@@ -137,8 +143,42 @@ namespace Lancer.Tests
             Log("freeRun=" + ((ILancerAnalysisParameters)analysis.SystemParameters).FreeRun.Value + ";scheme=" + ((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value);
         }
 
+        /// <summary>Gives the host the job's messages and ends its input; its responses, one a line.</summary>
+        protected virtual string Answer(Process host)
+        {
+            host.StandardInput.Write(Argument + "\n");
+            host.StandardInput.Close();
+            // A host that hangs on the program is ended, so the test fails with what it answered so far.
+            System.Threading.Tasks.Task<string> answered = host.StandardOutput.ReadToEndAsync();
+            if (!answered.Wait(TimeSpan.FromMinutes(2)))
+            {
+                host.Kill();
+                Log("host killed");
+            }
+            return answered.Result.Trim().Replace("\r", string.Empty).Replace('\n', ';');
+        }
+
         protected virtual void Prepare(IAnalysis analysis)
         {
+        }
+    }
+
+    /// <summary>
+    /// Kills the host (kill -9) once it answered the job's message, then recalls a text file named as a
+    /// setup, as File > Recall does.
+    /// </summary>
+    public class KilledHostJob : RemoteJob
+    {
+        protected override string Answer(Process host)
+        {
+            host.StandardInput.WriteLine(Argument);
+            string answer = host.StandardOutput.ReadLine();
+            host.Kill();
+            host.WaitForExit();
+            string setup = Path.Combine(Path.GetTempPath(), "lancer-not-a-setup.Setup");
+            File.WriteAllText(setup, "not a setup\n");
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => m_system.Restore(setup, SaveSubset.SavedSetup, HISubsystem.MainWindow.AnalysisChainID)));
+            return answer;
         }
     }
 
