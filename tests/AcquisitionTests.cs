@@ -122,6 +122,19 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// Run > Continuous, CF entered, and another CF while the data source, restarted by its stop
+        /// for the first, is slow to leave that stop (as on a loaded machine): the run goes on at the
+        /// second centre (its stop was dropped, the source stayed at the first centre with the
+        /// Spectrum at "Can't get acquisition data record", and later stops restarted it).
+        /// </summary>
+        [Fact]
+        public void CentreEnteredWhileTheSourceRestartsReachesIt()
+        {
+            string log = WithScope<HeldStopJob>();
+            Assert.True(log == "running;peak 21000 dBm -10", log);
+        }
+
+        /// <summary>
         /// Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, Markers > Peak on the 21 MHz tone, Run
         /// off while a record is held, Markers > Marker to Center Frequency, Run: the Spectrum draws
         /// the tone at its new centre (it stayed at "Can't get acquisition data record").
@@ -143,6 +156,18 @@ namespace Lancer.Tests
         {
             string log = WithScope<RecallRunJob>();
             Assert.True(log == "peak 21000 dBm -10", log);
+        }
+
+        /// <summary>
+        /// Run at CF 35 MHz, Span 20 MHz, stop, recall a .wfm of a 26 MHz tone, enter CF 20 MHz and
+        /// Span 40 MHz, recall it again: the Spectrum shows its tone from 0 to 40 MHz (the record was
+        /// made at the old 20 MHz span: "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void WfmRecalledAfterEntriesIsMadeAtTheNewSpan()
+        {
+            string log = WithScope<WfmRecallEntryJob>(WriteWfm(26e6));
+            Assert.True(log == "peak 26000 dBm 10", log);
         }
 
         [Fact]
@@ -207,13 +232,13 @@ namespace Lancer.Tests
             Assert.True(log.StartsWith("spectrogram;0,\"No error\";"), log);
         }
 
-        /// <summary>A real 21 MHz tone of the scope's rate, as the scope saves a .wfm.</summary>
-        private static string WriteWfm()
+        /// <summary>A real tone (21 MHz unless given) of the scope's rate, as the scope saves a .wfm.</summary>
+        private static string WriteWfm(double tone = Tone)
         {
             double[] samples = new double[1000000];
             for (int i = 0; i < samples.Length; i++)
             {
-                samples[i] = Math.Cos(2 * Math.PI * Tone / ScopeRate * i);
+                samples[i] = Math.Cos(2 * Math.PI * tone / ScopeRate * i);
             }
             NormalizedVector vector = new NormalizedVector(samples);
             vector.XIncr = 1 / ScopeRate;
@@ -535,6 +560,62 @@ namespace Lancer.Tests
             Enter("tecCenter", "22 MHz");
             Wait(() => Whole(m_trace) && m_trace[0].x > 16.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// Run > Continuous at 20 MHz, 10 MHz; CF 22 MHz entered and, while a Stopped handler holds the
+    /// data source 1.5 s in the stop for it, CF 23 MHz; logs whether the run goes on and the peak.
+    /// </summary>
+    public class HeldStopJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Click("menuRunContinuous_Click");
+            Start(analysis, "20 MHz", "10 MHz");
+            Wait(() => Whole(m_trace) && Peaks(1).StartsWith("21000 "), 30);
+            ManualResetEvent held = new ManualResetEvent(false);
+            int once = 0;
+            ((DataSource)Source().DataSrc).Stopped += delegate
+            {
+                if (Interlocked.Exchange(ref once, 1) == 0)
+                {
+                    held.Set();
+                    Thread.Sleep(1500);
+                }
+            };
+            Enter("tecCenter", "22 MHz");
+            held.WaitOne(30000);
+            Enter("tecCenter", "23 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 17.9e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum at 35 MHz, 20 MHz, run and stopped; the .wfm the argument names recalled as
+    /// File > Recall recalls it, CF 20 MHz and Span 40 MHz entered, the .wfm recalled again; logs the
+    /// peak once the trace starts at 0 Hz.
+    /// </summary>
+    public class WfmRecallEntryJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "35 MHz", "20 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 24.9e6, 30);
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value);
+            MethodInvoker recall = () => SaveDataForm.Restore(HISubsystem.MainWindow, Argument, false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0]);
+            HISubsystem.MainWindow.Invoke(recall);
+            Wait(() => Whole(m_trace) && m_trace[0].x > 24.9e6 && Peaks(1).StartsWith("26000 "), 30);
+            Enter("tecCenter", "20 MHz");
+            Enter("tecSpan", "40 MHz");
+            // The displays take the entries in a setup of their own, as a user reaches File > Recall.
+            Thread.Sleep(2000);
+            HISubsystem.MainWindow.Invoke(recall);
+            Wait(() => Whole(m_trace) && m_trace[0].x < 1e6 && Peaks(1).StartsWith("26000 "), 30);
             Log("peak " + Peaks(1));
         }
     }
