@@ -292,6 +292,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void ExitWhileTheSourceStopsEndsTheDataMachine()
+        {
+            string log = AcquisitionTests.WithScope<ExitWhileSourceStopsJob>();
+            Assert.True(log == "data machine ended", log);
+        }
+
+        [Fact]
         public void PrintWritesAPdfOfTheWindowOnTheDefaultPrinter()
         {
             string log = ProgramRunner.Start<PrintJob>();
@@ -444,6 +451,28 @@ namespace Lancer.Tests
             });
             HISubsystem.MainWindow.EndInvoke(recalled);
             Log(string.Join(",", Views(analysis).OrderBy(v => v)));
+        }
+    }
+
+    /// <summary>
+    /// File > Exit while the Spectrum runs on the scope and a record is held 3 s, as on a loaded
+    /// machine: the exit stops the analysis and removes it before its source has stopped. Logs,
+    /// once the Exit handler returns, whether the analysis's data machine thread has ended.
+    /// </summary>
+    public class ExitWhileSourceStopsJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "20 MHz", "10 MHz");
+            Wait(() => Whole(m_trace));
+            System.Threading.Thread data = ManagedThreads.Threads.ToArray().OfType<System.Threading.Thread>().Single(t => t.Name.StartsWith("Data"));
+            AcquisitionTests.HoldNextRecord(Source(), analysis.ID);
+            AnalysisWindow window = HISubsystem.MainWindow;
+            window.Invoke((MethodInvoker)delegate
+            {
+                typeof(AnalysisWindow).GetMethod("menuFileExit_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { window, EventArgs.Empty });
+                Log(data.IsAlive ? "data machine runs on" : "data machine ended");
+            });
         }
     }
 

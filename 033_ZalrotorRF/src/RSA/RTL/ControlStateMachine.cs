@@ -1413,6 +1413,12 @@ namespace Zalrotor.RF.RSA.RTL
 		private AnState NextWaitSourcesStoppedState()
 		{
 			// STATIC
+			// On exit the wait is skipped, as for the data machines: the exit runs the machine
+			// once, so it must reach Exit (through Dispatch) without a source's stop event.
+			if(ExitRcvFlag)
+			{
+				return (AnState)ControlAnState.Dispatch;
+			}
 			return (AnState)ControlAnState.WaitSourcesStopped;
 		}
 		#endregion WaitSourcesStopped State
