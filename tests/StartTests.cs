@@ -60,6 +60,19 @@ namespace Lancer.Tests
             Assert.True(log == "Acq BW: 40 MHz;running;peak 21000 kHz;shutdown;persist.xml", log);
         }
 
+        /// <summary>
+        /// Spectrum and Spectrogram at CF 22 MHz, running, saved with File > Save; Amplitude vs Time
+        /// opened, the setup recalled: both displays' source proxies were saved at 22 MHz (the
+        /// Spectrogram's kept the 40 MHz it was made with, and the recall set the source to it now and
+        /// then: 2 to 42 MHz exceeds the scope's Nyquist) and the Spectrum shows the 21 MHz tone.
+        /// </summary>
+        [Fact]
+        public void SetupOfSpectrumAndSpectrogramRecallsAtItsFreq()
+        {
+            string log = AcquisitionTests.WithScope<RecallSpectrogramSetupJob>();
+            Assert.True(log == "proxies at 22 MHz, 22 MHz;peak 21000 kHz;Acq BW: 40 MHz;shutdown;persist.xml", log);
+        }
+
         [Fact]
         public void RecalledSetupsGiveEachDisplayItsSettings()
         {
@@ -267,6 +280,42 @@ namespace Lancer.Tests
             Log((string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text.Split(',')[0])));
             Log(analysis.SystemParameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
             Log("peak " + Math.Round(peak.x / 1e5) * 100 + " kHz");
+        }
+    }
+
+    /// <summary>
+    /// Saves Spectrum and Spectrogram at CF 22 MHz, running, with File > Save, opens Amplitude vs Time
+    /// and recalls the setup as File > Recall does; logs the CFs of the source proxies in the file, the
+    /// Spectrum's peak once it shows the tone and the status bar's Acq BW.
+    /// </summary>
+    public class RecallSpectrogramSetupJob : SetupJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            string folder = SaveFolder(SaveAction.SaveSetup);
+            Displays(analysis, "specan", "spectrogram");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = 22e6;
+                analysis.SystemParameters.Run.Value = true;
+            }
+            Thread.Sleep(4000);
+            Click("menuFileSave_Click");
+            string setup = Directory.GetFiles(folder, "*.Setup")[0];
+            System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
+            saved.Load(setup);
+            Log("proxies at " + string.Join(", ", saved.SelectNodes("//*[@name='cfRFP']/Value").Cast<System.Xml.XmlNode>().Select(v => double.Parse(v.InnerText, System.Globalization.CultureInfo.InvariantCulture) / 1e6 + " MHz")));
+            Displays(analysis, "specan", "spectrogram", "magVsTime");
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => m_system.Restore(setup, SaveSubset.SavedSetup, HISubsystem.MainWindow.AnalysisChainID)));
+            WaveformPoint peak = new WaveformPoint();
+            Wait(() =>
+            {
+                ISpectrumAnalyzerMeasurement specan = ((IAnalysisInternal)analysis).GetMeasurement("specan") as ISpectrumAnalyzerMeasurement;
+                IWaveformResult trace = specan == null ? null : specan.Results.Trace1;
+                return trace != null && Whole(trace) && trace[0].x < 3e6 && Math.Abs((peak = Enumerable.Range(0, trace.Count).Select(i => trace[i]).OrderBy(p => p.yMaximum).Last()).x - 21e6) < 200e3;
+            });
+            Log("peak " + Math.Round(peak.x / 1e5) * 100 + " kHz");
+            Log((string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text.Split(',')[0])));
         }
     }
 

@@ -131,7 +131,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         }
 
-        public void Request_Setup(MeasurementFacade facade) { Setup(); }
+        /// <summary>Sets the source up through the facade's proxy: each facade's proxy holds the settings the implementation asks for.</summary>
+        public void Request_Setup(MeasurementFacade facade)
+        {
+            lock (m_proxies) foreach (IAcquisitionSourceInternal source in m_sourceUsers.Keys) if (facade.SourceProxy != null) m_proxies[source] = facade.SourceProxy;
+            Setup();
+        }
         public void Request_ActivationComplete(MeasurementFacade facade) { ActivationComplete(); }
         public void Request_SetupForNextMultiAcquisition(MeasurementFacade facade) { SetupForNextMultiAcquisition(); }
         public void Request_ClearResults(MeasurementFacade facade) { ClearResults(); }
