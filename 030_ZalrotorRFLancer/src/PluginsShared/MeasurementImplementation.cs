@@ -134,7 +134,16 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <summary>Sets the source up through the facade's proxy: each facade's proxy holds the settings the implementation asks for.</summary>
         public void Request_Setup(MeasurementFacade facade)
         {
-            lock (m_proxies) foreach (IAcquisitionSourceInternal source in m_sourceUsers.Keys) if (facade.SourceProxy != null) m_proxies[source] = facade.SourceProxy;
+            if (facade.SourceProxy != null)
+            {
+                lock (m_proxies)
+                {
+                    foreach (IAcquisitionSourceInternal source in m_sourceUsers.Keys)
+                    {
+                        m_proxies[source] = facade.SourceProxy;
+                    }
+                }
+            }
             Setup();
         }
         public void Request_ActivationComplete(MeasurementFacade facade) { ActivationComplete(); }
