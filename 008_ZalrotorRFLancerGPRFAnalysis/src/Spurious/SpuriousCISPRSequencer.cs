@@ -95,7 +95,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 // The plans are read through the current range index, which is put back after.
                 int range = m_range;
                 for (m_range = 0; m_range < m_planCount(); m_range++)
-                    length = m_currentPlan() == null ? length : Math.Max(length, m_currentPlan().Samples[0]);
+                {
+                    RangePlan rangePlan = m_currentPlan();
+                    length = rangePlan == null ? length : Math.Max(length, rangePlan.Samples[0]);
+                }
                 m_range = range;
             }
             return length;

@@ -68,8 +68,8 @@ public static unsafe partial class DSPL
 
         /// <summary>
         /// PM: unwrapped phase in degrees of the first burst, less the carrier frequency (detected
-        /// when autoFreq, else freqHz) and the carrier phase: its mean under a Hann window when autoPhase, else the
-        /// phase at sample refIndex of the input plus phaseDeg.
+        /// when autoFreq, else freqHz) and the carrier phase: its mean under a Hann window when
+        /// autoPhase, else the phase at sample refIndex of the input plus phaseDeg.
         /// </summary>
         public static void Pm(AMFMPMDemod* p, VecCplx32* iq, VecReal32* output, double fs, double thresholdDbm, bool autoFreq, bool autoPhase, int refIndex,
             out int offset, out int bursts, ref double freqHz, ref double phaseDeg)
