@@ -920,6 +920,11 @@ namespace Zalrotor.RF.Lancer.Measurements
                         m_interpolator = new CubicHermiteInterpolation();
                     }
 
+                    if (m_tempArray == null)
+                    {
+                        m_tempArray = new FloatArray();
+                    }
+
                     // Interpolation reads from the temporary copy and writes back into
                     // resultArray. This means the source has to be copied before the result is
                     // overwritten.
