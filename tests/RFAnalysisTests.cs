@@ -89,13 +89,14 @@ namespace Lancer.Tests
             Assert.True(log.EndsWith(";20 of 20 draw 16.5, 21 and 26 MHz, carrier found"), log);
         }
 
-        // Spurious as above: both spur marks stand out of the plot's background (they were white on white); a click on
-        // the unselected mark, then the plot's "Marker -> Sel Spur", puts the marker on that spur: its readout.
+        // Spurious as above, a marker on before its displays open: both spur marks stand out of the plot's background (they
+        // were white on white); a click on the unselected mark, then the plot's "Marker -> Sel Spur", puts the marker on
+        // that spur: the readout the Spurious plot draws (it read "-Trace Disabled-" for a marker on before it opened).
         [Fact]
         public void SpuriousMarksAreSeenAndMarkerGoesToTheClickedSpur()
         {
             string log = AnalogDemodTests.Live<SpuriousMarksJob>("Spurious");
-            Match m = Regex.Match(log, @";2 of 2 marks seen;clicked (16\.5|26\.0) MHz;marker ([0-9.]+) MHz (-[0-9.]+) dBm$");
+            Match m = Regex.Match(log, @";2 of 2 marks seen;clicked (16\.5|26\.0) MHz;plot reads ([0-9.]+) MHz (-[0-9.]+) dBm$");
             Assert.True(m.Success, log);
             Assert.Equal(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), Number(m, 2), 3);
             Assert.InRange(Number(m, 3), m.Groups[1].Value == "26.0" ? -30.5 : -40.5, m.Groups[1].Value == "26.0" ? -29.5 : -39.5);
@@ -493,12 +494,19 @@ namespace Lancer.Tests
     }
 
     /// <summary>
-    /// <see cref="RFAnalysisJob"/>'s Spurious, then: how many spur marks differ from the plot's background where they
-    /// are drawn; a click (mouse down and up) on the mark of the spur not selected, the plot's "Marker -> Sel Spur",
-    /// and the marker readout once it is on that spur.
+    /// <see cref="RFAnalysisJob"/>'s Spurious, a marker turned on first (the marker toolbar's Add), then: how many spur
+    /// marks differ from the plot's background where they are drawn; a click (mouse down and up) on the mark of the spur
+    /// not selected, the plot's "Marker -> Sel Spur", and the marker readout the plot draws once it is on that spur.
     /// </summary>
     public class SpuriousMarksJob : RFAnalysisJob
     {
+        protected override void Job(IAnalysis analysis)
+        {
+            Control bar = OnWindow(() => DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar)));
+            OnWindow(() => { WindowPanelTests.Click(bar.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<Button>().First(b => b.Text == "Add")); return 0; });
+            base.Job(analysis);
+        }
+
         protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
             ISpuriousMeasurement spurious = (ISpuriousMeasurement)measurement;
@@ -530,9 +538,32 @@ namespace Lancer.Tests
             });
             IMeasurementMarkerParameter marker = parameters.Markers.ActiveMarker.GetMeasurementMarker("spurious");
             Wait(() => Math.Abs(marker.X[MarkerX.Frequency].XValue - f) < 1e3);
-            // The readout the marker renderer draws: level, then frequency.
-            string[] level = marker.ToStrings(MarkerAttribute.MarkerY), frequency = marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.MarkerX);
-            Log("marker " + frequency[0] + " " + frequency[1] + " " + level[0] + " " + level[1]);
+            // The readout the plot draws, level then frequency: the marker's, drawn at (10, 10) in the renderer's font and
+            // ink, and the plot's picture are dark at the same pixels there (it drew "-Trace Disabled-").
+            Color ink = PlotPaletteManager.GetPalette(((ILancerSystem)m_system).GlobalHIParameters.ColorScheme.Value).Foreground;
+            string[] level = null, frequency = null;
+            bool drawn = Wait(() => OnWindow(() =>
+            {
+                level = marker.ToStrings(MarkerAttribute.MarkerY);
+                frequency = marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.MarkerX);
+                string readout = marker.MarkerLabel + ": " + level[0] + " " + level[1] + "\n" + frequency[0] + " " + frequency[1] + "\n";
+                Plot plot = PlotOf("spurious");
+                using (Bitmap picture = new Bitmap(plot.Width, plot.Height), text = new Bitmap(plot.Width, plot.Height))
+                using (Graphics g = Graphics.FromImage(text))
+                using (Font font = new Font("Arial", 8.0f))
+                using (Brush brush = new SolidBrush(ink))
+                {
+                    plot.DrawToBitmap(picture, plot.ClientRectangle);
+                    g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                    RectangleF box = new RectangleF(new PointF(10, 10), g.MeasureString(readout, font));
+                    g.DrawString(readout, font, brush, box);
+                    Func<Color, bool> dark = c => Math.Abs(c.R - ink.R) + Math.Abs(c.G - ink.G) + Math.Abs(c.B - ink.B) < 384;
+                    Point[] pixels = Enumerable.Range(10, (int)box.Width).SelectMany(x => Enumerable.Range(10, (int)box.Height).Select(y => new Point(x, y)))
+                        .Where(p => text.GetPixel(p.X, p.Y).A == 0 || text.GetPixel(p.X, p.Y).A >= 192).ToArray();
+                    return pixels.All(p => (text.GetPixel(p.X, p.Y).A >= 192) == dark(picture.GetPixel(p.X, p.Y)));
+                }
+            }), 10);
+            Log((drawn ? "plot reads " : "plot reads otherwise than ") + frequency[0] + " " + frequency[1] + " " + level[0] + " " + level[1]);
         }
     }
 

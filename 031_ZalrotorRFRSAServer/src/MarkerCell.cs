@@ -346,6 +346,11 @@ namespace Zalrotor.RF.RSA.Server
                     m_measurementMarkers.Add(measurementViewIdentifier, m);
                     AddChild(m);
                     m.SetReference(ReferenceMeasurementMarker(measurementViewIdentifier));
+                    // A marker already on takes the new view's trace now, as it does when turned on.
+                    if (m_enabled)
+                    {
+                        m.EnabledHasChanged(true);
+                    }
                 }
             }
         }
