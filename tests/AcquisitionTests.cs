@@ -135,6 +135,17 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// Spectrum and Amplitude vs Time running: 20 entries in the Spectrum's CF and Span, one of them
+        /// no number, keep the run going: after each a new record comes with Run on.
+        /// </summary>
+        [Fact]
+        public void EntriesWhileRunningBesideAmplitudeVsTimeKeepTheRunGoing()
+        {
+            string log = WithScope<EntriesBesideTimeJob>();
+            Assert.True(log == "20 of 20 entries running", log);
+        }
+
+        /// <summary>
         /// Spectrum and Amplitude vs Time at 22 MHz, 10 MHz, Markers > Peak on the 21 MHz tone, Run
         /// off while a record is held, Markers > Marker to Center Frequency, Run: the Spectrum draws
         /// the tone at its new centre (it stayed at "Can't get acquisition data record").
@@ -591,6 +602,31 @@ namespace Lancer.Tests
             Wait(() => Whole(m_trace) && m_trace[0].x > 17.9e6 && Peaks(1).StartsWith("21000 "), 30);
             Log(m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running ? "running" : "stopped");
             Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// Amplitude vs Time and the Spectrum at 20 MHz, 10 MHz, running; 20 entries in the Spectrum's CF and
+    /// Span (one "abc"); logs after how many a record came with the run going on.
+    /// </summary>
+    public class EntriesBesideTimeJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<IMeasurement>(analysis, "magVsTime");
+            Start(analysis, "20 MHz", "10 MHz");
+            Wait(() => Whole(m_trace), 30);
+            int running = 0;
+            for (int i = 0; i < 20; i++)
+            {
+                ulong count = m_trace.NewValueCount;
+                Enter(i % 2 == 0 ? "tecCenter" : "tecSpan", i == 10 ? "abc" : i % 2 == 0 ? 20 + i % 4 + " MHz" : 5 + i % 3 + " MHz");
+                if (Wait(() => m_trace.NewValueCount > count + 1, 10) && m_parameters.Run.Value && ((IAcquisitionSourceInternal)Source()).Running)
+                {
+                    running++;
+                }
+            }
+            Log(running + " of 20 entries running");
         }
     }
 
