@@ -195,13 +195,22 @@ namespace Lancer.Tests
             Assert.True(log.StartsWith("peak=1000;") && log.Contains("left=-3500;") && log.Contains("right=1000;"), log);
         }
 
-        // Scope tones at 21 (twice: 6 dB above the other) and 16.5 MHz; the Spectrogram preset's 40 MHz
-        // acquisition, the displays at 15 MHz around 15 MHz.
+        // Scope tones at 21 (twice: 6 dB above the others), 23.5 and 16.5 MHz; the Spectrogram preset's 40 MHz
+        // acquisition, the displays at 15 MHz around 15 MHz, then the Spectrum at 10 MHz around 20 MHz and 1 MHz around 23.5 MHz.
+        private static readonly Lazy<string> s_preset = new Lazy<string>(() => AcquisitionTests.WithScope<SpanBelowAcquisitionJob>(null, AcquisitionTests.ScopeRate, 21e6, 21e6, 23.5e6, 16.5e6));
+
         [Fact]
         public void ASpanNarrowerThanTheAcquisitionDrawsTheToneAtItsFrequency()
         {
-            string log = AcquisitionTests.WithScope<SpanBelowAcquisitionJob>(null, AcquisitionTests.ScopeRate, 21e6, 21e6, 16.5e6);
-            Assert.True(log == "spectrum drawn=21;spectrogram drawn;lines>0;peak=1000;marker=21", log);
+            Assert.True(s_preset.Value.StartsWith("spectrum drawn=21;spectrogram drawn;lines>0;peak=1000;marker=21;") && s_preset.Value.EndsWith(";1 MHz marker=23.5"), s_preset.Value);
+        }
+
+        // Next peak from the 21 MHz tone: on the default peak settings onto a peak of the trace's upper edge,
+        // above a -60 dBm threshold onto the next tone.
+        [Fact]
+        public void NextPeakOnThePresetsAcquisitionStepsAlongTheUpperEdgeAndAboveTheThresholdToTheNextTone()
+        {
+            Assert.Matches(@";right=peak [\d.]+;left=peak [\d.]+;right=peak 23\.5;left=peak 16\.5;", s_preset.Value);
         }
 
         [Fact]
@@ -649,7 +658,7 @@ namespace Lancer.Tests
         }
 
         /// <summary>Runs a marker toolbar action on the window's thread, then lets the marker settle.</summary>
-        private void Bar(Action action)
+        internal static void Bar(Action action)
         {
             HISubsystem.MainWindow.Invoke(action);
             Thread.Sleep(300);
@@ -682,7 +691,8 @@ namespace Lancer.Tests
     /// File > Application Presets > Spectrogram (a 40 MHz acquisition), the Spectrum's CF and Span
     /// entries at 15 MHz, the Spectrogram closed and ticked again in Setup > Displays: both displays
     /// take their band from the wider acquisition. Logs where each plot draws the strongest tone and
-    /// where the marker bar's Peak puts the marker.
+    /// where the marker bar's Peak puts the marker; then, at 10 MHz around 20 MHz, where its next peak
+    /// right and left put it, and at 1 MHz around 23.5 MHz where Peak does.
     /// </summary>
     public class SpanBelowAcquisitionJob : WindowJob
     {
@@ -722,8 +732,35 @@ namespace Lancer.Tests
                 HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().First(v => v.MeasurementInformation.MeasurementIdentifier == "specan").Activate();
                 bar.PeakSearch();
             });
-            IMeasurementMarkerParameter marker = ((ILancerAnalysisParameters)analysis.SystemParameters).Markers.ReferenceMarker.GetMeasurementMarker("specan");
-            Log("marker=" + Math.Round(marker.X[MarkerX.Frequency].XValue / 1e5) / 10);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            IMeasurementMarkerParameter marker = parameters.Markers.ReferenceMarker.GetMeasurementMarker("specan");
+            Func<string> at = () => (Math.Round(marker.X[MarkerX.Frequency].XValue / 1e5) / 10).ToString();
+            Log("marker=" + at());
+            // Run stopped, each entry re-analyses the last acquisition: a trace that stays as the marker bar reads it.
+            Click("menuRunRun_Click");
+            Wait(() => !parameters.Run.Value);
+            OnWindow(() => NarrowSpanJob.Enter(axis, "tecCenter", "20 MHz") + NarrowSpanJob.Enter(axis, "tecSpan", "10 MHz"));
+            Wait(() => { trace.GetXRange(out min, out max); return Whole(trace) && Math.Abs(max - min - 10e6) < 1e3; });
+            // Peak, then a next peak: where the marker lands, "peak" there if on a peak of the trace's upper edge
+            // (the readout is the trace's maximum there, and no neighbour is higher).
+            Func<Action, string> next = step =>
+            {
+                MarkersJob.Bar(bar.PeakSearch);
+                MarkersJob.Bar(step);
+                int i = trace.GetValue().GetIndexOfClosestPoint(marker.X[MarkerX.Frequency].XValue);
+                float y = trace[i].yMaximum;
+                return (Math.Abs(marker.YValue - y) < 0.01 && trace[i - 1].yMaximum <= y && trace[i + 1].yMaximum <= y ? "peak " : marker.YValue + " dBm ") + at();
+            };
+            Log("right=" + next(bar.NextPeakRight) + ";left=" + next(bar.NextPeakLeft));
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.Markers.PeakThreshold.Value = -60;
+            }
+            Log("right=" + next(bar.NextPeakRight) + ";left=" + next(bar.NextPeakLeft));
+            OnWindow(() => NarrowSpanJob.Enter(axis, "tecCenter", "23.5 MHz") + NarrowSpanJob.Enter(axis, "tecSpan", "1 MHz"));
+            Wait(() => { trace.GetXRange(out min, out max); return Whole(trace) && Math.Abs(max - min - 1e6) < 1e3; });
+            MarkersJob.Bar(bar.PeakSearch);
+            Log("1 MHz marker=" + at());
         }
     }
 }
