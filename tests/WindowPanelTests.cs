@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -68,6 +69,13 @@ namespace Lancer.Tests
             cells.CenterCell.Value = 21.123456e6;
             cells.RangeCell.Value = 40e6;
             Assert.Equal("21.123456 MHz|40 MHz|1.000 MHz", string.Join("|", cells.CenterCell, cells.RangeCell, cells.StepSize));
+        }
+
+        [Fact]
+        public void SettingsAndTheMarkerBarActOnTheDisplayLastClicked()
+        {
+            string log = AcquisitionTests.WithScope<DisplayClickJob>();
+            Assert.True(log == "marker 21.0000 MHz;CF 21 MHz", log);
         }
 
         internal static T Field<T>(object owner, string name)
@@ -184,6 +192,103 @@ namespace Lancer.Tests
                 Log("window " + (debug != null && debug.Visible));
                 debug.Close();
             });
+        }
+    }
+
+    /// <summary>
+    /// FM, PM, AM and the Spectrum added in Setup > Displays on the scope's tone; the Settings button, the
+    /// displays' plots, title bars, the Spectrum's CF field and Autoscale buttons clicked in turn as the window
+    /// gets a click (each parent told of it, then the control pressed and released; a title bar gets the
+    /// non-client press): logs a click after which the highlighted display is not the one clicked (a title bar
+    /// leaves it as it was) or Settings shows another display's panel. The Spectrum clicked last, Markers >
+    /// Peak and Marker to Center: the marker readout and the Spectrum's CF.
+    /// </summary>
+    public class DisplayClickJob : WindowJob
+    {
+        private static void Mouse(Control control, bool caption)
+        {
+            MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (caption)
+            {
+                // The title bar: the view gets the non-client press and release, over its caption.
+                System.Drawing.Point p = control.PointToScreen(new System.Drawing.Point(control.Width / 2, -10));
+                foreach (int msg in new[] { 0xA1, 0xA2 })
+                {
+                    wndProc.Invoke(control, new object[] { Message.Create(control.Handle, msg, (IntPtr)RSAMessage.HTCAPTION, (IntPtr)((p.Y << 16) | p.X)) });
+                }
+                return;
+            }
+            IntPtr at = (IntPtr)((control.Height / 2 << 16) | control.Width / 2);
+            for (Control parent = control.Parent; parent != null; parent = parent.Parent)
+            {
+                wndProc.Invoke(parent, new object[] { Message.Create(parent.Handle, 0x210, (IntPtr)0x201, at) });
+            }
+            wndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x201, (IntPtr)1, at) });
+            wndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x202, IntPtr.Zero, at) });
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            AnalysisWindow window = HISubsystem.MainWindow;
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                foreach (string display in new[] { "FM", "PM", "AM", "Spectrum" })
+                {
+                    list.SetItemChecked(list.Items.IndexOf(display), true);
+                }
+                Press(f, "OK");
+            });
+            Wait(() => OnWindow(() => window.MdiChildren.Length) == 4 && !m_system.AnalysisChains.PendingChanges);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+                parameters.SpectrumSpan.Value = AcquisitionTests.Span;
+            }
+            Func<Control, IEnumerable<Control>> all = null;
+            all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+            // The title each display's settings panel shows.
+            Dictionary<string, string> titles = new Dictionary<string, string> { { "FM", "FM Settings" }, { "PM", "Phase vs Time Settings" }, { "AM", "AM Settings" }, { "Spectrum", "Spectrum Settings" } };
+            Func<string, RSAView> view = name => window.MdiChildren.OfType<RSAView>().Single(v => v.Text == name);
+            Control cf = OnWindow(() => DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(view("Spectrum"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecCenter"), typeof(TextBox)));
+            foreach (string click in new[] { "Settings", "AM plot", "Spectrum cf", "PM title", "FM auto", "PM plot", "Spectrum title", "AM auto", "Spectrum plot", "FM title",
+                "PM auto", "FM plot", "AM title", "Spectrum auto", "AM plot", "FM plot", "PM plot", "FM auto", "Spectrum cf", "Settings", "Settings", "AM plot", "Spectrum plot" })
+            {
+                if (click == "Settings")
+                {
+                    OnWindow(() => { Mouse(WindowPanelTests.Field<CheckBox>(window, "checkBoxSettings"), false); return 0; });
+                    continue;
+                }
+                string[] what = click.Split(' ');
+                string before = OnWindow(() => window.ActiveMdiChild.Text);
+                OnWindow(() =>
+                {
+                    RSAView clicked = view(what[0]);
+                    Mouse(what[1] == "title" ? clicked : what[1] == "cf" ? cf : what[1] == "plot" ? PlotOf(clicked.MeasurementInformation.MeasurementIdentifier)
+                        : all(clicked).OfType<Button>().First(b => b.Text == "Autoscale"), what[1] == "title");
+                    return 0;
+                });
+                // The selected display becomes the chain's primary view, which the window activates in turn.
+                Wait(() => OnWindow(() => ((RSAView)window.ActiveMdiChild).MeasurementView) == m_system.AnalysisChains.GetAnalysisChain(analysis.ID).PrimaryMeasurementView, 5);
+                string highlighted = OnWindow(() => window.ActiveMdiChild.Text);
+                string settings = OnWindow(() => WindowPanelTests.Field<Label>(WindowPanelTests.Field<Panel>(window, "panelControlPanelArea").Controls.OfType<ControlPanel>().First(p => p.Visible), "labelControlPanelName").Text);
+                if (highlighted != (what[1] == "title" ? before : what[0]) || settings != titles[highlighted])
+                {
+                    Log(click + ": " + highlighted + " highlighted, " + settings);
+                }
+            }
+            IWaveformResult trace = ((Zalrotor.RF.Lancer.Measurements.ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Results.Trace1;
+            Wait(() => Whole(trace) && trace[0].x < AcquisitionTests.Tone - 1e6);
+            Click("menuMarkersPeak_Click");
+            IMeasurementMarkerParameter marker = parameters.Markers.ReferenceMarker.GetMeasurementMarker("specan");
+            Wait(() => Math.Abs(marker.X[MarkerX.Frequency].XValue - AcquisitionTests.Tone) < 50e3, 10);
+            string[] frequency = marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.MarkerX);
+            Log("marker " + frequency[0] + " " + frequency[1]);
+            Click("menuMarkersToCenter_Click");
+            Wait(() => Math.Abs(parameters.SpectrumCenterFrequency.Value - AcquisitionTests.Tone) < 50e3, 10);
+            Log("CF " + OnWindow(() => cf.Text));
         }
     }
 }

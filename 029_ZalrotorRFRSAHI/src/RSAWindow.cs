@@ -22,6 +22,8 @@ namespace Zalrotor.RF.RSA.HI
 		private IAnalysisChainParameter chain;
 		private Hashtable views = new Hashtable();
 		private bool updatingViews;
+		private const int WM_PARENTNOTIFY = 0x0210;
+		private const int WM_LBUTTONDOWN = 0x0201;
 
 		public RSAWindow()
 		{
@@ -112,7 +114,7 @@ namespace Zalrotor.RF.RSA.HI
 
 		protected virtual void ViewAdded(RSAView view)
 		{
-			// A click in a view activates it without MdiChildActivate under Mono.
+			// Mono activates a view without MdiChildActivate (a click: see WndProc).
 			view.Activated += delegate { this.SelectView(view); };
 			view.MdiParent = this;
 			view.Show();
@@ -202,6 +204,19 @@ namespace Zalrotor.RF.RSA.HI
 		{
 			base.OnMdiChildActivate(e);
 			this.SelectView(this.ActiveMdiChild as RSAView);
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			base.WndProc(ref m);
+			// Under Mono a click in a view activates it (the view gets this notice before its parents) with no
+			// MdiChildActivate, and raises its Activated only if Mono counted it deactivated, which it does not
+			// when the focus was outside the views (Settings, a panel) as another view was activated: the click
+			// selects the view it left active.
+			if (m.Msg == WM_PARENTNOTIFY && (m.WParam.ToInt32() & 0xFFFF) == WM_LBUTTONDOWN)
+			{
+				this.SelectView(this.ActiveMdiChild as RSAView);
+			}
 		}
 
 		private void SelectView(RSAView view)
