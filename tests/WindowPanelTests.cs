@@ -199,9 +199,9 @@ namespace Lancer.Tests
     /// FM, PM, AM and the Spectrum added in Setup > Displays on the scope's tone; the Settings button, the
     /// displays' plots, title bars, the Spectrum's CF field and Autoscale buttons clicked in turn as the window
     /// gets a click (each parent told of it, then the control pressed and released; a title bar gets the
-    /// non-client press): logs a click after which the highlighted display is not the one clicked (a title bar
-    /// leaves it as it was) or Settings shows another display's panel. The Spectrum clicked last, Markers >
-    /// Peak and Marker to Center: the marker readout and the Spectrum's CF.
+    /// non-client press and release): logs a click after which the highlighted display is not the one clicked
+    /// or Settings shows another display's panel. The Spectrum clicked last, Markers > Peak and Marker to
+    /// Center: the marker readout and the Spectrum's CF.
     /// </summary>
     public class DisplayClickJob : WindowJob
     {
@@ -262,7 +262,6 @@ namespace Lancer.Tests
                     continue;
                 }
                 string[] what = click.Split(' ');
-                string before = OnWindow(() => window.ActiveMdiChild.Text);
                 OnWindow(() =>
                 {
                     RSAView clicked = view(what[0]);
@@ -274,7 +273,7 @@ namespace Lancer.Tests
                 Wait(() => OnWindow(() => ((RSAView)window.ActiveMdiChild).MeasurementView) == m_system.AnalysisChains.GetAnalysisChain(analysis.ID).PrimaryMeasurementView, 5);
                 string highlighted = OnWindow(() => window.ActiveMdiChild.Text);
                 string settings = OnWindow(() => WindowPanelTests.Field<Label>(WindowPanelTests.Field<Panel>(window, "panelControlPanelArea").Controls.OfType<ControlPanel>().First(p => p.Visible), "labelControlPanelName").Text);
-                if (highlighted != (what[1] == "title" ? before : what[0]) || settings != titles[highlighted])
+                if (highlighted != what[0] || settings != titles[highlighted])
                 {
                     Log(click + ": " + highlighted + " highlighted, " + settings);
                 }

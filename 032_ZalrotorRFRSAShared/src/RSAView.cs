@@ -18,6 +18,7 @@ namespace Zalrotor.RF.RSA.Shared
 		private IRSASystem system;
 		private string mvid;
 		private bool locked = true;
+		private const int WM_NCLBUTTONUP = 0x00A2;
         private System.ComponentModel.Container components;
 		
 		protected RSAView()
@@ -159,6 +160,12 @@ namespace Zalrotor.RF.RSA.Shared
 			}
 
 			base.WndProc (ref m);
+			// Mono activates a view on the caption press swallowed above: the release (Mono gives it no
+			// hit-test code) activates it, after the caption's buttons have acted.
+			if (locked && m.Msg == WM_NCLBUTTONUP)
+			{
+				this.Activate();
+			}
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e)
