@@ -212,7 +212,7 @@ namespace Lancer.Tests
             {
                 // The title bar: the view gets the non-client press and release, over its caption.
                 System.Drawing.Point p = control.PointToScreen(new System.Drawing.Point(control.Width / 2, -10));
-                foreach (int msg in new[] { 0xA1, 0xA2 })
+                foreach (int msg in new[] { RSAMessage.WM_NCLBUTTONDOWN, RSAMessage.WM_NCLBUTTONUP })
                 {
                     wndProc.Invoke(control, new object[] { Message.Create(control.Handle, msg, (IntPtr)RSAMessage.HTCAPTION, (IntPtr)((p.Y << 16) | p.X)) });
                 }
@@ -221,9 +221,9 @@ namespace Lancer.Tests
             IntPtr at = (IntPtr)((control.Height / 2 << 16) | control.Width / 2);
             for (Control parent = control.Parent; parent != null; parent = parent.Parent)
             {
-                wndProc.Invoke(parent, new object[] { Message.Create(parent.Handle, 0x210, (IntPtr)0x201, at) });
+                wndProc.Invoke(parent, new object[] { Message.Create(parent.Handle, RSAMessage.WM_PARENTNOTIFY, (IntPtr)RSAMessage.WM_LBUTTONDOWN, at) });
             }
-            wndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x201, (IntPtr)1, at) });
+            wndProc.Invoke(control, new object[] { Message.Create(control.Handle, RSAMessage.WM_LBUTTONDOWN, (IntPtr)1, at) });
             wndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x202, IntPtr.Zero, at) });
         }
 

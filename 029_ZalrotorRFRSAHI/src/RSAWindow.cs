@@ -22,8 +22,6 @@ namespace Zalrotor.RF.RSA.HI
 		private IAnalysisChainParameter chain;
 		private Hashtable views = new Hashtable();
 		private bool updatingViews;
-		private const int WM_PARENTNOTIFY = 0x0210;
-		private const int WM_LBUTTONDOWN = 0x0201;
 
 		public RSAWindow()
 		{
@@ -213,7 +211,7 @@ namespace Zalrotor.RF.RSA.HI
 			// MdiChildActivate, and raises its Activated only if Mono counted it deactivated, which it does not
 			// when the focus was outside the views (Settings, a panel) as another view was activated: the click
 			// selects the view it left active.
-			if (m.Msg == WM_PARENTNOTIFY && (m.WParam.ToInt32() & 0xFFFF) == WM_LBUTTONDOWN)
+			if (m.Msg == RSAMessage.WM_PARENTNOTIFY && (m.WParam.ToInt32() & 0xFFFF) == RSAMessage.WM_LBUTTONDOWN)
 			{
 				this.SelectView(this.ActiveMdiChild as RSAView);
 			}

@@ -18,7 +18,6 @@ namespace Zalrotor.RF.RSA.Shared
 		private IRSASystem system;
 		private string mvid;
 		private bool locked = true;
-		private const int WM_NCLBUTTONUP = 0x00A2;
         private System.ComponentModel.Container components;
 		
 		protected RSAView()
@@ -162,7 +161,7 @@ namespace Zalrotor.RF.RSA.Shared
 			base.WndProc (ref m);
 			// Mono activates a view on the caption press swallowed above: the release (Mono gives it no
 			// hit-test code) activates it, after the caption's buttons have acted.
-			if (locked && m.Msg == WM_NCLBUTTONUP)
+			if (locked && m.Msg == RSAMessage.WM_NCLBUTTONUP)
 			{
 				this.Activate();
 			}
