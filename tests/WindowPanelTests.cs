@@ -75,7 +75,7 @@ namespace Lancer.Tests
         public void SettingsAndTheMarkerBarActOnTheDisplayLastClicked()
         {
             string log = AcquisitionTests.WithScope<DisplayClickJob>();
-            Assert.True(log == "marker 21.0000 MHz;CF 21 MHz", log);
+            Assert.True(log == "Spectrum cf 22 MHz|5 MHz;Spectrum span 22 MHz|8 MHz;marker 21.0000 MHz;CF 21 MHz", log);
         }
 
         internal static T Field<T>(object owner, string name)
@@ -197,11 +197,12 @@ namespace Lancer.Tests
 
     /// <summary>
     /// FM, PM, AM and the Spectrum added in Setup > Displays on the scope's tone; the Settings button, the
-    /// displays' plots, title bars, the Spectrum's CF field and Autoscale buttons clicked in turn as the window
-    /// gets a click (each parent told of it, then the control pressed and released; a title bar gets the
+    /// displays' plots, title bars, the Spectrum's CF and Span fields and Autoscale buttons clicked in turn as the
+    /// window gets a click (each parent told of it, then the control pressed and released; a title bar gets the
     /// non-client press and release): logs a click after which the highlighted display is not the one clicked
-    /// or Settings shows another display's panel. The Spectrum clicked last, Markers > Peak and Marker to
-    /// Center: the marker readout and the Spectrum's CF.
+    /// or Settings shows another display's panel, and after a click in a field, a value typed in the field
+    /// that has the focus and Enter: the Spectrum's CF and Span. The Spectrum clicked last, Markers > Peak and
+    /// Marker to Center: the marker readout and the Spectrum's CF.
     /// </summary>
     public class DisplayClickJob : WindowJob
     {
@@ -252,9 +253,10 @@ namespace Lancer.Tests
             // The title each display's settings panel shows.
             Dictionary<string, string> titles = new Dictionary<string, string> { { "FM", "FM Settings" }, { "PM", "Phase vs Time Settings" }, { "AM", "AM Settings" }, { "Spectrum", "Spectrum Settings" } };
             Func<string, RSAView> view = name => window.MdiChildren.OfType<RSAView>().Single(v => v.Text == name);
-            Control cf = OnWindow(() => DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(view("Spectrum"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecCenter"), typeof(TextBox)));
+            Func<string, Control> field = name => OnWindow(() => DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(view("Spectrum"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), name), typeof(TextBox)));
+            Control cf = field("tecCenter"), span = field("tecSpan");
             foreach (string click in new[] { "Settings", "AM plot", "Spectrum cf", "PM title", "FM auto", "PM plot", "Spectrum title", "AM auto", "Spectrum plot", "FM title",
-                "PM auto", "FM plot", "AM title", "Spectrum auto", "AM plot", "FM plot", "PM plot", "FM auto", "Spectrum cf", "Settings", "Settings", "AM plot", "Spectrum plot" })
+                "PM auto", "FM plot", "AM title", "Spectrum auto", "AM plot", "FM plot", "PM plot", "FM auto", "Spectrum span", "Settings", "Settings", "AM plot", "Spectrum plot" })
             {
                 if (click == "Settings")
                 {
@@ -265,7 +267,7 @@ namespace Lancer.Tests
                 OnWindow(() =>
                 {
                     RSAView clicked = view(what[0]);
-                    Mouse(what[1] == "title" ? clicked : what[1] == "cf" ? cf : what[1] == "plot" ? PlotOf(clicked.MeasurementInformation.MeasurementIdentifier)
+                    Mouse(what[1] == "title" ? clicked : what[1] == "cf" ? cf : what[1] == "span" ? span : what[1] == "plot" ? PlotOf(clicked.MeasurementInformation.MeasurementIdentifier)
                         : all(clicked).OfType<Button>().First(b => b.Text == "Autoscale"), what[1] == "title");
                     return 0;
                 });
@@ -277,9 +279,22 @@ namespace Lancer.Tests
                 {
                     Log(click + ": " + highlighted + " highlighted, " + settings);
                 }
+                if (what[1] == "cf" || what[1] == "span")
+                {
+                    // Typed once the window has laid the selected display out at the top.
+                    Wait(() => OnWindow(() => view(what[0]).Top) == 0, 5);
+                    Log(click + " " + OnWindow(() =>
+                    {
+                        Control typed = all(window).OfType<NumericEntryControl>().Single(e => e.Focused);
+                        typed.Text = what[1] == "cf" ? "22 MHz" : "8 MHz";
+                        typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(typed, new object[] { new KeyEventArgs(Keys.Enter) });
+                        return cf.Text + "|" + span.Text;
+                    }));
+                }
             }
             IWaveformResult trace = ((Zalrotor.RF.Lancer.Measurements.ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Results.Trace1;
-            Wait(() => Whole(trace) && trace[0].x < AcquisitionTests.Tone - 1e6);
+            // The trace of the CF and Span typed (22 MHz, 8 MHz).
+            Wait(() => Whole(trace) && Math.Abs(trace[0].x - 18e6) < 1e3);
             Click("menuMarkersPeak_Click");
             IMeasurementMarkerParameter marker = parameters.Markers.ReferenceMarker.GetMeasurementMarker("specan");
             Wait(() => Math.Abs(marker.X[MarkerX.Frequency].XValue - AcquisitionTests.Tone) < 50e3, 10);

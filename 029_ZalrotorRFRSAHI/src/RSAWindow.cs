@@ -307,9 +307,11 @@ namespace Zalrotor.RF.RSA.HI
 					}
 				}
 			}
-			// The chain's primary view is the selected display: it is the active view.
+			// The chain's primary view is the selected display: it is the active view. One already active (a click
+			// selected it) is not activated again: Mono would move the focus to its first field, where Windows
+			// leaves it in the field clicked.
 			RSAView primary = (this.chain == null) ? null : this.views[this.chain.PrimaryMeasurementView ?? string.Empty] as RSAView;
-			if (primary != null)
+			if (primary != null && primary != this.ActiveMdiChild)
 			{
 				primary.Activate();
 			}
