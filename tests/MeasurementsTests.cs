@@ -231,6 +231,14 @@ namespace Lancer.Tests
             Assert.True(s_twoTones.Value.Contains("span=1000;rbw=10 fits;rbw=100 fits;-peak below +peak"), s_twoTones.Value);
         }
 
+        // A scope tone at 21 MHz, the Spectrum at 16.5 MHz, 12 MHz on the run the program starts in.
+        [Fact]
+        public void RbwEnteredBelowItsAutoValueNarrowsTheDrawnLobe()
+        {
+            string log = AcquisitionTests.WithScope<RbwLobeJob>(null, AcquisitionTests.ScopeRate, 21e6);
+            Assert.True(log == "auto 300 kHz;30 kHz 1/4", log);
+        }
+
         [Fact]
         public void SpectrogramSaysWhatTheRbwIncreasedToWithItsUnit()
         {
@@ -543,6 +551,41 @@ namespace Lancer.Tests
             string message = null;
             Wait(() => (message = shown().Split('|').FirstOrDefault(m => m.StartsWith("RBW increased"))) != null);
             Log(message);
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum at 16.5 MHz, 12 MHz (RBW Auto) while it runs, then RBW 30k entered in Settings > BW:
+    /// the -20 dB width of the lobe the plot draws at the tone, at Auto and (in quarters of it) at 30 kHz.
+    /// </summary>
+    public class RbwLobeJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Start(analysis, "16.5 MHz", "12 MHz");
+            double min = 0, max = 0, auto = 0, narrow = 0;
+            Wait(() => { m_trace.GetXRange(out min, out max); return Whole(m_trace) && Math.Abs(max - min - 12e6) < 1e3 && (auto = LobeWidth()) > 200; });
+            Log("auto " + Math.Round(auto / 100) * 100 + " kHz");
+            Click("menuSetupSettings_Click");
+            Control bw = null;
+            Wait(() => (bw = (Control)HISubsystem.MainWindow.Invoke((Func<Control>)(() => DataJobsTests.Find(HISubsystem.MainWindow, typeof(SpectrumBWControl))))) != null);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                NumericEntryControl rbw = WindowPanelTests.Field<NumericEntryControl>(bw, "necRBW");
+                rbw.Text = "30k";
+                typeof(NumericEntryControl).GetMethod("Commit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(rbw, null);
+            });
+            Wait(() => (narrow = LobeWidth()) < auto * 0.4);
+            Log("30 kHz " + Math.Round(narrow / auto * 4) + "/4");
+        }
+
+        /// <summary>The -20 dB width (kHz) of the lobe the plot draws at its highest point.</summary>
+        private double LobeWidth()
+        {
+            List<PointF> drawn = Drawn("specan", TraceInk(p => p.Trace1));
+            PointF top = drawn.OrderBy(p => p.Y).LastOrDefault();
+            float[] lobe = drawn.Where(p => p.Y >= top.Y - 20 && Math.Abs(p.X - top.X) < 1e6).Select(p => p.X).ToArray();
+            return lobe.Length == 0 ? 0 : (lobe.Max() - lobe.Min()) / 1e3;
         }
     }
 

@@ -173,6 +173,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 this.acqLen.Savable = false;
                 this.acqLen.Defaultable = false;
                 this.acqLen.Touchable = false;
+                this.acqLen.NotifyParent = true;
                 this.AddChild(this.acqLen);
 
                 this.preAcq = new NumericCell(this.ISDB, "preacq", 0, 0);
