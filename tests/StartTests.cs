@@ -98,6 +98,22 @@ namespace Lancer.Tests
             Assert.True(log == "40 MHz, Acq BW: 40 MHz;preset 40 MHz, Acq BW: 40 MHz", log);
         }
 
+        /// <summary>
+        /// Left by File > Exit on an 80 MS/s scope (Acq BW 32 MHz), started on a 100 MS/s one: Acq BW
+        /// is the scope's 40 MHz (it stayed at the 32 MHz kept). The Spectrum at CF 23 MHz, Span 5 MHz
+        /// saved with File > Save and recalled, then File > Preset: the status bar, Acq BW and
+        /// sampling rate are a first start's, and so is the Acq BW kept for the next start (they
+        /// stayed at 5 MHz, 6.25 MS/s).
+        /// </summary>
+        [Fact]
+        public void PresetAfterARecalledSetupGivesTheFirstStartAcquisition()
+        {
+            string log = AcquisitionTests.WithScope<PresetRecalledSetupJob>("fresh", 80e6);
+            Assert.True(log == "Acq BW: 32 MHz 32000000 40000000;shutdown;persist.xml;acqSpan 32000000", log);
+            log = AcquisitionTests.WithScope<PresetRecalledSetupJob>();
+            Assert.True(log == "Acq BW: 40 MHz 40000000 50000000;recalled 5000000;preset Acq BW: 40 MHz 40000000 50000000;shutdown;persist.xml;acqSpan 40000000", log);
+        }
+
         [Fact]
         public void ExitWhilePresetWaitsEndsTheProgram()
         {
@@ -405,6 +421,64 @@ namespace Lancer.Tests
                 Handler(window, "menuFilePreset_Click")();
                 Log(m_system.Shutdown.ShuttingDown ? "exited in preset" : "preset done");
             });
+        }
+    }
+
+    /// <summary>
+    /// Reads the status bar's Acq BW, the acquisition's Acq BW and sampling rate. Fresh: leaves by
+    /// File > Exit. Else: saves the Spectrum at CF 23 MHz, Span 5 MHz with File > Save, recalls the
+    /// setup as File > Recall does and chooses File > Preset; reads them again. Logs the Acq BW kept
+    /// for the next start.
+    /// </summary>
+    public class PresetRecalledSetupJob : SetupJob
+    {
+        protected override bool Fresh
+        {
+            get { return Argument == "fresh"; }
+        }
+
+        private string Shown()
+        {
+            IAcquisitionParametersInternal acquisition = Source().Settings.AcquisitionSettings;
+            string bar = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text.Split(',')[0]));
+            return bar + " " + acquisition.AcquisitionSpan.Value + " " + acquisition.SamplingRate.Value;
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            Log(Shown());
+            if (Fresh)
+            {
+                HISubsystem.MainWindow.BeginInvoke(Handler(HISubsystem.MainWindow, "menuFileExit_Click"));
+                return;
+            }
+            string folder = SaveFolder(SaveAction.SaveSetup);
+            Displays(analysis, "specan");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = 23e6;
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumSpan.Value = 5e6;
+            }
+            IAcquisitionParametersInternal acquisition = Source().Settings.AcquisitionSettings;
+            Wait(() => acquisition.AcquisitionSpan.Value == 5e6);
+            Click("menuFileSave_Click");
+            Click("menuFilePreset_Click");
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => m_system.Restore(Directory.GetFiles(folder, "*.Setup")[0], SaveSubset.SavedSetup, HISubsystem.MainWindow.AnalysisChainID)));
+            Wait(() => acquisition.AcquisitionSpan.Value == 5e6);
+            Log("recalled " + acquisition.AcquisitionSpan.Value);
+            Click("menuFilePreset_Click");
+            Wait(() => Shown() == "Acq BW: 40 MHz 40000000 50000000");
+            // Nothing after the Preset brings the recalled acquisition back.
+            Thread.Sleep(2000);
+            Log("preset " + Shown());
+        }
+
+        protected override void ShutDown()
+        {
+            base.ShutDown();
+            System.Xml.XmlDocument persist = new System.Xml.XmlDocument();
+            persist.Load(PersistFile);
+            Log("acqSpan " + persist.SelectSingleNode("//*[@name='acqSpan']/Value").InnerText);
         }
     }
 

@@ -630,8 +630,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateAcquisitionSpan(Cell _this)
         {
-            // To set range for acqSpan cell.
+            // To set range for acqSpan cell. A value restored or set in All Auto is derived again.
             if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.ValueChanged) ||
+                ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.ValueChanged) ||
                 ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.ValueChanged) ||
                 ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.Change4) ||
                 ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged))

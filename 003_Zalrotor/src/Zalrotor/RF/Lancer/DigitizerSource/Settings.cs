@@ -45,7 +45,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // maximum of 100 MHz, CF may run from 10 kHz to 99.95 MHz.
                 this.cf.InitRange(10000, maxCf - 50000);
                 this.cf.Savable = false;
-                this.cf.Defaultable = false;
+                // CF and span take these defaults again on a Preset, as on a first start: the
+                // displays that the Preset closes no longer set them.
+                this.cf.Defaultable = true;
                 this.cf.Touchable = false;
                 this.cf.NotifyParent = true;
                 this.AddChild(this.cf);
@@ -78,7 +80,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // SetMaxSpan moves only the upper bound later.
                 this.span.InitRange(minSpan, maxCf);
                 this.span.Savable = false;
-                this.span.Defaultable = false;
+                this.span.Defaultable = true;
                 this.span.Touchable = false;
                 this.span.NotifyParent = true;
                 this.AddChild(this.span);
