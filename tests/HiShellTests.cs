@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,6 +10,7 @@ using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.HI.Controls;
 using Zalrotor.RF.RSA.Server;
@@ -278,6 +280,20 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void AClosedSpectrogramsTraceLeavesTheSpectrum()
+        {
+            string log = AcquisitionTests.WithScope<ClosedSpectrogramJob>();
+            Assert.True(log == "t5 True;closed t5 gone", log);
+        }
+
+        [Fact]
+        public void PeakOnAReopenedSpectrumFindsTheToneItDraws()
+        {
+            string log = AcquisitionTests.WithScope<ReopenPeakJob>(null, AcquisitionTests.ScopeRate, 21e6, 21e6, 23.5e6);
+            Assert.True(log == "peak in band;reopened peak 21 drawn 21", log);
+        }
+
+        [Fact]
         public void MeasurementDataInfoListsTheRecordsSettings()
         {
             string log = ProgramRunner.Start<DataInfoJob>();
@@ -385,16 +401,34 @@ namespace Lancer.Tests
     /// </summary>
     public class ReopenDrawJob : WindowJob
     {
-        private void Open()
+        protected void Open(string display = "Spectrum", int shown = 1)
         {
             Click("menuSetupDisplays_Click");
             Answer(f => f is SelectDisplaysForm, f =>
             {
                 CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
-                list.SetItemChecked(list.Items.IndexOf("Spectrum"), true);
+                list.SetItemChecked(list.Items.IndexOf(display), true);
                 Press(f, "OK");
             });
-            Wait(() => OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length) == 1);
+            Wait(() => OnWindow(() => HISubsystem.MainWindow.MdiChildren.Length) == shown);
+        }
+
+        /// <summary>The Spectrum's CF and Span, set together (one setup).</summary>
+        protected void Tune(IAnalysis analysis, double cf, double span)
+        {
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = cf;
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumSpan.Value = span;
+            }
+        }
+
+        /// <summary>Closes the display as its title bar's close button does, and waits until its measurement has left.</summary>
+        protected void Close(IAnalysis analysis, string measurementId)
+        {
+            Func<RSAView> view = () => OnWindow(() => HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().SingleOrDefault(v => v.MeasurementInformation.MeasurementIdentifier == measurementId));
+            HISubsystem.MainWindow.Invoke((MethodInvoker)view().Close);
+            Wait(() => ((IAnalysisInternal)analysis).GetMeasurement(measurementId) == null && view() == null);
         }
 
         private bool DrawsTheTone()
@@ -410,10 +444,62 @@ namespace Lancer.Tests
                 ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = AcquisitionTests.Center;
             }
             Log("drawn " + DrawsTheTone());
-            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => HISubsystem.MainWindow.MdiChildren[0].Close()));
-            Wait(() => Views(analysis).Length == 0 && ((IAnalysisInternal)analysis).GetMeasurement("specan") == null);
+            Close(analysis, "specan");
             Open();
             Log("reopened drawn " + DrawsTheTone());
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum and the Spectrogram running on the scope at 20 MHz: the Spectrum draws the
+    /// Spectrogram's selected line as its trace 5 until the Spectrogram is closed by its close button.
+    /// </summary>
+    public class ClosedSpectrogramJob : ReopenDrawJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Open();
+            Tune(analysis, 20e6, 40e6);
+            Open("Spectrogram", 2);
+            Func<bool> t5 = () => Drawn("specan", TraceInk(p => p.Trace5)).Count > 0;
+            Log("t5 " + Wait(t5));
+            Close(analysis, "spectrogram");
+            Log("closed t5 " + (Wait(() => !t5()) ? "gone" : "drawn"));
+        }
+    }
+
+    /// <summary>
+    /// Tones at 21 MHz and, 6 dB lower, 23.5 MHz: the marker bar's Peak on the Spectrum at 23.5 MHz,
+    /// 1 MHz (the marker in that band); the Spectrum closed by its close button, the band moved to
+    /// 22 MHz, 5 MHz, and the Spectrum ticked again in Setup > Displays: where Peak puts the marker
+    /// and where the plot draws the highest tone (MHz).
+    /// </summary>
+    public class ReopenPeakJob : ReopenDrawJob
+    {
+        /// <summary>Once the Spectrum's trace is ready, the marker bar's Peak on the Spectrum selected; the marker's frequency (MHz).</summary>
+        private double Peak(IAnalysis analysis, Func<IWaveformResult, bool> ready)
+        {
+            IWaveformResult trace = ((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Results.Trace1;
+            Wait(() => Whole(trace) && ready(trace));
+            MarkerBar bar = OnWindow(() => (MarkerBar)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar)));
+            HISubsystem.MainWindow.Invoke((MethodInvoker)HISubsystem.MainWindow.MdiChildren[0].Activate);
+            MarkersJob.Bar(bar.PeakSearch);
+            IMeasurementMarkerParameter marker = ((ILancerAnalysisParameters)analysis.SystemParameters).Markers.ReferenceMarker.GetMeasurementMarker("specan");
+            return Math.Round(marker.X[MarkerX.Frequency].XValue / 1e5) / 10;
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            Open();
+            Tune(analysis, 23.5e6, 1e6);
+            double peak = Peak(analysis, t => Math.Abs(t[0].x - 23e6) < 1e3 && Math.Abs(t[t.Count - 1].x - 24e6) < 1e3);
+            Log("peak " + (peak >= 23 && peak <= 24 ? "in band" : peak.ToString()));
+            Close(analysis, "specan");
+            Tune(analysis, 22e6, 5e6);
+            Open();
+            peak = Peak(analysis, t => Math.Abs(Enumerable.Range(0, t.Count).Select(i => t[i]).OrderBy(p => p.yMaximum).Last().x - 21e6) < 100e3);
+            PointF top = Drawn("specan", TraceInk(p => p.Trace1)).OrderBy(p => p.Y).Last();
+            Log("reopened peak " + peak + " drawn " + Math.Round(top.X / 1e5) / 10);
         }
     }
 

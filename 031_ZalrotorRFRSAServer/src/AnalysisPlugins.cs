@@ -493,7 +493,9 @@ namespace Zalrotor.RF.RSA.Server
             bool shown = chain != null && Array.Exists(chain.MeasurementViews, v => v != request.MeasurementView && MeasurementViewParser.MeasurementIdentifier(v) == measId);
             if (!shown)
             {
-                analysis.RemoveMeasurement(request, null);
+                // Once out of the analysis the measurement is disposed: its markers' traces and its
+                // share of a shared implementation go with it.
+                analysis.RemoveMeasurement(request, delegate(Identifier id, IMeasurementInternal m, bool defaulting) { m.Dispose(); });
             }
             return measurement.ID;
         }

@@ -154,9 +154,13 @@ namespace Zalrotor.RF.RSA.Server
 
         public override void Dispose()
         {
+            // Only the cells it parents: a cell owned elsewhere (AddChildNotParent) stays.
             foreach (Cell c in m_children.ToArray())
             {
-                c.Dispose();
+                if (c.Parent == this)
+                {
+                    c.Dispose();
+                }
             }
             m_children.Clear();
             base.Dispose();

@@ -352,7 +352,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 return;
             }
             m_disposed = true;
-            if (SystemParameters != null)
+            // A shared implementation has no type: its facades hold the markers.
+            if (SystemParameters != null && Type != null)
             {
                 SystemParameters.Markers.RemoveMeasurement(Type.MeasurementIdentifier);
             }
