@@ -156,6 +156,10 @@ namespace Zalrotor.RF.Lancer.Measurements
                 for (int i = 0; i < TraceCount; i++)
                 {
                     detectors[i] = SpectrumMeasurementsSharedParameterCells.ConvertTraceDetection(m_traceParams[i].Detection.Value);
+                    // The function too, so that a run (a replay) asked for after its change runs with it: the
+                    // change's own notice reaches the processing on the analysis chain's client thread, which can
+                    // come after the run's records.
+                    m_processed[i].MultiTraceProcessing = m_traceParams[i].MultiTraceProcessing.Value;
                 }
                 m_start = Parameters.StartFrequency.Value;
                 m_stop = Parameters.StopFrequency.Value;
