@@ -275,10 +275,16 @@ namespace Lancer.Tests
                 f.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
             });
             Wait(() => File.Exists(tiq) || File.Exists(tiq + ".Setup"));
-            using (Zalrotor.Data.RSA6100DataFile file = new Zalrotor.Data.RSA6100DataFile())
+            // The file shows as its samples are written, and its header only when it is closed.
+            bool samples = false;
+            Wait(() =>
             {
-                Log("tiq samples " + (File.Exists(tiq) && file.OpenRead(tiq) && file.GetDataSetsHeader(0).NumberSamples > 0));
-            }
+                using (Zalrotor.Data.RSA6100DataFile file = new Zalrotor.Data.RSA6100DataFile())
+                {
+                    return samples = File.Exists(tiq) && file.OpenRead(tiq) && file.GetDataSetsHeader(0).NumberSamples > 0;
+                }
+            }, 10);
+            Log("tiq samples " + samples);
             Log("setup " + File.Exists(tiq + ".Setup"));
         }
     }
