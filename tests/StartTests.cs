@@ -101,17 +101,17 @@ namespace Lancer.Tests
         /// <summary>
         /// Left by File > Exit on an 80 MS/s scope (Acq BW 32 MHz), started on a 100 MS/s one: Acq BW
         /// is the scope's 40 MHz (it stayed at the 32 MHz kept). The Spectrum at CF 23 MHz, Span 5 MHz
-        /// saved with File > Save and recalled, then File > Preset: the status bar, Acq BW and
-        /// sampling rate are a first start's, and so is the Acq BW kept for the next start (they
-        /// stayed at 5 MHz, 6.25 MS/s).
+        /// saved with File > Save and recalled, then File > Preset: the status bar, Acq BW, sampling
+        /// rate and Acq Length are a first start's, and so is the Acq BW kept for the next start
+        /// (they stayed at 5 MHz, 6.25 MS/s; the Acq Length at 10 ms).
         /// </summary>
         [Fact]
         public void PresetAfterARecalledSetupGivesTheFirstStartAcquisition()
         {
             string log = AcquisitionTests.WithScope<PresetRecalledSetupJob>("fresh", 80e6);
-            Assert.True(log == "Acq BW: 32 MHz 32000000 40000000;shutdown;persist.xml;acqSpan 32000000", log);
+            Assert.True(log == "Acq BW: 32 MHz, Acq Length: 0.000 s 32000000 40000000 0;shutdown;persist.xml;acqSpan 32000000", log);
             log = AcquisitionTests.WithScope<PresetRecalledSetupJob>();
-            Assert.True(log == "Acq BW: 40 MHz 40000000 50000000;recalled 5000000;preset Acq BW: 40 MHz 40000000 50000000;shutdown;persist.xml;acqSpan 40000000", log);
+            Assert.True(log == "Acq BW: 40 MHz, Acq Length: 0.000 s 40000000 50000000 0;recalled 5000000;preset Acq BW: 40 MHz, Acq Length: 0.000 s 40000000 50000000 0;shutdown;persist.xml;acqSpan 40000000", log);
         }
 
         [Fact]
@@ -425,7 +425,8 @@ namespace Lancer.Tests
     }
 
     /// <summary>
-    /// Reads the status bar's Acq BW, the acquisition's Acq BW and sampling rate. Fresh: leaves by
+    /// Reads the status bar's Acq BW and Acq Length, the acquisition's Acq BW, sampling rate and
+    /// Acq Length. Fresh: leaves by
     /// File > Exit. Else: saves the Spectrum at CF 23 MHz, Span 5 MHz with File > Save, recalls the
     /// setup as File > Recall does and chooses File > Preset; reads them again. Logs the Acq BW kept
     /// for the next start.
@@ -440,8 +441,8 @@ namespace Lancer.Tests
         private string Shown()
         {
             IAcquisitionParametersInternal acquisition = Source().Settings.AcquisitionSettings;
-            string bar = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text.Split(',')[0]));
-            return bar + " " + acquisition.AcquisitionSpan.Value + " " + acquisition.SamplingRate.Value;
+            string bar = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text));
+            return bar + " " + acquisition.AcquisitionSpan.Value + " " + acquisition.SamplingRate.Value + " " + acquisition.AcquisitionLength.Value;
         }
 
         protected override void Job(IAnalysis analysis)
@@ -467,7 +468,7 @@ namespace Lancer.Tests
             Wait(() => acquisition.AcquisitionSpan.Value == 5e6);
             Log("recalled " + acquisition.AcquisitionSpan.Value);
             Click("menuFilePreset_Click");
-            Wait(() => Shown() == "Acq BW: 40 MHz 40000000 50000000");
+            Wait(() => Shown() == "Acq BW: 40 MHz, Acq Length: 0.000 s 40000000 50000000 0");
             // Nothing after the Preset brings the recalled acquisition back.
             Thread.Sleep(2000);
             Log("preset " + Shown());

@@ -396,6 +396,11 @@ namespace Zalrotor.RF.Lancer
 							}
 						}
 						m_measurements.Remove(measurement);
+						// With the last measurement its data machine goes, and the source is let go
+						// as before the first one (a new machine connects it again): no display
+						// left sets the source's acquisition length.
+						if (m_measurements.Count == 0)
+							DisconnectSource();
 
 						SetRequestedAnalysisLength();
 						SetSpectrumRequestedAnalysisLength();
