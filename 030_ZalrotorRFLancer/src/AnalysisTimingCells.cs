@@ -400,7 +400,9 @@ namespace Zalrotor.RF.Lancer
 						// as before the first one (a new machine connects it again): no display
 						// left sets the source's acquisition length.
 						if (m_measurements.Count == 0)
+						{
 							DisconnectSource();
+						}
 
 						SetRequestedAnalysisLength();
 						SetSpectrumRequestedAnalysisLength();
