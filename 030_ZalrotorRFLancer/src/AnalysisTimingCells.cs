@@ -397,10 +397,15 @@ namespace Zalrotor.RF.Lancer
 						}
 						m_measurements.Remove(measurement);
 						// With the last measurement its data machine goes, and the source is let go
-						// as before the first one (a new machine connects it again): no display
-						// left sets the source's acquisition length.
+						// as before the first one (a new machine connects it again), with the length
+						// it was asked back at 0: a display closed before it (two displays) may have
+						// had the length asked again after a Preset's defaults.
 						if (m_measurements.Count == 0)
 						{
+							if (m_sourceSettings != null)
+							{
+								m_sourceSettings.AcquisitionLength = 0;
+							}
 							DisconnectSource();
 						}
 
