@@ -396,10 +396,10 @@ namespace Zalrotor.RF.Lancer
 							}
 						}
 						m_measurements.Remove(measurement);
-						// With the last measurement its data machine goes, and the source is let go
-						// as before the first one (a new machine connects it again), with the length
-						// it was asked back at 0: a display closed before it (two displays) may have
-						// had the length asked again after a Preset's defaults.
+						// With the last measurement its data machine goes: the source is let go, and
+						// the length asked of it goes back to 0, as before the first one (a new machine
+						// connects it again). A display closed before it may have asked for a length
+						// after a Preset's defaults.
 						if (m_measurements.Count == 0)
 						{
 							if (m_sourceSettings != null)

@@ -173,9 +173,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
                 this.acqLen = new NumericCell(this.ISDB, "acqLen", 0, 0);
                 this.acqLen.Savable = false;
-                // As CF and span: a Preset brings the length the analysis asked back to a first
-                // start's, as the analysis lets the source go with the displays it closes.
-                this.acqLen.Defaultable = true;
+                this.acqLen.Defaultable = false;
                 this.acqLen.Touchable = false;
                 this.acqLen.NotifyParent = true;
                 this.AddChild(this.acqLen);
