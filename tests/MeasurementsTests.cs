@@ -226,6 +226,12 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void PlotsMarkerToPeakMovesAMarkerOffTheTonesOntoThePeak()
+        {
+            Assert.True(s_twoTones.Value.Contains("to peak=500;dBm=-10"), s_twoTones.Value);
+        }
+
+        [Fact]
         public void SpanRbwAndDetectorChangeTheTraceAsSet()
         {
             Assert.True(s_twoTones.Value.Contains("span=1000;rbw=10 fits;rbw=100 fits;-peak below +peak"), s_twoTones.Value);
@@ -690,6 +696,10 @@ namespace Lancer.Tests
             Set(() => spectrum.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak);
             for (int k = 0; k < 10 && (positive = NoiseMean()) <= negative + 2; k++) { }
             Log(positive > negative + 2 ? "-peak below +peak" : "+peak " + positive + " -peak " + negative);
+            // M1 off the tones, 1.5 MHz below the centre, then the plot's right-click Marker to peak.
+            Set(() => markers.ActiveMarker.GetMeasurementMarker("specan").X[MarkerX.Frequency].SetValue(MeasurementsTests.Cf - 1.5e6));
+            Bar(() => ((ToolStripMenuItem)typeof(Plot).GetField("tsmiMarkerToPeak", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PlotOf("specan"))).PerformClick());
+            LogMarker("to peak", markers.ActiveMarker);
         }
 
         private void Set(Action change)

@@ -29,7 +29,9 @@ namespace Zalrotor.RF.RSA.Server
         private bool m_enabled;
         private bool m_active;
         private bool m_trackReference;
-        private double m_localPeakSearchWidth;
+        // The width a marker drag sets for its own search (50 pixels about the cursor); a search
+        // without one, as the plot's Marker to peak, spans the whole trace.
+        private double m_localPeakSearchWidth = double.PositiveInfinity;
 
         /// <summary>
         /// The marker's position in one x domain.
@@ -470,6 +472,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     case SearchMode.LocalPeak:
                         found = trace.LocalPeakSearch(m_number, current, m_localPeakSearchWidth, xValues);
+                        m_localPeakSearchWidth = double.PositiveInfinity;
                         break;
                     case SearchMode.Maximum:
                         found = trace.PeakSearch(m_number, current, xValues);
