@@ -308,6 +308,13 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void AnApplicationPresetGivesAnOpenSpectrumItsSettings()
+        {
+            string log = ProgramRunner.Start<AppPresetOverSpectrumJob>();
+            Assert.True(log == "changed Avg (VRMS) Normal|-110 dBm;recalled 0 of 10|-100 dBm", log);
+        }
+
+        [Fact]
         public void ExitWhileTheSourceStopsEndsTheDataMachine()
         {
             string log = AcquisitionTests.WithScope<ExitWhileSourceStopsJob>();
@@ -537,6 +544,46 @@ namespace Lancer.Tests
             });
             HISubsystem.MainWindow.EndInvoke(recalled);
             Log(string.Join(",", Views(analysis).OrderBy(v => v)));
+        }
+    }
+
+    /// <summary>
+    /// File > Application Presets > Spectrum over the Spectrum it opened, whose Trace 1 was set to
+    /// Avg (VRMS) Normal and its graph's top to -10 dBm: the Spectrum shows the preset's Trace 1
+    /// (+/-Peak Min Hold, no acquisition counted) and graph again. Logs its trace readout and bottom.
+    /// </summary>
+    public class AppPresetOverSpectrumJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Func<string> shown = () => OnWindow(() =>
+            {
+                Form view = HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().Single(v => v.MeasurementInformation.MeasurementIdentifier == "specan");
+                return view.Controls.Find("labelTraceReadout", true)[0].Text + "|" + view.Controls.Find("labelLogBOG", true)[0].Text;
+            });
+            foreach (string step in new[] { "changed", "recalled" })
+            {
+                IAsyncResult recalled = Click("menuFileAppPresets_Click");
+                Answer(f => f is AppPresets, f =>
+                {
+                    f.Controls.OfType<ListBox>().Single().SelectedItem = "Spectrum";
+                    Press(f, "OK");
+                });
+                HISubsystem.MainWindow.EndInvoke(recalled);
+                Wait(() => Views(analysis).Length == 1 && shown() == "0 of 10|-100 dBm");
+                if (step == "changed")
+                {
+                    ISpectrumAnalyzerParameters spectrum = ((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Parameters;
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        spectrum.Traces.Trace1.Detection.Value = TraceDetection.Average;
+                        spectrum.Traces.Trace1.MultiTraceProcessing.Value = TraceProcessing.None;
+                        spectrum.TopOfGraph.Value = -10;
+                    }
+                    Wait(() => shown() == "Avg (VRMS) Normal|-110 dBm");
+                }
+                Log(step + " " + shown());
+            }
         }
     }
 
