@@ -280,6 +280,7 @@ namespace Zalrotor.RF.RSA.HI
 		private void UpdateViews()
 		{
 			this.updatingViews = true;
+			bool changed = false;
 			string[] wanted = (this.chain == null) ? new string[0] : this.chain.MeasurementViews;
 			foreach (string mv in new ArrayList(this.views.Keys))
 			{
@@ -287,6 +288,7 @@ namespace Zalrotor.RF.RSA.HI
 				{
 					RSAView view = (RSAView)this.views[mv];
 					this.views.Remove(mv);
+					changed = true;
 					if (view == this.activeView)
 					{
 						this.activeView = null;
@@ -304,6 +306,7 @@ namespace Zalrotor.RF.RSA.HI
 					{
 						this.views[mv] = view;
 						this.ViewAdded(view);
+						changed = true;
 					}
 				}
 			}
@@ -318,7 +321,11 @@ namespace Zalrotor.RF.RSA.HI
 			this.activeView = primary ?? this.ActiveMdiChild as RSAView;
 			this.updatingViews = false;
 			this.ShowActiveMeasurementSettings();
-			this.ResizeViews();
+			// Only views added or removed lay the views out again: a selection keeps the layout (a cascade).
+			if (changed)
+			{
+				this.ResizeViews();
+			}
 		}
 	}
 }
