@@ -78,6 +78,13 @@ namespace Lancer.Tests
             Assert.True(log == "Spectrum cf 22 MHz|5 MHz;Spectrum span 22 MHz|8 MHz;marker 21.0000 MHz;CF 21 MHz", log);
         }
 
+        [Fact]
+        public void ACascadeStaysWhileEachDisplayIsSelected()
+        {
+            string log = AcquisitionTests.WithScope<CascadeJob>();
+            Assert.True(log == "Spectrum plot: Spectrum;AM title: AM;FM list: FM", log);
+        }
+
         internal static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -92,6 +99,15 @@ namespace Lancer.Tests
         internal static void Handler(string name)
         {
             typeof(AnalysisWindow).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(HISubsystem.MainWindow, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>The chain's selected display, as read after the window has handled each change of it.</summary>
+        internal static Func<string> Taken(IAnalysisChainParameter chain)
+        {
+            string taken = null;
+            // Registered on the window's thread, as the window's handler: notified there after it, in turn.
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => chain.PrimaryMeasurementViewChanged += (s, e) => taken = chain.PrimaryMeasurementView));
+            return () => taken;
         }
     }
 
@@ -206,7 +222,7 @@ namespace Lancer.Tests
     /// </summary>
     public class DisplayClickJob : WindowJob
     {
-        private static void Mouse(Control control, bool caption)
+        internal static void Mouse(Control control, bool caption)
         {
             MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
             if (caption)
@@ -255,6 +271,7 @@ namespace Lancer.Tests
             Func<string, RSAView> view = name => window.MdiChildren.OfType<RSAView>().Single(v => v.Text == name);
             Func<string, Control> field = name => OnWindow(() => DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(view("Spectrum"), typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), name), typeof(TextBox)));
             Control cf = field("tecCenter"), span = field("tecSpan");
+            Func<string> taken = WindowPanelTests.Taken(m_system.AnalysisChains.GetAnalysisChain(analysis.ID));
             foreach (string click in new[] { "Settings", "AM plot", "Spectrum cf", "PM title", "FM auto", "PM plot", "Spectrum title", "AM auto", "Spectrum plot", "FM title",
                 "PM auto", "FM plot", "AM title", "Spectrum auto", "AM plot", "FM plot", "PM plot", "FM auto", "Spectrum span", "Settings", "Settings", "AM plot", "Spectrum plot" })
             {
@@ -281,8 +298,8 @@ namespace Lancer.Tests
                 }
                 if (what[1] == "cf" || what[1] == "span")
                 {
-                    // Typed once the window has laid the selected display out at the top.
-                    Wait(() => OnWindow(() => view(what[0]).Top) == 0, 5);
+                    // Typed once the window has taken the selected display.
+                    Wait(() => taken() == OnWindow(() => view(what[0]).MeasurementView), 5);
                     Log(click + " " + OnWindow(() =>
                     {
                         Control typed = all(window).OfType<NumericEntryControl>().Single(e => e.Focused);
@@ -303,6 +320,55 @@ namespace Lancer.Tests
             Click("menuMarkersToCenter_Click");
             Wait(() => Math.Abs(parameters.SpectrumCenterFrequency.Value - AcquisitionTests.Tone) < 50e3, 10);
             Log("CF " + OnWindow(() => cf.Text));
+        }
+    }
+
+    /// <summary>
+    /// FM, AM and the Spectrum added in Setup > Displays, Window > Lock Windows off and Window > Cascade, then
+    /// a click on the Spectrum's plot, AM's title bar and FM in the Window list: after each, once the window
+    /// has taken the selection, the highlighted display, and whether it is behind another or the views moved.
+    /// </summary>
+    public class CascadeJob : WindowJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            AnalysisWindow window = HISubsystem.MainWindow;
+            Click("menuSetupDisplays_Click");
+            Answer(f => f is SelectDisplaysForm, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().Single();
+                foreach (string display in new[] { "FM", "AM", "Spectrum" })
+                {
+                    list.SetItemChecked(list.Items.IndexOf(display), true);
+                }
+                Press(f, "OK");
+            });
+            Wait(() => OnWindow(() => window.MdiChildren.Length) == 3 && !m_system.AnalysisChains.PendingChanges);
+            Click("menuWindowLockWindows_Click");
+            Click("menuWindowCascade_Click");
+            Func<string> taken = WindowPanelTests.Taken(m_system.AnalysisChains.GetAnalysisChain(analysis.ID));
+            Func<string> bounds = () => string.Join(" ", window.MdiChildren.OrderBy(v => v.Text).Select(v => v.Bounds));
+            string cascade = OnWindow(bounds);
+            foreach (string click in new[] { "Spectrum plot", "AM title", "FM list" })
+            {
+                string[] what = click.Split(' ');
+                RSAView clicked = OnWindow(() => window.MdiChildren.OfType<RSAView>().Single(v => v.Text == what[0]));
+                OnWindow(() =>
+                {
+                    if (what[1] == "list")
+                    {
+                        WindowPanelTests.Field<ToolStripMenuItem>(window, "menuWindow").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text.EndsWith(what[0])).PerformClick();
+                    }
+                    else
+                    {
+                        DisplayClickJob.Mouse(what[1] == "title" ? clicked : PlotOf(clicked.MeasurementInformation.MeasurementIdentifier), what[1] == "title");
+                    }
+                    return 0;
+                });
+                Wait(() => taken() == clicked.MeasurementView, 5);
+                Log(click + ": " + OnWindow(() => window.ActiveMdiChild.Text + (clicked.Parent.Controls.GetChildIndex(clicked) == 0 ? "" : " behind")
+                    + (bounds() == cascade ? "" : " moved")));
+            }
         }
     }
 }
