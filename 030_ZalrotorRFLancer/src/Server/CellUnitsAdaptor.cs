@@ -20,6 +20,8 @@ namespace Zalrotor.RF.RSA.Server
             m_source = source;
             m_converter = converter;
             m_sourceUnits = source.BaseUnits;
+            // The cell shown defaults itself: a default set here would set it, its auto off.
+            Defaultable = false;
             MakeDependentOn(source);
         }
 
