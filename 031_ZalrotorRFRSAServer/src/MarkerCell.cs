@@ -248,6 +248,15 @@ namespace Zalrotor.RF.RSA.Server
             }
         }
 
+        /// <summary>
+        /// A default (File > Preset) turns the marker off, as on a first start.
+        /// </summary>
+        public override void MakeDefaultCurrent()
+        {
+            Enabled = false;
+            base.MakeDefaultCurrent();
+        }
+
         public IMeasurementMarkerParameter GetMeasurementMarker(string measurementViewIdentifier)
         {
             using (ISDB.BeginImplicitTransaction())
