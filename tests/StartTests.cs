@@ -114,6 +114,20 @@ namespace Lancer.Tests
             Assert.True(log == "Acq BW: 40 MHz, Acq Length: 0.000 s 40000000 50000000 0;recalled 5000000;preset Acq BW: 40 MHz, Acq Length: 0.000 s 40000000 50000000 0;shutdown;persist.xml;acqSpan 40000000", log);
         }
 
+        /// <summary>
+        /// Two markers added on the Spectrum, File > Preset: the markers are off; File > Exit and a new
+        /// start, the Spectrum at CF 22 MHz: it acquires a first start's 4.780 us (10 ms: the Preset
+        /// turned the Analysis Length's Auto off, and the Exit kept it).
+        /// </summary>
+        [Fact]
+        public void PresetGivesTheFirstStartAnalysisLengthAndNoMarkers()
+        {
+            string log = AcquisitionTests.WithScope<PresetLengthMarkersJob>("fresh");
+            Assert.True(log == "2 markers;0 markers;shutdown;persist.xml", log);
+            log = AcquisitionTests.WithScope<PresetLengthMarkersJob>();
+            Assert.True(log == "Acq BW: 40 MHz, Acq Length: 4.780 us;shutdown;persist.xml", log);
+        }
+
         [Fact]
         public void ExitWhilePresetWaitsEndsTheProgram()
         {
@@ -480,6 +494,46 @@ namespace Lancer.Tests
             System.Xml.XmlDocument persist = new System.Xml.XmlDocument();
             persist.Load(PersistFile);
             Log("acqSpan " + persist.SelectSingleNode("//*[@name='acqSpan']/Value").InnerText);
+        }
+    }
+
+    /// <summary>
+    /// Fresh: the Spectrum, the marker bar's Add clicked twice, File > Preset, File > Exit; logs the
+    /// markers on before and after the Preset. Else: the Spectrum at CF 22 MHz; logs the status bar's
+    /// acquisition once at 4.780 us.
+    /// </summary>
+    public class PresetLengthMarkersJob : SetupJob
+    {
+        protected override bool Fresh
+        {
+            get { return Argument == "fresh"; }
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            Displays(analysis, "specan");
+            if (Fresh)
+            {
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    Button add = DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerBar)).Controls[0].Controls.OfType<Button>().First(b => b.Text == "Add");
+                    WindowPanelTests.Click(add);
+                    WindowPanelTests.Click(add);
+                });
+                Log(parameters.Markers.Markers.Count(m => m.Enabled) + " markers");
+                Click("menuFilePreset_Click");
+                Log(parameters.Markers.Markers.Count(m => m.Enabled) + " markers");
+                HISubsystem.MainWindow.BeginInvoke(Handler(HISubsystem.MainWindow, "menuFileExit_Click"));
+                return;
+            }
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.SpectrumCenterFrequency.Value = 22e6;
+            }
+            string shown = null;
+            Wait(() => (shown = (string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBar>(HISubsystem.MainWindow, "statusBar").Panels[1].Text))) == "Acq BW: 40 MHz, Acq Length: 4.780 us");
+            Log(shown);
         }
     }
 
