@@ -181,6 +181,21 @@ namespace Lancer.Tests
             Assert.True(log == "peak 26000 dBm 10", log);
         }
 
+        /// <summary>
+        /// The Spectrum at 35 MHz, 20 MHz, stopped; a .tiq at 25 MS/s recalled as File > Recall does
+        /// (data only), CF 20 MHz and Span 40 MHz entered, Amplitude vs Time added, Run: the
+        /// acquisition takes the 40 MHz span and the Spectrum shows the tone (it stayed at Acq BW
+        /// 20 MHz, "Can't get acquisition data record").
+        /// </summary>
+        [Fact]
+        public void RunAfterRecallEntriesAndADisplayAddedAcquiresTheDisplaysSpan()
+        {
+            string tiq = Path.Combine(Path.GetTempPath(), "lancer-recall-25M.tiq");
+            ProgramRunner.WriteTiq(tiq, 35e6, 25e6, new double[50000], new double[50000]);
+            string log = WithScope<RecallAddRunJob>(tiq);
+            Assert.True(log == "Acq BW: 40 MHz;peak 21000 dBm -10", log);
+        }
+
         [Fact]
         public void TiqRecallFillsTheDataCacheAndAFileWithoutDataSetsIsRefused()
         {
@@ -652,6 +667,31 @@ namespace Lancer.Tests
             Thread.Sleep(2000);
             HISubsystem.MainWindow.Invoke(recall);
             Wait(() => Whole(m_trace) && m_trace[0].x < 1e6 && Peaks(1).StartsWith("26000 "), 30);
+            Log("peak " + Peaks(1));
+        }
+    }
+
+    /// <summary>
+    /// Run off, the Spectrum at 35 MHz, 20 MHz, the .tiq the argument names recalled (data only), 20 MHz,
+    /// 40 MHz entered, Amplitude vs Time added, Run; logs the status bar's Acq BW and the peak from 0 Hz.
+    /// </summary>
+    public class RecallAddRunJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            m_trace = Add<ISpectrumAnalyzerMeasurement>(analysis, "specan").Results.Trace1;
+            m_parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value);
+            Enter("tecCenter", "35 MHz");
+            Enter("tecSpan", "20 MHz");
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Restore(HISubsystem.MainWindow, Argument, false, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            Enter("tecCenter", "20 MHz");
+            Enter("tecSpan", "40 MHz");
+            Add<IMeasurement>(analysis, "magVsTime");
+            Click("menuRunRun_Click");
+            Wait(() => Whole(m_trace) && m_trace[0].x < 1e6 && Peaks(1).StartsWith("21000 "), 30);
+            Log(((string)HISubsystem.MainWindow.Invoke((Func<string>)(() => WindowPanelTests.Field<StatusBarPanel>(DataJobsTests.Find(HISubsystem.MainWindow, typeof(SourceStatusBar)), "panelHWStatusMessage").Text))).Split(',')[0]);
             Log("peak " + Peaks(1));
         }
     }

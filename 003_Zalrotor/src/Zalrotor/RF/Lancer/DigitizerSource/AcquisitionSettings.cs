@@ -362,6 +362,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_acqSpan.MakeDependentOn(m_acqControl);
             m_acqSpan.MakeDependentOn(m_settings.Span);
             m_acqSpan.MakeDependentOn(m_settings.CenterFrequency);
+            m_acqSpan.MakeDependentOn(m_settings.Reanalysis);
             m_acqSpan.MakeDependentOn(m_acqSpan);
 
 
@@ -630,12 +631,15 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void UpdateAcquisitionSpan(Cell _this)
         {
-            // To set range for acqSpan cell. A value restored or set in All Auto is derived again.
+            // To set range for acqSpan cell. A value restored or set in All Auto is derived again,
+            // and so is one derived from recalled records (their Acq BW) when the source enters or
+            // leaves reanalysis.
             if (ISDB.CellChangeReasonIncludes(m_acqControl, ChangeReason.ValueChanged) ||
                 ISDB.CellChangeReasonIncludes(m_acqSpan, ChangeReason.ValueChanged) ||
                 ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.ValueChanged) ||
                 ISDB.ParameterChangeReasonIncludes(m_settings.Span, ChangeReason.Change4) ||
-                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged))
+                ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.ValueChanged) ||
+                ISDB.ParameterChangeReasonIncludes(m_settings.Reanalysis, ChangeReason.ValueChanged))
             {
                 switch (m_acqControl.Value)
                 {
