@@ -126,8 +126,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // create my frequency control; this includes start, stop, center, range (span), and step size
             m_freqCells = new FrequencyControlCells(ISDB, 1000000000m, true, "specan");
-            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
-            m_freqCells.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
+            m_freqCells.StepSize.SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup;
+            m_freqCells.SaveSubsetMembership |= SaveSubset.SavedSetup;
             m_freqCells.CenterCell.SetDisplayAttributes("Center Frequency");
             m_freqCells.RangeCell.SetDisplayAttributes("Span");
 
@@ -160,7 +160,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // RBW cells
             m_rbwExternal = new NumericCell(ISDB, "rbwExternal", 10000, 10000);
             m_rbwExternal.InheritSaveSubsetMembership = false;
-            m_rbwExternal.SaveSubsetMembership = SaveSubset.ApplicationSetup;
+            m_rbwExternal.SaveSubsetMembership = SaveSubset.SavedSetup;
             m_rbwExternal.Defaultable = false;                                              // Default behavior
             m_rbwExternal.Touchable = false;
             m_rbwExternal.InitializeAuto(false, false);                                     // Initial value of the cell
@@ -173,7 +173,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_rbwExternal);
 
             m_rbw_NonCISPR = new NumericCell(ISDB, "rbw", 10000, 10000);
-            m_rbw_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_rbw_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup;
             m_rbw_NonCISPR.InitializeAuto(false, true);
             m_rbw_NonCISPR.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
             m_rbw_NonCISPR.InitRange(1, 10e6m);
@@ -182,7 +182,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_rbw_NonCISPR);
 
             m_rbw_CISPR = new NumericCell(ISDB, "rbw_cispr", 10000, 10000);
-            m_rbw_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_rbw_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup;
             m_rbw_CISPR.InitializeAuto(false, true);                                        // Initial value of the cell
             m_rbw_CISPR.InitRange(1, 10e6m);                                                 // Initial range of the cell
             m_rbw_CISPR.UpdateFunction = UpdateResolutionBandwidth_CISPR;
@@ -192,7 +192,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Window cells
             m_windowTypeExternal = new EnumCell<RBW_WindowType>(ISDB, "winExternal", RBW_WindowType.Kaiser, RBW_WindowType.Kaiser);
             m_windowTypeExternal.InheritSaveSubsetMembership = false;
-            m_windowTypeExternal.SaveSubsetMembership = SaveSubset.ApplicationSetup;
+            m_windowTypeExternal.SaveSubsetMembership = SaveSubset.SavedSetup;
             m_windowTypeExternal.Defaultable = false;                                       // Default behavior
             m_windowTypeExternal.Touchable = false;
             m_windowTypeExternal.SetDisplayAttributes("Window", "RBW Window Type");
@@ -202,7 +202,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_windowType_NonCISPR = new EnumCell<RBW_WindowType>(ISDB, "win", RBW_WindowType.Kaiser, RBW_WindowType.Kaiser)
                                         {
-                                            SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup,
+                                            SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup,
                                             UpdateFunction = UpdateWindowTypeInternal,
                                             Range = new[]
                                                         {
@@ -219,7 +219,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             
             m_windowType_CISPR = new EnumCell<RBW_WindowType>(ISDB, "win_cispr", RBW_WindowType.CISPR, RBW_WindowType.CISPR)
                                      {
-                                         SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup,
+                                         SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup,
                                          UpdateFunction = UpdateWindowTypeInternal,
                                          Range = new[] { RBW_WindowType.CISPR }
                                      };
@@ -236,7 +236,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_rbwModeExternal);
 
             m_rbwMode_NonCISPR = new BooleanCell(ISDB, "rbwMode", true, true);
-            m_rbwMode_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_rbwMode_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup;
             m_rbwMode_NonCISPR.UpdateFunction = UpdateRBWModeInternal;
 
             AddChild(m_rbwMode_NonCISPR);
@@ -245,14 +245,14 @@ namespace Zalrotor.RF.Lancer.Measurements
             // ForcedAutoValue and the Auto flag instead.
             m_rbwMode_CISPR = new BooleanCell(ISDB, "rbwMode_cispr", false, false);             // true for auto-coupling of RBW.
             m_rbwMode_CISPR.ReadOnly = true;
-            m_rbwMode_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_rbwMode_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup;
             m_rbwMode_CISPR.UpdateFunction = UpdateRBWModeInternal;
 
             AddChild(m_rbwMode_CISPR);
 
             m_signalPath = new EnumCell<SignalPathSelection>(ISDB, "signalPath", SignalPathSelection.Auto, SignalPathSelection.Auto);
             m_signalPath.SetDisplayAttributes("RF/IF Optimization");
-            m_signalPath.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
+            m_signalPath.SaveSubsetMembership |= SaveSubset.SavedSetup;
 
             AddChild(m_signalPath);
             
@@ -321,7 +321,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_onlyPeakInUse);
             
             m_vbwEnableExternal = new BooleanCell(ISDB, "vidBwExternal", false, false);
-            m_vbwEnableExternal.SaveSubsetMembership = SaveSubset.ApplicationSetup;
+            m_vbwEnableExternal.SaveSubsetMembership = SaveSubset.SavedSetup;
             m_vbwEnableExternal.Defaultable = false;                                              // Default behavior
             m_vbwEnableExternal.Touchable = false;
             m_vbwEnableExternal.SetDisplayAttributes("Video Bandwidth Enable");
@@ -330,13 +330,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_vbwEnableExternal);
 
             m_vbwEnable_NonCISPR = new BooleanCell(ISDB, "vidBw_nonCispr", false, false);
-            m_vbwEnable_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ApplicationSetup;
+            m_vbwEnable_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.SavedSetup;
             m_vbwEnable_NonCISPR.UpdateFunction = UpdateVideoBandwidthEnableInternal;
 
             AddChild(m_vbwEnable_NonCISPR);
 
             m_vbw = new NumericCell(ISDB, "vidBW", -1, -1);
-            m_vbw.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
+            m_vbw.SaveSubsetMembership |= SaveSubset.SavedSetup;
             m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 0));
             m_vbw.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
             m_vbw.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, +0.01m);
