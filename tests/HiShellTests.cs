@@ -311,7 +311,7 @@ namespace Lancer.Tests
         public void AnApplicationPresetGivesAnOpenSpectrumItsSettings()
         {
             string log = ProgramRunner.Start<AppPresetOverSpectrumJob>();
-            Assert.True(log == "changed Avg (VRMS) Normal|-110 dBm;recalled 0 of 10|-100 dBm", log);
+            Assert.True(log == "changed Avg (VRMS) Normal|-110 dBm|1.000 MHz;recalled 0 of 10|-100 dBm|400.000 kHz", log);
         }
 
         [Fact]
@@ -549,8 +549,9 @@ namespace Lancer.Tests
 
     /// <summary>
     /// File > Application Presets > Spectrum over the Spectrum it opened, whose Trace 1 was set to
-    /// Avg (VRMS) Normal and its graph's top to -10 dBm: the Spectrum shows the preset's Trace 1
-    /// (+/-Peak Min Hold, no acquisition counted) and graph again. Logs its trace readout and bottom.
+    /// Avg (VRMS) Normal, its graph's top to -10 dBm and its RBW to 1 MHz: the Spectrum shows the
+    /// preset's Trace 1 (+/-Peak Min Hold, no acquisition counted), graph and RBW again. Logs its
+    /// trace readout, bottom and RBW.
     /// </summary>
     public class AppPresetOverSpectrumJob : WindowJob
     {
@@ -559,7 +560,8 @@ namespace Lancer.Tests
             Func<string> shown = () => OnWindow(() =>
             {
                 Form view = HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().Single(v => v.MeasurementInformation.MeasurementIdentifier == "specan");
-                return view.Controls.Find("labelTraceReadout", true)[0].Text + "|" + view.Controls.Find("labelLogBOG", true)[0].Text;
+                return view.Controls.Find("labelTraceReadout", true)[0].Text + "|" + view.Controls.Find("labelLogBOG", true)[0].Text
+                    + "|" + view.Controls.Find("tecRBW", true)[0].Controls.OfType<NumericEntryControl>().Single().Text;
             });
             foreach (string step in new[] { "changed", "recalled" })
             {
@@ -570,7 +572,7 @@ namespace Lancer.Tests
                     Press(f, "OK");
                 });
                 HISubsystem.MainWindow.EndInvoke(recalled);
-                Wait(() => Views(analysis).Length == 1 && shown() == "0 of 10|-100 dBm");
+                Wait(() => Views(analysis).Length == 1 && shown() == "0 of 10|-100 dBm|400.000 kHz");
                 if (step == "changed")
                 {
                     ISpectrumAnalyzerParameters spectrum = ((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Parameters;
@@ -579,8 +581,10 @@ namespace Lancer.Tests
                         spectrum.Traces.Trace1.Detection.Value = TraceDetection.Average;
                         spectrum.Traces.Trace1.MultiTraceProcessing.Value = TraceProcessing.None;
                         spectrum.TopOfGraph.Value = -10;
+                        spectrum.ResolutionBandwidthMode.Value = false;
+                        spectrum.ResolutionBandwidth.Value = 1e6;
                     }
-                    Wait(() => shown() == "Avg (VRMS) Normal|-110 dBm");
+                    Wait(() => shown() == "Avg (VRMS) Normal|-110 dBm|1.000 MHz");
                 }
                 Log(step + " " + shown());
             }
