@@ -20,7 +20,8 @@ namespace Zalrotor.RF.RSA.Server
             m_source = source;
             m_converter = converter;
             m_sourceUnits = source.BaseUnits;
-            // The cell shown defaults itself: a default set here would set it, its auto off.
+            // The cell shown takes its own default; defaulting this one would set that cell as an
+            // entry (its value when this was made) and turn its Auto off.
             Defaultable = false;
             MakeDependentOn(source);
         }
