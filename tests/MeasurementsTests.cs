@@ -226,9 +226,9 @@ namespace Lancer.Tests
         }
 
         [Fact]
-        public void PlotsMarkerToPeakMovesAMarkerOffTheTonesOntoThePeak()
+        public void PlotsMarkerToPeakAndAMarkerDragPutTheMarkerOnAPeak()
         {
-            Assert.True(s_twoTones.Value.Contains("to peak=500;dBm=-10"), s_twoTones.Value);
+            Assert.True(s_twoTones.Value.Contains("to peak=500;dBm=-10;dragged=-1000;dBm=-30"), s_twoTones.Value);
         }
 
         [Fact]
@@ -700,6 +700,20 @@ namespace Lancer.Tests
             Set(() => markers.ActiveMarker.GetMeasurementMarker("specan").X[MarkerX.Frequency].SetValue(MeasurementsTests.Cf - 1.5e6));
             Bar(() => ((ToolStripMenuItem)typeof(Plot).GetField("tsmiMarkerToPeak", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PlotOf("specan"))).PerformClick());
             LogMarker("to peak", markers.ActiveMarker);
+            // M1 dragged with the mouse from that tone to the -30 dBm tone's side, the last moves near
+            // it: the marker lands on that tone's peak and stays there.
+            Plot plot = PlotOf("specan");
+            CoordinateTransform ct = (CoordinateTransform)typeof(Plot).GetField("transform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(plot);
+            System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Action<int, double> mouse = (message, f) => Bar(() => wndProc.Invoke(plot, new object[] { Message.Create(plot.Handle, message, (IntPtr)1,
+                (IntPtr)((ct.MapWorldYToClientY(-10) << 16) | ct.MapWorldXToClientX(MeasurementsTests.Cf + f))) }));
+            mouse(0x201, 0.5e6);
+            foreach (double f in new[] { 0.3e6, 0, -0.3e6, -0.6e6, -0.9e6, -0.92e6, -0.95e6 })
+            {
+                mouse(0x200, f);
+            }
+            mouse(0x202, -0.95e6);
+            LogMarker("dragged", markers.ActiveMarker);
         }
 
         private void Set(Action change)

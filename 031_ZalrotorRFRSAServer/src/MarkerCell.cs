@@ -501,7 +501,14 @@ namespace Zalrotor.RF.RSA.Server
                     default:
                         return SetVal.NoChange;
                 }
-                return found ? Store(trace, xValues, SetVal.OK) : SetVal.NoChange;
+                if (!found)
+                {
+                    return SetVal.NoChange;
+                }
+                // A search that finds the marker where it is has done what was asked too (a drag's
+                // next step over the same peak keeps the marker on it).
+                Store(trace, xValues, SetVal.OK);
+                return SetVal.OK;
             }
         }
 
@@ -521,17 +528,19 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
-        /// The marker's positions in the domains of the given values, in the units of the trace.
+        /// Where a search starts in the domains of the given values, in the units of the trace.
         /// </summary>
         private IMarkerXValue[] TraceValues(IMarkerTrace trace, IMarkerXValue[] like)
         {
             IMarkerXValue[] values = NewValues(like);
-            foreach (IMarkerXValue v in values)
+            for (int i = 0; i < values.Length; i++)
             {
+                IMarkerXValue v = values[i];
                 MarkerXDomain d = m_xs.Find(v.Info);
                 if (d != null)
                 {
-                    v.XValue = d.m_xValue;
+                    // A position given (a marker drag's cursor), else the marker's own.
+                    v.XValue = like[i].Valid ? like[i].XValue : d.m_xValue;
                     v.XValue = trace.ConvertXToTrace(m_number, v, d.Info.Units);
                 }
             }
