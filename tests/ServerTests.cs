@@ -121,5 +121,20 @@ namespace Lancer.Tests
             }
             RSASystem.System = null;
         }
+
+        /// <summary>
+        /// A setup saved with a flat -20 dBm mask over the spectrum's Trace 1 (the stand-in scope's 21 MHz
+        /// tone at -10 dBm) and recalled after a 0 dBm mask was loaded: the search fails at the tone again.
+        /// </summary>
+        [Fact]
+        public void SetupRecallGivesBackTheSearchsLimitMask()
+        {
+            string mask = Path.Combine(Path.GetTempPath(), "lancer-setup-mask"), setup = Path.Combine(Path.GetTempPath(), "lancer-mask.Setup");
+            File.WriteAllText(mask + "-20.csv", "abs,2,1,Hz,dBm,\nupper,2\n0,-20,\n6e9,-20,\n");
+            File.WriteAllText(mask + "0.csv", "abs,2,1,Hz,dBm,\nupper,2\n0,0,\n6e9,0,\n");
+            string log = AcquisitionTests.WithScope<RemoteSpectrumJob>("SEARch:MATCh:FEED:RF \"Trace 1:Trace 1\"\nSEARch:SELect:FEED RF\nSEARch:LIMit:MASK:LOAD:OUTSide \"" + mask + "-20.csv\"\nMMEMory:SAVE:SETup \"" + setup +
+                "\"\nSEARch:LIMit:MASK:LOAD:OUTSide \"" + mask + "0.csv\"\nMMEMory:LOAD:SETup \"" + setup + "\"\nSEARch:ENABle 1\nINIT:IMM\n*WAI\nSEARch:FAIL?\nSEARch:REPort?\nSYST:ERR?");
+            Assert.True(log.StartsWith("1;") && log.Contains("2.100000000E+07") && log.Contains(";0,\"No error\";"), log);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.Server
@@ -19,6 +20,14 @@ namespace Zalrotor.RF.RSA.Server
         private float m_yReference;
         private ArrayResultDomain m_xDomain = new ArrayResultDomain(DomainAxis.x, "Frequency", UnitsType.Hz, 0, 1e12, MetricPrefix.Auto, RoundMode.Significant, 6);
         private ArrayResultDomain m_yDomain = new ArrayResultDomain(DomainAxis.y, "Amplitude", UnitsType.dBm, -300, 300, MetricPrefix.None, RoundMode.Decimal, 2);
+        private static string s_xUnitsElementName = "XUnits";
+        private static string s_yUnitsElementName = "YUnits";
+        private static string s_absoluteXElementName = "AbsoluteX";
+        private static string s_absoluteYElementName = "AbsoluteY";
+        private static string s_segmentElementName = "Segment";
+        private static string s_typeAttributeName = "type";
+        private static string s_xElementName = "x";
+        private static string s_yElementName = "y";
 
         public LimitMaskCell(InstrumentStateDatabase db, string name, ISearchSystemInternal search)
             : base(db, name, search)
@@ -99,6 +108,59 @@ namespace Zalrotor.RF.RSA.Server
             for (int i = 0; i < points.Length; i++)
                 points[i] = new Triplet(s.Points.ConvertX(s.Points[i].x, xUnits, m_xUnits), s.Points.ConvertY(s.Points[i].yMaximum, yUnits, m_yUnits), 0);
             return new TableSegment(segment.Number, segment.LimitType, points);
+        }
+
+        /// <summary>After the limit value: the units, the absolute flags and each segment's points as the mask holds them.</summary>
+        public override void Save(CellArchive archive, SaveSubset saveWhat)
+        {
+            base.Save(archive, saveWhat);
+            archive.Writer.WriteElementString(s_xUnitsElementName, m_xUnits.ToString());
+            archive.Writer.WriteElementString(s_yUnitsElementName, m_yUnits.ToString());
+            archive.Writer.WriteElementString(s_absoluteXElementName, XmlConvert.ToString(m_absoluteX));
+            archive.Writer.WriteElementString(s_absoluteYElementName, XmlConvert.ToString(m_absoluteY));
+            foreach (LimitMaskSegment s in m_segments)
+            {
+                archive.Writer.WriteStartElement(s_segmentElementName);
+                archive.Writer.WriteAttributeString(s_typeAttributeName, s.SegmentType.ToString());
+                for (int i = 0; i < s.Points.Count; i++)
+                {
+                    archive.Writer.WriteElementString(s_xElementName, XmlConvert.ToString(s.Points[i].x));
+                    archive.Writer.WriteElementString(s_yElementName, XmlConvert.ToString(s.Points[i].yMaximum));
+                }
+                archive.Writer.WriteFullEndElement();
+            }
+        }
+
+        /// <summary>A mask saved with its limit value only (no units) keeps its segments.</summary>
+        public override void Restore(CellArchive archive, SaveSubset restoreWhat)
+        {
+            base.Restore(archive, restoreWhat);
+            archive.Reader.MoveToContent();
+            if (!archive.AtElement(s_xUnitsElementName))
+                return;
+            UnitsType xUnits = (UnitsType)Enum.Parse(typeof(UnitsType), archive.Reader.ReadElementString(s_xUnitsElementName));
+            UnitsType yUnits = (UnitsType)Enum.Parse(typeof(UnitsType), archive.Reader.ReadElementString(s_yUnitsElementName));
+            bool absoluteX = XmlConvert.ToBoolean(archive.Reader.ReadElementString(s_absoluteXElementName));
+            bool absoluteY = XmlConvert.ToBoolean(archive.Reader.ReadElementString(s_absoluteYElementName));
+            List<LimitMaskSegment> segments = new List<LimitMaskSegment>();
+            archive.Reader.MoveToContent();
+            while (archive.AtElement(s_segmentElementName))
+            {
+                WhichLimit type = (WhichLimit)Enum.Parse(typeof(WhichLimit), archive.Reader.GetAttribute(s_typeAttributeName));
+                List<Triplet> points = new List<Triplet>();
+                archive.Reader.ReadStartElement(s_segmentElementName);
+                archive.Reader.MoveToContent();
+                while (archive.AtElement(s_xElementName))
+                {
+                    double x = XmlConvert.ToDouble(archive.Reader.ReadElementString(s_xElementName));
+                    points.Add(new Triplet(x, XmlConvert.ToDouble(archive.Reader.ReadElementString(s_yElementName)), 0));
+                    archive.Reader.MoveToContent();
+                }
+                archive.Reader.ReadEndElement();
+                segments.Add(new LimitMaskSegment(xUnits, yUnits, type, points.ToArray()));
+                archive.Reader.MoveToContent();
+            }
+            SetSegments(absoluteX, absoluteY, xUnits, yUnits, segments.ToArray());
         }
 
         public event EventHandler ValueChanged
