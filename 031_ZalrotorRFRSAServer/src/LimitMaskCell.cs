@@ -131,13 +131,11 @@ namespace Zalrotor.RF.RSA.Server
             }
         }
 
-        /// <summary>A mask saved with its limit value only (no units) keeps its segments.</summary>
+        /// <summary>After the limit value: the units, the absolute flags and the segments that Save wrote.</summary>
         public override void Restore(CellArchive archive, SaveSubset restoreWhat)
         {
             base.Restore(archive, restoreWhat);
             archive.Reader.MoveToContent();
-            if (!archive.AtElement(s_xUnitsElementName))
-                return;
             UnitsType xUnits = (UnitsType)Enum.Parse(typeof(UnitsType), archive.Reader.ReadElementString(s_xUnitsElementName));
             UnitsType yUnits = (UnitsType)Enum.Parse(typeof(UnitsType), archive.Reader.ReadElementString(s_yUnitsElementName));
             bool absoluteX = XmlConvert.ToBoolean(archive.Reader.ReadElementString(s_absoluteXElementName));
