@@ -59,6 +59,20 @@ namespace Lancer.Tests
             Assert.True(log.StartsWith("1;") && log.Contains("2.100000000E+07") && log.Contains(";0,\"No error\";"), log);
         }
 
+        /// <summary>
+        /// A flat mask at -20 dBm loaded remotely as an inside mask over the spectrum's Trace 1 (the
+        /// 21 MHz tone at -10 dBm): the search is the inside one and matches the trace below the mask,
+        /// from the band's start at 10 MHz, but not the tone.
+        /// </summary>
+        [Fact]
+        public void RemoteInsideMaskMatchesTheTraceBelowIt()
+        {
+            string mask = Path.Combine(Path.GetTempPath(), "lancer-remote-inside-mask.csv");
+            File.WriteAllText(mask, "abs,2,1,Hz,dBm,\nupper,2\n0,-20,\n6e9,-20,\n");
+            string log = AcquisitionTests.WithScope<RemoteSpectrumJob>("SEARch:MATCh:FEED:RF \"Trace 1:Trace 1\"\nSEARch:SELect:FEED RF\nSEARch:LIMit:MASK:LOAD:INSide \"" + mask + "\"\nSEARch:ENABle 1\nINIT:IMM\n*WAI\nSEARch:OPERation?\nSEARch:FAIL?\nSEARch:POINts?\nSEARch:REPort?\nSYST:ERR?");
+            Assert.True(log.StartsWith("IMAS;1;") && log.Contains(";1.000000000E+07,") && !log.Contains("2.100000000E+07") && log.Contains(";0,\"No error\";"), log);
+        }
+
         /// <summary>A correction table file with a bad line: the error queue holds the load error and the next command runs.</summary>
         [Fact]
         public void BadCorrectionTableFileQueuesTheLoadErrorAndTheSessionGoesOn()

@@ -101,14 +101,16 @@ namespace Zalrotor.RF.Lancer
             Changed(ChangeReason.Change2);
         }
 
-        /// <summary>A trace (waveform) result offers the mask search.</summary>
+        /// <summary>A trace (waveform) result offers the mask search: outside (the default), then inside the mask.</summary>
         public ISearchOperation[] GetOperations(ResultLimitInformation source)
         {
             if (source == null || source.TypeOfResult != ResultType.Waveform)
             {
                 return new ISearchOperation[0];
             }
-            return new ISearchOperation[] { new MaskSearchOperation(ISDB, "maskSearch", this) };
+            MaskSearchOperation inside = new MaskSearchOperation(ISDB, "maskSearch", this);
+            inside.ChangeOutput(ArrayLimitComparison.InsideMask.ToString());
+            return new ISearchOperation[] { new MaskSearchOperation(ISDB, "maskSearch", this), inside };
         }
 
         public ISearchOperationInternal CreateSearchOperation(string searchOpTypeName, string searchOutput)
