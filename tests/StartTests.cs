@@ -128,6 +128,18 @@ namespace Lancer.Tests
             Assert.True(log == "Acq BW: 40 MHz, Acq Length: 4.780 us;shutdown;persist.xml", log);
         }
 
+        /// <summary>
+        /// Spectrum and Spectrogram at 21 MHz, 12 MHz on the scope's tones, the Spectrogram selected:
+        /// the Spectrum draws trace 5; File > Preset, then the Spectrum alone, twice: it draws no trace 5
+        /// (it drew the closed Spectrogram's last line, frozen).
+        /// </summary>
+        [Fact]
+        public void SpectrumOpenedAloneAfterPresetDrawsNoSpectrogramTrace()
+        {
+            string log = AcquisitionTests.WithScope<PresetSpectrogramTraceJob>(null, AcquisitionTests.ScopeRate, 21e6, 23.5e6);
+            Assert.True(log == "t5 True;preset t5 gone;preset t5 gone;shutdown;persist.xml", log);
+        }
+
         [Fact]
         public void ExitWhilePresetWaitsEndsTheProgram()
         {
@@ -435,6 +447,37 @@ namespace Lancer.Tests
                 Handler(window, "menuFilePreset_Click")();
                 Log(m_system.Shutdown.ShuttingDown ? "exited in preset" : "preset done");
             });
+        }
+    }
+
+    /// <summary>
+    /// Spectrum and Spectrogram at 21 MHz, 12 MHz, the Spectrogram's view activated (selected); logs
+    /// whether the Spectrum draws trace 5, then after File > Preset and the Spectrum alone, twice (the
+    /// first Preset's displays may leave before or after its defaults; the second has no Spectrogram).
+    /// </summary>
+    public class PresetSpectrogramTraceJob : SetupJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Displays(analysis, "specan", "spectrogram");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumCenterFrequency.Value = 21e6;
+                ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumSpan.Value = 12e6;
+            }
+            Func<RSAView[]> views = () => (RSAView[])HISubsystem.MainWindow.Invoke((Func<RSAView[]>)(() => HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().ToArray()));
+            Wait(() => views().Length == 2);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)views().Single(v => v.MeasurementInformation.MeasurementIdentifier == "spectrogram").Activate);
+            Func<bool> t5 = () => Drawn("specan", TraceInk(p => p.Trace5)).Count > 0;
+            Log("t5 " + Wait(t5));
+            for (int i = 0; i < 2; i++)
+            {
+                Click("menuFilePreset_Click");
+                Displays(analysis, "specan");
+                Wait(() => views().Length == 1);
+                Thread.Sleep(2000);
+                Log("preset t5 " + (t5() ? "drawn" : "gone"));
+            }
         }
     }
 

@@ -304,6 +304,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                                                                                       false,
                                                                                       true);
             m_selectedSpectrogramResultParameters.UpdateFunction = UpdateSelectedSpectrogramResultParameters;
+            // Its validity follows DisableSpectrogramTrace, which is not defaulted either.
+            ((Cell)m_selectedSpectrogramResultParameters.Valid).Defaultable = false;
             AddChild(m_selectedSpectrogramResultParameters);
 
             // indicate whether or not Quasi Peak detection is being used
