@@ -166,6 +166,13 @@ namespace Lancer.Tests
             Assert.True(log == "kHz -100;kHz 200;kHz -200", log);
         }
 
+        [Fact]
+        public void FrequencyVsTimeStoppedBeforeARecordAtItsFrequencyAnalysesARecallWhenOpenedAgain()
+        {
+            string log = AcquisitionTests.WithScope<VsTimeRecallJob>("stopped");
+            Assert.True(log == "kHz -100;kHz 200;kHz -200", log);
+        }
+
         internal static Control Find(Control parent, System.Type type)
         {
             return type.IsInstanceOfType(parent) ? parent : parent.Controls.Cast<Control>().Select(c => Find(c, type)).FirstOrDefault(c => c != null);
@@ -649,8 +656,8 @@ namespace Lancer.Tests
     }
 
     /// <summary>
-    /// Frequency vs Time run on the scope's 21 MHz tone at 21.1 MHz, 1 MHz wide, and closed; File >
-    /// Recall (data only) of the tone recorded at 20.9 MHz; Setup > Displays opens it again: its
+    /// Frequency vs Time run on the scope's 21 MHz tone at 21.1 MHz, 1 MHz wide (with an argument, Run
+    /// is turned off before these entries), and closed; File > Recall (data only) of the tone recorded at 20.9 MHz; Setup > Displays opens it again: its
     /// trace, the tone's offset from the measurement frequency (kHz), at once and after each Freq
     /// entered in its settings' Freq & BW.
     /// </summary>
@@ -659,11 +666,21 @@ namespace Lancer.Tests
         protected override void Job(IAnalysis analysis)
         {
             Display(analysis, true);
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            if (Argument != null)
+            {
+                // Run turned off before a record comes at the display's frequency, as on a slow machine.
+                Wait(() => source.Running);
+                Click("menuRunRun_Click");
+                Wait(() => !source.Running);
+            }
             Enter("necMF", "21.1 MHz");
             Enter("necMBW", "1 MHz");
-            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
-            Wait(() => source.Running);
-            Click("menuRunRun_Click");
+            if (Argument == null)
+            {
+                Wait(() => source.Running);
+                Click("menuRunRun_Click");
+            }
             Wait(() => !source.Running);
             Display(analysis, false);
             string tiq = Path.Combine(Path.GetTempPath(), "lancer-vstime.tiq");

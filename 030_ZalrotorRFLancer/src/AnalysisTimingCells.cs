@@ -502,6 +502,14 @@ namespace Zalrotor.RF.Lancer
 					// connected source settings.
 					m_acqLength.Touch();
 				}
+				// The record the source holds came while no display was open (a recall, the
+				// timing let go): its lengths are taken as a new record's are.
+				IRecordSet recordSet = source.GetDataSetObject().GetLatestRecordSet();
+				IRecord record = recordSet == null ? null : recordSet.GetLatestRecord();
+				if (record != null)
+				{
+					SetActualDataParameters(record.Length - record.PreAcquisitionLength - record.PostAcquisitionLength, record.TriggerPosition - (decimal)record.PreAcquisitionLength);
+				}
 			}
 		}
 
