@@ -122,6 +122,15 @@ namespace Lancer.Tests
             Assert.Equal("on the window's thread", ProgramRunner.Start<CarrierNotFoundJob>());
         }
 
+        // The Spectrum beside CCDF, Chan Power and ACPR and MCPR: its Span 24 MHz, then 20 MHz entered, each shows what was
+        // typed once the source holds the span every display asks for (20 MHz came back as ACPR's 23.96 MHz).
+        [Fact]
+        public void SpectrumSpanEnteredBesideAcprStaysAsTyped()
+        {
+            string log = AnalogDemodTests.Live<SpanEntryJob>("CCDF");
+            Assert.True(log.EndsWith(";24 MHz;20 MHz"), log);
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-rfanalysis.tiq"); }
@@ -419,6 +428,8 @@ namespace Lancer.Tests
                 Enter(OnWindow(() => WindowPanelTests.Field<NumericEntryControl>(area.Controls.OfType<CCDFControlPanel>().Single(p => p.Visible), "necSpan")), "2 MHz");
                 // Settings pressed again, so the panel leaves the plot its room.
                 OnWindow(() => { WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings")); return area.Visible; });
+                // The records at 2 MHz after the first (the first after the 1 MHz span carries the down-converter's change).
+                Thread.Sleep(3000);
                 Log(Read(measurement));
             }
             if (measurement is ISpuriousMeasurement)
@@ -435,7 +446,7 @@ namespace Lancer.Tests
         /// Ticks the displays in Setup > Displays and selects the job's display again, as a click on it
         /// does; returns their measurements.
         /// </summary>
-        IMeasurement[] Beside(IMeasurement measurement, params string[] displays)
+        protected IMeasurement[] Beside(IMeasurement measurement, params string[] displays)
         {
             Click("menuSetupDisplays_Click");
             Answer(f => f is SelectDisplaysForm, f =>
@@ -458,13 +469,35 @@ namespace Lancer.Tests
         }
 
         /// <summary>Types the text in the entry and enters it, as its Enter key does.</summary>
-        static void Enter(NumericEntryControl entry, string text)
+        protected static void Enter(NumericEntryControl entry, string text)
         {
             HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
             {
                 entry.Text = text;
                 typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
             });
+        }
+    }
+
+    /// <summary>
+    /// <see cref="RFAnalysisJob"/>'s CCDF, Chan Power and ACPR and MCPR ticked beside it, then "24 MHz" and "20 MHz"
+    /// entered in the Spectrum's Span: logs what the field shows once the source's span is the widest asked for
+    /// (24 MHz, then ACPR's, a little less).
+    /// </summary>
+    public class SpanEntryJob : RFAnalysisJob
+    {
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            Beside(measurement, "Chan Power and ACPR", "MCPR");
+            NumericEntryControl span = OnWindow(() => (NumericEntryControl)DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(View("specan"),
+                typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecSpan"), typeof(TextBox)));
+            foreach (string typed in new[] { "24 MHz", "20 MHz" })
+            {
+                Enter(span, typed);
+                Wait(() => typed == "24 MHz" ? Math.Abs(Source().Settings.Span.Value - 24e6) < 1e3 : Source().Settings.Span.Value > 20.001e6 && Source().Settings.Span.Value < 23.999e6);
+                Thread.Sleep(2000);
+                Log(OnWindow(() => span.Text));
+            }
         }
     }
 

@@ -533,6 +533,14 @@ namespace Zalrotor.RF.Lancer
         {
             base.Update();
 
+            // The measurement bandwidth takes the source's span only when it is narrower (a Spectrum
+            // wider than one acquisition tunes the source to its steps): a wider one holds the other
+            // displays' spans too (ACPR's channels beside a narrower Spectrum), not one entered.
+            if (m_rfSrcSettings != null && ISDB.ParameterChangeReasonIncludes(m_rfSrcSettings.Span, ChangeReason.ValueChanged) && m_rfSrcSettings.Span.Value < MeasurementBandwidth.Value)
+            {
+                this.MeasurementBandwidth.Value = m_rfSrcSettings.Span.Value;
+            }
+
             if (m_lockSpanToMBW.Value)
             {
                 // While the lock is on, a span change, or switching the lock on, pushes the span
@@ -1277,10 +1285,12 @@ namespace Zalrotor.RF.Lancer
                     m_cfLink = new LinkCell(this.ISDB, "TrackCFRange", m_freqCells.CenterCell, this.m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_cfLink);
 
+                    // The measurement bandwidth keeps to the source's span range; Update takes a narrower value.
                     this.RemoveChild(m_spanLink);
                     m_spanLink = null;
-                    m_spanLink = new LinkCell(this.ISDB, "TrackSpanRange", m_freqCells.RangeCell, this.m_rfSrcSettings.Span, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
+                    m_spanLink = new LinkCell(this.ISDB, "TrackSpanRange", m_freqCells.RangeCell, this.m_rfSrcSettings.Span, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_spanLink);
+                    MakeDependentOn(this.m_rfSrcSettings.Span as NumericCell);
 
                     this.m_externalCorrections.SourceSettings = this.m_rfSrcSettings;
                 }
