@@ -15,6 +15,7 @@ using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
 using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
 using Zalrotor.RF.Lancer.GPRFAnalysis.Spurious;
+using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -428,8 +429,11 @@ namespace Lancer.Tests
                 Enter(OnWindow(() => WindowPanelTests.Field<NumericEntryControl>(area.Controls.OfType<CCDFControlPanel>().Single(p => p.Visible), "necSpan")), "2 MHz");
                 // Settings pressed again, so the panel leaves the plot its room.
                 OnWindow(() => { WindowPanelTests.Click(WindowPanelTests.Field<CheckBox>(HISubsystem.MainWindow, "checkBoxSettings")); return area.Visible; });
-                // The records at 2 MHz after the first (the first after the 1 MHz span carries the down-converter's change).
-                Thread.Sleep(3000);
+                // The table shows the 1 MHz band's result till the CCDF, set up at 2 MHz (its source proxy's span), makes one and the table takes it.
+                var results = ((ICCDFMeasurement)measurement).Results;
+                Wait(() => ((MeasurementBase)measurement).SourceProxy.Span.Value == 2e6);
+                ulong count = results.Trace1.NewValueCount;
+                Wait(() => results.Trace1.NewValueCount > count && OnWindow(() => string.Join(" ", View("ccdf").Controls.OfType<ListView>().Single().Items[0].SubItems[1].Text, View("ccdf").Controls.OfType<ListView>().Single().Items[0].SubItems[2].Text)) == results.Tabular10Percent.ToStrings()[0] + " " + results.Tabular1Percent.ToStrings()[0]);
                 Log(Read(measurement));
             }
             if (measurement is ISpuriousMeasurement)
