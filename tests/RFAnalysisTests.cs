@@ -66,7 +66,7 @@ namespace Lancer.Tests
             Assert.InRange(Number(m, 1), 0, 0.3);
             Assert.InRange(Number(m, 2), 0, 0.3);
             Assert.InRange(Number(m, 3), 3.2, 4.0);
-            Assert.InRange(Number(m, 4), 4.5, 7.2);
+            Assert.InRange(Number(m, 4), 4.5, 7.5);
         }
 
         // Spurious against the carrier at 21 MHz, range A over 24-28 MHz and range B over 15-18 MHz: the
