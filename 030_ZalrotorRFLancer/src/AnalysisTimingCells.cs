@@ -502,11 +502,12 @@ namespace Zalrotor.RF.Lancer
 					// connected source settings.
 					m_acqLength.Touch();
 				}
-				// The record the source holds came while no display was open (a recall, the
-				// timing let go): its lengths are taken as a new record's are.
+				// A stopped source's record came while no display was open (a recall, the timing
+				// let go): its lengths are taken as a new record's are. A running one sends its next.
+				IAcquisitionSourceInternal acquisition = source.ParentSource as IAcquisitionSourceInternal;
 				IRecordSet recordSet = source.GetDataSetObject().GetLatestRecordSet();
 				IRecord record = recordSet == null ? null : recordSet.GetLatestRecord();
-				if (record != null)
+				if (record != null && acquisition != null && !acquisition.Running)
 				{
 					SetActualDataParameters(record.Length - record.PreAcquisitionLength - record.PostAcquisitionLength, record.TriggerPosition - (decimal)record.PreAcquisitionLength);
 				}
