@@ -13,6 +13,7 @@ using Zalrotor.RF.Lancer.DigitizerSource;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
+using Zalrotor.RF.Lancer.Sources.SaveOnTrigger;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
@@ -317,6 +318,19 @@ namespace Lancer.Tests
             Assert.Matches(@"^AllFromHistory EntireRecord 1000,0 2000,0 3000,0 of 10000;SelectedFromHistory Selection 2000,2000 3000,2000 of 3000;CurrentInHistory EntireRecord (\d)000,0 of 10000;current \1;recalled 2$", log);
         }
 
+        /// <summary>
+        /// Three acquisitions of a run at 35 MHz, 20 MHz, RBW 2 kHz selected and saved as Tools > Options
+        /// "Selected frames" saves them; File > Save on trigger TIQ, 20 files, Run at Span 25 MHz:
+        /// each file holds the samples of the first save (the running analysis' reads of the live
+        /// records refilled the cache's read buffer before the save had copied it).
+        /// </summary>
+        [Fact]
+        public void SaveOnTriggerWhileRunningWritesTheSelectedRecordsOwnSamples()
+        {
+            string log = WithScope<SaveSelectedOnTriggerJob>(null, ScopeRate, 21e6, 35e6);
+            Assert.True(log == "20 of 20 equal", log);
+        }
+
         internal static string Checksum(int[] iq)
         {
             long sum = 0;
@@ -430,6 +444,72 @@ namespace Lancer.Tests
                 }
             }
             Log(text);
+        }
+    }
+
+    /// <summary>
+    /// Amplitude vs Time and the Spectrum at 35 MHz, 20 MHz, RBW 2 kHz, run and stopped; three
+    /// acquisitions selected and saved as the reference; Save on trigger TIQ 20 times at Span 25 MHz;
+    /// logs how many of the files hold the reference's samples.
+    /// </summary>
+    public class SaveSelectedOnTriggerJob : SpectrumEntryJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Add<IMeasurement>(analysis, "magVsTime");
+            Start(analysis, "35 MHz", "20 MHz");
+            Wait(() => Whole(m_trace) && m_trace[0].x > 24.9e6, 30);
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            ISpectrumAnalyzerMeasurement spectrum = (ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                spectrum.Parameters.ResolutionBandwidth.Auto = false;
+                spectrum.Parameters.ResolutionBandwidth.Value = 2e3;
+            }
+            // RBW 2 kHz lengthens the records to some 24000 samples; the three before the last are saved.
+            IProvideAcquisitionHistory history = m_parameters.AcquisitionHistoryProvider;
+            Wait(() => ((IAcqSource)source).Settings.AcquisitionSettings.AcquisitionSamples.Value > 20000);
+            ulong count = m_trace.NewValueCount;
+            Wait(() => m_trace.NewValueCount > count + 4);
+            Click("menuRunRun_Click");
+            Wait(() => !m_parameters.Run.Value && !source.Running);
+            int n = (int)history.NumberAcquisitions.Value;
+            DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lancer-save-selected-on-trigger"));
+            Array.ForEach(dir.GetFiles(), f => f.Delete());
+            string reference = Path.Combine(dir.FullName, "reference.tiq");
+            using (m_system.ISDB.BeginTransaction())
+            {
+                ((IReAnalyze)m_parameters).AcquisitionStart.Value = n - 3;
+                ((IReAnalyze)m_parameters).AcquisitionStop.Value = n - 1;
+                m_system.GlobalHIParameters.SaveDataRecords.Value = SaveDataRecordSelection.SelectedFromHistory;
+                m_system.GlobalHIParameters.GeneratedSaveFilenameFolder.Value = dir.FullName;
+            }
+            HISubsystem.MainWindow.Invoke((MethodInvoker)(() => SaveDataForm.Save(HISubsystem.MainWindow, reference, true, DataFormat.Internal, analysis.ID, new SourceRecordsetRange[0])));
+            Click("menuFileSaveOnTrigger_Click");
+            ISaveOnTrigger save = (ISaveOnTrigger)typeof(AcqSource).GetField("m_saveOnTrigger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source);
+            using (m_system.ISDB.BeginTransaction())
+            {
+                save.SaveData.Value = true;
+                save.SelectedSaveDataFormat.Value = Enumerable.Range(0, save.AvailableSaveDataFormats.Count).First(i => save.AvailableSaveDataFormats[i] == "TIQ");
+                save.MaxSaves.Value = 20;
+            }
+            Enter("tecSpan", "25 MHz");
+            Click("menuRunRun_Click");
+            Wait(() => dir.GetFiles().Count(f => f.Extension.ToLower() == ".tiq") == 21, 60);
+            Click("menuRunRun_Click");
+            Wait(() => !source.Running);
+            Func<string, string> samples = path =>
+            {
+                using (RSA6100DataFile file = new RSA6100DataFile())
+                {
+                    file.OpenRead(path);
+                    DataSetsHeader header = file.GetDataSetsHeader(0);
+                    int[] iq = new int[2 * header.NumberSamples];
+                    return string.Join(" ", header.DataSets.Select(d => file.ReadSamples(iq, 0, iq.Length) + ":" + AcquisitionTests.Checksum(iq)).ToArray());
+                }
+            };
+            string[] saved = dir.GetFiles().Where(f => f.Extension.ToLower() == ".tiq" && f.FullName != reference).Select(f => f.FullName).ToArray();
+            Log(saved.Count(f => samples(f) == samples(reference)) + " of " + saved.Length + " equal");
         }
     }
 

@@ -201,13 +201,19 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     return 0;
                 }
-                int num5 = (int)this.m_dataCache.ReadData(base.RecordSetID, base.ID, startAddress, (uint)size, out dataBuffer);
-                if (num5 == 0)
+                int num5;
+                // The cache hands out its one read buffer: its lock is held until del has copied
+                // it, so another reader (a save beside the running analysis) cannot refill it.
+                lock (this.m_dataCache)
                 {
-                    // A zero-length read ends the loop early and the partial count is returned.
-                    break;
+                    num5 = (int)this.m_dataCache.ReadData(base.RecordSetID, base.ID, startAddress, (uint)size, out dataBuffer);
+                    if (num5 == 0)
+                    {
+                        // A zero-length read ends the loop early and the partial count is returned.
+                        break;
+                    }
+                    del(num5, num6, dataBuffer);
                 }
-                del(num5, num6, dataBuffer);
                 num4 += num5;
                 startAddress += (uint)num5;
                 num7 -= num5;
