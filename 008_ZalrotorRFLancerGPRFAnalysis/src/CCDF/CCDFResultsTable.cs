@@ -51,8 +51,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         public IResultsCollectionParameter ResultsToSynchronize
         {
             set {
-                m_synchronizer.ResultsToSynchronize = value;
+                // Listening before it registers as a consumer: a change between the two left it
+                // pending unheard, and the analysis waited for it for good.
                 m_notifyHelper.Add(value, "ResultsChanged", OnResultsChanged, false);
+                m_synchronizer.ResultsToSynchronize = value;
                 m_notifyHelper.Initialize();
             }
         }
