@@ -116,6 +116,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// so each Set releases a single wait.
         /// </summary>
         private AutoResetEvent m_pendingSettingsChangeEvent = new AutoResetEvent(false);
+        /// <summary>
+        /// Held by OnSettingsChanged while it stops the source and by OnDataSourceStopped while it
+        /// runs it again, so the digitizer's stopped notice is handled before the restart.
+        /// </summary>
+        private object m_settingsChangeStopLock = new object();
 
 
         // Static instance of info
@@ -826,14 +831,20 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // Source stops but the stopped event does not propagate.
                 // Tell other threads that this source has stopped, once it runs again.
                 // Note: The version is counted first, the waiting thread released last!
-                m_settingsVersion++;
-                SetupAcquisition(true);
+                // The thread that stopped it may still be handling the digitizer's stopped notice:
+                // handled after the restart, that notice stopped the source for good (the run
+                // ended, a display opened meanwhile got no record). The restart waits for it.
+                lock (m_settingsChangeStopLock)
+                {
+                    m_settingsVersion++;
+                    SetupAcquisition(true);
 
-                // Cleared before RunInternal, so any stop after the restart is handled as a real
-                // stop.
-                m_pendingSettingsChange = false;
+                    // Cleared before RunInternal, so any stop after the restart is handled as a
+                    // real stop.
+                    m_pendingSettingsChange = false;
 
-                RunInternal();
+                    RunInternal();
+                }
                 m_pendingSettingsChangeEvent.Set();
             }
             else
@@ -855,10 +866,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // drop the stop as it leaves Stopped: it is set up at once, as a stopped source.
             if (m_dataSource.Run && m_dataSource.CurState != (StateMachineBase.AnState)DataSource.State.Stopped)
             {
-                m_pendingSettingsChange = true;
-                m_settingsChanged = true;
+                lock (m_settingsChangeStopLock)
+                {
+                    m_pendingSettingsChange = true;
+                    m_settingsChanged = true;
 
-                StopInternal(true, false);
+                    StopInternal(true, false);
+                }
                 // The source's stop sets it up and runs it again (OnDataSourceStopped); the wait
                 // times out after 2 seconds, and a later stop still restarts it.
                 m_pendingSettingsChangeEvent.WaitOne( 2000, false );
