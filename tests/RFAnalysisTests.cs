@@ -132,6 +132,15 @@ namespace Lancer.Tests
             Assert.True(log.EndsWith(";24 MHz;20 MHz"), log);
         }
 
+        // The Spectrum at the CCDF's 1 MHz, then Chan Power and ACPR and MCPR ticked beside it: the Spectrum's Span and ACPR's
+        // plot widen to ACPR's channels (both stayed at 1 MHz: ACPR drew its main channel alone, no ratios).
+        [Fact]
+        public void AcprTickedBesideANarrowSpectrumWidensItsSpan()
+        {
+            string log = AnalogDemodTests.Live<WidenedSpanJob>("CCDF");
+            Assert.True(log.EndsWith(";drawn;23.96 MHz;23.96 MHz"), log);
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-rfanalysis.tiq"); }
@@ -493,8 +502,7 @@ namespace Lancer.Tests
         protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
             Beside(measurement, "Chan Power and ACPR", "MCPR");
-            NumericEntryControl span = OnWindow(() => (NumericEntryControl)DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(View("specan"),
-                typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecSpan"), typeof(TextBox)));
+            NumericEntryControl span = SpanEntry();
             foreach (string typed in new[] { "24 MHz", "20 MHz" })
             {
                 Enter(span, typed);
@@ -502,6 +510,28 @@ namespace Lancer.Tests
                 Thread.Sleep(2000);
                 Log(OnWindow(() => span.Text));
             }
+        }
+
+        /// <summary>The Spectrum's Span field.</summary>
+        protected NumericEntryControl SpanEntry()
+        {
+            return OnWindow(() => (NumericEntryControl)DataJobsTests.Find(WindowPanelTests.Field<Control>(DataJobsTests.Find(View("specan"),
+                typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl)), "tecSpan"), typeof(TextBox)));
+        }
+    }
+
+    /// <summary>
+    /// <see cref="RFAnalysisJob"/>'s CCDF (the Spectrum at its 1 MHz), Chan Power and ACPR and MCPR ticked beside it:
+    /// logs ACPR's result, the Spectrum's Span and the span of ACPR's plot.
+    /// </summary>
+    public class WidenedSpanJob : SpanEntryJob
+    {
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            IACPRMeasurement acpr = (IACPRMeasurement)Beside(measurement, "Chan Power and ACPR", "MCPR")[0];
+            Log(Read(acpr));
+            Log(OnWindow(() => SpanEntry().Text));
+            Log((acpr.Parameters.FrequencyScale.Value / 1e6).ToString("0.00") + " MHz");
         }
     }
 

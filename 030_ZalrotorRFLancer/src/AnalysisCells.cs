@@ -75,6 +75,7 @@ namespace Zalrotor.RF.Lancer
         private NumericCell m_replayTimestampDecimalPlaces;
         private NumericCell m_replaySpeed;
         private bool m_startStopAcqEqual;
+        private double m_sourceSpan;  // the source's span Update saw last
         /// <summary>
         /// Holds the transaction in which Update copied the span into the measurement bandwidth.
         /// Update uses it to skip copying that bandwidth change back into the span. -1 matches no
@@ -533,12 +534,17 @@ namespace Zalrotor.RF.Lancer
         {
             base.Update();
 
-            // The measurement bandwidth takes the source's span only when it is narrower (a Spectrum
-            // wider than one acquisition tunes the source to its steps): a wider one holds the other
-            // displays' spans too (ACPR's channels beside a narrower Spectrum), not one entered.
-            if (m_rfSrcSettings != null && ISDB.ParameterChangeReasonIncludes(m_rfSrcSettings.Span, ChangeReason.ValueChanged) && m_rfSrcSettings.Span.Value < MeasurementBandwidth.Value)
+            // The measurement bandwidth takes the source's span when it is narrower (a Spectrum wider
+            // than one acquisition tunes the source to its steps) or when it grew (a display added that
+            // needs more, ACPR's channels beside a narrower Spectrum). A wider span that shrank still
+            // holds the other displays' spans, not one entered.
+            if (m_rfSrcSettings != null && ISDB.ParameterChangeReasonIncludes(m_rfSrcSettings.Span, ChangeReason.ValueChanged))
             {
-                this.MeasurementBandwidth.Value = m_rfSrcSettings.Span.Value;
+                if (m_rfSrcSettings.Span.Value < MeasurementBandwidth.Value || m_rfSrcSettings.Span.Value > m_sourceSpan)
+                {
+                    this.MeasurementBandwidth.Value = m_rfSrcSettings.Span.Value;
+                }
+                m_sourceSpan = m_rfSrcSettings.Span.Value;
             }
 
             if (m_lockSpanToMBW.Value)
@@ -1285,12 +1291,13 @@ namespace Zalrotor.RF.Lancer
                     m_cfLink = new LinkCell(this.ISDB, "TrackCFRange", m_freqCells.CenterCell, this.m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_cfLink);
 
-                    // The measurement bandwidth keeps to the source's span range; Update takes a narrower value.
+                    // The measurement bandwidth keeps to the source's span range; Update takes a narrower or a grown value.
                     this.RemoveChild(m_spanLink);
                     m_spanLink = null;
                     m_spanLink = new LinkCell(this.ISDB, "TrackSpanRange", m_freqCells.RangeCell, this.m_rfSrcSettings.Span, LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum);
                     base.AddChild(m_spanLink);
                     MakeDependentOn(this.m_rfSrcSettings.Span as NumericCell);
+                    m_sourceSpan = this.m_rfSrcSettings.Span.Value;
 
                     this.m_externalCorrections.SourceSettings = this.m_rfSrcSettings;
                 }
