@@ -100,6 +100,18 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// Spectrum and Spectrogram on an 80 MS/s scope, File > Preset, then Spectrum alone and its CF
+        /// entered as 20 MHz: it draws both tones, as on a first start (the Preset left the removed
+        /// Spectrogram as the chain's primary; the Spectrum, not primary, got no record).
+        /// </summary>
+        [Fact]
+        public void ASpectrumOpenedAfterPresetDrawsTheTonesOfAnEightyMsScope()
+        {
+            string log = WithScope<PresetReopenJob>(null, 80e6, 12e6, 30e6);
+            Assert.True(log == "drawn True", log);
+        }
+
+        /// <summary>
         /// The Spectrum's CF and Span entered below its graph as 21 MHz and 100 kHz, then Run: the
         /// acquisition narrows to the span and the tone shows at 21 MHz and -10 dBm.
         /// </summary>
@@ -856,6 +868,20 @@ namespace Lancer.Tests
             nec.Text = text;
             typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(nec, null);
             return 0;
+        }
+    }
+
+    /// <summary>Setup > Displays Spectrum and Spectrogram, File > Preset, Spectrum, its CF 20 MHz; logs whether it draws 12 and 30 MHz.</summary>
+    public class PresetReopenJob : ReopenDrawJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Open();
+            Open("Spectrogram", 2);
+            HISubsystem.MainWindow.EndInvoke(Click("menuFilePreset_Click"));
+            Open();
+            OnWindow(() => NarrowSpanJob.Enter(HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).First(c => c != null), "tecCenter", "20 MHz"));
+            Log("drawn " + Wait(() => { var drawn = Drawn("specan", TraceInk(p => p.Trace1)); return new[] { 12e6, 30e6 }.All(f => drawn.Any(p => Math.Abs(p.X - f) < 300e3 && p.Y > -20)); }));
         }
     }
 

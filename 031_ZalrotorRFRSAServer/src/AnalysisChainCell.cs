@@ -811,9 +811,11 @@ namespace Zalrotor.RF.RSA.Server
                     }
                 }
 
-                // The primary fallback runs even when the view was not queued for removal. The
-                // first remaining loaded view is requested, or an empty string once none are left.
-                if (measurementViewIdentifier == m_primaryMeasurement)
+                // The primary fallback runs even when the view was not queued for removal, and for
+                // a view still pending as primary (removed with the others, it was the only one
+                // left to pick). The first remaining loaded view is requested, or an empty string
+                // once none are left.
+                if (measurementViewIdentifier == m_primaryMeasurement || measurementViewIdentifier == m_measurementViewToBeMadePrimary)
                 {
                     if (m_measurements.Count > 0)
                     {
