@@ -69,6 +69,15 @@ namespace Lancer.Tests
             Assert.InRange(Number(m, 4), 4.5, 7.5);
         }
 
+        // CCDF of the 21 MHz tone over 8 MHz (17-25 MHz): the 26 MHz tone, 1 MHz beside the span but inside the
+        // record, is not counted (it read 0.8 dB, the two tones' crest).
+        [Fact]
+        public void CcdfCountsNoToneBesideItsSpan()
+        {
+            string log = AnalogDemodTests.Live<CcdfBesideSpanJob>("CCDF");
+            Assert.True(Regex.IsMatch(log, @"^CCDFControlPanel;tone 0\.0[0-9] 0\.0[0-9] [^;]*, -10\.0 dBm;drawn$"), log);
+        }
+
         // Spurious against the carrier at 21 MHz, range A over 24-28 MHz and range B over 15-18 MHz: the
         // two spurs; then with ACPR and MCPR beside it and the Spurious display selected again, the
         // acquisition stays 40 MHz wide and all three show their results.
@@ -489,6 +498,20 @@ namespace Lancer.Tests
                 entry.Text = text;
                 typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
             });
+        }
+    }
+
+    /// <summary><see cref="RFAnalysisJob"/>'s CCDF over 8 MHz, alone beside the Spectrum.</summary>
+    public class CcdfBesideSpanJob : RFAnalysisJob
+    {
+        protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
+            parameters.MeasurementFrequency.Value = 21e6;
+            parameters.MeasurementBandwidth.Value = 8e6;
+        }
+
+        protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
+        {
         }
     }
 

@@ -30,9 +30,11 @@ public static unsafe partial class DSPL
             {
                 return false;
             }
-            if (measBW < acqSpan * 0.999)
+            // A record holds a band as wide as its rate (the downconverter's reaches past its span): flat over
+            // the bandwidth, the Blackman transition (about 5.5/L of fs) within a tenth of it beyond.
+            if (measBW < fs * 0.999)
             {
-                m_filter = LowPass(0.5 * measBW / fs, (int)Math.Ceiling(3.0 * fs / measBW));
+                m_filter = LowPass(0.55 * measBW / fs, (int)Math.Ceiling(27.5 * fs / measBW));
                 chargeTime = m_filter.Length / 2;
             }
             else
