@@ -112,6 +112,18 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// File > Application Presets > Spectrogram (saved on a 100 MS/s scope, Acq BW 40 MHz) on an
+        /// 80 MS/s scope, then the Spectrogram's CF 20 MHz: the Spectrum draws both tones (Acq BW
+        /// stayed at 40 MHz, past the 32 MHz its field allows: nothing was drawn).
+        /// </summary>
+        [Fact]
+        public void AnApplicationPresetOnAnEightyMsScopeDrawsTheTones()
+        {
+            string log = WithScope<AppPresetDrawJob>(null, 80e6, 12e6, 30e6);
+            Assert.True(log == "drawn True", log);
+        }
+
+        /// <summary>
         /// The Spectrum's CF and Span entered below its graph as 21 MHz and 100 kHz, then Run: the
         /// acquisition narrows to the span and the tone shows at 21 MHz and -10 dBm.
         /// </summary>
@@ -880,8 +892,25 @@ namespace Lancer.Tests
             Open("Spectrogram", 2);
             HISubsystem.MainWindow.EndInvoke(Click("menuFilePreset_Click"));
             Open();
-            OnWindow(() => NarrowSpanJob.Enter(HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).First(c => c != null), "tecCenter", "20 MHz"));
+            LogDrawn(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).First(c => c != null));
+        }
+
+        /// <summary>The CF of the axis entered as 20 MHz; logs whether the Spectrum draws 12 and 30 MHz.</summary>
+        protected void LogDrawn(Func<Control> axis)
+        {
+            OnWindow(() => NarrowSpanJob.Enter(axis(), "tecCenter", "20 MHz"));
             Log("drawn " + Wait(() => { var drawn = Drawn("specan", TraceInk(p => p.Trace1)); return new[] { 12e6, 30e6 }.All(f => drawn.Any(p => Math.Abs(p.X - f) < 300e3 && p.Y > -20)); }));
+        }
+    }
+
+    /// <summary>File > Application Presets > Spectrogram, the Spectrogram's CF 20 MHz; logs whether the Spectrum draws 12 and 30 MHz.</summary>
+    public class AppPresetDrawJob : PresetReopenJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            AppPreset("Spectrogram");
+            Wait(() => OnWindow(() => HISubsystem.MainWindow.MdiChildren.OfType<SpectrogramView>().Any()));
+            LogDrawn(() => DataJobsTests.Find(HISubsystem.MainWindow.MdiChildren.OfType<SpectrogramView>().Single(), typeof(FrequencyHorizontalControl)));
         }
     }
 

@@ -367,6 +367,18 @@ namespace Lancer.Tests
             dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
         }
 
+        /// <summary>File > Application Presets..., the preset named chosen and OK.</summary>
+        protected void AppPreset(string name)
+        {
+            IAsyncResult recalled = Click("menuFileAppPresets_Click");
+            Answer(f => f is AppPresets, f =>
+            {
+                f.Controls.OfType<ListBox>().Single().SelectedItem = name;
+                Press(f, "OK");
+            });
+            HISubsystem.MainWindow.EndInvoke(recalled);
+        }
+
         protected string[] Views(IAnalysis analysis)
         {
             return m_system.AnalysisChains.GetAnalysisChain(analysis.ID).MeasurementViews;
@@ -565,13 +577,7 @@ namespace Lancer.Tests
             });
             foreach (string step in new[] { "changed", "recalled" })
             {
-                IAsyncResult recalled = Click("menuFileAppPresets_Click");
-                Answer(f => f is AppPresets, f =>
-                {
-                    f.Controls.OfType<ListBox>().Single().SelectedItem = "Spectrum";
-                    Press(f, "OK");
-                });
-                HISubsystem.MainWindow.EndInvoke(recalled);
+                AppPreset("Spectrum");
                 Wait(() => Views(analysis).Length == 1 && shown() == "0 of 10|-100 dBm|400.000 kHz");
                 if (step == "changed")
                 {

@@ -765,13 +765,7 @@ namespace Lancer.Tests
     {
         protected override void Job(IAnalysis analysis)
         {
-            IAsyncResult recalled = Click("menuFileAppPresets_Click");
-            Answer(f => f is AppPresets, f =>
-            {
-                f.Controls.OfType<ListBox>().Single().SelectedItem = "Spectrogram";
-                Press(f, "OK");
-            });
-            HISubsystem.MainWindow.EndInvoke(recalled);
+            AppPreset("Spectrogram");
             Control axis = null;
             Wait(() => (axis = OnWindow(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(SpectrumFrequencyAxisControl))).FirstOrDefault(c => c != null))) != null);
             OnWindow(() => NarrowSpanJob.Enter(axis, "tecCenter", "15 MHz") + NarrowSpanJob.Enter(axis, "tecSpan", "15 MHz"));

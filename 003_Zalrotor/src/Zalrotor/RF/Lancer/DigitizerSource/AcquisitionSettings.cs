@@ -653,8 +653,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         // Fallthrough.
                     case AcqControl.BWLength:
                         // Span and Memory modes let the user set acqSpan directly within the
-                        // shared span's current range.
+                        // shared span's current range. A restored value is brought into it as a
+                        // typed one is, also when the range itself did not change.
                         SetSpanRange(m_settings.Span);
+                        m_acqSpan.Value = m_acqSpan.Value;
                         break;
                     default:
                         break;
