@@ -1690,6 +1690,12 @@ namespace Zalrotor.RF.RSA.RTL
 			// The new machine is given the current single-shot setting before it joins the list,
 			// so later toggles reach it through SendSingleShotToDataMachines.
 			machine.SendSingleShotMessage(SingleShotFlag);
+			// A machine added in Setup missed the starting message that leaving Dispatch sent; it gets
+			// it now, or its results count as stopped while the run it joins starts.
+			if(RunRcvFlag && !SuspendFlag)
+			{
+				machine.ControlMachineStarting();
+			}
 			lock(m_dataMachines.SyncRoot)
 			{
 				m_dataMachines.Add(new DataMachinesInfo(machine));
