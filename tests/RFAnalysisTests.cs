@@ -69,6 +69,17 @@ namespace Lancer.Tests
             Assert.InRange(Number(m, 4), 4.5, 7.5);
         }
 
+        // On an 80 MS/s scope, first start, running: the CCDF ticked alone, Freq 20 MHz (past Nyquist at
+        // its first 32 MHz), then the Spectrum ticked beside it: the CCDF tabulates the 12 and 30 MHz tones
+        // (it stayed at 32 MHz: "--"), and the Spectrum takes the scope's span and draws them (it kept its
+        // default 40 MHz, stepped past the CCDF's acquisition: nothing drawn).
+        [Fact]
+        public void CcdfOnAnEightyMsScopeTabulatesAtTheFreqEnteredAndASpectrumBesideDraws()
+        {
+            string log = AcquisitionTests.WithScope<CcdfFreqJob>(null, 80e6, 12e6, 30e6);
+            Assert.True(Regex.IsMatch(log, @"^ccdf [1-9][0-9.]* [1-9][0-9.]*;drawn True;span 32 MHz$"), log);
+        }
+
         // CCDF of the 21 MHz tone over 8 MHz (17-25 MHz): the 26 MHz tone, 1 MHz beside the span but inside the
         // record, is not counted (it read 0.8 dB, the two tones' crest).
         [Fact]
@@ -716,6 +727,27 @@ namespace Lancer.Tests
             {
                 Log(offThread ? "off the window's thread" : "on the window's thread");
             }
+        }
+    }
+
+    /// <summary>
+    /// The CCDF ticked in Setup > Displays while it runs, the toolbar's Freq 20 MHz; logs the results
+    /// table's 10 % and 1 %; then the Spectrum ticked beside it: logs whether it draws 12 and 30 MHz and
+    /// its Span field.
+    /// </summary>
+    public class CcdfFreqJob : PresetReopenJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Open("CCDF");
+            OnWindow(() => NarrowSpanJob.Enter(HISubsystem.MainWindow, "tecFrequency", "20 MHz"));
+            Func<string> row = () => OnWindow(() => string.Join(" ", HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().Single().Controls.OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(2).Select(i => i.Text)));
+            Wait(() => !row().StartsWith("-"), 30);
+            Log("ccdf " + row());
+            Open("Spectrum", 2);
+            Control axis = OnWindow(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl))).First(c => c != null));
+            LogDrawn(() => axis);
+            Log("span " + OnWindow(() => WindowPanelTests.Field<NumericEntryControl>(WindowPanelTests.Field<UnstackedTEC>(axis, "tecSpan"), "nec").Text));
         }
     }
 }

@@ -556,6 +556,9 @@ namespace Zalrotor.RF.Lancer
                 {
                     this.MeasurementBandwidth.Value = this.SpectrumSpan.Value;
                     this.m_spanChangeTransaction = this.ISDB.TransactionID;
+                    // A span past the bandwidth's range (the Spectrum's default 40 MHz over an 80 MS/s
+                    // scope's 32 MHz) takes the bandwidth it became, so the two stay one.
+                    this.SpectrumSpan.Value = this.MeasurementBandwidth.Value;
                 }
                 // Without the transaction check, a bandwidth change caused by the
                 // span-to-bandwidth copy above would be copied back onto the span in the same

@@ -62,6 +62,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             AddParameterForSettingsChange(m_method);
             AddParameterForSettingsChange(m_totalTime);
             AddParameterForSettingsChange(AnalysisParameters.MeasurementBandwidth);
+            AddParameterForSettingsChange(AnalysisParameters.MeasurementFrequency);
         }
 
         public INumericParameterEx MeasurementBandwidth { get { return AnalysisParameters.MeasurementBandwidth; } }
