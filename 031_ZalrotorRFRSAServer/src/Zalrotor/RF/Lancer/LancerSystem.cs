@@ -958,9 +958,13 @@ namespace Zalrotor.RF.Lancer
 			try
 			{
 				// Defaults are applied with the active analysis stopped, then the method waits up
-				// to 60 s for chain changes to settle.
+				// to 60 s for chain changes to settle. The displays the defaults remove have left
+				// before the sources and analyses take theirs: the analysis, run again by the
+				// defaults, sets up a leaving display until its removal reaches it (a stopped
+				// Spectrogram puts back the held record's centre frequency).
 				AbortAndWaitForStop();
 				ISDB.Default(defaultWhat);
+				WaitForPendingChanges(60000);
 				Sources.DefaultGlobal();
 				Analyses.Default(defaultWhat);
 
