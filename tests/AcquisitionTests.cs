@@ -124,6 +124,19 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// The same, then the Spectrogram selected, File > Preset, and the preset and CF 20 MHz again:
+        /// the Spectrum draws both tones again (the Preset left the source at the 25.6 MHz span and
+        /// 22 MHz CF that the Spectrogram, set up running while the Preset closed the displays, took;
+        /// the preset's Span 40 MHz then stayed, past the scope's span: nothing was drawn).
+        /// </summary>
+        [Fact]
+        public void AnApplicationPresetAfterPresetOnAnEightyMsScopeDrawsTheTones()
+        {
+            string log = WithScope<AppPresetAgainDrawJob>(null, 80e6, 12e6, 30e6);
+            Assert.True(log == "drawn True;drawn True", log);
+        }
+
+        /// <summary>
         /// The Spectrum's CF and Span entered below its graph as 21 MHz and 100 kHz, then Run: the
         /// acquisition narrows to the span and the tone shows at 21 MHz and -10 dBm.
         /// </summary>
@@ -911,6 +924,20 @@ namespace Lancer.Tests
             AppPreset("Spectrogram");
             Wait(() => OnWindow(() => HISubsystem.MainWindow.MdiChildren.OfType<SpectrogramView>().Any()));
             LogDrawn(() => DataJobsTests.Find(HISubsystem.MainWindow.MdiChildren.OfType<SpectrogramView>().Single(), typeof(FrequencyHorizontalControl)));
+        }
+    }
+
+    /// <summary>AppPresetDrawJob, the Spectrogram selected, File > Preset, then AppPresetDrawJob again; logs whether the Spectrum draws 12 and 30 MHz each time.</summary>
+    public class AppPresetAgainDrawJob : AppPresetDrawJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            base.Job(analysis);
+            // The Spectrogram selected, as a click in its CF field selects it.
+            OnWindow(() => { HISubsystem.MainWindow.MdiChildren.OfType<SpectrogramView>().Single().Activate(); return 0; });
+            Wait(() => m_system.AnalysisChains.GetAnalysisChain(analysis.ID).PrimaryMeasurementView.StartsWith("spectrogram"));
+            HISubsystem.MainWindow.EndInvoke(Click("menuFilePreset_Click"));
+            base.Job(analysis);
         }
     }
 
