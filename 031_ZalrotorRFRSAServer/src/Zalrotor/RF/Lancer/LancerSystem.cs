@@ -877,7 +877,10 @@ namespace Zalrotor.RF.Lancer
 			m_restoreInProgress = RestoreTypeInProgress.Data;
 			try
 			{
-				// Acquisition is stopped before the setup and data are replaced.
+				// Acquisition is stopped before the setup and data are replaced. A display still being
+				// added is waited for first: until the analysis has set it up, the stop sees no
+				// results producer, and the setup then runs the source during the restore.
+				WaitForPendingChanges(60000);
 				AbortAndWaitForStop();
 
 				bool setupRestoreOk = true;
