@@ -235,6 +235,11 @@ namespace Zalrotor.Data
                     {
                         m_headerStream.Close();
                     }
+                    m_headerStream = null;
+                    m_samplesWriter = null;
+                    m_headerWritten = false;
+                    m_headerRead = false;
+                    m_somethingToWrite = false;
 
                     m_mode = DataFile.OpenMode.Closed;
                 }
@@ -941,8 +946,10 @@ namespace Zalrotor.Data
         /// </summary>
         private MemoryStream ReadHeaderToStream()
         {
-            if (m_headerStream == null)
+            if (m_headerStream == null || m_headerStream.CanRead == false)
             {
+                Int64 position = m_fileStream.Position;
+
                 // Read length of file from header at the start of the file
                 // when writing it
                 m_dataOffset = GetOffsetToBinaryData();
@@ -954,8 +961,10 @@ namespace Zalrotor.Data
                 m_fileStream.Seek(0, SeekOrigin.Begin);
                 m_fileStream.Read(buffer, 0, buffer.Length);
                 m_headerStream = new MemoryStream(buffer);
+                m_fileStream.Seek(position, SeekOrigin.Begin);
             }
 
+            m_headerStream.Seek(0, SeekOrigin.Begin);
             return m_headerStream;
         }
 
@@ -1087,8 +1096,8 @@ namespace Zalrotor.Data
             }
             else
             {
-                // Be safe and give it an invalid -1 value.
-                m_fileVersion = -1;
+                // Version 1 files carry no version attribute, so use the V1 default.
+                m_fileVersion = s_v1Version;
             }
 
             // Make sure file version is supported.
