@@ -669,11 +669,11 @@ namespace Zalrotor.Data {
         string urn = string.Empty;
         string encodedUrn;
         // Each schema adds the namespace followed by its location, and the pairs are joined with
-        // no separator between them. With two schemas the second namespace follows the first
-        // location directly, with no space.
+        // a single space between them. With two schemas the second namespace follows the first
+        // location after one space.
         foreach (string entry in schemaUrn) {
           encodedUrn = EncodeUrn(entry);
-          urn = urn + s_xmlns + " " + encodedUrn;
+          urn = urn + (urn.Length > 0 ? " " : "") + s_xmlns + " " + encodedUrn;
         }
         writer.WriteAttributeString(s_schemaLocationAttributeName, urn);
       }
@@ -796,6 +796,7 @@ namespace Zalrotor.Data {
         XmlTextReader normalTextReader = new XmlTextReader(strm);
         // With a null resolver, external DTDs and entities in the header are never fetched.
         normalTextReader.XmlResolver = null;
+        normalTextReader.WhitespaceHandling = WhitespaceHandling.None;
         return normalTextReader;
       }
     }
@@ -818,7 +819,9 @@ namespace Zalrotor.Data {
       // A schema file that is missing or invalid is skipped without any error; only the case of
       // every schema failing shows up, as the count check in LoadSchemas.
       try {
-        xsc.Add(null, new XmlTextReader(schemaUrn));
+        using (XmlTextReader schemaReader = new XmlTextReader(schemaUrn)) {
+          xsc.Add(null, schemaReader);
+        }
       }
       catch (Exception) {
       }
@@ -829,8 +832,7 @@ namespace Zalrotor.Data {
       XmlTextReader tr = new XmlTextReader(strm);
       tr.XmlResolver = null;
       // Whitespace nodes are dropped here so that the Name and NodeType checks in the read loops
-      // land on elements. The non-validating reader keeps whitespace, so those checks rely on
-      // ReadElementString and ReadStartElement skipping it.
+      // land on elements. The non-validating reader drops whitespace in the same way.
       tr.WhitespaceHandling = WhitespaceHandling.None;
       XmlValidatingReader xvr = new XmlValidatingReader(tr);
       xvr.XmlResolver = null;
