@@ -324,19 +324,21 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			if (userSymbolMapParameters == null)
 				return;
 
-			OpenFileDialog ofd = new OpenFileDialog();
-			string filterString;
-
-			filterString = MakeFilter("User symbol map (TXT)", userSymbolMapParameters.SaveFileExtension);
-
-			// Set the filter.
-			ofd.Filter = filterString.Substring(filterString.IndexOf('|') + 1);
-						
-			//Show the dialog.
-			if (ofd.ShowDialog() == DialogResult.OK)
+			using (OpenFileDialog ofd = new OpenFileDialog())
 			{
-				userSymbolMapParameters.UserInputSymbolMapFilename.Value =
-					ofd.FileName;
+				string filterString;
+
+				filterString = MakeFilter("User symbol map (TXT)", userSymbolMapParameters.SaveFileExtension);
+
+				// Set the filter.
+				ofd.Filter = filterString.Substring(filterString.IndexOf('|') + 1);
+						
+				//Show the dialog.
+				if (ofd.ShowDialog() == DialogResult.OK)
+				{
+					userSymbolMapParameters.UserInputSymbolMapFilename.Value =
+						ofd.FileName;
+				}
 			}
 		}
 		
