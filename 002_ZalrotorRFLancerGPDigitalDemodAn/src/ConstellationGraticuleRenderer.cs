@@ -553,7 +553,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     {
         public QAM128Graticule()
         {
-            LandingPoints = ComputeLandingPoints(12, 1);
+            // The cross constellation is the 12 x 12 grid with a 2 x 2 square cut from each corner.
+            LandingPoints = new PointF[128];
+            float size = -(SqrRootOneHalf * 2) / 11;
+            int k = 0;
+            for (int x = 0; x < 12; x++)
+                for (int y = 0; y < 12; y++)
+                    if (!((x < 2 || x > 9) && (y < 2 || y > 9)))
+                        LandingPoints[k++] = new PointF(SqrRootOneHalf + size * x, SqrRootOneHalf + size * y);
         }
     }
 
