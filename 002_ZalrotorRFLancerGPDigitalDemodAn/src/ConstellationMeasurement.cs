@@ -238,6 +238,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         m_demodMeasurement.ArrayOffset + (count - 1) * m_demodMeasurement.SecondsPerResultPoint,
                         UnitsType.s);
                     WaveformPoint tempWaveformPoint = new WaveformPoint();
+                    m_refWaveform.SetCount(0);
                     if (m_demodAnalysis.IsFSK(withVectorModulationType))
                     {
                         // Divide freq trace by freq dev to give a phase-based y-axis
@@ -377,8 +378,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     }                    
                 }
                 // All results are written in one transaction, so readers see one consistent set.
-                // This block also runs when m_demodMeasurement is null, and the span reads
-                // m_demodMeasurement directly.
+                // This block runs only when m_demodMeasurement and m_demodAnalysis are set, since
+                // the span reads m_demodMeasurement directly.
+                if (m_demodMeasurement != null && m_demodAnalysis != null)
                 using (var db = Sys.ISDB.BeginTransaction())
                 {
                     // Get the time reference
