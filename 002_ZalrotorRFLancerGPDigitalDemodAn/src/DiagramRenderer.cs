@@ -81,7 +81,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     traceColor = CurrentPalette.Trace2;
                     break;
                 case TraceSelection.Trace3:
-                    traceColor = CurrentPalette.Trace1;
+                    traceColor = CurrentPalette.Trace3;
                     break;
                 case TraceSelection.Trace4:
                     traceColor = CurrentPalette.Trace4;
