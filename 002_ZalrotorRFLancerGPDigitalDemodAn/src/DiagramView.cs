@@ -55,18 +55,20 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             systemParameters = measurement.Analysis.SystemParameters
                 as ILancerAnalysisParameters;
-            // If SystemParameters is not an ILancerAnalysisParameters, the status-condition lines
-            // below still dereference systemParameters.
+            // If SystemParameters is not an ILancerAnalysisParameters, the synchronization and
+            // status-condition setup below is skipped.
             if (systemParameters != null)
+            {
                 this.diagramPlot1.ResultsToSynchronize =
                     base.GetResultsConsumedParameter(measurement);
 
-            // The status conditions are filtered to this measurement's identifier, so the plot
-            // shows only the conditions that apply to it.
-            IFilteredStatusConditions conditions =
-                systemParameters.StatusManager.GetFilteredConditionsInterface();
-            conditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
-            this.diagramPlot1.StatusConditions = conditions;
+                // The status conditions are filtered to this measurement's identifier, so the plot
+                // shows only the conditions that apply to it.
+                IFilteredStatusConditions conditions =
+                    systemParameters.StatusManager.GetFilteredConditionsInterface();
+                conditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
+                this.diagramPlot1.StatusConditions = conditions;
+            }
         }
 
         protected override void Dispose(bool disposing)
