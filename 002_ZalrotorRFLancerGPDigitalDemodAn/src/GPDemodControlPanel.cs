@@ -80,10 +80,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private void buttonRestoreDefaults_Click(object sender, System.EventArgs e)
         {
-            StandardSettingsForm standardSettingsForm = new StandardSettingsForm();
-            standardSettingsForm.Parameters = analysisParameters;
-            // The form is shown modally, so this call blocks until it is closed.
-            standardSettingsForm.ShowDialog();
+            using (StandardSettingsForm standardSettingsForm = new StandardSettingsForm())
+            {
+                standardSettingsForm.Parameters = analysisParameters;
+                // The form is shown modally, so this call blocks until it is closed.
+                standardSettingsForm.ShowDialog();
+            }
         }
 
     }
