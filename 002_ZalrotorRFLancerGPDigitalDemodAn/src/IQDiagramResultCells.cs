@@ -201,8 +201,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 {
                     return;
                 }
-                // A zero unit deviation means there are no symbols. The early return also avoids
-                // dividing by zero in the FSK scaling below.
+                // A zero unit deviation means there are no symbols, so there is nothing to fold.
                 if (m_fskunitdeviation.Value == 0) // Needed for measurements with no symbols, like Rise And Fall time
                 {
                     return;
@@ -273,9 +272,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                     if(IsFSK(m_modType.Value))
                     {
-                        // For FSK the x position is divided by the unit deviation, and the y value
-                        // holds the deviation sample.
-                        point.yMinimum = (float) (value / m_fskunitdeviation.Value);
+                        // For FSK the x position is the folded value, and the y value holds the
+                        // deviation sample, scaled for display by the dynamic y units.
+                        point.yMinimum = value;
                     }
                     else
                     {
