@@ -51,6 +51,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			{
 				// The helper is owned by this control and is released with it.
 				helper.Dispose();
+				loadDialog.Dispose();
 				if(components != null)
 				{
 					components.Dispose();
