@@ -208,7 +208,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                             signalQualityFSKSymbolTimingError = ((calculatedSymbolRate - symbolRate) / symbolRate) * 100.0;
 
                             // Clear the calculated symbol rate to no result if there was too much error
-                            if (signalQualityFSKSymbolTimingError <= Results.FSKSymbolTimingErrorThreshold)
+                            if (Math.Abs(signalQualityFSKSymbolTimingError) <= Results.FSKSymbolTimingErrorThreshold)
                             {
                                 signalQualityFSKCalculatedSymbolRate = 1.0 / symbolPeriod;
                             }
