@@ -5,6 +5,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     using System;
     using System.IO;
     using System.Collections.Generic;
+    using System.Globalization;
     using Zalrotor.RF.RSA.Shared;
     using Zalrotor.RF.RSA.Server;
 
@@ -556,7 +557,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // get rate, remember number of taps
                     string[] line = GetLine(inputStream);
                     // The first data line gives the rate; only its first field is used.
-                    double rate = Convert.ToDouble(line[0].Trim());
+                    double rate = Convert.ToDouble(line[0].Trim(), CultureInfo.InvariantCulture);
 
                     List<double> iList = new List<double>();
                     List<double> qList = new List<double>();
@@ -573,7 +574,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         // ignored.
                         if (line.Length == 1)
                         {
-                            i = Convert.ToDouble(line[0].Trim());
+                            i = Convert.ToDouble(line[0].Trim(), CultureInfo.InvariantCulture);
                             q = 0.0;
                         }
                         else
@@ -584,17 +585,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                             if (iString == string.Empty)
                             {
                                 i = 0.0;
-                                q = Convert.ToDouble(qString);
+                                q = Convert.ToDouble(qString, CultureInfo.InvariantCulture);
                             }
                             else if (qString == string.Empty)
                             {
-                                i = Convert.ToDouble(iString);
+                                i = Convert.ToDouble(iString, CultureInfo.InvariantCulture);
                                 q = 0.0;
                             }
                             else
                             {
-                                i = Convert.ToDouble(iString);
-                                q = Convert.ToDouble(qString);
+                                i = Convert.ToDouble(iString, CultureInfo.InvariantCulture);
+                                q = Convert.ToDouble(qString, CultureInfo.InvariantCulture);
                             }
                         }
                         iList.Add(i);
