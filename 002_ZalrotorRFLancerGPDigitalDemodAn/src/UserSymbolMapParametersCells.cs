@@ -892,10 +892,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private System.Exception LoadException(string msg, bool addLineNo)
         {
             string fullMsg;
-            // One is subtracted from m_loadLinenumber because GetLine counts one past the line
-            // that was read. The message must hold a "{0}" placeholder for the line number.
+            // m_loadLinenumber already equals the number of the line that was read by GetLine.
+            // The message must hold a "{0}" placeholder for the line number.
             if(addLineNo)
-                fullMsg = new string(string.Format(msg, (m_loadLinenumber - 1).ToString()).ToCharArray());
+                fullMsg = new string(string.Format(msg, m_loadLinenumber.ToString()).ToCharArray());
             else
                 fullMsg = new string(msg.ToCharArray());
 
