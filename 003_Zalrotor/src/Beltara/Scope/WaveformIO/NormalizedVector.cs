@@ -209,10 +209,10 @@ namespace Beltara.Scope.WaveformIO
             if (position >= 0 && absIndex >= position && absIndex <= (position + size - 1))
                 return (absIndex - position);
 
-            // The first load always starts at 0, whatever the hint.
+            // The first load starts at 0 whatever the hint, unless the index lies beyond the first window.
             if (position < 0)
             {
-                position = 0;
+                position = Math.Max(0, absIndex - size + 1);
             }
             else
             {
