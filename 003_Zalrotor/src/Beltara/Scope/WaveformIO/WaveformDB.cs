@@ -382,8 +382,8 @@ namespace Beltara.Scope.WaveformIO
             System.Random rand = new System.Random();
             int vCount = (int)wfmdb.Vertical.Count;
             int hCount = (int)wfmdb.Horizontal.Count;
-            // The requested time range is split evenly across all the horizontal bins.
-            wfmdb.Horizontal.Spacing = (endTime - startTime) / hCount;
+            // The requested time range is spread evenly from the first to the last horizontal bin.
+            wfmdb.Horizontal.Spacing = (endTime - startTime) / (hCount - 1);
             wfmdb.Horizontal.Offset = startTime;
             // The spacing is negative so that index 0 is the top, at +5 divisions. The extra top
             // and bottom bins lie off the graph. For example, with 252 rows and vScale 1, the
