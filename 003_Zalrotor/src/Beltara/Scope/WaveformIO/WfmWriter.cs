@@ -223,9 +223,12 @@ namespace Beltara.Scope.WaveformIO
             {
                 double range = max - min;
                 center = (max + min) / 2d;
-                // A flat vector gives a range of 0, so scale is 0 and the offset division yields
-                // NaN or infinity.
+                // A flat vector gives a range of 0, so the fixed scale of 0.1 is used instead.
                 scale = range / 5d;
+                if (range == 0d)
+                {
+                    scale = 0.1;
+                }
                 offset = -center / scale;
                 writer.Write(scale);
             }
@@ -412,11 +415,17 @@ namespace Beltara.Scope.WaveformIO
             }
 
             // Creating the file replaces any existing file of that name; the stream is released
-            // only if Write returns without throwing.
+            // whether or not Write throws.
             FileStream f = File.Create(filename, 10000, FileOptions.RandomAccess);
-            Write(v, f);
-            f.Close();
-            f.Dispose();
+            try
+            {
+                Write(v, f);
+            }
+            finally
+            {
+                f.Close();
+                f.Dispose();
+            }
         }
         /// <summary>
         /// Writes the specified database waveform to a file.
@@ -432,9 +441,15 @@ namespace Beltara.Scope.WaveformIO
             }
 
             FileStream f = File.Create(filename, 10000, FileOptions.RandomAccess);
-            Write(wfmdb, f);
-            f.Close();
-            f.Dispose();
+            try
+            {
+                Write(wfmdb, f);
+            }
+            finally
+            {
+                f.Close();
+                f.Dispose();
+            }
         }
 
         /// <summary>
