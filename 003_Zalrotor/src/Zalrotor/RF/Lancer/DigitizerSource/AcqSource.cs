@@ -96,8 +96,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private int m_settingsVersion;
         private bool m_running;
         /// <summary>
-        /// Set by StopInternal and never cleared in this class, so once any stop happens
-        /// OnAcqControlRunningChanged reacts no more.
+        /// Set by StopInternal and cleared by RunInternal, so OnAcqControlRunningChanged ignores
+        /// only stops requested since the last run.
         /// </summary>
         private bool m_stop;
         /// <summary>
@@ -656,7 +656,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                     // Unhook event
                     m_acqControl.RunningChanged -= new EventHandler(OnAcqControlRunningChanged);
         
-                    m_acqControl.Run = true;
+                    m_acqControl.Run = false;
                     m_acqControl.Dispose();
                 }
             }
@@ -775,6 +775,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private void RunInternal()
         {
             // The digitizer starts before the data source, and m_running is set last.
+            m_stop = false;
             m_acqControl.Run = true;
             m_dataSource.Run = true;
             m_running = true;
