@@ -1882,8 +1882,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 StatusCondition(2049, incorrectMultiRecordSize, false);
                 StatusCondition(2052, lastMultiAcqRecord, false);
                 // Code 2049 is set twice here with the same number. The second call decides the
-                // final state, so it shows didNotFillRecord.
-                StatusCondition(2049, didNotFillRecord, false);
+                // final state, so it shows incorrectMultiRecordSize or didNotFillRecord.
+                StatusCondition(2049, incorrectMultiRecordSize || didNotFillRecord, false);
                 StatusCondition(2050, insufficientRecord);
             }
         }
@@ -2688,7 +2688,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 m_parent.Settings.AcquisitionSettings.DigitizerDataRecordLength.Invalidate();
             }
 
-            return record;
+            return record.Completed ? record : null;
         }
 
         /// <summary>
