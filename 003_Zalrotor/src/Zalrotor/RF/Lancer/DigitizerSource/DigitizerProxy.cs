@@ -625,10 +625,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                     try
                     {
                         // If RSA is installed and the simulation key is 0 then indicate as Simulation mode
-                        Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Zalrotor");
+                        using (Microsoft.Win32.RegistryKey softwareKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software"))
+                        using (Microsoft.Win32.RegistryKey key = softwareKey.OpenSubKey("Zalrotor"))
                         if (key != null)
                         {
-                            Microsoft.Win32.RegistryKey subKey = key.OpenSubKey("RSA");
+                            using (Microsoft.Win32.RegistryKey subKey = key.OpenSubKey("RSA"))
                             if (subKey != null)
                             {
                                 object simType = subKey.GetValue("SimulationType");
