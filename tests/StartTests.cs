@@ -89,13 +89,14 @@ namespace Lancer.Tests
 
         /// <summary>
         /// A first start (no persist.xml) shows the toolbar Freq and the status bar's Acq BW that File >
-        /// Preset gives: the analysis follows the scope's range from the start (it showed 1.5 GHz, 0 Hz).
+        /// Preset gives: the analysis follows the scope's range from the start (it showed 1.5 GHz, 0 Hz),
+        /// its centre 50 kHz below the highest usable frequency.
         /// </summary>
         [Fact]
         public void FirstStartShowsThePresetFreqAndAcqBw()
         {
             string log = AcquisitionTests.WithScope<FirstStartJob>();
-            Assert.True(log == "40 MHz, Acq BW: 40 MHz;preset 40 MHz, Acq BW: 40 MHz", log);
+            Assert.True(log == "39.95 MHz, Acq BW: 40 MHz;preset 39.95 MHz, Acq BW: 40 MHz", log);
         }
 
         /// <summary>
@@ -596,10 +597,10 @@ namespace Lancer.Tests
         protected override void Job(IAnalysis analysis)
         {
             string shown = null;
-            Wait(() => (shown = Shown()) == "40 MHz, Acq BW: 40 MHz");
+            Wait(() => (shown = Shown()) == "39.95 MHz, Acq BW: 40 MHz");
             Log(shown);
             Click("menuFilePreset_Click");
-            Wait(() => (shown = Shown()) == "40 MHz, Acq BW: 40 MHz");
+            Wait(() => (shown = Shown()) == "39.95 MHz, Acq BW: 40 MHz");
             Log("preset " + shown);
         }
     }

@@ -832,7 +832,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             #region Member functions called in constructor
             private void SetMaxCF()
             {
-                this.cf.Maximum = this.AcqSrcParent.AcqControl.MaxSamplingFrequency/AcqSource.NyquistPlus;
+                this.cf.Maximum = this.AcqSrcParent.AcqControl.MaxSamplingFrequency/AcqSource.NyquistPlus - 50000;
             }
             private void SetMaxSpan()
             {
