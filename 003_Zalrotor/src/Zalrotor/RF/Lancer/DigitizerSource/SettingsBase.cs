@@ -137,6 +137,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             if (this.AcqSrcParent != null)
             {
                 this.AcqSrcParent.AcqControl.BandwidthChanged -= this.OnDigitizerBandwidthChanged;
+                this.AcqSrcParent.AcqControl.MaxSamplingFrequencyChanged -= this.OnDigitizerMaxSamplingFrequencyChanged;
             }
         }
         #endregion public members
