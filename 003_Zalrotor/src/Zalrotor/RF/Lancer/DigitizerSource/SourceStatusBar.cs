@@ -81,11 +81,14 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         }
 
         /// <summary>
-        /// Only the bandwidth text is cleared; the other panels keep their last text.
+        /// Clears the text of every source-related panel.
         /// </summary>
         private void BlankAllSourceRelatedPanels()
         {
             panelScopeBW.Text = "";
+            panelSamplingFrequency.Text = "";
+            panelHWStatusMessage.Text = "";
+            panelRunStatus.Text = "";
         }
 
         private void NewAnalysisRegistration(Identifier id)
@@ -322,6 +325,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 {
                     components.Dispose();
                 }
+                m_runStatusTimer.Stop();
+                m_runStatusTimer.Dispose();
                 m_isdbNotifyHelperSource.Dispose();
             }
             base.Dispose(disposing);
