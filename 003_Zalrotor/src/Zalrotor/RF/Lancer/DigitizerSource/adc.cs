@@ -93,7 +93,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 bool ownVector = true;
                 try
                 {
-                    s1 = File.Open(filename, FileMode.Open);
+                    s1 = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
                     StreamReader reader = new StreamReader(s1);
                     LAHeader header = ReadHeader(reader);
                     v.XIncr = 1.0 / header.fs;
@@ -156,7 +156,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 {
                     throw new System.ArgumentException("Missing sample rate line (fs=xxx) in file");
                 }
-                result.fs = Convert.ToDouble(strs[1]);
+                result.fs = Convert.ToDouble(strs[1], CultureInfo.InvariantCulture);
 
                 // vertical scale
                 s = reader.ReadLine();
@@ -165,7 +165,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 {
                     throw new System.ArgumentException("Missing vert scale line (vscale=xxx) in file");
                 }
-                result.vs = Convert.ToDouble(strs[1]);
+                result.vs = Convert.ToDouble(strs[1], CultureInfo.InvariantCulture);
                 result.linesRead = 2;
 
                 return result;
@@ -244,7 +244,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // close and then open the file to start over again
                 if (fs != null)
                     fs.Close();
-                fs = File.Open(filename, FileMode.Open);
+                fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
                 reader = new StreamReader(fs);
 
                 LAHeader header = ReadHeader(reader);
