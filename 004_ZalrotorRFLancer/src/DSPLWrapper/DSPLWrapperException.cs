@@ -41,8 +41,8 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
             }
             else
             {
-                // Only the message text carries over. The constructor does not pass e on as an
-                // inner exception, so the original stack trace is lost.
+                // The message text carries over, and the constructor passes e on as the
+                // inner exception, so the original stack trace is kept.
                 exc = new DSPLWrapperException( e, CreateMessage(e));
             }
             return exc;
@@ -99,7 +99,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// </summary>
         /// <param name="e"></param>
         /// <param name="message"></param>
-        private DSPLWrapperException(Exception e, String message) : base(message)
+        private DSPLWrapperException(Exception e, String message) : base(message, e)
 		{
         }
     }
