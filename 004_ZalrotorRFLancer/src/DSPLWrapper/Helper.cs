@@ -134,7 +134,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         /// <summary>
         /// Reads input-&gt;Data from index start but writes output from index 0. The count is the
-        /// smaller of length and the native Length, and output.Count is resized to that value.
+        /// smaller of length and the native Length minus start, and output.Count is resized to that value.
         /// </summary>
         unsafe public static void CopyFloat( DSPL.VecReal32* input, FloatArray output, int start, int length)
         {
@@ -144,9 +144,8 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
                 throw new ArgumentNullException();
             }
             int count;
-            // The count is clamped to the native Length but not to Length - start. A nonzero start
-            // therefore reads up to start elements past the end of the copied range.
-            int outputCount = Math.Min(length, input->Length);
+            // The count is clamped to Length - start, so reads stay within the native vector.
+            int outputCount = Math.Min(length, input->Length - start);
             // The output is resized before the loop, so it ends up exactly outputCount long.
             output.Count = outputCount;
 			int j;
@@ -202,7 +201,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         }
 
         /// <summary>
-        /// Same clamping as the float overload: outputCount = min(length, input-&gt;Length).
+        /// Same clamping as the float overload: outputCount = min(length, input-&gt;Length - start).
         /// Example: length 100 with a native Length of 64 copies 64 values.
         /// </summary>
         unsafe public static void CopyDouble( DSPL.VecReal64* input, DoubleArray output, int start, int length)
@@ -213,7 +212,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
                 throw new ArgumentNullException();
             }
             int count;                
-            int outputCount = Math.Min(length, input->Length); 
+            int outputCount = Math.Min(length, input->Length - start); 
             output.Count = outputCount;
 			int j;
 			
