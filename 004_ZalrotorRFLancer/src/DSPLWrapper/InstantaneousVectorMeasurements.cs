@@ -37,7 +37,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
 			// Phases are made relative to the value at the reference point, so output at refPos is
 			// 0.
-			double offset = (*Helper.p(input, refPos));
+			double offset = size > 0 ? (*Helper.p(input, refPos)) : 0.0;
 
 			output.Count = size;
 
@@ -74,7 +74,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 				refPos = size - 1;
 			}
 
-			double offset = (*Helper.p(input, refPos));
+			double offset = size > 0 ? (*Helper.p(input, refPos)) : 0.0;
 
 			output.Count = size;
 
