@@ -25,6 +25,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         [return: MarshalAs(UnmanagedType.U1)]
         bool InSimulationMode()
         {
+            Microsoft.Win32.RegistryKey softwareKey = null;
             Microsoft.Win32.RegistryKey vendorKey = null;
             Microsoft.Win32.RegistryKey rsaKey = null;
             object regValue = null;
@@ -33,7 +34,8 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
                 m_simAcqs = 0;
                 // Chained OpenSubKey throws if "Software" is missing; the catch turns that into
                 // false.
-                vendorKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Zalrotor");
+                softwareKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software");
+                vendorKey = softwareKey.OpenSubKey("Zalrotor");
                 if (null == vendorKey)
                 {
                     return false;
@@ -62,6 +64,21 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (rsaKey != null)
+                {
+                    rsaKey.Dispose();
+                }
+                if (vendorKey != null)
+                {
+                    vendorKey.Dispose();
+                }
+                if (softwareKey != null)
+                {
+                    softwareKey.Dispose();
+                }
             }
         }
 
