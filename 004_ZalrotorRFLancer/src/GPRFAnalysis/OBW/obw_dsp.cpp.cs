@@ -18,7 +18,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
         int currentAverage;
 
         /// <summary>
-        /// The pointer is not cleared afterwards, so a second call would pass the same pointer to
+        /// The pointer is cleared afterwards, so a second call does not pass the same pointer to
         /// DeleteOBWxdBBW again.
         /// </summary>
         unsafe void DisposeNative()
@@ -27,6 +27,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 		    {
                 DSPL.OBWxdBBW* ptr = m_pDSPL;
                 NativeMethods.DeleteOBWxdBBW(ptr, 1);
+                m_pDSPL = null;
 		    }
 	    }
 
