@@ -299,6 +299,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             Microsoft.Win32.RegistryKey SWKey = null;
             Microsoft.Win32.RegistryKey RSAKey = null;
+            Microsoft.Win32.RegistryKey regKey = null;
             m_simAcqs = 0;
             try
             {
@@ -314,7 +315,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     return false;
                 }
 
-                Microsoft.Win32.RegistryKey regKey = RSAKey.OpenSubKey("RSA");
+                regKey = RSAKey.OpenSubKey("RSA");
                 if (null == regKey)
                 {
                    return false;
@@ -338,6 +339,21 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             catch (Exception e)
             {
                 return false;
+            }
+            finally
+            {
+                if (null != regKey)
+                {
+                    regKey.Close();
+                }
+                if (null != RSAKey)
+                {
+                    RSAKey.Close();
+                }
+                if (null != SWKey)
+                {
+                    SWKey.Close();
+                }
             }
         }
 
