@@ -578,6 +578,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             this.PhaseErrorValid = PulseValueStatus.Invalid;
             this.RefLevelsForPulseWidthValid = PulseValueStatus.Invalid;
             this.RippleValid = PulseValueStatus.Invalid;
+            this.OvershootValid = PulseValueStatus.Invalid;
             this.Rise50percentValid = PulseValueStatus.Invalid;
             this.RiseFallAndMarginValid = PulseValueStatus.Invalid;
             this.XFallValid = PulseValueStatus.Invalid;
