@@ -405,13 +405,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
 
         /// <summary>
         /// Registered only on TotalTime's "AutoChanged" notification, so sender is that parameter.
-        /// The Enabled state comes from whichever of this handler and MeasTimeMethodTypeChanged ran
-        /// last.
+        /// This handler enables the entry only in TotalTime mode and when total time is not auto.
         /// </summary>
         private void TotalTimeAutoChanged(object sender, System.EventArgs e)
         {
             INumericParameter numParameter = sender as INumericParameter;
-            this.necTotalTime.Enabled = !numParameter.Auto;
+            this.necTotalTime.Enabled = !numParameter.Auto
+                && m_parameters.MeasTimeMethodType.Value == MeasurementTimeMethodType.TotalTime;
         }
     }
 }
