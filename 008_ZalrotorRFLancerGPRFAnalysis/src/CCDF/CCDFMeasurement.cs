@@ -249,10 +249,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                     iqData.GetData((int)acqStartSamples, (int)sizeOfIQArrayToBeSentToDSPL, m_iq);
 
                     // The DSP accumulates only when the full requested count arrived. A short read
-                    // is skipped, but the totals below still advance by the planned amount.
+                    // is skipped and the record is not counted in the totals.
                     if (m_iq.Count == sizeOfIQArrayToBeSentToDSPL)
                     {
                         m_dsplCCDF.Apply(m_iq);
+                    }
+                    else
+                    {
+                        return rval;
                     }
                 }
                 catch (Exception err)
@@ -701,6 +705,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             {
                 result = m_dsplCCDF.Init(centerFreq, sampleFreq, actualAcqSpan, userReqBW,
                     ref filterChargeTime);
+                m_filterChargeTime = filterChargeTime;
             }
             catch (Exception err)
             {
