@@ -423,10 +423,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 }
 
             // not enough spurs - add a new one to both lists
+            int oldTotal = TotalCount;
             SetTotalCount(TotalCount + 1);
-            // GetSpur is one-based, so GetSpur(TotalCount) is the spur just appended; it is null
-            // only when the total is still zero, for example when m_maxCount is zero.
-            Spurious spur = this.GetSpur(TotalCount) as Spurious;
+            // GetSpur is one-based, so GetSpur(TotalCount) is the spur just appended; when the
+            // limit from InitMaximum keeps the total from growing, no spur is fetched.
+            Spurious spur = TotalCount > oldTotal ? this.GetSpur(TotalCount) as Spurious : null;
             if (spur != null)
                 {
                 spur.Range = range;
