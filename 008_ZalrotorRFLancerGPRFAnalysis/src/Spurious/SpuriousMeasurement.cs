@@ -257,6 +257,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_acqBwTooLarge_CISPRMode = false;
             m_rbwDecreasedMessage = null;
             m_acqBwTooLarge_CISPRModeMessage = null;
+            m_rangePlans = null;
 
             // The carrier and every range are searched in one acquisition around the carrier when
             // it holds them all (the DSPL then tunes each range at the carrier).
