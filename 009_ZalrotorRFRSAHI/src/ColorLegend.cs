@@ -39,6 +39,11 @@ namespace Zalrotor.RF.RSA.HI
             if (disposing)
             {
                 helper.Dispose();
+                if (bitmap != null)
+                {
+                    bitmap.Dispose();
+                    bitmap = null;
+                }
             }
             base.Dispose(disposing);
         }
