@@ -61,7 +61,8 @@ namespace Zalrotor.RF.RSA.HI
         {
             // An empty or reversed range could never reach the seven-line target below, so the
             // do/while would not end.
-            if (xStart >= xStop)
+            // A start at or below zero has no logarithm, so no decade base can be found.
+            if (!(xStart > 0) || xStart >= xStop)
             {
                 return;
             }
