@@ -79,6 +79,7 @@ namespace Zalrotor.RF.RSA.HI
 		{
 			set
 			{
+				m_notifyHelper.RemoveAll();
 				m_parameter = value;
 				m_notifyHelper.Add(m_parameter, "AutoChanged", new EventHandler(OnParameterAutoChanged), true );
 				m_notifyHelper.Initialize();
