@@ -183,9 +183,9 @@ namespace Zalrotor.RF.RSA.HI
         {
             if (visible)
             {
-                Point loc = nec.Location;
-                // Each call with visible set to true moves the box up another 4 pixels from its
-                // current position. Only a call with false restores OriginalLocation.
+                Point loc = OriginalLocation;
+                // A call with visible set to true places the box 4 pixels above OriginalLocation.
+                // A call with false restores OriginalLocation.
                 loc.Y -= 4;
                 nec.Location = loc;
             }
