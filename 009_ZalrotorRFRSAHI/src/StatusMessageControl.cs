@@ -40,6 +40,12 @@ namespace Zalrotor.RF.RSA.HI
         {
             set
             {
+                m_notifyHelper.RemoveAll();
+                if (m_toolTip != null)
+                {
+                    m_toolTip.Dispose();
+                    m_toolTip = null;
+                }
                 // Only a measurement whose analysis has a status manager gets subscriptions;
                 // otherwise the control stays unbound.
                 if ( value != null ) 
