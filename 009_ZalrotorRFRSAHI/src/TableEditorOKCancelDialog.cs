@@ -61,6 +61,7 @@ namespace Zalrotor.RF.RSA.HI
 		{
 			Graphics g = Graphics.FromHwnd(Handle);
 			SizeF dialogstringsize = g.MeasureString(labelMessage.Text, Font);
+			g.Dispose();
 			// The new size is the measured text plus the space the form uses around the label,
 			// plus 1 for truncation. For example, text 300 wide with form 296 and label 200 gives
 			// 300 + 96 + 1 = 397.
