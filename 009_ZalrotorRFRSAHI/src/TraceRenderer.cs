@@ -35,6 +35,7 @@ namespace Zalrotor.RF.RSA.HI
 			public void Clear()
 			{
 				isValid = false;
+				lastOfContiguous = false;
 				minimum = double.MaxValue;
 				maximum = double.MinValue;
 			}
@@ -451,9 +452,9 @@ namespace Zalrotor.RF.RSA.HI
 				int miny = ct.MapWorldYToClientY(curr.MaxValue);
 				int maxy = ct.MapWorldYToClientY(curr.MinValue);
 				if (maxy > miny)
-					g.DrawLine(pen, xc, maxy, xc, miny);
+					g.DrawLine(pen, r.Left + xc, maxy, r.Left + xc, miny);
 				else
-					g.FillRectangle(brush, xc, miny, 1, 1);
+					g.FillRectangle(brush, r.Left + xc, miny, 1, 1);
 				// A joining line is drawn only when two columns do not overlap vertically. It runs
 				// from the near end of the previous column to the near end of the current one.
 				// Empty columns are skipped, so the line bridges the gap.
@@ -462,16 +463,16 @@ namespace Zalrotor.RF.RSA.HI
 					if (prev.MaxValue < curr.MinValue)
 					{
 						int previousy = ct.MapWorldYToClientY(prev.MaxValue);
-						g.DrawLine(pen, prevx, previousy, xc, maxy);
+						g.DrawLine(pen, prevx, previousy, r.Left + xc, maxy);
 					}
 					else if (prev.MinValue > curr.MaxValue)
 					{
 						int previousy = ct.MapWorldYToClientY(prev.MinValue);
-						g.DrawLine(pen, prevx, previousy, xc, miny);
+						g.DrawLine(pen, prevx, previousy, r.Left + xc, miny);
 					}
 				}
 				prev = curr;
-				prevx = xc;
+				prevx = r.Left + xc;
 
 			}
 		}
