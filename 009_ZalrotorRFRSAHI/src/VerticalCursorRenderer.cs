@@ -66,9 +66,11 @@ namespace Zalrotor.RF.RSA.HI
         /// <param name="tickPosition">Results giving the values of the tick line</param>
         public void SetResults(IScalarResult xPosition, IScalarResult tickPosition)
         {
-            // Drops earlier subscriptions; the fields set by the other setter are kept.
+            // Drops earlier subscriptions; the fields set by the other setter are cleared.
             NotifyHelper.RemoveAll();
             
+            xPositionParameter = null;
+            tickPositionParameter = null;
             xPositionResult = xPosition;
             tickPositionResult = tickPosition;
 
