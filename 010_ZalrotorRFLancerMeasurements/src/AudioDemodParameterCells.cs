@@ -311,6 +311,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 			}
 			else
 			{
+				if (m_notifyHelper != null)
+				{
+					m_notifyHelper.Dispose();
+				}
 				m_notifyHelper = new IsdbNotifyHelper();
 				m_notifyHelper.Add(m_source.AudioDemodSettings.AudioDemodulationStatus, new EventHandler(OnAudioDemodulationStatusChanged), false);
 			}
