@@ -395,9 +395,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                 var data = 0;
                 for (var i = 0; i < localRows; ++i)
                 {
-                    // Casting Scan0 to int assumes 32-bit addresses; each row begins at Scan0 +
-                    // row·Stride.
-                    var p = (PixelData*) ((int) bd.Scan0 + i*bd.Stride);
+                    // Each row begins at Scan0 + row·Stride.
+                    var p = (PixelData*) ((byte*) bd.Scan0 + i*bd.Stride);
                     for (var j = 0; j < localCols; ++j)
                     {
                         var index = data++;
