@@ -751,9 +751,17 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 using (ITransaction tx = ISDB.BeginImplicitTransaction())
                 {
-                    // A new source adds the dependencies. A null value removes the ones on the
-                    // previous source. When one source replaces another without a null in between,
-                    // the old dependencies remain.
+                    // The dependencies on the previous source are removed first, then a new
+                    // source adds its own.
+                    if (sourceSettings != null)
+                    {
+                        ITriggerSettings triggerSettings = sourceSettings.TriggerSettings;
+
+                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityAmplitudeSetting as Cell);
+                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityAmplitudeToleranceSetting as Cell);
+                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityFrequencySetting as Cell);
+                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityFrequencyToleranceSetting as Cell);
+                    }
                     if (value != null)
                     {
                         ITriggerSettings triggerSettings = value.TriggerSettings;
@@ -762,15 +770,6 @@ namespace Zalrotor.RF.Lancer.Measurements
                         m_triggerSettingsChanged.MakeDependentOn(triggerSettings.DPxDensityAmplitudeToleranceSetting as Cell);
                         m_triggerSettingsChanged.MakeDependentOn(triggerSettings.DPxDensityFrequencySetting as Cell);
                         m_triggerSettingsChanged.MakeDependentOn(triggerSettings.DPxDensityFrequencyToleranceSetting as Cell);
-                    }
-                    else if (sourceSettings != null)
-                    {
-                        ITriggerSettings triggerSettings = sourceSettings.TriggerSettings;
-
-                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityAmplitudeSetting as Cell);
-                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityAmplitudeToleranceSetting as Cell);
-                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityFrequencySetting as Cell);
-                        m_triggerSettingsChanged.RemoveDependencyOn(triggerSettings.DPxDensityFrequencyToleranceSetting as Cell);
                     }
                 }
 
