@@ -315,9 +315,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void cms_Opening(object sender, CancelEventArgs e)
         {
-            // Opening the menu before Results has been set throws here, since results is
-            // dereferenced without a check.
-            tsmiTriggerOnThis.Enabled = results.DPSAMatrix.DensityMode && logUnits;
+            // Opening the menu before Results has been set leaves the item disabled, since
+            // there is no matrix to read yet.
+            tsmiTriggerOnThis.Enabled = results != null && results.DPSAMatrix.DensityMode && logUnits;
         }
 
 
