@@ -213,9 +213,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             // same type back to the parameter.
             this.radioButtonVariableDotPersistence.Checked = dotsAreVariable;
             this.radioButtonInfinitePersistence.Checked = !dotsAreVariable;
-            // This enables the value entry from the persistence type alone, regardless of the
-            // enable flag, so the last handler to run decides its state.
-            this.necVariablePersistence.Enabled = dotsAreVariable;
+            // This enables the value entry only when the Variable type is chosen and the enable
+            // flag is on, matching the enable handler.
+            this.necVariablePersistence.Enabled = dotsAreVariable && traces.BitmapTrace.DotPersistenceEnable.Value;
         }
 
         private void radioButtonVariable_CheckedChanged(object sender, EventArgs e)
