@@ -184,16 +184,16 @@ namespace Zalrotor.RF.Lancer.Measurements
                         // The fixed edge sits below the centre by the tolerance. For example,
                         // centre -40 and tolerance 10 give -50; dragging to -20 gives centre -35
                         // and tolerance 15.
-                        ampl = aml - sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value;
+                        ampl = AmplitudeConverter.convert(sourceSettings.TriggerSettings.DPxDensityAmplitudeSetting.Value - sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value, UnitsType.dBm, displayUnits);
                         amp = bitmap.QuantizeAmplitude(ct.MapClientYToWorldY(point.Y));
-                        ampc = bitmap.QuantizeAmplitude((amp + ampl) / 2);
+                        ampc = bitmap.QuantizeAmplitude(AmplitudeConverter.convert((ToDbm(amp) + ToDbm(ampl)) / 2, UnitsType.dBm, displayUnits));
 
                         if (ampc != aml)
                         {
                             sourceSettings.TriggerSettings.DPxDensityAmplitudeSetting.Value = AmplitudeConverter.convert(ampc, displayUnits, UnitsType.dBm);
-                            // The tolerance is written as a difference of display-unit values,
-                            // while the centre is converted to dBm.
-                            sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value = ampc - ampl;
+                            // The tolerance is written as a difference of dBm values, like the
+                            // centre.
+                            sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value = ToDbm(ampc) - ToDbm(ampl);
                         }
 
                         break;
@@ -203,18 +203,23 @@ namespace Zalrotor.RF.Lancer.Measurements
                     case DensityDragOp.AdjustRightBottom:
                         // The lower edge follows the pointer while the upper edge, the centre plus
                         // the tolerance, stays fixed.
-                        amp = aml + sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value;
+                        amp = AmplitudeConverter.convert(sourceSettings.TriggerSettings.DPxDensityAmplitudeSetting.Value + sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value, UnitsType.dBm, displayUnits);
                         ampl = bitmap.QuantizeAmplitude(ct.MapClientYToWorldY(point.Y));
-                        ampc = bitmap.QuantizeAmplitude((amp + ampl) / 2);
+                        ampc = bitmap.QuantizeAmplitude(AmplitudeConverter.convert((ToDbm(amp) + ToDbm(ampl)) / 2, UnitsType.dBm, displayUnits));
 
                         if (ampc != aml)
                         {
                             sourceSettings.TriggerSettings.DPxDensityAmplitudeSetting.Value = AmplitudeConverter.convert(ampc, displayUnits, UnitsType.dBm);
-                            sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value = amp - ampc;
+                            sourceSettings.TriggerSettings.DPxDensityAmplitudeToleranceSetting.Value = ToDbm(amp) - ToDbm(ampc);
                         }
                         break;
                     }
                 }
+            }
+
+            private double ToDbm(double value)
+            {
+                return AmplitudeConverter.convert(value, displayUnits, UnitsType.dBm);
             }
 
             void IDragActivity.EndDrag()
