@@ -43,7 +43,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// bottom: a range ending at 30 with length 10 fills y from height-30 down 10
 				// pixels.
 				DrawWindow(g, this.analysisBrush, r.Left + 1, r.Height - (int)results.AnalysisTimeRange.Last, halfWidth - 1, (int)results.AnalysisTimeRange.Range);
-				DrawWindow(g, this.spectrumBrush, halfWidth + 1, r.Height - (int)results.SpectrumTimeRange.Last, halfWidth - 1, (int)results.SpectrumTimeRange.Range);
+				DrawWindow(g, this.spectrumBrush, r.Left + halfWidth + 1, r.Height - (int)results.SpectrumTimeRange.Last, halfWidth - 1, (int)results.SpectrumTimeRange.Range);
 			}
 
 			private void DrawWindow(Graphics g, System.Drawing.Brush brush, int left, int top, int width, int height)
