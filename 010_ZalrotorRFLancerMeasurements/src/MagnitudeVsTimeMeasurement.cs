@@ -1034,7 +1034,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // kept as the remainder, so later interpolation can shift the trace by that
                 // amount.
                 triggerRemainder = baseTime - ((decimal)roundedSampleIndex / decSampleFreq);
-                triggerPosition = (decimal)roundedSampleIndex * decSampleFreq;
+                triggerPosition = (decimal)roundedSampleIndex / decSampleFreq;
             }
         }
 
