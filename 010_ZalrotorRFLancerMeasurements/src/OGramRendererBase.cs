@@ -72,12 +72,19 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.stripWidth = width - 2 * OGramRendererBase.border;
             // A client area smaller than two borders keeps the old strips array, although the
             // counts have already changed.
-            if (this.stripCount < 0 || this.stripWidth < 0)
+            if (this.stripCount < 0 || this.stripWidth <= 0)
             {
                 return;
 			}
             // Resizing discards all history; every new strip starts invalid until SetColors is
             // called on it.
+            if (this.strips != null)
+            {
+                foreach (OGramStrip old in this.strips)
+                {
+                    old.Bitmap.Dispose();
+                }
+            }
             this.strips = new OGramStrip[this.StripCount];
             for (int i = 0; i < this.StripCount; i++)
             {
@@ -205,7 +212,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                 this.valid = source.Valid;
                 
                 // clone its bitmap
-                this.bitmap = source.Bitmap.Clone() as Bitmap;
+                Bitmap copy = source.Bitmap.Clone() as Bitmap;
+                this.bitmap.Dispose();
+                this.bitmap = copy;
             }
 
             /// <summary>
