@@ -475,7 +475,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				double dt = (stopTime - startTime)
 					/ (input.Count - 1);
 
-				decimatedStopTime = startTime + (outputCount * dt);
+				decimatedStopTime = startTime + ((outputCount - 1) * dt);
 
 				if (!inquiryOnly)
 				{
