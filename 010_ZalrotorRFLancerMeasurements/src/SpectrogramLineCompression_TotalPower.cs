@@ -7,12 +7,12 @@ namespace Zalrotor.RF.Lancer.Measurements
         public LineCompressionBase() { }
 		/// <summary>
 		/// Fails on a null argument, or on a length mismatch once lines have been added; the first
-		/// add (numberAdded 0) may change the length.
+		/// add (numberAdded 1) may change the length.
 		/// </summary>
 		protected bool ValidateParameters(Zalrotor.RF.RSA.Shared.FloatArray addedSpectrum, SpectrogramLine cumulativeLine, int numberAdded)
 		{
 			if (cumulativeLine == null || addedSpectrum == null ||
-				(addedSpectrum.Count != cumulativeLine.Count && numberAdded > 0))
+				(addedSpectrum.Count != cumulativeLine.Count && numberAdded > 1))
 			{
 				return false;
 			}
