@@ -514,7 +514,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (newestLine != null)
             {
                 SpectrogramLine latestLine = m_resultCell.GetLine(0);
-                if (latestLine.RecordSetId != newestLine.RecordSetId)
+                if (latestLine == null || latestLine.RecordSetId != newestLine.RecordSetId)
                 {
                     SendNewlinesToISDB(1, newestLine.RecordSetId, false);
                 }
@@ -978,6 +978,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             MeasurementStatusCondition(104, false);
             MeasurementStatusCondition(1002, false);
             MeasurementStatusCondition(1003, false);
+            MeasurementStatusCondition(1004, false);
         }
 
         /// <summary>
