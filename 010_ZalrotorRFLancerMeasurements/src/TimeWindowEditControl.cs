@@ -238,6 +238,11 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         private void overview_ValueChanged(object sender, EventArgs e)
         {
+            if (timing == null)
+            {
+                return;
+            }
+
             switch (overview.Value)
             {
             case OverviewControl.AnalysisLength:
@@ -304,9 +309,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
             necTimingParameter.Visible = show;
 
-            // The locked label sits where the editor sits, and this method keeps it hidden in
-            // every mode.
-            labelLockedToAnalysisTime.Visible = false;
+            // The locked label sits where the editor sits, and shows in its place when the
+            // spectrum time is locked to the analysis time.
+            labelLockedToAnalysisTime.Visible = !show;
 
             bool showActual = show && 
                         ((control == OverviewControl.AnalysisLength) || (control == OverviewControl.SpectrumLength));
