@@ -267,17 +267,22 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             }
 
             /// <summary>
-            /// Unlike the other results, this never checks for a null marker before reading its
-            /// trace point index.
+            /// Like the other results, this reports an invalid value when no marker is set before
+            /// reading its trace point index.
             /// </summary>
             override protected void GetValue(out double val, out bool valid)
             {
                 int num;
-                // The trace point index is truncated to an integer before the symbol number
-                // lookup.
-                valid = m_parent.m_results.GetSymbolNumber((int)m_parent.MeasurementMarker.TracePointIndex,
-                                                           out num);
-                val = num;
+                val = WaveformValue.InvalidValue;
+                valid = false;
+                if (m_parent.MeasurementMarker != null)
+                {
+                    // The trace point index is truncated to an integer before the symbol number
+                    // lookup.
+                    valid = m_parent.m_results.GetSymbolNumber((int)m_parent.MeasurementMarker.TracePointIndex,
+                                                               out num);
+                    val = num;
+                }
             }
 
             #region IExtended implementation
@@ -333,10 +338,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             override protected void GetValue(out double val, out bool valid)
             {
                 short symbol;
-                // Uses the symbol number result's current Value, so the symbol always follows the
-                // marker's symbol number.
-                valid = m_parent.m_results.GetSymbol((int)m_symbolNumberResult.Value, out symbol);
-                val = symbol;
+                val = WaveformValue.InvalidValue;
+                valid = false;
+                if (m_parent.MeasurementMarker != null)
+                {
+                    // Uses the symbol number result's current Value, so the symbol always follows the
+                    // marker's symbol number.
+                    valid = m_parent.m_results.GetSymbol((int)m_symbolNumberResult.Value, out symbol);
+                    val = symbol;
+                }
             }
 
             /// <summary>
