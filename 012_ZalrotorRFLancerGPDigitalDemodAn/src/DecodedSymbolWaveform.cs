@@ -25,7 +25,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		public DecodedSymbolWaveform(DecodedSymbolWaveform wfm)
 			: base(wfm)
 		{
-			// Do nothing
+			m_symbolReadout = wfm.m_symbolReadout;
+			m_bitsPerSymbol = wfm.m_bitsPerSymbol;
+			m_digitsPerSymbol = wfm.m_digitsPerSymbol;
 		}
 
 		public override IWaveform Clone()
@@ -38,8 +40,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		#region Privates
 
 		/// <summary>
-		/// Not copied by the copy constructor, so a clone starts with Binary readout and one bit
-		/// and one digit per symbol until these are set again.
+		/// Copied by the copy constructor, so a clone keeps the readout mode and the bits and
+		/// digits per symbol of the original.
 		/// </summary>
 		GPSymbolReadout m_symbolReadout;
 
