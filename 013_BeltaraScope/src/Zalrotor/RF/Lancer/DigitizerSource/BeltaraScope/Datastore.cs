@@ -149,7 +149,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 				if(m_dataValid)
 				{
 					INormalizedVector v = m_currentData as INormalizedVector;
-					count = v.Count;
+					if(v != null)
+						count = v.Count;
 				}
 
 				return count;
@@ -183,7 +184,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 		public void Dispose()
 		{
 			if(m_dataThread == null)
+			{
+				m_helper.Dispose();
 				return;
+			}
 
 			m_exit = true;
 
@@ -264,7 +268,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 			// Find out if DataStore.UnRegister() (non-static) exists.  This is required for OHP 2.4.
 			// The static method (DataStore.UnRegister()) no longer works  on Windows XP.
 
-			MethodInfo mi = m_ds.GetType().GetMethod( "UnRegister", new Type[]{} );
+			MethodInfo mi = m_ds == null ? null : m_ds.GetType().GetMethod( "UnRegister", new Type[]{} );
 
 			if( mi != null)
 			{
@@ -349,9 +353,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 
 										// With no listeners nothing blocks, and the record is
 										// released right away in finally.
-										if(q != null)
+										DataAvailableDelegate handler = q;
+										if(handler != null)
 										{
-											q(m_dataId, v.Count);
+											handler(m_dataId, v.Count);
 
 											// STEP 6 
 											
