@@ -543,7 +543,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
                     m_channelHelper.Initialize();
                 }
                 else {
-                    m_channelHelper.RemoveAll();
+                    m_channelHelper.Initialize();
                     m_DSPFilterEnable = null;
                     m_bwParam = null;
                     m_bwRequest = null;
