@@ -77,7 +77,7 @@ public partial class AppGlobals
             //No file extention is indicated, therefore it acts as an extension less file.
             isTIQ = true;
         }
-        else if (string.Compare(fileExtension, Zalrotor.Data.RSA6100DataFile.FileExtension) != 0)
+        else if (string.Compare(fileExtension, Zalrotor.Data.RSA6100DataFile.FileExtension, StringComparison.OrdinalIgnoreCase) != 0)
         {
             isTIQ = false;
         }
