@@ -7,6 +7,8 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
     {
         private ResultsCompleteWait m_waiter;
 
+        private bool m_abortSignalled;
+
         TraceFunc m_tracer;
 
         public bool DoneWaiting;
@@ -28,6 +30,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
             {
                 Module1.gpibOpcOperationComplete(OpcCommandType.AllCommands);
                 m_tracer("ResultsCompleteOverlappedCommand.AbortWait");
+                m_abortSignalled = true;
                 this.DisposeWaiter();
             }
         }
@@ -38,12 +41,18 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
         {
             m_tracer("ResultsCompleteOverlappedCommand.OnSendOPCDone");
 
+            if (m_abortSignalled)
+            {
+                m_abortSignalled = false;
+                return;
+            }
+
             if (m_waiter != null)
             {
                 this.DisposeWaiter();
             }
 
-            // Signals operation complete even when no waiter was held.
+            // Signals operation complete even when no waiter was held, unless an abort already signalled it.
             Module1.gpibOpcOperationComplete(OpcCommandType.AllCommands);
         }
 
