@@ -89,6 +89,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 necMeasurementFilterBW.Parameter = m_pulseParams.MeasurementBW;
             }
+            MeasurementBWAutoChanged(sender, e);
         }
 
         private void MeasurementBWAutoChanged(object sender, EventArgs e)
