@@ -257,6 +257,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 						// Does not appear we can get a Graphics object
 						// All this does is constrain some rows to fit less text, protect against exceptions
 					}
+					try
+					{
 
 					// Only the last resultsToCheck pulses are refreshed; when that exceeds rows,
 					// the start index goes negative and those indices are skipped below.
@@ -335,7 +337,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 									else
 									{
 										// No Result, display the English value
-										cellText = results2.GetResult(colInfo.ResultType, pulse).ToString();
+										cellText = result != null ? result.ToString() : "";
 									}
 								}
 								rowData[col] = cellText;
@@ -367,9 +369,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 							}
 						}
 					}
-					if (g != null)
-					{	
-						g.Dispose();
+					}
+					finally
+					{
+						if (g != null)
+						{	
+							g.Dispose();
+						}
 					}
 				}
 				#endregion
