@@ -107,7 +107,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             base.ClearResults();
             // An AcquisitionPending pass leaves resultsAreValid false. That invalidates the
-            // frequency error and clears ResultsAreValid.
+            // frequency error and the pulse frequency and clears ResultsAreValid.
             InternalProcessResults(ProcessDataResult.NoResults, false);
         }
 
@@ -198,7 +198,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// <summary>
         /// Turns a ProcessDataResult into result cells. Only RecordChanged and PropertyChanged mark
         /// results valid. Every other value, including unknown ones, invalidates the frequency
-        /// error.
+        /// error and the pulse frequency.
         /// </summary>
         private void InternalProcessResults(ProcessDataResult result, bool reprocess)
         {
@@ -287,9 +287,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 else
                 {
                     this.Results.FrequencyError.Invalidate();
+                    this.Results.PulseFrequency.Invalidate();
                 }
 
-                this.Results.FrequencyErrorType.SetValue(m_pulseMeasurement.Parameters.FrequencyOffsetType.Value);
+                this.Results.FrequencyErrorType.SetValue(m_frequencyOffsetType);
                 this.Results.ResultsAreValid.SetValue(resultsAreValid);
             }
         }
