@@ -211,9 +211,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 		private void InitRanges()
 		{
 			SetTOGRange();
-			// Scale and bottom of graph start effectively unbounded. SetScaleRange and SetBOGRange
-			// narrow them once the related cells change by an action.
-			m_cells.ScaleCell.SetRangeDecimal(new decimal(-long.MaxValue), new decimal(long.MaxValue));
+			// Scale starts at the range that matches dB/div 1..20. Bottom of graph starts effectively
+			// unbounded; SetBOGRange narrows it once top of graph changes by an action.
+			SetScaleRange();
 			m_cells.BeginningOfGraphCell.SetRangeDecimal(new decimal(-long.MaxValue), new decimal(long.MaxValue));
 		}
 		#endregion
