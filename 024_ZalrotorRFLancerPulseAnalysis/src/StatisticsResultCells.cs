@@ -534,9 +534,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 TraceHistogram.GetXRange(out xMin, out xMax);
                 // Half the spacing between histogram points. The X value may lie up to this far
                 // outside the trace range and still count as on the trace. Example: X from 0 to 10
-                // over 11 points gives 0.5. The Count > 1 check is not made here; a one-point
-                // trace divides by zero in double arithmetic.
-                increment = (xMax - xMin) / (TraceHistogram.Count - 1) / 2;
+                // over 11 points gives 0.5. A one-point trace has no spacing, so this is 0.
+                increment = TraceHistogram.Count > 1 ? (xMax - xMin) / (TraceHistogram.Count - 1) / 2 : 0;
 
                 CalcIndicatorIncrement(xMin, xMax, TraceHistogram.Count, out coarseStepSize, out fineStepSize);
                 m_paramCells.HistogramPlotIndicatorXVal.SetIncrementSizeDecimal(IncrementPolicySet.Coarse, coarseStepSize);
