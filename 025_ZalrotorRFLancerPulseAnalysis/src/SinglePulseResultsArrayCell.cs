@@ -683,13 +683,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     {
                     if (temp++ >= firstNPulses)
                         break;
-                    // These capacities are element counts and are not multiplied by sizeof(float),
-                    // unlike the intensity vectors below.
-                    dynamicVectors += pulse.FreqDeviation.Capacity;
-                    dynamicVectors += pulse.FreqError.Capacity;
-                    dynamicVectors += pulse.PhaseDeviation.Capacity;
-                    dynamicVectors += pulse.PhaseError.Capacity;
-                    dynamicVectors += pulse.ImpulseResponse.Capacity;
+                    // These capacities are element counts and are multiplied by sizeof(float),
+                    // like the intensity vectors below.
+                    dynamicVectors += sizeof(float) * pulse.FreqDeviation.Capacity;
+                    dynamicVectors += sizeof(float) * pulse.FreqError.Capacity;
+                    dynamicVectors += sizeof(float) * pulse.PhaseDeviation.Capacity;
+                    dynamicVectors += sizeof(float) * pulse.PhaseError.Capacity;
+                    dynamicVectors += sizeof(float) * pulse.ImpulseResponse.Capacity;
                     }
                 // intensity vector is generic
                 long bigVectors = 0;
