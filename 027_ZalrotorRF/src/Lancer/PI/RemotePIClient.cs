@@ -191,6 +191,12 @@ namespace Zalrotor.RF.Lancer.PI
             // Shut down the client thread
             //
             EventHandler e = new EventHandler(OnClientExit);
+            if (m_PIClientDelegator == null)
+            {
+                m_clientExiting = true;
+                m_clientExitEvent.Set();
+                return;
+            }
             BlindInvoke(e, new object[] { null, System.EventArgs.Empty });
         }
 
@@ -542,7 +548,7 @@ namespace Zalrotor.RF.Lancer.PI
             }
             catch (Exception e)
             {
-                new Error(e.Message, Severity.Warning, String.Empty);
+                new Error(e.Message, Severity.Warning, String.Empty).Fire(null);
             }
 
         }
@@ -562,7 +568,7 @@ namespace Zalrotor.RF.Lancer.PI
             }
             catch (Exception e)
             {
-                new Error(e.Message, Severity.Warning, String.Empty);
+                new Error(e.Message, Severity.Warning, String.Empty).Fire(null);
             }
         }
 
