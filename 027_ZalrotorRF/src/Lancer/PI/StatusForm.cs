@@ -42,6 +42,10 @@ namespace Zalrotor.RF.Lancer.PI
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && client != null)
+            {
+                client.ClientStateChanged -= new EventHandler(client_ClientStateChanged);
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
