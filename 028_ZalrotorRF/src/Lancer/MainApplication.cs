@@ -298,10 +298,14 @@ namespace Zalrotor.RF.Lancer
         }
 
         /// <summary>
-        /// On logoff, m_system is assumed to be set already; this handler uses it without checking.
+        /// On logoff, does nothing until m_system has been set.
         /// </summary>
         private void SystemEvents_SessionEnded(object sender, SessionEndedEventArgs e)
         {
+            if (this.m_system == null)
+            {
+                return;
+            }
             // Shutting down RSA due to system logoff
             this.m_system.Shutdown.ShutdownTheSystem();
             RSATypes.DebugFile.dfile.Close();
