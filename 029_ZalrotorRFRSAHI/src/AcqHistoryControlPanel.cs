@@ -249,7 +249,7 @@ namespace Zalrotor.RF.RSA.HI
         {
             // While paused the replay button is disabled. A later run or history-enabled change
             // re-applies the running/enabled rule and overrides this.
-            buttonReplay.Enabled = !this.reanalysis.Paused.Value;
+            buttonReplay.Enabled = !this.reanalysis.Paused.Value && !m_run && m_enabled;
         }
 
         private void OnAcqSettingsInfoChanged(object sender, EventArgs e)
