@@ -14,6 +14,7 @@ namespace Zalrotor.RF.RSA.HI
         private IInternalTableEditor extGain;
         private Font itemFont;
         private double m_valToRestore;
+        private IInternalTableEditorPoint m_editingPoint;
 
         private NumericEntryControl necX = new BasicNumericEntryControl();
 
@@ -48,6 +49,7 @@ namespace Zalrotor.RF.RSA.HI
             {
                 helper.Dispose();
                 if (null != components) components.Dispose();
+                if (null != itemFont) itemFont.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -132,12 +134,18 @@ namespace Zalrotor.RF.RSA.HI
 
             // The items and editors use a font 3 points smaller than the control's font; for
             // example, a 12 pt control font gives 9 pt cells.
+            Font oldFont = itemFont;
             itemFont = new Font(
                 Font.FontFamily,
                 Font.Size - 3f);
             necX.Font = itemFont;
             necY.Font = itemFont;
             necZ.Font = itemFont;
+            foreach (ListViewItem item in Items)
+            {
+                item.Font = itemFont;
+            }
+            if (null != oldFont) oldFont.Dispose();
         }
 
         protected override void OnSubItemBeginEditing(SubItemEventArgs e)
@@ -151,8 +159,8 @@ namespace Zalrotor.RF.RSA.HI
             necX.Parameter = selPoint.X;
             necY.Parameter = selPoint.Y;
             necZ.Parameter = selPoint.Z;
-            // The handlers attached here are removed in OnSubItemEndEditing from whichever point
-            // is selected at that moment.
+            // The handlers attached here are removed in OnSubItemEndEditing from this same point.
+            m_editingPoint = selPoint;
             selPoint.X.ValueChanged += EditingValue_Changed;
             selPoint.Y.ValueChanged += EditingValue_Changed;
             selPoint.Z.ValueChanged += EditingValue_Changed;
@@ -160,14 +168,18 @@ namespace Zalrotor.RF.RSA.HI
 
         protected override void OnSubItemEndEditing(SubItemEndEditingEventArgs e)
         {
+            if (null != m_editingPoint)
+            {
+                m_editingPoint.X.ValueChanged -= EditingValue_Changed;
+                m_editingPoint.Y.ValueChanged -= EditingValue_Changed;
+                m_editingPoint.Z.ValueChanged -= EditingValue_Changed;
+                m_editingPoint = null;
+            }
+
             if (null == extGain.SelectedPoint)
             {
                 return;
             }
-
-            extGain.SelectedPoint.X.ValueChanged -= EditingValue_Changed;
-            extGain.SelectedPoint.Y.ValueChanged -= EditingValue_Changed;
-            extGain.SelectedPoint.Z.ValueChanged -= EditingValue_Changed;
 
             // Once a point has been added, the end of editing only blanks the cell text and calls
             // the base class, so the add-point states are not moved forward again.
@@ -1017,7 +1029,8 @@ namespace Zalrotor.RF.RSA.HI
                     }
                 }
 
-                Items[i].EnsureVisible();
+                if (pt.Selected)
+                    Items[i].EnsureVisible();
             }
         }
 
