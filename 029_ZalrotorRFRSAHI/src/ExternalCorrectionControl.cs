@@ -123,11 +123,12 @@ namespace Zalrotor.RF.RSA.HI
 
             private void button_Click(object sender, EventArgs e)
             {
-                TableEditor editor = new TableEditor();
+                using (TableEditor editor = new TableEditor())
+                {
+                    editor.Initialize("Table Editor", " "+corrTable.Label.Value, corrTable, corrTable.GetTable(), defaultTable, LoadTable, SaveTable, Apply);
 
-                editor.Initialize("Table Editor", " "+corrTable.Label.Value, corrTable, corrTable.GetTable(), defaultTable, LoadTable, SaveTable, Apply);
-
-                editor.ShowDialog();
+                    editor.ShowDialog();
+                }
             }
 
             private void LoadTable(string fileName, ITableInformation tableInfo, out Table table)
