@@ -44,6 +44,8 @@ namespace Zalrotor.RF.RSA.HI
                 // the controls tree. 
                 this.helper.Dispose(); 
                 this.redactor.Dispose(); 
+                if (this.itemFont != null)
+                    this.itemFont.Dispose();
             } 
             base.Dispose( disposing );
         }
@@ -83,9 +85,14 @@ namespace Zalrotor.RF.RSA.HI
             // The editors use a font 3 points smaller than the table's, so a 12 pt table gives 9
             // pt editors. The table font must be larger than 3 pt, because a font size of zero or
             // less makes the Font constructor throw.
+            Font oldFont = this.itemFont;
             this.itemFont = new Font(Font.FontFamily, Font.Size - 3);
             this.necX.Font = this.itemFont;
             this.necY.Font = this.itemFont;
+            foreach (ListViewItem item in Items)
+                item.Font = this.itemFont;
+            if (oldFont != null)
+                oldFont.Dispose();
         }
 
         protected override void OnSubItemBeginEditing(SubItemEventArgs e)
@@ -270,7 +277,8 @@ namespace Zalrotor.RF.RSA.HI
                 }
                 // Selection always follows the mask point's own flag, even on rebuilt items.
                 Items[i].Selected = point.Selected; 
-                Items[i].EnsureVisible();
+                if ( point.Selected ) 
+                    Items[i].EnsureVisible();
             }
         }
 
