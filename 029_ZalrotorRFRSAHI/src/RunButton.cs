@@ -58,6 +58,10 @@ namespace Zalrotor.RF.RSA.HI
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				this.helper.RemoveAll();
+			}
 			if (disposing && hTheme != IntPtr.Zero)
 			{
 				Win32API.CloseThemeData(hTheme);
@@ -136,15 +140,19 @@ namespace Zalrotor.RF.RSA.HI
 		private void RenderButtonText(Graphics g, Rectangle r)
 		{
 			r.Inflate(-5, -5);
-			StringFormat sf = new StringFormat();
-			sf.Alignment = StringAlignment.Center;
-			if (this.Enabled)
+			using (StringFormat sf = new StringFormat())
 			{
-				g.DrawString(this.Text, this.Font, new SolidBrush(this.ForeColor), r, sf);
-			}
-			else
-			{
-				g.DrawString(this.Text, this.Font, new SolidBrush(SystemColors.GrayText), r, sf);
+				sf.Alignment = StringAlignment.Center;
+				if (this.Enabled)
+				{
+					using (SolidBrush brush = new SolidBrush(this.ForeColor))
+						g.DrawString(this.Text, this.Font, brush, r, sf);
+				}
+				else
+				{
+					using (SolidBrush brush = new SolidBrush(SystemColors.GrayText))
+						g.DrawString(this.Text, this.Font, brush, r, sf);
+				}
 			}
 		}
 		protected override void OnPaint(PaintEventArgs pe)
