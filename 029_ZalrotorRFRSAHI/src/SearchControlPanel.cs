@@ -623,6 +623,7 @@ namespace Zalrotor.RF.RSA.HI
                 te.Initialize("Mask Editor", null, tableInfo, currentTable, templateTable, new LoadTableDelegate(helper.Load), new SaveTableDelegate(helper.Store), new ApplyDelegate(helper.Apply));
 
                 te.ShowDialog();
+                te.Dispose();
             }
         }
 
