@@ -711,11 +711,11 @@ namespace Zalrotor.RF.Lancer
 				{
 					offset = m_preCharge.Value;
 				}
-				else
+				else if (m_sourceSettings != null)
 				{
 					// Only the 0% and 100% trigger positions change the auto offset here; any
 					// other position leaves it at 0 relative to the trigger. This reads the source
-					// settings, so it relies on a connected source in trigger-relative modes.
+					// settings, so without a connected source the offset stays 0.
 					double trigPos = m_sourceSettings.TriggerPosition.Value;
 					// A trigger at 100% leaves no post-trigger data, so the offset is moved back
 					// by the requested length plus precharge to place the analysis wholly before
