@@ -191,8 +191,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             if (ShouldSuspend(suspendReason) == true)
             {
                 // This is read before the reason is added. While a blocking suspend is still
-                // waiting to be handled, a new reason is only recorded here. It is sent neither
-                // through the pending list nor directly to the data sources.
+                // waiting to be handled, a new reason joins the pending list if it has not been
+                // taken yet, or else goes directly to the data sources.
                 bool suspendDataSourceMachines = AnyWaitingForSuspend;
                 bool suspendReasonAdded = AddSuspendReason(suspendReason);
 
@@ -210,10 +210,23 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // lets DoPendingSuspends find it when the machine thread acts on the message.
                     SendSuspendMessage(blocking);
                 }
-                else if (suspendReasonAdded == true && suspendDataSourceMachines == false)
+                else if (suspendReasonAdded == true)
                 {
+                    bool queued = false;
+                    if (suspendDataSourceMachines == true)
+                    {
+                        lock (m_pendingSuspendReasons)
+                        {
+                            if (m_pendingSuspendReasons.Count > 0)
+                            {
+                                m_pendingSuspendReasons.Add(suspendReason);
+                                queued = true;
+                            }
+                        }
+                    }
                     // Pass along for all but the first suspend reason received.
-                    m_dataSourceMachines.SendSuspend(suspendReason);
+                    if (queued == false)
+                        m_dataSourceMachines.SendSuspend(suspendReason);
                 }
             }
         }
@@ -817,8 +830,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             get { return m_actionPerformer; }
             set
             {
+                if (m_actionPerformer != null)
+                    m_actionPerformer.Disabled -= m_actionPerformEnabledChanged;
                 m_actionPerformer = value;
-                m_actionPerformer.Disabled += m_actionPerformEnabledChanged;
+                if (m_actionPerformer != null)
+                    m_actionPerformer.Disabled += m_actionPerformEnabledChanged;
             }
         }
 
@@ -1216,15 +1232,20 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
 
             /// <summary>
-            /// This runs without the list lock. An InvalidOperationException from a list changed
-            /// during the loop is swallowed, so some machines may not be disposed.
+            /// This runs over a copy of the list taken under the list lock, so a change to the
+            /// list during the loop does not skip any machine.
             /// </summary>
             public void DisposeMachines()
             {
+                DataSourceMachinesInfo[] infos;
+                lock (this)
+                {
+                    infos = ToArray();
+                }
                 // Workaround for a concurrent modification problem: the error is ignored.
                 try
                 {
-                    foreach (DataSourceMachinesInfo info in this)
+                    foreach (DataSourceMachinesInfo info in infos)
                     {
                         if (info != null && info.Machine != null)
                         {
@@ -1325,17 +1346,22 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
 
             /// <summary>
-            /// This loop runs without the list lock. If the list changes mid-loop, the
-            /// InvalidOperationException is swallowed and the remaining machines are skipped.
+            /// This loop runs over a copy of the list taken under the list lock, so a change to
+            /// the list mid-loop does not skip the remaining machines.
             /// </summary>
             public void CallOnAll(DataMachineInvokeDelegate d, params object[] args)
             {
                 if (d != null)
                 {
+                    DataSourceMachinesInfo[] infos;
+                    lock (this)
+                    {
+                        infos = ToArray();
+                    }
                     {
                         try // help mitigate the race condition
                         {
-                            foreach (DataSourceMachinesInfo info in this)
+                            foreach (DataSourceMachinesInfo info in infos)
                             {
                                 d(info.Machine, args);
                             }
