@@ -259,7 +259,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // The collection is rebuilt on every measurement init, so GetDataSetObject returns
             // null until the first init has run.
+            IRecordSetCollectionInternal previousRecordSets = m_recordSets;
             m_recordSets = this.CreateRecordSetCollection();
+            if ((previousRecordSets != null) && (previousRecordSets != m_recordSets))
+            {
+                previousRecordSets.Dispose();
+            }
 
             return retVal;
         }
@@ -561,9 +566,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         protected override void ActiveFlagChanged(bool active)
         {
-            if (m_activeChanged != null)
+            EventHandler handler = m_activeChanged;
+            if (handler != null)
             {
-                m_activeChanged(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
