@@ -60,12 +60,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // With no subscribers the event is not raised and LatestRecordSetId stays unchanged,
             // so it stays -1 if no one ever subscribes.
-            if (DataSourceReadyEvent != null)
+            EventHandler handler = DataSourceReadyEvent;
+            if (handler != null)
             {
                 // Record the id before raising the event, so handlers that query LatestRecordSetId
                 // see this recordset.
                 m_latestRecordsetId = args.RecordSetId;
-                DataSourceReadyEvent(this, args);
+                handler(this, args);
             }
         }
 
