@@ -255,7 +255,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 double start = offset - (scale / 2.0);
                 double stop = offset + (scale / 2.0);
 
-                // Start is rounded to three decimals and stop to a whole number; if start's setter
+                // Start and stop are rounded to three decimals; if start's setter
                 // also rounds, the view is marked as zoomed.
                 double setStart = System.Math.Round(start, 3);
                 SetVal ret = this.dispStart.SetValue(setStart);
@@ -264,7 +264,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     Zoomed.Value = true;
                 }
                
-                this.dispStop.Value = System.Math.Round(stop);
+                this.dispStop.Value = System.Math.Round(stop, 3);
             }
         }
 
