@@ -120,7 +120,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 int num = this.InternalGetData(offset, length, shouldAbort, new DoSomethingWithData(this.StuffDataInIQArray));
                 if (num > 0)
                 {
-                    dataFile.WriteFile(this.m_settings.CenterFrequency, this.m_settings.SamplingFrequency, this.m_vsaExportData, 0, this.m_vsaExportData.Count);
+                    dataFile.WriteFile(this.m_settings.CenterFrequency, this.m_settings.SamplingFrequency, this.m_vsaExportData, 0, num);
                 }
                 flag = num != 0;
             }
