@@ -146,6 +146,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             private IQRecordSetCollection parent;
             private RecordSet recordSet;
             private IQRecord addedRecord;
+            private IQRecord originalRecord;
 
             private long numberTransferred;
             private long requestedSize;
@@ -156,6 +157,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 this.parent = parent;
                 this.recordSet = recordSet;
                 this.addedRecord = record;
+                this.originalRecord = record;
             }
 
             public long PrepareForDataTransfer(long requestedSize, out int[] xfrBuffer, out int xferBufferLength, out int numberOfTransfersRequired)
@@ -238,11 +240,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             /// </summary>
             public void Dispose()
             {
-                if (this.addedRecord != null)
+                if (this.originalRecord != null)
                 {
                     // A record is inserted only if it reports Completed; otherwise its record set
                     // is removed and the record disposed.
-                    if (this.recordSet != null && this.addedRecord.Completed)
+                    if (this.addedRecord != null && this.recordSet != null && this.addedRecord.Completed)
                     {
                         this.recordSet.Insert(this.addedRecord);
                         this.addedRecord.TransferComplete();
@@ -253,7 +255,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         if(this.recordSet != null)
                             parent.RemoveRecordSet(this.recordSet.ID);
 
-                        this.addedRecord.Dispose();
+                        this.originalRecord.Dispose();
                     }
                 }
                 
