@@ -148,6 +148,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 				// back.
 				m_dispStart.Value = start;
 				m_dispStop.Value = stop;
+				transactionLogValues = ISDB.TransactionID;
 
 			}
 
