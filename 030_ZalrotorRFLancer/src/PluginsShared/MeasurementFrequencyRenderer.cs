@@ -162,7 +162,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         GetDragActivity( Point point, CoordinateTransform transform, Rectangle r )
         {
             if ( parameters == null
-                || cfLockedToMF )
+                || cfLockedToMF
+                || !enabled )
             {
                 return null;
             }
