@@ -73,9 +73,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 		}
 
         /// <summary>
-        /// Returns null when no conditions were ever added. The array is built once and cached, so
-        /// conditions added after the first read are not in the returned array until
-        /// ClearStatusConditionsCollection drops the cache.
+        /// Returns null when no conditions were ever added. The array is built on first read and
+        /// cached until the conditions are added to or cleared.
         /// </summary>
         public Zalrotor.RF.RSA.Shared.IStatusCondition[] StatusConditions
         {
@@ -237,6 +236,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Null or empty input leaves the record unchanged and does not create the collection.
             if (conditions != null && conditions.Length > 0)
             {
+                m_statusConditionsArray = null;
                 if (m_statusConditions == null)
                 {
                     m_statusConditions = new Zalrotor.RF.RSA.Shared.RSAArray<Zalrotor.RF.RSA.Shared.IStatusCondition>(conditions);
@@ -260,6 +260,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Same rule as the array overload: null or empty lists are ignored.
             if (conditions != null && conditions.Count > 0)
             {
+                m_statusConditionsArray = null;
                 if (m_statusConditions == null)
                 {
                     m_statusConditions = new Zalrotor.RF.RSA.Shared.RSAArray<IStatusCondition>(conditions);
