@@ -442,6 +442,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			if (null != traceProcessing)
 			{
 				eecProcessing.Parameter = traceProcessing;
+				eecProcessing.Visible = true;
 				// When traceProcessing is given, the processed parameters must be non-null,
 				// because their count parameters are bound here.
 				necFunctionParameter.Parameter = traceParameters.NumberOfProcessedTraces;
