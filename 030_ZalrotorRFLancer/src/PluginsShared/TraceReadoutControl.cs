@@ -59,6 +59,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private IsdbNotifyHelper traceHelper = new IsdbNotifyHelper();
         private IsdbNotifyHelper collectionHelper = new IsdbNotifyHelper();
 
+        /// <summary>
+        /// The most recently built trace selection menu
+        /// </summary>
+        private ContextMenu lastContextMenu = null;
+
         #endregion Private data
 
         #region Initialization
@@ -84,6 +89,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 if ( components != null )
                 {
                     components.Dispose();
+                }
+
+                if ( lastContextMenu != null )
+                {
+                    lastContextMenu.Dispose();
+                    lastContextMenu = null;
                 }
 
                 collectionHelper.Dispose();
@@ -370,7 +381,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // A new menu is built on every open, so the items always show the current Enable and
             // Valid states.
+            if ( lastContextMenu != null )
+            {
+                lastContextMenu.Dispose();
+            }
             ContextMenu contextMenu = new ContextMenu();
+            lastContextMenu = contextMenu;
 
             contextMenu.MenuItems.Clear();
             foreach ( ITraceParameters trace in traceCollection.Traces )
