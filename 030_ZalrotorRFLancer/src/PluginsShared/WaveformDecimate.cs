@@ -224,6 +224,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                 double decimationFactorAsDouble = decimationFactor;
                 double sum = 0.0;
+                int validCount = 0;
                 int outputCounter = 0;
                 float nextVal;
                 double nextValAsDouble;
@@ -244,13 +245,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         }
 
                         sum += nextValAsDouble;
+                        validCount++;
                     }
 
                     if (i % decimationFactor == finalCounter)
                     {
-                        // The sum is divided by the full factor even when some points were
-                        // invalid, which pulls a partly invalid group toward zero.
-                        double avg = sum / decimationFactorAsDouble;
+                        // The sum is divided by the number of valid points in the group.
+                        double avg = sum / Math.Max(1, validCount);
                         if (isLogarimicUnits)
                         {
                             // Converting back to log units needs a positive value; an average of
@@ -262,6 +263,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                         output[outputCounter++] = (float)avg;
                         sum = 0.0;
+                        validCount = 0;
                     }
                 }
             }
@@ -278,7 +280,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 // Each group writes two values, max first and then min. The returned count is
                 // still the number of groups, so it is half the output size.
-                output.Count = (2 * input.Count) / decimationFactor;
+                output.Count = 2 * (input.Count / decimationFactor);
 
                 Int32 finalCounter = decimationFactor - 1;
 
