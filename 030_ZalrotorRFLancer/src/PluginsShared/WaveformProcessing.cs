@@ -492,7 +492,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <param name="timeSpan">Time for the trace</param>
         public void AddTrace(FloatArray trace, int offset, AcquisitionTimeSpan timeSpan, double start, double stop, bool resetXScaling, UnitsType units)
         {
-            AddTrace(trace, offset, timeSpan, start, stop, false, UnitsType.None, true, true, false, true);
+            AddTrace(trace, offset, timeSpan, start, stop, resetXScaling, units, true, true, false, true);
         }
 
         /// <summary>
@@ -546,7 +546,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     // The last point written by this segment is marked as the end of a contiguous
                     // run.
-                    int idx = offset + trace.Count - 1; 
+                    int idx = offset + length - 1; 
                     WaveformPoint pt =  waveform[idx];
                     pt.LastOfContiguous = true;
                     waveform.SetPoint(idx, pt);
