@@ -513,6 +513,10 @@ namespace Zalrotor.RF.Lancer.Sources
 						{
 							result = (uint)(m_transferBufferSize - offset);
 						}
+						if(offset + result > recordInfo.m_occupiedSize)
+						{
+							result = (uint)(recordInfo.m_occupiedSize - offset);
+						}
 						long cacheOffset = offset - m_writeOffset;
 						int bufferOffset = 0;
 						if(cacheOffset < 0)
@@ -710,9 +714,8 @@ namespace Zalrotor.RF.Lancer.Sources
 
 		private bool CheckLatestIDs(int recordSetID, int recordID)
 		{
-			// This throws if it is called before any PrepareWrite, because m_latestRecordInfo is
-			// still null.
-			if(m_latestRecordInfo.m_recordSetID == recordSetID && m_latestRecordInfo.m_recordID == recordID)
+			// Before any PrepareWrite m_latestRecordInfo is still null, so no IDs are the latest.
+			if(m_latestRecordInfo != null && m_latestRecordInfo.m_recordSetID == recordSetID && m_latestRecordInfo.m_recordID == recordID)
 			{
 				return true;
 			}
@@ -807,15 +810,19 @@ namespace Zalrotor.RF.Lancer.Sources
 		{
 			int errNumber = 0;
 
-			System.Diagnostics.Process process = new System.Diagnostics.Process();
-			process.StartInfo.FileName = "fsutil";
-			process.StartInfo.Arguments = "file createnew \"" + filename + "\" " + (s_fileSize*4).ToString();
-			process.Start();
-			// The wait is limited to ten seconds; ExitCode throws if fsutil has not exited by
-			// then.
-			process.WaitForExit(10000);
+			int exitCode;
+			using(System.Diagnostics.Process process = new System.Diagnostics.Process())
+			{
+				process.StartInfo.FileName = "fsutil";
+				process.StartInfo.Arguments = "file createnew \"" + filename + "\" " + (s_fileSize*4).ToString();
+				process.Start();
+				// The wait is limited to ten seconds; ExitCode throws if fsutil has not exited by
+				// then.
+				process.WaitForExit(10000);
+				exitCode = process.ExitCode;
+			}
 
-			if(process.ExitCode != 0)
+			if(exitCode != 0)
 			{
 				System.Security.Principal.WindowsIdentity identity = System.Security.Principal.WindowsIdentity.GetCurrent();
 
