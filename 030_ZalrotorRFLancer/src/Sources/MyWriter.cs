@@ -49,13 +49,19 @@ namespace Zalrotor.RF.Lancer.Sources
 			int Size = 1024;
 			byte[] out_buffer = new Byte[Size];
 			long pos = 0;
-			while (pos < size)
+			try
 			{
-				writer.Write(out_buffer);
-				pos += Size;
+				while (pos < size)
+				{
+					writer.Write(out_buffer);
+					pos += Size;
+				}
 			}
-			writer.Close();
-			fs.Close();
+			finally
+			{
+				writer.Close();
+				fs.Close();
+			}
 
 			return pos;
 		}
