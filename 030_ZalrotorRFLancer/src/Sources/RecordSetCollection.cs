@@ -274,6 +274,7 @@ namespace Zalrotor.RF.Lancer.Sources
                 recordSet = new PluginsShared.RecordSet();
                 recordSet.ID = newRecordSetId;
                 recordSet.MeasurementId = measurementId;
+                recordSet.Size = size;
                 m_recordSets.Add(newRecordSetId, recordSet);
                 if (m_firstRecordSetId < 0)
                 {
