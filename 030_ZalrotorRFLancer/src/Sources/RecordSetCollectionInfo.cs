@@ -77,6 +77,11 @@ namespace Zalrotor.RF.Lancer.Sources
                     long occupiedSize = removedRecordSetInfo.m_occupiedSize;
 				    m_occupiedSize -= occupiedSize;
 				    m_freeSize += occupiedSize;
+				    m_oldestLocation += occupiedSize;
+				    if (m_oldestLocation >= m_fileSize)
+				    {
+					    m_oldestLocation -= m_fileSize;
+				    }
 			    }
 			}
 			return recordSetInfo;
