@@ -531,11 +531,11 @@ namespace Zalrotor.RF.Lancer.Sources
                 {
                     tmp = manager.FastFrame.FastFrameInterval;
                 }
-                // No range handler is passed, so fastFrameIntervalRangeChanged is never attached
-                // to the source interval.
+                // fastFrameIntervalRangeChanged is attached to the source interval to mirror
+                // its range.
                 fastFrameInterval = CreateCell(isdb, tmp, "ffIntervalRFP",
                     new Cell.CellUpdateFunction(FastFrameIntervalUpdate),
-                    null);
+                    new EventHandler(fastFrameIntervalRangeChanged));
                 // Set this to AlwaysChanged to handle the case where we are already in
                 // Fast Frame mode and we change the acquisition length.
                 fastFrameInterval.AlwaysChanged = true;
