@@ -266,6 +266,7 @@ namespace Zalrotor.RF.Lancer.Sources
                         pm.Dispose ( );
                         pm = new SourceProxyManager ( sys , settings , analysis );
                         s_instances [ analysis.ID ] = pm;
+                        pm.SpanAccomodator = SpanAccomodation.GetAccomodator ( analysis.ID );
                     }
                 }
             }
@@ -1705,6 +1706,10 @@ namespace Zalrotor.RF.Lancer.Sources
 
         public void Dispose ( )
         {
+            if ( m_spanAccomodator != null )
+            {
+                m_spanAccomodator.CommitOccurred -= new SpanAccomodation.DoubleDelegate ( CommitSpanChanges );
+            }
             // Each RemoveProxy call takes the first entry out of the list, so the loop ends once
             // every measurement proxy has been removed and disposed.
             while ( proxies.Count > 0 )
