@@ -526,8 +526,8 @@ namespace Zalrotor.RF.Lancer.Sources
             {
                 accomodator.Dispose();
 
-                // This locks the dictionary itself rather than SyncRoot as the other accesses do.
-                lock (s_instances)
+                // This locks SyncRoot as the other accesses do.
+                lock (s_instances.SyncRoot)
                 {
                     s_instances.Remove(analysisId);
                 }
