@@ -78,9 +78,10 @@ namespace Zalrotor.RF.RSA.Server
             if(m_stream.Length > 0)
             {
                 m_stream.Seek(0, SeekOrigin.Begin);
+                m_tempStream.SetLength(0);
                 m_tempStream.Seek(0, SeekOrigin.Begin);
-                // WriteTo copies the whole buffer regardless of position; m_tempStream is not
-                // truncated, so bytes from a longer earlier copy may remain after the new data.
+                // WriteTo copies the whole buffer regardless of position; m_tempStream is
+                // truncated first, so no bytes from a longer earlier copy remain after the new data.
                 m_stream.WriteTo(m_tempStream);
                 m_tempStream.Seek(0, SeekOrigin.Begin);
                 return m_tempStream;
