@@ -249,7 +249,7 @@ namespace Zalrotor.RF.RSA.Server
       {
          INumericSetting num = sender as INumericSetting;
 
-         if (sender != null)
+         if (sender != null && (m_trackWhat & TrackWhat.Value) != 0)
          {
             UnitsType units = num.BaseUnits;
             m_target.SetValue(num.Value, units);
