@@ -964,6 +964,13 @@ namespace Zalrotor.RF.RSA.Server
 					}
 				}
 			}
+			else
+			{
+				foreach (MarkerCell cell in m_markers)
+				{
+					cell.Active = false;
+				}
+			}
 
 			// Fallback: the first enabled marker becomes active. If none is enabled, m_active
 			// becomes null.
