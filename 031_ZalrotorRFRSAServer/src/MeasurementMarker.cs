@@ -521,10 +521,10 @@ namespace Zalrotor.RF.RSA.Server
 
                         if (m_reference != null)
                         {
-                            // Mirrors the two cases in DeltaXValue, but the y-based case here does
-                            // not check whether the reference's trace supports this domain.
+                            // Mirrors the two cases in DeltaXValue.
                             if ((m_reference.X[m_domain].XValueValid)
-                                || ((m_reference.YUnits == this.Info.Units)
+                                || ((m_reference.ConnectedTraceSupportsXDomain(this) == false)
+                                    && (m_reference.YUnits == this.Info.Units)
                                     && (m_reference.YValue != WaveformPoint.InvalidValue)))
                             {
                                 // To support measurement markers with no notion of X (no x collection)
@@ -1494,6 +1494,8 @@ namespace Zalrotor.RF.RSA.Server
                 if (m_disposed == false)
                 {
                     m_disposed = true;
+
+                    UnsubscribeTraceEvents();
 
                     if (m_extension != null)
                     {
