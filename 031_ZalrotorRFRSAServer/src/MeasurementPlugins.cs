@@ -328,9 +328,9 @@ namespace Zalrotor.RF.RSA.Server
         {
             IMeasurementFactory factory = null;
 
-            foreach (DictionaryEntry entry in m_factories)
+            foreach (object entry in m_justTheFactories)
             {
-                factory = entry.Value as IMeasurementFactory;
+                factory = entry as IMeasurementFactory;
                 if (factory != null)
                     factory.Dispose();
             }
