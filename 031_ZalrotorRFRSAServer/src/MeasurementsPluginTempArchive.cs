@@ -113,7 +113,12 @@ namespace Zalrotor.RF.RSA.Server
             while (ReadStartComponent(out measurementName))
             {
                 IMeasurementInternal measurement = GetMeasurementSameType(measurements, measurementName);
-                if (measurement != null)
+                if (measurement != null && !measurementsToBeSaved.Contains(measurement))
+                {
+                    // A further stored element of a type already written is dropped.
+                    m_reader.Skip();
+                }
+                else if (measurement != null)
                 {
                     // Moves inside the old Measurement element so its content is what the save
                     // step sees.
