@@ -92,6 +92,7 @@ namespace Zalrotor.RF.RSA.Server
         public bool Open2(string fileName, OpenMode mode)
         {
             bool rc = false;
+            m_mode = mode;
 
             try
             {
@@ -143,7 +144,7 @@ namespace Zalrotor.RF.RSA.Server
                             }
                             else
                             {
-                                m_memoryStream.Capacity = (int)info.Length;
+                                m_memoryStream = new MemoryStream((int)info.Length);
                             }
                             // Read the whole file into memory.
                             FileStream fileStream = null;
@@ -219,8 +220,8 @@ namespace Zalrotor.RF.RSA.Server
             {
                 m_fileName = fileName;
             }
-            // The mode is set even on failure. Close runs above while m_mode still holds the
-            // previous mode, so a failed open tidies up according to the earlier mode.
+            // The mode is set even on failure. It is set before the switch, so a failed open
+            // tidies up according to the requested mode.
             m_mode = mode;
             return rc;
         }
@@ -262,13 +263,21 @@ namespace Zalrotor.RF.RSA.Server
                     case OpenMode.Write:
                         if (m_writer != null)
                         {
-                            // Ends the root element that WriteHeader started.
-                            m_writer.WriteEndElement();    // Close the document tag
-
                             // Save off the state of the writer for debugging before we close it
                             bool mismatchedStartEndDocument = false;
                             WriteState writerState = WriteState.Closed;
                             int writerDepth = 0;
+
+                            // Ends the root element that WriteHeader started.
+                            try
+                            {
+                                m_writer.WriteEndElement();    // Close the document tag
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                mismatchedStartEndDocument = true;
+                                writerState = m_writer.WriteState;
+                            }
                             // Depth different from the start depth means the caller left elements
                             // open or ended too many. The state is captured first because Close
                             // changes it.
@@ -282,10 +291,16 @@ namespace Zalrotor.RF.RSA.Server
 
                             // Flushes and closes before throwing, so the file handle is released
                             // even when the document is reported as mismatched.
-                            m_writer.Flush();
-                            m_writer.Close();
-                            m_writer = null;
-                            m_textWriterEx = null;
+                            try
+                            {
+                                m_writer.Flush();
+                            }
+                            finally
+                            {
+                                m_writer.Close();
+                                m_writer = null;
+                                m_textWriterEx = null;
+                            }
 
                             // Throw an exception if the document was closed before the StartDocument/EndDocument pair
                             if (mismatchedStartEndDocument)
