@@ -128,6 +128,7 @@ namespace Zalrotor.RF.RSA.Server
             // Old operations are disposed before new ones are restored, so the cache never holds
             // operations from both states at once.
             DisposeCachedOperations();
+            m_operation = null;
 
             // Attempt to "link" the m_result to the result in the results list
             Result = m_search.GetResult(m_measurementId, m_resultId);
