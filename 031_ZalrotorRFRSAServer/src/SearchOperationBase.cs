@@ -272,6 +272,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             // Dropping the cache forces the next Operation to recompute with the new comparison.
             this.m_cachedResults = null;
+            this.m_previousResultCount = null;
             // let clients know that our comparison has changed.
             Changed(ChangeReason.Change1);
         }
