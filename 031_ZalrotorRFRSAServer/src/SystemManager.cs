@@ -296,12 +296,16 @@ namespace Zalrotor.RF.RSA.Server
             if (!sys.ShutdownExternalClients())
                 success = false;
 
-            if (!sys.ShutdownSubsystems())
-                success = false;
-
-            // Reached only if ShutdownSubsystems does not throw; if it throws, the monitor thread
-            // is left running and will kill the process when its wait ends.
-            sys.StopShutdownMonitor();
+            try
+            {
+                if (!sys.ShutdownSubsystems())
+                    success = false;
+            }
+            finally
+            {
+                // The monitor is stopped even if ShutdownSubsystems throws.
+                sys.StopShutdownMonitor();
+            }
 
             sys.ShutdownComplete = true;
             return success;
@@ -317,6 +321,7 @@ namespace Zalrotor.RF.RSA.Server
 		{
 			// shutdown returns false if fail
 			bool result = true;
+			SystemManagerException failure = null;
 			// Reverses m_subSystems in place, so a second call would run them in start order
 			// again; ShutdownComplete normally keeps ShutdownSystem to one run.
 			Array.Reverse(m_subSystems);
@@ -327,12 +332,15 @@ namespace Zalrotor.RF.RSA.Server
 					if (!sub.Shutdown(m_system))
 					{
 						SystemManagerException e = new SystemManagerException("Cant shutdown subsystem: " + sub.Name, null);
-						// The first subsystem that refuses to shut down aborts the loop, so the
-						// subsystems after it are never shut down.
-						throw e;
+						// The first subsystem that refuses to shut down is reported once the
+						// subsystems after it have been shut down too.
+						if (failure == null)
+							failure = e;
 					}
 				}
 			}
+			if (failure != null)
+				throw failure;
 			return result;
 		}
 
