@@ -75,10 +75,15 @@ namespace Zalrotor.RF.RSA.Server
         public override void WriteNode(XmlReader reader, bool defattr)
         {
             m_writingNode = true;
-            base.WriteNode(reader, defattr);
-            // This is not reset if the base WriteNode throws, and after that depth would stop
-            // being tracked.
-            m_writingNode = false;
+            try
+            {
+                base.WriteNode(reader, defattr);
+            }
+            finally
+            {
+                // This is reset even if the base WriteNode throws, so depth keeps being tracked.
+                m_writingNode = false;
+            }
         }
         #endregion
     }
