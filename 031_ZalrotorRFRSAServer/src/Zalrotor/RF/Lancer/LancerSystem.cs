@@ -651,12 +651,13 @@ namespace Zalrotor.RF.Lancer
 		/// object framework for pre-save/post-restore tasks.</param>
 		public void Save(string fileName, SaveSubset saveWhat, Identifier analysisId, object saveParameter)
 		{
+			int oldSaveInProcess = 1;
 			try
 			{
 				// Interlocked.Exchange both claims the flag and reads its old value in one step,
 				// so two concurrent Saves cannot both see 0; the loser throws and is reported
 				// through the catch below.
-				int oldSaveInProcess = Interlocked.Exchange(ref m_saveInProcess, 1);
+				oldSaveInProcess = Interlocked.Exchange(ref m_saveInProcess, 1);
 				if (oldSaveInProcess == 1)
 				{
 					throw new InvalidOperationException("Another Save is in progress");
@@ -701,8 +702,11 @@ namespace Zalrotor.RF.Lancer
 			}
 			finally
 			{
-				m_saveObject = null;
-				Interlocked.Exchange(ref m_saveInProcess, 0);
+				if (oldSaveInProcess == 0)
+				{
+					m_saveObject = null;
+					Interlocked.Exchange(ref m_saveInProcess, 0);
+				}
 			}
 		}
 
