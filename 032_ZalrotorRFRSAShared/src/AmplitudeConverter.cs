@@ -114,7 +114,7 @@ namespace Zalrotor.RF.RSA.Shared
 						dxval = val - 90.0f - log50ohmsTimes10;
 						break;
 					case UnitsType.dBuAPerMeter: 
-						dxval = val - 90.0f + 10.0f* Math.Log10( 376.99111843077514 );
+						dxval = val - 90.0f - log50ohmsTimes10 + 20.0f* Math.Log10( 376.99111843077514 );
 						break;
 					default:
 						break;
