@@ -82,13 +82,13 @@ Zalrotor.RF.RSA.Shared
 					if( null != assembly )
 					{
 						Type infoType = null;
-						// Takes the first assignable type the scan returns, which can be this
-						// class or an interface. Activator then fails if that type is abstract or
+						// Takes the first concrete assignable type the scan returns, skipping
+						// interfaces and abstract classes. Activator then fails if that type
 						// has no public parameterless constructor. GetTypes may throw on load
 						// errors.
 						foreach( Type t in assembly.GetTypes() )
 						{
-							if( interfaceType.IsAssignableFrom( t ) )
+							if( !t.IsAbstract && interfaceType.IsAssignableFrom( t ) )
 							{
 								infoType = t;
 								break;
