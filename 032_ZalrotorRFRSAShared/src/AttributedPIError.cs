@@ -36,7 +36,7 @@ namespace Zalrotor.RF.RSA.Shared
 			// The field is found by member name, so only values that match a named member resolve
 			// to a field.
 			string name = Enum.GetName(enumType, enumValue);
-			return enumType.GetField(name);
+			return name == null ? null : enumType.GetField(name);
 		}
 
 		private static PIErrorAttribute GetError(object enumValue, FieldInfo fieldInfo)
