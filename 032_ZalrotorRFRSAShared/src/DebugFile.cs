@@ -53,6 +53,10 @@ namespace Zalrotor.RF.RSA.Shared
 				s_dfile = new DebugFile(s_fileName);
 				s_dfile.Enable(true);
 			}
+			else if (!dfile.Enabled)
+			{
+				dfile.Enable(true);
+			}
 		}
 
 		public void Enable(bool b)
@@ -158,15 +162,17 @@ namespace Zalrotor.RF.RSA.Shared
 					return;
 				try
 				{
-					FileStream fileStream = File.Open(fileName, FileMode.Create);
-					if (fileStream != null)
+					using (FileStream fileStream = File.Open(fileName, FileMode.Create))
 					{
-						// The writer must flush first or its buffered text would be missing from
-						// GetBuffer.
-						m_writer.Flush();
-						fileStream.Write(GetBuffer(), 0, (int)Length);
-						fileStream.Close();
-						m_empty = true;
+						if (fileStream != null)
+						{
+							// The writer must flush first or its buffered text would be missing from
+							// GetBuffer.
+							m_writer.Flush();
+							fileStream.Write(GetBuffer(), 0, (int)Length);
+							fileStream.Close();
+							m_empty = true;
+						}
 					}
 				}
 				catch (Exception)
