@@ -68,7 +68,7 @@ namespace Zalrotor.RF.RSA.Shared
 		public override void FormatSpectrogramWaveformHeader(string waveformName, string xunits, string yunits, string xstart, string xstop, decimal timestamp, int count, string tstart, string tlength)
 		{
             FormatWfmHdr(@"[SpectrogramTrace]", waveformName, xunits, yunits, xstart, xstop, count, tstart, tlength);
-			m_waveformStream.Append(@"Timestamp," + timestamp.ToString() + @",s" + s_nl);
+			m_waveformStream.Append(@"Timestamp," + timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture) + @",s" + s_nl);
 		}
 
 		public override void FormatTwoDMatrixHeader(string waveformName, string xstart, string xstop, int count, int numRows, string tstart, string tlength)
