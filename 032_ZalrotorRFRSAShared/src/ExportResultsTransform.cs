@@ -412,11 +412,14 @@ namespace Zalrotor.RF.RSA.Shared
                     m_reader.MoveToContent();
                     if (m_reader.Name == "Data")
                     {
-                        // The first BinHex call returns the number of bytes decoded. The second
-                        // call only moves the reader past the end of Data.
+                        // The first BinHex call returns the number of bytes decoded. The further
+                        // calls count any bytes beyond the buffer and move past the end of Data.
                         read = m_reader.ReadElementContentAsBinHex(m_bytes, 0, m_bytes.Length);
                         // Read to including </Data>
-                        m_reader.ReadElementContentAsBinHex(m_bytes, 0, m_bytes.Length);
+                        byte[] rest = new byte[4];
+                        int extra;
+                        while ((extra = m_reader.ReadElementContentAsBinHex(rest, 0, rest.Length)) > 0)
+                            read += extra;
                     }
                     // A line is written only when the decoded byte count matches NumPoints times
                     // 4; a short or over-long line produces no values.
@@ -425,8 +428,8 @@ namespace Zalrotor.RF.RSA.Shared
                         for (int x = 0; x < numPoints; x++)
                         {
                             // Values are decoded in the machine's byte order and formatted in the
-                            // current culture.
-                            FormatWaveformValue(BitConverter.ToSingle(m_bytes, x * 4).ToString(), null);
+                            // invariant culture.
+                            FormatWaveformValue(BitConverter.ToSingle(m_bytes, x * 4).ToString(System.Globalization.CultureInfo.InvariantCulture), null);
                         }
                         FormatEndWaveform(waveformName);
                     }
@@ -531,7 +534,7 @@ namespace Zalrotor.RF.RSA.Shared
 							// Trailing bytes that do not make a whole point are dropped.
 							for (int i = 0; i < read / bytesPerPoint; i++)
 							{
-								string n = (densityMode ? BitConverter.ToSingle(buffer, i * bytesPerPoint).ToString() 
+								string n = (densityMode ? BitConverter.ToSingle(buffer, i * bytesPerPoint).ToString(System.Globalization.CultureInfo.InvariantCulture) 
 									                    : BitConverter.ToUInt16(buffer, i * bytesPerPoint).ToString());
 								FormatTwoDMatrixValue(n);
 							}
