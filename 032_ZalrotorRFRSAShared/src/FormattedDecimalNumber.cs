@@ -233,8 +233,8 @@ namespace Zalrotor.RF.RSA.Shared
                     if (val != 0)
                     {
                         // MSD is the count of integer digits. For example, 123.4 gives MSD 3 and
-                        // 0.05 gives MSD -0.3 truncated to 0.
-                        int MSD = (int)(Math.Log10((double)Math.Abs(val)) + 1);
+                        // 0.05 gives MSD -0.3 floored to -1.
+                        int MSD = (int)Math.Floor(Math.Log10((double)Math.Abs(val)) + 1);
                         decimalDigits = numDigits - MSD;
                         if (decimalDigits < 0)
                             decimalDigits = 0;
