@@ -263,9 +263,9 @@ namespace Zalrotor.RF.RSA.Shared
                     // A zero or subnormal-smallest value skips Log10, which would give -Infinity.
                     if (Math.Abs(val) > double.Epsilon)
                     {
-                        // The integer-digit count is truncated toward zero. For example, 999 gives
+                        // The integer-digit count is taken from the floor of Log10. For example, 999 gives
                         // 3 and 1000 gives 4.
-                        int MSD = (int)(Math.Log10(Math.Abs(val)) + 1);
+                        int MSD = (int)Math.Floor(Math.Log10(Math.Abs(val))) + 1;
                         decimalDigits = numDigits - MSD;
                         if (decimalDigits < 0)
                             decimalDigits = 0;
