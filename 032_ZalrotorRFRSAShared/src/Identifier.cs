@@ -128,7 +128,7 @@ namespace Zalrotor.RF.RSA.Shared
                 // An object that is not an Identifier makes the cast fail, and object.Equals then
                 // compares references.
                 Identifier b = (Identifier)obj;
-                equal = m_id.Equals(b.m_id);
+                equal = !Object.ReferenceEquals(b, null) && m_id.Equals(b.m_id);
             }
             catch (InvalidCastException)
             {
