@@ -204,7 +204,11 @@ namespace Zalrotor.RF.RSA.Shared
             if(reader.NodeType == XmlNodeType.EndElement)
             {
                 SetCount(0);
+                SetXScaling(start, end);
                 valid = true;
+
+                SetXUnits(oldXUnits);
+                SetYUnits(oldYUnits);
             }
 			else if(XmlHelpers.SkipToElement(reader, ArrayItemElementName))
 			{
