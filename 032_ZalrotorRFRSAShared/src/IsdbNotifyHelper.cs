@@ -233,7 +233,10 @@ namespace Zalrotor.RF.RSA.Shared
                         break;
 
 				    if (handler != null)
-					    handler.Unsubscribe();
+				    {
+					    try { handler.Unsubscribe(); }
+					    catch { }
+				    }
 			    }
             }
             catch { }	// threads are ending
@@ -336,7 +339,10 @@ namespace Zalrotor.RF.RSA.Shared
 					// Dispose(false) keeps each handler from removing itself from the list
 					// mid-enumeration; the list is cleared in one step afterwards.
 					foreach (NotifyHandler handler in m_notifies)
-						handler.Dispose(false);
+					{
+						try { handler.Dispose(false); }
+						catch (Exception) { }
+					}
 				}
 				catch (Exception e)
 				{
@@ -494,6 +500,8 @@ namespace Zalrotor.RF.RSA.Shared
 			{
 				// Only public instance events are found; a missing name throws ArgumentException
 				// from the constructor.
+				if (eventName == null)
+					eventName = "ValueChanged";
 				m_evInfo = m_parameter.GetType().GetEvent(eventName, BindingFlags.Public | BindingFlags.Instance);
 
 				if (m_evInfo == null)
