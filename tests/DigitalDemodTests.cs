@@ -131,6 +131,21 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "freq.worst"), 0, 1);                    // +-deviation at the symbols
         }
 
+        [Fact]
+        public void TwoFskEyeFoldsTheDeviationOverItsSymbolWindow()
+        {
+            string log = Log("fsk2");
+            Assert.InRange(Value(log, "eye.fsk.span"), 0.9, 16);                // x in symbols, over the eye's window (1 to 16 symbols)
+        }
+
+        [Fact]
+        public void UserFilterFileLoadsOnACommaDecimalLocale()
+        {
+            string log = Log("qpsk");
+            Assert.Equal(2, Value(log, "filter.taps"));
+            Assert.Equal(0.5, Value(log, "filter.i0"));
+        }
+
         static double Rrc(double t, double a)
         {
             if (Math.Abs(t) < 1e-9) return 1 - a + 4 * a / Math.PI;
@@ -317,6 +332,20 @@ namespace Lancer.Tests
                 cells.FilterParameter.Value = 0.22;
                 cells.EVMNormalization.Value = GPEVMNormalization.RMSSymbolMagnitude;
             }
+            if (record == "qpsk")
+            {
+                // A user filter file (period decimals) chosen on a comma-decimal locale.
+                string filter = Path.Combine(Path.GetTempPath(), "lancer-filter.txt");
+                File.WriteAllText(filter, "1e6\n0.5,0.25\n1\n");
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                cells.UserFilters.UserMeasFilterOther.FileName.Value = filter;
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                List<double> taps, qTaps;
+                cells.UserFilters.UserMeasFilterOther.IQTable.GetIQLists(out taps, out qTaps);
+                Put("filter.taps", taps.Count);
+                Put("filter.i0", taps.Count > 0 ? taps[0] : -1);
+            }
             foreach (string name in s_displays)
             {
                 MeasurementFacade display = (MeasurementFacade)Activator.CreateInstance(typeof(MeasurementsFactory).Assembly.GetType("Zalrotor.RF.Lancer.GPDigitalDemodAnalysis." + name + "Measurement"), m_system);
@@ -370,6 +399,14 @@ namespace Lancer.Tests
             if (fsk)
             {
                 LogWorst("freq.worst", ((ISignalVsTimeMeasurement)displays["FrequencyVsTime"]).Results.ResultTrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) - DigitalDemodTests.FskDev));
+                IWaveformResult eye = ((IIQDiagramMeasurement)displays["IQDiagram"]).Results.FreqDevTrace;
+                double lo = double.MaxValue, hi = double.MinValue;
+                for (int k = 0; k < eye.Count; k++)
+                {
+                    lo = Math.Min(lo, eye[k].yMinimum);
+                    hi = Math.Max(hi, eye[k].yMinimum);
+                }
+                Put("eye.fsk.span", hi - lo);
                 return;
             }
             // Symbol points on the ideal ones (the largest of magnitude 1): QPSK at +-0.707, 16QAM at +-0.236 and +-0.707.
