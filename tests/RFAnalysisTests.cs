@@ -81,12 +81,13 @@ namespace Lancer.Tests
         }
 
         // CCDF of the 21 MHz tone over 8 MHz (17-25 MHz): the 26 MHz tone, 1 MHz beside the span but inside the
-        // record, is not counted (it read 0.8 dB, the two tones' crest).
+        // record, is not counted (it read 0.8 dB, the two tones' crest). Its panel's Total Time stays greyed in
+        // the default Single mode (its Auto off enabled it).
         [Fact]
         public void CcdfCountsNoToneBesideItsSpan()
         {
             string log = AnalogDemodTests.Live<CcdfBesideSpanJob>("CCDF");
-            Assert.True(Regex.IsMatch(log, @"^CCDFControlPanel;tone 0\.0[0-9] 0\.0[0-9] [^;]*, -10\.0 dBm;drawn$"), log);
+            Assert.True(Regex.IsMatch(log, @"^CCDFControlPanel;tone 0\.0[0-9] 0\.0[0-9] [^;]*, -10\.0 dBm;drawn;total time False$"), log);
         }
 
         // Spurious against the carrier at 21 MHz, range A over 24-28 MHz and range B over 15-18 MHz: the
@@ -512,7 +513,7 @@ namespace Lancer.Tests
         }
     }
 
-    /// <summary><see cref="RFAnalysisJob"/>'s CCDF over 8 MHz, alone beside the Spectrum.</summary>
+    /// <summary><see cref="RFAnalysisJob"/>'s CCDF over 8 MHz, alone beside the Spectrum; logs whether its panel's Total Time is enabled.</summary>
     public class CcdfBesideSpanJob : RFAnalysisJob
     {
         protected override void Set(IMeasurement measurement, ILancerAnalysisParameters parameters)
@@ -523,6 +524,8 @@ namespace Lancer.Tests
 
         protected override void Then(IMeasurement measurement, ILancerAnalysisParameters parameters)
         {
+            Log("total time " + OnWindow(() => WindowPanelTests.Field<Control>(WindowPanelTests.Field<Panel>(HISubsystem.MainWindow, "panelControlPanelArea")
+                .Controls.OfType<CCDFControlPanel>().Single(), "necTotalTime").Enabled));
         }
     }
 
