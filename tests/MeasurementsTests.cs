@@ -88,11 +88,28 @@ namespace Lancer.Tests
             Assert.True(log.Contains("iqVsTime;quadrature"), log);
         }
 
+        // Never decimated, the traces end on their last sample (they ended one sample period later).
+        [Fact]
+        public void IQVsTimeNeverDecimatedEndsOnItsLastSample()
+        {
+            string log = Run("iqVsTime");
+            Assert.True(log.Contains(";periods=0"), log);
+        }
+
         [Fact]
         public void TimeOverviewIsTheRecordsPowerOverTime()
         {
             string log = Run("timeoverview");
             Assert.True(log.Contains("timeoverview;mean=-10;flat"), log);
+        }
+
+        // Spectrum Length while the spectrum time is the analysis time shows "Using Analysis Time"
+        // (the slot stayed blank).
+        [Fact]
+        public void TimeOverviewSaysTheSpectrumUsesTheAnalysisTime()
+        {
+            string log = Run("timeoverview");
+            Assert.True(log.Contains("spectrum length;Using Analysis Time"), log);
         }
 
         [Fact]
@@ -362,6 +379,16 @@ namespace Lancer.Tests
                 case "timeoverview":
                     LogFlat(job, ((ITimeOverviewMeasurement)measurement).Results.PowerTrace);
                     LogDrawnLevel(job, 1);
+                    // Spectrum Length picked while the spectrum time is the analysis time (Common): the
+                    // "Using Analysis Time" label stands where the hidden entry stood.
+                    using (m_system.ISDB.BeginTransaction())
+                    {
+                        ((ILancerAnalysisParameters)analysis.SystemParameters).AnalysisTiming.SpectrumMode.Value = SpectrumAnalysisTimeMode.Common;
+                        ((ITimeOverviewMeasurement)measurement).Parameters.ControlParameter.Value = OverviewControl.SpectrumLength;
+                    }
+                    Log(Wait(() => (bool)HISubsystem.MainWindow.Invoke((Func<bool>)(() => HISubsystem.MainWindow.MdiChildren.OfType<RSAView>()
+                        .First(v => v.MeasurementInformation.MeasurementIdentifier == job).Controls.Find("labelLockedToAnalysisTime", true).Single().Visible)), 10)
+                        ? "spectrum length;Using Analysis Time" : "spectrum length;blank");
                     break;
                 case "frequencyVsTime":
                     IWaveformResult frequency = ((ISignalVsTimeMeasurement)measurement).Results.ResultTrace;
@@ -404,6 +431,20 @@ namespace Lancer.Tests
                         Log("iqVsTime;" + (worst < 0.05 && Math.Abs(cross) < 0.05 * r0 * iq.ITrace.Count ? "quadrature" : "not quadrature " + worst + " " + cross / r0 / iq.ITrace.Count));
                         Autoscale(((IIQVsTimeMeasurement)measurement).Parameters);
                         Log("drawn" + (Drawn(job, TraceInk(p => p.Trace1)).Count > 0 ? ";I" : "") + (Drawn(job, TraceInk(p => p.Trace2)).Count > 0 ? ";Q" : ""));
+                        // Max trace points "Never decimate", as the display's panel sets it, and an analysis
+                        // offset of 1 ms that marks the traces made on it: their last point lies n - 1 of the
+                        // window's n sample periods after the first.
+                        using (m_system.ISDB.BeginTransaction())
+                        {
+                            ((ILancerAnalysisParameters)analysis.SystemParameters).AnalysisTiming.Offset.Value = 1e-3;
+                            ((IIQVsTimeMeasurement)measurement).Parameters.MaximumTracePoints.Value = Zalrotor.RF.Lancer.GPAnalogDemod.MaxTracePoints.NoLimit;
+                        }
+                        if (Wait(() => Whole(iq.ITrace) && Whole(iq.QTrace) && Math.Abs(iq.ITrace[0].x - 1e-3) < 1e-6))
+                        {
+                            int n = iq.ITrace.Count;
+                            double length = ((ILancerAnalysisParameters)analysis.SystemParameters).AnalysisTiming.LengthActual.Value;
+                            Log("never decimated;periods=" + Math.Round((iq.ITrace[n - 1].x - iq.ITrace[0].x) / length * n - (n - 1), 2));
+                        }
                     }
                     break;
                 case "frequencyoverview":
