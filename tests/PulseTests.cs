@@ -199,6 +199,14 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void APassWithoutResultsAfterAValidOneLeavesNoPulseFrequency()
+        {
+            var log = Run("train");
+            Assert.Equal(1, log["freq.before"]);
+            Assert.Equal(0, log["freq.after"]);
+        }
+
+        [Fact]
         public void LinearChirpGivesItsSlopeAndCompressedSidelobes()
         {
             SinglePulseResultsArrayCell pulses;
@@ -334,6 +342,10 @@ namespace Lancer.Tests
                 }
                 Put("fft.peak", fft[peak].x);
             }
+            // A pass without results after the valid one clears the table's results, as the data state machine does.
+            Put("freq.before", rows.PulseFrequency.Status == ResultStatus.ValidComplete ? 1 : 0);
+            table.ClearResults();
+            Put("freq.after", rows.PulseFrequency.Status == ResultStatus.ValidComplete ? 1 : 0);
         }
 
         private T Add<T>(T facade, PulseMeasurement pulse, IAnalysis analysis) where T : MeasurementFacade

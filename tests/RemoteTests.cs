@@ -73,6 +73,22 @@ namespace Lancer.Tests
             Assert.True(log.StartsWith("IMAS;1;") && log.Contains(";1.000000000E+07,") && !log.Contains("2.100000000E+07") && log.Contains(";0,\"No error\";"), log);
         }
 
+        /// <summary>A record file whose extension is written in capitals loads as the instrument's own data file.</summary>
+        [Fact]
+        public void IqFileWithItsExtensionInCapitalsLoads()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "lancer-remote-caps.TIQ");
+            double[] i = new double[10000], q = new double[i.Length];
+            for (int k = 0; k < i.Length; k++)
+            {
+                i[k] = 0.1 * Math.Cos(2 * Math.PI * k / 10);
+                q[k] = 0.1 * Math.Sin(2 * Math.PI * k / 10);
+            }
+            ProgramRunner.WriteTiq(file, 20e6, 6.25e6, i, q);
+            string log = ProgramRunner.Start<RemoteJob>("MMEMory:LOAD:IQ \"" + file + "\"\nSYST:ERR?");
+            Assert.True(log.StartsWith("0,\"No error\";"), log);
+        }
+
         /// <summary>A correction table file with a bad line: the error queue holds the load error and the next command runs.</summary>
         [Fact]
         public void BadCorrectionTableFileQueuesTheLoadErrorAndTheSessionGoesOn()
