@@ -122,6 +122,16 @@ namespace Lancer.Tests
             Assert.Equal(new float[] { 1, 2, 3, 5 }, output.ToArray());
             WaveformDecimate.Decimate(input, output, 4, WaveformDecimate.DecimationMethod.Average, UnitsType.None, null);
             Assert.Equal(new float[] { 4, 3, 6, 5 }, output.ToArray());
+            // A point without a value is left out of its group's average.
+            input.Clear();
+            input.AddRange(new float[] { 2, float.NaN, 4, 6 });
+            WaveformDecimate.Decimate(input, output, 2, WaveformDecimate.DecimationMethod.Average, UnitsType.None, null);
+            Assert.Equal(new float[] { 2, 5 }, output.ToArray());
+            // 5 points by 3: one whole group, its maximum and minimum; the 2 left over make none.
+            input.Clear();
+            input.AddRange(new float[] { 1, 7, 2, 4, 9 });
+            WaveformDecimate.Decimate(input, output, 2, WaveformDecimate.DecimationMethod.MinMax, UnitsType.None, null);
+            Assert.Equal(new float[] { 7, 1 }, output.ToArray());
         }
     }
 }
