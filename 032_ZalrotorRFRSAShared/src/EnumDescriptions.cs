@@ -27,7 +27,7 @@ namespace Zalrotor.RF.RSA.Shared
 
 			ret = Enum.GetName(type, enumValue);
 
-			FieldInfo fieldInfo = type.GetField(ret);
+			FieldInfo fieldInfo = ret == null ? null : type.GetField(ret);
 
 			ret = GetValueDescription(fieldInfo);
 
@@ -51,7 +51,7 @@ namespace Zalrotor.RF.RSA.Shared
 
 			ret = Enum.GetName(type, enumValue);
 
-			FieldInfo fieldInfo = type.GetField(ret);
+			FieldInfo fieldInfo = ret == null ? null : type.GetField(ret);
 
 			ret = GetAbbreviationDescription(fieldInfo);
 
