@@ -123,6 +123,35 @@ namespace Lancer.Tests
         }
 
         /// <summary>
+        /// Three markers added, the last one (the active one) turned off and on again: only the
+        /// reference marker is active, not both.
+        /// </summary>
+        [Fact]
+        public void MarkerTurnedOffAndOnLeavesOneActiveMarker()
+        {
+            MarkersCell markers = new MarkersCell(new InstrumentStateDatabase(null), new IXDomainDescription[0]);
+            markers.EnableNextMarker();
+            markers.EnableNextMarker();
+            markers.EnableNextMarker();
+            markers.Markers[2].Enabled = false;
+            markers.Markers[2].Enabled = true;
+            Assert.Equal(new[] { true, false, false, false, false }, Array.ConvertAll(markers.Markers, m => m.Active));
+        }
+
+        /// <summary>
+        /// A spectrogram line at 0 dBm converted to dBuA/m and back, as the lines kept are when the
+        /// power units change, is at 0 dBm again (it came back 8.8 dB off).
+        /// </summary>
+        [Fact]
+        public void SpectrogramLineKeepsItsLevelOverDbuaPerMetre()
+        {
+            Zalrotor.RF.Lancer.Measurements.SpectrogramLine line = new Zalrotor.RF.Lancer.Measurements.SpectrogramLine();
+            line.Units = UnitsType.dBuAPerMeter;
+            line.Units = UnitsType.dBm;
+            Assert.Equal(0, line[0], 3);
+        }
+
+        /// <summary>
         /// A setup saved with a flat -20 dBm mask over the spectrum's Trace 1 (the stand-in scope's 21 MHz
         /// tone at -10 dBm) and recalled after a 0 dBm mask was loaded: the search fails at the tone again.
         /// </summary>
