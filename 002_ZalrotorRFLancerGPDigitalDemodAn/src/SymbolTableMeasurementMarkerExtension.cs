@@ -53,6 +53,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			{
 				val = 0;
 				valid = false;
+				if (m_parent.MeasurementMarker == null)
+					return;
 
 				// This value is read but not used below.
 				double xTime = m_parent.MeasurementMarker.MarkerParent.Xs[MarkerX.Time].XValue;
