@@ -199,12 +199,12 @@ namespace Zalrotor.RF.RSA.HI
         /// <param name="visible">determines whether the label is visible or not</param>
         public override void AdjustTextBoxLocation(bool visible)
         {
-            // Each call with true moves the box up another 4 pixels, so repeated calls accumulate;
-            // only a call with false restores it.
+            // A call with true places the box 4 pixels above OriginalLocation; a call with false
+            // restores OriginalLocation.
             if (visible)
             {
                 //if the label is visible then shift the textbox up 4 pixels(this is arbitrary)
-                Point newTextBoxLocation = nec.Location;
+                Point newTextBoxLocation = OriginalLocation;
                 newTextBoxLocation.Y -= 4;
                 nec.Location = newTextBoxLocation;
             }
