@@ -85,6 +85,16 @@ namespace Lancer.Tests
             Assert.True(log == "Spectrum plot: Spectrum;AM title: AM;FM list: FM", log);
         }
 
+        /// <summary>
+        /// Run pressed while a replay is paused ends the pause: History's Replay stays off while it runs.
+        /// </summary>
+        [Fact]
+        public void RunOnAPausedReplayLeavesReplayOffWhileItRuns()
+        {
+            string log = AcquisitionTests.WithScope<PausedReplayRunJob>("run");
+            Assert.True(log == "paused True;running True False;replay False", log);
+        }
+
         internal static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -369,6 +379,39 @@ namespace Lancer.Tests
                 Log(click + ": " + OnWindow(() => window.ActiveMdiChild.Text + (clicked.Parent.Controls.GetChildIndex(clicked) == 0 ? "" : " behind")
                     + (bounds() == cascade ? "" : " moved")));
             }
+        }
+    }
+
+    /// <summary>
+    /// <see cref="RunReplayJob"/>'s set-up, then a second of acquisitions replayed (Replay > All),
+    /// Replay > Pause and Run: logs whether History's Replay button is enabled while it runs.
+    /// </summary>
+    public class PausedReplayRunJob : RunReplayJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            base.Job(analysis);
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            IReAnalyze replay = (IReAnalyze)parameters;
+            IAcquisitionSourceInternal source = (IAcquisitionSourceInternal)Source();
+            AnalysisWindow window = HISubsystem.MainWindow;
+            Click("menuRunRun_Click");
+            System.Threading.Thread.Sleep(1000);
+            Click("menuRunRun_Click");
+            Wait(() => !source.Running);
+            replay.ReplaySpeed.Value = (int)Zalrotor.RF.RSA.RTL.ReAnalysisReplaySpeed.Slow100ms;
+            WindowPanelTests.Field<ToolStripMenuItem>(window, "menuReplayAll").PerformClick();
+            System.Threading.Thread.Sleep(300);
+            WindowPanelTests.Field<ToolStripMenuItem>(window, "menuReplayPause").PerformClick();
+            Wait(() => replay.Paused.Value);
+            Log("paused " + replay.Paused.Value);
+            Click("menuRunRun_Click");
+            Wait(() => source.Running);
+            System.Threading.Thread.Sleep(500);
+            Log("running " + parameters.Run.Value + " " + replay.Paused.Value);
+            bool enabled = false;
+            window.Invoke((MethodInvoker)(() => enabled = WindowPanelTests.Field<CheckBox>(WindowPanelTests.Field<AcqHistoryControlPanel>(window, "acquisitionHistoryControlPanel"), "buttonReplay").Enabled));
+            Log("replay " + enabled);
         }
     }
 }
