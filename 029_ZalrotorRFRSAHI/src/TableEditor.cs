@@ -1149,11 +1149,12 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 							"File contains too many points. only the first " + 
 							userMetaData.MaxNumberPoints.ToString() + "points were loaded." , hideCancelButton); 
 		
-						if (errDlgForTooMany.ShowDialog() != DialogResult.OK)
+						DialogResult result = errDlgForTooMany.ShowDialog();
+						errDlgForTooMany.Dispose();
+						if (result != DialogResult.OK)
 						{
 							return dupliateDetected;
 						}
-						errDlgForTooMany.Dispose();
 					}
 				}
 			}
@@ -1328,10 +1329,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 
 			err = new TableEditorOKCancelDialog(msg, hideCancelButton);
 			
-			if (err.ShowDialog() != DialogResult.OK)
-			{
-				return ;
-			}
+			err.ShowDialog();
 			err.Dispose();						
 		}
 
