@@ -543,7 +543,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
                     m_channelHelper.Initialize();
                 }
                 else {
-                    m_channelHelper.Initialize();
                     m_DSPFilterEnable = null;
                     m_bwParam = null;
                     m_bwRequest = null;
@@ -552,6 +551,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
                     m_verticalScale = null;
                     m_coupling = null;
                     m_probeType = null;
+                    m_channelHelper.Initialize();
                 }
             }
         }
