@@ -298,6 +298,7 @@ namespace Zalrotor.RF.RSA.Shared
 					p.StartCap = System.Drawing.Drawing2D.LineCap.Flat;
 
 					g.DrawLine(p, new Point(lasti, (int)lastypixel), new Point(i, (int)ypixel));
+					p.Dispose();
 				}
 				lasti = i;
 				lastypixel = ypixel;
@@ -401,10 +402,9 @@ namespace Zalrotor.RF.RSA.Shared
 			double xMin, xMax;
 			m_wfm.GetXRange(out xMin, out xMax);
 
-			// Spreads the columns over the X range and offsets each by half a step to the column
-			// centre.
+			// Spreads the columns over the X range, from xMin to xMax.
 			double xIncrement = (xMax - xMin)/ (double)(m_normPoints - 1);
-			double x0 = xMin + xIncrement / (double)2;
+			double x0 = xMin;
 			foreach (MaskPoint mp in m_selectPoints)
 			{
 				double x = mp.x;
