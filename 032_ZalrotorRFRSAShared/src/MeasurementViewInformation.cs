@@ -83,7 +83,7 @@ namespace Zalrotor.RF.RSA.Shared
                 viewIdentifier,
                 displayName,
                 icon,
-                category,
+                string.Empty,
                 false);
         }
 
