@@ -140,6 +140,7 @@ namespace Zalrotor.RF.RSA.Shared
 		/// <returns>void</returns>
 		public void Dispose()
 		{
+			Close();
 		}
 
 		#endregion
@@ -284,10 +285,11 @@ namespace Zalrotor.RF.RSA.Shared
 					if (SkipToSetName(m_reader, name))
 					{
 						ArrayList fields = new ArrayList();
+						bool isEmpty = m_reader.IsEmptyElement;
 						m_reader.Read();	// move to next content
 						// Depth of the set's direct children; anything deeper is skipped below.
 						int d = m_reader.Depth;	// in case somebody nests in a source condition set.
-						while (true)
+						while (!isEmpty)
 						{
 							m_reader.MoveToContent();
 							if (m_reader.Depth > d)
