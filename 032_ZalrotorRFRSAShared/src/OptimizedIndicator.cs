@@ -91,9 +91,8 @@ namespace Zalrotor.RF.RSA.Shared
 		/// </summary>
 		private void Initialize()
 		{
-			// Subscribes only once, on the first non-null measurement. A later assignment replaces
-			// m_measurement but keeps the original subscription.
-			if (!m_initialized && m_measurement != null)
+			// Subscribes each non-null measurement the first time it is assigned.
+			if (m_measurement != null && m_measurement != m_subscribed)
 			{
 				m_optimizedHandler = new VoidDelegate(OptimizedChangedHandler);
 				m_notifyHelper.Add(m_measurement, "OptimizedChanged", new EventHandler(OnOptimizedChanged), false);
@@ -101,6 +100,7 @@ namespace Zalrotor.RF.RSA.Shared
 				// change event arrives.
 				OptimizedChangedHandler();
 				m_initialized = true;
+				m_subscribed = m_measurement;
 			}
 		}
 
@@ -144,6 +144,7 @@ namespace Zalrotor.RF.RSA.Shared
 		private VoidDelegate m_optimizedHandler = null;
 		private IMeasurement m_measurement = null;
 		private bool m_initialized = false;
+		private IMeasurement m_subscribed = null;
 		private bool m_disposed = false;
 		private IsdbNotifyHelper m_notifyHelper = new IsdbNotifyHelper();
 		#endregion
