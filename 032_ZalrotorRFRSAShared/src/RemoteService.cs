@@ -77,9 +77,12 @@ namespace Zalrotor.RF.RSA.Shared
             Semaphore sem = CreateOrOpen(syncName, out created);
             // Releases only an existing semaphore; creating one here would leave no waiter to
             // wake.
-            if (sem != null && !created)
+            if (sem != null)
 			{
-				sem.Release();
+				if (!created)
+				{
+					sem.Release();
+				}
 				sem.Close();
 			}
 		}
