@@ -62,7 +62,6 @@ namespace Zalrotor.RF.RSA.Shared
 				{
 					if (mutex != null)
 					{
-						mutex.ReleaseMutex();
 						mutex.Close();
 						mutex=null;
 					}
@@ -91,6 +90,7 @@ namespace Zalrotor.RF.RSA.Shared
 			{
 				// Releasing signals Wait callers in other processes that shutdown is done.
 				mutex.ReleaseMutex();
+				mutex.Close();
 
 				// remove from the dictionary
 				mutexes.Remove(name);
@@ -106,6 +106,7 @@ namespace Zalrotor.RF.RSA.Shared
 		public static bool Wait(WaitHandle abort, string name)
 		{
 			bool aborted = false;
+			bool acquired = false;
 
 			Mutex mutex = null;
 			// Mono shares no named mutex between processes: only the abort ends the wait there, so a
@@ -136,6 +137,8 @@ namespace Zalrotor.RF.RSA.Shared
 					int waitIndex = WaitHandle.WaitAny(waitHandles);
 					if (waitIndex != 0)
 						aborted = false;
+					else
+						acquired = true;
 				}
 				catch (System.Threading.AbandonedMutexException)
 				{
@@ -145,9 +148,9 @@ namespace Zalrotor.RF.RSA.Shared
 				}
 				finally 
 				{
-					// Only the abandoned case is released here, so aborted must only be true when
-					// the mutex is held.
-					if (aborted)
+					// The mutex is released here whenever the wait acquired it, normally or
+					// abandoned.
+					if (aborted || acquired)
 						mutex.ReleaseMutex();
 					mutex.Close();
 					// Runs even when the mutex was never acquired, adding one second to every
