@@ -38,7 +38,11 @@ namespace Zalrotor.RF.RSA.Shared
 					// ShutdownSequencer mutex of the same name.
 					mutex = new Mutex(true, typeof(StartupSynchronizer).FullName + "," + name, out createdNew);  
 					if (!createdNew)
+					{
+						mutex.Close();
+						mutex = null;
 						throw new System.InvalidOperationException("Failed to create mutex");
+					}
                     
 					done = true;
 				}
