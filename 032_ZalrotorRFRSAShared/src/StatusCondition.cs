@@ -80,9 +80,9 @@ namespace Zalrotor.RF.RSA.Shared
         /// <param name="c">StatusCondition object to copy from</param>
         public StatusCondition(StatusCondition c)
         {
-            // The info object is shared with the source condition rather than copied, so the Group
-            // setter and the PI lookup also change the original's info.
-            m_info = c.m_info;
+            // The info object is copied from the source condition, so the Group setter and the PI
+            // lookup do not change the original's info.
+            m_info = new StatusConditionInformation(c.m_info);
             m_source = c.m_source;
             m_measurementId = c.m_measurementId;
             m_sourceId = c.m_sourceId;
