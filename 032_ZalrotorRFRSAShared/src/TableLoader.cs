@@ -26,7 +26,7 @@ namespace Zalrotor.RF.RSA.Shared
                 // Any exception from opening or writing is reported through Error code 125 rather
                 // than rethrown, so callers of this overload never see the failure as an
                 // exception.
-                FileStream fs = File.Open(filename, FileMode.Create, FileAccess.Write);
+                using (FileStream fs = File.Open(filename, FileMode.Create, FileAccess.Write))
                 if (null != fs)
                 {
                     // The stream overload checks consistency before writing anything, so a table
@@ -599,11 +599,10 @@ namespace Zalrotor.RF.RSA.Shared
         {
             for (int n = 0; n < table.Segments.Length; n++)
             {
-                // This sorts a copy for its checks. The loop below then sorts the segment's own
-                // array by column 1, 2 and 3 in turn, so after a load the points end up ordered by
-                // the last column checked.
+                // This sorts a copy for its checks. The loop below then sorts another copy by
+                // column 1, 2 and 3 in turn, so after a load the points keep their file order.
                 CheckDuplicates(metaData, table.Segments[n].Points);
-                Triplet[] newArray = table.Segments[n].Points;
+                Triplet[] newArray = (Triplet[])table.Segments[n].Points.Clone();
                 if (null != metaData.Val1Information && !metaData.Val1Information.DuplicatesAllowed)
                 {
                     CheckDuplicates(1, metaData.Val1Information.DisplayName, newArray);
