@@ -415,7 +415,7 @@ namespace Zalrotor.RF.RSA.Shared
         /// <returns>hashcode for the instance.</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Seconds.GetHashCode();
         }
 
         #endregion
