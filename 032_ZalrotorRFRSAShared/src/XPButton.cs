@@ -237,8 +237,9 @@ namespace Zalrotor.RF.RSA.Shared
 				// Disabled images are dimmed by painting a mostly opaque layer of the back color
 				// over them.
 				if (!Enabled)
-					g.FillRectangle(new SolidBrush(Color.FromArgb(196, BackColor)), 
-						imgX, imgY, Image.Width, Image.Height);
+					using (SolidBrush dimBrush = new SolidBrush(Color.FromArgb(196, BackColor)))
+						g.FillRectangle(dimBrush, 
+							imgX, imgY, Image.Width, Image.Height);
 			}
 		}
 
