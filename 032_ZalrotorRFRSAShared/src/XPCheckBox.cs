@@ -14,6 +14,7 @@ namespace Zalrotor.RF.RSA.Shared
 		private Image checkedImage;
 		private Image uncheckedImage;
 		private Image image;
+		private ImageList ownedImageList;
 
 		private struct DLLVERSIONINFO
 		{
@@ -67,7 +68,7 @@ namespace Zalrotor.RF.RSA.Shared
 			set
 			{
 				checkedImage = value;
-				SetImage(checkedImage);
+				SetImage(Checked == true ? checkedImage : uncheckedImage);
 			}
 		}
 
@@ -82,7 +83,7 @@ namespace Zalrotor.RF.RSA.Shared
 			set
 			{
 				uncheckedImage = value;
-				SetImage(uncheckedImage);
+				SetImage(Checked == true ? checkedImage : uncheckedImage);
 			}
 		}
 
@@ -102,6 +103,7 @@ namespace Zalrotor.RF.RSA.Shared
 		  
 		private void SetImage(Image image)
 		{
+			this.image = image;
 			// The native image list path needs common controls version 6 or later and the System
 			// style; otherwise the control falls back to Standard style and the managed Image
 			// property.
@@ -118,17 +120,26 @@ namespace Zalrotor.RF.RSA.Shared
 				bi.uAlign = 4; // 4 = fully centered horizontally and vertically.
 				bi.margin = rect;
 				
-				// A new ImageList is created on every image change, and it is sized to the image,
-				// which must not be null.
+				// A new ImageList is created on every image change, and it is sized to the image
+				// when there is one.
+				ImageList previousList = ownedImageList;
 				ImageList = new ImageList();
-				ImageList.ImageSize = new Size(image.Width, image.Height);
-				ImageList.Images.Add(image);
+				ownedImageList = ImageList;
+				if (image != null)
+				{
+					ImageList.ImageSize = new Size(image.Width, image.Height);
+					ImageList.Images.Add(image);
+				}
 				bi.himl = ImageList.Handle;
 
 				Int32 BCM_SETIMAGELIST = 0x1602;
 				// Handle creates the window handle if it does not exist yet, so this can force
 				// handle creation.
 				SendMessage(Handle, BCM_SETIMAGELIST, 0, ref bi);
+				if (previousList != null)
+				{
+					previousList.Dispose();
+				}
 			}
 			else
 			{
