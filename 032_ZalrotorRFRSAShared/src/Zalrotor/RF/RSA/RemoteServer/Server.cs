@@ -56,6 +56,7 @@ namespace Zalrotor.RF.RSA.RemoteServer
 			properties["port"] = s_channelPortName;
 			properties["typeFilterLevel"] = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
 			properties["name"] = "lancerChannel";
+			properties["rejectRemoteRequests"] = true;
 			s_channel = new System.Runtime.Remoting.Channels.Tcp.TcpChannel(properties, clientProvider, serverProvider);
 
 			try
