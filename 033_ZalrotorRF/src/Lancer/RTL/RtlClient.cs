@@ -227,7 +227,10 @@ namespace Zalrotor.RF.Lancer.RTL
             }
 
             // Cleanup runs whether or not initialization succeeded.
-            m_chainSettings.Dispose();
+            if (m_chainSettings != null)
+            {
+                m_chainSettings.Dispose();
+            }
 
             sys.ISDB.UnregisterForNotifies();
             sys.Error.Unregister();
