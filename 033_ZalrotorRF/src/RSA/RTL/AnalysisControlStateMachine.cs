@@ -251,8 +251,15 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 else
                 {
+                    // A measurement removed before activation is never activated.
+                    lock (((ICollection)m_measurements).SyncRoot)
+                    {
+                        exit = !m_measurements.ContainsKey(measurement.Type.MeasurementIdentifier);
+                    }
+
                     // Wait 20ms
-                    Thread.Sleep(20);
+                    if (!exit)
+                        Thread.Sleep(20);
                 }
             }
         }
@@ -780,8 +787,8 @@ namespace Zalrotor.RF.RSA.RTL
 
         private void OnSingleShotValueChanged(object sender, EventArgs e)
         {
-            // Uses the inverse of the parameter's current value, unlike the other handlers, which
-            // read the notify argument.
+            // The parameter is the analysis's FreeRun (AnalysisBase), so single shot is the inverse
+            // of its current value, unlike the other handlers, which read the notify argument.
             bool newValue = !(sender as IBooleanParameter).Value;
             this.OnSingleShotNotify(newValue);
         }
