@@ -1422,7 +1422,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 catch (Exception exc)
                 {
-                    new Error(exc, 117);
+                    new Error(exc, 117).Fire(Analysis.ID);
                     CloseAnalysisThread();
                 }
             }
