@@ -1115,8 +1115,12 @@ namespace Zalrotor.RF.RSA.RTL
             // no new data AND in reanalyze mode
             ret = this._MeasRunProcessData();
             
-            // The subclass result is returned unchanged. The base implementation returns
-            // RunProcessData, so an override must return the next state to leave this state.
+            // An override returning any other state bypasses the standard transition below.
+            if (ret == DataAnState.RunProcessData)
+            {
+                return this.NextRunProcessDataState();
+            }
+
             return (AnState)ret;
         }
 
