@@ -61,7 +61,7 @@ namespace Zalrotor.RF.RSA.RTL
             get
             {
                 // Any stored value other than 1 reads as false.
-                if (Interlocked.Exchange(ref this.measActivationComplete, this.measActivationComplete) != 1)
+                if (Volatile.Read(ref this.measActivationComplete) != 1)
                 {
                     return false;
                 }
