@@ -1,420 +1,162 @@
 using System;
-using System.IO;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer
 {
     /// <summary>
-    /// Time units for trace such as status, timing, results, etc.
+    /// Interface for analysis parameters.
     /// </summary>
-    public interface IAnalysisTimingParameters
+    public interface ILancerAnalysisParameters : IAnalysisParameters
     {
         /// <summary>
-        /// Record the offset
+        /// Gets the measurement frequency.
         /// </summary>
-        INumericParameter Offset
-        {
-            // Only a getter. Callers change a setting through the returned parameter object rather
-            // than replacing it.
-            get;
-        }
+        /// <value>The measurement frequency.</value>
+        INumericParameter MeasurementFrequency { get; }
 
         /// <summary>
-        /// Record the stop
+        /// Gets or sets a value indicating whether [enable measurement frequencies stepsize].
         /// </summary>
-        INumericParameter Stop
-        {
-            get;
-        }
+        /// <value>
+        /// 	<c>true</c> if [enable measurement frequencies stepsize]; otherwise, <c>false</c>.
+        /// </value>
+        bool EnableMeasurementFrequenciesStepsize { get; set; }
 
         /// <summary>
-        /// Record the requested length
+        /// Gets the measurement bandwidth.
         /// </summary>
-        INumericParameter LengthRequested
-        {
-            // Requested and actual lengths are separate parameters; read LengthActual for the
-            // length in effect.
-            get;
-        }
+        /// <value>The measurement bandwidth.</value>
+        INumericParameterEx MeasurementBandwidth { get; }
 
         /// <summary>
-        /// Record the actual length
+        /// Gets the set maximum realtime bandwidth.
         /// </summary>
-        INumericParameter LengthActual
-        {
-            get;
-        }
+        /// <value>The set maximum realtime bandwidth.</value>
+        IBooleanParameter SetMaximumRealtimeBandwidth { get; }
 
         /// <summary>
-        /// Record the spectrum offset
+        /// Standard Mode IF Band Maximum value
         /// </summary>
-        INumericParameter SpectrumOffset
-        {
-            get;
-        }
+        INumericParameter MaxNonSpectrumMeasurementBandwidth { get; }
 
         /// <summary>
-        /// Record the spectrum stop
+        /// Gets the measurement start frequency.
         /// </summary>
-        INumericParameter SpectrumStop
-        {
-            get;
-        }
+        /// <value>The measurement start frequency.</value>
+        INumericParameter MeasurementStartFrequency { get; }
 
         /// <summary>
-        /// Record the spectrume length requested
+        /// Gets the measurement stop frequency.
         /// </summary>
-        INumericParameter SpectrumLengthRequested
-        {
-            // This is the spectrum counterpart of LengthRequested, and SpectrumLengthActual pairs
-            // with it the same way.
-            get;
-        }
+        /// <value>The measurement stop frequency.</value>
+        INumericParameter MeasurementStopFrequency { get; }
 
         /// <summary>
-        /// Record the actual spectrum length
+        /// Gets the measurement stepsize frequency.
         /// </summary>
-        INumericParameter SpectrumLengthActual
-        {
-            get;
-        }
+        /// <value>The measurement stepsize frequency.</value>
+        INumericParameter MeasurementFrequencyStepSize { get; }
 
         /// <summary>
-        /// Record the spectrum mode
+        /// Gets the center frequency of the spectrum.
         /// </summary>
-        IEnumParameter<SpectrumAnalysisTimeMode> SpectrumMode
-        {
-            // Common makes all spectrum-time displays share one offset and window; Independent
-            // lets each display have its own.
-            get;
-        }
+        /// <value>The center frequency of the spectrum.</value>
+        INumericParameter SpectrumCenterFrequency { get; }
 
         /// <summary>
-        /// Time the trigger stopped
+        /// Gets the span of the spectrum.
         /// </summary>
-        IEnumParameter<TimingReference> StartReference
-        {
-            // The value is AcquisitionStart, TriggerPoint or EXT2RisingEdge.
-            get;
-        }
+        /// <value>The span.</value>
+        INumericParameter SpectrumSpan { get; }
 
         /// <summary>
-        /// The requested acq time, including time for pad and calc
+        /// Gets the Measurement and Spectrum Center Frequency Lock.
         /// </summary>
-        INumericParameter AcquisitionLengthRequested
-        {
-            // This covers the pad and calc time as well as the measured span, so it is separate
-            // from LengthRequested.
-            get;
-        }
+        /// <value>The measurement frequency.</value>
+        IBooleanParameter LockCenterFrequencyToMeasurementFrequency { get; }
 
         /// <summary>
-        /// Result with Start and Stop for the main result
+        /// Gets the Measurement and Spectrum Span Locked.
         /// </summary>
-        ITimeWindowResult PrimaryMeasurementResultsTimeWindow
-        {
-            // Returned as an ITimeWindowResult rather than a plain TimeWindow, so callers can
-            // subscribe to ValueChanged.
-            get;
-        }
-    }
-
-    /// <summary>
-    /// Keep track of the measurement window.
-    /// </summary>
-    public interface ITimeWindowResult
-    {
+        /// <value>The measurement frequency.</value>
+        IBooleanParameter LockSpanToMeasurementBandwidth { get; }
 
         /// <summary>
-        /// Occurs when [value changed].
+        /// Gets the RF reference level.
         /// </summary>
-        event EventHandler ValueChanged;
+        /// <value>The RF reference level.</value>
+        INumericParameter RFReferenceLevel { get; }
 
         /// <summary>
-        /// Gets or sets the value.
+        /// Gets the time axis offset.
         /// </summary>
-        /// <value>The value.</value>
-        TimeWindow Value
-        {
-            get;
-            // The TimeWindow is replaced as a whole through this setter. Listeners follow changes
-            // through ValueChanged.
-            set;
-        }
-    }
-
-    /// <summary>
-    /// Enumeration of trace correction interpolation types.
-    /// </summary>
-    [Serializable]
-    public enum TraceCorrectionInterpolationType
-    {
-        /// <summary>
-        /// Linear in absolute value.
-        /// </summary>
-        Linear,
+        /// <value>The time axis offset.</value>
+        INumericParameter TimeAxisOffset { get; }
 
         /// <summary>
-        /// Linear in log scale.
+        /// Gets  the time axis scale.  This is the value to enter on the setting
+        /// menu and what is shown in the instrument display.  It represents the
+        /// 'full' scale value seen in the display
         /// </summary>
-        Logarithmic
-    }
-
-    /// <summary>
-    /// Suports limit mask specific parameters.
-    /// </summary>
-    public interface IAnalysisHIParameters
-    {
-        /// <summary>
-        /// Sets the mask editor margins with units.
-        /// </summary>
-        /// <param name="xUnits">Horizontal units</param>
-        /// <param name="xRange">Horizontal range</param>
-        /// <param name="yUnits">Vertical units</param>
-        /// <param name="yRange">Vertical range</param>
-        void SetMaskEditorMarginUnits(UnitsType xUnits, double xRange, UnitsType yUnits, double yRange);
+        /// <value>The time axis scale.</value>
+        INumericParameter TimeAxisScale { get; }
 
         /// <summary>
-        /// Gets the horizontal mask editor margin.
+        /// Gets the reset time scale.
         /// </summary>
-        /// <value>The horizontal margin.</value>
-        INumericParameter MaskEditorXMargin { get; }
+        /// <value>The reset time scale.</value>
+        IBooleanParameter ResetTimeScale { get; }
 
         /// <summary>
-        /// Gets the vertical mask editor margin.
+        /// Gets the Axis values for the Time Axis parameters
         /// </summary>
-        /// <value>The vertical margin.</value>
-        INumericParameter MaskEditorYMargin { get; }
-    }
-
-    /// <summary>
-    /// Enumeration of external correction types.
-    /// </summary>
-    [Serializable]
-    public enum ExternalCorrectionType
-    {
-        /// <summary>
-        /// Apply correction around a fixed measurement frequency.
-        /// </summary>
-        Trace,
+        /// <value>The time axis window.</value>
+        IAxisWindow TimeAxisWindow { get; }
 
         /// <summary>
-        /// Apply correction constantly.
+        /// Gets the power units.
         /// </summary>
-        Data
-    }
-
-    /// <summary>
-    /// Interface to covert trace data to be corrected.
-    /// </summary>
-    public interface ITraceCorrector : IDisposable
-    {
-        /// <summary>
-        /// Samples the correction tables over the provided frequency span and
-        /// corrects the array of values sampled evenly in frequency across the span.
-        /// </summary>
-        /// <param name="trace">The trace to correct</param>
-        /// <param name="yUnits">The Y-Units of the data to be corrected used in conjunction with the tables to determine trace correction</param>
-        /// <param name="startFreq">The start frequency of the trace</param>
-        /// <param name="stopFreq">The stop frequency of the trace</param>
-        void Correct(FloatArray trace, UnitsType yUnits, double startFreq, double stopFreq);
+        /// <value>The power units.</value>
+        IEnumParameter<AnalysisPowerUnits> PowerUnits { get; }
 
         /// <summary>
-        /// Samples the correction tables at a single provided frequency, and corrects an entire trace by that value.
+        /// Gets the phase units.
         /// </summary>
-        /// <param name="trace">The trace to correct</param>
-        /// <param name="yUnits">The Y-Units of the data to be corrected used in conjunction with the tables to determine trace correction</param>
-        /// <param name="freq">The frequnecy at which to sample the table</param>
-        void Correct(FloatArray trace, UnitsType yUnits, double freq);
-    }
-
-    /// <summary>
-    /// Access to a single correction table.
-    /// </summary>
-    public interface ICorrectionTable : ITableInformation
-    {
-        /// <summary>
-        /// Gets the enabled state.
-        /// </summary>
-        /// <value>The enabled state.</value>
-        IBooleanParameter Enabled { get; }
+        /// <value>The phase units.</value>
+        IEnumParameter<AnalysisPhaseUnits> PhaseUnits { get; }
 
         /// <summary>
-        /// Gets the label.
+        /// Gets the time units.
         /// </summary>
-        /// <value>The label.</value>
-        IStringParameter Label { get; }
+        /// <value>The time units.</value>
+        IAnalysisTimingParameters AnalysisTiming { get; }
 
         /// <summary>
-        /// Gets the values array.
+        /// AnalysisHIParameters
         /// </summary>
-        /// <value>The values array.</value>
-        IArrayParameter<CorrectionTableElement> Value { get; }
+        IAnalysisHIParameters AnalysisHIParameters { get; }
 
         /// <summary>
-        /// Enumeration of the interpolation type.
+        /// Gets the IQ Auto Save parameter
         /// </summary>
-        IEnumParameter<TraceCorrectionInterpolationType> Interpolation { get; }
+        /// <value>The IQ save flag.</value>
+        IBooleanParameter IQAutoSave { get; }
 
         /// <summary>
-        /// Store this table to an xml file
+        /// Gets the Dump Paramters and Data parameter
         /// </summary>
-        /// <param name="fileName">File name</param>
-        /// <param name="table">Table containing values to store</param>
-        void Store(string fileName, Table table);
+        /// <value>The dump parameters and data flag.</value>
+        IBooleanParameter DumpParametersAndData { get; }
 
         /// <summary>
-        /// Store this table to an xml file
+        /// Gets the search system.
         /// </summary>
-        /// <param name="fileName">File name</param>
-        void StoreTable(string fileName);
+        /// <value>The search system.</value>
+        ISearchSystem SearchSystem { get; }
 
         /// <summary>
-        /// Load previously stored values from an xml into the dictionary
+        /// Provides access to generic correction scheme support.
         /// </summary>
-        /// <param name="fileName">The name of the file to load from</param>
-        Table Load(string fileName);
-
-        /// <summary>
-        /// Impl for LoadTable command. Don't use the load parameter as it won't call the execute method.
-        /// </summary>
-        /// <param name="fileName">The file name to read</param>
-        /// <returns>SetVal.OK if OK.  SetVal.Other if ok with correction turned off.
-        /// SetVal.Coerced if file not found. SetVal.Unhandled if not able to read per the format.</returns>
-        SetVal LoadTable(string fileName);
-
-        /// <summary>
-        /// Gets the range of frequencies for which the table has entries. 
-        /// </summary>
-        /// <returns></returns>
-        Table GetDefaultTable();
-
-        /// <summary>
-        /// Get the values in the correction table, sorted by ascending frequency.
-        /// </summary>
-        /// <returns></returns>
-        Table GetTable();
-
-        /// <summary>
-        /// Set the values into the correction table.
-        /// </summary>
-        /// <param name="table">Table to copy into internal array.</param>
-        /// <returns></returns>
-        SetVal SetTable(Table table);
-    }
-
-    /// <summary>
-    /// External corrections.
-    /// </summary>
-    public interface IExternalCorrections
-    {
-        /// <summary>
-        /// Gets the in use state.
-        /// </summary>
-        /// <value>The in use state.</value>
-        IBooleanParameter TraceCorrectionsInUse {get;}
-
-        /// <summary>
-        /// Gets a value indicating whether data corrections are available.
-        /// </summary>
-        /// <value>Availability.</value>
-        bool DataCorrectionsAvailable {get;}
-
-        /// <summary>
-        /// Correction tables that are disaplyed.
-        /// </summary>
-        ICorrectionTable[] CorrectionTables { get; }
-
-        /// <summary>
-        /// Gain correction that is always applied to trace or data.
-        /// </summary>
-        INumericParameter GainCorrection { get; }
-
-        /// <summary>
-        /// Determines whether a gain is enabled (applied).
-        /// </summary>
-        IBooleanParameter GainCorrectionEnabled { get; }
-
-        /// <summary>
-        /// Enumeration of external correction types.
-        /// </summary>
-        IEnumParameter<ExternalCorrectionType> CorrectionType { get; }
-
-        /// <summary>
-        /// Gets the minimum table frequency.
-        /// </summary>
-        /// <value>The minimum frequency.</value>
-        double MinTableFrequency { get; }
-
-        /// <summary>
-        /// Gets the maximum table frequency.
-        /// </summary>
-        /// <value>The maximum frequency.</value>
-        double MaxTableFrequency { get; }
-
-        /// <summary>
-        /// Gets the maximum table points.
-        /// </summary>
-        /// <value>The maximum table points.</value>
-        int MaxTablePoints { get; }
-
-        /// <summary>
-        /// Gets the corrections changed state.
-        /// </summary>
-        /// <value>Change state.</value>
-        IBooleanParameter CorrectionsChanged { get; }
-    }
-
-    /// <summary>
-    /// Internal External Correction impls.
-    /// </summary>
-    public interface IExternalCorrectionsInternal : IExternalCorrections
-    {
-        /// <summary>
-        /// Gets the trace corrector object.
-        /// </summary>
-        /// <returns></returns>
-        ITraceCorrector GetTraceCorrector();
-    }
-
-    /// <summary>
-    /// Defines the analysis time modes.
-    /// </summary>
-    [Serializable]
-    public enum SpectrumAnalysisTimeMode
-    {
-        /// <summary>
-        /// Common mode for all spectrum-time displays.
-        /// </summary>
-        Common,
-
-        /// <summary>
-        /// Spectrum-time displays can have different offsets and windows.
-        /// </summary>
-        Independent,
-    }
-
-    /// <summary>
-    /// What the timing reference is.
-    /// </summary>
-    [Serializable]
-    public enum TimingReference
-    {
-        /// <summary>
-        /// Start of acquisition.
-        /// </summary>
-        [ValueDescription("Acquisition Start")]
-        AcquisitionStart,
-
-        /// <summary>
-        /// Trigger point.
-        /// </summary>
-        [ValueDescription("Trigger")]
-        TriggerPoint,
-
-        /// <summary>
-        /// External Trigger rising edge
-        /// </summary>
-        EXT2RisingEdge
+        IExternalCorrections ExternalCorrections { get; }
     }
 }
