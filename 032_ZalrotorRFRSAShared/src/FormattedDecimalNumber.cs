@@ -97,16 +97,16 @@ namespace Zalrotor.RF.RSA.Shared
         /// <returns>[0] is the rounded number, [1] is the power of ten.</returns>
         public decimal[] GetNumber(decimal input, bool roundUp)
         {
-            decimal[] num = new decimal[2];
+            decimal[] numberAndExponent = new decimal[2];
             int unitsExponent = 0;
             int decimalDigits = 0;
             decimal unitsScaling = 0;
 
-            num[0] = this.RoundAndAdjustNumber(input, roundUp, out unitsExponent, out unitsScaling, out decimalDigits);
+            numberAndExponent[0] = this.RoundAndAdjustNumber(input, roundUp, out unitsExponent, out unitsScaling, out decimalDigits);
             // Index [1] is the exponent, such as 3 for k, not the scaling factor 1000.
-            num[1] = (decimal)unitsExponent;
+            numberAndExponent[1] = (decimal)unitsExponent;
 
-            return num;
+            return numberAndExponent;
         }
 
         /// <summary>

@@ -138,15 +138,15 @@ namespace Zalrotor.RF.RSA.Shared
         /// <returns>[0] is the rounded number, [1] is the power of ten.</returns>
         public double[] GetNumber(double input, bool roundUp)
         {
-            double[] num = new double[2];
+            double[] numberAndExponent = new double[2];
             int unitsExponent = 0;
             int decimalDigits = 0;
             double unitsScaling = 0;
 
-            num[0] = this.RoundAndAdjustNumber(input, roundUp, out unitsExponent, out unitsScaling, out decimalDigits);
-            num[1] = unitsExponent;
+            numberAndExponent[0] = this.RoundAndAdjustNumber(input, roundUp, out unitsExponent, out unitsScaling, out decimalDigits);
+            numberAndExponent[1] = unitsExponent;
 
-            return num;
+            return numberAndExponent;
         }
 
         /// <summary>
