@@ -104,7 +104,7 @@ namespace Zalrotor.RF.RSA.Shared
 
             numberAndExponent[0] = this.RoundAndAdjustNumber(input, roundUp, out unitsExponent, out unitsScaling, out decimalDigits);
             // Index [1] is the exponent, such as 3 for k, not the scaling factor 1000.
-            numberAndExponent[1] = (decimal)unitsExponent;
+            numberAndExponent[1] = unitsExponent;
 
             return numberAndExponent;
         }
