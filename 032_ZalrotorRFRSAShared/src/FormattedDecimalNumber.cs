@@ -126,9 +126,7 @@ namespace Zalrotor.RF.RSA.Shared
 
             // numAndPrefix[1] already ends with the units text unless units is None, and
             // GetNumberString(input) passes None, so here the units appear once.
-            string str = numAndPrefix[0] + " " + numAndPrefix[1] + Zalrotor.RF.RSA.Shared.AttributedEnum.ToString(units);
-
-            return str;
+            return numAndPrefix[0] + " " + numAndPrefix[1] + Zalrotor.RF.RSA.Shared.AttributedEnum.ToString(units);
         }
 
         public string[] GetNumberString(decimal input)

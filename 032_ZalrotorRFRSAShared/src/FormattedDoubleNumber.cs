@@ -165,9 +165,7 @@ namespace Zalrotor.RF.RSA.Shared
             string[] numAndPrefix = this.GetNumberString(input);
 
             // GetNumberString(input) passes UnitsType.None, so the units text is added only here.
-            string str = numAndPrefix[0] + " " + numAndPrefix[1] + Zalrotor.RF.RSA.Shared.AttributedEnum.ToString(units);
-
-            return str;
+            return numAndPrefix[0] + " " + numAndPrefix[1] + Zalrotor.RF.RSA.Shared.AttributedEnum.ToString(units);
         }
 
 
