@@ -119,16 +119,16 @@ namespace Zalrotor.RF.RSA.Shared
                for(int i = 0; i < criteriaTypes.Length; ++i)
                {
                    curCriteriaType = criteriaTypes[i];
-                   ArrayList list = new ArrayList();
+                   ArrayList matchingTypes = new ArrayList();
                    
                    if(assemblies[i] != null)
                    {
-                       foreach(string pse in assemblies[i])
+                       foreach(string assemblyFile in assemblies[i])
                        {
-                           fileBeingLoading = pse;
+                           fileBeingLoading = assemblyFile;
                            // Keeps a trail of every assembly loaded so far for the error text.
                            loadingAssemblyInfo += "Loading assembly:" + fileBeingLoading + "\n";
-                           Assembly assem = Assembly.LoadFrom(pse);
+                           Assembly assem = Assembly.LoadFrom(assemblyFile);
                            if(assem != null)
                            {
                                // Only public types are considered, unlike discovery, which looks
@@ -138,15 +138,15 @@ namespace Zalrotor.RF.RSA.Shared
                                {
                                    if(IncludeType(t, curCriteriaType))
                                    {
-                                       list.Add(t);
+                                       matchingTypes.Add(t);
                                    }
                                }
                            }
                        }
                        // Duplicates are possible if the same file is listed twice for a criteria
                        // type.
-                       types[i] = new Type[list.Count];
-                       list.CopyTo(types[i]);
+                       types[i] = new Type[matchingTypes.Count];
+                       matchingTypes.CopyTo(types[i]);
                    }
                }
             } 
@@ -255,10 +255,10 @@ namespace Zalrotor.RF.RSA.Shared
             // Every slot stays null unless the directory exists and holds at least one matching
             // file.
             string[][] ret = new string[criteriaTypes.Length][];
-            ArrayList[] list = new ArrayList[criteriaTypes.Length];
-            for(int i = 0; i < list.Length; ++i)
+            ArrayList[] matchingFiles = new ArrayList[criteriaTypes.Length];
+            for(int i = 0; i < matchingFiles.Length; ++i)
             {
-                list[i] = new ArrayList();
+                matchingFiles[i] = new ArrayList();
             }
 
             try
@@ -300,7 +300,7 @@ namespace Zalrotor.RF.RSA.Shared
                                 {
                                     if (IncludeType(t, criteriaTypes[i]))
                                     {
-                                        list[i].Add(curFile);
+                                        matchingFiles[i].Add(curFile);
                                         // A file is listed at most once per criteria type, however
                                         // many types in it match.
                                         break;
@@ -311,8 +311,8 @@ namespace Zalrotor.RF.RSA.Shared
 
                         for (int i = 0; i < criteriaTypes.Length; ++i)
                         {
-                            ret[i] = new string[list[i].Count];
-                            list[i].CopyTo(ret[i]);
+                            ret[i] = new string[matchingFiles[i].Count];
+                            matchingFiles[i].CopyTo(ret[i]);
                         }
 
                     }
