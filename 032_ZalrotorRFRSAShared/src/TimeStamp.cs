@@ -150,7 +150,7 @@ namespace Zalrotor.RF.RSA.Shared
             {
                 // Counts seconds from DateTime tick zero and ignores Valid. For example,
                 // 10,000,000 base ticks plus an offset of 0.25 gives 1.25.
-                decimal ticks = (decimal)m_baseTime.Ticks;
+                decimal ticks = m_baseTime.Ticks;
                 return ticks * secondsPerTick + m_highResOffset;
             }
             set
@@ -163,7 +163,7 @@ namespace Zalrotor.RF.RSA.Shared
                 // DateTime.MaxValue make the DateTime constructor throw.
                 long newBaseTicks = (long)valueInTicks;
                 m_baseTime = new DateTime(newBaseTicks);
-                m_highResOffset = (valueInTicks - (decimal)newBaseTicks) * secondsPerTick;
+                m_highResOffset = (valueInTicks - newBaseTicks) * secondsPerTick;
                 // Assigning Seconds always marks the stamp valid.
                 m_valid = true;
             }
