@@ -325,7 +325,7 @@ namespace Zalrotor.RF.RSA.Shared
 
 				// Converts the first dark pixel back to trace units; a column with no dark pixel
 				// yields the bottom of the bitmap.
-				double norm = yMin + ((bmY2 - (double)y) / yRatio);
+				double norm = yMin + ((bmY2 - y) / yRatio);
 
 				m_normalized[i] = norm;
 			}
@@ -403,7 +403,7 @@ namespace Zalrotor.RF.RSA.Shared
 			m_wfm.GetXRange(out xMin, out xMax);
 
 			// Spreads the columns over the X range, from xMin to xMax.
-			double xIncrement = (xMax - xMin)/ (double)(m_normPoints - 1);
+			double xIncrement = (xMax - xMin)/ (m_normPoints - 1);
 			double x0 = xMin;
 			foreach (MaskPoint mp in m_selectPoints)
 			{
