@@ -161,10 +161,10 @@ namespace Zalrotor.RF.RSA.Shared
         {
             if (m_deleted.Count == 0)
                 return;
-            var d = m_deleted.Pop();
-            int index = Math.Min(d.Item2, d.Item1.Points.Count);
-            d.Item1.Points.Insert(index, d.Item3);
-            SetLocalSelectedIndex(d.Item1, index);
+            var lastDeleted = m_deleted.Pop();
+            int index = Math.Min(lastDeleted.Item2, lastDeleted.Item1.Points.Count);
+            lastDeleted.Item1.Points.Insert(index, lastDeleted.Item3);
+            SetLocalSelectedIndex(lastDeleted.Item1, index);
             PointsNumChanged();
             FireEvent(changeReasonTableEditor.UndoAvailableChanged);
         }
