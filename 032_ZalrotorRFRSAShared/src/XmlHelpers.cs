@@ -173,12 +173,12 @@ namespace Zalrotor.RF.RSA.Shared
 		/// </summary>
 		private static bool SkipTo(XmlReader reader, string element, XmlNodeType type)
 		{
-			bool b = false;
+			bool found = false;
 			do
 			{
 				if (reader.NodeType == type && reader.Name == element)
 				{
-					b = true;
+					found = true;
 					break;
 				}
 				if (EOF(reader))
@@ -194,7 +194,7 @@ namespace Zalrotor.RF.RSA.Shared
 					reader.Skip();
 			}
 			while (reader.ReadState != ReadState.Error);
-			return b;
+			return found;
 		}
 
 		/// <summary>
