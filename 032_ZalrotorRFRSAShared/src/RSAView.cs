@@ -140,7 +140,7 @@ namespace Zalrotor.RF.RSA.Shared
 		{
 			// The system-menu close is routed through RequestClose so the chain removes the view
 			// first.
-			if ((m.Msg == Zalrotor.RF.RSA.Shared.RSAMessage.WM_SYSCOMMAND) && (((Int32)m.WParam & 0xFFF0) == (Int32)RSAMessage.SC_CLOSE))
+			if ((m.Msg == Zalrotor.RF.RSA.Shared.RSAMessage.WM_SYSCOMMAND) && (((Int32)m.WParam & 0xFFF0) == RSAMessage.SC_CLOSE))
 			{
 				RequestClose();
 				return;
