@@ -382,19 +382,19 @@ namespace Zalrotor.RF.RSA.Shared
 		/// </summary>
 		private class NotifyHandler : RemotableObject, IDelayedSubscription, IDisposable
 		{
-			public NotifyHandler(IsdbNotifyHelper parent, object p, string eventName, EventHandler lh, bool init)
+			public NotifyHandler(IsdbNotifyHelper parent, object parameter, string eventName, EventHandler localHandler, bool init)
 			{
-				m_parameter = p;
-				m_IDisposed = p as IDisposed2;
+				m_parameter = parameter;
+				m_IDisposed = parameter as IDisposed2;
 
-				initialize(parent, eventName, lh, init);
+				initialize(parent, eventName, localHandler, init);
 			}
 
-			public NotifyHandler(IsdbNotifyHelper parent, IDisposed2 item, string eventName, EventHandler lh, bool init)
+			public NotifyHandler(IsdbNotifyHelper parent, IDisposed2 item, string eventName, EventHandler localHandler, bool init)
 			{
 				m_parameter = m_IDisposed = item;
 
-				initialize(parent, eventName, lh, init);
+				initialize(parent, eventName, localHandler, init);
 			}
 
 			public void Initialize()
@@ -496,7 +496,7 @@ namespace Zalrotor.RF.RSA.Shared
 				Dispose(true);
 			}
 			
-			private void initialize(IsdbNotifyHelper parent, string eventName, EventHandler lh, bool init)
+			private void initialize(IsdbNotifyHelper parent, string eventName, EventHandler localHandler, bool init)
 			{
 				// Only public instance events are found; a missing name throws ArgumentException
 				// from the constructor.
@@ -508,7 +508,7 @@ namespace Zalrotor.RF.RSA.Shared
 					throw new ArgumentException("m_parameter doesn't have a public instance event named: " + eventName);
 
 				m_parent = parent;
-				m_localHandler = lh;
+				m_localHandler = localHandler;
 				m_initialize = init;
 
 				m_subscribed = false;
