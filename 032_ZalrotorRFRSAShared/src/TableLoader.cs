@@ -450,15 +450,15 @@ namespace Zalrotor.RF.RSA.Shared
             WhichLimit type;
             List<Triplet> pointsList;
             Triplet[] pointsArray;
-            public Segment(int num, WhichLimit type)
+            public Segment(int number, WhichLimit type)
             {
-                n = num;
+                n = number;
                 this.type = type;
             }
 
-            public Segment(int num, WhichLimit type, Triplet[] points)
+            public Segment(int number, WhichLimit type, Triplet[] points)
             {
-                n = num;
+                n = number;
                 this.type = type;
                 this.pointsArray = points;
             }
