@@ -50,17 +50,17 @@ namespace Zalrotor.RF.RSA.Shared
         internal class Point : IInternalTableEditorPoint, IReadOnlyInternalTableEditorPoint
         {
             private PointCollectionCell m_segment;
-            internal PointValue[] V;
+            internal PointValue[] Values;
 
             public Point(InternalTableEditorCell owner, PointCollectionCell segment, Triplet t)
             {
                 m_segment = segment;
-                V = new PointValue[] { new PointValue(owner.Info(0), t.Val1), new PointValue(owner.Info(1), t.Val2), new PointValue(owner.Info(2), t.Val3) };
+                Values = new PointValue[] { new PointValue(owner.Info(0), t.Val1), new PointValue(owner.Info(1), t.Val2), new PointValue(owner.Info(2), t.Val3) };
             }
 
-            public INumericParameter X { get { return V[0]; } }
-            public INumericParameter Y { get { return V[1]; } }
-            public INumericParameter Z { get { return V[2]; } }
+            public INumericParameter X { get { return Values[0]; } }
+            public INumericParameter Y { get { return Values[1]; } }
+            public INumericParameter Z { get { return Values[2]; } }
 
             public bool Selected
             {
@@ -73,7 +73,7 @@ namespace Zalrotor.RF.RSA.Shared
 
             public Triplet ToTriplet()
             {
-                return new Triplet(V[0].Value, V[1].Value, V[2].Value);
+                return new Triplet(Values[0].Value, Values[1].Value, Values[2].Value);
             }
         }
 
@@ -124,7 +124,7 @@ namespace Zalrotor.RF.RSA.Shared
                     FireEvent(changeReasonTableEditor.SortKeyValIsDuplicated, dup);
                     return;
                 }
-                index = pts.FindIndex(q => q.V[key].Value > p.V[key].Value);
+                index = pts.FindIndex(q => q.Values[key].Value > p.Values[key].Value);
                 if (index < 0)
                     index = pts.Count;
             }
@@ -196,9 +196,9 @@ namespace Zalrotor.RF.RSA.Shared
             Point p = SelectedPoint as Point;
             if (p == null)
                 return;
-            p.V[0].Value = x;
-            p.V[1].Value = y;
-            p.V[2].Value = z;
+            p.Values[0].Value = x;
+            p.Values[1].Value = y;
+            p.Values[2].Value = z;
             if (!m_editing)
                 FireEvent(changeReasonTableEditor.ValueChanged);
         }
@@ -226,18 +226,18 @@ namespace Zalrotor.RF.RSA.Shared
                     if (!checkRangeAllEntries && (i != lineToCheckRange || c != columnToCheckRange))
                         continue;
                     IValueInformation info = Info(c);
-                    double val = pts[i].V[c].Value;
+                    double val = pts[i].Values[c].Value;
                     double clipped = Math.Max(info.Minimum, Math.Min(info.Maximum, val));
                     if (clipped == val)
                         continue;
                     if (doClip)
                     {
                         double dup;
-                        pts[i].V[c].Value = clipped;
+                        pts[i].Values[c].Value = clipped;
                         FireEvent(changeReasonTableEditor.ClippedValueOutOfRange);
                         if (c == key && cancelClipDuplicateSortKey && IsDuplicate(pts, pts[i], c, out dup))
                         {
-                            pts[i].V[c].Value = orgSortKeyVal;
+                            pts[i].Values[c].Value = orgSortKeyVal;
                             FireEvent(changeReasonTableEditor.SortKeyValIsDuplicatedAfterAdjusted, dup);
                         }
                     }
@@ -254,7 +254,7 @@ namespace Zalrotor.RF.RSA.Shared
                 return bad;
             }
             Point sel = SelectedPoint as Point;
-            List<Point> sorted = pts.OrderBy(p => p.V[key].Value).ToList();
+            List<Point> sorted = pts.OrderBy(p => p.Values[key].Value).ToList();
             pts.Clear();
             pts.AddRange(sorted);
             if (sel != null)
@@ -496,12 +496,12 @@ namespace Zalrotor.RF.RSA.Shared
 
         private bool IsDuplicate(List<Point> pts, Point p, int column, out double duplicateVal)
         {
-            duplicateVal = p.V[column].Value;
+            duplicateVal = p.Values[column].Value;
             if (Info(column).DuplicatesAllowed)
                 return false;
             foreach (Point q in pts)
             {
-                if (q != p && q.V[column].Value == duplicateVal)
+                if (q != p && q.Values[column].Value == duplicateVal)
                     return true;
             }
             return false;
