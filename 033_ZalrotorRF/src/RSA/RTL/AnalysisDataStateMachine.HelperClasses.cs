@@ -525,7 +525,7 @@ namespace Zalrotor.RF.RSA.RTL
 		/// <summary>
 		/// Backing field for FullResultsComplete.
 		/// </summary>
-		private bool frc;
+		private bool m_fullResultsComplete;
 		// measurement-has-partial-results flag
 		internal bool     PartialResults= false;
 		// measurement-is-waiting-for-full-results flag
@@ -564,11 +564,11 @@ namespace Zalrotor.RF.RSA.RTL
 		{
 			get 
 			{
-				return frc; 
+				return m_fullResultsComplete; 
 			}
 			set 
 			{
-				frc = value; 
+				m_fullResultsComplete = value; 
 			}
 		}
 	}
