@@ -383,12 +383,12 @@ namespace Zalrotor.RF.RSA.RTL
         {
             get
             {
-                int num = -1;
+                int count = -1;
                 lock (m_measurements.SyncRoot)
                 {
-                    num = m_measurements.Count;
+                    count = m_measurements.Count;
                 }
-                return num;
+                return count;
             }
         }
         public IDataSource DataSource { get { return m_dataSource == null ? null : m_dataSource.DataSource; } }
