@@ -28,7 +28,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 		/// </summary>
 		private AutoResetEvent m_finishedWithSequence = new AutoResetEvent(false);
 
-		private DataAvailableDelegate q;
+		private DataAvailableDelegate m_dataAvailable;
 
 		// event for people to register a sink to
 		public event DataAvailableDelegate DataAvailable
@@ -38,12 +38,12 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				q += value;
+				m_dataAvailable += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				q -= value;
+				m_dataAvailable -= value;
 			}
 		}
 
@@ -353,7 +353,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 
 										// With no listeners nothing blocks, and the record is
 										// released right away in finally.
-										DataAvailableDelegate handler = q;
+										DataAvailableDelegate handler = m_dataAvailable;
 										if(handler != null)
 										{
 											handler(m_dataId, v.Count);
