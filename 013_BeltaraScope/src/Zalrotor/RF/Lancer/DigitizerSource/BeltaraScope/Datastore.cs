@@ -287,7 +287,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 		{
 			Thread.CurrentThread.Name = "Datastore";
 
-			// STEP 3
 			// Register to the main datastore and get an IDataStore returned.
 			m_ds = DataStore.Register("Stinger", ClientRole.ReaderController);
 
@@ -309,7 +308,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 					{
 						m_dataValid = true;
 
-						// STEP 4
 	
 						// create a view wrapper on the data
 						IDataWrapper df = null;
@@ -342,7 +340,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 									if(SamplesReceivedOK(v))
 									{
 										// raise an event to tell listening members that data has arrived.
-										// STEP 5
 
 										m_currentData = df;
 
@@ -358,7 +355,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 										{
 											handler(m_dataId, v.Count);
 
-											// STEP 6 
 											
 											// apps need to finish reading their data ASAP since we're locking the datastore
 											// until we get the signal
@@ -407,7 +403,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 					m_dataId++;
 					m_currentData = null;
 
-					// STEP 6.5
 					// release the sequence lock so another sequence can happen
 					m_ds.FinishedWithSequence(false);
 					m_ds.DeleteViews(s_viewSiteId);
