@@ -630,26 +630,26 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope {
 
         private object LookupParameter(string name, Type t) {
             // The lookup returns an array and only its first element is used.
-            object obj = ((object[])m_isdb.Lookup(name))[0];
-            if (null == obj)
+            object parameter = ((object[])m_isdb.Lookup(name))[0];
+            if (null == parameter)
                 throw new System.InvalidOperationException("parameter " + name + " not found");
-            if (!(t.IsInstanceOfType(obj)))
+            if (!(t.IsInstanceOfType(parameter)))
                 throw new System.InvalidOperationException("parameter " + name + " is not a " + t.Name);
-            return obj;
+            return parameter;
         }
 
         private object LookupParameter(string name, long index, Type t) {
-            object obj = m_isdb.Lookup(name, index);
-            if (null == obj)
+            object parameter = m_isdb.Lookup(name, index);
+            if (null == parameter)
                 throw new System.InvalidOperationException("parameter " + name + " not found");
-            if (!(t.IsInstanceOfType(obj)))
+            if (!(t.IsInstanceOfType(parameter)))
                 throw new System.InvalidOperationException("parameter " + name + " is not a " + t.Name);
-            return obj;
+            return parameter;
         }
 
         private int GetNumberChannels() {
-            ShortParameter obj = LookupParameter("hwAccount.Acq_numChannels", typeof(ShortParameter)) as ShortParameter;
-            return obj.Value;
+            ShortParameter numChannels = LookupParameter("hwAccount.Acq_numChannels", typeof(ShortParameter)) as ShortParameter;
+            return numChannels.Value;
         }
 
         /// <summary>
