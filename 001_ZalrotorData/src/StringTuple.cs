@@ -6,8 +6,8 @@ namespace Zalrotor.Data {
     /// <summary>
     /// Key is the element name written to the file and the dictionary key; Value is the raw text.
     /// </summary>
-    private string m_s1;
-    private string m_s2;
+    private string m_key;
+    private string m_value;
     private Units m_units;
 
     /// <summary>
@@ -17,8 +17,8 @@ namespace Zalrotor.Data {
     /// <param name="val">The value for this tuple.</param>
     /// <param name="units">The units associated with this tuple.</param>
     public StringTuple(string key, string val, Units units) {
-      m_s1 = key;
-      m_s2 = val;
+      m_key = key;
+      m_value = val;
       m_units = units;
     }
 
@@ -26,14 +26,14 @@ namespace Zalrotor.Data {
     /// Gets the key for this tuple.
     /// </summary>
     public string Key {
-      get { return m_s1; }
+      get { return m_key; }
     }
 
     /// <summary>
     /// Gets the value for this tuple.
     /// </summary>
     public string Value {
-      get { return m_s2; }
+      get { return m_value; }
     }
 
     /// <summary>
