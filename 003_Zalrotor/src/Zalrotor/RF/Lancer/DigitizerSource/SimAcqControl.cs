@@ -50,19 +50,19 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         public event EventHandler MaxSamplingFrequencyChanged;
         public event EventHandler MinSamplingFrequencyChanged;
 
-        private long rl;
+        private long recordLength;
 
         /// <summary>
         /// Record length starts at 0, below MinRecordLength, until a caller sets it.
         /// </summary>
         public long RecordLength
         {
-            get { return rl; }
+            get { return recordLength; }
             set
             {
-                if (rl != value)
+                if (recordLength != value)
                 {
-                    rl = value;
+                    recordLength = value;
                     if (RecordLengthChanged != null)
                         RecordLengthChanged(this, EventArgs.Empty);
                 }
@@ -140,11 +140,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         public event EventHandler BandwidthChanged;
         public event EventHandler MaxBandwidthChanged;
 
-        private double vs=0;
+        private double verticalScale=0;
         public double VerticalScale
         {
-            get { return vs; }
-            set { vs = value; }
+            get { return verticalScale; }
+            set { verticalScale = value; }
         }
 
         public string Coupling
@@ -154,19 +154,19 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         public event EventHandler CouplingChanged;
 
-        private InputTermination it;
+        private InputTermination termination;
 
         public InputTermination Termination
         {
             get
             {
-                return it;
+                return termination;
             }
             set
             {
-                if (it != value)
+                if (termination != value)
                 {
-                    it = value;
+                    termination = value;
                     if (TerminationChanged != null)
                     {
                         TerminationChanged(this, EventArgs.Empty);
