@@ -11,7 +11,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         #region local variables
         private Zalrotor.RF.RSA.Shared.IAnalysis analysis;
         private IAcqControl control;
-        private string ds;
+        private string dataSource;
         #endregion
 
 
@@ -58,8 +58,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         public string DataSource
         {
-            get { return ds; }
-            set { ds = value; }
+            get { return dataSource; }
+            set { dataSource = value; }
         }
 
         public int MaximumDataWindow
