@@ -760,23 +760,23 @@ namespace Zalrotor.RF.RSA.Server
             double ret;
             using (this.ISDB.BeginImplicitTransaction())
             {
-                decimal ret0
+                decimal baseValue
                     = internalGet(NumericAttribute.Value, 0);
-                ret = (double)ConvertOut(ret0, units);
+                ret = (double)ConvertOut(baseValue, units);
             }
             return ret;
         }
 
         public decimal GetValueDecimal(UnitsType units)
         {
-            decimal ret0;
-            decimal ret1;
+            decimal baseValue;
+            decimal convertedValue;
             using (this.ISDB.BeginImplicitTransaction())
             {
-                ret0 = internalGet(NumericAttribute.Value, 0);
-                ret1 = ConvertOut(ret0, units);
+                baseValue = internalGet(NumericAttribute.Value, 0);
+                convertedValue = ConvertOut(baseValue, units);
             }
-            return ret1;
+            return convertedValue;
         }
 
         public SetVal SetMinimum(double minimum)
@@ -2007,7 +2007,7 @@ namespace Zalrotor.RF.RSA.Server
                 up = !up;
                 incrAmount = -incrAmount;
             }
-            decimal old0 = internalValue;
+            decimal oldValue = internalValue;
 
             decimal newVal =
                 internalValue;
@@ -2048,7 +2048,7 @@ namespace Zalrotor.RF.RSA.Server
             // under OnIncrementOnly as well as under Always.
             decimal oldSettingRound = Quantize(newVal, true, policySetIndex);
             internalValue = oldSettingRound;
-            if (internalValue != old0)
+            if (internalValue != oldValue)
             {
                 // Rounded means the value moved but clamping or snapping altered the stepped
                 // target, or the decade walk stopped at a range bound.
