@@ -2448,9 +2448,9 @@ namespace Zalrotor.RF.RSA.Server
             // NextInSequence.
             if (newVal < new decimal(0)) {
                 decimal positiveVal = -newVal;
-                bool flag = this.NextInSequence(incrAmount, ref positiveVal, policySetIndex);
+                bool limitReached = this.NextInSequence(incrAmount, ref positiveVal, policySetIndex);
                 newVal = -positiveVal;
-                return flag;
+                return limitReached;
             }
             bool reachedLimit = false;
             decimal valBaseUnits = this.ConvertToBaseUnits(newVal);
