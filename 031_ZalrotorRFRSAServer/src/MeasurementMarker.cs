@@ -119,7 +119,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 get
                 {
-                    object obj = null;
+                    object current = null;
 
                     if (m_enumerator != null)
                     {
@@ -128,14 +128,14 @@ namespace Zalrotor.RF.RSA.Server
                             // Entries are keyed by domain info, so the DictionaryEntry value is
                             // the IMeasurementMarkerXDomain; before MoveNext or past the end the
                             // inner Current throws, and this yields null instead.
-                            obj = ((DictionaryEntry)m_enumerator.Current).Value;
+                            current = ((DictionaryEntry)m_enumerator.Current).Value;
                         }
                         catch
                         {
                         }
                     }
 
-                    return obj;
+                    return current;
                 }
             }
 
