@@ -101,11 +101,11 @@ namespace Zalrotor.RF.RSA.Server
 
       private void dependee_ValueChanged(object sender, EventArgs e)
       {
-         IBooleanSetting num = sender as IBooleanSetting;
+         IBooleanSetting dependee = sender as IBooleanSetting;
 
          if (sender != null)
          {
-            m_target.SetValue(num.Value);
+            m_target.SetValue(dependee.Value);
          }
       }
 

@@ -233,13 +233,13 @@ namespace Zalrotor.RF.RSA.Server
       private void
       dependee_RangeChanged(object sender, EventArgs e)
       {
-         INumericSetting num = sender as INumericSetting;
+         INumericSetting dependee = sender as INumericSetting;
          if (sender != null)
          {
             double min, max;
             UnitsType units;
-            num.GetRange(out min, out max);
-            units = num.BaseUnits;
+            dependee.GetRange(out min, out max);
+            units = dependee.BaseUnits;
             AdjustTargetRange(min, max, units);
          }
       }
@@ -247,12 +247,12 @@ namespace Zalrotor.RF.RSA.Server
       private void
       dependee_ValueChanged(object sender, EventArgs e)
       {
-         INumericSetting num = sender as INumericSetting;
+         INumericSetting dependee = sender as INumericSetting;
 
          if (sender != null && (m_trackWhat & TrackWhat.Value) != 0)
          {
-            UnitsType units = num.BaseUnits;
-            m_target.SetValue(num.Value, units);
+            UnitsType units = dependee.BaseUnits;
+            m_target.SetValue(dependee.Value, units);
          }
       }
 
