@@ -98,7 +98,7 @@ namespace Zalrotor.RF.RSA.RTL
 
 		#region Private variables
 
-		private delegate void IntIntDelegate(int i1, int i2);
+		private delegate void IntIntDelegate(int dataMachineIndex, int stopMessageId);
 
 		// Dictate the workings of the state machine.
 		//

@@ -1264,7 +1264,7 @@ namespace Zalrotor.RF.RSA.RTL
         /// <summary>
         /// Delegate to a run notification function.
         /// </summary>
-        private delegate void RunDelegate(bool b, ReanalysisSelection s, int i, bool b2);
+        private delegate void RunDelegate(bool reAnalysisActive, ReanalysisSelection reanalyseWhat, int stopMessageId, bool controlRun);
 
         /// <summary>
         /// Delegate to a void notification function.
