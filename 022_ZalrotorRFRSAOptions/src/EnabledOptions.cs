@@ -179,9 +179,9 @@ namespace Zalrotor.RF.RSA.Options
 
             object valueEnum = null;
 
-            int order;
+            int requiredOption;
             bool visible;
-            bool flag;
+            bool includeInAllOptionsEnabled;
             ProductClassification classfication;
 
             string description = null;
@@ -209,9 +209,9 @@ namespace Zalrotor.RF.RSA.Options
                         classfication,
                         out description,
                         out shortDescription,
-                        out order,
+                        out requiredOption,
                         out visible,
-                        out flag
+                        out includeInAllOptionsEnabled
                     );
 
                     // Options with no description or marked invisible are left out of both the
