@@ -780,8 +780,7 @@ namespace Zalrotor.Data {
     private string EncodeUrn(string urn) {
       // Only spaces are escaped, so a path such as "my schema.xsd" becomes "my%20schema.xsd";
       // other characters pass through unchanged.
-      string output = urn.Replace(" ", "%20");
-      return output;
+      return urn.Replace(" ", "%20");
     }
 
     private XmlReader CreateReader(Stream strm, string[] schemaUrn) {
@@ -789,8 +788,7 @@ namespace Zalrotor.Data {
         // The schemas are loaded first so that validation can fail early with "no schemas found"
         // before any of the header is read.
         XmlSchemaCollection xscs = LoadSchemas(strm, schemaUrn);
-        XmlValidatingReader validatingReader = CreateValidatingReader(strm, xscs);
-        return validatingReader;
+        return CreateValidatingReader(strm, xscs);
       }
       else {
         XmlTextReader normalTextReader = new XmlTextReader(strm);
