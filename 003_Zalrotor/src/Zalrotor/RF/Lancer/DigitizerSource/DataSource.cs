@@ -1922,8 +1922,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private IQRecord CreateEmptyIQRecord()
         {
             // Recordset data
-            IQRecord iqRecord = new IQRecord(m_dataCache);
-            return iqRecord;
+            return new IQRecord(m_dataCache);
         }
 
         /// <summary>
