@@ -121,10 +121,10 @@ namespace Zalrotor.RF.RSA.Server
         /// <returns>True if this <c>SearchOperation</c> can be applied to the source.</returns>
         public bool ApplicableToSource(ResultLimitInformation source)
         {
-            bool b;
+            bool applicable;
             using (ISDB.BeginImplicitTransaction())
-                b = ApplicableToSource(source, GetComparison());
-            return b;
+                applicable = ApplicableToSource(source, GetComparison());
+            return applicable;
         }
 
         /// <summary>
