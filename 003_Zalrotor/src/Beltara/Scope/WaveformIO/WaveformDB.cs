@@ -331,12 +331,11 @@ namespace Beltara.Scope.WaveformIO
             };
             foreach (double step in steps)
             {
-                double ss = (double)step;
                 // The comparison is strict, so a value that is exactly on a step moves up to the
                 // next one. For example, 0.2 gives 0.5 and 0.3 gives 0.5.
-                if (scale < ss)
+                if (scale < step)
                 {
-                    return ss;
+                    return step;
                 }
             }
             return scale;
@@ -415,7 +414,7 @@ namespace Beltara.Scope.WaveformIO
                 startindex = 0;
             if (endindex >= wfm.Count)
                 endindex = (int)(wfm.Count - 1);
-            for (int i = (int)startindex; i <= endindex; i++)
+            for (int i = startindex; i <= endindex; i++)
             {
                 double value = wfm[i];
                 double time = wfm.Horizontal.IndexToValue(i);
