@@ -109,17 +109,17 @@ namespace Zalrotor.RF.RSA.RTL
 
 		// Determine the state of the state machine flags.
 		//
-		private int      m_runRcv = (int)0;
-		private int      m_suspend = (int)0;
-		private int      m_resume = (int)0;
-		private int      m_abort = (int)0;
-		private int      m_endNotify = (int)0;
+		private int      m_runRcv = 0;
+		private int      m_suspend = 0;
+		private int      m_resume = 0;
+		private int      m_abort = 0;
+		private int      m_endNotify = 0;
 		private volatile int      m_notifyMsgId;
-		private int      m_paramChanged = (int)0;
-		private int      m_paramChangedSetupOnly = (int)0;
-		private int      m_runChanged = (int)0;
-		private int      m_singleShot = (int)0;
-		private int      m_reanalysisActive = (int)0;
+		private int      m_paramChanged = 0;
+		private int      m_paramChangedSetupOnly = 0;
+		private int      m_runChanged = 0;
+		private int      m_singleShot = 0;
+		private int      m_reanalysisActive = 0;
 		private ReanalysisSelection m_reanalyseWhat = ReanalysisSelection.None; // affects Setup and Run state
 
 		private bool     m_reanalysisNotifyReceived = false;
