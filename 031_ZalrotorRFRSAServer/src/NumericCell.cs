@@ -1769,20 +1769,20 @@ namespace Zalrotor.RF.RSA.Server
             {
                 getProportionIncrementAmount();
             }
-            decimal value1 = this.Quantize(val);
+            decimal quantized = this.Quantize(val);
             
             // With AlwaysChanged, listeners are notified even when the value is unchanged.
-            if ((value1 != old) || this.AlwaysChanged)
+            if ((quantized != old) || this.AlwaysChanged)
             {
-                this.internalValue = value1;
+                this.internalValue = quantized;
                 ChangeReason reason = ChangeReason.ValueChanged;
                 this.Changed(reason);
                 sv = SetVal.OK;
             }
 
-            if (value1 != val)
+            if (quantized != val)
             {
-                if (value1 != old)
+                if (quantized != old)
                 {
                     sv = SetVal.Quantized;
                 }
@@ -1814,13 +1814,13 @@ namespace Zalrotor.RF.RSA.Server
                 sv = SetVal.OutOfRange;
                 return sv;
             }
-            ChangeReason reason1 =
+            ChangeReason reason =
                 ChangeReason.Change1 | ChangeReason.Change4;
             this.internalMinimum = val;
 
             // quantize will check changed
-            reason1 = this.QuantizeCell(reason1);
-            this.Changed(reason1);
+            reason = this.QuantizeCell(reason);
+            this.Changed(reason);
             sv = SetVal.OK;
             return sv;
         }
@@ -1840,13 +1840,13 @@ namespace Zalrotor.RF.RSA.Server
                 return sv;
             }
 
-            ChangeReason reason1 =
+            ChangeReason reason =
                 ChangeReason.Change2 | ChangeReason.Change4;
             this.internalMaximum = val;
 
             // will check changed
-            reason1 = this.QuantizeCell(reason1);
-            this.Changed(reason1);
+            reason = this.QuantizeCell(reason);
+            this.Changed(reason);
             sv = SetVal.OK;
             return sv;
         }
@@ -1873,11 +1873,11 @@ namespace Zalrotor.RF.RSA.Server
             {
                 return SetVal.OutOfRange;
             }
-            ChangeReason reason1
+            ChangeReason reason
                 = ChangeReason.Change3;
             this.m_fixedIncrementSize[policySetIndex] = val;
-            reason1 = this.QuantizeCell(reason1);
-            this.Changed(reason1);
+            reason = this.QuantizeCell(reason);
+            this.Changed(reason);
             return sv;
         }
 
@@ -1899,11 +1899,11 @@ namespace Zalrotor.RF.RSA.Server
                 sv = SetVal.NoChange;
                 return sv;
             }
-            ChangeReason reason1
+            ChangeReason reason
                 = ChangeReason.Change8;
             this.m_proportionIncrement[policySetIndex] = val;
-            reason1 = this.QuantizeCell(reason1);
-            this.Changed(reason1);
+            reason = this.QuantizeCell(reason);
+            this.Changed(reason);
             return sv;
         }
 
@@ -1966,20 +1966,20 @@ namespace Zalrotor.RF.RSA.Server
             {
                 return SetVal.OutOfRange;
             }
-            ChangeReason reason1 = ChangeReason.Change4;
+            ChangeReason reason = ChangeReason.Change4;
             if (minChanged)
             {
-                reason1 |= (ChangeReason.Change1);
+                reason |= (ChangeReason.Change1);
             }
             if (maxChanged)
             {
-                reason1 |= (ChangeReason.Change2);
+                reason |= (ChangeReason.Change2);
             }
 
             this.internalMinimum = minimum;
             this.internalMaximum = maximum;
-            reason1 = this.QuantizeCell(reason1);
-            this.Changed(reason1);
+            reason = this.QuantizeCell(reason);
+            this.Changed(reason);
             return SetVal.OK;
         }
 
