@@ -263,7 +263,7 @@ namespace Zalrotor.RF.Lancer.RTL
         /// <param name="e">The exception.</param>
         private void HandleException(Exception e)
         {
-            (new Error(e, 117)).Fire(null);
+            (new Error(e, (int)LancerPIErrors.FatalError)).Fire(null);
         }
 
         /// <summary>
