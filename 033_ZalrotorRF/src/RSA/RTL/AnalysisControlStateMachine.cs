@@ -388,7 +388,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 catch (Exception e)
                 {
-                    new Error(e, 117).Fire();
+                    new Error(e, (int)LancerPIErrors.FatalError).Fire();
                     RunStopParameter.Value = false;
                 }
 
@@ -399,7 +399,7 @@ namespace Zalrotor.RF.RSA.RTL
                 {
                     if (outOfMemoryDetected)
                     {
-                        lastMeasInfo.MeasStatusConditions.AddStatusCondition(127);
+                        lastMeasInfo.MeasStatusConditions.AddStatusCondition((int)LancerPIErrors.OutOfMemory);
                         GC.Collect();
                     }
                 }
@@ -433,7 +433,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 catch (Exception e)
                 {
-                    new Error(e, 117).Fire();
+                    new Error(e, (int)LancerPIErrors.FatalError).Fire();
                     RunStopParameter.Value = false;
                 }
             }
@@ -511,7 +511,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -527,7 +527,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -543,7 +543,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -559,7 +559,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -584,7 +584,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -609,7 +609,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -627,7 +627,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
                 set = false;
             }
 
@@ -1405,7 +1405,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
                 addedMeasurement = null;
             }
             return addedMeasurement;
@@ -1478,7 +1478,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
                 measurement = null;
             }
             return measurement;
@@ -1531,7 +1531,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -1581,7 +1581,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
             }
         }
 
@@ -1628,7 +1628,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (System.Exception e)
             {
-                new Error(e, 117, s_errorMessage).Fire(this.Analysis.ID);
+                new Error(e, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(this.Analysis.ID);
                 valid = false;
             }
             return valid;
@@ -2269,7 +2269,7 @@ namespace Zalrotor.RF.RSA.RTL
                 {
                     // The error is created but not fired. The thread is closed and initialization
                     // reports failure.
-                    new Error(e, 117);
+                    new Error(e, (int)LancerPIErrors.FatalError);
                     this.CloseAnalysisThread();
                 }
             }
