@@ -272,7 +272,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (Exception exc)
             {
-                new Error(exc, 117, s_errorMessage).Fire(Analysis.ID);
+                new Error(exc, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(Analysis.ID);
             }
         }
 
@@ -286,7 +286,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (Exception exc)
             {
-                new Error(exc, 117, s_errorMessage).Fire(Analysis.ID);
+                new Error(exc, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(Analysis.ID);
             }
         }
 
@@ -313,7 +313,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (Exception exc)
             {
-                new Error(exc, 117, s_errorMessage).Fire(Analysis.ID);
+                new Error(exc, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(Analysis.ID);
             }
         }
 
@@ -327,7 +327,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (Exception exc)
             {
-                new Error(exc, 117, s_errorMessage).Fire(Analysis.ID);
+                new Error(exc, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(Analysis.ID);
             }
         }
 
@@ -668,7 +668,7 @@ namespace Zalrotor.RF.RSA.RTL
             }
             catch (Exception exc)
             {
-                new Error(exc, 117, s_errorMessage).Fire(Analysis.ID);
+                new Error(exc, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(Analysis.ID);
             }
         }
 
@@ -743,7 +743,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 catch (Exception exc)
                 {
-                    new Error(exc, 117, s_errorMessage).Fire(Analysis.ID);
+                    new Error(exc, (int)LancerPIErrors.FatalError, s_errorMessage).Fire(Analysis.ID);
                 }
             }
         }
@@ -1278,18 +1278,18 @@ namespace Zalrotor.RF.RSA.RTL
             catch (Exception exc)
             {
                 result = ProcessDataResult.ErrorEncountered;
-                Error acqError = new Error(exc, 117);
+                Error acqError = new Error(exc, (int)LancerPIErrors.FatalError);
                 acqError.Fire(null);
                 StopFlag = true;
             }
 
             if (outOfMemory)
             {
-                measurementInfo.MeasStatusConditions.AddStatusCondition(127);
+                measurementInfo.MeasStatusConditions.AddStatusCondition((int)LancerPIErrors.OutOfMemory);
             }
             else
             {
-                measurementInfo.MeasStatusConditions.RemoveStatusCondition(127);
+                measurementInfo.MeasStatusConditions.RemoveStatusCondition((int)LancerPIErrors.OutOfMemory);
             }
 
             if (result == ProcessDataResult.PartialResultsComplete)
@@ -1422,7 +1422,7 @@ namespace Zalrotor.RF.RSA.RTL
                 }
                 catch (Exception exc)
                 {
-                    new Error(exc, 117).Fire(Analysis.ID);
+                    new Error(exc, (int)LancerPIErrors.FatalError).Fire(Analysis.ID);
                     CloseAnalysisThread();
                 }
             }
