@@ -379,8 +379,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // fell below 0 Hz (the centre was moved up so that the band starts at 0 Hz).
             bool cannotDoValidConfiguration = (invalidStopFreq || (!invalidStartFreq && !invalidStopFreq && !m_difParametersValid));
             bool CF_Adjusted = invalidStartFreq && !invalidStopFreq;
-            StatusCondition(2048, cannotDoValidConfiguration);
-            StatusCondition(2051, CF_Adjusted);
+            StatusCondition((int)LancerPIErrors.StopFrequencyLimitExceeded, cannotDoValidConfiguration);
+            StatusCondition((int)LancerPIErrors.StartFrequencyLimitExceeded, CF_Adjusted);
             
             if (destSamples > 0)
             {
@@ -831,7 +831,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 // Code 2021 marks simulated digitizer data.
                 if (m_parent.AcqControl.IsSimulation)
                 {
-                    StatusCondition(2021, true);
+                    StatusCondition((int)LancerPIErrors.SimulatedData, true);
                 }
             }
 
@@ -1373,7 +1373,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 {
                     // The Error object is created but not thrown. The thread is closed, and
                     // InitializeThread returns false.
-                    Error err = new Error(e, 117);
+                    Error err = new Error(e, (int)LancerPIErrors.FatalError);
                     CloseAnalysisThread();
                 }
             }
@@ -1855,8 +1855,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         }
                     }
 
-                    StatusCondition(2054, insufficientMemory);
-                    StatusCondition(2055, comException, exceptionString, false);
+                    StatusCondition((int)LancerPIErrors.OutOfMemoryDownconverter, insufficientMemory);
+                    StatusCondition((int)LancerPIErrors.DownconversionFailure, comException, exceptionString, false);
 
                     // An empty request (destSamples of 0) still produces a completed record, so
                     // analysis receives a record and its status conditions even when there is no
@@ -1879,12 +1879,12 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             }
             finally
             {
-                StatusCondition(2049, incorrectMultiRecordSize, false);
-                StatusCondition(2052, lastMultiAcqRecord, false);
+                StatusCondition((int)LancerPIErrors.InsufficientDigitizerSamples, incorrectMultiRecordSize, false);
+                StatusCondition((int)LancerPIErrors.MultiAcqNotSupported, lastMultiAcqRecord, false);
                 // Code 2049 is set twice here with the same number. The second call decides the
                 // final state, so it shows incorrectMultiRecordSize or didNotFillRecord.
-                StatusCondition(2049, incorrectMultiRecordSize || didNotFillRecord, false);
-                StatusCondition(2050, insufficientRecord);
+                StatusCondition((int)LancerPIErrors.InsufficientDigitizerSamples, incorrectMultiRecordSize || didNotFillRecord, false);
+                StatusCondition((int)LancerPIErrors.DecimationRateTooHigh, insufficientRecord);
             }
         }
 
