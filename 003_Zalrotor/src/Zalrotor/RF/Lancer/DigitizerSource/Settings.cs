@@ -898,7 +898,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 if ((triggerPosPercent < minTriggerPosDiff) ||
                     (triggerPosPercent > (100 - minTriggerPosDiff)))
                 {
-                    RSA.Shared.Error error = new RSA.Shared.Error(2053);
+                    RSA.Shared.Error error = new RSA.Shared.Error((int)LancerPIErrors.TriggerPositionNotSupported);
                     error.Fire();
                 }
             }
