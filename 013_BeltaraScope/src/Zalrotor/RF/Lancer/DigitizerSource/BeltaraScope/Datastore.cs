@@ -387,7 +387,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource.BeltaraScope
 						break;
 					}
 
-					new Error(e, 117, "scope.exe running: " + processExists).Fire(null);
+					new Error(e, (int)LancerPIErrors.FatalError, "scope.exe running: " + processExists).Fire(null);
 				}
 				finally
 				{
