@@ -1531,7 +1531,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 // take out the sign
                 decimal newVal = Math.Abs(val);
-                int decImal = 0;
+                int exponent = 0;
                 // get mantissa into normal range, with a loop
                 // accumulate radix point adjustments
                 if ((newVal < 1) && (newVal > 0))
@@ -1542,7 +1542,7 @@ namespace Zalrotor.RF.RSA.Server
                     while (newVal < 1)
                     {
                         newVal *= 10.0M;
-                        decImal--;
+                        exponent--;
                     }
                 }
                 else
@@ -1552,7 +1552,7 @@ namespace Zalrotor.RF.RSA.Server
                     while (newVal >= 10.0M)
                     {
                         newVal *= 0.1M;
-                        ++decImal;
+                        ++exponent;
                     }
                 }
 
@@ -1591,18 +1591,18 @@ namespace Zalrotor.RF.RSA.Server
                 // is different.
 
                 // if its greater than 0
-                if (decImal >= 0) {
+                if (exponent >= 0) {
 				    // Multiplying in steps by 10 or 0.1 keeps the decimal scale that the loops
 				    // above produced. Changing this to a single power-of-ten computation can
 				    // change the trailing digits of the stored value.
-				    while (decImal > 0) {
+				    while (exponent > 0) {
 					    newVal *= 10.0M;
-					    --decImal;
+					    --exponent;
 				    }
-			    } else if (decImal < 0) {
-				    while (decImal < 0) {
+			    } else if (exponent < 0) {
+				    while (exponent < 0) {
 					    newVal *= 0.1M;
-					    ++decImal;
+					    ++exponent;
 				    }
 			    }
 
