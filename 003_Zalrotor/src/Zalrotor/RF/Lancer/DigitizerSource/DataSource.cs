@@ -2054,33 +2054,33 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 m_dif.Flush();
             }
             
-            int passwhat;
-            DSPLErrorCode result = m_dif.Apply(src, dest, destOffset, out passwhat);
+            int outputCount;
+            DSPLErrorCode result = m_dif.Apply(src, dest, destOffset, out outputCount);
             if (result != DSPLErrorCode.DSPLSuccess)
             {
                 // A DSP error counts as zero output, which the caller treats as a failed pass.
-                passwhat = 0;
+                outputCount = 0;
             }
 
-            return passwhat;    // Count of samples in the destination buffer
+            return outputCount;    // Count of samples in the destination buffer
         }
 
         private bool CopyToTransferBuffer(IQArray src, int[] dest, int srcCount, double scaling)
         {
-            int tmpCount = (dest == null) ? 0 : dest.Length;
+            int destLength = (dest == null) ? 0 : dest.Length;
 
-            if (tmpCount < srcCount * 2)
+            if (destLength < srcCount * 2)
             {
                 return false;
             }
 
-            IQ tmp = new IQ();
+            IQ sample = new IQ();
             float scale = (float)scaling;
             for (int index = 0; index < srcCount; ++index)
             {
-                tmp = src[index];
-                dest[index * 2] = (int)(tmp.I * scale);
-                dest[index * 2 + 1] = (int)(tmp.Q * scale);
+                sample = src[index];
+                dest[index * 2] = (int)(sample.I * scale);
+                dest[index * 2 + 1] = (int)(sample.Q * scale);
             }
 
             return true;
