@@ -89,12 +89,12 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             /// </summary>
             static public void Read(MyNormalizedVector v, string filename)
             {
-                FileStream s1 = null;
+                FileStream fileStream = null;
                 bool ownVector = true;
                 try
                 {
-                    s1 = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    StreamReader reader = new StreamReader(s1);
+                    fileStream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
+                    StreamReader reader = new StreamReader(fileStream);
                     LAHeader header = ReadHeader(reader);
                     v.XIncr = 1.0 / header.fs;
                     v.vscale = header.vs;
@@ -131,8 +131,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 }
                 finally
                 {
-                    if (s1 != null)
-                        s1.Close();
+                    if (fileStream != null)
+                        fileStream.Close();
                     if (ownVector)
                     {
                         v.ReadVector = new LAReader(filename, v);
