@@ -235,7 +235,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             {
                 get
                 {
-                    return (double)m_vector[index + m_offset];
+                    return m_vector[index + m_offset];
                 }
             }
 
@@ -251,7 +251,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             {
                 get
                 {
-                    return (double)m_vector.Horizontal.ZeroIndex * m_vector.Horizontal.Spacing;
+                    return m_vector.Horizontal.ZeroIndex * m_vector.Horizontal.Spacing;
                 }
             }
         }
