@@ -47,7 +47,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         public bool GetData(int startIndex, int count, IQArray retArray)
         {
-            bool flag = true;
+            bool success = true;
             // The count is clamped to samples transferred into this record, so asking for more
             // than was captured returns only what exists.
             count = (int) Math.Min((long) count, this.m_numSamplesTransferred);
@@ -57,18 +57,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 // InternalGetData fills m_getDataArray through the delegate, so m_getDataArray
                 // must be set before this call.
-                int count2 = this.InternalGetData(startIndex, count, null, this.m_stuffDataInIQArray);
-                retArray.Count = count2;
+                int samplesRead = this.InternalGetData(startIndex, count, null, this.m_stuffDataInIQArray);
+                retArray.Count = samplesRead;
             }
             catch (Exception exception)
             {
                 // On any read failure the caller gets an empty array and false rather than an
                 // exception.
                 retArray.Count = 0;
-                flag = false;
+                success = false;
                 string message = exception.Message;
             }
-            return flag;
+            return success;
         }
 
         public bool GetData2(int startIndex, int count, out IQArray retArray)
@@ -91,38 +91,38 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         public bool WriteData(RSA6100DataFile dataFile, AbortDelegate shouldAbort, int offset, int length)
         {
-            bool flag = true;
+            bool success = true;
             this.m_writeDataFile = dataFile;
             try
             {
                 // Raw ints go straight to the file unscaled; ScalingFactor is not applied on this
                 // path.
-                int num = this.InternalGetData(offset, length, shouldAbort, new DoSomethingWithData(this.StuffDataInDataFile));
-                flag = num != 0;
+                int samplesRead = this.InternalGetData(offset, length, shouldAbort, new DoSomethingWithData(this.StuffDataInDataFile));
+                success = samplesRead != 0;
             }
             catch (Exception exception)
             {
-                flag = false;
+                success = false;
                 string message = exception.Message;
             }
-            return flag;
+            return success;
         }
 
         public bool WriteData(VSAFileWriterWrapper dataFile, AbortDelegate shouldAbort, int offset, int length)
         {
-            bool flag = true;
+            bool success = true;
             try
             {
                 // The shared export buffer is sized to the full requested length, which is where
                 // an OutOfMemoryException can arise for long records.
                 this.m_vsaExportData.Count = length;
                 this.m_getDataArray = this.m_vsaExportData;
-                int num = this.InternalGetData(offset, length, shouldAbort, new DoSomethingWithData(this.StuffDataInIQArray));
-                if (num > 0)
+                int samplesRead = this.InternalGetData(offset, length, shouldAbort, new DoSomethingWithData(this.StuffDataInIQArray));
+                if (samplesRead > 0)
                 {
-                    dataFile.WriteFile(this.m_settings.CenterFrequency, this.m_settings.SamplingFrequency, this.m_vsaExportData, 0, num);
+                    dataFile.WriteFile(this.m_settings.CenterFrequency, this.m_settings.SamplingFrequency, this.m_vsaExportData, 0, samplesRead);
                 }
-                flag = num != 0;
+                success = samplesRead != 0;
             }
             catch (OutOfMemoryException exception)
             {
@@ -133,12 +133,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 string message = exception.Message;
                 throw new InvalidOperationException("There is insufficient virtual memory to complete the operation");
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                flag = false;
-                string str = exception2.Message;
+                success = false;
+                string message = exception.Message;
             }
-            return flag;
+            return success;
         }
 
         public void PrepareForDataTransfer(long requestedSize, out int[] xfrBuffer, out int numberOfTransfersRequired)
@@ -185,51 +185,51 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 return 0;
             }
-            int num = StartIndex * 2;
-            int num2 = Count * 2;
+            int startInt = StartIndex * 2;
+            int intCount = Count * 2;
             int[] dataBuffer;
             uint startAddress = 0;
-            int num4 = 0;
+            int intsRead = 0;
             // With Count 3000 (6000 ints) and ReadBufferSize 4096, reads are 4096 then 1904 ints.
-            int size = (num2 > this.m_dataCache.ReadBufferSize) ? this.m_dataCache.ReadBufferSize : num2;
-            startAddress = (uint)num;
-            int num6 = 0;
-            int num7 = num2;
+            int size = (intCount > this.m_dataCache.ReadBufferSize) ? this.m_dataCache.ReadBufferSize : intCount;
+            startAddress = (uint)startInt;
+            int sampleOffset = 0;
+            int intsLeft = intCount;
             do
             {
                 if ((shouldAbort != null) && shouldAbort())
                 {
                     return 0;
                 }
-                int num5;
+                int chunkInts;
                 // The cache hands out its one read buffer: its lock is held until del has copied
                 // it, so another reader (a save beside the running analysis) cannot refill it.
                 lock (this.m_dataCache)
                 {
-                    num5 = (int)this.m_dataCache.ReadData(base.RecordSetID, base.ID, startAddress, (uint)size, out dataBuffer);
-                    if (num5 == 0)
+                    chunkInts = (int)this.m_dataCache.ReadData(base.RecordSetID, base.ID, startAddress, (uint)size, out dataBuffer);
+                    if (chunkInts == 0)
                     {
                         // A zero-length read ends the loop early and the partial count is returned.
                         break;
                     }
-                    del(num5, num6, dataBuffer);
+                    del(chunkInts, sampleOffset, dataBuffer);
                 }
-                num4 += num5;
-                startAddress += (uint)num5;
-                num7 -= num5;
+                intsRead += chunkInts;
+                startAddress += (uint)chunkInts;
+                intsLeft -= chunkInts;
                 // The sample offset advances by half the ints read, keeping output positions in
                 // samples.
-                num6 += num5 / 2;
+                sampleOffset += chunkInts / 2;
                 // Once the remainder fits in one buffer, the last read asks for exactly what is
                 // left.
-                if ((num7 - size) <= 0)
+                if ((intsLeft - size) <= 0)
                 {
-                    size = num7;
+                    size = intsLeft;
                     continue;
                 }
             }
-            while (num7 > 0);
-            return (num4 / 2);
+            while (intsLeft > 0);
+            return (intsRead / 2);
         }
 
         /// <summary>
@@ -238,13 +238,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void StuffDataInIQArray(int numInts, int iqOffset, int[] dataBuffer)
         {
-            int num = iqOffset;
+            int iqIndex = iqOffset;
             for (uint i = 0; i < numInts; i += 2)
             {
                 IQ iq;
                 iq.I = (float)(dataBuffer[i] * this.m_scalingFactor);
                 iq.Q = (float)(dataBuffer[i + 1] * this.m_scalingFactor);
-                this.m_getDataArray[num++] = iq;
+                this.m_getDataArray[iqIndex++] = iq;
             }
         }
 
