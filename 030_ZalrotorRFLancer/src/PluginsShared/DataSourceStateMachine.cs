@@ -134,22 +134,22 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // replaced by anything, Normally is replaced only by Abort or Exit, Abort only by
             // Exit, and Exit is never replaced. For example, (Abort, Normally) gives true and
             // (Normally, Abort) gives false.
-            bool flag = false;
+            bool isUpgraded = false;
             switch (s2)
             {
                 case StopWhen.Invalid:
-                    flag = true;
+                    isUpgraded = true;
                     break;
 
                 case StopWhen.Normally:
-                    flag = (s1 == StopWhen.Abort || s1 == StopWhen.Exit);
+                    isUpgraded = (s1 == StopWhen.Abort || s1 == StopWhen.Exit);
                     break;
 
                 case StopWhen.Abort:
-                    flag = s1 == StopWhen.Exit;
+                    isUpgraded = s1 == StopWhen.Exit;
                     break;
             }
-            return flag;
+            return isUpgraded;
         } // IsUpgradedStop
 
         public bool Stopped
