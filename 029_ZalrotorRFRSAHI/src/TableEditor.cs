@@ -1638,7 +1638,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			// carry into a later use of the form.
 			if (!m_illegalExit)
 			{
-				bool flag = false;
+				bool tooFewPoints = false;
 
 				// Below the minimum point count, OK shows the error and the form stays open. This
 				// check runs even while an in-cell edit is ending, because OK skips the
@@ -1646,10 +1646,10 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 				if (extGain.PointsCount < extGain.MinNumOfPointsEnableToDelete)
 				{
 					notifyPointsToApplyIsLack();
-					flag = true;
+					tooFewPoints = true;
 				}
                
-				if (!flag)
+				if (!tooFewPoints)
 				{
 					extGain.ClearDeletedPointsStack();
 
