@@ -50,7 +50,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             bool success = true;
             // The count is clamped to samples transferred into this record, so asking for more
             // than was captured returns only what exists.
-            count = (int) Math.Min((long) count, this.m_numSamplesTransferred);
+            count = (int) Math.Min(count, this.m_numSamplesTransferred);
             retArray.Count = count;
             this.m_getDataArray = retArray;
             try
