@@ -1143,7 +1143,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // Each value is converted to Amps and combined as (input + (n-1)*average)/n,
                     // then converted back. For example, with n=3, average 2 and input 5 (both in
                     // Amps), the result is (5 + 2*2)/3 = 3.
-                    rtn = (float)(float)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert((dInput + ((n-1) * dAverage)) / n), UnitsType.A, units);
+                    rtn = (float)AmplitudeConverter.convert(Zalrotor.RF.RSA.Shared.RSAMath.SafeConvert((dInput + ((n-1) * dAverage)) / n), UnitsType.A, units);
                 }
                 else
                 {
