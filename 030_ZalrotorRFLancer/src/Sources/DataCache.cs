@@ -75,7 +75,7 @@ namespace Zalrotor.RF.Lancer.Sources
 		public uint ReadData(int recordSetID, int recordID, uint StartIndex, uint requestedCount,out int[] dataBuffer)
 		{
 			dataBuffer = null;
-			return ReadData(ref dataBuffer, recordSetID, recordID, (long)StartIndex, (long)requestedCount);
+			return ReadData(ref dataBuffer, recordSetID, recordID, StartIndex, requestedCount);
 		}
 
 		public int MaxNumberOfRecordSets
