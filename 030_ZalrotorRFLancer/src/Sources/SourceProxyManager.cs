@@ -990,14 +990,14 @@ namespace Zalrotor.RF.Lancer.Sources
             // Edges are rounded to two decimals, so tiny floating-point differences at the band
             // edges still count as inside. Example: acquired 100 MHz center with 40 MHz span
             // covers 80 to 120 MHz, so a 110 MHz center with 20 MHz span passes.
-            var acqSpan = Zalrotor.RF.RSA.Shared.RSAMath.Round ( acqDataSettings.CenterFrequency - acqDataSettings.Span / 2 , 2 );
-            var acqFinalSpan = Zalrotor.RF.RSA.Shared.RSAMath.Round ( acqSpan + acqDataSettings.Span , 2 );
+            var acqStart = Zalrotor.RF.RSA.Shared.RSAMath.Round ( acqDataSettings.CenterFrequency - acqDataSettings.Span / 2 , 2 );
+            var acqStop = Zalrotor.RF.RSA.Shared.RSAMath.Round ( acqStart + acqDataSettings.Span , 2 );
 
-            var reqSpan2 = Zalrotor.RF.RSA.Shared.RSAMath.Round ( reqCF - reqSpan / 2 , 2 );
+            var reqStart = Zalrotor.RF.RSA.Shared.RSAMath.Round ( reqCF - reqSpan / 2 , 2 );
 
-            var reqFinalSpan = Zalrotor.RF.RSA.Shared.RSAMath.Round ( reqCF + reqSpan / 2 , 2 );
+            var reqStop = Zalrotor.RF.RSA.Shared.RSAMath.Round ( reqCF + reqSpan / 2 , 2 );
 
-            var retVal = reqSpan2 >= acqSpan && reqFinalSpan <= acqFinalSpan;
+            var retVal = reqStart >= acqStart && reqStop <= acqStop;
 
             return retVal;
         }
