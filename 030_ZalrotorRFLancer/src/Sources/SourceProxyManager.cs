@@ -997,9 +997,7 @@ namespace Zalrotor.RF.Lancer.Sources
 
             var reqStop = Zalrotor.RF.RSA.Shared.RSAMath.Round ( reqCF + reqSpan / 2 , 2 );
 
-            var retVal = reqStart >= acqStart && reqStop <= acqStop;
-
-            return retVal;
+            return reqStart >= acqStart && reqStop <= acqStop;
         }
 
         private bool RequestedSameAsAcquisition ( double reqCF , double reqSpan , IRFInputDataSettings acqDataSettings )
