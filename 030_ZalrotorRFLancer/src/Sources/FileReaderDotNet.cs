@@ -48,8 +48,7 @@ namespace Zalrotor.RF.Lancer.Sources
 
 		public long Seek(long position)
 		{
-			long pos = myFStream.Seek(position, System.IO.SeekOrigin.Begin);
-			return pos;
+			return myFStream.Seek(position, System.IO.SeekOrigin.Begin);
 		}
 
 		public int Read(int[] buffer, int bufferOffset, int byteLength)
