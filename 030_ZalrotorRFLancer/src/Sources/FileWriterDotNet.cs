@@ -50,8 +50,7 @@ namespace Zalrotor.RF.Lancer.Sources
 
 		public long Seek(long position)
 		{
-			long pos = myFStream.Seek(position, System.IO.SeekOrigin.Begin);
-			return pos;
+			return myFStream.Seek(position, System.IO.SeekOrigin.Begin);
 		}
 
 		public int Write(int[] buffer, int bufferOffset, int byteLength)
