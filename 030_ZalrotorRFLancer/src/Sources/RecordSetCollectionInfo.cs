@@ -50,15 +50,13 @@ namespace Zalrotor.RF.Lancer.Sources
 			{
 				return null;
 			}
-			RecordInfo recordInfo = recordSetInfo.IsInCache(recordID);
-			return recordInfo;
+			return recordSetInfo.IsInCache(recordID);
 		}
 		
 		//search
 		public RecordSetInfo IsInCache(int recordSetID)
 		{
-			RecordSetInfo recordSetInfo = m_circularBuffer.GetItemById(recordSetID);
-			return recordSetInfo;
+			return m_circularBuffer.GetItemById(recordSetID);
 		}
 
 		//add if not found
