@@ -623,9 +623,7 @@ namespace Zalrotor.RF.Lancer
                         }
                         Segment[] segments = new Segment[]
                             { new Segment(1, points) };
-                        Table table = new Table(segments, true, interp);
-
-                        return table;
+                        return new Table(segments, true, interp);
                     }
                     return null;
                 }
