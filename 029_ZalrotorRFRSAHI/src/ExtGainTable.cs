@@ -1156,10 +1156,10 @@ namespace Zalrotor.RF.RSA.HI
 
         private void RefreshListView()
         {
-            int jj = extGain.PointsCount;
+            int pointCount = extGain.PointsCount;
             int i;
             int prevIndex = extGain.SelectedIndex;
-            for (i = 0; (i + 1) <= jj; ++i)
+            for (i = 0; (i + 1) <= pointCount; ++i)
             {
                 extGain.SelectedIndex = i;
             }
