@@ -109,30 +109,28 @@ namespace Zalrotor.RF.RSA.HI
 			Win32API.DrawThemeParentBackground(this.Handle, hDC, ref r2);
 			if (!this.Enabled)
 			{
-				Win32API.DrawThemeBackground(hTheme, hDC, iPartId, 4
-											,				/*PBS_DISABLED*/ ref r2,ref r2);
+				Win32API.DrawThemeBackground(hTheme, hDC, iPartId, PBS_DISABLED
+											, ref r2,ref r2);
 				return;
 			}
 			// The defaulted background is drawn under the hot and pressed states, and it replaces
 			// the normal one.
 			if (this.IsDefault)
 			{
-				Win32API.DrawThemeBackground(hTheme, hDC, iPartId, 5
-											,				/*PBS_DEFAULTED*/ ref r2,ref r2);
+				Win32API.DrawThemeBackground(hTheme, hDC, iPartId, PBS_DEFAULTED
+											, ref r2,ref r2);
 			}
 			switch (iStateId)
 			{
-				case 2:
-				case 3:
-					//PBS_HOT
-					//PBS_PRESSED
+				case PBS_HOT:
+				case PBS_PRESSED:
 					Win32API.DrawThemeBackground(hTheme, hDC, iPartId, iStateId, ref r2, ref r2);
 					break;
 				default:
 					if (!this.IsDefault)
 					{
-						Win32API.DrawThemeBackground(hTheme, hDC, iPartId, 1
-													,				/*PBS_NORMAL*/ ref r2,ref r2);
+						Win32API.DrawThemeBackground(hTheme, hDC, iPartId, PBS_NORMAL
+													, ref r2,ref r2);
 					}
 					break;
 			}
@@ -199,29 +197,29 @@ namespace Zalrotor.RF.RSA.HI
 		protected override void OnMouseEnter(EventArgs e)
 		{
 			base.OnMouseEnter(e);
-			iStateId = 2;		// PBS_HOT
+			iStateId = PBS_HOT;
 			this.Invalidate();
 		}
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			base.OnMouseLeave(e);
-			iStateId = 1;		// PBS_NORMAL
+			iStateId = PBS_NORMAL;
 			this.Invalidate();
 		}
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
-			iStateId = 3;		// PBS_PRESSED
+			iStateId = PBS_PRESSED;
 			this.Invalidate();
 		}
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			iStateId = 1;		// PBS_NORMAL
+			iStateId = PBS_NORMAL;
 			this.Invalidate();
 		}
 		private IntPtr hTheme = IntPtr.Zero;
-		private int iPartId = 1;	// BP_PUSHBUTTON
+		private int iPartId = PB_PUSHBUTTON;
 		/// <summary>
 		/// Starts at 0, which falls to the default branch and paints as normal until the mouse
 		/// first moves over the button.
