@@ -25,7 +25,7 @@ namespace Zalrotor.RF.Lancer.Sources
 		/// Capacity is counted in 32-bit samples, not bytes; the file on disk is four times this
 		/// size. The field is static, so every instance shares it.
 		/// </summary>
-		private static long s_fileSize = 1073741824L;
+		private static long s_fileSize = DataCacheFileSize;
 
 		private bool isInitialized = false;
 		private bool isDisposed = false;
