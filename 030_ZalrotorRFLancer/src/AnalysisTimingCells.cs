@@ -868,30 +868,30 @@ namespace Zalrotor.RF.Lancer
 			if (m_sourceSettings == null)
 				return;
 
-			double a, b = 0;
-			a = ComputeAnalysisAcqLength();
+			double analysisLength, spectrumLength = 0;
+			analysisLength = ComputeAnalysisAcqLength();
 			if (m_spectrumMode.Value == SpectrumAnalysisTimeMode.Independent)
 			{
 				// In Independent mode the spectrum span counts when it is a different measurement
 				// from the primary and the primary needs at most one acquisition, or when spectrum
 				// and primary are the same measurement.
-				bool doit = (m_primaryMeasurement != null) && (m_spectrumMeasurement != null)
+				bool spectrumIsSeparate = (m_primaryMeasurement != null) && (m_spectrumMeasurement != null)
 							&& (m_primaryMeasurement != m_spectrumMeasurement)
 							&& !(m_primaryMeasurement.NumberAcquisitionsNeeded > 1);
 
-				bool doit2 = (m_primaryMeasurement != null) && (m_spectrumMeasurement != null)
+				bool spectrumIsPrimary = (m_primaryMeasurement != null) && (m_spectrumMeasurement != null)
 							&& (m_primaryMeasurement == m_spectrumMeasurement);
-				if (doit || doit2)
-					b = ComputeSpectrumAcqLength();
+				if (spectrumIsSeparate || spectrumIsPrimary)
+					spectrumLength = ComputeSpectrumAcqLength();
 			}
-			// The acquisition must cover whichever of the analysis and spectrum spans is longer; b
-			// stays 0 unless the spectrum span is counted.
-			double c = System.Math.Max(a, b);
+			// The acquisition must cover whichever of the analysis and spectrum spans is longer;
+			// spectrumLength stays 0 unless the spectrum span is counted.
+			double requiredLength = System.Math.Max(analysisLength, spectrumLength);
 			// A zero result, such as a 0% or 100% trigger position in a trigger-relative mode,
 			// leaves the previous acquisition length and the source untouched.
-			if (c > 0)
+			if (requiredLength > 0)
 			{
-				m_acqLength.SetValue(c, UnitsType.s);
+				m_acqLength.SetValue(requiredLength, UnitsType.s);
 				SetSourceAcqLength();
 			}
 		}
