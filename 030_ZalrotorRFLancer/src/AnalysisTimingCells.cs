@@ -617,28 +617,28 @@ namespace Zalrotor.RF.Lancer
 			if (updateRanges || m_refreshRequestedRanges)
 			{
 				// analysis offset min/max ranges
-				double mi = minOffs;
+				double minAnalysisOffset = minOffs;
                 // Leaves at least one symbol after the latest allowed analysis offset, and never
                 // lets the upper bound drop below the smallest time unit.
-                double ma = System.Math.Max(minLen - m_oneSymbol, m_minTime);
-                m_analysisOffset.SetRange(mi, ma, UnitsType.s);
+                double maxAnalysisOffset = System.Math.Max(minLen - m_oneSymbol, m_minTime);
+                m_analysisOffset.SetRange(minAnalysisOffset, maxAnalysisOffset, UnitsType.s);
 				SetAutoAnalysisOffset();	// non-dependee kind of harmless touch
 				// spectrum offset min/max ranges
-				double im = System.Math.Max(minLen, m_minTime);
-				m_spectrumOffset.SetRange(minOffs, im, UnitsType.s);
+				double maxSpectrumOffset = System.Math.Max(minLen, m_minTime);
+				m_spectrumOffset.SetRange(minOffs, maxSpectrumOffset, UnitsType.s);
 				m_refreshRequestedRanges = false;
 			}
 			if (updateRanges)
 			{
 				// analysisLengthActual min/max ranges
 				maxOffs = System.Math.Max(maxOffs, precharge);
-				double am = aqlAct - maxOffs - m_oneSymbol;
-				m_analysisLengthActual.SetRange(m_oneSymbol, System.Math.Max(am, m_oneSymbol), UnitsType.s);
+				double maxAnalysisLength = aqlAct - maxOffs - m_oneSymbol;
+				m_analysisLengthActual.SetRange(m_oneSymbol, System.Math.Max(maxAnalysisLength, m_oneSymbol), UnitsType.s);
 				// The actual value is re-copied from the requested value after each range change,
 				// so the new range is applied to it.
 				SetAnalysisLengthActualFromRequested();	// non-dependee kind of harmless touch
-				double sm = aqlAct - maxLen;
-				m_spectrumLengthActual.SetRange(m_minTime, System.Math.Max(sm, m_minTime), UnitsType.s);
+				double maxSpectrumLength = aqlAct - maxLen;
+				m_spectrumLengthActual.SetRange(m_minTime, System.Math.Max(maxSpectrumLength, m_minTime), UnitsType.s);
 				SetSpectrumLengthActualFromRequested();	// non-dependee kind of harmless touch
 			}
 		}
@@ -837,12 +837,12 @@ namespace Zalrotor.RF.Lancer
 					// Requested length may use whatever time remains after the offset (at least
 					// the precharge), the precharge and one symbol, but never less than one
 					// symbol. Example: 10e-3 - 2e-3 - 1e-3 - 1e-6 = 6.999e-3 s.
-					double rl = System.Math.Max(minL - minO - pre - m_oneSymbol, m_oneSymbol);
-					m_analysisLengthRequested.SetRange(sym, rl, UnitsType.s);
+					double maxAnalysisLength = System.Math.Max(minL - minO - pre - m_oneSymbol, m_oneSymbol);
+					m_analysisLengthRequested.SetRange(sym, maxAnalysisLength, UnitsType.s);
 					// The spectrum length is bounded only by the time left after the spectrum
 					// offset, with the smallest time unit as floor.
-					double dl = System.Math.Max(minL - minS, m_minTime);
-					m_spectrumLengthRequested.SetRange(m_minTime, dl, UnitsType.s);
+					double maxSpectrumLength = System.Math.Max(minL - minS, m_minTime);
+					m_spectrumLengthRequested.SetRange(m_minTime, maxSpectrumLength, UnitsType.s);
 				}
 			}
 		}
