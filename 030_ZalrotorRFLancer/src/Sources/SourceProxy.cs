@@ -514,26 +514,26 @@ namespace Zalrotor.RF.Lancer.Sources
 
                 // Without fast frame support the cell starts at 0 and no range listener is
                 // registered.
-                INumericSetting root = null;
+                INumericSetting requestedFramesSetting = null;
                 if (manager.FastFrame != null)
                 {
-                    root = manager.FastFrame.RequestedFastFrames;
+                    requestedFramesSetting = manager.FastFrame.RequestedFastFrames;
                 }
-                fastFrameRequestedFrames = CreateCell(isdb, root, "ffReqFramesRFP",
+                fastFrameRequestedFrames = CreateCell(isdb, requestedFramesSetting, "ffReqFramesRFP",
                     new Cell.CellUpdateFunction(FastFrameRequestedFramesUpdate),
                     new EventHandler(fastFrameRequestedFramesRangeChanged));
                 // Set this to AlwaysChanged to handle the case where we are already in
                 // Fast Frame mode and we change the acquisition length.
                 fastFrameRequestedFrames.AlwaysChanged = true;
 
-                INumericSetting tmp = null;
+                INumericSetting intervalSetting = null;
                 if (manager.FastFrame != null)
                 {
-                    tmp = manager.FastFrame.FastFrameInterval;
+                    intervalSetting = manager.FastFrame.FastFrameInterval;
                 }
                 // fastFrameIntervalRangeChanged is attached to the source interval to mirror
                 // its range.
-                fastFrameInterval = CreateCell(isdb, tmp, "ffIntervalRFP",
+                fastFrameInterval = CreateCell(isdb, intervalSetting, "ffIntervalRFP",
                     new Cell.CellUpdateFunction(FastFrameIntervalUpdate),
                     new EventHandler(fastFrameIntervalRangeChanged));
                 // Set this to AlwaysChanged to handle the case where we are already in
