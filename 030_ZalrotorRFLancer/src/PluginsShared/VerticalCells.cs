@@ -349,14 +349,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 decimal decimalDiv = RSAMath.SafeConvert((max - min)*1.1f)/divisionsPerScale;
 				// max should be decimal, and (min) should be value
 
-                decimal max2 = 0;
+                decimal margin = 0;
 
 				// A flat trace gives a zero span, so the scale falls back to the magnitude of max
 				// and the margin is half the displayed span.
 				if (changeScale && (decimalDiv == (decimal)0))
 				{
                     scaleCell.ValueDecimal = RSAMath.SafeConvert(Math.Abs(max)) / divisionsPerScale;
-                    max2 = scaleCell.ValueDecimal * (decimal).5 * divisionsPerScale;  // it is used to calculate the new offset
+                    margin = scaleCell.ValueDecimal * (decimal).5 * divisionsPerScale;  // it is used to calculate the new offset
 				}
 				else
 				{
@@ -364,7 +364,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         scaleCell.ValueDecimal = decimalDiv;
                     // The margin is 5% of the displayed span, split to either side of the data.
                     // For example, scale 66 gives a margin of 3.3.
-                    max2 = scaleCell.ValueDecimal * (decimal).05 * divisionsPerScale;  // it is used to calculate the new offset
+                    margin = scaleCell.ValueDecimal * (decimal).05 * divisionsPerScale;  // it is used to calculate the new offset
 				}
 
 				switch(cells.Mode)
@@ -373,7 +373,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 					{
 						// Bottom mode puts the graph bottom one margin below min; top mode puts
 						// the top one margin above max; center mode uses the midpoint.
-						decimal boottomOfGraphOffset = RSAMath.SafeConvert(min) - max2;
+						decimal boottomOfGraphOffset = RSAMath.SafeConvert(min) - margin;
 						cells.BeginningOfGraphCell.ValueDecimal = boottomOfGraphOffset;
 						break;
 					}
@@ -385,7 +385,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 					}
 					case OffsetMode.End:
 					{
-						decimal topOfGraphOffset = RSAMath.SafeConvert(max) + max2;
+						decimal topOfGraphOffset = RSAMath.SafeConvert(max) + margin;
 						cells.EndOfGraphCell.ValueDecimal = topOfGraphOffset;
 						break;
 					}
