@@ -397,9 +397,9 @@ namespace Zalrotor.RF.Lancer
 
             // Each results cell is cast directly, which relies on every element created in
             // CreateChildren being a ResultsCell.
-            foreach (IResultsCollectionParameter iTmp in m_results)
+            foreach (IResultsCollectionParameter resultsParameter in m_results)
             {
-                ResultsCell resultsCell = (ResultsCell)iTmp;
+                ResultsCell resultsCell = (ResultsCell)resultsParameter;
                 m_isReanalysing.MakeDependentOn(resultsCell);
             }
 
