@@ -16,15 +16,15 @@ namespace Zalrotor.RF.Lancer.Sources
 		/// written from offset 0 in 1024-byte blocks until at least size bytes are covered.
 		/// Example: size 2500 writes 3 blocks and returns 3072.
 		/// </summary>
-		public long CreateFile(string fineName, long size)
+		public long CreateFile(string fileName, long size)
 		{
 
-			FileStream fs = new FileStream(fineName, FileMode.Open, FileAccess.ReadWrite);
+			FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite);
 			if (fs == null)
 			{
 				return -1;
 			}
-			FileInfo fi = new FileInfo(fineName);
+			FileInfo fi = new FileInfo(fileName);
 			if (fi == null)
 			{
 				fs.Close();
