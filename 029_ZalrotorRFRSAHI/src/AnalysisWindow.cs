@@ -1161,8 +1161,7 @@ namespace Zalrotor.RF.RSA.HI
 			bool triggerControlPanelFound = false;
 			for (int i = 0; i < count; i ++)
 			{
-				// We should get trigger parameters for only the primary source
-				// per SCR 12905.
+				// We should get trigger parameters for only the primary source.
 				if(triggerControlPanelFound) 
 				{
 					break;
