@@ -83,7 +83,7 @@ namespace Zalrotor.RF.RSA.HI
 
 		#region Private Methods
 
-		// MVP-1637, this has to be called in a few places or MarkerListView will not get X display units.
+		// This has to be called in a few places or MarkerListView will not get X display units.
 		private void UpdateMarkerXDomains()
 		{
 			ClearMarkerXDomains();
