@@ -265,14 +265,14 @@ namespace Zalrotor.RF.RSA.HI
                     // We want to preserve the selected state of the item across value change updates 
                     // we have to be careful here since the selection state is one of the LVIS_FLAGS
                     // So we don't want to change the entire item - we just want to change the text 
-                    ListViewItem item2 = Items[i]; 
-                    if ( item2.Text != item.Text ) 
-                        item2.Text = item.Text; 
+                    ListViewItem existingItem = Items[i]; 
+                    if ( existingItem.Text != item.Text ) 
+                        existingItem.Text = item.Text; 
                     
                     for ( int j = 0 ; j < item.SubItems.Count ; j++ ) 
                     { 
-                        if ( item2.SubItems[j].Text != item.SubItems[j].Text ) 
-                            item2.SubItems[j].Text = item.SubItems[j].Text; 
+                        if ( existingItem.SubItems[j].Text != item.SubItems[j].Text ) 
+                            existingItem.SubItems[j].Text = item.SubItems[j].Text; 
                     }
                 }
                 // Selection always follows the mask point's own flag, even on rebuilt items.
