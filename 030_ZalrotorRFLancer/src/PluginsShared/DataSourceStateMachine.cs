@@ -125,28 +125,28 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <summary>
         /// Version of this StopWhen that determines whether abortableStop is an upgraded version of stoppableStop.
         /// </summary>
-        /// <param name="s1"></param>
-        /// <param name="s2"></param>
+        /// <param name="newStop"></param>
+        /// <param name="recordedStop"></param>
         /// <returns></returns>
-        public static bool IsUpgradedStop(StopWhen s1, StopWhen s2)
+        public static bool IsUpgradedStop(StopWhen newStop, StopWhen recordedStop)
         {
-            // Returns true when s1 should replace s2 as the recorded stop mode. Invalid is
+            // Returns true when newStop should replace recordedStop as the recorded stop mode. Invalid is
             // replaced by anything, Normally is replaced only by Abort or Exit, Abort only by
             // Exit, and Exit is never replaced. For example, (Abort, Normally) gives true and
             // (Normally, Abort) gives false.
             bool isUpgraded = false;
-            switch (s2)
+            switch (recordedStop)
             {
                 case StopWhen.Invalid:
                     isUpgraded = true;
                     break;
 
                 case StopWhen.Normally:
-                    isUpgraded = (s1 == StopWhen.Abort || s1 == StopWhen.Exit);
+                    isUpgraded = (newStop == StopWhen.Abort || newStop == StopWhen.Exit);
                     break;
 
                 case StopWhen.Abort:
-                    isUpgraded = s1 == StopWhen.Exit;
+                    isUpgraded = newStop == StopWhen.Exit;
                     break;
             }
             return isUpgraded;
