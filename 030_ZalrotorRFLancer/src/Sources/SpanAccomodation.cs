@@ -145,7 +145,7 @@ namespace Zalrotor.RF.Lancer.Sources
 			
             if (span > 0.0)
             {
-				SetVal sv = (SetVal)m_source.Span.SetValue(span);
+				SetVal sv = m_source.Span.SetValue(span);
 				// The flag records whether the source actually took a new value, including a
 				// coerced one. It is read and cleared through AccomodatedSpanChanged.
 				m_accomodatedSpanChanged = ((sv == SetVal.OK) || (sv == SetVal.Quantized));                    
