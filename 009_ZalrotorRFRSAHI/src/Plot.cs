@@ -1922,7 +1922,7 @@ namespace Zalrotor.RF.RSA.HI
 			// A marker is chosen only when its score is strictly below hitTolerance (20). With no
 			// marker renderers, bestSoFar stays Int32.MaxValue and the result is null.
 			if (bestSoFar < hitTolerance) {
-				chosenMarker = (IMeasurementMarkerParameter)candidateMarker.Marker.GetMeasurementMarker(this.MeasurementId);
+				chosenMarker = candidateMarker.Marker.GetMeasurementMarker(this.MeasurementId);
 			}
 			return chosenMarker;
 		}
