@@ -182,13 +182,13 @@ namespace Zalrotor.RF.Lancer.Sources
 
         public IEnumParameter<ReanalysisState> Reanalysis
         {
-            get { return ((ISourceSettings)manager.Source).Reanalysis; }
+            get { return manager.Source.Reanalysis; }
         }
 
         public event EventHandler InternalSettingsChanged
         {
-            add { ((ISourceSettings)manager.Source).InternalSettingsChanged += value; }
-            remove { ((ISourceSettings)manager.Source).InternalSettingsChanged -= value; }
+            add { manager.Source.InternalSettingsChanged += value; }
+            remove { manager.Source.InternalSettingsChanged -= value; }
         }
 
         public IDisposable BeginChangingSettings()
@@ -210,11 +210,11 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                return ((IAcquisitionLengthSetting)manager.Source).AcquisitionLength;
+                return manager.Source.AcquisitionLength;
             }
             set
             {
-                ((IAcquisitionLengthSetting)manager.Source).AcquisitionLength = value;
+                manager.Source.AcquisitionLength = value;
 
             }
         }
@@ -223,11 +223,11 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                return ((IAcquisitionLengthSetting)manager.Source).PreAcquisitionLength;
+                return manager.Source.PreAcquisitionLength;
             }
             set
             {
-                ((IAcquisitionLengthSetting)manager.Source).PreAcquisitionLength = value;
+                manager.Source.PreAcquisitionLength = value;
 
             }
         }
@@ -236,11 +236,11 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                return ((IAcquisitionLengthSetting)manager.Source).PostAcquisitionLength;
+                return manager.Source.PostAcquisitionLength;
             }
             set
             {
-                ((IAcquisitionLengthSetting)manager.Source).PostAcquisitionLength = value;
+                manager.Source.PostAcquisitionLength = value;
             }
         }
 
@@ -248,7 +248,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                return ((IAcquisitionLengthSetting)manager.Source).MaxAcquisitionLength;
+                return manager.Source.MaxAcquisitionLength;
             }
         }
 
@@ -256,7 +256,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                return ((IAcquisitionLengthSetting)manager.Source).TriggerPosition;
+                return manager.Source.TriggerPosition;
             }
         }
         #endregion
