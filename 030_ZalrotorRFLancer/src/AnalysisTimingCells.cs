@@ -229,12 +229,12 @@ namespace Zalrotor.RF.Lancer
 			#endregion
 
 			// self-dependee relationships
-			m_analysisOffset.ProportionIncrementCell = (NumericCell)m_analysisLengthRequested;
+			m_analysisOffset.ProportionIncrementCell = m_analysisLengthRequested;
 			// Self-dependency routes local edits of the offset through UpdateAnalysisOffset so the
 			// ranges follow.
 			m_analysisOffset.MakeDependentOn(m_analysisOffset);
 			m_analysisOffset.MakeDependentOn(m_preCharge);
-			m_spectrumOffset.ProportionIncrementCell = (NumericCell)m_spectrumLengthRequested;
+			m_spectrumOffset.ProportionIncrementCell = m_spectrumLengthRequested;
 			m_spectrumOffset.MakeDependentOn(m_spectrumOffset);
 			m_analysisStop.MakeDependentOn(m_analysisOffset);
 			m_analysisStop.MakeDependentOn(m_analysisLengthActual);
