@@ -44,7 +44,7 @@ namespace Zalrotor.RF.RSA.HI
 
 			this.pcbAutoIncrement.Parameter = m_hiParams.GeneratedSaveFilenameEnable;
 
-            ((TouchEntryUserControl)this.tecPrimaryAddress).Parameter = system.GlobalPIParameters.GPIBPrimaryAddress;
+            this.tecPrimaryAddress.Parameter = system.GlobalPIParameters.GPIBPrimaryAddress;
 
             this.pcbHideSecretInformation.Parameter = m_hiParams.HideSensitiveInformation;
 
