@@ -681,32 +681,32 @@ namespace Zalrotor.RF.RSA.HI
 		/// </summary>
 		private void CopyItems()
 		{
-			string sel = "";
+			string clipboardText = "";
 			int[] Order = this.GetColumnOrder();
 			for (int i = 0; i < this.Items.Count; ++i)
 			{
 				if (this.Items[i].Selected)
 				{
-					string tmpStr = "";
+					string rowText = "";
 					ListViewItem.ListViewSubItemCollection sub = this.Items[i].SubItems;
 					for (int j = 0; j < Order.Length; ++j)
 					{
 						if (j > 0)
-							tmpStr += "\t";
+							rowText += "\t";
 						int Index = Order[j];
-						string SupItemText;
+						string subItemText;
 						if (Index < sub.Count)
-							SupItemText = sub[Index].Text;
+							subItemText = sub[Index].Text;
 						else
-							SupItemText = "";
-						tmpStr += SupItemText;
+							subItemText = "";
+						rowText += subItemText;
 					}
-					sel += tmpStr;
+					clipboardText += rowText;
 					break;
 				}
 			}
 
-			Clipboard.SetDataObject(sel);
+			Clipboard.SetDataObject(clipboardText);
 		}
 
 		/// <summary>
