@@ -414,8 +414,8 @@ namespace Zalrotor.RF.RSA.HI
 			ColumnHeader header = this.Columns[index];
 			if (text != string.Empty)
 			{
-				int wth = Math.Max(text.Length, header.Text.Length + 2);
-				header.Width = wth * 8;
+				int widthInChars = Math.Max(text.Length, header.Text.Length + 2);
+				header.Width = widthInChars * 8;
 				resizeColumn[index] = false;
 			}
 		}
