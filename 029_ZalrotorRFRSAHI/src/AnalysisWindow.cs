@@ -2125,9 +2125,9 @@ namespace Zalrotor.RF.RSA.HI
 				}
 			}
 
-			AcquisitionDataPropertiesForm info2 = new AcquisitionDataPropertiesForm (info);
-			info2.Icon = this.Icon;
-			info2.ShowDialog ();
+			AcquisitionDataPropertiesForm propertiesForm = new AcquisitionDataPropertiesForm (info);
+			propertiesForm.Icon = this.Icon;
+			propertiesForm.ShowDialog ();
 		}
 
     private void Print()
