@@ -169,12 +169,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             base.CreateDependencies(); // so they get their dependees
 
-            LinkCell.TrackWhat flags2 = LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum; // if SA start track min, and this always tracks start
+            LinkCell.TrackWhat trackFlags = LinkCell.TrackWhat.Minimum | LinkCell.TrackWhat.Maximum; // if SA start track min, and this always tracks start
             // Each link uses a fresh GUID as its cell name, so names stay unique across instances.
-            LinkCell link1 = new LinkCell(base.ISDB, "Link-" + System.Guid.NewGuid().ToString(), (INumericParameter) m_start, (INumericSetting) m_center, flags2);
-            AddChild(link1);
-            LinkCell link2 = new LinkCell(base.ISDB, "Link-" + System.Guid.NewGuid().ToString(), (INumericParameter) m_stop, (INumericSetting) m_center, flags2);
-            AddChild(link2);
+            LinkCell startLink = new LinkCell(base.ISDB, "Link-" + System.Guid.NewGuid().ToString(), (INumericParameter) m_start, (INumericSetting) m_center, trackFlags);
+            AddChild(startLink);
+            LinkCell stopLink = new LinkCell(base.ISDB, "Link-" + System.Guid.NewGuid().ToString(), (INumericParameter) m_stop, (INumericSetting) m_center, trackFlags);
+            AddChild(stopLink);
 
             m_quantizedRange.MakeDependentOn(m_range);
 
