@@ -98,19 +98,19 @@ namespace Zalrotor.RF.RSA.HI
 		}
 		private void RenderButton(IntPtr hDC, Rectangle r)
 		{
-			Win32API.RECT r2;
-			r2.left = r.Left;
-			r2.right = r.Right;
-			r2.top = r.Top;
-			r2.bottom = r.Bottom;
+			Win32API.RECT themeRect;
+			themeRect.left = r.Left;
+			themeRect.right = r.Right;
+			themeRect.top = r.Top;
+			themeRect.bottom = r.Bottom;
 
 			// The parent background is drawn first, so the themed button's transparent corners
 			// show the parent and not black.
-			Win32API.DrawThemeParentBackground(this.Handle, hDC, ref r2);
+			Win32API.DrawThemeParentBackground(this.Handle, hDC, ref themeRect);
 			if (!this.Enabled)
 			{
 				Win32API.DrawThemeBackground(hTheme, hDC, iPartId, PBS_DISABLED
-											, ref r2,ref r2);
+											, ref themeRect,ref themeRect);
 				return;
 			}
 			// The defaulted background is drawn under the hot and pressed states, and it replaces
@@ -118,19 +118,19 @@ namespace Zalrotor.RF.RSA.HI
 			if (this.IsDefault)
 			{
 				Win32API.DrawThemeBackground(hTheme, hDC, iPartId, PBS_DEFAULTED
-											, ref r2,ref r2);
+											, ref themeRect,ref themeRect);
 			}
 			switch (iStateId)
 			{
 				case PBS_HOT:
 				case PBS_PRESSED:
-					Win32API.DrawThemeBackground(hTheme, hDC, iPartId, iStateId, ref r2, ref r2);
+					Win32API.DrawThemeBackground(hTheme, hDC, iPartId, iStateId, ref themeRect, ref themeRect);
 					break;
 				default:
 					if (!this.IsDefault)
 					{
 						Win32API.DrawThemeBackground(hTheme, hDC, iPartId, PBS_NORMAL
-													, ref r2,ref r2);
+													, ref themeRect,ref themeRect);
 					}
 					break;
 			}
