@@ -826,7 +826,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 				}
 				catch(Exception e)
 				{
-					Error err = new Error(e, 117);
+					Error err = new Error(e, (int)LancerPIErrors.FatalError);
 					err.Fire(null);
 				}
 				if ((loadTable == null) || (loadTable.Segments == null))
@@ -910,7 +910,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 				}
 				catch(Exception e)
 				{
-					Error err = new Error(e, 117);
+					Error err = new Error(e, (int)LancerPIErrors.FatalError);
 					err.Fire(null);
 				}
 			}
@@ -1507,7 +1507,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			}
 			catch (Exception e)
 			{
-				Error err = new Error(e, 117);
+				Error err = new Error(e, (int)LancerPIErrors.FatalError);
 				err.Fire(null);
 			}
 			return ret;
