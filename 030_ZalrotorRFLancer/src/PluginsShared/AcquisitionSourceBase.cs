@@ -690,7 +690,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     // On failure the error is reported, the thread is closed and false is
                     // returned, so the caller sees that thread initialization failed.
-                    new Error(e, 117);
+                    new Error(e, (int)LancerPIErrors.FatalError);
 
                     CloseAnalysisThread();
                 }
