@@ -311,7 +311,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // When hooking up the notifications fails, the error is recorded and the
                     // thread is closed, so InitializeThread returns false without leaving a thread
                     // half set up.
-                    new Error(ex, 117);
+                    new Error(ex, (int)LancerPIErrors.FatalError);
                     CloseAnalysisThread();
                 }
             }
