@@ -278,7 +278,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
                 {
                     // Exceptions escaping the loop are reported. Cleanup below still runs, so
                     // notifications are unregistered.
-                    new Error(ex, 117).Fire(null);
+                    new Error(ex, (int)LancerPIErrors.FatalError).Fire(null);
                 }
 
                 // Unhook before cleanup so this handler does not outlive the thread's message
@@ -336,7 +336,7 @@ namespace Zalrotor.RF.Lancer.Sources.SaveOnTrigger
         /// </summary>
         private void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            new Error(e.Exception, 117).Fire(null);
+            new Error(e.Exception, (int)LancerPIErrors.FatalError).Fire(null);
         }
 
         /// <summary>
