@@ -244,12 +244,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     // A failed open and an exception both fire error 115; the first passes no
                     // exception.
-                    new Error((Exception)null, 115).Fire(null);
+                    new Error((Exception)null, (int)LancerPIErrors.RestoreError).Fire(null);
                 }
             }
             catch (Exception ex)
             {
-                new Error(ex, 115).Fire(null);
+                new Error(ex, (int)LancerPIErrors.RestoreError).Fire(null);
             }
 
             finally
