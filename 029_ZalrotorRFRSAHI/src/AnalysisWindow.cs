@@ -2328,7 +2328,7 @@ namespace Zalrotor.RF.RSA.HI
 				}
 				catch ( System.Exception e )
 				{
-					Error err = new Error ( e, 117 );
+					Error err = new Error ( e, (int)LancerPIErrors.FatalError );
 					err.Fire ( null );
 				}
 				finally
