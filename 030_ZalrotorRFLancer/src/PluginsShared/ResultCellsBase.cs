@@ -84,7 +84,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // raised and the child is left out instead of throwing.
                 if (limitInfo == null)
                 {
-                    Error err = new Error(117);
+                    Error err = new Error((int)LancerPIErrors.FatalError);
                     err.Fire(null);
                     return false;
                 }
