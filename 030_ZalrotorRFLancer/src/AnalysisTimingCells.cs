@@ -1037,11 +1037,11 @@ namespace Zalrotor.RF.Lancer
 		/// </summary>
 		private void SetSourceAcqLength()
 		{
-			double src = m_acqLength.GetValue(UnitsType.s);
+			double acqLength = m_acqLength.GetValue(UnitsType.s);
 			// Only a positive length is passed on to the source.
-			if (src > 0)
+			if (acqLength > 0)
 			{
-				m_sourceSettings.AcquisitionLength = src;
+				m_sourceSettings.AcquisitionLength = acqLength;
 			}
 		}
 
