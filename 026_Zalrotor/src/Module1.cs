@@ -6,27 +6,27 @@ using std;
 /// </summary>
 internal static unsafe partial class Module1
 {
-    internal static int wq(DSPL.SpectrumMetadata* spectrum)
+    internal static int FftLength(DSPL.SpectrumMetadata* spectrum)
     {
         return DSPL.SpectrumMetadata.FftLength(spectrum);
     }
 
-    internal static void uj(BinaryCopier* destination, BinaryCopier* source)
+    internal static void CopyBinary(BinaryCopier* destination, BinaryCopier* source)
     {
         *destination = *source;
     }
 
-    internal static void vl(ForwardCopier* destination, ForwardCopier* source)
+    internal static void CopyForward(ForwardCopier* destination, ForwardCopier* source)
     {
         *destination = *source;
     }
 
-    internal static void vm(RangeCopier* destination, RangeCopier* source)
+    internal static void CopyRange(RangeCopier* destination, RangeCopier* source)
     {
         *destination = *source;
     }
 
-    internal static void xv(SwapHelper* destination, SwapHelper* source)
+    internal static void SwapValues(SwapHelper* destination, SwapHelper* source)
     {
         SwapHelper t = *destination;
         *destination = *source;

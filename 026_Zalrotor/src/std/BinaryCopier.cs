@@ -5,7 +5,7 @@ using Microsoft.VisualC;
 namespace std
 {
 	/// <summary>
-	/// Opaque native type; CopyBinary hands both pointers unchanged to Module1.uj.
+	/// Opaque native type; CopyBinary hands both pointers unchanged to Module1.CopyBinary.
 	/// </summary>
 	[NativeCppClass]
 	[MiscellaneousBits(64)]
@@ -15,7 +15,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void CopyBinary(BinaryCopier* destination, BinaryCopier* source)
 		{
-			global::Module1.uj(destination, source);
+			global::Module1.CopyBinary(destination, source);
 		}
 	}
 }

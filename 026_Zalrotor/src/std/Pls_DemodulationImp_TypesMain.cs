@@ -8,7 +8,7 @@ namespace std
 {
 	/// <summary>
 	/// Stands in for a native C++ type; it is only ever handled through pointers and the work is
-	/// done by Module1.vl.
+	/// done by Module1.CopyForward.
 	/// </summary>
 	[NativeCppClass]
 	[MiscellaneousBits(64)]
@@ -18,11 +18,11 @@ namespace std
 		[SpecialName]
 		public unsafe static void CopyForward(ForwardCopier* destination, ForwardCopier* source)
 		{
-			global::Module1.vl(destination, source);
+			global::Module1.CopyForward(destination, source);
 		}
 	}
 	/// <summary>
-	/// Opaque native type; CopyRange forwards both pointers unchanged to Module1.vm.
+	/// Opaque native type; CopyRange forwards both pointers unchanged to Module1.CopyRange.
 	/// </summary>
 	[NativeCppClass]
 	[DebugInfoInPDB]
@@ -32,11 +32,11 @@ namespace std
 		[SpecialName]
 		public unsafe static void CopyRange(RangeCopier* destination, RangeCopier* source)
 		{
-			global::Module1.vm(destination, source);
+			global::Module1.CopyRange(destination, source);
 		}
 	}
 	/// <summary>
-	/// Opaque native type used only through pointers; SwapValues forwards to Module1.xv.
+	/// Opaque native type used only through pointers; SwapValues forwards to Module1.SwapValues.
 	/// </summary>
 	[NativeCppClass]
 	[MiscellaneousBits(64)]
@@ -46,7 +46,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void SwapValues(SwapHelper* destination, SwapHelper* source)
 		{
-			global::Module1.xv(destination, source);
+			global::Module1.SwapValues(destination, source);
 		}
 	}
 }

@@ -96,11 +96,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			{
 				CopyFFTArrayResult(fftVector, train.GetArrayResult(resultType), 0);
 			}
-			// Scaling is the average repetition rate divided by the value Module1.wq reads from
+			// Scaling is the average repetition rate divided by the value Module1.FftLength reads from
 			// the FFT vector; a rate of zero or less stores -1 instead.
 			if (avgRepRate > 0f)
 			{
-				train.SetArrayResultXScaling(resultType, (float)((double)avgRepRate / (double)(float)global::Module1.wq((DSPL.SpectrumMetadata*)fftVector)));
+				train.SetArrayResultXScaling(resultType, (float)((double)avgRepRate / (double)(float)global::Module1.FftLength((DSPL.SpectrumMetadata*)fftVector)));
 			}
 			else
 			{
@@ -123,7 +123,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			}
 			if (avgRepRate > 0f)
 			{
-				train.SetArrayResultXScalingRipple(powerUnits, (float)((double)avgRepRate / (double)(float)global::Module1.wq((DSPL.SpectrumMetadata*)fftVector)));
+				train.SetArrayResultXScalingRipple(powerUnits, (float)((double)avgRepRate / (double)(float)global::Module1.FftLength((DSPL.SpectrumMetadata*)fftVector)));
 			}
 			else
 			{
@@ -146,7 +146,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			}
 			if (avgRepRate > 0f)
 			{
-				train.SetArrayResultXScalingOvershoot(powerUnits, (float)((double)avgRepRate / (double)(float)global::Module1.wq((DSPL.SpectrumMetadata*)fftVector)));
+				train.SetArrayResultXScalingOvershoot(powerUnits, (float)((double)avgRepRate / (double)(float)global::Module1.FftLength((DSPL.SpectrumMetadata*)fftVector)));
 			}
 			else
 			{
