@@ -394,7 +394,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             SetScalarResult(train.OnThreshold, timeSpan, (float)e.ThresholdW, UnitsType.W, 1);
         }
 
-        void xx()
+        void ReleaseNativeResources()
         {
             if (!m_disposed)
             {

@@ -225,10 +225,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bParam)
 		{
-			// Native cleanup through xx runs only on an explicit Dispose call.
+			// Native cleanup through ReleaseNativeResources runs only on an explicit Dispose call.
 			if (bParam)
 			{
-				xx();
+				ReleaseNativeResources();
 			}
 		}
 
