@@ -50,12 +50,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 		public unsafe Pls_Demodulation()
 		{
-			// The zero goes through an int local and is then widened into the decimal sample rate.
-			int num = 0;
 			m_disposed = false;
 			this.m_pDemod = null;
 			this.m_cplxVector = null;
-			m_sampleRate = num;
+			m_sampleRate = 0;
 		}
 
 		public int GetMinAnalysisWindowLength()
