@@ -161,7 +161,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			}
 			else
 			{
-				((IResult)(object)result).Invalidate();
+				result.Invalidate();
 			}
 		}
 
