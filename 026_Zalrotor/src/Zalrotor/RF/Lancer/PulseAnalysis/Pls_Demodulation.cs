@@ -221,10 +221,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			return 0f;
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bParam)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Native cleanup through ReleaseNativeResources runs only on an explicit Dispose call.
-			if (bParam)
+			if (disposing)
 			{
 				ReleaseNativeResources();
 			}
