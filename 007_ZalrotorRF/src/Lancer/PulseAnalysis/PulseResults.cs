@@ -16,10 +16,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         public static PulseResultType[] GetResultTypes()
         {
-            // The CLR allows treating an enum array as an int array through object. This cast
+            // The CLR allows treating an enum array as an int array. This cast
             // throws InvalidCastException if PulseResultType's underlying type ever stops being
             // int.
-            int[] allTypes = (int[])(object)Enum.GetValues(typeof(PulseResultType));
+            int[] allTypes = (int[])Enum.GetValues(typeof(PulseResultType));
             // Same length as the value list, so each declared value gets exactly one slot.
             // Duplicate underlying values appear once each.
             PulseResultType[] types = new PulseResultType[allTypes.Length]; 
