@@ -28,8 +28,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// </summary>
         public static double Watt2dBm(double powerInWatt)
         {
-            double num = DSPL.Watt2dBm(powerInWatt);
-            return num;
+            return DSPL.Watt2dBm(powerInWatt);
         }
 
         /// <summary>
@@ -47,8 +46,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float Watt2dBm(float powerInWatt)
         {
-            float num = DSPL.Watt2dBm(powerInWatt);
-            return num;
+            return DSPL.Watt2dBm(powerInWatt);
         }
 
         /// <summary>
@@ -65,8 +63,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBm2Watt(double powerIndBm)
         {
-            double num = DSPL.dBm2Watt(powerIndBm);
-            return num;
+            return DSPL.dBm2Watt(powerIndBm);
         }
 
         public static void dBm2Watt(FloatArray powerInWatt, FloatArray powerIndBm)
@@ -80,8 +77,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBm2Watt(float powerIndBm)
         {
-            float num = DSPL.dBm2Watt(powerIndBm);
-            return num;
+            return DSPL.dBm2Watt(powerIndBm);
         }
 
         /// <summary>
@@ -99,8 +95,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double Volt2dBm(double voltageInVolt)
         {
-            double num = DSPL.Volt2dBm(voltageInVolt);
-            return num;
+            return DSPL.Volt2dBm(voltageInVolt);
         }
 
         public static void Volt2dBm(FloatArray powerIndBm, FloatArray voltageInVolt)
@@ -114,8 +109,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float Volt2dBm(float voltageInVolt)
         {
-            float num = DSPL.Volt2dBm(voltageInVolt);
-            return num;
+            return DSPL.Volt2dBm(voltageInVolt);
         }
 
         public static void dBm2Volt(DoubleArray voltageInVolt, DoubleArray powerIndBm)
@@ -129,8 +123,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBm2Volt(double powerIndBm)
         {
-            double num = DSPL.dBm2Volt(powerIndBm);
-            return num;
+            return DSPL.dBm2Volt(powerIndBm);
         }
 
         public static void dBm2Volt(FloatArray voltageInVolt, FloatArray powerIndBm)
@@ -144,8 +137,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBm2Volt(float powerIndBm)
         {
-            float num = DSPL.dBm2Volt(powerIndBm);
-            return num;
+            return DSPL.dBm2Volt(powerIndBm);
         }
 
         /// <summary>
@@ -163,8 +155,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double PeakVolt2dBm(double voltageInVolt)
         {
-            double num = DSPL.PeakVolt2dBm(voltageInVolt);
-            return num;
+            return DSPL.PeakVolt2dBm(voltageInVolt);
         }
 
         public static void PeakVolt2dBm(FloatArray powerIndBm, FloatArray voltageInVolt)
@@ -178,8 +169,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float PeakVolt2dBm(float voltageInVolt)
         {
-            float num = DSPL.PeakVolt2dBm(voltageInVolt);
-            return num;
+            return DSPL.PeakVolt2dBm(voltageInVolt);
         }
 
         /// <summary>
@@ -197,8 +187,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBm2PeakVolt(double powerIndBm)
         {
-            double num = DSPL.dBm2PeakVolt(powerIndBm);
-            return num;
+            return DSPL.dBm2PeakVolt(powerIndBm);
         }
 
         public static void dBm2PeakVolt(FloatArray voltageInVolt, FloatArray powerIndBm)
@@ -212,8 +201,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBm2PeakVolt(float powerIndBm)
         {
-            float num = DSPL.dBm2PeakVolt(powerIndBm);
-            return num;
+            return DSPL.dBm2PeakVolt(powerIndBm);
         }
 
         /// <summary>
@@ -231,8 +219,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double Volt2Watt(double voltageInVolt)
         {
-            double num = DSPL.Volt2Watt(voltageInVolt);
-            return num;
+            return DSPL.Volt2Watt(voltageInVolt);
         }
 
         public static void Volt2Watt(FloatArray voltageInWatt, FloatArray voltageInVolt)
@@ -246,8 +233,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float Volt2Watt(float voltageInVolt)
         {
-            float num = DSPL.Volt2Watt(voltageInVolt);
-            return num;
+            return DSPL.Volt2Watt(voltageInVolt);
         }
 
         /// <summary>
@@ -256,8 +242,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// </summary>
         public static double Watt2Volt(double powerInWatt)
         {
-            double num = DSPL.Watt2Volt(powerInWatt);
-            return num;
+            return DSPL.Watt2Volt(powerInWatt);
         }
 
         /// <summary>
@@ -274,8 +259,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float Watt2Volt(float powerInWatt)
         {
-            float num = DSPL.Watt2Volt(powerInWatt);
-            return num;
+            return DSPL.Watt2Volt(powerInWatt);
         }
 
         public static void Watt2Volt(FloatArray powerInVolt, FloatArray powerInWatt)
@@ -302,8 +286,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBm2dBV(double powerIndBm)
         {
-            double num = DSPL.dBm2dBV(powerIndBm);
-            return num;
+            return DSPL.dBm2dBV(powerIndBm);
         }
 
         public static void dBm2dBV(FloatArray powerIndBV, FloatArray powerIndBm)
@@ -317,8 +300,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBm2dBV(float powerIndBm)
         {
-            float num = DSPL.dBm2dBV(powerIndBm);
-            return num;
+            return DSPL.dBm2dBV(powerIndBm);
         }
 
 
@@ -336,8 +318,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBV2dBm(double powerIndBV)
         {
-            double num = DSPL.dBV2dBm(powerIndBV);
-            return num;
+            return DSPL.dBV2dBm(powerIndBV);
         }
 
         public static void dBV2dBm(FloatArray powerIndBm, FloatArray powerIndBV)
@@ -351,8 +332,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBV2dBm(float powerIndBV)
         {
-            float num = DSPL.dBV2dBm(powerIndBV);
-            return num;
+            return DSPL.dBV2dBm(powerIndBV);
         }
         /// <summary>
         /// Destination in volts first, source in dBV second.
@@ -368,8 +348,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBV2Volt(double powerIndBV)
         {
-            double num = DSPL.dBV2Volt(powerIndBV);
-            return num;
+            return DSPL.dBV2Volt(powerIndBV);
         }
 
         public static void dBV2Volt(FloatArray voltageInVolt, FloatArray powerIndBV)
@@ -383,8 +362,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBV2Volt(float powerIndBV)
         {
-            float num = DSPL.dBV2Volt(powerIndBV);
-            return num;
+            return DSPL.dBV2Volt(powerIndBV);
         }
 
         /// <summary>
@@ -401,8 +379,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double Volt2dBV(double voltageInVolt)
         {
-            double num = DSPL.Volt2dBV(voltageInVolt);
-            return num;
+            return DSPL.Volt2dBV(voltageInVolt);
         }
 
         public static void Volt2dBV(FloatArray powerIndBV, FloatArray voltageInVolt)
@@ -416,8 +393,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float Volt2dBV(float voltageInVolt)
         {
-            float num = DSPL.Volt2dBV(voltageInVolt);
-            return num;
+            return DSPL.Volt2dBV(voltageInVolt);
         }
 
         /// <summary>
@@ -434,8 +410,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double dBV2Watt(double powerIndBV)
         {
-            double num = DSPL.dBV2Watt(powerIndBV);
-            return num;
+            return DSPL.dBV2Watt(powerIndBV);
         }
 
         public static void dBV2Watt(FloatArray powerInWatt, FloatArray powerIndBV)
@@ -449,8 +424,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float dBV2Watt(float powerIndBV)
         {
-            float num = DSPL.dBV2Watt(powerIndBV);
-            return num;
+            return DSPL.dBV2Watt(powerIndBV);
         }
 
         /// <summary>
@@ -467,8 +441,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static double Watt2dBV(double powerInWatt)
         {
-            double num = DSPL.Watt2dBV(powerInWatt);
-            return num;
+            return DSPL.Watt2dBV(powerInWatt);
         }
 
         public static void Watt2dBV(FloatArray powerIndBV, FloatArray powerInWatt)
@@ -482,8 +455,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         public static float Watt2dBV(float powerInWatt)
         {
-            float num = DSPL.Watt2dBV(powerInWatt);
-            return num;
+            return DSPL.Watt2dBV(powerInWatt);
         }
     }
 }
