@@ -22,9 +22,8 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
 			    if (null != m_pDspl)
 			    {
-			        DSPL.RBWFilter* ptr = m_pDspl;
                     // The second argument is passed as 1 to each native delete in these wrappers.
-                    NativeMethods.DeleteRBWFilter(ptr, 1);
+                    NativeMethods.DeleteRBWFilter(m_pDspl, 1);
 		        }
             }
         }
