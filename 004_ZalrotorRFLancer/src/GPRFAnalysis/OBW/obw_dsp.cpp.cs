@@ -25,8 +25,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
         {
 		    if (null != m_pDSPL)
 		    {
-                DSPL.OBWxdBBW* ptr = m_pDSPL;
-                NativeMethods.DeleteOBWxdBBW(ptr, 1);
+                NativeMethods.DeleteOBWxdBBW(m_pDSPL, 1);
                 m_pDSPL = null;
 		    }
 	    }
