@@ -97,8 +97,7 @@ namespace Zalrotor.RF.RSA.Shared
             }
             else
             {
-                bool bVal = (bool)val;
-                Thread.SetData(s_localStorageSlot, bVal);
+                Thread.SetData(s_localStorageSlot, val);
             }
         }
 
