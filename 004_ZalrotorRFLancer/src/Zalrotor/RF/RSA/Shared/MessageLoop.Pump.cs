@@ -36,8 +36,8 @@ namespace Zalrotor.RF.RSA.Shared
 
         static bool GetExitFlag()
         {
-            object obj = Thread.GetData(s_localStorageSlot);
-            return obj != null && (bool)obj;
+            object storedFlag = Thread.GetData(s_localStorageSlot);
+            return storedFlag != null && (bool)storedFlag;
         }
     }
 }

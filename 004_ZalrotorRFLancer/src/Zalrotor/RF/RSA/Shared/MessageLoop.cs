@@ -86,12 +86,12 @@ namespace Zalrotor.RF.RSA.Shared
         /// </summary>
         static void SetExitFlag([MarshalAs(UnmanagedType.U1)]bool val)
         {
-            Object obj = null;
+            Object storedFlag = null;
 
             // Get the slot that contains this thread's exit flag.
-            obj = Thread.GetData(s_localStorageSlot);
+            storedFlag = Thread.GetData(s_localStorageSlot);
 
-            if (obj != null)
+            if (storedFlag != null)
              {
                 Thread.SetData(s_localStorageSlot, val);
             }
