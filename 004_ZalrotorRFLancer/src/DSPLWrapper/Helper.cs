@@ -524,8 +524,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 			float  outQ;
 			decimal inDecimal, outDecimal, correctionFactor, spectrumCombining, decimalNum;
 
-            DetectorType localDetector = detector;
-            switch (localDetector)
+            switch (detector)
             {
                 case DetectorType.Rosenfell:
                     {
