@@ -544,7 +544,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 			            outDecimal = AmplitudeConverter.convert((decimal)spectrumOut[j], UnitsType.dBm, UnitsType.W);
         			
 			            decimalNum = (decimal)currentNum;
-			            spectrumCombining = (decimal)(((float)currentNum) - 1) * outDecimal;
+			            spectrumCombining = (decimal)(currentNum - 1) * outDecimal;
 			            // num 0 divides by zero and throws. num 1 replaces the output with the new
 			            // spectrum.
 			            correctionFactor = (inDecimal + spectrumCombining)/(decimalNum);
