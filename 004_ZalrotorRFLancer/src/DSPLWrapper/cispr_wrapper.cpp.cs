@@ -18,8 +18,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IsCISPRDetector(DetectorType detector)
         {
-            bool result = NativeMethods.IsCISPRDetector((DSPL.DetectorType)detector);
-            return result;
+            return NativeMethods.IsCISPRDetector((DSPL.DetectorType)detector);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
