@@ -166,26 +166,22 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
         public unsafe float GetPhaseNoise()
         {
-            float result = NativeMethods.PhaseNoise_GetPhaseNoise(pDSP);
-            return result;
+            return NativeMethods.PhaseNoise_GetPhaseNoise(pDSP);
         }
 
         public unsafe float GetTotalJitter()
         {
-            float result = NativeMethods.PhaseNoise_GetTotalJitter(pDSP);
-            return result;
+            return NativeMethods.PhaseNoise_GetTotalJitter(pDSP);
         }
 
         public unsafe float GetRandomJitter()
         {
-            float result = NativeMethods.PhaseNoise_GetRandomJitter(pDSP);
-            return result;
+            return NativeMethods.PhaseNoise_GetRandomJitter(pDSP);
         }
 
         public unsafe float GetResidualFM()
         {
-            float result = NativeMethods.PhaseNoise_GetResidualFM(pDSP);
-            return result;
+            return NativeMethods.PhaseNoise_GetResidualFM(pDSP);
         }
         
         /// <summary>
@@ -194,8 +190,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
         /// </summary>
         public unsafe int SetCarrierMeasurementParameters(double cf, double fs, float threshold)
         {
-            int result = NativeMethods.PhaseNoise_SetCarrierMeasurementParameters(pDSP, cf, fs, threshold);
-            return result;
+            return NativeMethods.PhaseNoise_SetCarrierMeasurementParameters(pDSP, cf, fs, threshold);
         }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
