@@ -38,10 +38,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// </summary>
         public int PathTestFunction()
         {
-            int ret;
-            ret = Module1.PathTestFunctionMC(m_pDPXSupport);
-
-            return ret;
+            return Module1.PathTestFunctionMC(m_pDPXSupport);
 
         }
 
