@@ -73,8 +73,7 @@ namespace Zalrotor.RF.RSA.Shared
         [return: MarshalAs(UnmanagedType.U1)]
         static bool ShouldExit()
         {
-            bool bRetVal = GetExitFlag();
-             return bRetVal;
+            return GetExitFlag();
         }
         #endregion
 
