@@ -444,8 +444,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		virtual public bool GetResultsFSKSymbolTimingSearch()
 		{
 			// Returns the flag used by the last successful demodulation, not the configured flag.
-			bool returnFlag = m_usedFSKSymbolTimingSearch;
-			return returnFlag;
+			return m_usedFSKSymbolTimingSearch;
 		}
 
 		/// <summary>
@@ -459,8 +458,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		[return: MarshalAs(UnmanagedType.U1)]
 		virtual public bool GetResultsFSKFrequencyDeviationAuto()
 		{
-			bool returnFlag = m_usedFSKFrequencyDeviationAuto;
-			return returnFlag;
+			return m_usedFSKFrequencyDeviationAuto;
 		}
 
 		/// <summary>
@@ -473,8 +471,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		virtual public double GetResultsSymbolRate()
 		{
 			// Stays at 0 until a successful demodulation records a rate.
-			double returnValue = m_usedSymbolRate;
-			return returnValue;
+			return m_usedSymbolRate;
 		}
 
 		/// <summary>
