@@ -12,8 +12,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
          public int Interpolate(DoubleArray inX, DoubleArray inY,
             DoubleArray outX, DoubleArray outY)
         {
-            int retStatus = Interpolate(inX, inY, outX, outY, false);
-            return retStatus;
+            return Interpolate(inX, inY, outX, outY, false);
         }
 
          /// <summary>
@@ -23,8 +22,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
          public int Interpolate(FloatArray inX, FloatArray inY,
              FloatArray outX, FloatArray outY)
          {
-             int retStatus = Interpolate(inX, inY, outX, outY, false);
-             return retStatus;
+             return Interpolate(inX, inY, outX, outY, false);
          }
 
         #region IDisposable Members
