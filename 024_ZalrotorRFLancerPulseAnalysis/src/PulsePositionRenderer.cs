@@ -86,33 +86,33 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             else if (((m_parameters.PlotType.Value == PulseStatisticsPlotType.Trend) ||
                   (m_parameters.PlotType.Value == PulseStatisticsPlotType.TimeTrend)))
             {
-                // num1 is the x value on pulse-number plots; num2 is the zero-based index that
-                // selects the results.
-                int num1 = (int)m_results.ReadoutPulseNumber.ValueDecimal;
-                int num2 = (int)m_results.ZeroBasedReadoutPulseNumber.ValueDecimal;
+                // readoutPulseNumber is the x value on pulse-number plots; pulseIndex is the zero-based
+                // index that selects the results.
+                int readoutPulseNumber = (int)m_results.ReadoutPulseNumber.ValueDecimal;
+                int pulseIndex = (int)m_results.ZeroBasedReadoutPulseNumber.ValueDecimal;
                 ISinglePulseResultCollection results = m_results.SinglePulseResultsArray;
                 int totalNum = (int)m_results.TotalNumOfPulses.ValueDecimal;
 
                 try
                 {
                     // With no pulses, totalNum - 1 is -1, so nothing is drawn.
-                    if ((0 <= num2) && (num2 <= (totalNum - 1)))
+                    if ((0 <= pulseIndex) && (pulseIndex <= (totalNum - 1)))
                     {
-                        IScalarResult result1 = results.GetResult(m_results.TraceResultType.Value, num2);
+                        IScalarResult traceResult = results.GetResult(m_results.TraceResultType.Value, pulseIndex);
 
                         switch (m_parameters.PlotType.Value)
                         {
                             case PulseStatisticsPlotType.Trend:
-                                if (result1.Status == ResultStatus.Invalid) { break; }
-                                DrawArrow(g, ct, r, num1, result1.Value);
+                                if (traceResult.Status == ResultStatus.Invalid) { break; }
+                                DrawArrow(g, ct, r, readoutPulseNumber, traceResult.Value);
                                 break;
                             case PulseStatisticsPlotType.TimeTrend:
-                                IScalarResult result2 = results.GetResult(PulseResultType.Time, num2);
-                                if ((result1.Status == ResultStatus.Invalid) || (result2.Status == ResultStatus.Invalid))
+                                IScalarResult timeResult = results.GetResult(PulseResultType.Time, pulseIndex);
+                                if ((traceResult.Status == ResultStatus.Invalid) || (timeResult.Status == ResultStatus.Invalid))
                                 {
                                     break;
                                 }
-                                DrawArrow(g, ct, r, result2.Value, result1.Value);
+                                DrawArrow(g, ct, r, timeResult.Value, traceResult.Value);
                                 break;
                         }
                     }
