@@ -52,7 +52,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
       // copied.
       clone.TraceParameters = this.TraceParameters;
       clone.TraceResult = this.TraceResult;
-      return (object) clone;
+      return clone;
     }
 
     protected override void UpdateColors()
