@@ -857,12 +857,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     throw ex;
                 }
 
-                MeasurementStatusCondition(1007, noPulsesDetected);
-                MeasurementStatusCondition(106, dsplFail, dsplWarning);
-                MeasurementStatusCondition(128, allFragmentsAnalysed, measLengthWarning);
-                MeasurementStatusCondition(1021, earlyLimitTermination, c_maxNumberSamplesString);
-                MeasurementStatusCondition(1022, m_timeLimit);
-                MeasurementStatusCondition(1019, nyquistWarning);
+                MeasurementStatusCondition((int)LancerPIErrors.PulseNoPulseFound, noPulsesDetected);
+                MeasurementStatusCondition((int)LancerPIErrors.AnalysisFailure, dsplFail, dsplWarning);
+                MeasurementStatusCondition((int)LancerPIErrors.EarlyAnalysisTermination, allFragmentsAnalysed, measLengthWarning);
+                MeasurementStatusCondition((int)LancerPIErrors.MaxSamplesReached, earlyLimitTermination, c_maxNumberSamplesString);
+                MeasurementStatusCondition((int)LancerPIErrors.PulseReachedTimeLimit, m_timeLimit);
+                MeasurementStatusCondition((int)LancerPIErrors.PulseAcqBWGTChirpBW, nyquistWarning);
 
                 // A DSP failure or lack of memory leaves the result as Ignored. Otherwise the
                 // result reports whether the analysis has finished.
@@ -1574,7 +1574,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             }
             // The status is also refreshed when the bandwidth is fine, which clears any earlier
             // message.
-            MeasurementStatusCondition(1024, !statusGood, txt); /*IQ_BW_RESTRICTED*/
+            MeasurementStatusCondition((int)LancerPIErrors.BWLimitedByAcqBW, !statusGood, txt); /*IQ_BW_RESTRICTED*/
         }
     }
 
