@@ -477,10 +477,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 }
             }
 
-            MeasurementStatusCondition(1006, statusFlagPrimaryContentResultsInvalid);
-            MeasurementStatusCondition(1001, statusFlag1001);
-            MeasurementStatusCondition(1038, statusFlagMeasureFullContentNotSelected);
-            MeasurementStatusCondition(1039, statusFlagFullContentMeasurementInvalid);
+            MeasurementStatusCondition((int)LancerPIErrors.PulsePhaseMeasLocErr, statusFlagPrimaryContentResultsInvalid);
+            MeasurementStatusCondition((int)LancerPIErrors.AvgTxNotValidForVoltsUnits, statusFlag1001);
+            MeasurementStatusCondition((int)LancerPIErrors.PulseImpulseResponseRequireChirp, statusFlagMeasureFullContentNotSelected);
+            MeasurementStatusCondition((int)LancerPIErrors.PulseImpulseResponseNoSidelobeFound, statusFlagFullContentMeasurementInvalid);
 
             using (Sys.ISDB.BeginTransaction())
             {
