@@ -233,7 +233,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             double length = 0;
             double horizontalOrigin = 0.0;
             bool statusFlagPrimaryContentResultsInvalid = false;
-            bool statusFlag1001 = false;
+            bool statusFlagAvgTxInvalid = false;
             bool statusFlagMeasureFullContentNotSelected = false;
             bool statusFlagFullContentMeasurementInvalid = false;
 
@@ -256,7 +256,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     statusFlagPrimaryContentResultsInvalid = false;
                 }
 
-                statusFlag1001 = trainResults.AverageTxInvalid(m_pulseMeasurement.ResultType);
+                statusFlagAvgTxInvalid = trainResults.AverageTxInvalid(m_pulseMeasurement.ResultType);
 
                 PulseDetails? pulseDetails = results.GetDetails(m_pulseMeasurement.ZeroBasedPulseNumber);
 
@@ -478,7 +478,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             }
 
             MeasurementStatusCondition((int)LancerPIErrors.PulsePhaseMeasLocErr, statusFlagPrimaryContentResultsInvalid);
-            MeasurementStatusCondition((int)LancerPIErrors.AvgTxNotValidForVoltsUnits, statusFlag1001);
+            MeasurementStatusCondition((int)LancerPIErrors.AvgTxNotValidForVoltsUnits, statusFlagAvgTxInvalid);
             MeasurementStatusCondition((int)LancerPIErrors.PulseImpulseResponseRequireChirp, statusFlagMeasureFullContentNotSelected);
             MeasurementStatusCondition((int)LancerPIErrors.PulseImpulseResponseNoSidelobeFound, statusFlagFullContentMeasurementInvalid);
 
