@@ -235,7 +235,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
 
 				#region Update the rows with the latest results
-				ISinglePulseResultCollection results2 = results.SinglePulseResultsArray;
+				ISinglePulseResultCollection singlePulseResults = results.SinglePulseResultsArray;
 
 				String[] rowData = new String[ColumnCount];
 
@@ -275,7 +275,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 								int width = Columns[col].Width;
 								if (colInfo != null && width > 0)
 								{
-									IScalarResult result = results2.GetResult(colInfo.ResultType, pulse);
+									IScalarResult result = singlePulseResults.GetResult(colInfo.ResultType, pulse);
 									
 									// Without a Graphics object no width can be measured, so even
 									// valid results fall through to the plain ToString text.
