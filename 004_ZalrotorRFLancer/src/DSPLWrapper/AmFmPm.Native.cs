@@ -76,7 +76,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
             FreqPhaseErrDetect detect)
         {
             Load(data, start, length);
-            int refIndex = (int)RSAMath.RoundInt((phaseReference - startTime) * length / lengthTime);
+            int refIndex = RSAMath.RoundInt((phaseReference - startTime) * length / lengthTime);
             double frequency, phase;
             fixed (double* f = &frequencyErrorHz, ph = &phaseErrorDeg)
             {
