@@ -98,7 +98,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 		    {
                 if (null != pRangeSettings)
                 {
-                    NativeMethods.Free((void*)pRangeSettings);
+                    NativeMethods.Free(pRangeSettings);
                 }
 
                 // Each native RangeSettingTag is treated as 64 bytes. 67108863 is the largest
@@ -108,7 +108,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 			    uint bytes;
                 if (size <= 67108863)
                 {
-                    bytes = (uint)(size * 64);
+                    bytes = size * 64;
                 }
                 else
                 {
