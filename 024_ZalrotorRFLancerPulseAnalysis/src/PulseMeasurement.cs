@@ -814,7 +814,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         // includes the record offset. Subtracting the offset makes it relative to
                         // this record again, to match what GetIQData and the sample count expect.
                         currentAcqStart = (int)(nextGulpStart - m_acquisitionStartOffsetSamples);
-                        currentAcqLength = (int)nextGulpSamples;
+                        currentAcqLength = nextGulpSamples;
                         analysisWindowStart = nextStart;
                         analysisWindowLength = nextLength;
 
