@@ -61,10 +61,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
       Color traceColor = GetTraceColor();
       this.pen = new System.Drawing.Pen(traceColor);
-      this.brushSinglePixel = (Brush) new SolidBrush(traceColor);
+      this.brushSinglePixel = new SolidBrush(traceColor);
       // Alpha 100 of 255 makes the bar fill partly see-through, while the outline uses the full
       // colour.
-      this.brushBarInterior = (Brush) new SolidBrush(Color.FromArgb(100, traceColor));
+      this.brushBarInterior = new SolidBrush(Color.FromArgb(100, traceColor));
     }
 
     protected override void CleanupGraphicsResources()
