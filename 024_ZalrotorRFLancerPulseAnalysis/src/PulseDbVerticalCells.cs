@@ -103,13 +103,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
       base.CreateDependencies();
       // Mutual dependency: each update function checks which cell actually changed, which stops
       // the pair from feeding back into each other endlessly.
-      this.ScaleCell.MakeDependentOn((Cell) this.m_dBperDiv);
-      this.m_dBperDiv.MakeDependentOn((Cell) this.ScaleCell);
+      this.ScaleCell.MakeDependentOn(this.m_dBperDiv);
+      this.m_dBperDiv.MakeDependentOn(this.ScaleCell);
     }
 
     private void UpdateResetScale(Cell _cell)
     {
-      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.m_resetScale, ChangeReason.ValueChanged))
+      if (!this.ISDB.CellChangeReasonIncludes(this.m_resetScale, ChangeReason.ValueChanged))
         return;
       this.DoResetScale();
     }
@@ -124,14 +124,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
     private void UpdateScale(Cell _cell)
     {
-      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.m_dBperDiv, ChangeReason.ValueChanged))
+      if (!this.ISDB.CellChangeReasonIncludes(this.m_dBperDiv, ChangeReason.ValueChanged))
         return;
       this.ScaleCell.ValueDecimal = this.m_dBperDiv.ValueDecimal * 10.0M;
     }
 
     private void UpdateDbPerDiv(Cell _cell)
     {
-      if (!this.ISDB.CellChangeReasonIncludes((Cell) this.ScaleCell, ChangeReason.ValueChanged))
+      if (!this.ISDB.CellChangeReasonIncludes(this.ScaleCell, ChangeReason.ValueChanged))
         return;
       this.m_dBperDiv.ValueDecimal = this.ScaleCell.ValueDecimal / 10.0M;
     }
