@@ -22,7 +22,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
       base.Dispose(disposing);
       if (!disposing)
         return;
-      ((RemotableObject)this.m_notifyHelper).Dispose();
+      this.m_notifyHelper.Dispose();
     }
 
     public IScalarResult PulseFrequency
@@ -32,7 +32,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         // Each assignment adds another handler to the notify helper; it does not remove the
         // earlier one.
         this.m_pulseFrequency = value;
-        IDisposed2 dispObject = (IDisposed2)this.m_pulseFrequency;
+        IDisposed2 dispObject = this.m_pulseFrequency;
         EventHandler method = new EventHandler(this.PulseFrequencyChanged);
         this.m_notifyHelper.Add(dispObject, method, true);
         this.m_notifyHelper.Initialize();
