@@ -159,7 +159,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			if (disposing)
 			{
 				synchronizer.Dispose();
-				((RemotableObject)helper).Dispose();
+				helper.Dispose();
 			}
 			base.Dispose (disposing);
 		}
