@@ -129,7 +129,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 			using (ISDB.BeginImplicitTransaction())
 			{
 				ISDB.SuspendConstraintResolution = true;
-				((Cell)m_measurement.Parameters).MakeDefaultCurrent();
+				m_measurement.Parameters.MakeDefaultCurrent();
 			}
 		}
 		#endregion
