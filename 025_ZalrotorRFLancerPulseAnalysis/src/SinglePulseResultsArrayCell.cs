@@ -384,7 +384,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     {
                     // A missing result, or one that is invalidated, counts as invalid. Any result
                     // type other than pulse-to-pulse phase always returns false.
-                    ret = (GetResult(resultType, pulseIndex) as IScalarResult).Status == ResultStatus.Invalid;
+                    ret = GetResult(resultType, pulseIndex).Status == ResultStatus.Invalid;
                     }
 
                 }
