@@ -34,14 +34,11 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// </summary>
         public DSPL.DSPLErrorCodeTag Interpolate(DoubleArray inX, DoubleArray inY, double outX, out double outY)
         {
-            DoubleArray outX_local = null;
-            DoubleArray outY_local = null;
-            outX_local = new DoubleArray();
-            outY_local = new DoubleArray();
+            DoubleArray outX_local = new DoubleArray();
+            DoubleArray outY_local = new DoubleArray();
             outX_local.Count = 1;
             outX_local[0] = outX;
-            DSPL.DSPLErrorCodeTag result = 0;
-            result = Interpolate(inX, inY, outX_local, outY_local);
+            DSPL.DSPLErrorCodeTag result = Interpolate(inX, inY, outX_local, outY_local);
             // This reads index 0 even when result reports an error, so check result before
             // trusting outY.
             outY = outY_local[0];
@@ -53,14 +50,11 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         /// </summary>
         public DSPL.DSPLErrorCodeTag Interpolate(FloatArray inX, FloatArray inY, float outX, out float outY)
         {
-            FloatArray outX_local = null;
-            FloatArray outY_local = null;
-            outX_local = new FloatArray();
-            outY_local = new FloatArray();
+            FloatArray outX_local = new FloatArray();
+            FloatArray outY_local = new FloatArray();
             outX_local.Count = 1;
             outX_local[0] = outX;
-            DSPL.DSPLErrorCodeTag result = 0;
-            result = Interpolate(inX, inY, outX_local, outY_local);
+            DSPL.DSPLErrorCodeTag result = Interpolate(inX, inY, outX_local, outY_local);
             outY = outY_local[0];
             return result;
         }
