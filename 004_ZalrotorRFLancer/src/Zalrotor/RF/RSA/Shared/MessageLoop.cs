@@ -85,10 +85,8 @@ namespace Zalrotor.RF.RSA.Shared
         /// </summary>
         static void SetExitFlag([MarshalAs(UnmanagedType.U1)]bool val)
         {
-            Object storedFlag = null;
-
             // Get the slot that contains this thread's exit flag.
-            storedFlag = Thread.GetData(s_localStorageSlot);
+            Object storedFlag = Thread.GetData(s_localStorageSlot);
 
             if (storedFlag != null)
              {
