@@ -71,8 +71,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         {
             // delete log file
             string sFilename = new string(filename);
-            System.IO.FileInfo fi = null;
-            fi = new System.IO.FileInfo(sFilename);
+            System.IO.FileInfo fi = new System.IO.FileInfo(sFilename);
             fi.Delete();
         }
 
