@@ -208,8 +208,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         /// </summary>
         unsafe int CopyOneRangePlanOut(RangeSettings rangeSettings, DSPL.RangeTuningInfoTag* p, int j)
         {
-            RangePlan plan = null;
-            plan = rangePlans[j];
+            RangePlan plan = rangePlans[j];
 
             Helper.CopyDouble(&p->TuningFrequency, plan.TuningFrequency);
             Helper.CopyInt(&p->Points, plan.Points);
