@@ -1,5 +1,5 @@
 /// <summary>
-/// Plain stand-in for the module-level helper the DPX support wrapper calls; no job reaches it.
+/// Plain stand-in for the module-level helper the DPX support wrapper calls.
 /// </summary>
 internal static unsafe partial class Module1
 {

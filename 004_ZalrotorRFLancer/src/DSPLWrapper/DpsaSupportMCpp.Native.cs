@@ -1,8 +1,7 @@
 namespace Zalrotor.RF.Lancer.DSPLWrapper
 {
     /// <summary>
-    /// Plain stand-in: no job reaches this wrapper, so only its release is here; its engine in the
-    /// DSPL replacement is a bare type.
+    /// Plain stand-in: only its release is here; its engine in the DSPL replacement is a bare type.
     /// </summary>
     unsafe public partial class DpsaSupportMCpp
     {

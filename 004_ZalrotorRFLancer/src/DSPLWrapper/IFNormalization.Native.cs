@@ -5,7 +5,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 {
     /// <summary>
     /// Plain stand-in: hardware IF/LF normalization calibrates the acquisition hardware, which is not
-    /// here, and no job reaches these wrappers. The Apply/Set calls refuse; setup and release work.
+    /// here. The Apply/Set calls refuse; setup and release work.
     /// </summary>
     unsafe public partial class IFNormalization
     {

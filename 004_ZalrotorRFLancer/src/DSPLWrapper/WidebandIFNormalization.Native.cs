@@ -3,7 +3,7 @@ using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.DSPLWrapper
 {
-    /// <summary>Plain stand-in (see IFNormalization): no hardware here, no job reaches it.</summary>
+    /// <summary>Plain stand-in (see IFNormalization): no hardware here.</summary>
     unsafe public partial class WidebandIFNormalization
     {
         void Init(int centerFreqIdx)

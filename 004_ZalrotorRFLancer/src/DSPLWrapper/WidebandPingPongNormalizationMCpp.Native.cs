@@ -2,7 +2,7 @@ using System;
 
 namespace Zalrotor.RF.Lancer.DSPLWrapper
 {
-    /// <summary>Plain stand-in (see IFNormalization): no hardware here, no job reaches it.</summary>
+    /// <summary>Plain stand-in (see IFNormalization): no hardware here.</summary>
     public unsafe partial class WidebandPingPongNormalizationMCpp
     {
         public void Apply(int[] coeff, int dataBits, int filterTaps, double minFreq, double maxFreq)
