@@ -79,12 +79,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
       this.m_resetScale.MakeDependentOn(this.m_resetScale);
       this.AddChild(this.m_resetScale);
       NumericCell dBperDiv = new NumericCell(this.ISDB, "dbPerDiv", 10.0M, 10.0M);
-      NumericCell numericCell = dBperDiv;
       // dB/div limits are the scale limits divided by ten, matching the ten-division rule; e.g.
       // scale 1..200 gives 0.1..20 dB/div.
       decimal minimum = (decimal)(this.ScaleCell.Minimum / 10.0);
       decimal maximum = (decimal)(this.ScaleCell.Maximum / 10.0);
-      numericCell.InitRange(minimum, maximum);
+      dBperDiv.InitRange(minimum, maximum);
       dBperDiv.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrFixed);
       dBperDiv.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
       // Arrow keys step by 10% of the current value, while the knob uses fixed steps.
