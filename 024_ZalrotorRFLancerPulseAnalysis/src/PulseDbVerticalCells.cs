@@ -78,7 +78,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
       // The cell depends on itself so that setting it runs UpdateResetScale.
       this.m_resetScale.MakeDependentOn(this.m_resetScale);
       this.AddChild(this.m_resetScale);
-      NumericCell dBperDiv = new NumericCell(this.ISDB, "dbPerDiv", 10.0M, 10.0M);
+      NumericCell dBperDiv = new NumericCell(this.ISDB, "dbPerDiv", 10.0M, defaultDbPerDiv);
       // dB/div limits are the scale limits divided by ten, matching the ten-division rule; e.g.
       // scale 1..200 gives 0.1..20 dB/div.
       decimal minimum = (decimal)(this.ScaleCell.Minimum / 10.0);
