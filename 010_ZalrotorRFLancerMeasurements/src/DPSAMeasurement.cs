@@ -841,7 +841,6 @@ namespace Zalrotor.RF.Lancer.Measurements
 						gotBitmap = frequencyDPSAData.GetBitMap(dpxDensityBuffer); 
 						if (gotBitmap)
 						{
-							// DPS-119760
 							// Currently the capture still need fro normalized by number of waveform per frame to make even density to help operator
 							// to see the signal better.  The customer base on this normalization to do limit test which is not correct, they 
 							// should apply scaling factor as well as the number of waveforms per capture.  To fix this problem, we normalize the 
@@ -850,14 +849,14 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 							// When in Infinite Persistence, decay factor should be 1 and total frames in 0,
 							// so adjust the scaling factor to avoid frequency processing
-							ulong totalFrames = frequencyDPSAData.TotalFrames;           // CAPTURES-59128
-							double decayFactor = ctSettings.FrequencyDPSADataSettings.DecayFactor;           // CAPTURES-59128
-							if (dotPersistenceEnabled || decayFactor == 1.0)    // CAPTURES-59128
+							ulong totalFrames = frequencyDPSAData.TotalFrames;
+							double decayFactor = ctSettings.FrequencyDPSADataSettings.DecayFactor;
+							if (dotPersistenceEnabled || decayFactor == 1.0)
 							{
 								// With infinite persistence, or a decay factor of exactly 1,
 								// frames add up with no decay, so dividing by the frame count
 								// gives the average.
-								if (dotPersistenceType == DotPersistenceType.Infinite || decayFactor == 1.0)   // CAPTURES-59128
+								if (dotPersistenceType == DotPersistenceType.Infinite || decayFactor == 1.0)
 								{
 									densityNormFactor /= (float)(totalFrames);
 								}
@@ -873,7 +872,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 							// If multiframe mode, there are no strict framebased multiplier coming from Host so we have to ourselves 
 							// normalize by dividing down waveforms per frame.
-							DPxBitmapProcessing.NormalizeDensity(densityNormFactor, dpxDensityBuffer, dpxDensityBuffer.Length);   // DPS-128778 // CAPTURES-59128
+							DPxBitmapProcessing.NormalizeDensity(densityNormFactor, dpxDensityBuffer, dpxDensityBuffer.Length);
 
 							// Ensure this stitch has actualy results
 							DPxStitch stitch = plan.CurrentStitch;

@@ -166,7 +166,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     // A negative analysis or frame length would give a zero divisor further on, so
                     // the widest zoom range is returned instead.
                     if ((AnalysisLength < 0) || (FrameLength < 0))
-                    {   // SPAN-476. Avoid 1/0 later (MaxSingleAcqZoomMultiple was returning a divisor of 0
+                    {   // Avoid 1/0 later (MaxSingleAcqZoomMultiple was returning a divisor of 0
                         return int.MaxValue;
                     }
                     int framesPerRecord = FramesPerRecord;
