@@ -44,21 +44,21 @@ namespace Zalrotor.RF.Lancer.Measurements
 					return;
 				}
 
-				bool recordsong = true;
+				bool multipleLinesPerRecord = true;
 				// Reads every line inside one transaction so the range and the line contents stay
 				// consistent while drawing.
 				using (ITransaction tr = RSASystem.System.ISDB.BeginTransaction())
 				{
 					// With one line per record every line would be a boundary, so separators are
 					// skipped and the area is greyed instead.
-					recordsong = result.NumberOfLinesPerRecord > 1;
+					multipleLinesPerRecord = result.NumberOfLinesPerRecord > 1;
 					for (long normalizedIdx = result.RangeOfLines.First; normalizedIdx <= result.RangeOfLines.Last; normalizedIdx++)
 					{
 						SpectrogramLine line = result.GetLine(normalizedIdx);
 						if (line != null)
 						{
 							// record separator: draw a black line
-							if (recordsong && line.Valid && line.FirstInRecord)
+							if (multipleLinesPerRecord && line.Valid && line.FirstInRecord)
 							{
 								int yPosClient = mapping.MapSpectrogramLineToDisplayLine(normalizedIdx);
 								g.DrawLine(Pens.Black, r.Left, yPosClient, r.Left + r.Width, yPosClient);
@@ -76,7 +76,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				}
 
 				// drawing gray bar
-				if (!recordsong)
+				if (!multipleLinesPerRecord)
 				{
 					// Filled after the line loop, so any blue lines drawn earlier are painted
 					// over.
