@@ -2265,8 +2265,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private TimeStamp GetAbsoluteTime(TimeStamp relativeTimestamp)
         {
             decimal diff = TimeStamp.Difference(relativeTimestamp, m_referenceTimestamp);
-            TimeStamp absoluteTimestamp = new TimeStamp(m_referenceTimestamp, diff);
-            return absoluteTimestamp;
+            return new TimeStamp(m_referenceTimestamp, diff);
         }
 
         /// <summary>
