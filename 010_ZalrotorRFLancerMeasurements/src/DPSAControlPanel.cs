@@ -65,10 +65,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             // save the DPSA parameters
             this.dpsaParams = dpsaParams;
             
-            ((DPxFrequencyControl)dpxFrequencyControl).Parameters = dpsaParams;
+            dpxFrequencyControl.Parameters = dpsaParams;
 
             // BW tab
-            ((Zalrotor.RF.RSA.HI.TouchEntryUserControl)tecRBW).Parameter = dpsaParams.ResolutionBandwidth;  
+            tecRBW.Parameter = dpsaParams.ResolutionBandwidth;  
             acbRBW.Parameter = this.dpsaParams.ResolutionBandwidth;
             necSpanToRBW.Parameter = this.dpsaParams.SpanToRBWRatio;
             this.eecSignalPath.Parameter = this.dpsaParams.SignalPath;
