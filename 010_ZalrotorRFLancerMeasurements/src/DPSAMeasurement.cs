@@ -393,7 +393,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					freeRun = !Parameters.ShowOnlyTriggerFrames.Value;
 
 					center = Parameters.CenterFrequency.Value;
-					((object)Parameters.CenterFrequency).ToString();
+					Parameters.CenterFrequency.ToString();
 					span = Parameters.Span.Value;
 
 					startF = Parameters.StartFrequency.Value;
@@ -445,9 +445,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 					// range this formula is written for.
 					hitValue = (uint)Math.Round(bm.Intensity.Value * 20.666666666666668 - 19.666666666666668);
 
-					((ISpectrumTrace)traces[0]).Detection = Parameters.Traces.Trace1.Detection.Value;
-					((ISpectrumTrace)traces[1]).Detection = Parameters.Traces.Trace2.Detection.Value;
-					((ISpectrumTrace)traces[2]).Detection = Parameters.Traces.Trace3.Detection.Value;
+					traces[0].Detection = Parameters.Traces.Trace1.Detection.Value;
+					traces[1].Detection = Parameters.Traces.Trace2.Detection.Value;
+					traces[2].Detection = Parameters.Traces.Trace3.Detection.Value;
 
 					traceProcessings[0] = Parameters.Traces.Trace1.MultiTraceProcessing.Value;
 					traceProcessings[1] = Parameters.Traces.Trace2.MultiTraceProcessing.Value;
@@ -688,7 +688,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 						else
 						{
 							// Infinite persistence uses the maximum decay time
-							IReadOnlyNumericSetting decaySettings = ctSettings.FrequencyDPSA.DecayTime as IReadOnlyNumericSetting;
+							IReadOnlyNumericSetting decaySettings = ctSettings.FrequencyDPSA.DecayTime;
 							double minDecay, maxDecay;
 							// Infinite persistence is expressed as the largest decay time that the
 							// source accepts, and no persistence as the smallest.
@@ -700,7 +700,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 					else
 					{
 						// Without dot persistence use the minimum decay time
-						IReadOnlyNumericSetting decaySettings = ctSettings.FrequencyDPSA.DecayTime as IReadOnlyNumericSetting;
+						IReadOnlyNumericSetting decaySettings = ctSettings.FrequencyDPSA.DecayTime;
 						double minDecay, maxDecay;
 						decaySettings.GetRange(out minDecay, out maxDecay);
 
@@ -1094,7 +1094,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 		/// <param name="parameters">The parameter configuration</param>
 		private void SetParameters(IDPSAParameters parameters)
 		{
-			helper.Add((parameters.Traces.BitmapTrace as IProcessedTraceParameters).ResetProcessing, this.OnBitmapResetProcessing, false);
+			helper.Add(parameters.Traces.BitmapTrace.ResetProcessing, this.OnBitmapResetProcessing, false);
 			traces[0].Parameters = parameters.Traces.Trace1;
 			traces[1].Parameters = parameters.Traces.Trace2;
 			traces[2].Parameters = parameters.Traces.Trace3;
@@ -1246,7 +1246,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				if (rfSettings != null)
 				{
 					double min, max;
-					(rfSettings.CenterFrequency as IReadOnlyNumericSetting).GetRange(out min, out max);
+					rfSettings.CenterFrequency.GetRange(out min, out max);
 
 					double offset = center + stitch.CenterFrequencyOffset;
 					// Compares against the center frequency's allowed range. A stitch is valid
