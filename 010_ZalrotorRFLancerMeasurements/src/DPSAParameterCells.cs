@@ -839,7 +839,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             if (ISDB.CellChangeReasonIncludes(m_setMaxSpan, ChangeReason.ValueChanged))
             {
-                IDPSAParameters dpx = this as IDPSAParameters;
+                IDPSAParameters dpx = this;
 
                 // With stitching, the display opens from 9 kHz up to the maximum center frequency.
                 // Example: a 6.2 GHz maximum gives a center of 3.1045 GHz and a span of 6.191 GHz.
