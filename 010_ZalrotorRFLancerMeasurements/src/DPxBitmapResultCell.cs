@@ -359,7 +359,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // low 32 bits; for example row 3, column 7 is (3 << 32) | 7, so both halves must be
             // unpacked together.
             int row = (int)((traceIndex & unchecked((long)0xffffffff00000000)) >> 32);
-            int column = (int)((long)traceIndex & 0xffffffff);
+            int column = (int)(traceIndex & 0xffffffff);
             if (val.Info.DomainID == MarkerX.Amplitude.DomainID)
             {
                 val.XValue = GetAmplitudeForRow(row);
