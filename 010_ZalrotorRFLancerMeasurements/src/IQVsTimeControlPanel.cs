@@ -47,7 +47,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // scale.
             scaleControl1.SetHorizParameters(systemParameters.TimeAxisOffset, systemParameters.TimeAxisScale, systemParameters.ResetTimeScale, true);
 		    scaleControl1.SetVerticalParamters(signalVsTimeParams.VerticalOffset, signalVsTimeParams.VerticalScale, signalVsTimeParams.VerticalAutoScale);
-            traceParametersControl1.SetTraceParameters((ITraceParameters)signalVsTimeParams.ITrace, signalVsTimeParams.ITrace.MultiTraceProcessing, signalVsTimeParams.ITrace.Detection);
+            traceParametersControl1.SetTraceParameters(signalVsTimeParams.ITrace, signalVsTimeParams.ITrace.MultiTraceProcessing, signalVsTimeParams.ITrace.Detection);
 		    traceParametersControl1.IQParameters = signalVsTimeParams;
             displayUserControl1.GraphParameters = signalVsTimeParams.Graph;
             displayUserControl1.MaxTraceParameter = signalVsTimeParams.MaximumTracePoints;
