@@ -89,7 +89,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             using( Sys.ISDB.BeginTransaction() )
             {
 
-                ((ISignalVsTimeResults)Results).TriggerPosition.SetValue( (double)triggerPosition, timeSpan );
+                Results.TriggerPosition.SetValue( (double)triggerPosition, timeSpan );
                 m_processedWaveform.SetValue( timeSpan );
                 m_processedWaveformQ.SetValue( timeSpan );
 
