@@ -9,7 +9,7 @@ namespace Zalrotor.RF.Lancer.Measurements
     {
         public IMagnitudeVsTimeParameters Parameters
         {
-            set { SetParameters(((ISignalVsTimeParameters)value).TopOfGraph, ((ISignalVsTimeParameters)value).BottomOfGraph, value.dBPerDiv, value.PowerUnits); }
+            set { SetParameters(value.TopOfGraph, value.BottomOfGraph, value.dBPerDiv, value.PowerUnits); }
         }
     }
 }
