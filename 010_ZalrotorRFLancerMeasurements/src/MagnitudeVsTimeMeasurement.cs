@@ -416,7 +416,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             using (Sys.ISDB.BeginTransaction())
             {
                 Parameters.ActualTimeDomainBW.Value = m_actualRBW;
-                ((ISignalVsTimeResults)Results).TriggerPosition.SetValue((double)triggerPosition, timeSpan);
+                Results.TriggerPosition.SetValue((double)triggerPosition, timeSpan);
 
                 m_processedWaveform.SetValue(timeSpan);
                 m_processedWaveform2.SetValue(timeSpan);
@@ -495,7 +495,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // span, max sample rate and sample rate at 0, with a decimation of 1.
             if (bwMethod == BandwidthMethodType.Span)
             {
-                spanOut = ((INumericParameter)SystemParameters.MeasurementBandwidth).Value;
+                spanOut = SystemParameters.MeasurementBandwidth.Value;
             }
             else if (bwMethod == BandwidthMethodType.TimeDomainBW)
             {
