@@ -177,10 +177,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // This will add a delegate to call for each trace on its active cell
                 // The last trace, has to call last, tell we get the event. 
-                m_notifyHelper.Add((IDisposed2)m_traces.Trace1.Active, this.Active_ValueChanged, false);
-                m_notifyHelper.Add((IDisposed2)m_traces.Trace2.Active, this.Active_ValueChanged, false);
-                m_notifyHelper.Add((IDisposed2)m_traces.Trace3.Active, this.Active_ValueChanged, false);
-                m_notifyHelper.Add((IDisposed2)m_traces.Trace4.Active, this.Active_ValueChanged, true);
+                m_notifyHelper.Add(m_traces.Trace1.Active, this.Active_ValueChanged, false);
+                m_notifyHelper.Add(m_traces.Trace2.Active, this.Active_ValueChanged, false);
+                m_notifyHelper.Add(m_traces.Trace3.Active, this.Active_ValueChanged, false);
+                m_notifyHelper.Add(m_traces.Trace4.Active, this.Active_ValueChanged, true);
 
                 // Initialize is called only after every Add, so the registrations take effect
                 // together.
@@ -253,7 +253,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // and detection cells and a math trace gets only the base set.
             ISignalVsTimeTraceParameters sigTrace = m_selectedTrace as ISignalVsTimeTraceParameters;
             ISavableTraceParameters savableTrace = m_selectedTrace as ISavableTraceParameters;
-            ITraceParameters mathTrace = m_selectedTrace as ITraceParameters;
+            ITraceParameters mathTrace = m_selectedTrace;
 
             // if it is a Math trace, we have no trace processing type, etc, so we just enable/disable the display
             if (sigTrace != null)
