@@ -401,15 +401,15 @@ namespace Zalrotor.RF.Lancer.Measurements
                 //Set up timePlot1/////////////////////////////////////////////////////////////
 
 
-                timePlot1.GraphParameters = ((ISignalVsTimeParameters)parameters).Graph;
+                timePlot1.GraphParameters = parameters.Graph;
 
                 // Vertical limits come from the measurement parameters, while time offset, scale
                 // and window come from the shared system parameters, so the time axis follows
                 // analysis-wide settings.
                 this.timePlot1.SetScaling(
-                    ((ISignalVsTimeParameters)parameters).BottomOfGraph,
-                    ((ISignalVsTimeParameters)parameters).TopOfGraph,
-                    ((ISignalVsTimeParameters)parameters).VerticalAxisWindow,
+                    parameters.BottomOfGraph,
+                    parameters.TopOfGraph,
+                    parameters.VerticalAxisWindow,
                     this.systemParameters.TimeAxisOffset,
                     systemParameters.TimeAxisScale,
                     systemParameters.TimeAxisWindow);
@@ -430,14 +430,14 @@ namespace Zalrotor.RF.Lancer.Measurements
               
 
                 powerVerticalControl1.SetParameters(
-                    ((ISignalVsTimeParameters)parameters).TopOfGraph,
-                    ((ISignalVsTimeParameters)parameters).BottomOfGraph,
+                    parameters.TopOfGraph,
+                    parameters.BottomOfGraph,
                     parameters.dBPerDiv,
                     parameters.PowerUnits);
 
                
                 
-                this.traceReadoutControl.TraceCollection = ((ISignalVsTimeParameters)parameters).GenericTraces;
+                this.traceReadoutControl.TraceCollection = parameters.GenericTraces;
 
                 // The panel is built once for each Parameters assignment; the base implementation
                 // returns null, leaving MeasurementControlPanel null and skipping the trace tab on
@@ -446,7 +446,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // Autoscale drives the vertical autoscale setting and the system time-scale reset
                 // together.
-                buttonAutoscale.SetAutoScaleParameters(((ISignalVsTimeParameters)parameters).VerticalAutoScale,
+                buttonAutoscale.SetAutoScaleParameters(parameters.VerticalAutoScale,
                                                        systemParameters.ResetTimeScale);
 
                 this.powerVerticalControl1.Parameters = parameters;
