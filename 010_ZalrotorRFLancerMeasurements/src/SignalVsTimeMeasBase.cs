@@ -517,7 +517,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			{
 				measBwFits = false;
 				
-				string[] bwStrings = ((INumericParameter)SystemParameters.MeasurementBandwidth).ToStrings(acqBW);
+				string[] bwStrings = SystemParameters.MeasurementBandwidth.ToStrings(acqBW);
 				acqBwString = bwStrings[0] + bwStrings[1] + UnitsType.Hz.ToString();
 			}
 
