@@ -112,7 +112,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // may change it; it is put back afterwards.
                 bool Defaultable = MeasurementsFactory.SignalVTimeParamCells.Defaultable;
                 MeasurementsFactory.SignalVTimeParamCells.MakeDefaultCurrent();
-                ((Cell)MeasurementsFactory.SignalVTimeParamCells).Defaultable = Defaultable;
+                MeasurementsFactory.SignalVTimeParamCells.Defaultable = Defaultable;
 			}
 
 		}
