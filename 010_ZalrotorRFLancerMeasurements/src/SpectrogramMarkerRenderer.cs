@@ -20,7 +20,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         protected override Point MapPoint(IMeasurementMarkerParameter marker, Zalrotor.RF.RSA.HI.CoordinateTransform ct)
         {
             int xPos, yPos;
-            xPos = ct.MapWorldXToClientX(((IMarkerXDomain)marker.X[MarkerX.Frequency]).XValue);
+            xPos = ct.MapWorldXToClientX(marker.X[MarkerX.Frequency].XValue);
             yPos = 0;
             bool recordValid;
             double spectrogramLineNum;
