@@ -1706,7 +1706,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.Save(archive, saveWhat);
 
-            XmlArchive xmlArchive = (XmlArchive)archive;
+            XmlArchive xmlArchive = archive;
             // A range with Last not above First saves a line count of 0.
             int numLines = (m_currentRange.Last > m_currentRange.First) ? m_numLines : 0;
 
@@ -1774,7 +1774,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             base.Restore(archive, restoreWhat);
 
-            XmlArchive xmlArchive = (XmlArchive)archive;
+            XmlArchive xmlArchive = archive;
 
             // Header
             int savedRangeFirst = Math.Max(0, XmlConvert.ToInt32(xmlArchive.Reader.ReadElementString(s_currentRangeFirstElementName)));
