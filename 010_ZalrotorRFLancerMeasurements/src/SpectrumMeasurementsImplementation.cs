@@ -66,7 +66,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.Setup();
 
-            IRFInputSourceSettings rfSS = GetRFSettings() as IRFInputSourceSettings;
+            IRFInputSourceSettings rfSS = GetRFSettings();
 
             if (rfSS != null)
             {
