@@ -272,7 +272,7 @@ namespace Zalrotor.RF.Lancer.Measurements {
         /// The panel is shown even when it has no traces tab.
         /// </summary>
         void traceReadoutControl_Click(object sender, EventArgs e) {
-            IControlPanelWithTracesTab panel = this.spectrumControlPanel as IControlPanelWithTracesTab;
+            IControlPanelWithTracesTab panel = this.spectrumControlPanel;
             if (panel != null) {
                 panel.ShowTraceTab();
             }
