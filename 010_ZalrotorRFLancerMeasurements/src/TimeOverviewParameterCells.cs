@@ -384,7 +384,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // IProcessedTraceParameters.
             AddParameterForSettingsChange(m_traceCells.PowerTrace.Detection);
             AddParameterForSettingsChange(m_traceCells.PowerTrace.MultiTraceProcessing);
-            AddParameterForSettingsChange(((IProcessedTraceParameters)m_traceCells.PowerTrace).NumberOfProcessedTraces);
+            AddParameterForSettingsChange(m_traceCells.PowerTrace.NumberOfProcessedTraces);
         }
 
         /// <summary>
