@@ -362,7 +362,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         void timeWindowEditControl_ReadoutControlClicked(object sender, EventArgs e)
         {
             // Select the traces tab of the control panel, if it has one.
-            if (timeOverviewControlPanel as IControlPanelWithTracesTab != null)
+            if (timeOverviewControlPanel != null)
             {
                 (timeOverviewControlPanel as IControlPanelWithTracesTab).ShowTraceTab();
             }
