@@ -59,8 +59,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.Parameters = m.Parameters;
             this.Results = m.Results;
             
-            ILancerSystem system2 = this.RSASystem as ILancerSystem;
-            IGlobalHIParameters hiParams = system2.GlobalHIParameters;
+            ILancerSystem lancerSystem = this.RSASystem as ILancerSystem;
+            IGlobalHIParameters hiParams = lancerSystem.GlobalHIParameters;
 
             this.plot.ResultsToSynchronize = this.GetResultsConsumedParameter(measurement);
             this.Markers = analysis.Markers;
