@@ -97,12 +97,12 @@ namespace Zalrotor.RF.Lancer.Measurements
             base.AddSource(source, sourceSettings);
 
             IRFInputSourceSettings s = GetRFSettings();
-            IRFInputSourceSettings s2 = sourceSettings as IRFInputSourceSettings;
-            if (s2 != null)
+            IRFInputSourceSettings rfSettings = sourceSettings as IRFInputSourceSettings;
+            if (rfSettings != null)
             {
                 // Only RF input settings are recorded as the parameters' source; other settings
                 // types are passed to the base only.
-                this.Parameters.SourceSettings = s2;
+                this.Parameters.SourceSettings = rfSettings;
             }
         }
 
