@@ -291,10 +291,10 @@ namespace Zalrotor.RF.Lancer.Measurements
                 }
 
                 swZeroSpanProcessingFailed = true;
-                var ex2 = ex as DSPLWrapperException;
-                if (ex2 != null)
+                var dsplException = ex as DSPLWrapperException;
+                if (dsplException != null)
                 {
-                    analysisFailureMessage = ex2.Message;
+                    analysisFailureMessage = dsplException.Message;
                 }
             }
 
