@@ -936,11 +936,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 wrappingZoomOut = false;
 
-                int zoomMultiple2 = zoomMultiple;
-                numberLines = zoomMultiple2;
+                numberLines = zoomMultiple;
                 // Non-wrapping: each zoomed-out line covers several whole records, and one new
                 // line appears per that many records.
-                GetEarliestLatestLine(framesPerRecord, zoomMultiple2, lineNumber, out latestLine, out earliestLine, out lastOfCurrent, out firstOfCurrent);
+                GetEarliestLatestLine(framesPerRecord, zoomMultiple, lineNumber, out latestLine, out earliestLine, out lastOfCurrent, out firstOfCurrent);
             }
 
             return wrappingZoomOut;
