@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (traces.MaxTrace.Active.Value)
             {
                 traceParameters = traces.MaxTrace;
-                comboBoxSelectedTrace.SelectedIndex = 1;
+                comboBoxSelectedTrace.SelectedIndex = IndexMaxTrace;
                 labelDetectionSetting.Text = "+Pk";
             }
             else
@@ -101,7 +101,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     traceParameters = traces.MinTrace;
                     // Only the first active trace in the order +Peak, -Peak, Average, Math, Bitmap
                     // is shown; if none is active, the Bitmap entry is selected anyway.
-                    comboBoxSelectedTrace.SelectedIndex = 2;
+                    comboBoxSelectedTrace.SelectedIndex = IndexMinTrace;
                     labelDetectionSetting.Text = "-Pk";
                 }
                 else
@@ -109,7 +109,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     if (traces.AvgTrace.Active.Value)
                     {
                         traceParameters = traces.AvgTrace;
-                        comboBoxSelectedTrace.SelectedIndex = 3;
+                        comboBoxSelectedTrace.SelectedIndex = IndexAvgTrace;
                         labelDetectionSetting.Text = "Average";
                     }
                     else
@@ -118,7 +118,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                         {
                             whichTrace = WhichTrace.Math;
                             traceParameters = traces.MathTrace;
-                            comboBoxSelectedTrace.SelectedIndex = 4;
+                            comboBoxSelectedTrace.SelectedIndex = IndexMathTrace;
                         }
                         else
                         {
@@ -126,13 +126,13 @@ namespace Zalrotor.RF.Lancer.Measurements
                             {
                                 whichTrace = WhichTrace.Bitmap;
                                 traceParameters = traces.BitmapTrace;
-                                comboBoxSelectedTrace.SelectedIndex = 0;
+                                comboBoxSelectedTrace.SelectedIndex = IndexBitmapTrace;
                             }
                             else
                             {
                                 whichTrace = WhichTrace.Bitmap;
                                 traceParameters = traces.BitmapTrace;
-                                comboBoxSelectedTrace.SelectedIndex = 0;
+                                comboBoxSelectedTrace.SelectedIndex = IndexBitmapTrace;
                             }
                         }
                     }
@@ -197,9 +197,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                 return;
             }
 
-            comboBoxSelectedTrace.Items[1] = traces.Trace1.ShortDescription;
-            comboBoxSelectedTrace.Items[2] = traces.Trace2.ShortDescription;
-            comboBoxSelectedTrace.Items[3] = traces.Trace3.ShortDescription;
+            comboBoxSelectedTrace.Items[IndexMaxTrace] = traces.Trace1.ShortDescription;
+            comboBoxSelectedTrace.Items[IndexMinTrace] = traces.Trace2.ShortDescription;
+            comboBoxSelectedTrace.Items[IndexAvgTrace] = traces.Trace3.ShortDescription;
         }
 
         /// <summary>
@@ -290,25 +290,25 @@ namespace Zalrotor.RF.Lancer.Measurements
             // +Peak, 2 -Peak, 3 Average, 4 Math.
             switch (comboBoxSelectedTrace.SelectedIndex)
             {
-                case 0: // Bitmap
+                case IndexBitmapTrace: // Bitmap
                     // Only the chosen trace is set active here; clearing the others is left to the
                     // trace model, and the resulting Active change redraws the panel.
                     traces.BitmapTrace.Active.Value = true;
                     break;
 
-                case 1: // +Peak
+                case IndexMaxTrace: // +Peak
                     traces.MaxTrace.Active.Value = true;
                     break;
 
-                case 2: // -Peak
+                case IndexMinTrace: // -Peak
                     traces.MinTrace.Active.Value = true;
                     break;
 
-                case 3: // Average
+                case IndexAvgTrace: // Average
                     traces.AvgTrace.Active.Value = true;
                     break;
 
-                case 4: // Math
+                case IndexMathTrace: // Math
                     traces.MathTrace.Active.Value = true;
                     break;
             }
