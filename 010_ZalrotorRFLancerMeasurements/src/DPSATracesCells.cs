@@ -178,7 +178,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 mathSources,
                 TraceSelection.Trace3,
                 TraceSelection.Trace1);
-            m_traces[DPxLancerMeasurement.MathTrackTrackIndex] = m_traceMath;
+            m_traces[DPxLancerMeasurement.MathTraceTrackIndex] = m_traceMath;
             AddChild(m_traceMath);
 
             // Excluded from saving, touching and defaults. Update reacts to its value changes to

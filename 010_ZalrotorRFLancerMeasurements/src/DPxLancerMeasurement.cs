@@ -9,6 +9,6 @@ namespace Zalrotor.RF.Lancer.Measurements
         public const int MaxTraceTrackIndex = 1;
         public const int MinTraceTrackIndex = 2;
         public const int AvgTraceTrackIndex = 3;
-        public const int MathTrackTrackIndex = 4;
+        public const int MathTraceTrackIndex = 4;
     }
 }
