@@ -941,15 +941,15 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 // Only the status codes handled here are reported. 105 and 1003 are accepted and
                 // ignored.
-                case 106:
+                case SanityItem.SpectrogramAnalysisFailue:
                     MeasurementStatusCondition(err, enable, analysisFailureMessage);
                     break;
 
-                case 104:
+                case SanityItem.SpectrogramCantGetIQData:
                     MeasurementStatusCondition(err, enable);
                     break;
 
-                case 1002:
+                case SanityItem.SpectrogramMoreRBW:
                     bool rbwIncreased = false;
                     string optionText = string.Empty;
                     if (enable)
@@ -957,7 +957,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     MeasurementStatusCondition(err, rbwIncreased, optionText);
                     break;
 
-                case 1004:
+                case SanityItem.SpectrogramLessRBW:
                     // The flag defaults to achieved and is only cleared when an enabled check
                     // fails, and InternalProcessRecord then rejects the record.
                     m_rbwAchieved = true;
@@ -974,11 +974,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void ClearAllStatusConditions()
         {
-            MeasurementStatusCondition(106, false);
-            MeasurementStatusCondition(104, false);
-            MeasurementStatusCondition(1002, false);
+            MeasurementStatusCondition(SanityItem.SpectrogramAnalysisFailue, false);
+            MeasurementStatusCondition(SanityItem.SpectrogramCantGetIQData, false);
+            MeasurementStatusCondition(SanityItem.SpectrogramMoreRBW, false);
             MeasurementStatusCondition(1003, false);
-            MeasurementStatusCondition(1004, false);
+            MeasurementStatusCondition(SanityItem.SpectrogramLessRBW, false);
         }
 
         /// <summary>
