@@ -597,7 +597,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// do not use more space than the hardware can provide
 				plan = DPxTuningPlan.Create(span, dpxFreqSpan, specialMin, dpxMaxBitmapWidth, dpxTraceLength);
 				validSetup = plan != null;
-				MeasurementStatusCondition(100, !validSetup, "Invalid Setup");
+				MeasurementStatusCondition(StatusEnum.InvalidSettings.AsInt(), !validSetup, "Invalid Setup");
 				
 				if (!validSetup)
 				{
@@ -933,8 +933,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 					bool mathFail = mathEnabled && (mathResult == SpectrumMathTrace.ComputeStatus.InvalidOperands);
 					bool pointsMismatch = mathEnabled && (mathResult == SpectrumMathTrace.ComputeStatus.PointsMismatch);
 
-					MeasurementStatusCondition(109, mathFail);
-					MeasurementStatusCondition(126, pointsMismatch);
+					MeasurementStatusCondition(StatusEnum.MathTraceOperandInvalid.AsInt(), mathFail);
+					MeasurementStatusCondition(StatusEnum.MathTraceResultInvalid.AsInt(), pointsMismatch);
 
 					// Check current stitch final result completion
 					for (int i = 0; i < traces.Length; i++)
