@@ -337,11 +337,11 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 			if (exception)
 			{
-				this.MeasurementStatusCondition(106, exception, exceptionMessage);
+				this.MeasurementStatusCondition(StatusEnum.AnalysisFailed.AsInt(), exception, exceptionMessage);
 			}
 			else
 			{
-				this.MeasurementStatusCondition(106, tooShort, "Analysis Length too short");
+				this.MeasurementStatusCondition(StatusEnum.AnalysisFailed.AsInt(), tooShort, "Analysis Length too short");
 			}
 			if (!exception && !tooShort)
 			{
