@@ -304,7 +304,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 rfSS.Span.GetRange(out junk, out maximumSpan);
                 m_cells.SpecanParameterCells.MaxRealtimeSpan = maximumSpan;
 
-                MeasurementStatusCondition(1037, traceCorrectionInUse);
+                MeasurementStatusCondition(StatusEnum.CorrectionsApplied.AsInt(), traceCorrectionInUse);
             }
         }
 
@@ -439,7 +439,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_fastFrameInUseInfo = new StatusConditionInformation(1025);
             m_fastFrameInUseInfo.RetainForMultiAcq = false;
 
-            m_setupFailureInfo = new StatusConditionInformation(100);
+            m_setupFailureInfo = new StatusConditionInformation(StatusEnum.InvalidSettings.AsInt());
             m_setupFailureInfo.RetainForMultiAcq = false;
 
             m_lengthNotAutoInfo = new StatusConditionInformation(1026);
