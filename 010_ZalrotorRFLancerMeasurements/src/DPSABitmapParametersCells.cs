@@ -175,10 +175,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 			if (ISDB.CellChangeReasonIncludes(m_supportsDensity, ChangeReason.ValueChanged))
 			{
 				// set the min/max values for intensity and creates links to/from fake persistence
-				bool d = m_supportsDensity.Value;
+				bool supportsDensity = m_supportsDensity.Value;
 				// With density the intensity range is 1 to 1; without it, 1 to 100.
-				m_intensity.InitRange(1, d ? 1 : 100);
-				NumericCell fakePersistence = d ? m_variableDecayTime : m_variableDotPersistence;
+				m_intensity.InitRange(1, supportsDensity ? 1 : 100);
+				NumericCell fakePersistence = supportsDensity ? m_variableDecayTime : m_variableDotPersistence;
 
 				// The proxy is seeded first so the links that follow start from the
 				// hardware-specific value.
@@ -193,7 +193,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				AddChild(c2);
 
 				// select the correct gamma to link based on device pattern display capability
-				NumericCell hwGamma = d ? m_colorGammaDensity : m_colorGammaLegacy;
+				NumericCell hwGamma = supportsDensity ? m_colorGammaDensity : m_colorGammaLegacy;
 
 				// Only the link into the exposed gamma copies the range. The link back copies just
 				// the setting, since all three gamma cells have the same 0.1 to 10 range.
