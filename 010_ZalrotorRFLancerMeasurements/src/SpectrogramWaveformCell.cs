@@ -1042,7 +1042,6 @@ namespace Zalrotor.RF.Lancer.Measurements
             bool entered = false;
             bool foundFirst = true;
             SpectrogramLine line;
-            long d;
 
             using (base.ISDB.BeginImplicitTransaction())
             {
@@ -1106,11 +1105,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                         }
                     }
                 }
-
-                d = lineNumber;
             }
 
-            return d;
+            return lineNumber;
         }
 
         private void InternalSetLine(long lineNumber, SpectrogramLine line)
