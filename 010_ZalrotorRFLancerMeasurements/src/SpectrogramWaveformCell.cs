@@ -1481,9 +1481,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                         if ((nonNullCurrentWaveform != null) && markerFreq.Valid)
                         {
-                            double tempRetVal = 0;
-                            result = m_freqSearchHelper.NextPeak(mode, nonNullCurrentWaveform, markerFreq.XValue, out tempRetVal);
-                            markerFreq.XValue = tempRetVal;
+                            double peakFrequency = 0;
+                            result = m_freqSearchHelper.NextPeak(mode, nonNullCurrentWaveform, markerFreq.XValue, out peakFrequency);
+                            markerFreq.XValue = peakFrequency;
                         }
                     }
                     break;
