@@ -2750,10 +2750,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             bool beforeQueueTime;
             bool afterQueueTime;
 
-            bool blnRetVal;
-            blnRetVal = GetMarkerLine(markerNumber, markerTime, out line, out lineNumberOut,
+            bool lineFound;
+            lineFound = GetMarkerLine(markerNumber, markerTime, out line, out lineNumberOut,
                                       out beforeQueueTime, out afterQueueTime);
-            if (!blnRetVal)
+            if (!lineFound)
             {
                 if (beforeQueueTime)
                 {
@@ -2769,9 +2769,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             lineNumberOut += lineNumberStep;
             lineNumberOut = Math.Max(0, lineNumberOut);
 
-            blnRetVal = GetMarkerLine(markerNumber, GetPointNumber(lineNumberOut, 0), out line, out lineNumberOut,
+            lineFound = GetMarkerLine(markerNumber, GetPointNumber(lineNumberOut, 0), out line, out lineNumberOut,
                                       out beforeQueueTime, out afterQueueTime);
-            if (blnRetVal)
+            if (lineFound)
             {
                 markerTime.XValue = (double)GetRelativeTime(line);
                 result = true;
@@ -2789,9 +2789,9 @@ namespace Zalrotor.RF.Lancer.Measurements
                     lineNumberOut = RangeOfLines.Last;
                 }
 
-                blnRetVal = GetMarkerLine(markerNumber, GetPointNumber(lineNumberOut, 0), out line, out lineNumberOut,
+                lineFound = GetMarkerLine(markerNumber, GetPointNumber(lineNumberOut, 0), out line, out lineNumberOut,
                           out beforeQueueTime, out afterQueueTime);
-                if (blnRetVal)
+                if (lineFound)
                 {
                     markerTime.XValue = (double)GetRelativeTime(line);
                     result = true;
