@@ -300,8 +300,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                 MeasurementStatusCondition(m_fastFrameInUseInfo, m_fastFrameInUseError);
 
                 m_cells.SpecanParameterCells.MaxRealtimeBW = rfSS.MaximumRealtimeSpan;
-                double junk, maximumSpan;
-                rfSS.Span.GetRange(out junk, out maximumSpan);
+                double minimumSpan, maximumSpan;
+                rfSS.Span.GetRange(out minimumSpan, out maximumSpan);
                 m_cells.SpecanParameterCells.MaxRealtimeSpan = maximumSpan;
 
                 MeasurementStatusCondition(StatusEnum.CorrectionsApplied.AsInt(), traceCorrectionInUse);
