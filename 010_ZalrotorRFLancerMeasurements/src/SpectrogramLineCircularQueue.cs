@@ -137,19 +137,19 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <returns>the item that would otherwise be overridden in case ownership needs to transferred</returns>
         public SpectrogramLine Enqueue(SpectrogramLine val)
         {
-            SpectrogramLine tmp = null;
+            SpectrogramLine displacedLine = null;
             // Stepping to index -1 moves the write slot one place up, wrapping from the end of the
             // array back to 0.
             m_beginning = System.Math.Max(0, GetInternalIndex(-1));
             // The displaced line is returned so the caller can reuse or dispose of it; it is null
             // until the ring has wrapped.
-            tmp = m_buffer[m_beginning];
+            displacedLine = m_buffer[m_beginning];
             m_buffer[m_beginning] = val;
             ++m_count;
             // Count stops at Capacity; once full, each Enqueue replaces the oldest line.
             m_count = System.Math.Min(m_count, Capacity);
             ++m_version;
-            return tmp;
+            return displacedLine;
         }
 
         public void Dequeue(int numLines)
@@ -158,9 +158,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 // Moves the beginning toward older items, so the numLines newest lines are
                 // dropped; count never goes below zero.
-                int tmp = System.Math.Max(0, GetInternalIndex(numLines));
+                int newBeginning = System.Math.Max(0, GetInternalIndex(numLines));
                 m_count = System.Math.Max(0, m_count - numLines);
-                m_beginning = tmp;
+                m_beginning = newBeginning;
                 ++m_version;
             }
         }
