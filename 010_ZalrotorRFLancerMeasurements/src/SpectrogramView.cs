@@ -38,7 +38,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         #endregion
 
         private IsdbNotifyHelper helper = new IsdbNotifyHelper();
-        private IsdbNotifyHelper helper2 = new IsdbNotifyHelper();
+        private IsdbNotifyHelper parametersHelper = new IsdbNotifyHelper();
         private Redactor redactor = new Redactor();
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // Both helpers hold event subscriptions on parameters and results; disposing them
                 // detaches those handlers.
                 this.helper.Dispose();
-                this.helper2.Dispose();
+                this.parametersHelper.Dispose();
                 this.redactor.Dispose();
             }
             base.Dispose(disposing);
@@ -389,7 +389,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             set
             {
-                // This setter runs once, from the constructor; it adds to helper2 without clearing
+                // This setter runs once, from the constructor; it adds to parametersHelper without clearing
                 // it, so calling it again would stack duplicate handlers.
                 this.parameters = value;
                 this.plot.Parameters = this.parameters;
@@ -419,15 +419,15 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // Passing true runs the handlers when Initialize is called, so the enabled state
                 // of the controls is right from the start.
-                this.helper2.Add(this.parameters.Traces.Trace.TraceContent,
+                this.parametersHelper.Add(this.parameters.Traces.Trace.TraceContent,
                                 new EventHandler(OnTraceContentChanged),
                                 true);
 
-                helper2.Add(parameters.CISPRMode,
+                parametersHelper.Add(parameters.CISPRMode,
                     new EventHandler(OnCISPRModeChanged),
                     true);
 
-                this.helper2.Initialize();
+                this.parametersHelper.Initialize();
             }
         }
 
