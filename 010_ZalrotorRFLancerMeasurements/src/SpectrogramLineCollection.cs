@@ -568,14 +568,14 @@ namespace Zalrotor.RF.Lancer.Measurements
                         }
 
                         // current span could have shifted since initialization
-                        double start2 = (m_dsp.CenterFrequency - (m_dsp.Span / 2));
-                        double stop2 = (start2 + m_dsp.Span);
+                        double startFrequency = (m_dsp.CenterFrequency - (m_dsp.Span / 2));
+                        double stopFrequency = (startFrequency + m_dsp.Span);
 
                         // apply a trace correction if it's available
-                        CorrectTrace(updateSpectrum, start2, stop2);
+                        CorrectTrace(updateSpectrum, startFrequency, stopFrequency);
 
                         // update line
-                        m_lineNoSpectrum.XStart = start2;
+                        m_lineNoSpectrum.XStart = startFrequency;
                         m_lineNoSpectrum.XRange = m_dsp.Span;
                         m_lineNoSpectrum.RecordSetId = record.RecordSetID;
                         // Uses only the samples actually analysed, so a line cut short by a break
