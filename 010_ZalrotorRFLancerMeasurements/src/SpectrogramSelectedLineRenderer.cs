@@ -42,8 +42,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The selected line number is mapped to a display row, which becomes the y coordinate,
             // so the line spans r.Left to r.Right on that row.
             int lineNum = mapping.MapSpectrogramLineToDisplayLine((int)parameters.SelectedLineNumber.ValueDecimal);
-            POINT point = new POINT(r.Left, lineNum);
-            POINT point2 = new POINT(r.Right, lineNum);
+            POINT startPoint = new POINT(r.Left, lineNum);
+            POINT endPoint = new POINT(r.Right, lineNum);
             POINT lastPoint = new POINT();
 
             // R2_NOT inverts the destination pixels, so the line stays visible on any color and
@@ -51,8 +51,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             SetROP2(hdc, R2_NOT);
 
             // lastPoint only receives the previous pen position and is not used.
-            MoveToEx(hdc, point.x, point.y, ref lastPoint);
-            LineTo(hdc, point2.x, point2.y);
+            MoveToEx(hdc, startPoint.x, startPoint.y, ref lastPoint);
+            LineTo(hdc, endPoint.x, endPoint.y);
 
             g.ReleaseHdc(hdc);
         }
