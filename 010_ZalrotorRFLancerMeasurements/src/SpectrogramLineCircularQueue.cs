@@ -215,7 +215,6 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// <param name="index"></param>
         private int ValidateIndex(int index)
         {
-            int tmp = index;
             if (Capacity == 0)
             {
                 throw new System.InvalidOperationException("queue capacity is zero");
@@ -230,7 +229,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 throw new System.IndexOutOfRangeException("index negative");
             }
-            return tmp;
+            return index;
         }
 
         /// <summary>
