@@ -2966,7 +2966,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private decimal GetSpecanOffset()
         {
-            decimal so = 0;
+            decimal specanOffset = 0;
 
             if (m_timing != null)
             {
@@ -2974,15 +2974,15 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // SpectrumOffset.
                 if (m_timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Independent)
                 {
-                    so = m_timing.Offset.ValueDecimal;
+                    specanOffset = m_timing.Offset.ValueDecimal;
                 }
                 else
                 {
-                    so = m_timing.SpectrumOffset.ValueDecimal;
+                    specanOffset = m_timing.SpectrumOffset.ValueDecimal;
                 }
             }
 
-            return so;
+            return specanOffset;
         }
 
         private void InternalSetYUnits(UnitsType units)
