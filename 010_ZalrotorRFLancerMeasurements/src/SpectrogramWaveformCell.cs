@@ -1729,8 +1729,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 if (line != null)
                 {
-                    TimeStamp t = line.Timestamp;
-                    s1Time = t.Seconds;
+                    s1Time = line.Timestamp.Seconds;
                 }
 
                 line = GetLineSafe(GetLineIndex(firstLineNum));
