@@ -392,14 +392,14 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             try
             {
-                var data = 0;
+                var pixelIndex = 0;
                 for (var i = 0; i < localRows; ++i)
                 {
                     // Each row begins at Scan0 + row·Stride.
                     var p = (PixelData*) ((byte*) bd.Scan0 + i*bd.Stride);
                     for (var j = 0; j < localCols; ++j)
                     {
-                        var index = data++;
+                        var index = pixelIndex++;
                         var value = mappedDisplayData[index];
                         // A density above the lower color limit that maps to 0 is raised to 1 so
                         // it never draws as the background color.
