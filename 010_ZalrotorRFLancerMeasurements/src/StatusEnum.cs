@@ -1,7 +1,7 @@
 namespace Zalrotor.RF.Lancer.Measurements
 {
     /// <summary>
-    /// Status conditions the amplitude vs time measurement raises (values are the status
+    /// Status conditions the measurements raise (values are the status
     /// condition numbers).
     /// </summary>
     internal enum StatusEnum
