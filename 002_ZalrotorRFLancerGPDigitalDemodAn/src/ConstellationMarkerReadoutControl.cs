@@ -299,32 +299,32 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 		private void UpdateMarkerValues(IMeasurementMarkerParameter marker) {
 			IMeasurementMarkerParameterExtension extension = marker.Extension;
 			if ((extension != null) && (m_constellationResults != null)) {
-				ExtendedMarkerResultAttribute attribute2 = ExtendedMarkerResultAttribute.Value;
-				string[] textArray2 = marker.X[MarkerX.Time].ToStrings(MarkerAttribute.MarkerX);
+				ExtendedMarkerResultAttribute valueAttribute = ExtendedMarkerResultAttribute.Value;
+				string[] valueStrings = marker.X[MarkerX.Time].ToStrings(MarkerAttribute.MarkerX);
                 // ToStrings gives the value in [0] and the units in [1]. Magnitude and symbol
                 // value use only [0].
-                string label0Text = redactor.RedactString(textArray2[0] + " " + textArray2[1]);
-				string s = ConstellationMeasurementMarkerExtension.MagnitudeExtendedResult.name;
-				IExtendedMarkerResult result2 = extension.GetExtendedResult(s);
-				textArray2 = result2.ToString(attribute2);
-				string label2Text = redactor.RedactString(textArray2[0]);
-				s = ConstellationMeasurementMarkerExtension.PhaseExtendedResult.name;
-				result2 = extension.GetExtendedResult(s);
-				textArray2 = result2.ToString(attribute2);
-				string label3Text = redactor.RedactString(textArray2[0] + " " + textArray2[1]);
-                s = ConstellationMeasurementMarkerExtension.FrequencyExtendedResult.name;
-                result2 = extension.GetExtendedResult(s);
-                textArray2 = result2.ToString(attribute2);
-                string labelFreqDevText = redactor.RedactString(textArray2[0] + " " + textArray2[1]);
-				s = ConstellationMeasurementMarkerExtension.SymbolNumberExtendedResult.name;
-				result2 = extension.GetExtendedResult(s);
-				textArray2 = result2.ToString(attribute2);
+                string label0Text = redactor.RedactString(valueStrings[0] + " " + valueStrings[1]);
+				string resultName = ConstellationMeasurementMarkerExtension.MagnitudeExtendedResult.name;
+				IExtendedMarkerResult extendedResult = extension.GetExtendedResult(resultName);
+				valueStrings = extendedResult.ToString(valueAttribute);
+				string label2Text = redactor.RedactString(valueStrings[0]);
+				resultName = ConstellationMeasurementMarkerExtension.PhaseExtendedResult.name;
+				extendedResult = extension.GetExtendedResult(resultName);
+				valueStrings = extendedResult.ToString(valueAttribute);
+				string label3Text = redactor.RedactString(valueStrings[0] + " " + valueStrings[1]);
+                resultName = ConstellationMeasurementMarkerExtension.FrequencyExtendedResult.name;
+                extendedResult = extension.GetExtendedResult(resultName);
+                valueStrings = extendedResult.ToString(valueAttribute);
+                string labelFreqDevText = redactor.RedactString(valueStrings[0] + " " + valueStrings[1]);
+				resultName = ConstellationMeasurementMarkerExtension.SymbolNumberExtendedResult.name;
+				extendedResult = extension.GetExtendedResult(resultName);
+				valueStrings = extendedResult.ToString(valueAttribute);
 				// The symbol number is the only value shown without redaction.
-				string label4Text = textArray2[0];
-				s = ConstellationMeasurementMarkerExtension.SymbolExtendedResult.name;
-				result2 = extension.GetExtendedResult(s);
-				textArray2 = result2.ToString(attribute2);
-				string label5Text = redactor.RedactString(textArray2[0]);
+				string label4Text = valueStrings[0];
+				resultName = ConstellationMeasurementMarkerExtension.SymbolExtendedResult.name;
+				extendedResult = extension.GetExtendedResult(resultName);
+				valueStrings = extendedResult.ToString(valueAttribute);
+				string label5Text = redactor.RedactString(valueStrings[0]);
 				// This mapping must stay in step with the titles set in ModulationTypeChanged.
 				if (m_constellationResults.IsFSK(m_modulationType)) {
 					this.labelValue1.Text = label0Text;
