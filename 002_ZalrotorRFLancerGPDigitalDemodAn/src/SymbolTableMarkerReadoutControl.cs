@@ -219,30 +219,30 @@ public class SymbolTableMarkerReadoutControl : UserControl {
 			IMeasurementMarkerXDomain xdomain = activeMeasurementMarker.X[MarkerX.Time];
 			double seconds = xdomain.ConvertToTrace(trace, UnitsType.s);
 
-			string[] textArray2;
+			string[] valueStrings;
 
 			// The quantized position is used only if it lies within symbol indices 0 to Count-1.
 			// With 100 symbols, 98.5 passes (ceiling 99) and 99.2 fails (ceiling 100). With no
 			// symbols, the test always fails and the marker's own time is shown.
 			if ((0 <= Math.Floor(seconds))
 				&& (Math.Ceiling(seconds) <= (m_results.Symbols.Count - 1))) {
-				textArray2 = xdomain.ToStrings(new MarkerXValue(MarkerX.Time, seconds), MarkerAttribute.MarkerX);
+				valueStrings = xdomain.ToStrings(new MarkerXValue(MarkerX.Time, seconds), MarkerAttribute.MarkerX);
 			} else {
-				textArray2 = activeMeasurementMarker.X[MarkerX.Time].ToStrings(MarkerAttribute.MarkerX);
+				valueStrings = activeMeasurementMarker.X[MarkerX.Time].ToStrings(MarkerAttribute.MarkerX);
 			}
 
-			labelMkrTime.Text = redactor.RedactString(textArray2[0] + " " + textArray2[1]);
+			labelMkrTime.Text = redactor.RedactString(valueStrings[0] + " " + valueStrings[1]);
 			
 			IMeasurementMarkerParameterExtension extension = activeMeasurementMarker.Extension;
 			if ( extension != null ) {
 
 				IExtendedMarkerResult result = extension.GetExtendedResult(SymbolTableMeasurementMarkerExtension.SymbolNumberExtendedResult.name);
-				textArray2 = result.ToString(ExtendedMarkerResultAttribute.Value);
+				valueStrings = result.ToString(ExtendedMarkerResultAttribute.Value);
 				// The symbol number is left unredacted, as in the constellation readout.
-				labelMkrSymbolNum.Text = textArray2[0];
+				labelMkrSymbolNum.Text = valueStrings[0];
 				result = extension.GetExtendedResult(SymbolTableMeasurementMarkerExtension.SymbolExtendedResult.name);
-				textArray2 = result.ToString(ExtendedMarkerResultAttribute.Value);
-				labelMkrSymSymbol.Text = redactor.RedactString(textArray2[0]);
+				valueStrings = result.ToString(ExtendedMarkerResultAttribute.Value);
+				labelMkrSymSymbol.Text = redactor.RedactString(valueStrings[0]);
 			}
 		}
 	}
