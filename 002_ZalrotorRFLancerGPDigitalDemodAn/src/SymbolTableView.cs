@@ -79,8 +79,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			Parameters = ((SymbolTableMeasurement)m_Meas).Parameters;
 			Results = ((SymbolTableMeasurement)m_Meas).Results;
 
-			ILancerSystem system1 = RSASystem as ILancerSystem;
-			IGlobalHIParameters hardwareParams = system1.GlobalHIParameters;
+			ILancerSystem lancerSystem = RSASystem as ILancerSystem;
+			IGlobalHIParameters hardwareParams = lancerSystem.GlobalHIParameters;
 
 			// The table and the marker readout read the same systemParameters.Markers object as
 			// the view.
