@@ -404,11 +404,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				// are replaced from that type's entry.
 				userSymbolMapParameters.CurrentModulationType = demodParams.ModulationType.Value;
 	
-				int temp = (int) demodParams.ModulationType.Value;
+				int modulationTypeIndex = (int) demodParams.ModulationType.Value;
 				userSymbolMapParameters.UserInputSymbolMapFilename.Value =
-					userSymbolMapParameters.UserSymbolMapParameters[temp].UserSymbolMapFilename.Value;
+					userSymbolMapParameters.UserSymbolMapParameters[modulationTypeIndex].UserSymbolMapFilename.Value;
 				userSymbolMapParameters.UserInputSymbolMapUse.Value =
-					userSymbolMapParameters.UserSymbolMapParameters[temp].UserSymbolMapUse.Value;
+					userSymbolMapParameters.UserSymbolMapParameters[modulationTypeIndex].UserSymbolMapUse.Value;
 			}
 		}
 		#endregion
