@@ -62,12 +62,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 double xPrev = Double.MinValue;
                 double xAdj;
                 double yAdj;
-                Boolean ct1;
+                Boolean wrapped;
 
                 do
                 {
                     GetPoint( wfp, out xAdj, out yAdj );
-                    ct1 = false;
+                    wrapped = false;
                     if ( xClipCount == 2 )
                     {
                         xAdj -= dx;
@@ -78,7 +78,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     else
                         if ( xAdj <= xPrev )
                         {
-                            ct1 = true;
+                            wrapped = true;
                             xAdj += dx;
                         }
                     // Points landing on x = 0 to within 1/32768 of a symbol take their y from the
@@ -93,7 +93,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                     // After a wrap the index steps back up to two points, so the next polyline
                     // redraws them shifted left by dx and joins the drawn segment.
-                    if ( ct1 )
+                    if ( wrapped )
                     {
                         xClipCount = Math.Min( 2, i - symStart );
                         i -= xClipCount;
