@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         public void Restore(XmlReader reader, SaveSubset restoreWhat)
         {
             FindSpec findSpec = new FindSpec(FindSpec.PathSeparator, m_params.Name);
-            FindSpec findSpec2 = new FindSpec(FindSpec.PathSeparator, m_results.Name);
+            FindSpec resultsFindSpec = new FindSpec(FindSpec.PathSeparator, m_results.Name);
 
             using (m_system.ISDB.BeginTransaction())
             {
@@ -105,7 +105,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                 if ((m_results.SaveSubsetMembership & restoreWhat) != 0)
                 {
-                    m_cellArchive.RestoreCell(reader, m_results, findSpec2, restoreWhat);
+                    m_cellArchive.RestoreCell(reader, m_results, resultsFindSpec, restoreWhat);
                 }
             }
         }
