@@ -272,7 +272,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             /// </summary>
             override protected void GetValue(out double val, out bool valid)
             {
-                int num;
+                int symbolNumber;
                 val = WaveformValue.InvalidValue;
                 valid = false;
                 if (m_parent.MeasurementMarker != null)
@@ -280,8 +280,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // The trace point index is truncated to an integer before the symbol number
                     // lookup.
                     valid = m_parent.m_results.GetSymbolNumber((int)m_parent.MeasurementMarker.TracePointIndex,
-                                                               out num);
-                    val = num;
+                                                               out symbolNumber);
+                    val = symbolNumber;
                 }
             }
 
