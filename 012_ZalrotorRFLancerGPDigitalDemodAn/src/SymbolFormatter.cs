@@ -21,7 +21,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // characters; zero or fewer digits gives an empty string.
             for (int k = digitsPerSymbol - 1; k >= 0; k--)
             {
-                short power = (short)((short)1 << k);
+                short power = (short)(1 << k);
                 // Greedy subtraction: for val 5 and 4 digits, 8 is skipped, then 4, 2 is skipped,
                 // then 1, giving "0101". Bits above digitsPerSymbol are dropped from the output.
                 if (val >= power)
