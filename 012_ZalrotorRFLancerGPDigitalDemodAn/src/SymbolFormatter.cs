@@ -79,8 +79,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // Format "x" with a count pads with leading zeros: value 10 with 2 digits prints as
             // "0a", lower case.
-            string var = "x" + digitsPerSymbol.ToString();
-            return ((uint)(val & mask)).ToString(var);
+            string format = "x" + digitsPerSymbol.ToString();
+            return ((uint)(val & mask)).ToString(format);
         }
 
         /// <summary>
