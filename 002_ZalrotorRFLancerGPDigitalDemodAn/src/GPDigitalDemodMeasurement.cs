@@ -1152,12 +1152,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			if (m_demodAnalysis.BurstMode.Value == GPBurstMode.On)
 			{
 				/// Change the Error Message for the two specific cases described below
-				if ((int)errCode == 8011)
+				if (errCode == GPDDErrorCode.ErrorBurstIncomplete)
 				{
 					analysisFailureMessageBurstDetect = "incomplete burst";
 					return true;
 				}
-				else if ((int)errCode == 8009)
+				else if (errCode == GPDDErrorCode.ErrorBurstNotDetected)
 				{
 					analysisFailureMessageBurstDetect = "no burst detected";
 					return true;
