@@ -452,8 +452,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         protected virtual ScalarResultCell CreateScalarResultCell(string name, ResultLimitInformation info)
         {
-            ScalarResultCell sc = new ScalarResultCell(this.ISDB, name, info);
-            return sc;
+            return new ScalarResultCell(this.ISDB, name, info);
         }
 
         #endregion
