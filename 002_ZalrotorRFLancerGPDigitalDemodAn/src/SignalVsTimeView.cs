@@ -354,8 +354,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         protected override ControlPanel CreateControlPanel(ISignalVsTimeMeasurementInformation measInfo, IGPDigitalDemodParameters analysisParams, ISignalVsTimeParameters parameters, ILancerAnalysisParameters systemParameters)
         {
-            SignalVsTimeControlPanel cp = new SignalVsTimeControlPanel(measInfo, analysisParams, parameters, systemParameters);
-            return cp;
+            return new SignalVsTimeControlPanel(measInfo, analysisParams, parameters, systemParameters);
         }
 
     }
@@ -422,8 +421,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // The IQ control panel needs the IQ-specific parameters, so the generic parameters are
             // cast to IIQVsTimeParameters here.
             IIQVsTimeParameters iqParameters = parameters as IIQVsTimeParameters;
-            IQVsTimeControlPanel cp = new IQVsTimeControlPanel(measInfo, analysisParams, iqParameters, systemParameters);
-            return cp;
+            return new IQVsTimeControlPanel(measInfo, analysisParams, iqParameters, systemParameters);
         }
 
     }
