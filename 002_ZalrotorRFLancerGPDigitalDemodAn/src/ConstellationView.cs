@@ -78,10 +78,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             this.Markers = this.systemParameters.Markers;
 			// The axis labels are fixed at ±1.5 and do not follow the graph scale.
-			this.labelYMax.Text = System.Convert.ToString(1.5);
-			this.labelYMin.Text = System.Convert.ToString(-1.5);
-			this.labelXMax.Text = System.Convert.ToString(1.5);
-			this.labelXMin.Text = System.Convert.ToString(-1.5);
+			this.labelYMax.Text = System.Convert.ToString(ConstellationPlot.ScaleMax);
+			this.labelYMin.Text = System.Convert.ToString(-ConstellationPlot.ScaleMax);
+			this.labelXMax.Text = System.Convert.ToString(ConstellationPlot.ScaleMax);
+			this.labelXMin.Text = System.Convert.ToString(-ConstellationPlot.ScaleMax);
 			this.plot.SymbolPositionLocation = gpDemodAnalysis.SymbolPositionLocation;
 			IFilteredStatusConditions filteredStatusConditions = systemParameters.StatusManager.GetFilteredConditionsInterface();
 			filteredStatusConditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
