@@ -281,8 +281,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         private void DrawFSKLandingPoint( PointF point, Graphics g, CoordinateTransform ct, Rectangle r, Pen pen )
         {
-            Point start = ct.MapWorldToClientCoordinates( (double)point.X, 0 );
-            Point end = ct.MapWorldToClientCoordinates( (double)point.X, 0 );
+            Point start = ct.MapWorldToClientCoordinates( point.X, 0 );
+            Point end = ct.MapWorldToClientCoordinates( point.X, 0 );
 
             start.Y = r.Top;
             end.Y = r.Bottom;
