@@ -296,10 +296,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
             // The hash marks are trimmed relative to the pixel distance between minus and plus the
             // square root of one half on the X axis.
-            float sqrt216 = (float)(Math.Sqrt(0.5));
+            float sqrtOneHalf = (float)(Math.Sqrt(0.5));
 
-            Point p = ct.MapWorldToClientCoordinates( sqrt216, 0 );
-            float pixelWidth = (p.X - ct.MapWorldToClientCoordinates(-sqrt216, 0).X) / 2f;
+            Point p = ct.MapWorldToClientCoordinates( sqrtOneHalf, 0 );
+            float pixelWidth = (p.X - ct.MapWorldToClientCoordinates(-sqrtOneHalf, 0).X) / 2f;
             // This is the half-height left over beyond that width, halved again below, and it is
             // inset from each edge.
             float maxsize = (r.Bottom - r.Top) / 2f - pixelWidth;
