@@ -358,7 +358,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         return ProcessDataResult.NoResults;
                     m_decodedSymbolWaveform.SetCount(count);
                     // X is the symbol index, not time.
-                    m_decodedSymbolWaveform.SetXScaling(0, (double)(count - 1));
+                    m_decodedSymbolWaveform.SetXScaling(0, count - 1);
                     for (int i = 0; i < count; i++)
                     {
                         tempWaveformPoint.yMaximum = m_shortArray[i];
