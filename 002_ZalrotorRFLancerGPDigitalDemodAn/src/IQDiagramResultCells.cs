@@ -231,7 +231,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 // Index of the sample nearest the symbol offset, using the mean sample spacing
                 // (xStop-xStart)/(count-1). With count of 1 the divisor is zero, and the bounds
                 // check below must reject the result.
-                int firstIndex = (int)RSAMath.RoundInt( (m_symbolOffset.Value - xStart) / ((xStop - xStart) / (count - 1)) );
+                int firstIndex = RSAMath.RoundInt( (m_symbolOffset.Value - xStart) / ((xStop - xStart) / (count - 1)) );
                 // Folding only works when the first symbol boundary falls inside the first symbol.
                 // Otherwise the old traces are left unchanged.
                 if( firstIndex < 0 || PPS < firstIndex )
