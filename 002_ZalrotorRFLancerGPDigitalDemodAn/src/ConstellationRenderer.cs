@@ -176,7 +176,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             double xDiv = (xStop - xStart) / (iPointsToDraw - 1.0);
             // The offset is converted into a sample index. For example, offset 3 with xStart 0 and
             // spacing 0.5 gives index 6.
-            Int32 iStart = RSAMath.RoundInt(((double)offset - xStart) / xDiv);
+            Int32 iStart = RSAMath.RoundInt((offset - xStart) / xDiv);
 
             // Nothing is drawn if the start index lies before the trace or beyond one symbol's
             // worth of points.
