@@ -712,45 +712,45 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
                 case GPModulationType.QPSK:
                     label = new string(("QPSK").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.EightPSK: // 8PSK
                     label = new string(("8PSK").ToCharArray());
-                    symNum = (int)(0x1 << 3);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 3;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.D8PSK:
                     label = new string(("D8PSK").ToCharArray());
-                    symNum = (int)(0x1 << 3);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 3;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.DQPSK:
                     label = new string(("DQPSK").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.PIOverFourDQPSK:
                     label = new string(("PI/4DQPSK").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.PIOverTwoDBPSK:
                     label = new string(("PI/2DBPSK").ToCharArray());
-                    symNum = (int)(0x1 << 1);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 1;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.BPSK:
                     label = new string(("BPSK").ToCharArray());
-                    symNum = (int)(0x1 << 1);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 1;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.OQPSK:
                 case GPModulationType.SOQPSK:
@@ -758,87 +758,87 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         label = new string(("OQPSK").ToCharArray());
                     else
                         label = new string(("SOQPSK").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.SBPSK:
                     label = new string(("SBPSK").ToCharArray());
-                    symNum = (int)(0x1 << 1);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 1;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.QAM16:
                     label = new string(("16QAM").ToCharArray());
-                    symNum = (int)(0x1 << 4);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 4;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.QAM32:
                     label = new string(("32QAM").ToCharArray());
-                    symNum = (int)(0x1 << 5);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 5;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.QAM64:
                     label = new string(("64QAM").ToCharArray());
-                    symNum = (int)(0x1 << 6);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 6;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.QAM128:
                     label = new string(("128QAM").ToCharArray());
-                    symNum = (int)(0x1 << 7);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 7;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.QAM256:
                     label = new string(("256QAM").ToCharArray());
-                    symNum = (int)(0x1 << 8);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 8;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.MSK_HP:
                     label = new string(("MSK").ToCharArray());
-                    symNum = (int)(0x1 << 1);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 1;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.FSK2:
                     label = new string(("2FSK").ToCharArray());
-                    symNum = (int)(0x1 << 1);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 1;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.FSK4:
                     label = new string(("4FSK").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.FSK8:
                     label = new string(("8FSK").ToCharArray());
-                    symNum = (int)(0x1 << 3);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 3;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.FSK16:
                     label = new string(("16FSK").ToCharArray());
-                    symNum = (int)(0x1 << 4);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 4;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.CPM:
                     label = new string(("CPM").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 case GPModulationType.C4FM:
                     label = new string(("C4FM").ToCharArray());
-                    symNum = (int)(0x1 << 2);
-                    symValmax = (int)(symNum - 1);
-                    symValmin = (int)(0);
+                    symNum = 0x1 << 2;
+                    symValmax = symNum - 1;
+                    symValmin = 0;
                     break;
                 // An empty label matches every token in IsModTypeLabelToSearch.
                 default:
@@ -908,7 +908,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         private int LargestEnumValueGPModulationType()
         {
-            int maxEnum = (int)(-1);
+            int maxEnum = -1;
             var values = Enum.GetValues(typeof(GPModulationType));
             // may not use the order of enum definition
             foreach (int enumValue in values)
