@@ -569,11 +569,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     return false;
                 // Each digit is weighed both as binary and as hex. Example: "101" gives 5 in
                 // binary and 257 in hex.
-                double power_10 = Math.Pow(2, strsubbin.Length - i - 1); // {2^2, 2^1, 2^0} convert to bin value
+                double power_2 = Math.Pow(2, strsubbin.Length - i - 1); // {2^2, 2^1, 2^0} convert to bin value
                 double power_16 = Math.Pow(16, strsubbin.Length - i - 1); // {16^2, 16^1, 16^0} convert to hex value
-                int power_10_int = (int)power_10; // power 2 to make it binary
+                int power_2_int = (int)power_2; // power 2 to make it binary
                 int power_16_int = (int)power_16; // to convert to hex
-                valBincal += val * power_10_int;
+                valBincal += val * power_2_int;
                 valHexcal += val * power_16_int;
             }
             int vsymVal = valBincal;
