@@ -576,8 +576,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 valBincal += val * power_2_int;
                 valHexcal += val * power_16_int;
             }
-            int vsymVal = valBincal;
-            userSymVal = vsymVal;
+            userSymVal = valBincal;
             // The hex reading is kept in case a later token forces hex mode.
             m_symValhexBackup.Count = m_symValhexBackup.Count + 1;
             m_symValhexBackup[m_symValhexBackup.Count - 1] = valHexcal;
@@ -659,8 +658,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 int power_16_int = (int)power_16; // to convert to hex
                 valHexcal += val * power_16_int;
             }
-            int vsymVal = valHexcal;
-            userSymVal = vsymVal;
+            userSymVal = valHexcal;
             return true;
         }
 
