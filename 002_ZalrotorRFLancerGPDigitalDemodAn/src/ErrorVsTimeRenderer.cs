@@ -84,24 +84,24 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 return;
             }
             int pt = 0;
-            bool isndgPoints = false;
+            bool validPoints = false;
             int nsym = 0;
-            bool isndgSym = false;
+            bool validSymbols = false;
             double off = 0;
             using (RSASystem.System.ISDB.BeginTransaction())
             {
                 // All three results are read in one transaction so the points-per-symbol step,
                 // count and offset come from one analysis result.
                 pt = (int)(pointsPerSymbol.Value);
-                isndgPoints = pointsPerSymbol.Status != ResultStatus.Invalid;
+                validPoints = pointsPerSymbol.Status != ResultStatus.Invalid;
                 nsym = (int)(numberSymbols.Value);
-                isndgSym = numberSymbols.Status != ResultStatus.Invalid;
+                validSymbols = numberSymbols.Status != ResultStatus.Invalid;
                 off = symbolOffset.Value;
             }
 
             // Without a valid positive step the loop below would never advance; a NaN symbol count
             // also stops drawing.
-            if (!isndgPoints || pt <= 0 || !isndgSym) 
+            if (!validPoints || pt <= 0 || !validSymbols) 
                 return;
 
             if (waveform.XUnits == UnitsType.Sym)
