@@ -2324,16 +2324,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			
 			if (failed != null && failed.Length > 0)
 			{
-				string str = "Fields were not found in standards file\n";
+				string message = "Fields were not found in standards file\n";
 
-				foreach (string s in failed)
+				foreach (string fieldName in failed)
 				{
-					str += (" " + s + "\n");
+					message += (" " + fieldName + "\n");
 				}
 
 				// The message lists one missing field per line, for example "Fields were not found
 				// in standards file\n symRate\n".
-				throw new ArgumentException(str);
+				throw new ArgumentException(message);
 			}
 
 
