@@ -27,8 +27,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		public Decimal Convert(Decimal x, UnitsType originalUnits, UnitsType targetUnits)
 		{
 			Decimal y = x;
-			Decimal timeValue = x;
-			Double calValue = m_unitDev.Value;
+			Decimal inputValue = x;
+			Double unitDeviation = m_unitDev.Value;
 
 			if (targetUnits == originalUnits)
 			{
@@ -39,19 +39,19 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				&& (targetUnits == UnitsType.Hz))
 			{
 				// With no valid unit deviation the value passes through, so 2 units stays 2.
-				if (calValue == Constants.InvalidValue)
+				if (unitDeviation == Constants.InvalidValue)
 				{
-					y = timeValue;
+					y = inputValue;
 				}
-				else if (calValue > 0)
+				else if (unitDeviation > 0)
 				{
 					// Computed through double as a fallback in case the decimal product overflows.
-					Decimal y2 = RSAMath.SafeConvert((Double)timeValue * calValue);
+					Decimal y2 = RSAMath.SafeConvert((Double)inputValue * unitDeviation);
 
 					try
 					{
 						// Exact decimal product is preferred: 2 units at 1500 Hz gives 3000 Hz.
-						y = timeValue * RSAMath.SafeConvert(calValue);
+						y = inputValue * RSAMath.SafeConvert(unitDeviation);
 						y = RSAMath.SafeConvert((Double)y);
 					}
 					catch
@@ -63,18 +63,18 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			else if ((originalUnits == UnitsType.Hz)
 					&& (targetUnits == UnitsType.None))
 			{
-				if (calValue == Constants.InvalidValue)
+				if (unitDeviation == Constants.InvalidValue)
 				{
-					y = timeValue;
+					y = inputValue;
 				}
-				else if (calValue > 0)
+				else if (unitDeviation > 0)
 				{
 					// Double-based fallback in case the decimal division fails.
-					Decimal y2 = RSAMath.SafeConvert((Double)timeValue / calValue);
+					Decimal y2 = RSAMath.SafeConvert((Double)inputValue / unitDeviation);
 
 					try
 					{
-						y = timeValue / RSAMath.SafeConvert(calValue);
+						y = inputValue / RSAMath.SafeConvert(unitDeviation);
 					}
 					catch
 					{
@@ -138,8 +138,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			// Unlike the parameter converter, this one works entirely in double and converts back
 			// to decimal only at the end.
 			Double y = (Double)x;
-			Double timeValue = y;
-			Double calValue = m_unitDev.Value;
+			Double inputValue = y;
+			Double unitDeviation = m_unitDev.Value;
 
 			if (targetUnits == originalUnits)
 			{
@@ -151,27 +151,27 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				&& (targetUnits == UnitsType.Hz))
 			{
 
-				if (calValue == ScalarResult.InvalidValue)
+				if (unitDeviation == ScalarResult.InvalidValue)
 				{
-					y = timeValue;
+					y = inputValue;
 				}
-				else if (calValue > 0)
+				else if (unitDeviation > 0)
 				{
 					// For example, 3 units at a unit deviation of 1000 Hz gives 3000 Hz; dividing
 					// reverses it.
-					y = timeValue * calValue;
+					y = inputValue * unitDeviation;
 				}
 			}
 			else if ((originalUnits == UnitsType.Hz)
 					&& (targetUnits == UnitsType.None))
 			{
-				if (calValue == ScalarResult.InvalidValue)
+				if (unitDeviation == ScalarResult.InvalidValue)
 				{
-					y = timeValue;
+					y = inputValue;
 				}
-				else if (calValue > 0)
+				else if (unitDeviation > 0)
 				{
-					y = timeValue / calValue;
+					y = inputValue / unitDeviation;
 				}
 			}
 			
