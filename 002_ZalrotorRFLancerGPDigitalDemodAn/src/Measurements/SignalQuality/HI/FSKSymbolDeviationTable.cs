@@ -461,10 +461,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis.Measurements.SignalQuality.H
             for (int i = 0; i < 16; ++i)
             {
                 int value = -15 + i * 2;
-                string format = value.ToString("+0;-0;0");
+                string columnName = value.ToString("+0;-0;0");
                 int index = 1 + i;
                 s_columnInfos[index] = new ColumnInfo(
-                    format, false, false, 80);
+                    columnName, false, false, 80);
             }
         }
     #endregion
