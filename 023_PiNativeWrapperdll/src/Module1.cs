@@ -364,7 +364,7 @@ public static void abort() => PiNative.abort();
         /// </summary>
         internal static void ThrowIfFailed(int hr) { if (hr == -2147024882) { AfxThrowMemoryException(); } else { AfxThrowOleException(hr); } }
 
-        internal static unsafe int DeleteComCriticalSection(ATL.CComCriticalSection* a) { DeleteCriticalSection((_RTL_CRITICAL_SECTION*)a); int result = 0; return result; }
+        internal static unsafe int DeleteComCriticalSection(ATL.CComCriticalSection* a) { DeleteCriticalSection((_RTL_CRITICAL_SECTION*)a); return 0; }
 
         [SpecialName]
         internal static unsafe ATL.ComPtrHolder* AssignComPtr(ATL.ComPtrHolder* a, ATL.ComPtrHolder* lp) { ComPtrAssignCore((ATL.ComPtrCore*)a, (IUnknown*)*(int*)lp); return a; }
@@ -379,7 +379,7 @@ public static void abort() => PiNative.abort();
         /// case is reported as out of memory instead of silently storing an empty string.
         /// </summary>
         [SpecialName]
-        internal static unsafe ATL.ComBstrWrapper* AssignComBstr(ATL.ComBstrWrapper* a, ATL.ComBstrWrapper* src) { *(int*)a = (int)CopyComBstrToNative(src); if (!IsComBstrEmpty(src) && IsComBstrEmpty(a)) { ThrowIfFailed(-2147024882); } ATL.ComBstrWrapper* result = a; return result; }
+        internal static unsafe ATL.ComBstrWrapper* AssignComBstr(ATL.ComBstrWrapper* a, ATL.ComBstrWrapper* src) { *(int*)a = (int)CopyComBstrToNative(src); if (!IsComBstrEmpty(src) && IsComBstrEmpty(a)) { ThrowIfFailed(-2147024882); } return a; }
 
         /// <summary>
         /// Copies by byte length rather than by terminator, so embedded nulls and odd byte counts
@@ -409,7 +409,7 @@ public static void abort() => PiNative.abort();
         [SpecialName]
         internal static unsafe ATL.CComVariant* AssignComVariant(ATL.CComVariant* a, ATL.CComVariant* varSrc) { *(short*)a = 0; SetVariantFromSource(a, (tagVARIANT*)varSrc); return a; }
 
-        internal static unsafe int CopyVariant(ATL.CComVariant* a, tagVARIANT* pSrc) { int result = VariantCopy((tagVARIANT*)a, pSrc); return result; }
+        internal static unsafe int CopyVariant(ATL.CComVariant* a, tagVARIANT* pSrc) { return VariantCopy((tagVARIANT*)a, pSrc); }
 
         /// <summary>
         /// On a failed copy, the destination is left as type 10 with the failure code at offset 8,
@@ -421,7 +421,7 @@ public static void abort() => PiNative.abort();
         internal static unsafe ATL.CFileTimeSpan* AssignFileTimeSpan(ATL.CFileTimeSpan* a, ATL.CFileTimeSpan* span) { *(long*)a = *(long*)span; return a; }
 
         internal static int _AfxInitManaged()
-        { int result = 0; return result; }
+        { return 0; }
         [SpecialName]
         internal static unsafe CArchive* AssignArchive(CArchive* a, CArchive* arSrc) { ConstructArchiveString((ATL.StringHolder*)((byte*)a + 20)); return a; }
 
@@ -438,13 +438,11 @@ public static void abort() => PiNative.abort();
 
         internal static unsafe void* DetachHandle(ATL.CHandle* a)
         {
-            void* result;
             // Reads the handle before zeroing the slot. After this the caller owns the handle and
             // must close it.
             void* h = (void*)*(int*)a;
             *(int*)a = 0;
-            result = h;
-            return result;
+            return h;
         }
 
         internal static unsafe ATL.CAtlReleaseManagedClassFactories* ReleaseManagedClassFactories(ATL.CAtlReleaseManagedClassFactories* a) { return a; }
@@ -454,14 +452,12 @@ public static void abort() => PiNative.abort();
 
         internal static unsafe HKEY__* DetachRegistryKey(ATL.CRegKey* a)
         {
-            HKEY__* result;
             // Both the handle and the second field at offset 4 are cleared, so the source object
             // is left fully empty.
             HKEY__* hKey = (HKEY__*)*(int*)a;
             *(int*)a = 0;
             *(int*)((byte*)a + 4) = 0;
-            result = hKey;
-            return result;
+            return hKey;
         }
 
         /// <summary>
@@ -488,23 +484,22 @@ public static void abort() => PiNative.abort();
             {
                 value = 0;
             }
-            BoolSrun boolSrun = (BoolSrun)value;
-            return boolSrun;
+            return (BoolSrun)value;
         }
 
         /// <summary>
         /// The keyword's numeric value, such as a suffix number, is read from offset 24 of the
         /// keyword.
         /// </summary>
-        internal static unsafe uint GetKeywordValue(KeywordSrun* a) { uint result = (uint)(*(int*)((byte*)a + 24)); return result; }
+        internal static unsafe uint GetKeywordValue(KeywordSrun* a) { return (uint)(*(int*)((byte*)a + 24)); }
 
         /// <summary>
         /// Keywords start 16 bytes into the header and are 36 bytes each. Example: index 3 is at
         /// offset 16 + 3*36 = 124. No bounds check is made on i.
         /// </summary>
-        internal static unsafe KeywordSrun* GetHeaderKeyword(HeaderSrun* a, int i) { KeywordSrun* result = (KeywordSrun*)((byte*)a + 16 + i * 36); return result; }
+        internal static unsafe KeywordSrun* GetHeaderKeyword(HeaderSrun* a, int i) { return (KeywordSrun*)((byte*)a + 16 + i * 36); }
 
-        internal static unsafe KeywordSrun* GetHeaderKeywordAt(HeaderSrun* a, int i) { KeywordSrun* result = (KeywordSrun*)((byte*)a + 16 + i * 36); return result; }
+        internal static unsafe KeywordSrun* GetHeaderKeywordAt(HeaderSrun* a, int i) { return (KeywordSrun*)((byte*)a + 16 + i * 36); }
 
         [SpecialName]
         internal static unsafe std._Container_base_aux* AssignContainerBase(std._Container_base_aux* a, std._Container_base_aux* b) { return a; }
@@ -512,20 +507,20 @@ public static void abort() => PiNative.abort();
         /// <summary>
         /// The message text is held in the std string member at offset 12 of the exception object.
         /// </summary>
-        internal static unsafe sbyte* GetLogicErrorMessage(std.logic_error* a) { sbyte* result = GetStdStringChars((std.NarrowString*)((byte*)a + 12)); return result; }
+        internal static unsafe sbyte* GetLogicErrorMessage(std.logic_error* a) { return GetStdStringChars((std.NarrowString*)((byte*)a + 12)); }
 
-        internal static unsafe sbyte* GetRuntimeErrorMessage(std.runtime_error* a) { sbyte* result = GetStdStringChars((std.NarrowString*)((byte*)a + 12)); return result; }
+        internal static unsafe sbyte* GetRuntimeErrorMessage(std.runtime_error* a) { return GetStdStringChars((std.NarrowString*)((byte*)a + 12)); }
 
         /// <summary>
         /// The element count is stored after an 8196-byte block of the list.
         /// </summary>
-        internal static unsafe int GetDtoListCount(DTOListSrun* a) { int result = *(int*)((byte*)a + 8196); return result; }
+        internal static unsafe int GetDtoListCount(DTOListSrun* a) { return *(int*)((byte*)a + 8196); }
 
         /// <summary>
         /// The status handler is read as a raw pointer from offset 1044. It may be null if it was
         /// never set.
         /// </summary>
-        internal static unsafe StatusHandlerSrun* GetStatusHandler(CPSrun* a) { StatusHandlerSrun* result = *(StatusHandlerSrun**)((byte*)a + 1044); return result; }
+        internal static unsafe StatusHandlerSrun* GetStatusHandler(CPSrun* a) { return *(StatusHandlerSrun**)((byte*)a + 1044); }
 
         internal static unsafe void MarkDtoDirty(DTO* a) { *(int*)((byte*)a + 4) = 1; }
 
@@ -535,11 +530,11 @@ public static void abort() => PiNative.abort();
         /// Returns the buffer pointer from offset 36 and writes its size, taken from offset 24,
         /// through strsiz. The buffer belongs to the DTO.
         /// </summary>
-        internal static unsafe sbyte* GetStringBufValue(StringBufDTO* a, int* strsiz) { *strsiz = *(int*)((byte*)a + 24); sbyte* result = *(sbyte**)((byte*)a + 36); return result; }
+        internal static unsafe sbyte* GetStringBufValue(StringBufDTO* a, int* strsiz) { *strsiz = *(int*)((byte*)a + 24); return *(sbyte**)((byte*)a + 36); }
 
-        internal static unsafe int GetNrfArrayCount(NrfArrayDTO* a) { int result = *(int*)((byte*)a + 56); return result; }
+        internal static unsafe int GetNrfArrayCount(NrfArrayDTO* a) { return *(int*)((byte*)a + 56); }
 
-        internal static unsafe float* GetNrfArrayData(NrfArrayDTO* a) { float* result = *(float**)((byte*)a + 48); return result; }
+        internal static unsafe float* GetNrfArrayData(NrfArrayDTO* a) { return *(float**)((byte*)a + 48); }
 
         internal static unsafe void SetBlockFormat(BlockDTO* a, BlockFormatSrun f) { *(int*)((byte*)a + 40) = (int)f; }
 
@@ -547,9 +542,9 @@ public static void abort() => PiNative.abort();
         /// Writes buffer size (offset 24) and data size (offset 28), and returns the data pointer
         /// at offset 32. The data size may be smaller than the buffer size.
         /// </summary>
-        internal static unsafe sbyte* GetBlockSizes(BlockDTO* a, int* bufsiz, int* datasiz) { *bufsiz = *(int*)((byte*)a + 24); *datasiz = *(int*)((byte*)a + 28); sbyte* result = *(sbyte**)((byte*)a + 32); return result; }
+        internal static unsafe sbyte* GetBlockSizes(BlockDTO* a, int* bufsiz, int* datasiz) { *bufsiz = *(int*)((byte*)a + 24); *datasiz = *(int*)((byte*)a + 28); return *(sbyte**)((byte*)a + 32); }
 
-        internal static unsafe BoolSrun GetBoolValue(BoolDTO* a) { BoolSrun result = (BoolSrun)(*(int*)((byte*)a + 24)); return result; }
+        internal static unsafe BoolSrun GetBoolValue(BoolDTO* a) { return (BoolSrun)(*(int*)((byte*)a + 24)); }
 
         internal static unsafe void verifyHeaderTraces(HeaderSrun* header, ParseStatusSrun* status)
         {
