@@ -415,7 +415,7 @@ public static void abort() => PiNative.abort();
         /// On a failed copy, the destination is left as type 10 with the failure code at offset 8,
         /// and then the failure is thrown. The variant therefore never keeps a half-copied value.
         /// </summary>
-        internal static unsafe void SetVariantFromSource(ATL.CComVariant* a, tagVARIANT* pSrc) { int num = CopyVariant(a, pSrc); if (num < 0) { *(short*)a = 10; *(int*)((byte*)a + 8) = num; ThrowIfFailed(num); } }
+        internal static unsafe void SetVariantFromSource(ATL.CComVariant* a, tagVARIANT* pSrc) { int hr = CopyVariant(a, pSrc); if (hr < 0) { *(short*)a = 10; *(int*)((byte*)a + 8) = hr; ThrowIfFailed(hr); } }
 
         [SpecialName]
         internal static unsafe ATL.CFileTimeSpan* AssignFileTimeSpan(ATL.CFileTimeSpan* a, ATL.CFileTimeSpan* span) { *(long*)a = *(long*)span; return a; }
@@ -667,8 +667,8 @@ public static void abort() => PiNative.abort();
             Zalrotor.RF.RSA.Shared.IReAnalyze iReAnalyze = null;
             int acqId;
             int frameId;
-            string text = null;
-            string text2 = null;
+            string indexText = null;
+            string timeStampText = null;
             iReAnalyze = GetReanalysis(status);
             if (null != iReAnalyze)
             {
@@ -692,7 +692,7 @@ public static void abort() => PiNative.abort();
                 case ReanalyzeSelect.PLAYING:
                     // Only the acquisition id is reported. The two text outputs and the frame id
                     // are discarded.
-                    iReAnalyze.GetCurrentAnalysis(out text, out text2, out acqId, out frameId);
+                    iReAnalyze.GetCurrentAnalysis(out indexText, out timeStampText, out acqId, out frameId);
                     Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.OutputInteger(acqId, status, outputlist);
                     return;
                 }
@@ -708,8 +708,8 @@ public static void abort() => PiNative.abort();
             int acqId;
             int frameId;
             string timestampString = null;
-            string footnote = null;
-            string description = null;
+            string timeStampText = null;
+            string indexText = null;
             iReAnalyze = GetReanalysis(status);
             if (null != iReAnalyze)
             {
@@ -741,7 +741,7 @@ public static void abort() => PiNative.abort();
                 case ReanalyzeSelect.PLAYING:
                     // PLAYING reports the frame currently being analysed rather than the earliest
                     // frame of its acquisition.
-                    iReAnalyze.GetCurrentAnalysis(out description, out footnote, out acqId, out frameId);
+                    iReAnalyze.GetCurrentAnalysis(out indexText, out timeStampText, out acqId, out frameId);
                     break;
                 default:
                     Debug.Assert(false);
@@ -780,8 +780,8 @@ public static void abort() => PiNative.abort();
             Zalrotor.RF.RSA.Shared.IReAnalyze iReAnalyze = null;
             int acqId;
             int frameId;
-            string text = null;
-            string text2 = null;
+            string indexText = null;
+            string timeStampText = null;
             iReAnalyze = GetReanalysis(status);
             if (null != iReAnalyze)
             {
@@ -800,7 +800,7 @@ public static void abort() => PiNative.abort();
                     Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.OutputInteger((int)iReAnalyze.FrameStop.Maximum, status, outputlist);
                     return;
                 case ReanalyzeSelect.PLAYING:
-                    iReAnalyze.GetCurrentAnalysis(out text, out text2, out acqId, out frameId);
+                    iReAnalyze.GetCurrentAnalysis(out indexText, out timeStampText, out acqId, out frameId);
                     Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.OutputInteger(frameId, status, outputlist);
                     return;
                 }
