@@ -3606,9 +3606,9 @@ public static void abort() => PiNative.abort();
             {
                 // Undoes the increment made in LoadNativeModule. If this was the last domain,
                 // process-wide exit also runs.
-                bool flag = 0 == Interlocked.Decrement(ref activeDomainCount);
+                bool lastDomain = 0 == Interlocked.Decrement(ref activeDomainCount);
                 RunAppExitCallback();
-                if (flag)
+                if (lastDomain)
                 {
                     RunLastDomainExit();
                 }
@@ -3628,9 +3628,9 @@ public static void abort() => PiNative.abort();
         [DebuggerStepThrough, ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
         internal static unsafe void LoadNativeModule(CrtImplementation.LanguageSupport* a)
         {
-            bool flag = false;
+            bool domainCounted = false;
             // The increment is done in the finally block of a constrained region so a thread abort
-            // cannot split it from setting flag. flag then tells the catch blocks whether the
+            // cannot split it from setting domainCounted. domainCounted then tells the catch blocks whether the
             // count must be undone.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
@@ -3645,13 +3645,13 @@ public static void abort() => PiNative.abort();
                 finally
                 {
                     Interlocked.Increment(ref activeDomainCount);
-                    flag = true;
+                    domainCounted = true;
                 }
                 RunModuleInitialization(a);
             }
             catch (Exception ex)
             {
-                if (flag)
+                if (domainCounted)
                 {
                     ReleaseAppDomainRef(a, ex);
                 }
@@ -3661,7 +3661,7 @@ public static void abort() => PiNative.abort();
             }
             catch
             {
-                if (flag)
+                if (domainCounted)
                 {
                     ReleaseAppDomainRef(a, null);
                 }
