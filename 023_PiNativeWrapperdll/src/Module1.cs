@@ -3805,9 +3805,8 @@ public static void abort() => PiNative.abort();
         [DebuggerStepThrough]
         internal static unsafe int _initatexit_m()
         {
-            bool flag = true;
             int result = 0;
-            if (EnsureCookieAndCheck() == flag)
+            if (EnsureCookieAndCheck())
             {
                 // 128 bytes give room for 32 four-byte function pointers, which matches the list
                 // size of 32. The start pointer is stored encoded, and the end equals the start
@@ -3826,8 +3825,7 @@ public static void abort() => PiNative.abort();
         [DebuggerStepThrough]
         internal static unsafe int _initatexit_app_domain()
         {
-            bool flag = true;
-            if (EnsureCookieAndCheck() == flag)
+            if (EnsureCookieAndCheck())
             {
                 IntPtr intPtr = Marshal.AllocHGlobal(128);
                 __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
