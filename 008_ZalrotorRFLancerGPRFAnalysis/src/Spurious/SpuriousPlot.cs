@@ -32,7 +32,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
 		// helpers
 		IsdbNotifyHelper helper = new IsdbNotifyHelper();
-		IsdbNotifyHelper helper2 = new IsdbNotifyHelper();
+		IsdbNotifyHelper analysisHelper = new IsdbNotifyHelper();
 
 		#region construction/destruction
 
@@ -89,7 +89,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 			if (disposing)
 			{
 				helper.Dispose();
-				helper2.Dispose();
+				analysisHelper.Dispose();
 			}
 		}
 
@@ -228,9 +228,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
                 // A change of power units goes through the same vertical-axis handler, which
                 // rereads the top and bottom of the graph.
-                helper2.Add(value.PowerUnits, VerticalAxis_ValueChanged, true);
+                analysisHelper.Add(value.PowerUnits, VerticalAxis_ValueChanged, true);
 
-                helper2.Initialize();
+                analysisHelper.Initialize();
             }
         }
 
