@@ -156,25 +156,25 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
                 foreach ( IACPRChannelParameters ch in channels )
                 {
-                    ScalarResultCell cell2 = null;
+                    ScalarResultCell channelPowerCell = null;
                     // For example, a channel named "Upper" is shown as "Upper: Power".
                     string displayName = ch.Name + ": Power";
                     // The reference channel shows absolute power in the chosen power units. The
                     // others hold their power ratio to it and show it in dBc to 2 decimals.
                     if ( paramCells.IsReferenceChannel( ch ) )
                     {
-                        cell2 = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, ch.Name, UnitsType.W );
-                        cell2.SetDisplayAttributes( displayName );
+                        channelPowerCell = new PluginsShared.PowerScalarResultCell( this.AnalysisParameters.PowerUnits, ISDB, ch.Name, UnitsType.W );
+                        channelPowerCell.SetDisplayAttributes( displayName );
                     }
                     else
                     {
-                        cell2 = new ScalarResultCell( ISDB, ch.Name );
-                        cell2.InitializeDynamicUnits( c );
-                        cell2.SetDisplayAttributes( new DisplayAttributes( displayName, UnitsType.dBc, MetricPrefix.None, RoundMode.Decimal, 2 ) );
+                        channelPowerCell = new ScalarResultCell( ISDB, ch.Name );
+                        channelPowerCell.InitializeDynamicUnits( c );
+                        channelPowerCell.SetDisplayAttributes( new DisplayAttributes( displayName, UnitsType.dBc, MetricPrefix.None, RoundMode.Decimal, 2 ) );
                     }
                     // New cells stay invalid until a measurement fills them.
-                    cell2.Invalidate();
-                    channelPowers.AddChild( cell2 );
+                    channelPowerCell.Invalidate();
+                    channelPowers.AddChild( channelPowerCell );
                 }
             }
         }
