@@ -1163,12 +1163,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                         result += plan.Points[j];
                     }
                 }
-                RangePlan plan2 = m_rangePlans[rangeIndex];
-                if (plan2 != null)
+                RangePlan rangePlan = m_rangePlans[rangeIndex];
+                if (rangePlan != null)
                 {
                     for (int i = 0; i < tuningIndex; ++i)
                     {
-                        result += plan2.Points[i];
+                        result += rangePlan.Points[i];
                     }
                 }
             }
