@@ -858,7 +858,7 @@ namespace Zalrotor.RF.Lancer.PI
 
             if (m_serverExiting || m_clientExiting)
             {
-                if ((object)RSASystem.System == null)
+                if (RSASystem.System == null)
                 {
                     throw new InvalidOperationException("Cannot connect to remote server");
                 }
