@@ -1167,660 +1167,566 @@ public static void abort() => PiNative.abort();
 
         internal static unsafe void Func_gpibBasicCmds_0(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 // The false argument selects the non-DPSA ratio; Func_gpibBasicCmds_1 passes true
                 // for the same query.
                 updateRatio(cp, inlist, outlist, driver, header, status, false);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_1(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 updateRatio(cp, inlist, outlist, driver, header, status, true);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_2(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 selectAllActiveMeasurementQuery(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_3(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 optimizeMeasWindowsQuery(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_4(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setColorSchemes(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_5(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryColorSchemes(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_6(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 turnMarkersOff(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_7(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 addMarker(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_8(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 deleteMarker(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_9(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setMarkerMode(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_10(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryMarkerMode(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_11(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setPeakThreshold(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_12(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryPeakThreshold(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_13(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setPeakExcursion(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_14(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryPeakExcursion(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_15(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setMarkerSignalDensityThreshold(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_16(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryMarkerSignalDensityThreshold(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_17(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setMarkerSignalDensityExcursion(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_18(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryMarkerSignalDensityExcursion(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_19(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setMarkerSignalDensitySmoothing(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_20(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryMarkerSignalDensitySmoothing(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_21(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 enableSearch(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_22(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 enableSearchQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_23(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeed(cp, dtolist, driver, header, status, FeedType.FEED_RF);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_24(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeedQry(cp, inlist, outlist, driver, header, status, FeedType.FEED_RF);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_25(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeed(cp, dtolist, driver, header, status, FeedType.FEED_IF);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_26(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeedQry(cp, inlist, outlist, driver, header, status, FeedType.FEED_IF);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_27(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeed(cp, dtolist, driver, header, status, FeedType.FEED_IQ);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_28(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeedQry(cp, inlist, outlist, driver, header, status, FeedType.FEED_IQ);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_29(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeed(cp, dtolist, driver, header, status, FeedType.FEED_AUDIO);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_30(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeedQry(cp, inlist, outlist, driver, header, status, FeedType.FEED_AUDIO);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_31(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeed(cp, dtolist, driver, header, status, FeedType.FEED_OTHER_TD);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_32(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 matchFeedQry(cp, inlist, outlist, driver, header, status, FeedType.FEED_OTHER_TD);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_33(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 searchOperation(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_34(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 searchOperationQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_35(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 selectFeed(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_36(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 selectFeedQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_37(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 loadLimitMask(cp, dtolist, driver, header, status, true);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_38(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 loadLimitMask(cp, dtolist, driver, header, status, false);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_39(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setScalarLimit(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_40(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 scalarLimitQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_41(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 failQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_42(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 reportQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_43(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 pointsQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_44(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 loadIQ(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_45(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 loadSetup(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_46(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 loadGenericTrace(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
@@ -1831,1674 +1737,1436 @@ public static void abort() => PiNative.abort();
         /// </summary>
         internal static unsafe void Func_gpibBasicCmds_47(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 verifyHeaderTraces(header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_48(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 loadExtEditArray(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_49(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 // For the load and save edit-array commands the table suffix sits at keyword
                 // position 5.
                 verifyHeaderEdits(header, status, 5);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_50(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 saveIQ(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_51(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setSaveDataTime(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_52(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qrySaveDataTime(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_53(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setSaveDataRecords(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_54(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qrySaveDataRecords(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_55(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 exportAcqData(cp, dtolist, driver, header, status, true);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_56(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 exportAcqData(cp, dtolist, driver, header, status, false);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_57(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 exportMeasurementSettings(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_58(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 exportPicture(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_59(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 exportResults(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_60(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 saveSetup(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_61(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 saveGenericTrace(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_62(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 verifyHeaderTraces(header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_63(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 saveExtEditArray(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_64(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 verifyHeaderEdits(header, status, 5);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_65(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetAnalysisLength(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_66(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAnalysisLength(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_67(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAnalysisLengthActual(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_68(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetAutoAnalysisLength(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_69(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAutoAnalysisLength(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_70(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetAnalysisStartReference(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_71(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAnalysisStartReference(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_72(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetAnalysisStart(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_73(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAnalysisStart(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_74(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetAnalysisStartAuto(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_75(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAnalysisStartAuto(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_76(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetPowerUnits(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_77(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryPowerUnits(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_78(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetMeasurementFrequency(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_79(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryMeasurementFrequency(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_80(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetFreqCenterLock(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_81(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QryFreqCenterLock(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_82(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetSpectrumTimeMode(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_83(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QuerySpectrumTimeMode(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_84(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetSpectrumStart(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_85(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QuerySpectrumStart(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_86(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetSpectrumLength(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_87(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QuerySpectrumLength(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_88(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.SetAutoSpectrumLength(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_89(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QueryAutoSpectrumLength(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_90(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 CA.QuerySpectrumLengthActual(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_91(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.FirstOfSelected);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_92(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.AllOfSelected);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_93(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.None);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_94(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.SingleRecord);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_95(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.Current);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_96(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.NextInSelected);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_97(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.PreviousInSelected);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_98(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 Reanalyze(cp, dtolist, driver, header, status, Zalrotor.RF.RSA.Shared.ReanalysisSelection.LastOfSelected);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_99(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzePause(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_100(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzePause(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_101(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 ReanalyzeStop(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_102(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeAcqSelect(cp, dtolist, driver, header, status, ReanalyzeSelect.SELECT_ALL);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_103(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeAcqSelect(cp, dtolist, driver, header, status, ReanalyzeSelect.START);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_104(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.START);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_105(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.START);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_106(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeAcqSelect(cp, dtolist, driver, header, status, ReanalyzeSelect.STOP);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_107(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.STOP);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_108(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.STOP);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_109(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MIN);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_110(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MIN);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_111(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MAX);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_112(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MAX);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_113(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeFrameSelect(cp, dtolist, driver, header, status, ReanalyzeSelect.START);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_114(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.START);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_115(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.START);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_116(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeFrameSelect(cp, dtolist, driver, header, status, ReanalyzeSelect.STOP);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_117(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.STOP);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_118(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.STOP);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_119(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MIN);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_120(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MIN);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_121(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MAX);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_122(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.MAX);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_123(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeSettings(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_124(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeTimestampDecimalPlaces(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_125(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeTimestampDecimalPlaces(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_126(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setReanalyzeSpeed(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_127(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeSpeed(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_128(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 ReanalyzeDeleteData(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_129(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelectTimestamp(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.PLAYING);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_130(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeAcqSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.PLAYING);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_131(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryReanalyzeFrameSelect(cp, inlist, outlist, driver, header, status, ReanalyzeSelect.PLAYING);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_132(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setRefLevel(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_133(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryRefLevel(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_134(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 // Same handler as Func_gpibBasicCmds_132, so two command forms share one
                 // reference-level setter.
                 setRefLevel(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_135(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryRefLevel(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_136(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtGainState(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_137(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 extGainStateQry(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_138(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtGainMag(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_139(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryExtGainMag(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_140(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtType(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_141(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryExtType(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_142(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtEditState(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_143(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryExtEditState(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_144(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 // For the state, label, interpolation and array commands the table suffix sits at
                 // keyword position 3. This matches the index read in those handlers.
                 verifyHeaderEdits(header, status, 3);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_145(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtEditLabel(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_146(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryExtEditLabel(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_147(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 verifyHeaderEdits(header, status, 3);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_148(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtEditInterpolation(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_149(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryExtEditInterpolation(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_150(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 verifyHeaderEdits(header, status, 3);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_151(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setExtEditArray(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_152(HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 verifyHeaderEdits(header, status, 3);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_153(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setUpdateSettings(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_154(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 abortCmd(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_155(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 querySystErrAll(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_156(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 querySystErrCodeAll(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_157(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 querySystErrCode(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_158(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 querySystErrCount(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_159(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 querySystErr(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_160(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 queryOptions(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_161(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 ResetCommand(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_162(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setInitCont(cp, dtolist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_163(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 qryInitCont(cp, inlist, outlist, driver, header, status);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_164(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 // The false and true arguments distinguish the two forms of the immediate-initiate
                 // command.
                 setInitImmediate(cp, dtolist, driver, header, status, false);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
 
         internal static unsafe void Func_gpibBasicCmds_165(CPSrun* cp, DTOListSrun* dtolist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
         {
-            Exception ex = null;
             try
             {
                 setInitImmediate(cp, dtolist, driver, header, status, true);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ex = ex2;
                 CA.HandleException(status, ex);
             }
         }
