@@ -442,13 +442,13 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
         {
             if (m_rfSourceSettings != null && m_freqInfo != null)
             {
-                double min, max1;
-                ((IReadOnlyNumericSetting)m_rfSourceSettings.Span).GetRange(out min, out max1);
+                double min, spanMax;
+                ((IReadOnlyNumericSetting)m_rfSourceSettings.Span).GetRange(out min, out spanMax);
                 double max = 120000000;
                 // A maximum between 120e6 and 200e6 still leaves the limit at 120e6.
-                if (max1 > 200000000)
+                if (spanMax > 200000000)
                 {
-                    max = max1;
+                    max = spanMax;
                 }
 
                 m_freqInfo.SetMaxVerticalScale(max);
