@@ -224,7 +224,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                     m_processedWaveform.SetValue(timeSpan);
                     m_paramCells.DecimationFactorParameter.Value = decimationFactor;
 
-                    //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms, algorithm is adopted from PR 332792
+                    //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms
                     //Horizontal Start is start time for waveform with margin and Horizontal Scale is difference between Horizontal stop and Horizontal Start
                     m_paramCells.AcquisitionStart.SetValue(m_HorizontalStart, UnitsType.s);
                     m_paramCells.AcquisitionLength.SetValue(m_HorizontalScale, UnitsType.s);
@@ -355,7 +355,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 // plus length. Example: 1000 samples at 1 µs starting at 0 stop at 999 µs.
                 stopTime = analysisStartTime + (analysisLength - 1) * sampleDelta;
 
-                //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms, algorithm is adopted from PR 332792
+                //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms
                 //Horizontal Start is start time for waveform with margin and Horizontal Scale is difference between Horizontal stop and Horizontal Start
                 m_HorizontalStart = m_timeSpan.Start;
                 m_HorizontalScale = m_timeSpan.Length;
@@ -455,7 +455,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                     timeSpan.Start = timeSpan.Start + (m_bursts) * deltaT;
                     stopTime = timeSpan.Start + (m_resultArray.Count - 1) * deltaT;
 
-                    //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms, algorithm is adopted from PR 332792
+                    //Section of code calculates the Horizontal Start & Horizontal Scale to display smaller waveforms
                     //Horizontal Start is start time for waveform with margin and Horizontal Scale is difference between Horizontal stop and Horizontal Start
                     // Also added new OR condition for FM demod to get correct waveform display
                     if (m_paramCells.PhaseOffset != null || m_resultArray.Count + 1 != iqArray.Count)
