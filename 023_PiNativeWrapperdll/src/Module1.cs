@@ -3196,7 +3196,7 @@ public static void abort() => PiNative.abort();
         internal static unsafe int KeepAliveCookieCallback(void* cookie) { GC.KeepAlive(int.MaxValue); return 0; }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static bool ShouldRunNativeExit() { return IsDllProcessAttach() && !perProcessActive || IsDllProcessDetach() && !perAppDomainActive && 0 == (int)__native_startup_state; }
+        internal static bool ShouldRunNativeExit() { return IsDllProcessAttach() && !perProcessActive || IsDllProcessDetach() && !perAppDomainActive && __native_startup_state == __enative_startup_state.__uninitialized; }
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal static bool IsModuleFlagSet() { return moduleFlag; }
