@@ -3615,8 +3615,7 @@ public static void abort() => PiNative.abort();
         [DebuggerStepThrough]
         internal static ModuleHandle GetThisModuleHandle()
         {
-            Type typeFromHandle = typeof(CrtImplementation.ThisModule);
-            return typeFromHandle.Module.ModuleHandle;
+            return typeof(CrtImplementation.ThisModule).Module.ModuleHandle;
         }
 
         [DebuggerStepThrough]
