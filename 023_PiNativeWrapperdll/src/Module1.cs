@@ -3342,7 +3342,7 @@ public static void abort() => PiNative.abort();
         internal static unsafe void FreeGcHandleSlot(CrtImplementation.LanguageSupport* a) { FreeGcHandle((GcHandleSlot*)a); }
 
         [DebuggerStepThrough]
-        internal static unsafe GcHandleSlot* AllocateGcHandle(GcHandleSlot* a) { IntPtr intPtr = (IntPtr)GCHandle.Alloc(null); *(int*)a = (int)intPtr.ToPointer(); return a; }
+        internal static unsafe GcHandleSlot* AllocateGcHandle(GcHandleSlot* a) { IntPtr handle = (IntPtr)GCHandle.Alloc(null); *(int*)a = (int)handle.ToPointer(); return a; }
 
         [DebuggerStepThrough]
         internal static unsafe void FreeGcHandle(GcHandleSlot* a) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle gCHandle = (GCHandle)ptr; gCHandle.Free(); *(int*)a = 0; }
@@ -3479,8 +3479,8 @@ public static void abort() => PiNative.abort();
                 // 128 bytes give room for 32 four-byte function pointers, which matches the list
                 // size of 32. The start pointer is stored encoded, and the end equals the start
                 // while the list is empty.
-                IntPtr intPtr = Marshal.AllocHGlobal(128);
-                onExitBegin = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+                IntPtr exitList = Marshal.AllocHGlobal(128);
+                onExitBegin = (delegate*<void>*)_encode_pointer(exitList.ToPointer());
                 onExitEnd = onExitBegin;
                 onExitListSize = 32u;
                 // Returns 0 when the lock object could not be set up, leaving the exit list
@@ -3495,8 +3495,8 @@ public static void abort() => PiNative.abort();
         {
             if (EnsureCookieAndCheck())
             {
-                IntPtr intPtr = Marshal.AllocHGlobal(128);
-                __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+                IntPtr exitList = Marshal.AllocHGlobal(128);
+                __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(exitList.ToPointer());
                 __onexitend_app_domain = __onexitbegin_app_domain;
                 __exit_list_size_app_domain = 32u;
             }
