@@ -3345,12 +3345,12 @@ public static void abort() => PiNative.abort();
         internal static unsafe GcHandleSlot* AllocateGcHandle(GcHandleSlot* a) { IntPtr handle = (IntPtr)GCHandle.Alloc(null); *(int*)a = (int)handle.ToPointer(); return a; }
 
         [DebuggerStepThrough]
-        internal static unsafe void FreeGcHandle(GcHandleSlot* a) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle gCHandle = (GCHandle)ptr; gCHandle.Free(); *(int*)a = 0; }
+        internal static unsafe void FreeGcHandle(GcHandleSlot* a) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle handle = (GCHandle)ptr; handle.Free(); *(int*)a = 0; }
 
         [DebuggerStepThrough]
-        internal static unsafe GcHandleSlot* SetGcHandleTarget(GcHandleSlot* a, string t) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle gCHandle = (GCHandle)ptr; gCHandle.Target = t; return a; }
+        internal static unsafe GcHandleSlot* SetGcHandleTarget(GcHandleSlot* a, string t) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle handle = (GCHandle)ptr; handle.Target = t; return a; }
 
-        internal static unsafe string GetGcHandleTarget(GcHandleSlot* a) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle gCHandle = (GCHandle)ptr; return (string)gCHandle.Target; }
+        internal static unsafe string GetGcHandleTarget(GcHandleSlot* a) { IntPtr ptr = new IntPtr(*(int*)a); GCHandle handle = (GCHandle)ptr; return (string)handle.Target; }
 
         [DebuggerStepThrough]
         internal static unsafe ValueType GetCookieValue()
