@@ -1041,13 +1041,13 @@ public static void abort() => PiNative.abort();
         internal static unsafe void setColorSchemes(CPSrun* __unnamed000, DTOListSrun* inputlist, DriverSrun* __unnamed002, HeaderSrun* __unnamed003, ParseStatusSrun* status)
         {
             Zalrotor.RF.Lancer.IGlobalHIParameters iGlobalHIParameters = null;
-            sbyte* gmode = Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.InputEnum(inputlist);
+            sbyte* scheme = Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.InputEnum(inputlist);
             iGlobalHIParameters = GetGlobalHIParameters(status);
             if (null != iGlobalHIParameters)
             {
                 // new string(sbyte*) copies the native text into a managed string before the input
                 // list can be released. The mapping table turns the text into a scheme value.
-                Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.SetEnumParameter(iGlobalHIParameters.ColorScheme, new string(gmode), AppGlobals.MapColorSchemes, status);
+                Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.CA.SetEnumParameter(iGlobalHIParameters.ColorScheme, new string(scheme), AppGlobals.MapColorSchemes, status);
             }
         }
 
