@@ -3333,7 +3333,7 @@ public static void abort() => PiNative.abort();
                 {
                     ReleaseAppDomainRef(a, null);
                 }
-                ThrowModuleLoadException(GetGcHandleTarget((GcHandleSlot*)a), (Exception)null);
+                ThrowModuleLoadException(GetGcHandleTarget((GcHandleSlot*)a), null);
             }
         }
 
