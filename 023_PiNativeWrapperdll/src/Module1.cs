@@ -3540,7 +3540,7 @@ public static void abort() => PiNative.abort();
                 }
                 while (facetListHead != null)
                 {
-                    node = (std._Fac_node*)facetListHead;
+                    node = facetListHead;
                     // The head is advanced before the node is destroyed, so the list never points
                     // at freed memory.
                     facetListHead = (std._Fac_node*)*(int*)facetListHead;
