@@ -3580,18 +3580,18 @@ public static void abort() => PiNative.abort();
             // as 32-bit pointers.
             std._Fac_node* node = (std._Fac_node*)@new(8u);
             bool constructed = false;
-            std._Fac_node* value;
+            std._Fac_node* newHead;
             try
             {
                 if (node != null)
                 {
                     *(int*)node = (int)facetListHead;
                     *(int*)((byte*)node + 4) = (int)a;
-                    value = node;
+                    newHead = node;
                 }
                 else
                 {
-                    value = null;
+                    newHead = null;
                 }
                 // If filling the node throws, constructed stays false and the node is freed in the
                 // finally block. A null allocation yields a null head.
@@ -3606,7 +3606,7 @@ public static void abort() => PiNative.abort();
             }
             // The new node becomes the head, so facets are tidied in reverse order of
             // registration.
-            facetListHead = value;
+            facetListHead = newHead;
         }
 
         [SpecialName]
