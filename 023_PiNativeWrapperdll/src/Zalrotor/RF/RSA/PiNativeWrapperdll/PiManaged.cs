@@ -18,11 +18,9 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
 
         // Partial match. Returns the value associated with the key where the input is the first to match a key.
         public string GetItem( string subString ) {
-            string outString;
             string fullString = null;
             // The matched full key is discarded.
-            outString = GetItem( subString, out fullString );
-            return outString;
+            return GetItem( subString, out fullString );
         }
 
         // Partial match. Returns the value associated with the key where the input is the first to match a key.
@@ -30,7 +28,6 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
             int i;
             string[] keys = null;
             string outstring = null;
-            outstring = null;
             fullString = null;
 
             int keysLen = this.Count;
@@ -58,7 +55,6 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
             int i;
             string[] values = null;
             string outstring = null;
-            outstring = null;
 
             int valueLen = this.Count;
             values = new string[valueLen];
@@ -93,7 +89,6 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
         private string GetShortVersion( string val ) {
             int i;
             string shortVersion = null;
-            shortVersion = null;
             if ( val != null ) {
                 for ( i = 0; i < val.Length; i++ ) {
                     if ( char.IsLower( val[i] ) ) {
