@@ -149,7 +149,6 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
 
             IPiGrammar piModule;
             Type[][] instrumentTypes = null;
-            instrumentTypes = null;
 
             {
                 // Find all *PI.dll files in the given path
@@ -249,7 +248,6 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
             int i;
             bool subscribedToAtLeastOne;
             System.IDisposable transaction = null;
-            transaction = null;
             iResultsCollectionParameter = null;
 
             m_tracer.Invoke( "ResultsCompleteWait::StartWait()" );
