@@ -208,7 +208,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
 
         public ResultsCompleteWait( IAnalysisParameters pParameters, TraceFunc traceDelegate ) {
 
-            bool FTB_Collected = false;
+            bool constructed = false;
 
             try {
                 {
@@ -222,7 +222,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
                     // With null parameters the object is still usable; m_results stays null, so
                     // StartWait returns false.
                     if ( ( pParameters == null ) ) {
-                        FTB_Collected = true;
+                        constructed = true;
                         return;
                     }
 
@@ -230,12 +230,12 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
                     m_waitingForResultCollection = new ArrayList();
                     m_results = pParameters.ResultsConsumedParameters;
 
-                    FTB_Collected = true;
+                    constructed = true;
 
                 }
             } finally {
                 // Dispose runs only if construction threw before it finished.
-                if ( !FTB_Collected ) {
+                if ( !constructed ) {
                     Dispose();
                 }
 
@@ -264,7 +264,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
 
             subscribedToAtLeastOne = false;
 
-            EventHandler r1 = new EventHandler( OnResultsComplete );
+            EventHandler resultsCompleteHandler = new EventHandler( OnResultsComplete );
 
             transaction = RSASystem.System.ISDB.BeginTransaction();
 
@@ -274,7 +274,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
                 for ( i = 0; ( i < m_results.Length ); ++i ) {
                     iResultsCollectionParameter = m_results[i];
                     if ( iResultsCollectionParameter.ProducerAvailable ) {
-                        iResultsCollectionParameter.CompleteResultsConsumed += r1;
+                        iResultsCollectionParameter.CompleteResultsConsumed += resultsCompleteHandler;
                         m_subscribed.Add( iResultsCollectionParameter );
                         m_waitingForResultCollection.Add( iResultsCollectionParameter );
                         subscribedToAtLeastOne = true;
@@ -360,10 +360,10 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
 
             // Removing a new delegate works because delegates for the same method and target
             // compare equal.
-            EventHandler r1 = new EventHandler( OnResultsComplete );
+            EventHandler resultsCompleteHandler = new EventHandler( OnResultsComplete );
 
             for ( i = 0; ( i < m_subscribed.Count ); ++i ) {
-                m_subscribed[i].CompleteResultsConsumed -= r1;
+                m_subscribed[i].CompleteResultsConsumed -= resultsCompleteHandler;
             }
             // Cleared so that a second Unsubscribe, for example from Dispose, detaches nothing
             // twice.
