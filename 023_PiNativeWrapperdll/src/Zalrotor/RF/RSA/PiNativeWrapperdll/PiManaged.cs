@@ -381,13 +381,13 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll {
         }
 
         /// <summary>
-        /// Dispose(bool a)
+        /// Dispose(bool disposing)
         /// </summary>
-        /// <param name="a">bool: if true, run from Dispose(), else run from Finalize()</param>
-        protected virtual void Dispose( bool a ) {
+        /// <param name="disposing">bool: if true, run from Dispose(), else run from Finalize()</param>
+        protected virtual void Dispose( bool disposing ) {
             // The managed cleanup runs only on an explicit Dispose; base.Dispose still runs when
             // Dispose_Impl throws.
-            if ( a ) {
+            if ( disposing ) {
                 try {
                     Dispose_Impl();
                 } finally {
