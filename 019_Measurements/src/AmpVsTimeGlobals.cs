@@ -221,7 +221,6 @@ public class AmpVsTimeGlobals
 
 
         td = null;
-        retVal = null;
         tr = null;
 
         // Detection exists only on traces 1 to 3; suffix 4 and others return null.
@@ -248,7 +247,6 @@ public class AmpVsTimeGlobals
 
 
         tf = null;
-        retVal = null;
         tr = null;
 
         // MultiTraceProcessing holds the NORMal/AVERage/MAXHold/MINHold setting that

@@ -105,7 +105,6 @@ public partial class DPSAGlobals
         // Stays null for Bitmap and for any value not listed in the switch.
         IWaveformResult retVal = null;
 
-        retVal = null;
         switch (which)
         {
             case DPSATrace.Max: retVal = results.MaxTrace;
@@ -138,7 +137,6 @@ public partial class DPSAGlobals
         IDPSATraceParameters retVal = null;
         IDPSATraces tr;
 
-        retVal = null;
         tr = measurement.Parameters.Traces;
 
         switch (which)
@@ -164,7 +162,6 @@ public partial class DPSAGlobals
     {
         ITraceParameters retVal = null;
 
-        retVal = null;
 
         // Math and Bitmap are handled here because GetDPSATraceParameters returns null for them.
         if (DPSATrace.Math == which) 

@@ -110,7 +110,6 @@ public partial class SignalVsTimeGlobals
             ISignalVsTimeParameters iQorPhaseparams = null;
 
             pIQVsTimeMeasurement = null;
-            retVal = null;
 
             switch (meas)
             {
