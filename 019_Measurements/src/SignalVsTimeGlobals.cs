@@ -88,7 +88,7 @@ public partial class SignalVsTimeGlobals
 
         #endregion
 
-        #region public static   GetTraceDetection  (  SignalVsTimeMeas   meas,   TraceType  printf,   ParseStatusSrun* status) {}
+        #region public static   GetTraceDetection  (  SignalVsTimeMeas   meas,   TraceType  trace,   ParseStatusSrun* status) {}
 
         //
         //	FUNCTION:		GetTraceDetection
@@ -102,7 +102,7 @@ public partial class SignalVsTimeGlobals
         //
         //
         // ***********************************************************************
-        public static unsafe IEnumParameter<TraceDetection> GetTraceDetection(SignalVsTimeMeas meas, TraceType printf, ParseStatusSrun* status)
+        public static unsafe IEnumParameter<TraceDetection> GetTraceDetection(SignalVsTimeMeas meas, TraceType trace, ParseStatusSrun* status)
         {
 
             IEnumParameter<TraceDetection> retVal = null;
@@ -119,7 +119,7 @@ public partial class SignalVsTimeGlobals
 
                     if (null != pIQVsTimeMeasurement)
                     {
-                        switch (printf)
+                        switch (trace)
                         {
                             case TraceType.TRC_TRACE_I:
                                 retVal = pIQVsTimeMeasurement.Parameters.ITrace.Detection;
@@ -129,12 +129,12 @@ public partial class SignalVsTimeGlobals
                                 retVal = pIQVsTimeMeasurement.Parameters.QTrace.Detection;
                                 break;
 
-                        } // switch  printf
+                        } // switch  trace
                     }
                     break;
 
                 // Frequency and phase vs time share one parameter shape with a single trace, so
-                // printf is ignored for them.
+                // trace is ignored for them.
                 case SignalVsTimeMeas.FrequencyVsTime:
 
                     iQorPhaseparams = GetMeasurementParameters(meas, status);
