@@ -246,7 +246,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                     // acqStartSamples still covers the whole analysis window.
                     int sizeOfIQArrayToBeSentToDSPL = analysisStartSamples + (int)sizeToBeAccumulatedByDSPL;
 
-                    iqData.GetData((int)acqStartSamples, (int)sizeOfIQArrayToBeSentToDSPL, m_iq);
+                    iqData.GetData(acqStartSamples, sizeOfIQArrayToBeSentToDSPL, m_iq);
 
                     // The DSP accumulates only when the full requested count arrived. A short read
                     // is skipped and the record is not counted in the totals.
@@ -356,7 +356,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 }
                 actualCount++;
             }
-            m_waveform.SetCount((int)actualCount);
+            m_waveform.SetCount(actualCount);
             for (int i = 0; i < actualCount; ++i)
             {
                 point.x = dsplResults.xData[i];
@@ -381,7 +381,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 }
                 actualCount++;
             }
-            m_waveformGaussian.SetCount((int)actualCount);
+            m_waveformGaussian.SetCount(actualCount);
             for (int i = 0; i < actualCount; ++i)
             {
                 point.x = gaussianResults.xData[i];
