@@ -248,7 +248,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // The upper limit starts from the requested analysis length. UpdateTimeScale later
             // replaces it with the actual length once that is known, and the dependency on the
             // next lines triggers that update.
-            m_rangeCell.SetRange((double)1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value); 
+            m_rangeCell.SetRange(1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value); 
             m_rangeCell.UpdateFunction = UpdateTimeScale;
             m_rangeCell.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
             AddChild(m_rangeCell);
@@ -262,7 +262,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_hScaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
             // These limits are kept the same as the acquisition-length limits, so the horizontal
             // scale can never show more time than is acquired.
-            m_hScaleCells.ScaleCell.SetRange((double)1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value);
+            m_hScaleCells.ScaleCell.SetRange(1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value);
             m_hScaleCells.ScaleCell.UpdateFunction = UpdateTimeScale;
             m_hScaleCells.ScaleCell.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
             AddChild(m_hScaleCells);
