@@ -248,7 +248,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // The upper limit starts from the requested analysis length. UpdateTimeScale later
             // replaces it with the actual length once that is known, and the dependency on the
             // next lines triggers that update.
-            m_rangeCell.SetRange(1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value); 
+            m_rangeCell.SetRange(1e-9, AnalysisParameters.AnalysisTiming.LengthRequested.Value); 
             m_rangeCell.UpdateFunction = UpdateTimeScale;
             m_rangeCell.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
             AddChild(m_rangeCell);
@@ -262,7 +262,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             m_hScaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.s, MetricPrefix.None, RoundMode.Decimal, 3));
             // These limits are kept the same as the acquisition-length limits, so the horizontal
             // scale can never show more time than is acquired.
-            m_hScaleCells.ScaleCell.SetRange(1e-9, (double)AnalysisParameters.AnalysisTiming.LengthRequested.Value);
+            m_hScaleCells.ScaleCell.SetRange(1e-9, AnalysisParameters.AnalysisTiming.LengthRequested.Value);
             m_hScaleCells.ScaleCell.UpdateFunction = UpdateTimeScale;
             m_hScaleCells.ScaleCell.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
             AddChild(m_hScaleCells);
@@ -333,7 +333,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             // The limits set when the cell is created are replaced by half the measurement
             // bandwidth on each side of zero. A 100 kHz bandwidth gives a range of -50000 Hz to
             // 50000 Hz.
-            m_frequencyOffset.SetRange(-((double)AnalysisParameters.MeasurementBandwidth.Value) * .5, ((double)AnalysisParameters.MeasurementBandwidth.Value) * .5);
+            m_frequencyOffset.SetRange(-AnalysisParameters.MeasurementBandwidth.Value * .5, AnalysisParameters.MeasurementBandwidth.Value * .5);
             m_frequencyOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.IncrProportion);
             m_frequencyOffset.InitIncrementProportion(IncrementPolicySet.Fine, .05m);
             m_frequencyOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrProportion);
