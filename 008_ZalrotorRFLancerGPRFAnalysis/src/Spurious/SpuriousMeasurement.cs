@@ -149,22 +149,22 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             m_notifyHelper.Add(SystemParameters.AnalysisTiming.LengthRequested, "AutoChanged", new EventHandler(OnAnalysisLengthAutoChanged), false);
 
-            m_cisprMessageInfo = new StatusConditionInformation(1028);
+            m_cisprMessageInfo = new StatusConditionInformation((int)LancerPIErrors.CISPRProgressMessage);
             m_cisprMessageInfo.RetainForMultiAcq = false;
 
-            m_fastFrameInUseInfo = new StatusConditionInformation(1025);
+            m_fastFrameInUseInfo = new StatusConditionInformation((int)LancerPIErrors.FastFrameInUse);
             m_fastFrameInUseInfo.RetainForMultiAcq = false;
 
-            m_setupFailureInfo = new StatusConditionInformation(100);
+            m_setupFailureInfo = new StatusConditionInformation(StatusConditionMessages.SetupFailure);
             m_setupFailureInfo.RetainForMultiAcq = false;
 
-            m_lengthNotAutoInfo = new StatusConditionInformation(1026);
+            m_lengthNotAutoInfo = new StatusConditionInformation((int)LancerPIErrors.AnalysisLengthNotAuto);
             m_lengthNotAutoInfo.RetainForMultiAcq = false;
 
-            m_analysisFailureInfo = new StatusConditionInformation(106);
+            m_analysisFailureInfo = new StatusConditionInformation(StatusConditionMessages.DspFailure);
             m_analysisFailureInfo.RetainForMultiAcq = false;
 
-            m_carrierNotFoundInfo = new StatusConditionInformation(1027);
+            m_carrierNotFoundInfo = new StatusConditionInformation((int)LancerPIErrors.CarrierNotFound);
             m_carrierNotFoundInfo.RetainForMultiAcq = false;
 
             m_traceCorrector = ((IExternalCorrectionsInternal)SystemParameters.ExternalCorrections).GetTraceCorrector();
@@ -347,14 +347,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // Status condition setup.
             MeasurementStatusCondition(m_fastFrameInUseInfo, fastFrameInUseError);
             MeasurementStatusCondition(m_lengthNotAutoInfo, !m_analysisLengthAuto && Primary);
-            MeasurementStatusCondition(1037, extCorrApplied);
+            MeasurementStatusCondition((int)LancerPIErrors.TraceCorrectionsInUse, extCorrApplied);
 
             // Reset displayed messages.
             MeasurementStatusCondition(m_carrierNotFoundInfo, false);
             MeasurementStatusCondition(m_analysisFailureInfo, false);
             MeasurementStatusCondition(m_setupFailureInfo, false);
-            MeasurementStatusCondition(1031, false);
-            MeasurementStatusCondition(1029, false);
+            MeasurementStatusCondition((int)LancerPIErrors.CISPR_FastFrameInUseByOtherMeasurement, false);
+            MeasurementStatusCondition((int)LancerPIErrors.InsufficientCISPRPieces, false);
             m_compromisedCISPRMessage = null;
             m_fastFrameUsedByOtherMeasurementMsg = null;
             DisplayCisprWaitingMessage(false);
@@ -640,7 +640,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                         bool forceToDsp = usedCISPRWindow && Primary;
                                         if (forceToDsp && m_compromisedCISPRMessage == null && rangeSettings != null)
                                             m_compromisedCISPRMessage = rangeSettings.RangeMessage;
-                                        MeasurementStatusCondition(1029, forceToDsp, m_compromisedCISPRMessage);
+                                        MeasurementStatusCondition((int)LancerPIErrors.InsufficientCISPRPieces, forceToDsp, m_compromisedCISPRMessage);
 
                                         if (fastFrameUsedByOthers)
                                         {
@@ -757,7 +757,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             if (fastFrameUsedByOthers && m_fastFrameUsedByOtherMeasurementMsg == null && rangeSettings != null)
                 m_fastFrameUsedByOtherMeasurementMsg = rangeSettings.RangeMessage;
-            MeasurementStatusCondition(1031, fastFrameUsedByOthers, m_fastFrameUsedByOtherMeasurementMsg);
+            MeasurementStatusCondition((int)LancerPIErrors.CISPR_FastFrameInUseByOtherMeasurement, fastFrameUsedByOthers, m_fastFrameUsedByOtherMeasurementMsg);
 
             // The analysis-failure status is updated only on an error or at the end of a full
             // sweep, so a message stays visible across the partial records in between.
@@ -771,20 +771,20 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             bool rbwIncreased = false;
             if (plan != null && rangeSettings != null)
                 rbwIncreased = RBWIncreased(plan.ActualRBW, rangeSettings.ResolutionBandwidth, ref removedAtLeastMessage);
-            MeasurementStatusCondition(1002, rbwIncreased, removedAtLeastMessage);
+            MeasurementStatusCondition((int)LancerPIErrors.RBWIncreased, rbwIncreased, removedAtLeastMessage);
 
             // RBW Achieved?
             bool rbwAchieved = true;
             if (plan != null && dataSettings != null)
                 rbwAchieved = RBWAchieved(plan.ActualRBW, dataSettings.AcquisitionBandwidth);
-            MeasurementStatusCondition(1004, !rbwAchieved);
+            MeasurementStatusCondition((int)LancerPIErrors.RBWUnachievable, !rbwAchieved);
 
             // For CISPR ranges the RBW reduction is reported by status 1030 instead, so 1003 is
             // hidden while such a range is current.
             bool showMaxBwMessage = m_rbwDecreased && (rangeSettings == null || !rangeSettings.CISPRMode);
             string maxBwMessage = showMaxBwMessage ? m_rbwDecreasedMessage : null;
-            MeasurementStatusCondition(1003, showMaxBwMessage, maxBwMessage);
-            MeasurementStatusCondition(1030, m_acqBwTooLarge_CISPRMode, m_acqBwTooLarge_CISPRModeMessage);
+            MeasurementStatusCondition((int)LancerPIErrors.RBWDecreased, showMaxBwMessage, maxBwMessage);
+            MeasurementStatusCondition((int)LancerPIErrors.AcqBWTooLargeForRBW_CISPRMode, m_acqBwTooLarge_CISPRMode, m_acqBwTooLarge_CISPRModeMessage);
 
             if (triggered)
             {
