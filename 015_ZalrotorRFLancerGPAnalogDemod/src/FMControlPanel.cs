@@ -647,11 +647,11 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                        {
                            this.analogDemodVsTimeParams.CarrierFrequencyDetection.SetValue(false);
                        }
-                       double tempfloat = this.analogDemodVsTimeParams.FrequencyOffset.Value;
+                       double currentOffset = this.analogDemodVsTimeParams.FrequencyOffset.Value;
                        // The marker's Y value is added to the current offset rather than replacing
                        // it. Example: offset 1000 and marker Y 250 give a new offset of 1250;
                        // pressing the button again adds 250 more.
-                       this.analogDemodVsTimeParams.FrequencyOffset.SetValue(tempfloat + this.m_YofActiveMarker);
+                       this.analogDemodVsTimeParams.FrequencyOffset.SetValue(currentOffset + this.m_YofActiveMarker);
                        this.analogDemodVsTimeParams.LoadFromMarker.SetValue(true);
                    }
                    else
