@@ -135,7 +135,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             base.AddSource(source, sourceSettings);
 
             // The following call updates the source internal values so that they
-            // reflect the user requested values (Lancer Knob Model, Glitch Zone #33).
+            // reflect the user requested values (Lancer Knob Model).
             IRFInputSourceSettings settings = GetRFSettings();
         }
 
