@@ -20,7 +20,7 @@ using Zalrotor.RF.RSA.Shared;
 namespace Lancer.Tests
 {
     /// <summary>
-    /// The digitizer source in the running program (028's output folder, as StartTests): the RF
+    /// The digitizer source in the running program (Lancer's output folder, as StartTests): the RF
     /// input source of the default analysis chain acquires from the stand-in scope, and recalls
     /// .tiq and .wfm files into its data cache.
     /// </summary>

@@ -12,7 +12,7 @@ using Zalrotor.RF.RSA.Shared;
 namespace Lancer.Tests
 {
     /// <summary>
-    /// GP digital demodulation (002 + 012, engine GPDemodulation in 004). The factory offers the
+    /// GP digital demodulation (GPDigitalDemodAnalysis + its Shared part, engine GPDemodulation in the DSPL wrapper). The factory offers the
     /// displays only with option GPDigitalDemodBasic, which no key enables; so the jobs begin
     /// behind it: in the running program the display facades are made on one shared
     /// GPDigitalDemodMeasurement as the factory makes them, added to the analysis, and a recalled

@@ -142,8 +142,8 @@ namespace Lancer.Tests
         public void ANormalErrorIsShownOnceAndAFatalOneDoesNotInterruptAFatalOne()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF"))) dir = dir.Parent;
-            Type main = Assembly.Load(File.ReadAllBytes(Path.Combine(dir.FullName, "028_ZalrotorRF", "bin", "Debug", "Lancer.exe"))).GetType("Zalrotor.RF.Lancer.StingerMain");
+            while (!Directory.Exists(Path.Combine(dir.FullName, "Lancer"))) dir = dir.Parent;
+            Type main = Assembly.Load(File.ReadAllBytes(Path.Combine(dir.FullName, "Lancer", "bin", "Debug", "Lancer.exe"))).GetType("Zalrotor.RF.Lancer.StingerMain");
             object app = Activator.CreateInstance(main, true);
             // The program registers its HandleError with the error system once the system is restored.
             ErrorSystem errors = new ErrorSystem();

@@ -15,7 +15,7 @@ using Zalrotor.RF.RSA.Shared;
 namespace Lancer.Tests
 {
     /// <summary>
-    /// The Measurements plug-in ("SharedMeasurements"). The jobs run in the running program (028's
+    /// The Measurements plug-in ("SharedMeasurements"). The jobs run in the running program (Lancer's
     /// output folder): each display is added to the default analysis as Setup > Displays adds it, a
     /// .tiq file holding a tone 500 kHz above 20 MHz at -10 dBm is recalled, and the display's own
     /// results are read.

@@ -15,7 +15,7 @@ using Zalrotor.RF.RSA.Shared;
 namespace Lancer.Tests
 {
     /// <summary>
-    /// Starts the program in-process, from its output folder (028's bin) in an application domain
+    /// Starts the program in-process, from its output folder (Lancer's bin) in an application domain
     /// rooted there, the way Program.Main does, without persisted settings; once the main window and the
     /// analysis of the default chain are up, runs the job of the subclass and shuts down.
     /// </summary>
@@ -70,17 +70,17 @@ namespace Lancer.Tests
             }
         }
 
-        /// <summary>The program's output folder (028's bin), as the README builds it.</summary>
+        /// <summary>The program's output folder (Lancer's bin), as the README builds it.</summary>
         public static string ProgramFolder
         {
             get
             {
                 DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "028_ZalrotorRF")))
+                while (!Directory.Exists(Path.Combine(dir.FullName, "Lancer")))
                 {
                     dir = dir.Parent;
                 }
-                return Path.Combine(dir.FullName, "028_ZalrotorRF", "bin", "Debug");
+                return Path.Combine(dir.FullName, "Lancer", "bin", "Debug");
             }
         }
 

@@ -1,5 +1,5 @@
 // Stands in for the generic packet (GP) digital demodulation engine of the native DSP library DSPL
-// (GPDemodInterface and the GPDemodResults it fills), called by the 004 GPDemodulation wrapper.
+// (GPDemodInterface and the GPDemodResults it fills), called by the GPDemodulation wrapper of Zalrotor.RF.Lancer.DSPLWrapper.
 // From a record of IQ samples: measurement filter, burst detection, carrier frequency and symbol
 // timing recovery, decisions and decoded symbols, sync word search, the reference signal, and the
 // signal quality figures (EVM, MER, rho, magnitude and phase error, origin offset, IQ gain imbalance

@@ -1,4 +1,4 @@
-// Stands in for DSPL, the native DSP library that the DSPL wrappers (004, 026) call. This is a C#
+// Stands in for DSPL, the native DSP library that the DSPL wrappers (Zalrotor.RF.Lancer.DSPLWrapper, Zalrotor.RF.Lancer.PulseWrapper) call. This is a C#
 // replacement: vectors and result structs are unmanaged structs in memory from Marshal.AllocHGlobal,
 // engines are managed objects reached through a GCHandle kept in their opaque struct.
 // IQ samples are volts; the power of an IQ sample x is |x|^2 / (2 * 50 ohm) (peak volts on 50 ohm).

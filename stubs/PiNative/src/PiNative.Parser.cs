@@ -1,4 +1,4 @@
-// Stands in for the native SCPI parser of PiNativeWrapper (023): the grammar registry (headers with
+// Stands in for the native SCPI parser of PiNativeWrapper: the grammar registry (headers with
 // short/long keyword forms and numeric suffixes, set and query forms, parameter types), the
 // program-message parser (';' separated units, ':' paths relative to the previous header, '?',
 // NRf with units, booleans, character data checked against keyword lists, strings, blocks), the

@@ -1,4 +1,4 @@
-// Stands in for the native half of PiNativeWrapper (023): the grammar registry, the SCPI program-message
+// Stands in for the native half of PiNativeWrapper: the grammar registry, the SCPI program-message
 // parser, the data transfer objects (DTOs) that carry parameters in and responses out, response
 // formatting, the IEEE-488.2 error/event queue with the event status register and the *OPC state.
 // Module1's entry points forward here by name. The managed handlers are registered per header with

@@ -1,2 +1,0 @@
-// The GP enums (GPModulationType, GPFilterType, ...) are the wrapper's copy in 014.
-global using Zalrotor.RF.Lancer.DSPLWrapper;
