@@ -118,6 +118,28 @@ namespace Lancer.Tests
             Assert.InRange(int.Parse(log.Split(' ').Last()), 0, 500);
         }
 
+        /// <summary>
+        /// The marker table with the Spectrum's marker noise mode on shows its dBm/Hz readout, and
+        /// with Tools > Options' hiding of values on, masks it like every other value (it was shown).
+        /// </summary>
+        [Fact]
+        public void MarkerTableMasksTheNoiseReadoutWhenValuesAreHidden()
+        {
+            string log = AcquisitionTests.WithScope<MarkerRowJob>("hide");
+            Assert.True(log == "noise readout True;hidden ******,", log);
+        }
+
+        /// <summary>
+        /// With M1 off the table lists MR, M2, M3: selecting the row of M2 makes M2 the active marker
+        /// (the row's index picked M1, the marker at that index).
+        /// </summary>
+        [Fact]
+        public void MarkerTableRowActivatesItsMarkerWhenAMarkerIsOff()
+        {
+            string log = AcquisitionTests.WithScope<MarkerRowJob>("select");
+            Assert.True(log == "M3;MR,M2,M3;M2 False", log);
+        }
+
         static NumericCell Number(UnitsType units, decimal value)
         {
             NumericCell cell = new NumericCell(new InstrumentStateDatabase(null), "n", value, value, units);
@@ -222,6 +244,69 @@ namespace Lancer.Tests
             OnWindow(() => { Thread.Sleep(2000); return 0; });
             Stopwatch watch = Stopwatch.StartNew();
             Log("answers in " + OnWindow(() => watch.ElapsedMilliseconds));
+        }
+    }
+
+    /// <summary>
+    /// The Spectrum at the scope's tone with markers MR, M1, M2, M3 on and the marker bar's Table
+    /// shown: "hide" turns the Spectrum's marker noise (dBm/Hz) readout on, then Tools > Options'
+    /// hiding of values, and logs the table's cells; "select" turns M1 off, selects the row of M2
+    /// and logs the rows and the active marker.
+    /// </summary>
+    public class MarkerRowJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Zalrotor.RF.Lancer.Measurements.ISpectrumAnalyzerMeasurement spectrum = Add<Zalrotor.RF.Lancer.Measurements.ISpectrumAnalyzerMeasurement>(analysis, "specan");
+            ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                parameters.SpectrumCenterFrequency.Value = AcquisitionTests.Center;
+                parameters.SpectrumSpan.Value = AcquisitionTests.Span;
+            }
+            IMarkers markers = parameters.Markers;
+            for (int i = 0; i < 4; i++)
+            {
+                markers.EnableNextMarker();
+            }
+            // Adding the view closes the control panels: the table is shown once the view is there.
+            Wait(() => (bool)HISubsystem.MainWindow.Invoke((Func<bool>)(() => HISubsystem.MainWindow.MdiChildren.OfType<RSAView>().Any(v => v.MeasurementInformation.MeasurementIdentifier == "specan"))));
+            ListView list = null;
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                WindowPanelTests.Field<CheckBox>(WindowPanelTests.Field<MarkerBar>(HISubsystem.MainWindow, "markerBar"), "checkBoxTable").Checked = true;
+                list = (ListView)DataJobsTests.Find(HISubsystem.MainWindow, typeof(MarkerListView));
+            });
+            // The cells of every row but their marker labels.
+            Func<string[]> cells = () => (string[])HISubsystem.MainWindow.Invoke((Func<string[]>)(() => list.Items.Cast<ListViewItem>().SelectMany(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(c => c.Text)).ToArray()));
+            if (Argument == "hide")
+            {
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    spectrum.Parameters.MarkerNoiseMode.Value = true;
+                }
+                Thread.Sleep(2000);
+                Log("noise readout " + cells().Any(c => c.EndsWith("dBm/Hz")));
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    ((ILancerSystem)m_system).GlobalHIParameters.HideSensitiveInformation.Value = true;
+                }
+                Thread.Sleep(1000);
+                Log("hidden " + string.Join(",", cells().Distinct()));
+            }
+            if (Argument == "select")
+            {
+                markers.Markers[1].Enabled = false;
+                Thread.Sleep(500);
+                Log(markers.ActiveMarker.MarkerLabel);
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    Log(string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)));
+                    list.Items[1].Selected = true;
+                });
+                Thread.Sleep(500);
+                Log(markers.ActiveMarker.MarkerLabel + " " + markers.Markers[1].Enabled);
+            }
         }
     }
 }

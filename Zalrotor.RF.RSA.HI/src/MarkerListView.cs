@@ -522,9 +522,7 @@ namespace Zalrotor.RF.RSA.HI
 
 								if (null != strings)
 								{
-									// Extended result values are shown without going through the
-									// redactor; only their deltas are redacted.
-									item.SubItems.Add(strings[0] + ' ' + strings[1]);
+									item.SubItems.Add(redactor.RedactString(strings[0] + ' ' + strings[1]));
 								}
 
 								if ((MarkerMode.Absolute != mode) && er.SupportsDelta)
@@ -635,8 +633,8 @@ namespace Zalrotor.RF.RSA.HI
         {
             if (this.SelectedIndices.Count != 0)
             {
-                // The selected row index is used directly as an index into markers.Markers.
-                IMarkerParameter marker = this.markers.Markers[this.SelectedIndices[0]];
+                // Rows list only enabled markers, so the row's Tag names its marker.
+                IMarkerParameter marker = this.Items[this.SelectedIndices[0]].Tag as IMarkerParameter;
 
                 if (null != marker)
                 {
