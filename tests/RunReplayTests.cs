@@ -70,6 +70,17 @@ namespace Lancer.Tests
             Assert.True(log == "acquisitions True;paused True True True;resumed False True", log);
         }
 
+        /// <summary>
+        /// Replay > Current clicked while Replay > All runs: the Replay menu's Stop stays enabled
+        /// (the bar's mirror of the new selection unchecked All last and took the replay for ended).
+        /// </summary>
+        [Fact]
+        public void ReplayCurrentDuringReplayAllKeepsStopEnabled()
+        {
+            string log = AcquisitionTests.WithScope<RunReplayJob>("switch");
+            Assert.True(log == "all True True;current True True True False", log);
+        }
+
         [Fact]
         public void SingleSequenceTakesOneAcquisitionAndStops()
         {
@@ -210,6 +221,24 @@ namespace Lancer.Tests
                 Log("offered " + Item("menuToolsInstallUpgrades").Available);
                 Click("menuToolsInstallUpgrades_Click");
                 Log(string.Join(",", shown) + " " + m_system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.GPDemod));
+            }
+            if (Argument == "switch")
+            {
+                Click("menuRunRun_Click");
+                Thread.Sleep(1000);
+                Click("menuRunRun_Click");
+                Wait(() => !source.Running);
+                replay.ReplaySpeed.Value = (int)ReAnalysisReplaySpeed.Slow100ms;
+                Item("menuReplayAll").PerformClick();
+                Thread.Sleep(300);
+                // Read on the window's thread at once, before the one-record replay of Current ends.
+                HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+                {
+                    Log("all " + Item("menuReplayStop").Enabled + " " + parameters.Reanalysing.Value);
+                    Item("menuReplayCurrent").PerformClick();
+                    bool stop = Item("menuReplayStop").Enabled;
+                    Log("current " + stop + " " + parameters.Reanalysing.Value + " " + Item("menuReplayCurrent").Checked + " " + Item("menuReplayAll").Checked);
+                });
             }
             if (Argument == "pause")
             {

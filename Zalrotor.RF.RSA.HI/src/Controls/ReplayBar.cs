@@ -453,12 +453,12 @@ namespace Zalrotor.RF.RSA.HI.Controls
             {
                 if (itemChecked)
                 {
-                    m_reanalysing = true;
                     // Only a user action may start a replay. When UpdateReplayButtonState is
-                    // mirroring a notification, the flag is set and only the local m_reanalysing
-                    // state follows the control.
+                    // mirroring a notification, the flag is set and m_reanalysing, which that
+                    // mirror follows, is left as the notifications set it.
                     if (!m_externalButtonChange)
                     {
+                        m_reanalysing = true;
                         // The selection is written before Start, so the replay that Start triggers
                         // uses this selection rather than the previous one.
                         m_reanalysis.ReanalyseWhat.Value = selection;
@@ -467,12 +467,12 @@ namespace Zalrotor.RF.RSA.HI.Controls
                 }
                 else
                 {
-                    m_reanalysing = false;
                     // Unchecking any replay control stops the whole reanalysis, whichever
                     // selection was running. The deselection of the other buttons comes back
                     // through the notifications, not from here.
                     if (!m_externalButtonChange)
                     {
+                        m_reanalysing = false;
                         m_reanalysis.Stop.Value = true;
                     }
                 }
