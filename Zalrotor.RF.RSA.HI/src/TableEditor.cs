@@ -1551,7 +1551,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 				return; //4 user evening reasons.
 
 			// If the current edit is not yet confirmed, the add is only flagged. It is carried out
-			// later in the pointEditedConfirmed branch of extGainCell_OnChangeRequest, which then
+			// later in the EditDoneToRefreshDisplay branch of extGainCell_OnChangeRequest, which then
 			// clears the flag.
 			if (extGain.AddPointState != AddPointStateMode.AddPointDone)
 			{
