@@ -135,15 +135,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 ISDB.ParameterChangeReasonIncludes(FSKScaleUnitDeviation, ChangeReason.ValueChanged))
             {
                 UnitsType units;
-                // Linear is chosen only in FSK mode with a valid unit deviation; otherwise
-                // FSKUnit.
+                // FSK units are chosen only in FSK mode with a valid unit deviation; otherwise
+                // linear (Hz).
                 if (m_iqResultCells.IsFSK(m_iqResultCells.ModulationType.Value) && FSKScaleUnitDeviation.Value != Constants.InvalidValue)
                 {
-                    units = UnitsType.Hz;
+                    units = UnitsType.None;
                 }
                 else
                 {
-                    units = UnitsType.None;
+                    units = UnitsType.Hz;
                 }
 
                 m_verticalCells.ScaleCell.SetUnits(units);
