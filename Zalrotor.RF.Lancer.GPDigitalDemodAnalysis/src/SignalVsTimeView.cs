@@ -191,17 +191,17 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             this.systemParameters = measurement.Analysis.SystemParameters as ILancerAnalysisParameters;
             if (systemParameters != null)
             {
-                // Result synchronization is set up only when the analysis exposes Lancer system
-                // parameters.
+                // Result synchronization and the status conditions are set up only when the
+                // analysis exposes Lancer system parameters.
                 timePlot1.ResultsToSynchronize = GetResultsConsumedParameter(measurement);
+
+                IFilteredStatusConditions filterStatus = systemParameters.StatusManager.GetFilteredConditionsInterface();
+                // The status conditions are filtered to this measurement's identifier, so the plot
+                // only reflects conditions for this measurement.
+                filterStatus.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
+
+                this.timePlot1.StatusConditions = filterStatus;
             }
-
-            IFilteredStatusConditions filterStatus = systemParameters.StatusManager.GetFilteredConditionsInterface();
-            // The status conditions are filtered to this measurement's identifier, so the plot
-            // only reflects conditions for this measurement.
-            filterStatus.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
-
-            this.timePlot1.StatusConditions = filterStatus;
         }
 
         protected override void Dispose(bool disposing)
