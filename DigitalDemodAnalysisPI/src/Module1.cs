@@ -922,9 +922,8 @@ internal partial class Module1
 #region Signal quality commands
 
     /// <summary>
-    /// Signal-quality entries 0 to 31 use false for the first flag, and entries 32 to 63 follow the
-    /// same result order. Entries 41, 43, 50, 52 and 54 in the second block pass false as the code
-    /// stands.
+    /// Signal-quality entries 0 to 31 use false for the first flag, and entries 32 to 63 use true
+    /// and follow the same result order.
     /// </summary>
     static internal unsafe void Func_gpibSignalQualityCmds_0(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status)
     {
