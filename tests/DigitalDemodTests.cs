@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -138,6 +141,20 @@ namespace Lancer.Tests
             Assert.InRange(Value(log, "eye.fsk.span"), 0.9, 16);                // x in symbols, over the eye's window (1 to 16 symbols)
         }
 
+        /// <summary>
+        /// The eye diagram's vertical axis in FSK mode is in the frequency-deviation trace's FSK units:
+        /// autoscaled, it holds the trace's +-1 (it was in Hz, and autoscale put top and bottom at -500 kHz).
+        /// </summary>
+        [Fact]
+        public void TwoFskEyeAxisIsInTheDeviationTracesUnits()
+        {
+            string log = Log("fsk2");
+            double peak = Value(log, "eye.fsk.peak");
+            Assert.InRange(peak, 0.9, 1.1);                                     // +-1 unit deviation
+            Assert.InRange(Value(log, "eye.fsk.top"), peak, 1.2 * peak);
+            Assert.InRange(Value(log, "eye.fsk.bottom"), -1.2 * peak, -peak);
+        }
+
         [Fact]
         public void UserFilterFileLoadsOnACommaDecimalLocale()
         {
@@ -188,6 +205,36 @@ namespace Lancer.Tests
                 Assert.True(r.RmsEVM > 0.2 && r.RmsEVM < 5, "rms EVM " + r.RmsEVM);   // the added noise
                 int first = (int)Math.Round(demod.GetSymbolOffsetSeconds(false) * Rs);
                 Assert.Equal(150 - first, demod.GetSyncPosition());
+            }
+        }
+
+        /// <summary>An object of one interface only that answers every call with a default: another such object for an interface, zero, or null.</summary>
+        class Plain : RealProxy
+        {
+            Plain(Type type) : base(type) { }
+
+            public static T Of<T>() { return (T)new Plain(typeof(T)).GetTransparentProxy(); }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                object value = type.IsInterface ? new Plain(type).GetTransparentProxy() : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>
+        /// A signal vs time view opens on an analysis whose system parameters are not the Lancer ones: it
+        /// leaves out what needs them (it threw NullReferenceException).
+        /// </summary>
+        [Fact]
+        public void SignalVsTimeViewOpensWithoutLancerSystemParameters()
+        {
+            IMeasurement measurement = Plain.Of<IMeasurement>();
+            Assert.Null(measurement.Analysis.SystemParameters as ILancerAnalysisParameters);
+            using (SignalVsTimeView view = new SignalVsTimeView(null, measurement, 0, null))
+            {
             }
         }
 
@@ -400,13 +447,23 @@ namespace Lancer.Tests
             {
                 LogWorst("freq.worst", ((ISignalVsTimeMeasurement)displays["FrequencyVsTime"]).Results.ResultTrace, pps, symbols, v => Math.Abs(Math.Abs(v.yMaximum) - DigitalDemodTests.FskDev));
                 IWaveformResult eye = ((IIQDiagramMeasurement)displays["IQDiagram"]).Results.FreqDevTrace;
-                double lo = double.MaxValue, hi = double.MinValue;
+                double lo = double.MaxValue, hi = double.MinValue, peak = 0;
                 for (int k = 0; k < eye.Count; k++)
                 {
                     lo = Math.Min(lo, eye[k].yMinimum);
                     hi = Math.Max(hi, eye[k].yMinimum);
+                    peak = Math.Max(peak, Math.Abs(eye[k].yMaximum));
                 }
                 Put("eye.fsk.span", hi - lo);
+                Put("eye.fsk.peak", peak);
+                // The eye's vertical axis after its Autoscale button (the trace is in FSK units: +-1 unit deviation).
+                IIQDiagramParameters axis = ((IIQDiagramMeasurement)displays["IQDiagram"]).Parameters;
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    axis.VerticalAutoScale.Value = true;
+                }
+                Put("eye.fsk.top", axis.TopOfGraph.Value);
+                Put("eye.fsk.bottom", axis.BottomOfGraph.Value);
                 return;
             }
             // Symbol points on the ideal ones (the largest of magnitude 1): QPSK at +-0.707, 16QAM at +-0.236 and +-0.707.
