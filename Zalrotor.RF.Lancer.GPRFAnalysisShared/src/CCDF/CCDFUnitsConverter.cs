@@ -32,21 +32,21 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 switch (originalUnits)
                 {
                     case UnitsType.Percent:
-                        // Percent input becomes ten to the power of x over ten, times one hundred;
-                        // 10 gives 1000.
-                        b = Math.Pow(10.0, (double)x / 10.0) * 100.0;
+                        // Percent input becomes ten times the log of its fraction; 10 gives -10.
+                        // A zero or negative value has no logarithm, so the result falls back to
+                        // the lowest double.
+                        if(b > 0.0)
+                            b = Math.Log10(b / 100.0) * 10.0;
+                        else
+                            b = double.MinValue;
                         break;
                 }
                 a = b;
                 switch (targetUnits)
                 {
                     case UnitsType.Percent:
-                        // A zero or negative value has no logarithm, so the result falls back to
-                        // the lowest double.
-                        if(b > 0.0)
-                            a = Math.Log10(b / 100.0) * 10.0;
-                        else
-                            a = double.MinValue;
+                        // Ten to the power of the value over ten, times one hundred; -10 gives 10.
+                        a = Math.Pow(10.0, b / 10.0) * 100.0;
                         break;
                 }
             }
