@@ -378,7 +378,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_spurExcursion.InitIncrementSize(IncrementPolicySet.Fine, 0.1m);
             m_spurExcursion.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.IncrFixed);
             m_spurExcursion.InitIncrementSize(IncrementPolicySet.Coarse, 1);
-            m_spurExcursion.SetDisplayAttributes(new DisplayAttributes("Spur Excursion", UnitsType.Hz, MetricPrefix.None, RoundMode.Significant, 1));
+            m_spurExcursion.SetDisplayAttributes(new DisplayAttributes("Spur Excursion", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 1));
             m_spurExcursion.SaveSubsetMembership |= SaveSubset.ApplicationSetup;
             AddChild(m_spurExcursion);
 
