@@ -14,6 +14,7 @@ using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPRFAnalysis;
 using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
 using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
+using Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise;
 using Zalrotor.RF.Lancer.GPRFAnalysis.Spurious;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.HI;
@@ -282,6 +283,22 @@ namespace Lancer.Tests
                 Assert.Equal(gauss.xData[i], results.xData[i], 3);
                 Assert.InRange(results.yData[i] / gauss.yData[i], 0.85, 1.15);
             }
+        }
+
+        // The CCDF's probability axis: 10 % is 10 dB below 100 %, and back.
+        [Fact]
+        public void CcdfUnitsConverterTurnsPercentIntoDbAndBack()
+        {
+            CCDFUnitsConverter converter = new CCDFUnitsConverter();
+            Assert.Equal(-10.0, (double)converter.Convert(10m, UnitsType.Percent, UnitsType.dB), 6);
+            Assert.Equal(10.0, (double)converter.Convert(-10m, UnitsType.dB, UnitsType.Percent), 6);
+        }
+
+        // Phase noise's Spur Excursion, a level above the noise: its entry shows the default 10 in dB and takes 12.5 dB typed.
+        [Fact]
+        public void PhaseNoiseSpurExcursionShowsAndTakesDb()
+        {
+            Assert.Equal("10 dB;12.5", ProgramRunner.Start<PhaseNoiseCellsJob>());
         }
 
         [Fact]
@@ -751,6 +768,24 @@ namespace Lancer.Tests
             Control axis = OnWindow(() => HISubsystem.MainWindow.MdiChildren.Select(v => DataJobsTests.Find(v, typeof(Zalrotor.RF.Lancer.Measurements.SpectrumFrequencyAxisControl))).First(c => c != null));
             LogDrawn(() => axis);
             Log("span " + OnWindow(() => WindowPanelTests.Field<NumericEntryControl>(WindowPanelTests.Field<UnstackedTEC>(axis, "tecSpan"), "nec").Text));
+        }
+    }
+
+    /// <summary>Makes the phase noise settings on the analysis, logs its Spur Excursion as an entry shows it, then its value once 12.5 dB is typed there.</summary>
+    public class PhaseNoiseCellsJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            IPhaseNoiseParameters cells = new PhaseNoiseParameterCells((InstrumentStateDatabase)m_system.ISDB, "phaseNoise", analysis);
+            HISubsystem.MainWindow.Invoke((MethodInvoker)delegate
+            {
+                NumericEntryControl entry = new NumericEntryControl();
+                entry.Parameter = cells.SpurExcursion;
+                Log(entry.Text);
+                entry.Text = "12.5 dB";
+                typeof(NumericEntryControl).GetMethod("Commit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(entry, null);
+            });
+            Log(cells.SpurExcursion.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
