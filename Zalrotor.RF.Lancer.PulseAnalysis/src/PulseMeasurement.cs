@@ -406,8 +406,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         break;
                 }
 
-                // The mapping is crossed over: Max selects the bottom power reference and Min
-                // selects the top.
+                // Independent takes each pulse's own top line (it adjusts for droop); Pulse Average
+                // Amplitude takes the pulse's average top level.
                 pointLocationMethod = PulseReferenceMode.INDIVIDUAL;
                 switch (m_pulseParameters.PointLocationMethod.Value)
                 {

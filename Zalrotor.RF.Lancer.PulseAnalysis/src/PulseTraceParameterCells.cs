@@ -150,7 +150,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             get
             {
-                // Only the ripple, rise/fall time, frequency/phase error and deviation, and
+                // Only the ripple, droop, overshoot, frequency/phase error and deviation, and
                 // impulse-response result types get the local auto-scale cell, whose update
                 // computes a scale from the measured pulse details. All other result types use the
                 // auto-scale cell of their vertical-cell group.
@@ -591,7 +591,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     case PulseResultType.OvershootDB:
                         if (pulseResults.HasValue && pulseResults.Value.OvershootValid != PulseValueStatus.Invalid)
                         {
-                            // Fall-time scaling spans from the overshoot level to the rise-top
+                            // Overshoot scaling spans from the overshoot level to the rise-top
                             // level.
                             ComputeBottomOffsetValues(pulseResults.Value.YOvershoot, pulseResults.Value.YRiseTop, out offset, out length);
                         }

@@ -142,7 +142,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         private void UpdateChannels( Cell cell )
         {
             // Cells are rebuilt only when channels are inserted or removed, or when the list or
-            // reference channel changes validity. Other edits keep the existing cells.
+            // reference channel changes value. Other edits keep the existing cells.
             if ( ISDB.ParameterChangeReasonIncludes( paramCells.ChannelParametersCollection, ChangeReason.Change1 | ChangeReason.Change2 )
                 || ISDB.ParameterChangeReasonIncludes( paramCells.ChannelParametersCollection, ChangeReason.ValueChanged )
                 || ISDB.ParameterChangeReasonIncludes( paramCells.ReferenceChannel, ChangeReason.ValueChanged ) )
