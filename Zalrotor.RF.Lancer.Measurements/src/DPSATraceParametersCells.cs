@@ -81,9 +81,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             switch (Trace)
             {
-                // With allow false, Spectrum1 is limited to Positive and Spectrum2 to Negative. In
-                // CreateChildren, Spectrum2 defaults to Positive, so its default falls outside
-                // that narrowed range.
+                // With allow false, Spectrum1 is limited to Positive and Spectrum2 to Negative, the
+                // detections CreateChildren gives them by default.
                 case TraceSelection.Trace1:
                     m_detection.Range = allow ? range
                     : new TraceDetection[] { 
@@ -123,7 +122,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     defaultTraceType = TraceDetection.PositivePeak;
                     break;
                 case TraceSelection.Trace2:
-                    defaultTraceType = TraceDetection.PositivePeak;
+                    defaultTraceType = TraceDetection.NegativePeak;
                     break;
                 case TraceSelection.Trace5:
                 default:
