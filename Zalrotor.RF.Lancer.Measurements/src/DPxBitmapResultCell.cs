@@ -158,10 +158,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 if (desired.IntersectsWith(dimensions))
                 {
-                    // Indices are clamped to the grid size itself rather than size - 1, so
-                    // ValidAddress below still screens each cell.
-                    colLow = LimitIndex(colLow, 0, cols);
-                    colHigh = LimitIndex(colHigh, 0, cols);
+                    // Columns are clamped to the last column, since count divides by them; rows
+                    // to the grid size itself, so ValidAddress below still screens each cell.
+                    colLow = LimitIndex(colLow, 0, cols - 1);
+                    colHigh = LimitIndex(colHigh, 0, cols - 1);
                     rowLow = LimitIndex(rowLow, 0, rows);
                     rowHigh = LimitIndex(rowHigh, 0, rows);
 
