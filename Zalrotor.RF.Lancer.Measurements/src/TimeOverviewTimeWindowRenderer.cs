@@ -51,8 +51,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             // one consistent state.
             using (RSASystem.System.ISDB.BeginTransaction())
             {
-                // The spectrum timing pair is used only when neither power nor spectrum control is
-                // selected and the spectrum mode is not Normal; every other case uses the regular
+                // The spectrum timing pair is used only when spectrum offset or length control is
+                // selected and the spectrum mode is not Common; every other case uses the regular
                 // offset and stop.
                 if (parameters.ControlParameter.Value == OverviewControl.AnalysisOffset ||
                     parameters.ControlParameter.Value == OverviewControl.AnalysisLength ||
