@@ -286,6 +286,52 @@ namespace Lancer.Tests
             Assert.True(log == "timeoverview tecTOG 0.000 dBm;timeoverview tecDBPerDiv 10.0 dB;specan tecRBW 400.000 kHz", log);
         }
 
+        // The DPx traces as the DPx display's parameters hold them (the display itself is behind its
+        // option): the min trace detects negative peaks, whether the device lets traces differ or not
+        // (it took the max trace's positive peaks, outside its own range when they may not differ).
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DpxMinTraceDetectsNegativePeaks(bool independent)
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            IDPSATraces traces = new DPSATracesCells(db, "traces");
+            using (db.BeginTransaction())
+            {
+                traces.SupportsIndependentTraces.Value = independent;
+            }
+            Assert.Equal(TraceDetection.PositivePeak, traces.Trace1.Detection.Value);
+            Assert.Equal(TraceDetection.NegativePeak, traces.Trace2.Detection.Value);
+            Assert.Contains(TraceDetection.NegativePeak, traces.Trace2.Detection.Range);
+        }
+
+        // A DPx density bitmap of 11 columns (0-10 Hz) whose every column holds all its hits at
+        // -5 dBm: a marker's region at the right edge (9 +/- 2 Hz) reads 100 % (it counted an
+        // 11th column that does not exist, and read 80 %).
+        [Fact]
+        public void DpxDensityAtTheBitmapsEdgeAveragesOnlyItsColumns()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            IDPSABitmapResult bitmap = new DPxBitmapResultCell(db, "bitmap", null, null);
+            float[] data = new float[11 * 11];
+            for (int col = 0; col < 11; col++)
+            {
+                data[5 * 11 + col] = 1;
+            }
+            bitmap.SetBitmapValue(data, 11, 11, 11, 11, 0, 0, 0, 10, 0, 1, AnalysisPowerUnits.dBm);
+            Assert.Equal(100, bitmap.GetDensityInRegion(5, 2, -5, 1), 6);
+            Assert.Equal(100, bitmap.GetDensityInRegion(9, 2, -5, 1), 6);
+        }
+
+        // Video bandwidth enabled (the setting Settings > BW turns on), then File > Preset: the
+        // Spectrum's VBW enable is off, as the Preset set the setting behind it (it stayed on).
+        [Fact]
+        public void PresetTurnsTheSpectrumsVideoBandwidthOff()
+        {
+            string log = ProgramRunner.Start<VbwPresetJob>();
+            Assert.True(log == "vbw True;preset vbw False", log);
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-measurements.tiq"); }
@@ -578,6 +624,26 @@ namespace Lancer.Tests
                 }))) != string.Empty);
                 Log(readout + " " + shown);
             }
+        }
+    }
+
+    /// <summary>
+    /// Setup > Displays Spectrum, its VBW enabled, File > Preset: logs the VBW enable of the Spectrum's
+    /// settings, which the analysis keeps while the Preset leaves no display open.
+    /// </summary>
+    public class VbwPresetJob : ReopenDrawJob
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            Open();
+            ISpectrumAnalyzerParameters spectrum = ((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Parameters;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                spectrum.VideoBandwidthEnable.Value = true;
+            }
+            Log("vbw " + spectrum.VideoBandwidthEnable.Value);
+            HISubsystem.MainWindow.EndInvoke(Click("menuFilePreset_Click"));
+            Log("preset vbw " + spectrum.VideoBandwidthEnable.Value);
         }
     }
 

@@ -851,7 +851,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {            
             bool cisprMode = m_cisprMode.Value;
 
-            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.ValueChanged))
+            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnable_NonCISPR, ChangeReason.ValueChanged))
             {
                 SetVideoBandwidthEnableExternal(cisprMode);                
             }
