@@ -4,6 +4,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
@@ -197,6 +200,49 @@ namespace Lancer.Tests
                 dsp.GetAmFmPmResult(out pkPls, out pkNeg, out rms, out pkPk, out centre, fm, 0);
                 Assert.Equal(20e3, freq);
                 Assert.InRange(pkPls, 14.9e3, 15.1e3);                              // 25 kHz carrier, 10 kHz deviation, 20 kHz taken out
+            }
+        }
+
+        /// <summary>
+        /// An object of the given interface answering each call with another such object, "fmDemod"
+        /// for a string, or a default; it casts only to what its interface is.
+        /// </summary>
+        class Stand : RealProxy, IRemotingTypeInfo
+        {
+            Stand(Type type) : base(type) { }
+            public static object Of(Type type) { return new Stand(type).GetTransparentProxy(); }
+            public string TypeName { get; set; }
+            public bool CanCastTo(Type type, object o) { return type.IsAssignableFrom(GetProxiedType()); }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                object value = type == typeof(string) ? "fmDemod" : type.IsInterface ? Of(type)
+                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>
+        /// The AM, FM and PM displays' views opened on a measurement whose analysis parameters are not
+        /// Lancer ones, as their synchronization check allows: the view opens with the status
+        /// conditions on its plot (it threw a NullReferenceException).
+        /// </summary>
+        [Theory]
+        [InlineData("AMViewBase")]
+        [InlineData("AnalogDemodVsTimeView")]
+        [InlineData("PMViewBase")]
+        public void DemodViewOpensOnNonLancerAnalysisParameters(string view)
+        {
+            Assembly plugin = Assembly.LoadFrom(Path.Combine(ProgramRunner.ProgramFolder, "RSA", "Plugins", "Zalrotor.RF.Lancer.GPAnalogDemod.dll"));
+            Type type = plugin.GetType("Zalrotor.RF.Lancer.GPAnalogDemod." + view);
+            using (Form form = (Form)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { null, Stand.Of(typeof(IMeasurement)), 0, Stand.Of(plugin.GetType("Zalrotor.RF.Lancer.GPAnalogDemod.IAnalogDemodVsTimeMeasurementInformation")) }, null))
+            {
+                object plot = type.GetField("timePlot1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                object status = typeof(Zalrotor.RF.Lancer.PluginsShared.TimePlot).GetField("m_status", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plot);
+                Assert.NotNull(status.GetType().GetField("StatusConditions").GetValue(status));
             }
         }
     }

@@ -67,7 +67,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
             // The status conditions are filtered to this measurement's identifier, so the plot
             // shows only conditions raised for this measurement.
-            IFilteredStatusConditions filteredStatusConditions = systemParameters.StatusManager.GetFilteredConditionsInterface();
+            IFilteredStatusConditions filteredStatusConditions = measurement.Analysis.SystemParameters.StatusManager.GetFilteredConditionsInterface();
             filteredStatusConditions.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
             
             timePlot1.StatusConditions = filteredStatusConditions;

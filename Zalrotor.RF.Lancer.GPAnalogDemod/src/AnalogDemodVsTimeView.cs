@@ -42,7 +42,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
                 this.timePlot1.ResultsToSynchronize = base.GetResultsConsumedParameter(measurement);
             }
 
-            Zalrotor.RF.RSA.Shared.IFilteredStatusConditions filteredIface = this.systemParameters.StatusManager.GetFilteredConditionsInterface();
+            Zalrotor.RF.RSA.Shared.IFilteredStatusConditions filteredIface = measurement.Analysis.SystemParameters.StatusManager.GetFilteredConditionsInterface();
             // The status conditions are filtered to this measurement's identifier, so the plot
             // shows only conditions raised for it.
             filteredIface.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);

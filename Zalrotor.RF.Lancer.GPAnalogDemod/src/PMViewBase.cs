@@ -52,7 +52,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
             }
             // This takes a filtered view of the shared status conditions. Limiting it to this
             // measurement's identifier keeps other measurements' conditions off this plot.
-            IFilteredStatusConditions statusInterface = systemParameters.StatusManager.GetFilteredConditionsInterface();
+            IFilteredStatusConditions statusInterface = measurement.Analysis.SystemParameters.StatusManager.GetFilteredConditionsInterface();
             statusInterface.SetMeasurementFilter(measurement.Type.MeasurementIdentifier);
             timePlot1.StatusConditions = statusInterface;
             m_measurementId = measurement.Type.MeasurementIdentifier;
