@@ -73,7 +73,7 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
                 this.parameters = value;
 
-                // The window renderer is only created when the vertical offset is in radians, and
+                // The window renderer is only created when the vertical offset is in degrees, and
                 // only once per instance; other units leave it null and no window is drawn.
                 if (this.parameters.VerticalOffset.BaseUnits == UnitsType.deg && this.timeWindowRenderer == null)
                 {
@@ -83,8 +83,8 @@ namespace Zalrotor.RF.Lancer.GPAnalogDemod
 
                 if (this.timeWindowRenderer != null)
                 {
-                    // This runs on every non-null assignment once the renderer exists, so setting
-                    // the parameters more than once adds the same renderer again.
+                    // This runs on every non-null assignment once the renderer exists; the plot
+                    // ignores a renderer it already has, so it is added once.
                     this.AddRenderer(this.timeWindowRenderer);
                 }
 
