@@ -74,6 +74,28 @@ namespace Lancer.Tests
             Assert.True(log == "Linear 3.25;Logarithmic 3.35;", log);
         }
 
+        /// <summary>
+        /// A table of 0, 1, 2 and 3 dB at 10, 20, 30 and 40 MHz, denser than a 3-point trace from 0 to 40 MHz:
+        /// the trace gets 0, 1 and 3 dB, the last point on the table's last entry.
+        /// </summary>
+        [Fact]
+        public void LossTableDenserThanTheTraceAddsEachPointsOwnSegment()
+        {
+            ExternalCorrectionsCells corrections = new ExternalCorrectionsCells(new InstrumentStateDatabase(null), "extCorr", null);
+            ICorrectionTable table = corrections.CorrectionTables[0];
+            string file = Path.Combine(Path.GetTempPath(), "lancer-loss-dense.csv");
+            File.WriteAllText(file, "abs,lin,2,1,Hz,dBm,\nupper,4\n10e6,0,\n20e6,1,\n30e6,2,\n40e6,3,\n");
+            Assert.Equal(SetVal.OK, table.LoadTable(file));
+            table.Enabled.Value = true;
+            FloatArray trace = new FloatArray(3);
+            trace.AddRange(new float[] { 0, 0, 0 });
+            using (ITraceCorrector corrector = corrections.GetTraceCorrector())
+            {
+                corrector.Correct(trace, UnitsType.dBm, 0, 40e6);
+            }
+            Assert.Equal(new float[] { 0, 1, 3 }, trace.ToArray());
+        }
+
         [Fact]
         public void SearchPanelMaskMatchesTheToneAboveItTakesTheActionsAndAMaskAboveTheToneMatchesNothing()
         {

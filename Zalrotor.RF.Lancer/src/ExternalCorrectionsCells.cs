@@ -828,15 +828,12 @@ namespace Zalrotor.RF.Lancer
                         // 4 lies at 1.4e9.
                         double x2 = x + pointIndex * xIncrement;  //next point
                         // Once x passes the current segment's upper point, the segment index moves
-                        // forward by at most one table entry for each trace point. It stops at the
-                        // last entry.
-                        if (x2 > point2.Frequency)
+                        // forward to the segment that holds x, past every table entry below it. It
+                        // stops at the last entry.
+                        while (x2 > point2.Frequency && tableIndex < table.Count - 1)
                         {
-                            if (tableIndex < table.Count - 1)
-                            {
-                                tableIndex++;
-                                slope = ComputeTableSlope(table, tableIndex, logInterpolation, out point1, out point2);
-                            }
+                            tableIndex++;
+                            slope = ComputeTableSlope(table, tableIndex, logInterpolation, out point1, out point2);
                         }
                         // Below the first table frequency the first gain is held flat, and above
                         // the last frequency the last gain is held flat. There is no
