@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Xunit;
+using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Server;
@@ -108,6 +109,29 @@ namespace Lancer.Tests
                 }
                 Assert.Equal(p == TraceProcessing.Average ? 5.0 : p == TraceProcessing.MaxHold ? 8.0 : 2.0, result.Value, 6);
             }
+        }
+
+        /// <summary>
+        /// A symbol offset of 1 us at 1 MS/s: 5 us is 5 symbols while the offset is partial, and 4 symbols once
+        /// the measurement's transaction re-sets the same offset as a complete result.
+        /// </summary>
+        [Fact]
+        public void TimeUnitsAdaptorTakesTheOffsetOnceItsStatusTurnsCompleteAtTheSameValue()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            EnumCell<AnalysisTimeUnits> units = new EnumCell<AnalysisTimeUnits>(db, "units", AnalysisTimeUnits.Symbols, AnalysisTimeUnits.Symbols);
+            NumericCell rate = new NumericCell(db, "rate", 1e6M, 1e6M);
+            ScalarResultCell offset = new ScalarResultCell(db, "offset", UnitsType.s);
+            TimeDynamicUnitsCellAdaptor adaptor = new TimeDynamicUnitsCellAdaptor(db, units, rate, offset, false);
+            offset.SetValue(1e-6, AcquisitionTimeSpan.InvalidTimeSpan, false);
+            Assert.Equal(5m, adaptor.Convert(5e-6m, UnitsType.s, UnitsType.Sym));
+            using (db.BeginTransaction())
+            {
+                offset.Invalidate();
+                offset.SetValue(1e-6, AcquisitionTimeSpan.InvalidTimeSpan, true);
+            }
+            Assert.Equal(ResultStatus.ValidComplete, offset.Status);
+            Assert.Equal(4m, adaptor.Convert(5e-6m, UnitsType.s, UnitsType.Sym));
         }
 
         [Fact]

@@ -358,12 +358,12 @@ namespace Zalrotor.RF.Lancer
 		private void SetTimeOffsetFromTimeOffsetCell()
 		{
 			double newTimeOffset = m_timeOffsetCell.Value;
-			// When the value is unchanged, the validity flag is not checked again, even if the
-			// status has changed.
-			if (newTimeOffset != m_timeOffset)
+			bool newTimeOffsetValid = ((m_timeOffsetCell.Status == ResultStatus.ValidComplete) || (m_timeOffsetCell.Status == ResultStatus.ValidComplete));
+			// A change of the status alone, with the value unchanged, is taken in as well.
+			if (newTimeOffset != m_timeOffset || newTimeOffsetValid != m_timeOffsetValid)
 			{
 				m_timeOffset = newTimeOffset;
-				m_timeOffsetValid = ((m_timeOffsetCell.Status == ResultStatus.ValidComplete) || (m_timeOffsetCell.Status == ResultStatus.ValidComplete));
+				m_timeOffsetValid = newTimeOffsetValid;
 				
 				if (m_cells != null)
 				{
