@@ -207,7 +207,7 @@ namespace Lancer.Tests
         /// An object of the given interface answering each call with another such object, "fmDemod"
         /// for a string, or a default; it casts only to what its interface is.
         /// </summary>
-        class Stand : RealProxy, IRemotingTypeInfo
+        internal class Stand : RealProxy, IRemotingTypeInfo
         {
             Stand(Type type) : base(type) { }
             public static object Of(Type type) { return new Stand(type).GetTransparentProxy(); }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.DSPLWrapper;
@@ -208,22 +205,6 @@ namespace Lancer.Tests
             }
         }
 
-        /// <summary>An object of one interface only that answers every call with a default: another such object for an interface, zero, or null.</summary>
-        class Plain : RealProxy
-        {
-            Plain(Type type) : base(type) { }
-
-            public static T Of<T>() { return (T)new Plain(typeof(T)).GetTransparentProxy(); }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)msg;
-                Type type = ((MethodInfo)call.MethodBase).ReturnType;
-                object value = type.IsInterface ? new Plain(type).GetTransparentProxy() : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         /// <summary>
         /// A signal vs time view opens on an analysis whose system parameters are not the Lancer ones: it
         /// leaves out what needs them (it threw NullReferenceException).
@@ -231,7 +212,7 @@ namespace Lancer.Tests
         [Fact]
         public void SignalVsTimeViewOpensWithoutLancerSystemParameters()
         {
-            IMeasurement measurement = Plain.Of<IMeasurement>();
+            IMeasurement measurement = (IMeasurement)AnalogDemodTests.Stand.Of(typeof(IMeasurement));
             Assert.Null(measurement.Analysis.SystemParameters as ILancerAnalysisParameters);
             using (SignalVsTimeView view = new SignalVsTimeView(null, measurement, 0, null))
             {
