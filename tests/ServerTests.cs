@@ -101,6 +101,24 @@ namespace Lancer.Tests
             Assert.StartsWith("Restore Error", error.Message);
         }
 
+        /// <summary>
+        /// A source asked for again while its removal is pending stays, and the removal is dropped
+        /// (it was queued to be added a second time and confirming that threw).
+        /// </summary>
+        [Fact]
+        public void SourceAskedForAgainWhileQueuedForRemovalStays()
+        {
+            AcquisitionSourceInformation source = new AcquisitionSourceInformation(Identifier.NewIdentifier(), "RFInputSource");
+            AnalysisChainCell chain = new AnalysisChainCell(new InstrumentStateDatabase(null), Identifier.NewIdentifier(), "Analysis", null, source);
+            chain.MarkAllChangesCompleted();
+
+            Assert.Equal(SetVal.OK, chain.RequestRemoveSource(source.Identifier));
+            Assert.Equal(SetVal.OK, chain.RequestAddSource(ref source));
+            Assert.Empty(chain.SourcesToBeRemoved);
+            chain.MarkAllChangesCompleted();
+            Assert.Single(chain.Sources);
+        }
+
         [Fact]
         public void OptionKeyIsRefusedAndOptionsStayAsTheyWere()
         {

@@ -1285,13 +1285,12 @@ namespace Zalrotor.RF.RSA.Server
 
                 // Check if its queued up to be removed, if so pull it off of that list.
                 AcquisitionSourceInformation queuedSource = QueuedToBeRemoved(existingSrcInfo.Identifier);
-                // An existing source is re-queued for adding only if it is queued for removal, so
-                // an add cancels out a pending remove. srcInfo is replaced with the existing entry
-                // either way.
+                // An add cancels out a pending remove of an existing source, which stays where it
+                // is. srcInfo is replaced with the existing entry either way.
                 if (queuedSource != null)
                 {
-                    m_sourcesToBeAdded.Add(existingSrcInfo);
-                    this.Changed(ChangeReason.Change8);
+                    m_sourcesToBeRemoved.Remove(queuedSource);
+                    this.Changed(ChangeReason.Change9);
                     retVal = SetVal.OK;
                 }
             }
