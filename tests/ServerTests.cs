@@ -119,6 +119,30 @@ namespace Lancer.Tests
             Assert.Single(chain.Sources);
         }
 
+        /// <summary>
+        /// An enum value string that names no member is refused when set and skipped when restored
+        /// (the cell was set to the enum's first member instead).
+        /// </summary>
+        [Fact]
+        public void EnumValueNamingNoMemberIsRefusedAndSkippedOnRestore()
+        {
+            Settings a = new Settings(new InstrumentStateDatabase(null));
+            a.Action.Value = SaveAction.SaveTrace;
+            StringBuilder xml = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(xml))
+            {
+                a.Frequency.ISDB.Save(writer, SaveSubset.All);
+            }
+
+            Assert.Throws<ArgumentException>(() => a.Action.SetValueString("NoSuchAction"));
+            a.Action.RestoreValue("NoSuchAction");
+            Assert.Equal(SaveAction.SaveTrace, a.Action.Value);
+
+            a.Action.Value = SaveAction.ExportSetup;
+            a.Frequency.ISDB.Restore(XmlReader.Create(new StringReader(xml.ToString().Replace(">SaveTrace<", ">NoSuchAction<"))), SaveSubset.All);
+            Assert.Equal(SaveAction.ExportSetup, a.Action.Value);
+        }
+
         [Fact]
         public void OptionKeyIsRefusedAndOptionsStayAsTheyWere()
         {

@@ -370,14 +370,7 @@ namespace Zalrotor.RF.RSA.Server
 
       private T GetEnumFromString(string val)
       {
-         try
-         {
-            return (T) Enum.Parse(typeof(T), val);
-         }
-         catch (Exception)
-         {
-            return default(T);
-         }
+         return (T) Enum.Parse(typeof(T), val);
       }
 
       private string GetValueString(object enumValue)
