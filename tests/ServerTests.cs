@@ -143,6 +143,18 @@ namespace Lancer.Tests
             Assert.Equal(SaveAction.ExportSetup, a.Action.Value);
         }
 
+        /// <summary>
+        /// A setup file whose last flush fails on a full device is reported as not written (the
+        /// close dropped the error).
+        /// </summary>
+        [Fact]
+        public void SetupFileThatCannotBeFlushedIsNotClosedAsGood()
+        {
+            PersistDocument document = new PersistDocument();
+            Assert.True(document.Open2("/dev/full", PersistDocument.OpenMode.Write));
+            Assert.Throws<IOException>(() => document.Close());
+        }
+
         [Fact]
         public void OptionKeyIsRefusedAndOptionsStayAsTheyWere()
         {

@@ -251,8 +251,9 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
-        /// Swallows every exception, including the mismatch exception below, so Dispose and the
-        /// failure path in Open2 never throw.
+        /// Swallows every exception, including the mismatch exception below, except a written
+        /// file that cannot be flushed (a full disk, for example): that one reaches the caller
+        /// once the file is closed, so the save is not taken for a good one.
         /// </summary>
         public void Close()
         {
@@ -318,6 +319,13 @@ namespace Zalrotor.RF.RSA.Server
                             m_reader = null;
                         }
                         break;
+                }
+            }
+            catch (IOException)
+            {
+                if (m_mode == OpenMode.Write)
+                {
+                    throw;
                 }
             }
             catch
