@@ -609,6 +609,8 @@ namespace Zalrotor.RF.RSA.Server
                     if (!preRestore && sub.CreationOrder < 1000)
 						continue;
 				}
+				else
+					continue;
 
                 // The subsystem is registered as waiting and subscribed to its completion event
                 // before Startup, so a completion raised during Startup is not missed.
