@@ -103,6 +103,17 @@ namespace Lancer.Tests
             Assert.True(log == "matches at 21 MHz;data, trace, picture True,True,True;run False;mask above the tone: matches 0, run True", log);
         }
 
+        /// <summary>
+        /// Save data, Save trace and Stop set by a client other than the window (none has read the data formats),
+        /// on a match of Trace 1 after a result with no match list: the data and the trace are saved and the run stops.
+        /// </summary>
+        [Fact]
+        public void SearchActionsSetWithoutTheWindowSaveDataAndTraceAndStopPastAResultWithNoMatchList()
+        {
+            string log = AcquisitionTests.WithScope<SearchPanelJob>("actions");
+            Assert.True(log == "data, trace True,True;run False", log);
+        }
+
         [Fact]
         public void WindowPictureSavesAsPng()
         {
@@ -260,6 +271,11 @@ namespace Lancer.Tests
                 FileNames.GenerateSaveFilename(analysis.ID, "specan", null, m_system.Analyses.GetSaveTraceFileExtension(analysis.ID, "specan"), false),
                 FileNames.GenerateSaveFilename(analysis.ID, null, null, actions.SavePictureFormat.Value.ToString(), false) };
             Array.ForEach(files, File.Delete);
+            if (Argument == "actions")
+            {
+                Actions(analysis, search, files);
+                return;
+            }
             OnWindow(() =>
             {
                 Mask(search, -30);
@@ -279,6 +295,35 @@ namespace Lancer.Tests
             Wait(() => search.CurrentSearch.LatestSearchResults.All(r => r.Matches.Length == 0));
             Log("mask above the tone: matches " + search.CurrentSearch.LatestSearchResults.Sum(r => r.Matches.Length) + ", run " + parameters.Run.Value);
             parameters.Run.Value = false;
+        }
+
+        /// <summary>
+        /// The search actions cell as the search system makes it, its actions set as a remote client sets them,
+        /// given a result of Trace 1 with no match list, then one with a match, while running.
+        /// </summary>
+        private void Actions(IAnalysis analysis, ISearchSystem search, string[] files)
+        {
+            SearchActionsCell actions = new SearchActionsCell((InstrumentStateDatabase)m_system.ISDB, "srchActions", analysis.ID);
+            actions.SaveData.Value = actions.SaveTrace.Value = actions.Stop.Value = true;
+            ResultLimitInformation trace = search.Sources.First(s => s.MeasurementId == "specan" && s.Name == "Trace 1");
+            SearchResult match = new SearchResult(trace);
+            match.AddContext(new SearchContext("match", AcquisitionTests.Tone, AcquisitionTests.Tone, new TimeStamp(true), new TimeStamp(true)));
+            analysis.SystemParameters.Run.Value = true;
+            Wait(() => Whole(((ISpectrumAnalyzerMeasurement)((IAnalysisInternal)analysis).GetMeasurement("specan")).Results.Trace1));
+            actions.PerformActions(new ISearchResult[] { new NoMatchList(trace), match });
+            Log("data, trace " + string.Join(",", files.Take(2).Select(File.Exists)));
+            Log("run " + analysis.SystemParameters.Run.Value);
+        }
+
+        /// <summary>A search result whose match list is null.</summary>
+        private class NoMatchList : ISearchResult
+        {
+            private readonly ResultLimitInformation m_source;
+            public NoMatchList(ResultLimitInformation source) { m_source = source; }
+            public ISearchContext[] Matches { get { return null; } }
+            public ResultLimitInformation Source { get { return m_source; } }
+            public int Identifier { get { return 0; } }
+            public int CompareTo(ISearchResult other) { return 0; }
         }
 
         private T Field<T>(string name)

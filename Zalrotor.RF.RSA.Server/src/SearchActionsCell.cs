@@ -204,10 +204,10 @@ namespace Zalrotor.RF.RSA.Server
                 // AvailableSaveDataFormats doesn't include the period in the extension
                 int filterIndex = (int)m_selSaveDataFormat.ValueDecimal;
                 // Negative indexes are not rejected here.
-                if (filterIndex < m_availSaveDataFormats.Count)
+                if (filterIndex < AvailableSaveDataFormats.Count)
                 {
                     string file = FileNames.GenerateSaveFilename(m_analysisId, null, null, 
-                        m_availSaveDataFormats[filterIndex], true);
+                        AvailableSaveDataFormats[filterIndex], true);
                     // Always save all columns
                     RSASystem.System.SaveData(file, true, 
                         Shared.DataFormat.Export, m_analysisId, 
@@ -227,7 +227,7 @@ namespace Zalrotor.RF.RSA.Server
                     {
                         // Only SIF results that have matches are saved, one file per matching
                         // source.
-                        if (i.Source.TypeOfResult == ResultType.Waveform && i.Matches.Length > 0)
+                        if (i.Source.TypeOfResult == ResultType.Waveform && i.Matches != null && i.Matches.Length > 0)
                         {
                             string file = FileNames.GenerateSaveFilename(m_analysisId, i.Source.MeasurementId);
                             // Save just that triggered trace
