@@ -192,6 +192,22 @@ namespace Lancer.Tests
             Assert.True(log == "results True;kHz 25", log);
         }
 
+        /// <summary>
+        /// A measurement's results as its export reads them: an empty spectrogram, then one as the spectrogram
+        /// cell writes it (RefTimestamp before Lines), each followed by a scalar result: both results are in the CSV.
+        /// </summary>
+        [Fact]
+        public void ResultsAfterASpectrogramExportAsCsv()
+        {
+            System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(new StringReader("<CompositeCell name=\"meas\"><SpectrogramResult name=\"empty\"/>"
+                + "<ScalarResult name=\"a\"><Value>1</Value><Units>Hz</Units></ScalarResult><SpectrogramResult name=\"ogram\"><RefTimestamp>0</RefTimestamp><Lines/></SpectrogramResult>"
+                + "<ScalarResult name=\"b\"><Value>2</Value><Units>Hz</Units></ScalarResult></CompositeCell>"));
+            reader.MoveToContent();
+            ExportResultsCSV csv = new ExportResultsCSV(reader);
+            Assert.True(csv.Transform());
+            Assert.Equal("[Results]\na,1,Hz,,\nb,2,Hz,,\n\n", System.Text.Encoding.ASCII.GetString(csv.Exported));
+        }
+
         [Fact]
         public void FrequencyVsTimeOpenedAgainAfterARecallAnalysesTheRecordAtOnceAndFollowsTheFrequency()
         {

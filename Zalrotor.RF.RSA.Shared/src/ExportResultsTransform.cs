@@ -288,12 +288,11 @@ namespace Zalrotor.RF.RSA.Shared
         }
 
 		/// <summary>
-		/// Returns false for an empty element or a missing RefTimestamp. That false also stops the
-		/// outer Transform loop.
+		/// Lines are written only when RefTimestamp comes before Lines. The element is read to its
+		/// end either way, so the results after it are still exported.
 		/// </summary>
 		private bool ProcessSpectrogram(string name)
 		{
-            bool success = false;
             if (!m_reader.IsEmptyElement)
             {
                 decimal refTimestamp = 0;
@@ -301,12 +300,14 @@ namespace Zalrotor.RF.RSA.Shared
 
                 if(ReadSpectrogramHeader(name, out refTimestamp, out xstart, out xstop))
                 {
-                    success = ReadLines(refTimestamp, xstart, xstop);
+                    ReadLines(refTimestamp, xstart, xstop);
                 }
+                XmlHelpers.SkipToEndElement(m_reader, name);
+                m_reader.ReadEndElement();
             } 
             else
                 m_reader.Read();						// move past this element.  
-            return success;
+            return !XmlHelpers.EOF(m_reader);
         }
 
         private bool ReadSpectrogramHeader(string name,
