@@ -237,6 +237,15 @@ namespace Lancer.Tests
             }
         }
 
+        /// <summary>
+        /// With the measurement BW linked to the span, a span change takes the BW along (it kept the old span).
+        /// </summary>
+        [Fact]
+        public void MeasurementBWLinkedToSpanFollowsTheSpan()
+        {
+            Assert.Equal("2000000;5000000", ProgramRunner.Start<MeasurementBWSpanJob>());
+        }
+
         internal static string TiqFile
         {
             get { return Path.Combine(Path.GetTempPath(), "lancer-gpdemod.tiq"); }
@@ -490,6 +499,28 @@ namespace Lancer.Tests
             }
             Put(key, worst);
             Put(key + ".count", trace.Count);
+        }
+    }
+
+    /// <summary>Links the GP digital demod measurement BW to the span, sets the span to 2 MHz and then 5 MHz, and logs the BW after each.</summary>
+    public class MeasurementBWSpanJob : ProgramRunner
+    {
+        protected override void Job(IAnalysis analysis)
+        {
+            GPDemodCells cells = (GPDemodCells)MeasurementsFactory.GetGPDigitalDemodParameters(analysis);
+            INumericParameter span = ((ILancerAnalysisParameters)analysis.SystemParameters).SpectrumSpan;
+            using (m_system.ISDB.BeginTransaction())
+            {
+                cells.MeasurementBWSelection.Value = MeasurementBWType.LinkToSpan;
+            }
+            foreach (double value in new[] { 2e6, 5e6 })
+            {
+                using (m_system.ISDB.BeginTransaction())
+                {
+                    span.Value = value;
+                }
+                Log(cells.MeasurementBW.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
         }
     }
 }

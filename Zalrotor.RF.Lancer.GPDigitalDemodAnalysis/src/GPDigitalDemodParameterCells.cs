@@ -1218,7 +1218,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 ISDB.CellChangeReasonIncludes(ManualFreqError, ChangeReason.Change6) ||
                 ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.ValueChanged) ||
                 ISDB.CellChangeReasonIncludes(m_measurementBW, ChangeReason.Change6) ||
-                ISDB.CellChangeReasonIncludes(m_symbolRate, ChangeReason.ValueChanged))
+                ISDB.CellChangeReasonIncludes(m_symbolRate, ChangeReason.ValueChanged) ||
+                (m_measBWSelection.Value == MeasurementBWType.LinkToSpan &&
+                 ISDB.ParameterChangeReasonIncludes(AnalysisParameters.SpectrumSpan, ChangeReason.ValueChanged)))
             {
                 decimal freqError = ManualFreqError.ValueDecimal;
                 bool freqErrorAuto = ManualFreqError.Auto;
