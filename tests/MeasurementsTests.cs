@@ -323,6 +323,38 @@ namespace Lancer.Tests
             Assert.Equal(100, bitmap.GetDensityInRegion(9, 2, -5, 1), 6);
         }
 
+        // The DPx bitmap's gamma as the device reports no density, then density, then none again:
+        // each report ties the gamma to that device's own gamma only, so the legacy gamma set
+        // before comes back (the links of earlier reports stayed and wrote the density gamma into
+        // the legacy one).
+        [Fact]
+        public void DpxDensityReportsTieTheGammaToTheReportedDevicesGammaOnly()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            DPSATracesCells traces = new DPSATracesCells(db, "traces");
+            // As the DPx display's parameters do once their tree is built.
+            traces.CreateDependencies();
+            IDPSABitmapParameters bitmap = ((IDPSATraces)traces).BitmapTrace;
+            using (db.BeginTransaction())
+            {
+                bitmap.SupportsDensity.Value = false;
+            }
+            using (db.BeginTransaction())
+            {
+                bitmap.ColorGamma.Value = 5;
+            }
+            using (db.BeginTransaction())
+            {
+                bitmap.SupportsDensity.Value = true;
+            }
+            Assert.Equal(3, bitmap.ColorGamma.Value);
+            using (db.BeginTransaction())
+            {
+                bitmap.SupportsDensity.Value = false;
+            }
+            Assert.Equal(5, bitmap.ColorGamma.Value);
+        }
+
         // Video bandwidth enabled (the setting Settings > BW turns on), then File > Preset: the
         // Spectrum's VBW enable is off, as the Preset set the setting behind it (it stayed on).
         [Fact]

@@ -36,6 +36,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 		NumericCell m_colorGammaLegacy;
         NumericCell m_intensity;
 
+		// The links Update made for the last density report, replaced at the next one.
+		LinkCell[] m_hwLinks = new LinkCell[0];
 		
         public DPSABitmapParametersCells(InstrumentStateDatabase db, string description, TraceSelection trace,
             bool defaultActive, bool defaultEnabled)
@@ -180,6 +182,14 @@ namespace Zalrotor.RF.Lancer.Measurements
 				m_intensity.InitRange(1, supportsDensity ? 1 : 100);
 				NumericCell fakePersistence = supportsDensity ? m_variableDecayTime : m_variableDotPersistence;
 
+				// The links of an earlier report go first, so the proxy and gamma are tied only to
+				// the cells this report chooses.
+				foreach (LinkCell old in m_hwLinks)
+				{
+					RemoveChild(old);
+					old.Dispose();
+				}
+
 				// The proxy is seeded first so the links that follow start from the
 				// hardware-specific value.
 				m_variablePersistence.SetValue(fakePersistence.Value);
@@ -202,6 +212,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 				LinkCell c4 = new LinkCell(ISDB, "linkToHwSpecificGamma", hwGamma, m_colorGamma, LinkCell.TrackWhat.Value);
 				AddChild(c4);
+
+				m_hwLinks = new LinkCell[] { c, c2, c3, c4 };
 			}
 		}
 
