@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
@@ -353,6 +354,29 @@ namespace Lancer.Tests
                 bitmap.SupportsDensity.Value = false;
             }
             Assert.Equal(5, bitmap.ColorGamma.Value);
+        }
+
+        // Spectrogram lines 0 to 2 requested, line 1 not supplied (the measurement leaves such
+        // gaps), then the state saved and restored: lines 0 and 2 come back at their numbers and
+        // line 1 stays empty (saving threw on the missing line).
+        [Fact]
+        public void SpectrogramSavesAndRestoresARangeWithAMissingLine()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase(null);
+            SpectrogramWaveformCell lines = new SpectrogramWaveformCell(db, "lines", "spectrogram", null);
+            SpectrogramLine line = new SpectrogramLine { Valid = true };
+            using (lines.BeginSetRequestedRange(new TimeStamp(), new TimeStamp(), new TimeStamp(), new LineRange(0, 2)))
+            {
+                lines.SetRequestedLineInRange(0, line);
+                lines.SetRequestedLineInRange(2, line);
+            }
+            StringWriter file = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(file))
+            {
+                db.Save(writer, SaveSubset.Result);
+            }
+            db.Restore(new XmlTextReader(new StringReader(file.ToString())), SaveSubset.Result);
+            Assert.Equal(new[] { true, false, true }, new[] { lines.LineValid(0), lines.LineValid(1), lines.LineValid(2) });
         }
 
         // Video bandwidth enabled (the setting Settings > BW turns on), then File > Preset: the

@@ -1749,11 +1749,12 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Lines
             xmlArchive.Writer.WriteStartElement(s_linesCollectionName);
             // Lines are written from Last down to the first line, and Restore enqueues them in
-            // that order.
+            // that order. A slot with no line (one the measurement could not supply) is written
+            // as an invalid line, so the lines after it keep their numbers.
             for (i = m_currentRange.Last; i >= firstLineNum; --i)
             {
                 xmlArchive.Writer.WriteStartElement(s_linesElementName);
-                lineToSave = GetLineSafe(GetLineIndex(i));
+                lineToSave = GetLineSafe(GetLineIndex(i)) ?? new SpectrogramLine();
                 lineToSave.Save(xmlArchive.Writer);
                 xmlArchive.Writer.WriteEndElement();
             }
