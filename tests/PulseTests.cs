@@ -110,7 +110,7 @@ namespace Lancer.Tests
         /// <summary>
         /// Runs the program once per record ("train": 16 pulses with 20-sample edges whose peak
         /// amplitude repeats every 4 pulses; "chirp": 4 rectangular pulses chirped 5 MHz over
-        /// 10 us) and returns the job's key=value entries.
+        /// 10 us; "quiet": as long as "train", without signal) and returns the job's key=value entries.
         /// </summary>
         static Dictionary<string, double> Run(string record)
         {
@@ -118,7 +118,7 @@ namespace Lancer.Tests
             {
                 if (!s_logs.ContainsKey(record))
                 {
-                    IQArray iq = record == "chirp" ? Train(4, 0, 0, Slope, i => A) : Train(16, 20, 0, 0, Amplitude);
+                    IQArray iq = record == "chirp" ? Train(4, 0, 0, Slope, i => A) : Train(16, 20, 0, 0, record == "quiet" ? i => 0 : (Func<int, double>)Amplitude);
                     double[] i = new double[iq.Count], q = new double[iq.Count];
                     for (int k = 0; k < iq.Count; k++)
                     {
@@ -204,6 +204,14 @@ namespace Lancer.Tests
             var log = Run("train");
             Assert.Equal(1, log["freq.before"]);
             Assert.Equal(0, log["freq.after"]);
+        }
+
+        [Fact]
+        public void ARecordWithoutPulsesCompletesTheAnalysisWithNone()
+        {
+            var log = Run("quiet");
+            Assert.Equal(0, log["pulses"]);
+            Assert.Equal(1, log["complete"]);
         }
 
         [Fact]
@@ -298,6 +306,11 @@ namespace Lancer.Tests
                 return;
             }
             Put("pulses", rows.TotalNumOfPulses.Value);
+            Put("complete", pulse.Results.AnalysisComplete.Value ? 1 : 0);
+            if (rows.TotalNumOfPulses.Value == 0)
+            {
+                return;
+            }
             Put("slope", rows.TrainResults.EstimatedChirpSlope.Value);
             for (int i = 0; i < rows.SinglePulseResultsArray.Count; i++)
             {

@@ -743,12 +743,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                         bool resultFragmentComplete = false;
 
-                        // When the DSP reports no pulses, the method returns at once. The status
-                        // conditions below are then not updated for this record.
+                        // When the DSP reports no pulses, the analysis ends with this gulp and is
+                        // finished below, with the status conditions updated for this record.
                         if (dsplResult == DSPLErrorCode.ErrorPulseAmbiguousPulseTrain)
                         {
                             m_analysisComplete = true;
-                            return ProcessDataResult.NoResults;
+                            noPulses = true;
                         }
 
                         // All was OK, so we look for next fragment and since there are
