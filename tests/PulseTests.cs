@@ -207,6 +207,15 @@ namespace Lancer.Tests
         }
 
         [Fact]
+        public void APassWithoutResultsAfterAValidOneLeavesNoTrainRippleOrOvershoot()
+        {
+            // ripple and overshoot, in W and in V
+            var log = Run("train");
+            Assert.Equal(4, log["shape.before"]);
+            Assert.Equal(0, log["shape.after"]);
+        }
+
+        [Fact]
         public void ARecordWithoutPulsesCompletesTheAnalysisWithNone()
         {
             var log = Run("quiet");
@@ -356,9 +365,14 @@ namespace Lancer.Tests
                 Put("fft.peak", fft[peak].x);
             }
             // A pass without results after the valid one clears the table's results, as the data state machine does.
+            IPulseTrainResultsInternal train = pulse.Results.TrainResults;
+            IScalarResult[] shape = { train.GetResultRipple(StatisticsType.Avg, UnitsType.W), train.GetResultRipple(StatisticsType.Avg, UnitsType.V),
+                train.GetResultOvershoot(StatisticsType.Avg, UnitsType.W), train.GetResultOvershoot(StatisticsType.Avg, UnitsType.V) };
             Put("freq.before", rows.PulseFrequency.Status == ResultStatus.ValidComplete ? 1 : 0);
+            Put("shape.before", Array.FindAll(shape, r => r.Status == ResultStatus.ValidComplete).Length);
             table.ClearResults();
             Put("freq.after", rows.PulseFrequency.Status == ResultStatus.ValidComplete ? 1 : 0);
+            Put("shape.after", Array.FindAll(shape, r => r.Status == ResultStatus.ValidComplete).Length);
         }
 
         private T Add<T>(T facade, PulseMeasurement pulse, IAnalysis analysis) where T : MeasurementFacade

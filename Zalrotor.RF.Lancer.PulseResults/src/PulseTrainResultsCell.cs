@@ -396,12 +396,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             using (ITransaction trans = this.ISDB.BeginImplicitTransaction())
             {
-                // Only cells in m_results are invalidated. The ripple and overshoot W/V cells and
-                // the scalar cells such as cumPls are left unchanged.
+                // The cells in m_results and the ripple and overshoot W/V cells are invalidated.
+                // The scalar cells such as cumPls are left unchanged.
                 foreach (KeyValuePair<PulseResultType, PulseTrainResult> kvp in this.m_results)
                 {
                     kvp.Value.Invalidate();
                 }
+                this.m_rippleW.Invalidate();
+                this.m_rippleV.Invalidate();
+                this.m_overshootW.Invalidate();
+                this.m_overshootV.Invalidate();
             }
         }
 
