@@ -97,6 +97,18 @@ namespace Lancer.Tests
             Assert.True(log == "1000000 Hz 0 dBm;21000000 Hz 6 dBm;30000000 Hz 3 dBm;40000000 Hz 3 dBm", log);
         }
 
+        /// <summary>
+        /// The table editor on loss table 1 (linear, 1 and 40 MHz), Load... of a logarithmic table
+        /// with two points at 1 MHz: after the duplicate error the table and its linear
+        /// interpolation stay (the rejected file's logarithmic interpolation was taken).
+        /// </summary>
+        [Fact]
+        public void TableRefusedForDuplicatePointsKeepsTheInterpolation()
+        {
+            string log = ProgramRunner.Start<DuplicateLoadJob>();
+            Assert.True(log == "Error: file not loaded. Table contains multiple points at the same X axis value.;1000000 Hz 0 dBm;40000000 Hz 3 dBm;linear True", log);
+        }
+
         [Fact]
         public void DeletedPointComesBackWithUndo()
         {
@@ -151,6 +163,57 @@ namespace Lancer.Tests
                 ListView list = (ListView)DataJobsTests.Find(f, typeof(ExtGainTable));
                 Log(string.Join(";", list.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + " " + i.SubItems[1].Text)));
                 ((Button)f.Controls.Find("buttonCancel", true).Single()).PerformClick();
+            });
+            HISubsystem.MainWindow.EndInvoke(edited);
+        }
+    }
+
+    /// <summary>
+    /// The table editor opened on loss table 1 as its Edit... button opens it, with a load that
+    /// gives the table of <see cref="TableEditorTests.TableRefusedForDuplicatePointsKeepsTheInterpolation"/>;
+    /// Load... and the file chosen: logs the error shown, the points listed and the linear button.
+    /// </summary>
+    public class DuplicateLoadJob : WindowJob
+    {
+        static Table Points(XInterpolation interpolation, params double[] frequencies)
+        {
+            TableEditor.Segment segment = new TableEditor.Segment("gain/loss") { Number = 1, LimitType = WhichLimit.Upper };
+            segment.Points = frequencies.Select((f, i) => new Triplet(f, 3 * i, 0)).ToArray();
+            return new Table(new ISegment[] { segment }, true, interpolation);
+        }
+
+        protected override void Job(IAnalysis analysis)
+        {
+            ICorrectionTable table = ((ILancerAnalysisParameters)analysis.SystemParameters).ExternalCorrections.CorrectionTables[0];
+            string file = Path.Combine(OnWindow(() => FileNames.GeneratedSaveFilenameFolder), "lancer-duplicate.csv");
+            File.WriteAllText(file, "");
+            IAsyncResult edited = HISubsystem.MainWindow.BeginInvoke((MethodInvoker)(() =>
+            {
+                using (TableEditor editor = new TableEditor())
+                {
+                    LoadTableDelegate load = (string name, ITableInformation info, out Table loaded) => loaded = Points(XInterpolation.Logarithmic, 1e6, 1e6, 40e6);
+                    editor.Initialize("Table Editor", " Table 1", table, Points(XInterpolation.Linear, 1e6, 40e6), Points(XInterpolation.Linear, 1e6, 40e6), load, null, t => { });
+                    editor.ShowDialog();
+                }
+            }));
+            // The click returns once the load is done: the editor is read then.
+            Answer(f => f is TableEditor, f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                ((Button)f.Controls.Find("buttonLoad", true).Single()).PerformClick();
+                ListView list = (ListView)DataJobsTests.Find(f, typeof(ExtGainTable));
+                Log(string.Join(";", list.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + " " + i.SubItems[1].Text)));
+                Log("linear " + ((RadioButton)f.Controls.Find("radioButtonLinearInterpolation", true).Single()).Checked);
+                ((Button)f.Controls.Find("buttonCancel", true).Single()).PerformClick();
+            })));
+            Answer(f => f.Controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Open"), f =>
+            {
+                f.Controls.OfType<ComboBox>().First(b => b.DropDownStyle != ComboBoxStyle.DropDownList).Text = Path.GetFileName(file);
+                f.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+            });
+            Answer(f => f is TableEditorOKCancelDialog, f =>
+            {
+                Log(f.Controls.OfType<Label>().First(l => l.Name == "labelMessage").Text);
+                Press(f, "OK");
             });
             HISubsystem.MainWindow.EndInvoke(edited);
         }

@@ -1057,6 +1057,7 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 			if ( numSeg > extGain.MetaDataHolder.MaxNumberSegments)
 				numSeg = extGain.MetaDataHolder.MaxNumberSegments;  
 			
+			bool segMoved = false;
 			for (i = 0; i < numSeg; i++)
 			{
 				extGain.SegemntOpMode = SegmentOpModeType.AddingSegment;
@@ -1065,13 +1066,14 @@ public class TableEditor : System.Windows.Forms.Form, ITableEditor
 
                 // Each added segment is checked. On a duplicate, the captured segments (when
                 // cancelLoad is true) or a default segment replace everything.
-                CheckDuplicateSortKey(cancelLoad, oldSegments);
+                segMoved |= CheckDuplicateSortKey(cancelLoad, oldSegments);
 			}
             
 			RefreshAfterLoad();
 
-			// This always returns false, so the segMoved checks in callers never return early.
-			return false;
+			// True when a duplicate put the segments back, so callers return before applying the
+			// rejected table's absolute and interpolation settings.
+			return segMoved;
 		}
 
         private string FormatNumber(double number, FormattedDoubleNumber format, string units)
