@@ -140,6 +140,18 @@ namespace Lancer.Tests
             Assert.True(log == "M3;MR,M2,M3;M2 False", log);
         }
 
+        /// <summary>
+        /// Amplitude vs Time, whose markers read no trace, opened before the Spectrum: every row's
+        /// Spectrum readout stands under the Spectrum header (the missing Amplitude vs Time cells
+        /// moved the row's later cells left, under the wrong headers).
+        /// </summary>
+        [Fact]
+        public void MarkerTableKeepsReadoutsUnderTheirHeadersAfterADisplayWithoutValues()
+        {
+            string log = AcquisitionTests.WithScope<MarkerRowJob>("columns");
+            Assert.True(log == "MR True,M1 True,M2 True,M3 True", log);
+        }
+
         static NumericCell Number(UnitsType units, decimal value)
         {
             NumericCell cell = new NumericCell(new InstrumentStateDatabase(null), "n", value, value, units);
@@ -251,12 +263,17 @@ namespace Lancer.Tests
     /// The Spectrum at the scope's tone with markers MR, M1, M2, M3 on and the marker bar's Table
     /// shown: "hide" turns the Spectrum's marker noise (dBm/Hz) readout on, then Tools > Options'
     /// hiding of values, and logs the table's cells; "select" turns M1 off, selects the row of M2
-    /// and logs the rows and the active marker.
+    /// and logs the rows and the active marker; "columns" opens Amplitude vs Time first and logs,
+    /// for each row, whether the cell under the Spectrum header reads dBm.
     /// </summary>
     public class MarkerRowJob : ProgramRunner
     {
         protected override void Job(IAnalysis analysis)
         {
+            if (Argument == "columns")
+            {
+                Add<Zalrotor.RF.Lancer.Measurements.IMagnitudeVsTimeMeasurement>(analysis, "magVsTime");
+            }
             Zalrotor.RF.Lancer.Measurements.ISpectrumAnalyzerMeasurement spectrum = Add<Zalrotor.RF.Lancer.Measurements.ISpectrumAnalyzerMeasurement>(analysis, "specan");
             ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
             using (m_system.ISDB.BeginTransaction())
@@ -306,6 +323,17 @@ namespace Lancer.Tests
                 });
                 Thread.Sleep(500);
                 Log(markers.ActiveMarker.MarkerLabel + " " + markers.Markers[1].Enabled);
+            }
+            if (Argument == "columns")
+            {
+                Func<string> readouts = () => (string)HISubsystem.MainWindow.Invoke((Func<string>)(() =>
+                {
+                    int column = list.Columns.Cast<ColumnHeader>().ToList().FindIndex(c => c.Text == "Spectrum");
+                    return string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text + " " + (column > 0 && i.SubItems.Count > column && i.SubItems[column].Text.EndsWith(" dBm"))));
+                }));
+                string shown = null;
+                Wait(() => (shown = readouts()) == "MR True,M1 True,M2 True,M3 True", 10);
+                Log(shown);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace Zalrotor.RF.RSA.HI
 			this.View = System.Windows.Forms.View.Details;
 			this.markers = markers;
 			// This runs before markerXDomains is allocated, so GetMarkerXDomain returns null here
-			// and rows get no x cells until UpdateMarkerXDomains runs.
+			// and rows get empty x cells until UpdateMarkerXDomains runs.
 			this.UpdateMarkerList();
 			this.notifyHelper.Add(markers.Mode, "ValueChanged", new EventHandler(this.Mode_ValueChanged), true);
 			foreach (IMarkerParameter marker in markers.Markers)
@@ -450,9 +450,10 @@ namespace Zalrotor.RF.RSA.HI
 		private void AddXSubItem(ListViewItem item, IMarkerXDomain xDomain, IXDomainDescription domain,
 		 MarkerAttribute attribute)
 		{
-			// A missing domain adds no cell at all, so later cells shift left by one.
+			// A missing domain adds an empty cell, so later cells stay under their headers.
 			if (null == xDomain)
 			{
+				item.SubItems.Add(string.Empty);
 				return;
 			}
 
@@ -493,6 +494,10 @@ namespace Zalrotor.RF.RSA.HI
 						{
 							item.SubItems.Add(redactor.RedactString(strings[0] + ' ' + strings[1]));
 						}
+						else
+						{
+							item.SubItems.Add(string.Empty);
+						}
 
 						if (MarkerMode.Absolute != mode)
 						{
@@ -503,6 +508,10 @@ namespace Zalrotor.RF.RSA.HI
 								if (null != strings)
 								{
 									item.SubItems.Add(redactor.RedactString(strings[0] + ' ' + strings[1]));
+								}
+								else
+								{
+									item.SubItems.Add(string.Empty);
 								}
 							}
 							else
