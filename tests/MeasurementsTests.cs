@@ -327,9 +327,10 @@ namespace Lancer.Tests
         // The DPx bitmap's gamma as the device reports no density, then density, then none again:
         // each report ties the gamma to that device's own gamma only, so the legacy gamma set
         // before comes back (the links of earlier reports stayed and wrote the density gamma into
-        // the legacy one).
+        // the legacy one). The persistence set through the proxy comes back the same way (the
+        // link back to the device's cell copied only the range).
         [Fact]
-        public void DpxDensityReportsTieTheGammaToTheReportedDevicesGammaOnly()
+        public void DpxDensityReportsTieTheGammaAndPersistenceToTheReportedDevicesCellsOnly()
         {
             InstrumentStateDatabase db = new InstrumentStateDatabase(null);
             DPSATracesCells traces = new DPSATracesCells(db, "traces");
@@ -354,6 +355,19 @@ namespace Lancer.Tests
                 bitmap.SupportsDensity.Value = false;
             }
             Assert.Equal(5, bitmap.ColorGamma.Value);
+            using (db.BeginTransaction())
+            {
+                bitmap.VariableDotPersistence.Value = 20;
+            }
+            using (db.BeginTransaction())
+            {
+                bitmap.SupportsDensity.Value = true;
+            }
+            using (db.BeginTransaction())
+            {
+                bitmap.SupportsDensity.Value = false;
+            }
+            Assert.Equal(20, bitmap.VariableDotPersistence.Value);
         }
 
         // Spectrogram lines 0 to 2 requested, line 1 not supplied (the measurement leaves such

@@ -199,7 +199,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				LinkCell c = new LinkCell(ISDB, "linkToVariablePersistence", m_variablePersistence, fakePersistence, LinkCell.TrackWhat.Value | LinkCell.TrackWhat.Range);
 				AddChild(c);
 
-				LinkCell c2 = new LinkCell(ISDB, "linkToHwSpecificPersistence", fakePersistence, m_variablePersistence);
+				LinkCell c2 = new LinkCell(ISDB, "linkToHwSpecificPersistence", fakePersistence, m_variablePersistence, LinkCell.TrackWhat.Value);
 				AddChild(c2);
 
 				// select the correct gamma to link based on device pattern display capability
